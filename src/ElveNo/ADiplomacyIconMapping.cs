@@ -1,0 +1,61 @@
+using System;
+using DataStoreKeyword = ATag.DataStoreKeyword;
+using DataStoreKeywordCount = ATag.DataStoreKeywordCount;
+using ParticleSystemSubEmitterProperties = UnityEngine.ParticleSystemSubEmitterProperties;
+using TMP_ColorGradient = TMPro.TMP_ColorGradient;
+using TMP_Dropdown = TMPro.TMP_Dropdown;
+using TMP_FontAsset = TMPro.TMP_FontAsset;
+using TMP_InputField = TMPro.TMP_InputField;
+using TMP_Text = TMPro.TMP_Text;
+using TMP_VertexDataUpdateFlags = TMPro.TMP_VertexDataUpdateFlags;
+using TMPro_FontAssetUtilities = TMPro.TMPro_FontAssetUtilities;
+
+using Fabric = com.fabricpeople.Fabric;
+
+
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Rendering.PostProcessing;
+
+using Com.LuisPedroFonseca.ProCamera2D;
+
+
+using TMPro;
+
+using DG.Tweening;
+using DG.Tweening.Core;
+using DG.Tweening.Core.Enums;
+using DG.Tweening.Plugins;
+using DG.Tweening.Plugins.Core;
+using DG.Tweening.Plugins.Options;
+using DG.Tweening.Core.Easing;
+
+using Ceras;
+using Ceras.Formatters;
+using DecalSystem;
+
+using Mono.Data.Sqlite;
+
+using JBooth.MicroSplat;
+
+using Amazon.Runtime;
+using Amazon.S3;
+using Amazon.S3.Transfer;
+
+
+namespace ElveNo
+{
+	/// <summary>
+	/// Serializable so relation-to-icon pairs can be edited as lists in the Unity inspector.
+	/// </summary>
+	[Serializable]
+	public class ADiplomacyIconMapping
+	{
+		/// <summary>
+		/// Each relationship value is meant to map to one sprite; duplicate entries are not
+		/// prevented here.
+		/// </summary>
+		public DiplomaticRelationship DipRel;
+		public Sprite Icon;
+	}
+}

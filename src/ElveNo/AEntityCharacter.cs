@@ -1,0 +1,844 @@
+using Ceras;
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml.Serialization;
+using EntityComponentSystem;
+
+using UnityEngine;
+using UnityEngine.AI;
+using static ElveNo.AUnitActionPanel;
+using static ElveNo.AUnitPromotionAddOn;
+using static ElveNo.AUnitFormation;
+using VectorGraphics;
+
+using TMPro;
+
+namespace ElveNo
+{
+    /// <summary>
+    /// Stats, movement, association with towns or resources, combat AI, auto harvesting and other activities
+    /// </summary>
+    public partial class AEntityCharacter : AEntity
+    {
+        protected List<AEntityCharacter> DeferredPathMoveUnits = new List<AEntityCharacter>();
+
+        /// <summary>
+        /// Moves a group toward a validated location, or falls back to a multi-turn move order when
+        /// an immediate path move is not possible. A null location, an empty group or a first unit
+        /// with no current location only logs a warning and returns.
+        /// </summary>
+        public static void OrderGroupTowardsLocation(List<AEntityCharacter> groupToMove,
+            ALocation validatedLocation, MoveResult prevResult, int moveDist)
+        {
+            if (validatedLocation == null)
+            {
+                ALogger.LogWarning("Trying to move group to null Location");
+                return;
+            }
+
+            if (groupToMove == null || groupToMove.Count == 0)
+            {
+                ALogger.LogWarning("Empty group trying to move to location " + validatedLocation.TileCoord);
+                return;
+            }
+
+            // The first unit's location stands for the whole group, so every unit is expected to
+            // share one tile.
+            ALocation currLoc = groupToMove[0].CurrentLoc;
+            if (currLoc == null)
+            {
+                ALogger.LogWarning("Group to move does not have a valid current location");
+                return;
+            }
+
+            // The least moveable unit is the one that carries any multi-turn move target, so its
+            // previous destination is read here before anything can change it.
+            AEntityCharacter leastMoveableUnit = AEntityCharacter.GetLeastMoveableUnit(groupToMove);
+
+            bool hadMoveMission = leastMoveableUnit.GetMultiTurnMoveTarget(out ATileCoord prevDestination);
+
+            // Engage movement in the direction 
+            List<ALocation> completePathLocList = new List<ALocation>();
+            bool canMove = true;
+            bool useMovementMomentum = false;         
+
+            // A path is only built when the previous result allowed the move or more than one tile
+            // of movement is asked for; otherwise the group drops to the fallback branch.
+            if (canMove && (prevResult == MoveResult.MV_Allowed || moveDist > 1))
+            {               
+                // The group counts as an army when its size differs from the army on the tile for
+                // its layer. Moving a subset of the tile's units therefore also counts as an army.
+                bool isArmy = (currLoc.GetArmy(groupToMove[0].UnitLayer).Count != groupToMove.Count);
+
+                bool hadPathToBlocker = ImmediatelyCreateMovePathUsingSlowestUnit(currLoc, groupToMove, validatedLocation.TileCoord, ref completePathLocList, out float moveCost);
+
+                // A path costing more than the slowest unit's remaining movement is a partial
+                // move, and it reuses the momentum mode that full moves already use.
+                if(moveCost > (leastMoveableUnit.GetMoveStat()))
+                {
+                    useMovementMomentum = true;         // bandaid on control flow for partial moves (full moves uses this existing mode)
+                }
+
+                canMove = completePathLocList.Count > 0;
+
+                // Without a path to a blocker, an army is not moved directly. It goes to the
+                // multi-turn branch below, which restores its previous destination.
+                if (canMove && !hadPathToBlocker)
+                {
+                    if(isArmy)
+                    {
+                        canMove = false;                // handle armies with multi-turn move-order instead
+                    }
+                }
+            }
+            else
+            {
+                canMove = false;
+            }
+
+            if (canMove)
+            {
+                // Foggy paths are used for every result except beginning combat, so a move that
+                // starts combat must use a path through known tiles.
+                bool hasRequiredMoveTargetTag = (prevResult != MoveResult.MV_BeginCombat);
+                int p = groupToMove[0].PlayerNum;
+
+                ACommandManager.Instance.CommandMoveToPath(groupToMove, completePathLocList, useAudio: true, useFoggyPath: hasRequiredMoveTargetTag, autoStopInUnmappedTile: true, allowUnstopping: false, p, useMovementMomentum);
+            }
+            else
+            {
+                // use this until unit can receive and follow the command
+                if (hadMoveMission)
+                {
+                    // The previous multi-turn destination is written back onto the slowest unit
+                    // before the group's pending destination is reset.
+                    leastMoveableUnit.SetMultiTurnMoveTarget(prevDestination, true);
+                }
+                ResetGroupPendingDestinationAndMTM(groupToMove, leastMoveableUnit);        
+            }
+        }
+
+
+        /// <summary>
+        /// Looks through the units of given army to find the leader with the best tactics.
+        /// Returns the name of that leader. 
+        /// </summary>
+        /// <param name="fromUnits"></param> units in a single player's army 
+        public static string GetLeaderFromUnits(List<AEntityCharacter> fromUnits, out AEntityCharacter leaderUnit)
+        {
+            // With no leader name, or no positive tactics, this returns an empty string and a null
+            // leader. Ties keep the first unit found, because the comparison is strict.
+            leaderUnit = null;
+            string leaderName = "";
+            float bestLeaderScore = 0f;
+            foreach (AEntityCharacter unit in fromUnits)
+            {
+                string name = unit.GetAttachedLeaderName();
+
+                if (string.IsNullOrEmpty(name))
+                    continue;
+
+                AGameData data = unit.GetComponent<AGameData>();
+                float tactics = data.GetFloatValue(ACombatManager.cStatTactics);
+                if (tactics <= 0f)
+                    continue;
+
+                if (tactics > bestLeaderScore)
+                {
+                    leaderUnit = unit;
+                    bestLeaderScore = tactics;
+                    leaderName = name;
+                }
+            }
+            return leaderName;
+        }
+
+
+        /// <summary>
+        /// A unit that is not unbroken is always reported at zero health, whatever its health
+        /// fraction is.
+        /// </summary>
+        public static List<AUnitStatus> GetUnitStatus(List<AEntityCharacter> fromUnits, bool useSimulatedDamage)
+        {
+            List<AUnitStatus> statuses = new List<AUnitStatus>();
+            foreach (AEntityCharacter unit in fromUnits)
+            {
+                AUnitStatus status = new AUnitStatus();
+                status.TypeID = unit.TypeID;
+
+                float health = unit.GetHealthFrac(useSimulatedDamage);
+
+                if (!unit.IsUnbroken())
+                    health = 0;
+
+                status.HealthFrac = health;
+
+                statuses.Add(status);
+            }
+            return statuses;
+        }
+        
+
+        /// <summary>
+        /// An empty or null group returns false, never a vacuous true. The tag is sanitized once
+        /// and then checked against every unit.
+        /// </summary>
+        public static bool HasTagForAllInGroup(List<AEntityCharacter> unitGroup, string checkTag, bool checkContained = false)
+        {
+            if (unitGroup == null || unitGroup.Count == 0)
+                return false;
+
+            string useTag = AGame.SanitizeTag(checkTag);
+            for (int i = 0; i < unitGroup.Count; ++i)
+            {
+                if (!unitGroup[i].HasTag(useTag, checkContained))
+                    return false;
+            }
+            return true;
+        }
+
+
+        public static APathParams GeneratePathParamsForUnits(List<AEntityCharacter> movingUnits)
+        {
+            if (movingUnits == null || movingUnits.Count == 0)
+            {
+                // hopefully never happens
+                return new APathParams();
+            }
+
+            // Default and None movement types get default path parameters with no player or
+            // movement set.
+            MovementType moveType = GetArmyMovementType(movingUnits);
+            if (moveType == MovementType.MT_Default || moveType == MovementType.MT_None)
+            {
+                return new APathParams();
+            }
+
+            APathParams pathParams = new APathParams(movingUnits[0].PlayerNum);
+            pathParams.SetMovement(movingUnits, moveType);
+
+            return pathParams;
+        }
+
+
+        /// <summary>
+        /// Builds path parameters capped at maxMoveCost. Border and non-combatant flags only change
+        /// when every unit, including contained units, carries the tag.
+        /// </summary>
+        public static APathParams GeneratePathParams(List<AEntityCharacter> movingUnits, float maxMoveCost, bool useTerrainCost)
+        {
+            if (movingUnits == null || movingUnits.Count == 0)
+            {
+                // hopefully never happens
+                return new APathParams();
+            }
+
+            MovementType moveType = GetArmyMovementType(movingUnits);
+            if (moveType == MovementType.MT_Default || moveType == MovementType.MT_None)
+            {
+                return new APathParams();
+            }
+
+            APathParams pathParams = new APathParams(movingUnits[0].PlayerNum, moveType, maxMoveCost, true, useTerrainCost);
+
+            if (HasTagForAllInGroup(movingUnits, cTagEnterPeacefulTerritory, true))
+            {
+                pathParams.RespectBorders = false;
+            }
+
+            if (HasTagForAllInGroup(movingUnits, ACombatManager.cTagNonCombatant, true))
+            {
+                pathParams.IsNonCombatantArmy = true;
+            }
+
+            // Amphibious assault and naval bombardment are only considered for the visualized
+            // player, and only for water or shallow-water movement.
+            if (AGame.Instance.IsVisualizedPlayer(movingUnits[0].PlayerNum))
+            {
+                if (pathParams.MoveType == MovementType.MT_ShallowWater || pathParams.MoveType == MovementType.MT_Water)
+                {
+                    pathParams.AllowAmphibiousAssault = HasUnitWithAmphibiousAssaultAbility(movingUnits);
+                    pathParams.AllowNavalBombardment = HasUnitWithNavalBombardmentAbility(movingUnits);
+                }
+
+            }
+            return pathParams;
+        }
+
+
+        /// <summary>
+        /// Returns float.MaxValue for an empty group or one without a location. The budget is the
+        /// slowest maximum move times the turns, so a slowest max of 3 over 2 turns allows a cost
+        /// of 6.
+        /// </summary>
+        public static float GetMoveCostTo(List<AEntityCharacter> unitsToMove, ATileCoord destCoord, int maxTurnsOfMovement = 1)
+        {
+            if (unitsToMove == null || unitsToMove.Count == 0)
+            {
+                return float.MaxValue;
+            }
+
+            AEntityCharacter firstUnit = unitsToMove[0];
+            if (firstUnit == null || firstUnit.CurrentLoc == null )
+            {
+                return float.MaxValue;
+            }
+
+            float availableMoveStat = GetArmyMoveStat(unitsToMove, checkMax: true);
+            availableMoveStat *= maxTurnsOfMovement;
+
+            APathParams pathParams = GeneratePathParams(unitsToMove, availableMoveStat, useTerrainCost: true);
+
+            return APathManager.Instance.FindPathCost(firstUnit.CurrentLoc.TileCoord, destCoord, pathParams);
+        }
+
+
+        /// <summary>
+        /// Returns the smallest air attack range among units that have one, or 0 when none do. A
+        /// single unit that already moved this turn makes the whole army return 0.
+        /// </summary>
+        public static float GetAirArmyAttackRange(List<AEntityCharacter> airArmyUnits, bool useOverrideForBrokenUnits = true, float overrideValue = 0f)
+        {
+            float attackRange = float.MaxValue;  // range in tiles
+
+            bool canHasAirAttack = false;
+            for (int i = 0; i < airArmyUnits.Count; ++i)
+            {
+                AEntityCharacter unit = airArmyUnits[i];
+                AGameData unitData = unit.GetComponent<AGameData>();
+
+                float unitAirAattackRange = unitData.GetFloatValue(cStatAirAttackRange);
+                if (unitAirAattackRange != 0f)
+                {
+                    if (unitData.GetFloatValueAsBool(cMovedThisTurn))
+                    {
+                        return 0; // if there's  a single unit we've moved out of range of to attack, it stops the whole army from launching
+                    }
+                    // Broken units take overrideValue, which defaults to 0, so one broken plane
+                    // can shrink the army's range to zero.
+                    if (useOverrideForBrokenUnits && !unit.IsUnbroken()) // low health/low numbers planes have altered attack range
+                    {
+                        unitAirAattackRange = overrideValue;
+                    }
+
+                    if (unitAirAattackRange < attackRange)
+                    {
+                        attackRange = unitAirAattackRange;
+                    }
+
+                    canHasAirAttack = true;
+                }
+            }
+
+
+            if (canHasAirAttack)
+            {
+                return attackRange;
+            }
+            return 0;
+        }
+
+
+        /// <summary>
+        /// When getting the lowest value, an empty or fully filtered list returns int.MaxValue.
+        /// When getting the highest, it returns 0.
+        /// </summary>
+        public static int GetArmyRevealStat(List<AEntityCharacter> armyUnits, bool getHighestValue, bool filterDeadUnits = false)
+        {
+            int statVal = getHighestValue ? 0 : int.MaxValue;
+
+            for (int i = 0; i < armyUnits.Count; ++i)
+            {
+                AEntityCharacter mem = armyUnits[i];
+                if (filterDeadUnits)
+                {
+                    if (mem.IsRemoved)
+                    {
+                        continue;
+                    }
+                }
+
+                int memMove = mem.GetRevealRadius();
+                if (getHighestValue && memMove > statVal)
+                {
+                    statVal = memMove;
+                }
+                else if (!getHighestValue && memMove < statVal)
+                {
+                    statVal = memMove;
+                }
+            }
+            return statVal;
+        }
+
+
+        /// <summary>
+        /// Returns the lowest current or maximum move of the group. Null entries are skipped, and
+        /// an empty list returns float.MaxValue.
+        /// </summary>
+        public static float GetArmyMoveStat(List<AEntityCharacter> armyUnits, bool checkMax, bool filterDeadUnits = false)
+        {
+            float statVal = float.MaxValue;
+            for (int i = 0; i < armyUnits.Count; ++i)
+            {
+                AEntityCharacter mem = armyUnits[i];
+                if (mem == null) continue;
+
+                if (filterDeadUnits)
+                {
+                    if (mem.IsRemoved) // dead units do not affect class-and-formation move restriction
+                    {
+                        continue;
+                    }
+                }
+
+                float memMove = 0f;
+                if (checkMax)
+                {
+                    memMove = armyUnits[i].GetMoveStatMax();
+                }
+                else
+                {
+                    memMove = armyUnits[i].GetMoveStat();
+                }
+                if (memMove < statVal)
+                {
+                    statVal = memMove;
+                }
+            }
+            return statVal;
+        }
+
+
+        /// <summary>
+        /// Picks the unit with the lowest current move. On a tie it prefers the lower maximum move,
+        /// and with equal maximums the later unit wins because the comparison is &lt;=. Returns
+        /// null for an empty list.
+        /// </summary>
+        public static AEntityCharacter GetLeastMoveableUnit(List<AEntityCharacter> candidateUnits, bool combineWithSlowestMovesAtRest = true)
+        {
+            float lowestMoveNow = float.MaxValue;
+            float lowestMoveLater = float.MaxValue;
+            AEntityCharacter leastMovableUnit = null;
+
+            foreach (AEntityCharacter unit in candidateUnits)
+            {
+                float unitMoveNow = unit.GetMoveStat();
+                float unitMoveLater = unit.GetMoveStatMax();
+
+                // we don't the way to consider partial armies here, 
+                // so just substitute the slowest one we find with the least available
+                if (unitMoveNow < lowestMoveNow)
+                {
+                    lowestMoveNow = unitMoveNow;
+                    lowestMoveLater = unitMoveLater;
+                    leastMovableUnit = unit;
+                }
+                else if (combineWithSlowestMovesAtRest && unitMoveNow == lowestMoveNow)
+                {
+                    if (unitMoveLater <= lowestMoveLater)
+                    {
+                        lowestMoveLater = unitMoveLater;
+                        leastMovableUnit = unit;
+                    }
+                }
+            }
+
+            return leastMovableUnit;
+        }
+
+
+        public static bool HasUnitWithNavalBombardmentAbility(List<AEntityCharacter> units)
+        {
+            foreach (AEntityCharacter unit in units)
+            {
+                if (unit.MoveType == MovementType.MT_Water || unit.MoveType == MovementType.MT_ShallowWater)
+                {                   
+                    if(unit.HasTag(ACombatManager.cTagActInNavalBombardRound))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+
+        public static bool HasUnitWithAmphibiousAssaultAbility(List<AEntityCharacter> units)
+        {
+            foreach (AEntityCharacter unit in units)
+            {
+                if (unit.MoveType == MovementType.MT_Water || unit.MoveType == MovementType.MT_ShallowWater)
+                {
+                    // Only a water unit carrying a combatant counts toward an amphibious assault.
+                    if (unit.IsContaining())
+                    {
+                        AEntityCharacter cont = unit.GetContainedUnit(true);
+                        if(!cont.HasTag(ACombatManager.cTagNonCombatant))
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+
+        /// <summary>
+        /// Null or destroyed units are skipped, so an empty list returns true.
+        /// </summary>
+        public static bool HasAllMoveableAirUnits(List<AEntityCharacter> candidateUnits)
+        {
+            foreach (AEntityCharacter unit in candidateUnits)
+            {
+                if (unit == null || unit.gameObject == null)
+                    continue;
+
+                AGameData unitData = unit.GetComponent<AGameData>();
+                if (unitData.GetFloatValueAsBool(cMovedThisTurn))
+                {
+                    // we've already moved!
+                    return false;
+                }
+            }
+            return true;
+        }
+
+
+        /// <summary>
+        /// Joins unique IDs with ':' in list order, so the same units in a different order give a
+        /// different key.
+        /// </summary>
+        public static string GetUnitListKey(List<AEntityCharacter> unitList)
+        {
+            string listKey = "";
+            bool isFirst = true;
+
+            foreach (AEntityCharacter unit in unitList)
+            {
+                if(isFirst)
+                {
+                    isFirst = false;
+                }
+                else
+                {
+                    listKey += ":";
+                }
+                listKey += unit.GetUniqueID();
+            }
+            return listKey;
+        }
+
+
+        public static bool HasOnlyNonCombatants(List<AEntityCharacter> unitList, bool checkContained)
+        {
+            return HasTagForAllInGroup(unitList, ACombatManager.cTagNonCombatant, checkContained);
+        }
+
+        /// <summary>
+        /// With returnIfFoundAny, the result is only 0 or 1.
+        /// </summary>
+        public static int GetLivingUnitCount(List<AEntityCharacter> unitList, bool returnIfFoundAny)
+        {
+            int count = 0;
+            foreach (AEntityCharacter unit in unitList)
+            {
+                if (unit.IsAlive())
+                {
+                    ++count;
+                    if (returnIfFoundAny)
+                        break;
+                }
+            }
+            return count;
+        }
+
+
+        /// <summary>
+        /// An empty list returns 0 rather than dividing by zero.
+        /// </summary>
+        public static float GetAverageHealthFrac(List<AEntityCharacter> unitList)
+        {
+            if(unitList.Count == 0)
+            {
+                return 0f;
+            }
+
+            float total = 0f;
+            foreach (AEntityCharacter unit in unitList)
+            {
+                float val = unit.GetHealthFrac();
+                total += val;
+            }
+            return total / unitList.Count;
+        }
+
+
+        /// <summary>
+        /// The resource ID is the second '-' separated part of the key, so a key needs at least one
+        /// '-'.
+        /// </summary>
+        public static string UpkeepTextHelper(string upkeepKey, float resVal)
+        {
+            return GetIconMarkup(AGame.Split(upkeepKey, '-')[1], resVal);
+        }
+
+
+        public static string GetIconMarkup(string resID, float resVal)
+        {
+            string iconName = AGame.Instance.GetIconNameForResource(resID);
+            string resourceLabel = string.Format("<sprite name=\"{0}\"> {1}", iconName, AGame.Instance.GetGameDataDisplayName(resID));
+            // The localized upkeep string receives the value as {0} and the sprite-and-name label
+            // as {1}.
+            return string.Format(AStringTable.Instance.GetString("UI-Tooltip-Upkeep"), resVal, resourceLabel);
+        }
+
+
+        public static void RefreshOverlays(AEntityCharacter ec)
+        {
+            RefreshAirOverlay(ec);
+        }
+
+
+        /// <summary>
+        /// A null entity still refreshes the overlay; only a non-null unit without air movement
+        /// skips it.
+        /// </summary>
+        public static void RefreshAirOverlay(AEntityCharacter ec)
+        {
+            if (ec != null && !ec.UseAirMovement())
+            {
+                return;
+            }
+
+            AMapOverlayManager overlayManager = AMapOverlayManager.Instance;
+            if (overlayManager != null && overlayManager.IsAirOverlayVisible())
+            {
+                AMapOverlayManager.Instance.Refresh();
+            }
+        }
+
+        private List<AGameDataEntry> TempGameDataEntryList = new List<AGameDataEntry>();
+
+        
+
+
+
+
+        private Dictionary<int, float> CheckPathCompleteResultBuffer = new Dictionary<int, float>();
+
+        private List<AEntityCharacter> TempEntityListUnitLayerHidden = new List<AEntityCharacter>();
+        private List<ARevealCloudCover> RevealingCloudCovers = new List<ARevealCloudCover>();
+
+        protected List<AEntity> TempEntityListQuery = new List<AEntity>();
+        public bool EnableMoveArrows = true;
+        public float MapScale = 1f;
+
+        protected Dictionary<string, List<ACombatModifier>> CombatModifiers
+            = new Dictionary<string, List<ACombatModifier>>();
+
+
+        public static UnityEngine.Color cFlagDimmedColor = UnityEngine.Color.grey;
+        public static UnityEngine.Color cFlagNormalColor = UnityEngine.Color.white;
+        public static string cStatHealth = "StatHealth";
+        public static string cStatCommand = "StatCommand";
+        public static string cStatMovement = "StatMovement";
+        public static string cStatTargetPriority = "StatTargetPriority";
+        public static string cStatCombatXP = "StatCombatXP";
+        public static string cStatPromotionLevel = "StatPromotionLevel";
+        public static string cStatHealAfterCombat = "StatHealAfterCombat";
+
+        public static string cCombatEffectiveness = "NS_CombatEffectiveness";
+
+        public static string cSimulatedDamageHealth = "NS_SimDmgHealth";
+        public static string cSimulatedDamageCommand = "NS_SimDmgCommand";
+
+        
+
+        public static string cStatUnrestSuppression = "StatUnrestSuppression";
+        public static string cStatDeployedVassalIntegration = "StatDeployedVassalIntegration";
+
+        public static string cStatAirAttackRange = "StatAirAttackRange";
+        public static string cStatAirInterceptRange = "StatAirInterceptRange";
+
+
+        public static string cKillReward = "KillReward";
+
+
+        public static string cTagPinEnemy = "PinEnemy";
+        public static string cPinPlayerEntities = "PinPlayerEntities";
+        public static string cStringIconSuffix = "IconSuffix";
+
+        /// <summary>Player adjustable attitude towards movement: speed, alertness, farthest from objective vs close by</summary>
+        public static string cDataMoveMode = "MoveMode";
+
+        /// <summary>Execute a multiple of a single movement action, such as to move via zipping to the nearest Academy</summary>
+        public static string cDataMoveModeParam = "MoveModeParam";
+
+
+        /// <summary>Restrict destination for character movement by terrain tag</summary>
+        public static string cMoveRestrictByTag = "MoveRestrictByTag";
+
+        public static string cSetOnMove = "SetOnMove";
+        public static string cRequiredToMove = "RequiredToMove";
+
+        /// <summary> Used to track whether a CharacterEntity has moved this turn. </summary>
+        public static string cMovedThisTurn = "MovedThisTurn";
+
+        /// <summary>This string will be used when calling Use on the Character entity</summary>
+        public static string cUseAction = "UseAction";
+
+        /// <summary>When "UseAction" is executed, the action card's "ApplyToAll" flag set BY THE UI BUTTON will match this tag to apply it's action</summary>
+        public static string cCardTagUnitActionAffectsGroup = "UnitActionAffectsGroup";
+
+        public static string cCardTagUnitActionApplyToAllSelected = "UnitActionApplyToAllSelected";
+
+        public static string cUndoMoveLoc = "UndoMoveLocation";
+
+        public static string cCanUndo = "CanUndo";
+
+        public static string cMarkedAsNotIdle = "MarkedAsNotIdle";
+
+
+        /// <summary>
+        /// Represents a bit flag populated by AArmyExclusionCard entries that occupy army column.
+        /// </summary>
+        public static string cArmyGuardStatus = "ArmyGuardStatus";
+
+
+        /// <summary>
+        /// Used by movement actions.
+        /// If a unit possesses this tag, they will try to create a commerce(import) route to a building that possesses
+        /// or gains a building with this tag.
+        /// </summary>
+        public static string cTagRequiredBuildingTag = "RequiredBuildingTag";
+        public static string cTagRequiredImprovementTag = "RequiredImprovementTag";
+
+        public static string cTagUnit = "Unit";
+        public static string cTagCreateImportRoute = "CreateImportRoute";
+        public static string cTagEnterPeacefulTerritory = "EnterPeacefulTerritory";
+
+        public static string cMultiTurnMoveTarget = "MultiTurnMoveTarget";
+
+        /// <summary>If unit has a current multi-turn move target, this will be true.  Used by actions UI, so query records are not constantly performed for enablement checks.</summary>
+        public static string cHasMultiTurnMove = "HasMultiTurnMove";
+
+        /// <summary> This holds turn date that is current when unit is created, and another value is desired.  It does not update if it already holds a non-zero value. </summary>
+        public static string cSpawnTurn = "SpawnTurn";
+
+        // ---- Required Tags: 
+        public static string cTerrainTagLandMovement = "LandMovement";
+        public static string cTerrainTagWaterMovement = "WaterMovement";
+        public static string cTerrainTagShallowWater = "ShallowWater";
+
+
+        public static string cContainedUnitKey = "ContainedUnitID";
+        public static string cContainedByUnitKey = "ContainedByUnitID";
+
+        /// <summary>
+        /// Tile coord used to store the "center" tile when deploying a blimp.
+        /// </summary>
+        public static string cDeployedTileKey = "DeployedTile";
+
+        /// <summary>  Changes visibility only. Not connected to 'IsGarrisoned'. 'Garrisoning' has been generalized to ProtectItem. </summary>
+        public static string cIsDeployedKey = "IsDeployed";
+        /// <summary>  Used by HarvestTile action marker. </summary>
+        public static string cIsHarvestingKey = "IsHarvesting";
+
+        /// <summary> Unit's with this tag will be automatically attached to an army leader , and when removed, will attempt to use
+        /// leader replacement mechanics, e.g. Leader replacement research </summary>
+        public static string cTagLeader = "Leader";
+
+        /// <summary> If a unit has this tag, it appears in the army "combatant" buttons, eg upgrade, disband combatant icons that act on multiple units
+        /// Used to exclude Leader, and Civilian units from being included in army combatant buttons lists  </summary>
+        public static string cTagCombatant = "Combatant";
+
+        /// <summary> If a unit has this tag, and is expected to launch 'air attacks' if units enter its health radius. In strictest terms
+        /// this just selects who holds the air attack color channel within the array if attackers are within range, so any entity
+        /// can hold this attribute if desired... </summary>
+        public static string cTagAirDefenseTarget = "AirDefenseTarget";
+
+        public static string cTagAirUnit = "AirUnit";
+
+        /// <summary>
+        /// "If a unit has this tag, it will be destroyed if it is moved into a SpawnRegion whose city owner is  no longer in spawn area"
+        /// This delayed destruction is used when spawning the port on a land/water map and may later be useful
+        /// for purchasing/deploying buildings that have spawn areas
+        /// </summary>
+        public static string cTagDestroyIfSpawnRegionLost = "DestroyIfSpawnRegionLost";
+
+        /// <summary>
+        /// If a unit has this tag, the tooltip will show its spawn region.
+        /// </summary>
+        public static string cTagShowSpawnRegionInTooltip = "ShowSpawnRegionInTooltip";
+
+
+
+        public static string cTagReligionNameOverride = "ReligionNameOverride";
+
+        //3rd party support tags ---
+        public static string cTagScalingStats = "ScalingStats";
+
+        /// <summary>  E.g. If unit IsContaining this type of unit, to perform an assault requires a navy with a supported entity </summary>
+        public static string cTagWaterTransport = "WaterTransport";
+
+
+        /// <summary>  E.g. If unit has this tag, it can perform bombardment actions onto land tiles from water tiles </summary>
+        public static string cTagNavalBombardier = "NavalBombardier";
+
+
+
+        public static string cTransportEntityType = "TransportEntityType";
+
+        /// <summary>  Determines if new unit spawn's leader will seek to this unit, rather than Area's capital seat</summary>
+        public static string cAutoAttachLeader = "AutoAttachLeader";
+
+        /// <summary> If true, this unit will draw in leader names from APopEntityNames, and use changed icon. </summary>
+        public static string cUseEntityNameTable = "UseEntityNameTable";
+
+
+        public static string cIsTrading = "IsTrading";
+
+        public static string cUnitXPLevelTable = "UnitPromotionXPTable";
+
+        public static string cCombatPromotionBuffRoot = "CombatPromotionBuff";
+        public static string cPromotionCardModLeader = "_LEADER";
+        public static string cLeaderPromotionUnitType = "LeaderPromotionType";
+        public static string cLeaderPromotionCost = "LeaderPromotionCost";
+
+
+        public static string cTeamMarkerPrefab = "Entities/Units/TeamMarker";
+
+        public static string cEDUnitMember = "UnitFormation";
+        public static string cEDaUnitMemberWidth = "UnitMemberWidth";
+        public static string cEDUnitMemberScale = "UnitMemberScale";
+        /// <summary>
+        /// Seconds of movement animation per hex.
+        /// </summary>
+        public static float OptionSecondsToMoveOneHex = 0.65f;
+        public static float cDefaultPathDeferralDelaySeconds = 0.05f;
+
+        public static string cCancelHarvestCardName = "UNITACTIONS-TILEHARVEST_FORCECANCEL";
+
+        public static string cAIBarbBuffCardName = "TECHAGE1-AIBUFF_VSBARBARIANS_BUFF";
+
+
+        public static string cArmyNameKey = "ArmyName";
+        public static string cArmyHasUniqueName = "ArmyHasUniqueName";
+        public static string cNextArmyNumber = "NextArmyNumber"; // used by cards do decide signal for first (valid) army spawned from multi-army card
+
+
+        public static string cUnitRouted = "Game-Misc-UnitRouted";
+
+        /// <summary>If player has this tech, this unit is obsolete, and upkeep is halved, and icons are changed for this unit</summary>
+        public static string cObsoleteAge = "ObsoleteAge";
+
+        //debug stuff
+        public static int cPlayerPathDebugLevel = 0;
+
+        public List<GameObject> HealthPips = new List<GameObject>();
+    }
+
+}

@@ -1,0 +1,488 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Vectrosity;
+using System.Linq;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+namespace ElveNo
+{
+    public partial class APlayerAI : MonoBehaviour
+    {
+        public List<string> StartingBuilds=new List<string>();
+        protected Dictionary<BehaviorType,UnitBehaviorDelegate> Behaviors=new Dictionary<BehaviorType,UnitBehaviorDelegate>();
+        protected Dictionary<CultureEffectType,PowerScoreDelegate> PowerScoreDelegates=new Dictionary<CultureEffectType,PowerScoreDelegate>();
+        protected Dictionary<CultureEffectType,PowerScoreSimpleDelegate> PowerScoreEarlyDelegates=new Dictionary<CultureEffectType,PowerScoreSimpleDelegate>();
+        [System.NonSerialized]
+        public List<AStackCompositionInfo> StackCompositionScores=new List<AStackCompositionInfo>();
+        protected Dictionary<string,float> DesiredUnitWeights=new Dictionary<string,float>();
+        protected Dictionary<string,float> CurrentRegionBuildWeights=new Dictionary<string,float>();
+        protected Dictionary<string,float> CurrentRegionResourceWeights=new Dictionary<string,float>();
+        protected List<int> StackSplitOrphanCoords=new List<int>();
+        public APlayerAIDataView DataView=new APlayerAIDataView();
+        public List<int> PendingChoiceMessages=new List<int>();
+        List<BehaviorType> TempBehaviors=new List<BehaviorType>();
+        protected List<VectorLine> DebugArrows=new List<VectorLine>();
+        List<AEntity> TempAttackEntityList=new List<AEntity>();
+        List<AEntityInfo> TempEntityInfo=new List<AEntityInfo>();
+        Dictionary<int,bool> TempEnvoyDeployedCache=new Dictionary<int,bool>();
+        List<int> TempTileScoreTileHashes=new List<int>();
+        List<AEntityCharacter> TempTileScoreUnitList=new List<AEntityCharacter>();
+        List<AEntityCharacter> TempExploreStackUnitList=new List<AEntityCharacter>();
+        AWeightedValueTable<string> TempWVT=new AWeightedValueTable<string>();
+        List<string> TempImportGoods=new List<string>();
+        List<string> TempExportGoods=new List<string>();
+        List<string> TempOutputResources=new List<string>();
+        List<string> TempOutputGoods=new List<string>();
+        List<AEntityCharacter> TempHarvestCharacterList=new List<AEntityCharacter>();
+        List<AEntityCharacter> TempAirUnitQueryList=new List<AEntityCharacter>();
+        List<AEntityCharacter> TempAirUnitList=new List<AEntityCharacter>();
+        List<AEntityCharacter> TempAttackAirStack=new List<AEntityCharacter>();
+        Dictionary<ACity,List<AEntityCharacter>> TempAirUnitsByRegion=new Dictionary<ACity,List<AEntityCharacter>>();
+        Dictionary<int,float> TempAirAttackEvalTargets=new Dictionary<int,float>();
+        List<AEntityCharacter> TempEvaluateAirTargetUnitList=new List<AEntityCharacter>();
+        List<AEntityCharacter> TempEvaluateAirTargetUnitList2=new List<AEntityCharacter>();
+        HashSet<int> TempAirTargetHashCoords=new HashSet<int>();
+        public List<string> GoalTags=new List<string>();
+        public List<string> ActiveGoalCards=new List<string>();
+        public List<string> InactiveGoalCards=new List<string>();
+        [System.NonSerialized]
+        protected List<ACard> TempGoalCardsToApply=new List<ACard>();
+        [System.NonSerialized]
+        protected List<ACard> TempGoalCardsToUnapply=new List<ACard>();
+        [System.NonSerialized]
+        protected List<string> TempGoalCardsToRemove=new List<string>();
+        protected Dictionary<string,Action> AIAgeRuleHandlers=new Dictionary<string,Action>();
+        public List<APlayerAIOperationBase> Operations=new List<APlayerAIOperationBase>();
+        [System.NonSerialized]
+        protected Dictionary<string,float> TempWeightsByTag=new Dictionary<string, float>();
+        [System.NonSerialized]
+        protected Dictionary<string,string> TempPowerUseReservations=new Dictionary<string, string>();
+        protected AObjectPool<List<string>> TempStringListPool=new AObjectPool<List<string>>(()=>new List<string>(),x=>x.Clear());
+        [System.NonSerialized]
+        protected List<AArmyGroup> TempArmyList=new List<AArmyGroup>();
+        [System.NonSerialized]
+        protected Dictionary<StackTypePreference,List<AEntityCharacter>> TempArmyStackPrefs=new Dictionary<StackTypePreference, List<AEntityCharacter>>();
+        [System.NonSerialized]
+        protected Dictionary<AEntityCharacter,StackTypePreference> TempEntityStackPrefs=new Dictionary<AEntityCharacter,StackTypePreference>();
+        [System.NonSerialized]
+        protected AObjectPool<List<AEntityCharacter>> TempCharacterListPool=new AObjectPool<List<AEntityCharacter>>(()=>new List<AEntityCharacter>(),x=>x.Clear());
+        [System.NonSerialized]
+        protected AObjectPool<List<AArmyStack>> TempStackListPool=new AObjectPool<List<AArmyStack>>(()=>new List<AArmyStack>(),x=>x.Clear());
+        [System.NonSerialized]
+        protected List<StackTypePreference> TempStackPrefList=new List<StackTypePreference>();
+        [System.NonSerialized]
+        protected AObjectPool<List<AEntity>> TempEntityPool=new AObjectPool<List<AEntity>>(()=>new List<AEntity>(),x=>x.Clear());
+        [System.NonSerialized]
+        protected List<APlayerAIDiplomaticDynamicWeight> TempDiploDynamicWeights=new List<APlayerAIDiplomaticDynamicWeight>();
+        [System.NonSerialized]
+        public List<APlayerAIDelayedCulturePower> DelayedCulturePowers=new List<APlayerAIDelayedCulturePower>();
+        [System.NonSerialized]
+        protected Dictionary<int,float> TempWarningWeights=new Dictionary<int, float>();
+        /// <summary>
+        /// Writes a nested debug report of this AI's state for the turn. Every Push must be matched
+        /// by a Pop in the same order, or later sections nest under the wrong heading.
+        /// </summary>
+        protected void WriteStateToLastTurnDebug(string title)
+        {
+            var pl=GetComponent<APlayer>();
+            // Debug output is optional; with no LastTurnDebug the whole report is skipped and
+            // nothing else here runs.
+            if(pl.LastTurnDebug==null) return;
+            var game=GetComponent<AGameData>();
+            // The title node is pushed here and closed by the final Pop at the end of the method.
+            pl.LastTurnDebug.AddMessage(title).Push();
+            pl.LastTurnDebug.AddMessage("Resources").Push();
+            {
+                pl.LastTurnDebug.AddMessage($"Coin: {game.GetFloatValue(APlayer.cResCoin,0)}");
+                pl.LastTurnDebug.AddMessage($"Culture: {game.GetFloatValue(APlayer.cResCulture,0)}/{pl.GetCultureMeterMax()}");
+                pl.LastTurnDebug.AddMessage($"IP: {game.GetFloatValue(APlayer.cResImprovementPoints,0)}");
+                pl.LastTurnDebug.AddMessage($"Knowledge: {game.GetFloatValue(APlayer.cResKnowledge,0)}");
+            }
+            var domm=pl.GetComponent<ADomainManager>();
+            // Domains still locked are listed as "Locked" rather than showing their XP.
+            foreach(var id in domm.DomainXPTypes)
+            {
+                var str=id+": ";
+                if(domm.IsDomainUnlocked(id)) {str+=string.Format("{0}",domm.GetDomainXP(id));}
+                else {str+="Locked";}
+                pl.LastTurnDebug.AddMessage(str);
+            }
+            pl.LastTurnDebug.Pop();
+            pl.LastTurnDebug.AddMessage("Cities").Push();
+            {
+                foreach(var city in pl.GetAllCities())
+                {
+                    // A null display name is replaced with an empty string so the message is never
+                    // built from null.
+                    pl.LastTurnDebug.AddMessageAtCoord(city.GetTileCoord(),city.GetDisplayName()??"").Push();
+                    {
+                        {
+                            pl.LastTurnDebug.AddMessage($"Population: {city.GetPopulation(false)}");
+                            pl.LastTurnDebug.AddMessage($"MaxPop: {city.GetMaximumPopulation()}");
+                            pl.LastTurnDebug.AddMessage($"Region Level: {city.GetRegionLevel()}");
+                        }
+                        // Vassal cities get only population lines; production, buildings and
+                        // improvements are listed for owned cities alone.
+                        if(!city.IsVassal())
+                        {
+                            {
+                                // Only the head of the primary queue is shown, as points
+                                // accumulated over its cost.
+                                var cqi=city.PrimaryProductionQueue.GetQueuedItem(0);
+                                if(cqi!=null)
+                                {
+                                    var cost=city.PrimaryProductionQueue.GetCost(cqi,city);
+                                    var pts=city.PrimaryProductionQueue.GetProductionPoints(cqi);
+                                    pl.LastTurnDebug.AddMessage($"Production: {cqi.ID}, {pts}/{cost}");
+                                }
+                                else
+                                {
+                                    pl.LastTurnDebug.AddMessage("Production: NULL");
+                                }
+                                var buildings=city.GetBuildings(true);
+                                pl.LastTurnDebug.AddMessage($"Buildings ({buildings.Count})").Push();
+                                {
+                                    foreach(var ob in buildings)
+                                    {
+                                        // GetBuildings can yield entities that are not
+                                        // AEntityBuilding; those are flagged by name instead of
+                                        // being skipped.
+                                        var bng=ob as AEntityBuilding;
+                                        if(bng!=null) {pl.LastTurnDebug.AddMessage($"{bng.TypeID}");}
+                                        else {pl.LastTurnDebug.AddMessage($"Non-building??? {ob.GetEntityName()}");}
+                                    }
+                                }
+                                pl.LastTurnDebug.Pop();
+                                var bimps=city.GetTileImprovements("",true,false);
+                                pl.LastTurnDebug.AddMessage($"Improvements ({bimps.Count})").Push();
+                                {
+                                    foreach(var bng in bimps)
+                                    {
+                                        var str=$"{bng.TypeID}";
+                                        if(bng.IsRazed()) str+=" (Razed)";
+                                        pl.LastTurnDebug.AddMessage(str);
+                                    }
+                                }
+                                pl.LastTurnDebug.Pop();
+                            }
+                        }
+                    }
+                    pl.LastTurnDebug.Pop();
+                }
+            }
+            pl.LastTurnDebug.Pop();
+            pl.LastTurnDebug.AddMessage("Diplomatic Relationships").Push();
+            {
+                // Every other player is listed; neutral players are always reported as at war,
+                // without a relationship lookup.
+                foreach(var pl2 in AGame.Instance.Players)
+                {
+                    if(pl2==pl) continue;
+                    if(pl2.PlayerType==APlayerType.PT_Neutral)
+                    {
+                        pl.LastTurnDebug.AddMessage($"p{pl2.PlayerNum} / {APlayerType.PT_Neutral} / {DiplomaticRelationship.DR_War}");
+                        continue;
+                    }
+                    var rel=pl.GetDiplomaticRelationship(pl2.PlayerNum);
+                    var val=pl.GetRelationshipValue(pl2.PlayerNum,null);
+                    pl.LastTurnDebug.AddMessage($"p{pl2.PlayerNum} / {pl2.PlayerType} / {rel} / {val}");
+                }
+            }
+            pl.LastTurnDebug.Pop();
+            // Creates a named "Units" node that the army loop below appends to through
+            // PushNamedNode, so each unit appears both under its stack and in one flat list.
+            pl.LastTurnDebug.AddMessage("Units").NameLast("Units");
+            pl.LastTurnDebug.AddMessage("Armies").Push();
+            // Tracks units already reported under an army so the leftover pass can list only the
+            // unassigned ones.
+            var addedUnits=new HashSet<AEntityCharacter>();
+            var agGroups=GetComponent<AArmyGroupController>().GetAllGroups();
+            var agUnits=new List<AEntityCharacter>();
+            foreach(var ag in agGroups)
+            {
+                int total=0;
+                float power=0f;
+                foreach(var stk in ag.Stacks)
+                {
+                    total+=stk.GetUnitCount();
+                    // The running total is checked, not the stack's own count, so power is added
+                    // only once some unit has been counted. For example, with stacks of 0, 3 and 0
+                    // units, the first is skipped and the last still adds its power.
+                    if(total==0) continue;
+                    power+=stk.GetCombatPower();
+                }
+                pl.LastTurnDebug.AddMessage($"Army {ag.ID} ({ag.Stacks.Count} stacks, {total} units, {power} power) Front: {ag.Role.FrontID} Role: {ag.Role.DebugRoleName()}").Push();
+                if(ag.Role.OperationID>=0)
+                {
+                    pl.LastTurnDebug.AddMessage($"Operation: {ag.Role.OperationID}");
+                }
+                pl.LastTurnDebug.AddMessage($"Front: {ag.Role.FrontID}");
+                pl.LastTurnDebug.AddMessage($"Role: {ag.Role.RoleType}");
+                if(ag.Role.RoleType==AArmyGroupRoleType.AGR_Behavior) pl.LastTurnDebug.AddMessage($"Behavior: {ag.Role.BehaviorType}");
+                if(ag.CurrentTask!=null) pl.LastTurnDebug.AddMessage($"Task: {ag.CurrentTask.TaskType} @ {ag.CurrentTask.TargetCoord}");
+                foreach(var stk in ag.Stacks)
+                {
+                    // The same list is refilled for each stack, so agUnits only holds the current
+                    // stack's units.
+                    stk.GetUnits(agUnits);
+                    float power2=0f;
+                    if(agUnits.Count>0) power2=stk.GetCombatPower();
+                    // SetFoldout(true) makes each stack node collapsible in the report.
+                    pl.LastTurnDebug.AddMessageAtCoord(stk.TileCoord,$"Stack {stk.StackID} ({agUnits.Count} units, {power2} power)").Push().SetFoldout(true);
+                    foreach(var uu in agUnits)
+                    {
+                        addedUnits.Add(uu);
+                        pl.LastTurnDebug.AddEntityNote(uu,null);
+                        pl.LastTurnDebug.PushNamedNode("Units").AddEntityNote(uu,$"Army {ag.ID} Stack {stk.StackID}").Pop();
+                    }
+                    pl.LastTurnDebug.Pop();
+                }
+                pl.LastTurnDebug.Pop();
+            }
+            // agUnits now holds the player's full unit list, walked backwards so RemoveAt does not
+            // skip entries.
+            agUnits=pl.GetUnits();
+            for(int i=agUnits.Count-1;i>=0;i--){if(addedUnits.Contains(agUnits[i])) agUnits.RemoveAt(i);}
+            // The "Unassigned" heading appears only when some unit belongs to no army.
+            if(agUnits.Count>0)
+            {
+                pl.LastTurnDebug.AddMessage("Unassigned").Push();
+                foreach(var uu in agUnits)
+                {
+                    pl.LastTurnDebug.AddEntityNote(uu,null);
+                    pl.LastTurnDebug.PushNamedNode("Units").AddEntityNote(uu,"Unassigned").Pop();
+                }
+                pl.LastTurnDebug.Pop();
+            }
+            pl.LastTurnDebug.Pop();
+            pl.LastTurnDebug.AddMessage("Operations").Push();
+            {
+                // Only TakeCity operations are written out; other operation types produce no
+                // lines.
+                foreach(var opb in Operations)
+                {
+                    var ctc=opb as APlayerAIOperation_TakeCity;
+                    if(ctc!=null)
+                    {
+                        pl.LastTurnDebug.AddMessage($"TakeCity {ctc.OperationID}").Push();
+                        pl.LastTurnDebug.AddMessage($"Current state - {ctc.CurrentState}");
+                        pl.LastTurnDebug.AddMessage($"Target front - {ctc.TargetFront}");
+                        pl.LastTurnDebug.AddMessage($"Assigned army - {ctc.AssignedArmy}");
+                        pl.LastTurnDebug.AddMessage($"Staging location - {ATileCoord.FromHash(ctc.StagingLocation)}");
+                        pl.LastTurnDebug.AddMessage($"Fight commit turns - {ctc.FightCommitTurns}");
+                        foreach(var r in ctc.ReinforcingArmies)
+                        {
+                            pl.LastTurnDebug.AddMessage($"Reinforcing with army {r}");
+                        }
+                        pl.LastTurnDebug.Pop();
+                    }
+                }
+            }
+            pl.LastTurnDebug.Pop();
+            pl.LastTurnDebug.AddMessage("DataView").Push();
+            {
+                pl.LastTurnDebug.AddMessage("Fronts").Push();
+                {
+                    foreach(var front in DataView.Fronts)
+                    {
+                        string str="";
+                        AEntityTile frToTile=null;
+                        // A front's tile comes from its region when it has one, otherwise from the
+                        // location at its coord; if both are missing the name stays empty and the
+                        // raw coord is shown.
+                        if(front.FrontRegion!=null) frToTile=front.FrontRegion.GetTile();
+                        else
+                        {
+                            var trgLoc=AMapController.Instance.GetLocation(front.TileCoord);
+                            if(trgLoc!=null) frToTile=trgLoc.GetTile();
+                        }
+                        if(frToTile!=null)
+                        {
+                            str=frToTile.GetEntityName();
+                            // Falls back to the display name when the entity name is null or
+                            // empty.
+                            if(string.IsNullOrEmpty(str)) str=frToTile.GetDisplayName();
+                        }
+                        // With a resolved tile, its location's coord is shown instead of the
+                        // front's stored coord.
+                        var trg=frToTile!=null ? frToTile.GetLocation(true,true).TileCoord : front.TileCoord;
+                        pl.LastTurnDebug.AddMessage($"({front.FrontID}) {str} @ {trg}, {front.FrontType}").Push();
+                        pl.LastTurnDebug.AddMessage($"Radius: {front.TileRadius}");
+                        pl.LastTurnDebug.AddMessage($"Priority: {front.Priority}");
+                        pl.LastTurnDebug.AddMessage($"City Defenses: {front.CityDefenses}");
+                        foreach(var tl in front.ThreatLevels)
+                        {
+                            pl.LastTurnDebug.AddMessage($"Threat Level from P{tl.Key}: {tl.Value}");
+                        }
+                        foreach(var dae in front.Threats)
+                        {
+                            pl.LastTurnDebug.AddMessage($"Threat Army P{dae.PlayerNum} @ {dae.GetTileCoord()}, {dae.EntityCount} units, {dae.ArmyStrength} strong");
+                        }
+                        pl.LastTurnDebug.AddMessage("Attack Targets").Push();
+                        {
+                            foreach(var tg in front.AttackTargets)
+                            {
+                                // Attack targets are stored as coord hashes and turned back into
+                                // coords for display.
+                                var ptl=ATileCoord.FromHash(tg);
+                                var ptt=AMapController.Instance.GetTile(ptl);
+                                if(ptt!=null)
+                                {
+                                    pl.LastTurnDebug.AddMessageAtCoord(ptl,ptt.GetEntityName()??"");
+                                }
+                                else
+                                {
+                                    pl.LastTurnDebug.AddMessage($"{ptl} not found???");
+                                }
+                            }
+                        }
+                        pl.LastTurnDebug.Pop();
+                        pl.LastTurnDebug.Pop();
+                    }
+                }
+                pl.LastTurnDebug.Pop();
+                pl.LastTurnDebug.AddMessage("Armies").Push();
+                {
+                    foreach(var arm in DataView.Armies)
+                    {
+                        pl.LastTurnDebug.AddMessage($"Army P{arm.PlayerNum} @ {arm.GetTileCoord()}, {arm.EntityCount} units, {arm.ArmyStrength} strong");
+                    }
+                }
+                pl.LastTurnDebug.Pop();
+                pl.LastTurnDebug.AddMessage("Entities").Push();
+                {
+                    foreach(var ent in DataView.Entities)
+                    {
+                        // Null entries are skipped.
+                        if(ent.Value!=null)
+                        {
+                            float power=ent.Value.GetCombatPower(out bool hasSupply);
+                            // Power is printed only when hasSupply is false; otherwise the line
+                            // omits it.
+                            if(!hasSupply) pl.LastTurnDebug.AddMessage($"P{ent.Value.PlayerNum} {ent.Key}, last seen: {ent.Value.LastSeen}, known pos: {ent.Value.KnownPosition}, power: {power}");
+                            else pl.LastTurnDebug.AddMessage($"P{ent.Value.PlayerNum} {ent.Key}, last seen: {ent.Value.LastSeen}, known pos: {ent.Value.KnownPosition}");
+                        }
+                    }
+                }
+                pl.LastTurnDebug.Pop();
+            }
+            // These two Pops close "DataView" and then the title node opened at the start.
+            pl.LastTurnDebug.Pop();
+            pl.LastTurnDebug.Pop();
+        }
+        /// <summary>
+        /// A unit whose path fails is logged and then destroyed outright.
+        /// </summary>
+        public void OnPathFailed(AEntityCharacter forUnit,ATileCoord toCoord)
+        {
+            ALogger.LogWarningFormat("!!!! Path failed for unit {0} to go to coord {1}!",forUnit.GetUniqueID(),toCoord.ToString());
+            forUnit.DestroyEntity(false,false,false,false);
+        }
+        public void OnUnitDestroyed(AEntityCharacter deadUnit)
+        {
+            GetComponent<AArmyGroupController>().OnUnitDestroyed(deadUnit);
+        }
+        public void OnUnitSpawned(AEntityCharacter newEntChar)
+        {
+            // Units tagged to be ignored by army groups, or not on the map, get no group.
+            if(newEntChar.HasTag(AArmyGroup.cArmyGroupIgnoreUnit,false)) return;
+            if(newEntChar.CurrentLoc==null) return;
+            var agc=GetComponent<AArmyGroupController>();
+            // A new group is created at the spawn coord only when no group is found there; the
+            // spawn tile becomes its home.
+            if(agc.FindGroup(newEntChar.CurrentLoc.TileCoord)==null)
+            {
+                var grp=agc.CreateGroup(newEntChar.CurrentLoc.TileCoord,true);
+                grp.HomeCoord=newEntChar.CurrentLoc.TileCoord;
+            }
+        }
+        /// <summary>
+        /// Copies this AI's state into the save record. The data view is copied through its
+        /// constructor, and each copied army then runs its own Capture. Operations are added by
+        /// reference, not copied.
+        /// </summary>
+        public void Capture(APlayerState pst)
+        {
+            // A fresh APlayerAIState is made each time, so earlier captures in pst are replaced.
+            // NumTurnsNoDomain is not written here even though Apply reads it.
+            pst.AIState=new APlayerAIState();
+            pst.AIState.StartingBuilds.AddRange(StartingBuilds);
+            pst.AIState.DataView=new APlayerAIDataView(DataView);
+            pst.AIState.PendingChoiceMessages.Clear();
+            pst.AIState.PendingChoiceMessages.AddRange(PendingChoiceMessages);
+            pst.AIState.RebuildGoalTags=RebuildGoalTags;
+            pst.AIState.GoalTags.Clear();
+            pst.AIState.GoalTags.AddRange(GoalTags);
+            pst.AIState.ActiveGoalCards.Clear();
+            pst.AIState.ActiveGoalCards.AddRange(ActiveGoalCards);
+            pst.AIState.InactiveGoalCards.Clear();
+            pst.AIState.InactiveGoalCards.AddRange(InactiveGoalCards);
+            pst.AIState.NextOperationID=NextOperationID;
+            pst.AIState.Operations.Clear();
+            pst.AIState.Operations.AddRange(Operations);
+            foreach(var arm in pst.AIState.DataView.Armies) {arm.Capture();}
+        }
+        /// <summary>
+        /// Restores state from a save record. Setup runs first and DoneSetup is then set, so later
+        /// setup steps do not overwrite the restored values.
+        /// </summary>
+        public void Apply(APlayerState pst)
+        {
+            Setup(true);
+            DoneSetup=true;
+            StartingBuilds.Clear();
+            StartingBuilds.AddRange(pst.AIState.StartingBuilds);
+            PendingChoiceMessages.Clear();
+            PendingChoiceMessages.AddRange(pst.AIState.PendingChoiceMessages);
+            NumTurnsNoDomain=pst.AIState.NumTurnsNoDomain;
+            // Null GoalTags counts as a record without goal data; in that case the goal lists are
+            // left alone and RebuildGoalTags is set so they get rebuilt.
+            if(pst.AIState.GoalTags!=null)
+            {
+                RebuildGoalTags=pst.AIState.RebuildGoalTags;
+                GoalTags.Clear();
+                GoalTags.AddRange(pst.AIState.GoalTags);
+                ActiveGoalCards.Clear();
+                ActiveGoalCards.AddRange(pst.AIState.ActiveGoalCards);
+                InactiveGoalCards.Clear();
+                InactiveGoalCards.AddRange(pst.AIState.InactiveGoalCards);
+            }
+            else RebuildGoalTags=true;
+            NextOperationID=pst.AIState.NextOperationID;
+            // Operations may be null after deserialization, so the list is recreated before
+            // clearing; a null saved list leaves it empty.
+            if(Operations==null) Operations=new List<APlayerAIOperationBase>();
+            Operations.Clear();
+            if(pst.AIState.Operations!=null) Operations.AddRange(pst.AIState.Operations);
+            // The data view is rebuilt from a copy. Its armies are applied first; then the back
+            // reference to this AI is set and the entity dictionary is rebuilt.
+            DataView=new APlayerAIDataView(pst.AIState.DataView);
+            foreach(var arm in DataView.Armies) {arm.Apply();}
+            DataView.PlayerAI=this;
+            DataView.SetupEntityDictionary();
+        }
+        /// <summary>
+        /// Runs after loading so operations and fronts can finish restoring their state.
+        /// </summary>
+        public void PostLoad()
+        {
+            foreach(var op in Operations) {op.PostLoad();}
+            foreach(var f in DataView.Fronts) {f.PostLoad();}
+        }
+        public static string GetBehaviorTag(BehaviorType bt)
+        {
+            // Builds the tag as the behavior root tag, a dash, and the enum name.
+            return string.Format("{0}-{1}",cTagAIBehaviorRoot,bt.ToString());
+        }
+        public static PlayerAIPersonality GetRandomPersonality(System.Random useRand)
+        {
+            int ct=9;
+            // Random.Next has an exclusive upper bound, so this returns values 1 to 8 and never 0
+            // or 9.
+            return (PlayerAIPersonality)(useRand.Next(1,ct));
+        }
+    }
+}

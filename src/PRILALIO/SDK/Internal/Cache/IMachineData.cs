@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace PRILALIO.SDK.Internal.Cache
+{
+    internal interface IMachineData
+    {
+        List<string> ViewedDocuments { get; }
+    }
+}
