@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ch.sycoforge.Decal;
 
 namespace ElveNo {
   public class AEntityActivityEntry {

@@ -1,7 +1,6 @@
 using System;
 using ElveNo;
 using UnityEngine;
-using UnityEngine.Profiling;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Michsky.UI.ModernUIPack;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -3,14 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
-using EntityComponentSystem;
 
 using UnityEngine;
-using UnityEngine.AI;
 using static ElveNo.AUnitActionPanel;
 using static ElveNo.AUnitPromotionAddOn;
 using static ElveNo.AUnitFormation;
-using VectorGraphics;
 
 using TMPro;
 

@@ -1,8 +1,6 @@
 using ElveNo;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UnityEngine.Profiling;
 
 namespace ElveNo
 {

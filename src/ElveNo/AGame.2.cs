@@ -4,7 +4,6 @@ using DG.Tweening;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace ElveNo
 {

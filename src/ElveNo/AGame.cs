@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.Events;
-using UnityEngine.AI;
 using ElveNo;
 
 namespace ElveNo

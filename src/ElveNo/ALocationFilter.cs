@@ -1,5 +1,4 @@
 using ElveNo;
-using Newtonsoft.Json;
 using System.Collections.Generic;
 
 namespace ElveNo {

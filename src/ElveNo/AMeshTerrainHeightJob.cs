@@ -5,7 +5,6 @@ using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Cinemachine;
-using SoftMasking;
 
 namespace ElveNo {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine.Events;
 using System.Xml.Serialization;
-using UnityEngine.SceneManagement;
 
 namespace ElveNo
 {

@@ -1,6 +1,5 @@
 using ElveNo;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 namespace ElveNo
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ceras;
 
-using UnityEngine.SceneManagement;
 using TMPro;
 using DG.Tweening;
 using System.Runtime.CompilerServices;

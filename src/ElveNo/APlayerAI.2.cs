@@ -5,7 +5,6 @@ using UnityEngine;
 using Vectrosity;
 using System.Linq;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 namespace ElveNo
 {

@@ -9,35 +9,23 @@ using TMP_Text = TMPro.TMP_Text;
 using TMP_VertexDataUpdateFlags = TMPro.TMP_VertexDataUpdateFlags;
 using TMPro_FontAssetUtilities = TMPro.TMPro_FontAssetUtilities;
 
-using Fabric = com.fabricpeople.Fabric;
 
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Rendering.PostProcessing;
 
-using Com.LuisPedroFonseca.ProCamera2D;
 
 
 using TMPro;
 
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Core.Enums;
-using DG.Tweening.Plugins;
-using DG.Tweening.Plugins.Core;
-using DG.Tweening.Plugins.Options;
-using DG.Tweening.Core.Easing;
 
 using Ceras;
 using Ceras.Formatters;
-using DecalSystem;
 
-using Mono.Data.Sqlite;
 
 using JBooth.MicroSplat;
 
-using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.S3.Transfer;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using AOT;
 using UnityEngine;
 
 namespace ElveNo
@@ -24,8 +23,8 @@ namespace ElveNo
 		public List<int> WorkerPoolData = new List<int>();
 
 		/// <summary>
-		/// Defaults to the first sprite variation.
+		/// -1 until a sprite variation is chosen.
 		/// </summary>
-		public int SpriteVariationIndex = 0;
+		public int SpriteVariationIndex = -1;
 	}
 }

@@ -4,7 +4,6 @@ using Ceras;
 using System.Collections.Generic;
 using TMPro;
 using DG.Tweening;
-using PointPlease.UI;
 
 
 namespace ElveNo

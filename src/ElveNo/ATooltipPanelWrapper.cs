@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using PointPlease.UI;
 
 namespace ElveNo
 {

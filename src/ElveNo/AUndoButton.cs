@@ -1,11 +1,8 @@
-using Unity.Profiling;
-using UnityEngine.Serialization;
 using static AConst;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Cinemachine;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Mirror;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using ElveNo;
 using UnityEngine;
 using System;
-using UnityEngine.Profiling;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using ElveNo;
 using UnityEngine;
-using UnityEngine.Profiling;
 using System.Collections.Generic;
 
 namespace ElveNo

@@ -1,6 +1,5 @@
 using ElveNo;
 using Ceras;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;

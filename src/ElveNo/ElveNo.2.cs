@@ -115,13 +115,6 @@ public enum MegaprojectStageState {
 
 public delegate bool MenuSelectionDelegate(string payload, GameObject targetObj);
 
-public enum MeshTransitionType {
-	LEFT_STRAIGHT,
-	RIGHT_STRAIGHT,
-	CONCAVE_CORNER,
-	CONVEX_CORNER
-}
-
 public delegate void MessageDialogDelegate(int buttonResult);
 
 public enum MessageDialogMode {

@@ -1,7 +1,6 @@
 using System;
 using ElveNo;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public enum BillboardType
 {
