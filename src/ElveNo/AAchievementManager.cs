@@ -115,7 +115,7 @@ namespace ElveNo {
       // A null player means the event has no owner, as with custom nations or glitches, so it is
       // always evaluated.
       if (plr != null) {
-        if (plr.PlayerType != APlayerType.Local) {
+        if (plr.PlayerType != APlayerType.PT_Human) {
           return; //Only for the Local player, not the AI Players
         }
       }

@@ -23,6 +23,13 @@ namespace ElveNo {
     public int RegionConfigIndex;
   }
 
+  /// <summary>
+  /// One advanced start (a StartConfig element of AdvancedStarts). Nothing in the game reads its
+  /// contents yet.
+  /// </summary>
+  public class AAdvancedStartConfig {
+  }
+
   [XmlRoot("AdvancedStarts")]
   public class AAdvancedStartConfigWrapper {
     /// <summary>

@@ -2,7 +2,6 @@
 /// Lets you give gameobjects behaviors and have the default UI hook them into any object for textual display, mouseover events, etc.
 /// </summary>
 
-using CPlayerType;
 using ElveNo;
 using UnityEngine;
 

@@ -346,7 +346,7 @@ namespace ElveNo {
             // Expects MapSizeInfos to be non-null; call HasMapSizeInfos first. Entries marked
             // BIOME_START_UNDEFINED fall back to StartPositions.
             foreach (ABiomeDataMapSizeInfo entry in MapSizeInfos) {
-                if ( entry.SizeID == sizeID && entry.StartPositionType != BiomeDataStartPositionType.BIOME_START_UNDEFINED) {
+                if ( entry.SizeID == sizeID && entry.StartPositionType != BiomeDataStartPositionType.BDSTART_NONE) {
                     return entry.StartPositionType;
                 }
             }

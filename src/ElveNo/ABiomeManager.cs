@@ -6,9 +6,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using CMapKeyword;
-using CTerrainKeyword;
-using CActorKeyword;
 using System.Xml.Serialization;
 using System.IO;
 
@@ -536,15 +533,15 @@ namespace ElveNo
         public static bool ExportLayerCreationToPNG()
         {
             // The debug styles are ordered, so a higher style also turns on every lower export.
-            return MapGenDebugStyle >= AMapGenDebugStyle.DEBUGSTYLE_OUTPUTLAYERPNG;
+            return MapGenDebugStyle >= AMapGenDebugStyle.MGD_DumpMajorStagesAndLayers;
         }
         public static bool ExportBiomeCreationToPNG()
         {
-            return MapGenDebugStyle >= AMapGenDebugStyle.DEBUGSTYLE_OUTPUTBIOMEPNG;
+            return MapGenDebugStyle >= AMapGenDebugStyle.MGD_DumpMajorStages;
         }
         public static bool ExportLayerNoiseToPNG()
         {
-            return MapGenDebugStyle >= AMapGenDebugStyle.DEBUGSTYLE_OUTPUTNOISEPNG;
+            return MapGenDebugStyle >= AMapGenDebugStyle.MGD_DumpMajorStagesLayersAndNoise;
         }
     }
 }

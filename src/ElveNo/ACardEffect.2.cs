@@ -5,8 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine.UI;  // Required when Using UI elements.
 using System.Xml.Serialization;
-using Amazon.S3;
-using Amazon.S3.Model;
 using DG.Tweening;
 using Ceras;
 

@@ -324,7 +324,7 @@ namespace ElveNo
                 if (GetPayloadParamAsString(cPayloadParamClearBuffName, out clearBuffStr, true))
                 {
                     string clearBuffName = ApplyBuffStringReplacements(clearBuffStr, objIter, effectExecutor);
-                    gd.RemoveBuff(clearBuffName);
+                    gd.RemoveBuff(clearBuffName, true);
                     continue;
                 }
                 else if (addAsBuff)
@@ -704,7 +704,7 @@ namespace ElveNo
                 }
                 // The camera only follows visible spawns owned by the human player who is being
                 // visualized.
-                if (!Hidden && spawnedEnt.GetPlayer().PlayerType == PlayerTypes.PT_Human && spawnedEnt.PlayerNum == AGame.Instance.GetVisualizedPlayerNum())
+                if (!Hidden && spawnedEnt.GetPlayer().PlayerType == APlayerType.PT_Human && spawnedEnt.PlayerNum == AGame.Instance.GetVisualizedPlayerNum())
                 {
                     AInputHandler.Instance.CameraLookAt(spawnedEnt.CurrentLoc, AInputHandler.cCameraStandardInterpolationTime);
                 }
@@ -947,5 +947,418 @@ namespace ElveNo
             }
             return true;
         }
+
+        #region Members used by the other parts (declared from their callers)
+
+        // Default distance (in tiles) a spawned entity may be placed from its target
+        public const int cDefaultMaxPlacementDist = 3;
+        // CurrentChallengeResult before a challenge is rolled
+        public const int cSpecialValueChallengeResultUnset = -1;
+
+        // Special entity and location targets (second target param)
+        public static string cSpecialEntityCombatTarget = "CombatTarget";
+        public static string cSpecialEntitySource = "Source";
+        public static string cSpecialEntitySharedAttachments = "SharedAttachments";
+        public static string cSpecialEntityFindByType = "FindByType";
+        public static string cSpecialEntityFindByTypeForPlayer = "FindByTypeForPlayer";
+        public static string cSpecialEntityFindByTypeAtLocation = "FindByTypeAtLocation";
+        public static string cSpecialEntityFindByTypeNearestToLocation = "FindByTypeNearestToLocation";
+        public static string cSpecialEntityFindByTag = "FindByTag";
+        public static string cSpecialEntityFindByTagAtLocation = "FindByTagAtLocation";
+        public static string cSpecialEntityFindByTagRadiusFromLocation = "FindByTagRadiusFromLocation";
+        public static string cSpecialEntitySubmodule = "Submodule";
+        public static string cSpecialEntityReqTarget = "ReqTarget";
+        public static string cSpecialEntityCity = "City";
+        public static string cSpecialEntityExecutor = "Executor";
+        public static string cSpecialValueEntityWithTagInRadius = "EntityWithTagInRadius";
+        public static string cSpecialLocationExpedition = "Expedition";
+
+        // Payload params (PayloadParam keys)
+        public static string cPayloadParamSpawnPerRegion = "SpawnPerRegion";
+        public static string cPayloadParamSpawnRadius = "SpawnRadius";
+        public static string cPayloadParamEvaluateOpMarkup = "EvaluateOpMarkup";
+        public static string cPayloadParamForceEffectNotAsBuff = "ForceEffectNotAsBuff";
+        public static string cPayloadParamForceBuffName = "ForceBuffName";
+        public static string cPayloadParamTemporaryInternal = "TemporaryInternal";
+        public static string cPayloadParamClearBuffName = "ClearBuffName";
+        public static string cPayloadParamBuffDecay = "BuffDecay";
+        public static string cPayloadParamBuffDecayLimit = "BuffDecayLimit";
+        public static string cPayloadParamForceFloorValue = "ForceFloorValue";
+        public static string cPayloadParamPopupNotify = "PopupNotify";
+        public static string cPayloadParamFlyoffNotify = "FlyoffNotify";
+        public static string cPayloadParamSpawnEntityPlayer = "SpawnEntityPlayer";
+        public static string cPayloadParamSpawnVFX = "SpawnVFX";
+        public static string cPayloadParamWeightedMultiValString = "WeightedMultiValString";
+        public static string cPayloadParamMaxSpawnDistance = "MaxSpawnDistance";
+        public static string cPayloadParamSpawnRequiredTerrainTag = "SpawnRequiredTerrainTag";
+        public static string cPayloadParamSpawnExcludeTag = "SpawnExcludeTag";
+        public static string cPayloadParamSpawnMagnetTag = "SpawnMagnetTag";
+        public static string cPayloadParamBoostAquaticWeights = "BoostAquaticWeights";
+        public static string cPayloadParamWarnOnFailure = "WarnOnFailure";
+        public static string cPayloadParamSpawnLimit = "SpawnLimit";
+
+        // Special string data payloads
+        public static string cSpecialSetStringParamMulti = "MULTI";
+        public static string cSpecialSetStringParamDelete = "DELETE";
+        // Card tag that makes every adjust-game-data effect of the card a buff
+        public static string cTagForceEffectAsBuff = "ForceEffectAsBuff";
+        // Game data: whether eliminated players are counted, and the count
+        public static string cIsTrackingEliminatedPlayers = "IsTrackingEliminatedPlayers";
+        public static string cTrackEliminatedPlayersKey = "TrackEliminatedPlayers";
+
+        public static ACardTargetInfo SplitTargetInfo(string rawTarget, AEntity actionExecutor, ACard fromCard, int targetLimit, GameObject externalTargetObj = null, APlayer currPlayerOverride = null)
+        {
+            ASplitTargetInfoParams splitParams = new ASplitTargetInfoParams();
+            splitParams.RawTarget = rawTarget;
+            splitParams.ActionExecutor = actionExecutor;
+            splitParams.FromCard = fromCard;
+            splitParams.TargetLimit = targetLimit;
+            splitParams.ExternalTarget = externalTargetObj;
+            splitParams.CurrentPlayerOverride = currPlayerOverride;
+            return SplitTargetInfo(splitParams);
+        }
+
+        public static ACardTargetInfo SplitTargetInfo(ASplitTargetInfoParams splitParams)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.SplitTargetInfo");
+        }
+
+        public static ACardOperatorInfo SplitOperatorPayload(AStringWrapper payload, AEntity actionExecutor, APlayer currPlayerOverride, GameObject externalTargetObj, GameObject standardTargetObj)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.SplitOperatorPayload");
+        }
+
+        public static ACardOperatorInfo SplitOperatorPayloadSpecial(AStringWrapper payload, SpecialDataValueDelegate specialValueLookup, bool evaluateSpecialValue, AEntity actionExecutor, APlayer currPlayerOverride, GameObject externalTargetObj, GameObject standardTargetObj = null)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.SplitOperatorPayloadSpecial");
+        }
+
+        public float OnSpecialValueLookup(AEntity actionExecutor, string specialValText, APlayer currPlayerOverride)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValueLookup");
+        }
+
+        public bool OnSpecialValueDisplayText(AEntity actionExecutor, string specialValText, APlayer currPlayerOverride, out string operatorResourceDisplay, out string specialValueOverrideText, string prefix)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValueDisplayText");
+        }
+
+        public string OnSpecialValuePrefix(ACardOperatorInfo opInfo, float specialValue)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValuePrefix");
+        }
+
+        public string GetOperatorDisplay(EffectOperator op, string data, float val, float val2)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetOperatorDisplay");
+        }
+
+        public string GetValueBracketNotationString(string rawText, AEntity effectExecutor, APlayer activePlayer, GameObject externalTarget)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetValueBracketNotationString");
+        }
+
+        public string ApplyBuffStringReplacements(string rawText, GameObject targetObj, AEntity effectExecutor)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.ApplyBuffStringReplacements");
+        }
+
+        public bool GetPayloadParamAsString(string paramKey, out string paramVal, bool allowEmpty)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsString");
+        }
+
+        public bool GetPayloadParamAsBool(string paramKey)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsBool");
+        }
+
+        public bool GetPayloadParamAsFloat(string paramKey, out float paramVal)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsFloat");
+        }
+
+        public bool GetPayloadParamAsInt(string paramKey, out int paramVal)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsInt");
+        }
+
+        public bool GetPayloadParamAsInt(string paramKey, bool allowGameValue, AEntity effectExecutor, APlayer activePlayer, GameObject externalTarget, GameObject standardTarget, out int paramVal)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsInt");
+        }
+
+        // ---- Effect handlers (registered in SafeSetupDelegates) ----
+
+        // Handled elsewhere (display only): nothing to do here.
+        public bool DoCardEffectNone(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            clearUndoBuffer = false;
+            return true;
+        }
+
+        // Tooltip effects only add display text.
+        public bool DoCardEffectNoEffect(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            clearUndoBuffer = false;
+            return true;
+        }
+
+        public bool DoCardEffectDebugLog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDebugLog");
+        }
+
+        public bool DoCardEffectDestroyEntity(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDestroyEntity");
+        }
+
+        public bool DoCardEffectDestroyRegion(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDestroyRegion");
+        }
+
+        public bool DoCardEffectPlayCard(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayCard");
+        }
+
+        public bool DoCardEffectWorldText(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectWorldText");
+        }
+
+        public bool DoCardEffectRemoveEntitySpawns(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveEntitySpawns");
+        }
+
+        public bool DoCardEffectFakeCard(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectFakeCard");
+        }
+
+        public bool DoCardEffectPopupText(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPopupText");
+        }
+
+        public bool DoCardEffectPlaySound(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlaySound");
+        }
+
+        public bool DoCardEffectUseCount(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectUseCount");
+        }
+
+        public bool DoCardEffectRevealTiles(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRevealTiles");
+        }
+
+        public bool DoCardEffectClearTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectClearTile");
+        }
+
+        public bool DoCardEffectApplySlotModifier(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectApplySlotModifier");
+        }
+
+        public bool DoCardEffectClearSlotModifier(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectClearSlotModifier");
+        }
+
+        public bool DoCardEffectPlayFX(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayFX");
+        }
+
+        public bool DoCardEffectGatherResources(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectGatherResources");
+        }
+
+        public bool DoCardEffectCreateTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCreateTile");
+        }
+
+        public bool DoCardEffectSpecial(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectSpecial");
+        }
+
+        public bool DoCardEffectUnlockContent(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectUnlockContent");
+        }
+
+        public bool DoCardEffectResearchTech(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectResearchTech");
+        }
+
+        public bool DoCardEffectChooseAge(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectChooseAge");
+        }
+
+        public bool DoCardEffectChangeTerritoryControl(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectChangeTerritoryControl");
+        }
+
+        public bool DoCardEffectRevealHiddenTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRevealHiddenTile");
+        }
+
+        public bool DoCardEffectRebuildVisuals(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRebuildVisuals");
+        }
+
+        public bool DoCardEffectBorderVision(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectBorderVision");
+        }
+
+        public bool DoCardEffectAssignSpecialization(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAssignSpecialization");
+        }
+
+        public bool DoCardEffectRemoveSpecialization(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveSpecialization");
+        }
+
+        public bool DoCardEffectRefillCultureMeter(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRefillCultureMeter");
+        }
+
+        public bool DoCardEffectShowDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectShowDialog");
+        }
+
+        public bool DoCardEffectAdjustPopulation(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAdjustPopulation");
+        }
+
+        public bool DoCardEffectCityProduction(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCityProduction");
+        }
+
+        public bool DoCardEffectPlayerMessage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayerMessage");
+        }
+
+        public bool DoCardEffectDiplomaticRelationship(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDiplomaticRelationship");
+        }
+
+        public bool DoCardEffectCrisisHistory(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCrisisHistory");
+        }
+
+        public bool DoCardEffectMovementTypeOverride(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectMovementTypeOverride");
+        }
+
+        public bool DoCardEffectRecalculateMoveCosts(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRecalculateMoveCosts");
+        }
+
+        public bool DoCardEffectAddHelpTopic(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAddHelpTopic");
+        }
+
+        public bool DoCardEffectInvokePower(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectInvokePower");
+        }
+
+        public bool DoCardEffectRemoveBuffs(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveBuffs");
+        }
+
+        public bool DoCardEffectSpawnLandmark(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectSpawnLandmark");
+        }
+
+        public bool DoClearAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoClearAlert");
+        }
+
+        public bool DoCreateAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCreateAlert");
+        }
+
+        public bool DoDataAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoDataAlert");
+        }
+
+        public bool DoUnitDeploy(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoUnitDeploy");
+        }
+
+        public bool DoMessageDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoMessageDialog");
+        }
+
+        public bool DoCardEffectPlayerTreaty(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayerTreaty");
+        }
+
+        public bool DoCardEffectAdjustReligion(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAdjustReligion");
+        }
+
+        public bool DoFakeConvertUnits(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoFakeConvertUnits");
+        }
+
+        public bool DoChangeTerrain(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoChangeTerrain");
+        }
+
+        public bool DoApplyDamage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoApplyDamage");
+        }
+
+        public bool DoRebuildLighting(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            throw new NotImplementedException("unwritten: ACardEffect.DoRebuildLighting");
+        }
+
+        #endregion
     }
 }

@@ -168,13 +168,13 @@ namespace ElveNo {
             ClearWorkerOutput();
 
             // A panel stays hidden when its half of the split is empty.
-            if (!normalMan.IsEmpty(useIngressEgress: true)) {
+            if (!normalMan.IsEmpty(checkValues: true)) {
                 WorkerOutputResourcesPanel.SetActive(true);
                 this.OutputNormalEntries.Clear();
                 PopulateOutput(normalMan, WorkerOutputResourcesContainer, this.OutputNormalEntries);
             }
 
-            if (!domainMan.IsEmpty(useIngressEgress: true)) {
+            if (!domainMan.IsEmpty(checkValues: true)) {
                 WorkerOutputDomainsPanel.SetActive(true);
                 this.OutputDomainEntries.Clear();
                 PopulateOutput(domainMan, WorkerOutputDomainsContainer, this.OutputDomainEntries);
@@ -362,7 +362,7 @@ namespace ElveNo {
 
                     // Only tiles with a non-empty yield get a slot; ingress and egress are not
                     // counted in this check.
-                    if (!workableMan.IsEmpty(useIngressEgress: false)) {
+                    if (!workableMan.IsEmpty(checkValues: false)) {
                         string workerCode = tile.GetWorkerCode();
                         if (!WorkableHexes.ContainsKey(workerCode)) {
                             WorkableHexes.Add(workerCode, new List<AEntityTile>());

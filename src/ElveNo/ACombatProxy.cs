@@ -16,5 +16,20 @@ namespace ElveNo
 
         public string EntityTypeInfo;
         public string ID;
+
+        /// <summary>
+        /// The value stored under key, or defaultVal when there is none.
+        /// </summary>
+        public float GetData(string key, float defaultVal)
+        {
+            foreach (ACombatProxyDataEntry entry in Data)
+            {
+                if (entry.Key == key)
+                {
+                    return entry.Val;
+                }
+            }
+            return defaultVal;
+        }
     }
 }

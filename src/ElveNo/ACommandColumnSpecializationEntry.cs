@@ -65,7 +65,7 @@ namespace ElveNo
         {
             ADomainManager d = DomainEntry.GetDomainManager();
             StringBuilder sb = new StringBuilder();
-            DomainType dt = d.GetDomainTypeForSpecialization(domainSpecialization);
+            string dt = d.GetDomainTypeForSpecialization(domainSpecialization);
 
             sb.AppendLine(AGame.Instance.GetDomainSpecializationDisplayName(domainSpecialization));
             // The string key is built from the specialization ID, e.g. "Domain-X-Tooltip" for ID

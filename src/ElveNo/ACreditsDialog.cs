@@ -23,7 +23,7 @@ namespace ElveNo
 			}
 		}
 
-		public override bool OpenDialog(GameObject target, float visualDelay = 0f)
+		public override bool OpenDialog(GameObject target = null, float visualDelay = 0f)
 		{
 			bool result = base.OpenDialog(target, visualDelay);
 			return result;

@@ -232,7 +232,7 @@ namespace ElveNo {
             List<ADeck> found = new List<ADeck>();
             // Each target adds an entry, so the list can hold nulls for targets with no matching
             // deck.
-            ATargetInfo target = ACardEffect.SplitTargetInfo(targetText, effectExecutor, null, targetLimit, externalTargetObj: externalTargetObj, currPlayerOverride: currPlayerOverride);
+            ACardTargetInfo target = ACardEffect.SplitTargetInfo(targetText, effectExecutor, null, targetLimit, externalTargetObj: externalTargetObj, currPlayerOverride: currPlayerOverride);
 
             foreach (GameObject targetObj in target.Targets)
             {

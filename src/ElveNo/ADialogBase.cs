@@ -117,7 +117,7 @@ public class ADialogBase : MonoBehaviour
 		IsOpen = false;
 		return(wasOpen);
 	}
-	public virtual bool OpenDialog(GameObject target, float visualDelay = 0.0f)
+	public virtual bool OpenDialog(GameObject target = null, float visualDelay = 0.0f)
 	{
 		ALogger.LogStatus(string.Format("OpenDialog {0}",gameObject));
 
@@ -198,7 +198,7 @@ public class ADialogBase : MonoBehaviour
 	}
 
 
-	public void  SetOnCloseDelegate(DialogCloseDelegate del, string payload)
+	public void  SetOnCloseDelegate(DialogCloseDelegate del, string payload = null)
 	{
 		OnCloseDelegate = del;
 		ClosePayload = payload;

@@ -220,7 +220,7 @@ namespace ElveNo
 
 			// Unset hides the reminder panel; otherwise exactly one of the set or activated icons
 			// is shown.
-			if (reminderStatus == PlayerReminderStatus.PRS_Unset)
+			if (reminderStatus == PlayerReminderStatus.PRS_None)
 			{
 				autoSetter.ReminderContainerPanel.SetActive(false);
 			}

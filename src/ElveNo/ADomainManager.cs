@@ -193,8 +193,8 @@ namespace ElveNo
 
             //some special prereqs here
             APlayer forPlayer = this.GetComponent<APlayer>();
-            CardPlayFlags playFlags = rewardCard.CanPlay(null, false, null, false, forPlayer, false, false);
-            if (playFlags != CardPlayFlags.CPF_None) {
+            CanPlayResult playFlags = rewardCard.CanPlay(null, false, null, false, forPlayer, false, false);
+            if (playFlags != CanPlayResult.CPR_CanPlay) {
                 return false;
             }
 
@@ -363,7 +363,7 @@ namespace ElveNo
             ALogger.LogStatus("ApplyDomainSpecializationReward E");
 
             // Only local players report this to telemetry.
-            if (curPlayer.PlayerType == PlayerContentType.PCT_Local) {
+            if (curPlayer.PlayerType == APlayerType.PT_Human) {
                 ALogger.LogStatus("ApplyDomainSpecializationReward F");
                 ATelemetryManager.Instance.OnTechCompleted(useCard, true, false);
             }
@@ -495,7 +495,7 @@ namespace ElveNo
         /// tier filter turns that filter off; the tier filter keeps only tiers strictly above
         /// filterTiersBelow.
         /// </summary>
-        public List<string> GetAllKnownDomainSpecializations(bool getGovernmentDomains, int requiredDomainAge, int filterTiersBelow) {
+        public List<string> GetAllKnownDomainSpecializations(bool getGovernmentDomains, int requiredDomainAge = -1, int filterTiersBelow = -1) {
             List<string> domainSpecList = new List<string>();
             AGameData gd = this.GetComponent<AGameData>();
 

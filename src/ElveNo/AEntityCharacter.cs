@@ -207,7 +207,7 @@ namespace ElveNo
             // Default and None movement types get default path parameters with no player or
             // movement set.
             MovementType moveType = GetArmyMovementType(movingUnits);
-            if (moveType == MovementType.MT_Default || moveType == MovementType.MT_None)
+            if (moveType == MovementType.MT_Unspecified || moveType == MovementType.MT_None)
             {
                 return new APathParams();
             }
@@ -232,7 +232,7 @@ namespace ElveNo
             }
 
             MovementType moveType = GetArmyMovementType(movingUnits);
-            if (moveType == MovementType.MT_Default || moveType == MovementType.MT_None)
+            if (moveType == MovementType.MT_Unspecified || moveType == MovementType.MT_None)
             {
                 return new APathParams();
             }
@@ -836,6 +836,253 @@ namespace ElveNo
         public static int cPlayerPathDebugLevel = 0;
 
         public List<GameObject> HealthPips = new List<GameObject>();
+
+        // ---- instance part: unit state, movement, army and visuals ----
+
+        public int UnitLayer;
+        public AUnitFormation UnitFormation;
+        public MovementType MoveType;
+        public int HexUnitStation;
+
+        public AEntityCharacter GetContainedUnit(bool p0 = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetContainedUnit");
+        }
+
+        public bool IsAlive(bool p0 = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.IsAlive");
+        }
+
+        public float GetMoraleFrac(bool useSimulatedDamage = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoraleFrac");
+        }
+
+        public float GetHealthFrac(bool useSimulatedDamage = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetHealthFrac");
+        }
+
+        public float GetMoveStat()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveStat");
+        }
+
+        public MovementType GetMovementType()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMovementType");
+        }
+
+        public void GetArmyUnits(List<AEntityCharacter> results, bool selectedOnly, bool includeContained = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyUnits");
+        }
+
+        public List<AEntityCharacter> GetArmyUnits(bool selectedOnly, bool includeContained)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyUnits");
+        }
+
+        public float GetMoveStatMax()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveStatMax");
+        }
+
+        public bool IsUnbroken(bool p0 = false)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.IsUnbroken");
+        }
+
+        public static MoveResult ValidateGroupMove(IEnumerable<AEntity> linkEnts, ALocation targetLoc, bool p2, bool p3, bool p4, bool p5, bool transportOnly, bool allowNavalBombardment, bool p8, bool p9)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.ValidateGroupMove");
+        }
+
+        public static float GetStackCombatPower(List<AEntityCharacter> enemyStack)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetStackCombatPower");
+        }
+
+        public MoveResult CanMoveTo(ALocation targetLoc, bool p1, bool p2)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.CanMoveTo");
+        }
+
+        public bool UseAirMovement()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.UseAirMovement");
+        }
+
+        public float GetHealthyCombatPower()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetHealthyCombatPower");
+        }
+
+        public void UpdateMapSpriteVisibility(int visPlayerNum)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateMapSpriteVisibility");
+        }
+
+        public static MoveResult GetMoveResultForLocation(List<AEntityCharacter> pathingUnits, ALocation nextLoc, int playerNum, bool p3, bool p4, bool p5, bool allowAmphibiousAssault, bool allowNavalBombardment, bool p8, bool p9, APathParams internalPathParams = null)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveResultForLocation");
+        }
+
+        public string GetArmyName()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyName");
+        }
+
+        public static float GetStackAvailMoves(List<AEntityCharacter> army)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetStackAvailMoves");
+        }
+
+        public int TurnsSinceSpawned()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.TurnsSinceSpawned");
+        }
+
+        public int GetNeutralSubtype()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetNeutralSubtype");
+        }
+
+        public bool GetMultiTurnMoveTarget(out ATileCoord prevDestination)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetMultiTurnMoveTarget");
+        }
+
+        public static bool ImmediatelyCreateMovePathUsingSlowestUnit(ALocation currLoc, List<AEntityCharacter> groupToMove, ATileCoord tileCoord, ref List<ALocation> completePathLocList, out float moveCost)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.ImmediatelyCreateMovePathUsingSlowestUnit");
+        }
+
+        public void SetMultiTurnMoveTarget(ATileCoord prevDestination, bool p1)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetMultiTurnMoveTarget");
+        }
+
+        public static void ResetGroupPendingDestinationAndMTM(List<AEntityCharacter> groupToMove, AEntityCharacter leastMoveableUnit)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.ResetGroupPendingDestinationAndMTM");
+        }
+
+        public string GetAttachedLeaderName()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetAttachedLeaderName");
+        }
+
+        public int GetRevealRadius()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetRevealRadius");
+        }
+
+        public void ClearArmyGuardStatus()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.ClearArmyGuardStatus");
+        }
+
+        public bool CanContinueMultiTurnMove()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.CanContinueMultiTurnMove");
+        }
+
+        public float GetCombatPower()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetCombatPower");
+        }
+
+        public void SetStackSplitDeselectFlagStatus(bool deselectStatus)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetStackSplitDeselectFlagStatus");
+        }
+
+        public void SetUnitModelVisibility(bool shouldBeActive)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetUnitModelVisibility");
+        }
+
+        public void UpdateArmyMarkerVisibility(bool shouldBeActive, int visualizedPlayerNum)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateArmyMarkerVisibility");
+        }
+
+        public void ReturnHome()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.ReturnHome");
+        }
+
+        public void MoveTo(ALocation targetLoc, bool p1, bool p2, bool p3, bool p4, bool p5, out MoveResult moveResult, bool p7)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.MoveTo");
+        }
+
+        public void AdjustForTerrainHeight()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.AdjustForTerrainHeight");
+        }
+
+        public void UpdateArmyMarkerPowerLevel(int unitCount, string tooltipText, bool p2)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateArmyMarkerPowerLevel");
+        }
+
+        public void SetUnitPositionAndFacing(int formationIndex, Vector3 newPos, Vector3 groupfacing, bool ignoreInterpolation, bool clearLocalOffset)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetUnitPositionAndFacing");
+        }
+
+        public void SetTeamMarkerOffset(Vector3 hexCenter, Vector3 edgeCenter, int formationIndex, int unitCount)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetTeamMarkerOffset");
+        }
+
+        public static bool DoesMoveCauseAmphibiousAssault(AEntityCharacter pathUnit, ALocation nextLoc, bool allowPathThroughBlackmap)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.DoesMoveCauseAmphibiousAssault");
+        }
+
+        public static bool DoesMoveCauseNavalBombardment(AEntityCharacter pathUnit)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.DoesMoveCauseNavalBombardment");
+        }
+
+        public static MovementType GetArmyMovementType(List<AEntityCharacter> army)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyMovementType");
+        }
+
+        public void SetupCombatModifiers()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.SetupCombatModifiers");
+        }
+
+        public AEntityCharacter GetContainerUnit()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetContainerUnit");
+        }
+
+        public AEntityTile GetDeployedTile()
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.GetDeployedTile");
+        }
+
+        public void OnUnitSpawned(bool newEntChar)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.OnUnitSpawned");
+        }
+
+        public void RemoveRevealingTile(ARevealCloudCover p0)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.RemoveRevealingTile");
+        }
+
+        public void AddRevealingTile(ARevealCloudCover p0)
+        {
+            throw new NotImplementedException("unwritten: AEntityCharacter.AddRevealingTile");
+        }
     }
 
 }

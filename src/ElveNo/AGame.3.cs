@@ -453,7 +453,7 @@ namespace ElveNo
 
 
 		// common function for setting current player when turn changes
-		public void SetCurrentPlayer( APlayer plr, bool updateVisuals, bool forceRebuild )
+		public void SetCurrentPlayer( APlayer plr, bool updateVisuals = true, bool forceRebuild = false )
 		{
 			bool alreadyVisualized = true;
 			// LastVisualizedPlayer is chosen before CurrPlayer changes. On an AI turn it stays on
@@ -722,7 +722,7 @@ namespace ElveNo
 						card.OptionChoice( val, ownerEnt );
 					}
 				}
-				else if( card.ExecutionType == CardEffectExecutionType.CX_Play )
+				else if( card.ExecutionType == CardEffectExecutionType.CX_All )
 				{
 					bool result;
 					if( bool.TryParse( gs.SettingValue, out result ) )

@@ -310,7 +310,7 @@ namespace ElveNo {
 				if (p.PlayerType == APlayerType.PT_AI) {
 					aiPlayers++;
 				}
-				if (p.PlayerType == APlayerType.PT_HUMAN) {
+				if (p.PlayerType == APlayerType.PT_Human) {
 					humanPlayers++;
 				}
 			}

@@ -375,5 +375,397 @@ namespace ElveNo
       }
       return false;
     }
+      // Members used across the game ==================================================================================
+    #region Visualized player
+
+    // The player whose view is shown: the last human to have the turn (or the watched AI).
+    public APlayer GetVisualizedPlayer()
+    {
+      if (LastVisualizedPlayer != null)
+        return LastVisualizedPlayer;
+      return CurrPlayer;
+    }
+
+    // Number of the player whose view is shown; -1 before any player has the turn.
+    public int GetVisualizedPlayerNum()
+    {
+      APlayer plr = GetVisualizedPlayer();
+      return (plr != null) ? plr.PlayerNum : -1;
+    }
+
+    public bool IsVisualizedPlayer(int playerNum)
+    {
+      return GetVisualizedPlayerNum() == playerNum;
+    }
+
+    // Player numbers from cFakeNeutralPlayerBase up stand for neutral sides that have no APlayer.
+    public bool IsFakeNeutralPlayer(int playerNum)
+    {
+      return playerNum >= cFakeNeutralPlayerBase;
+    }
+
+    #endregion
+
+    #region Players
+
+    // How often (in turns) the game is saved automatically; 0 turns autosaves off.
+    public int AutosaveFrequency = 0;
+
+    public void SetAutosaveFrequency(int turns)
+    {
+      AutosaveFrequency = turns;
+      NextAutosaveTurn = (turns > 0) ? TurnCount + turns : -1;
+    }
+
+    public APlayer CreatePlayer(APlayerType playerType, APlayerSetupState setupState, bool isFromSave)
+    {
+      throw new NotImplementedException("unwritten: AGame.CreatePlayer");
+    }
+
+    // Removes every player, so they can be made again (e.g. from a save).
+    public void ResetPlayers()
+    {
+      foreach (APlayer plr in Players)
+      {
+        if (plr != null)
+        {
+          RemovePhaseUpdater(plr);
+          Destroy(plr.gameObject);
+        }
+      }
+      Players.Clear();
+      CurrPlayer = null;
+      LastVisualizedPlayer = null;
+      NextFreePlayerNumber = 1;
+    }
+
+    public void EnsureAIPersonalityDistribution()
+    {
+      throw new NotImplementedException("unwritten: AGame.EnsureAIPersonalityDistribution");
+    }
+
+    // All cities of all players, put in the given list (cleared first) or in a new one.
+    public List<ACity> GetAllCities(List<ACity> cities = null)
+    {
+      if (cities == null)
+        cities = new List<ACity>();
+      cities.Clear();
+      foreach (APlayer plr in Players)
+      {
+        if (plr != null)
+          cities.AddRange(plr.GetAllCities());
+      }
+      return cities;
+    }
+
+    public int ClaimNextFreeStackID()
+    {
+      return NextFreeStackID++;
+    }
+
+    // Every entity in the scene, found the slow way (a search of all objects).
+    public IEnumerable<AEntity> FindAllEntitiesSlow(bool includeEliminated)
+    {
+      List<AEntity> result = new List<AEntity>();
+      foreach (AEntity ent in FindObjectsOfType<AEntity>())
+      {
+        if (ent == null)
+          continue;
+        if (!includeEliminated && ent.IsEliminated(false))
+          continue;
+        result.Add(ent);
+      }
+      return result;
+    }
+
+    #endregion
+
+    #region Game data and logs
+
+    public void AddDirtyGameData(AGameData gameData)
+    {
+      if (gameData != null && !DirtyGameData.Contains(gameData))
+        DirtyGameData.Add(gameData);
+    }
+
+    // Sends one change notification per game data changed since the last update.
+    public void UpdateGameData()
+    {
+      if (DirtyGameData.Count == 0)
+        return;
+      List<AGameData> dirty = new List<AGameData>(DirtyGameData);
+      DirtyGameData.Clear();
+      foreach (AGameData gameData in dirty)
+      {
+        if (gameData != null)
+          gameData.CheckDirty();
+      }
+    }
+
+    public void AddToFullLog(string text)
+    {
+      FullLogTextSB.AppendLine(text);
+    }
+
+    // Resource keys are the game data keys with the resource prefix.
+    public bool IsResource(string gameDataID)
+    {
+      return !string.IsNullOrEmpty(gameDataID) && gameDataID.StartsWith(cGameDataResourcePrefix, StringComparison.Ordinal);
+    }
+
+    // Makes sure the key has a base value (0 when missing) before buffs are put on it.
+    public void SafeSetBuffBaseValue(string gameDataID, AGameData gameData)
+    {
+      if (gameData == null || string.IsNullOrEmpty(gameDataID))
+        return;
+      if (!gameData.HasBaseValue(gameDataID))
+        gameData.SetBaseValue(gameDataID, 0.0f, false);
+    }
+
+    // Whether the entity type has been discovered (kept on the game's data as EntityDiscovery-<id>).
+    public bool GetEntityDiscovery(string entityTypeID)
+    {
+      return GetComponent<AGameData>().GetFloatValue(cEntityDiscovery + "-" + entityTypeID) != 0.0f;
+    }
+
+    public void SetEntityDiscovery(string entityTypeID, bool discovered)
+    {
+      GetComponent<AGameData>().SetBaseValueAsBool(cEntityDiscovery + "-" + entityTypeID, discovered);
+    }
+
+    public int GetEffectiveTurnCountForObject(GameObject obj)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetEffectiveTurnCountForObject");
+    }
+
+    public List<AEntityInfo> GetAllResourceTileTypes()
+    {
+      throw new NotImplementedException("unwritten: AGame.GetAllResourceTileTypes");
+    }
+
+    // Fills the replacement codes of a text (for the given player).
+    public string ApplyReplacementStrings(string text, APlayer forPlayer = null)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      throw new NotImplementedException("unwritten: AGame.ApplyReplacementStrings");
+    }
+
+    // The turn as shown to the player (turn count plus the adjustment); years once a turn-year
+    // conversion is active.
+    public string GetTurnCountDisplayText(int turnAdjust)
+    {
+      int turn = TurnCount + turnAdjust;
+      if (TurnYearConversions == null || TurnYearConversions.Count == 0)
+        return turn.ToString();
+      throw new NotImplementedException("unwritten: AGame.GetTurnCountDisplayText");
+    }
+
+    public void CheckForDelayedCards(int turnCount)
+    {
+      throw new NotImplementedException("unwritten: AGame.CheckForDelayedCards");
+    }
+
+    // Queued path requests of units, worked off once per frame.
+    public void UpdatePathUnits()
+    {
+      if (PathRequestedUnits.Count == 0)
+        return;
+      throw new NotImplementedException("unwritten: AGame.UpdatePathUnits");
+    }
+
+    #endregion
+
+    #region Card queue
+
+    public void AddToCardQueue(AQueuedCard queuedCard)
+    {
+      if (queuedCard != null)
+        CardQueue.Add(queuedCard);
+    }
+
+    public bool IsCardQueueEmpty()
+    {
+      return CardQueue.Count == 0;
+    }
+
+    // Shows (human) or plays (AI) the next queued card; returns false when the queue is empty.
+    public bool CheckCardQueue()
+    {
+      if (CardQueue.Count == 0)
+        return false;
+      throw new NotImplementedException("unwritten: AGame.CheckCardQueue");
+    }
+
+    public void ShowOrPlayCard(ACard card, int playerNum)
+    {
+      throw new NotImplementedException("unwritten: AGame.ShowOrPlayCard");
+    }
+
+    #endregion
+
+    #region Game over and emergency stop
+
+    // Stops (or resumes) the automatic flow of turns, e.g. when validation finds a broken state.
+    public void EmergencyStop(bool stop, string reason)
+    {
+      IsEmergencyStopped = stop;
+      if (stop)
+        ALogger.LogWarning("Emergency stop: " + reason);
+    }
+
+    public void GameOver(string gameOverType, APlayer forPlayer, bool isForced)
+    {
+      throw new NotImplementedException("unwritten: AGame.GameOver");
+    }
+
+    // Whether the game is over; isVictory tells whether it ended in a win.
+    public bool GetIsGameOver(out bool isVictory)
+    {
+      isVictory = IsGameOver && IsGameOverResultVictory(GameOverType);
+      return IsGameOver;
+    }
+
+    public bool IsGameOverResultVictory(string gameOverType)
+    {
+      return !string.IsNullOrEmpty(gameOverType) && gameOverType.StartsWith(cGameOverWinPrefix, StringComparison.Ordinal);
+    }
+
+    #endregion
+
+    #region Debug markers
+
+    public void AddDebugMarker(ATileCoord coord, string label)
+    {
+      if (DebugMarkerPrefab == null)
+        return;
+      ClearDebugMarker(coord);
+
+      Vector3 pos = Vector3.zero;
+      ALocation loc = (AMapController.Instance != null) ? AMapController.Instance.GetLocation(coord) : null;
+      if (loc != null)
+        pos = loc.transform.position;
+
+      GameObject marker = Instantiate(DebugMarkerPrefab, pos, Quaternion.identity);
+      TMPro.TMP_Text text = marker.GetComponentInChildren<TMPro.TMP_Text>(true);
+      if (text != null)
+        text.text = label;
+      DebugMarkers[coord] = marker;
+    }
+
+    protected void ClearDebugMarker(ATileCoord coord)
+    {
+      GameObject marker;
+      if (DebugMarkers.TryGetValue(coord, out marker))
+      {
+        if (marker != null)
+          Destroy(marker);
+        DebugMarkers.Remove(coord);
+      }
+    }
+
+    public void SetMarkerColor(ATileCoord coord, Color color)
+    {
+      GameObject marker;
+      if (!DebugMarkers.TryGetValue(coord, out marker) || marker == null)
+        return;
+      TMPro.TMP_Text text = marker.GetComponentInChildren<TMPro.TMP_Text>(true);
+      if (text != null)
+        text.color = color;
+    }
+
+    public void ClearAllDebugMarkers()
+    {
+      foreach (GameObject marker in DebugMarkers.Values)
+      {
+        if (marker != null)
+          Destroy(marker);
+      }
+      DebugMarkers.Clear();
+    }
+
+    #endregion
+
+    #region Religion
+
+    public bool GetReligionInfo(string religionKey, out AReligionInfo religionInfo)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetReligionInfo");
+    }
+
+    public bool GetDefaultReligionInfo(string religionKey, out AReligionInfo religionInfo)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetDefaultReligionInfo");
+    }
+
+    public string GetReligionDisplayName(string religionKey, APlayer forPlayer = null)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetReligionDisplayName");
+    }
+
+    public int GetReligionController(string religionKey, out AEntityTile birthLocation)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetReligionController");
+    }
+
+    public Dictionary<string, float> GetGlobalReligionPopulation(bool asFraction, bool includeUnfounded = false)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetGlobalReligionPopulation");
+    }
+
+    public List<string> GetAvailableDefaultReligions()
+    {
+      throw new NotImplementedException("unwritten: AGame.GetAvailableDefaultReligions");
+    }
+
+    public void SetupReligionNameOverrides(AReligionInfo religionInfo, string buildingName)
+    {
+      throw new NotImplementedException("unwritten: AGame.SetupReligionNameOverrides");
+    }
+
+    public AReligionInfo CreateNewCustomReligion(APlayer forPlayer)
+    {
+      throw new NotImplementedException("unwritten: AGame.CreateNewCustomReligion");
+    }
+
+    public bool IsReligionIconIndexAvailable(int iconIndex)
+    {
+      throw new NotImplementedException("unwritten: AGame.IsReligionIconIndexAvailable");
+    }
+
+    public List<int> GetPlayersWithStateReligion(string religionKey)
+    {
+      throw new NotImplementedException("unwritten: AGame.GetPlayersWithStateReligion");
+    }
+
+    public int GetFoundedReligionCount()
+    {
+      throw new NotImplementedException("unwritten: AGame.GetFoundedReligionCount");
+    }
+
+    #endregion
+
+    #region Combat
+
+    protected void DoPendingCombatInternal(ALocation attackFromLoc, ALocation targetLoc, List<AEntityCharacter> attackers, bool advanceAfterCombat, bool isAirAttack, int simulationCount, ACombatSimulation simulation = null)
+    {
+      throw new NotImplementedException("unwritten: AGame.DoPendingCombatInternal");
+    }
+
+    #endregion
+
+    #region Save state
+
+    public void Capture(AGameState state)
+    {
+      throw new NotImplementedException("unwritten: AGame.Capture");
+    }
+
+    public void Apply(AGameState state)
+    {
+      throw new NotImplementedException("unwritten: AGame.Apply");
+    }
+
+    #endregion
   }
 }

@@ -639,7 +639,7 @@ namespace ElveNo
 
             AWeightedValueTable<string> weightValTable = new AWeightedValueTable<string>();
             weightValTable.Create(valList, weightList);
-            return weightValTable.Pick();
+            return weightValTable.Pick(null);
         }
 
         public string GetStringValue(string dataName)

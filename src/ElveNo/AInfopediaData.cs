@@ -259,7 +259,7 @@ namespace ElveNo
 						hasRequirement = false;
 						if (visPlayer != null)
 						{
-							string[] array = AGame.Split(entry.TechLock, ',');
+							string[] array = AGame.Split(entry.TechLock, ',').ToArray();
 
 							for (int i = 0; i < array.Length; i++)
 							{
@@ -276,7 +276,7 @@ namespace ElveNo
 					}
 					else
 					{
-						ASingleAchievementStatus achievement = AAchievementManager.Instance.GetStatus(entry.AchievementLock);
+						AAchievementStatus achievement = AAchievementManager.Instance.GetStatus(entry.AchievementLock);
 
 						if ( achievement.CompletedOnPlatform )
 						{
@@ -550,7 +550,7 @@ namespace ElveNo
 			{
                 foreach (APlayer plr in AGame.Instance.Players)
 				{
-					if (plr.PlayerType == PlayerType.PT_Local)
+					if (plr.PlayerType == APlayerType.PT_Human)
 					{
 						GrantSecretVictoryPower(plr, glitchID);
 					}

@@ -120,7 +120,7 @@ namespace ElveNo
             return false;
         }
 
-        public KeyCode GetKeyCode(bool isForPrimary, bool getBestResult = false)
+        public KeyCode GetKeyCode(bool isForPrimary = true, bool getBestResult = false)
         {
             KeyCode toRet = KeyCode.None;
 
@@ -153,7 +153,7 @@ namespace ElveNo
             return toRet;
         }
 
-        public void SetKeyCode(KeyCode keyCodeToSet, bool isForPrimary)
+        public void SetKeyCode(KeyCode keyCodeToSet, bool isForPrimary = true)
         {
             if (isForPrimary)
             {

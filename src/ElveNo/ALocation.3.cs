@@ -238,6 +238,474 @@ namespace ElveNo {
 
             return location;
 		}
+
+		// ---- tile, reveal/visibility storage, transport regions, caches ----
+
+		/// <summary>
+		/// The tile entity standing on this location (cached), or null.
+		/// </summary>
+		public AEntityTile GetTile()
+		{
+			if (CachedTile != null && !CachedTile.IsRemoved)
+			{
+				return CachedTile;
+			}
+			CachedTile = null;
+			foreach (AEntity ent in Entities)
+			{
+				if (ent == null || ent.IsRemoved)
+				{
+					continue;
+				}
+				AEntityTile tile = ent.GetComponent<AEntityTile>();
+				if (tile != null)
+				{
+					CachedTile = tile;
+					break;
+				}
+			}
+			return CachedTile;
+		}
+
+		/// <summary>
+		/// One bit per player in IsRevealedStorage.
+		/// </summary>
+		public bool GetIsRevealed(int playerNum, bool includeFakeReveal = false)
+		{
+			if (includeFakeReveal)
+			{
+				throw new NotImplementedException("unwritten: ALocation.GetIsRevealed");
+			}
+			if (playerNum < 0 || playerNum >= AData.cMaxBitfieldPackLength)
+			{
+				return false;
+			}
+			return (IsRevealedStorage & (1UL << playerNum)) != 0;
+		}
+
+		public void SetRevealed(bool revealed, int playerNum)
+		{
+			if (playerNum < 0 || playerNum >= AData.cMaxBitfieldPackLength)
+			{
+				return;
+			}
+			if (revealed)
+			{
+				IsRevealedStorage |= (1UL << playerNum);
+			}
+			else
+			{
+				IsRevealedStorage &= ~(1UL << playerNum);
+			}
+		}
+
+		/// <summary>
+		/// How many sources make this location visible to the player (0 when none).
+		/// </summary>
+		public int GetVisibleStorage(int playerNum)
+		{
+			int count;
+			return IsVisibleStorage.TryGetValue(playerNum, out count) ? count : 0;
+		}
+
+		public void AdjustVisible(int playerNum, int delta)
+		{
+			IsVisibleStorage[playerNum] = GetVisibleStorage(playerNum) + delta;
+		}
+
+		public bool GetIsVisible(int playerNum)
+		{
+			return GetVisibleStorage(playerNum) > 0;
+		}
+
+		/// <summary>
+		/// The player's transport region of this location, or -1 when not assigned.
+		/// </summary>
+		public int GetTransportRegion(int playerNum)
+		{
+			int region;
+			return TransportRegions.TryGetValue(playerNum, out region) ? region : -1;
+		}
+
+		public void SetTransportRegion(int playerNum, int region)
+		{
+			TransportRegions[playerNum] = region;
+		}
+
+		public void ClearTransportRegion(int playerNum)
+		{
+			TransportRegions.Remove(playerNum);
+		}
+
+		public int DistanceTo(ALocation other, bool wrapAround = false)
+		{
+			return TileCoord.TileDistance(other.TileCoord, wrapAround);
+		}
+
+		/// <summary>
+		/// The cached simulation if it was stored under the same key, else null.
+		/// </summary>
+		public ACombatSimulation GetCachedCombatSimulation(string key)
+		{
+			return (CachedCombatSimulationKey != null && CachedCombatSimulationKey == key) ? CachedCombatSimulationResult : null;
+		}
+
+		public void SetCachedCombatSimulation(string key, ACombatSimulation simulation)
+		{
+			CachedCombatSimulationKey = key;
+			CachedCombatSimulationResult = simulation;
+		}
+
+		public void ClearCachedCombatSimulation()
+		{
+			CachedCombatSimulationKey = null;
+			CachedCombatSimulationResult = null;
+		}
+
+		public void AddUIOverlay(AWorldUIOverlay overlay)
+		{
+			if (!UIOverlayObjects.Contains(overlay))
+			{
+				UIOverlayObjects.Add(overlay);
+			}
+		}
+
+		public void RemoveUIOverlay(AWorldUIOverlay overlay)
+		{
+			UIOverlayObjects.Remove(overlay);
+		}
+
+		/// <summary>
+		/// Keeps decor out of a circle around worldPos (stored relative to the location).
+		/// </summary>
+		public void AddDecorRemovalZone(Vector3 worldPos, float radius)
+		{
+			DecorSocketRemovalZones.Add(new ADecorRemovalZone { LocalPosition = worldPos - transform.position, Radius = radius });
+		}
+
+		// ---- interfaces ----
+
+		public GameObject GetGameObject()
+		{
+			return gameObject;
+		}
+
+		public string GetNameInEvent()
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetNameInEvent");
+		}
+
+		public bool GetToolTipText(out string addText, out bool replaceDisplayName, out Vector2 offset, ToolTipFormat format = ToolTipFormat.TTF_Normal)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetToolTipText");
+		}
+
+		public void UpdatePhase(int turnCount, GamePhase currPhase)
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdatePhase");
+		}
+
+		public void SetSelected(bool selected)
+		{
+			throw new NotImplementedException("unwritten: ALocation.SetSelected");
+		}
+
+		// ---- unwritten ----
+
+		public bool GetIsRevealedAdjacent(int playerNum, bool includeFakeReveal = false)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetIsRevealedAdjacent");
+		}
+
+		public bool IsFakeRevealState()
+		{
+			throw new NotImplementedException("unwritten: ALocation.IsFakeRevealState");
+		}
+
+		public bool HasUnrevealedEdge(int edgeDir, int playerNum)
+		{
+			throw new NotImplementedException("unwritten: ALocation.HasUnrevealedEdge");
+		}
+
+		public static ACloudRevealState GetCloudOverlayColor(bool isRevealed, bool isVisible, bool isAdjRevealed, bool isAdjVisible, bool isAdjRevealed2, bool isAdjVisible2)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetCloudOverlayColor");
+		}
+
+		public void RebuildVisuals(bool p0 = true, bool p1 = true)
+		{
+			throw new NotImplementedException("unwritten: ALocation.RebuildVisuals");
+		}
+
+		public void RebuildSocketMeshes(bool p0 = true)
+		{
+			throw new NotImplementedException("unwritten: ALocation.RebuildSocketMeshes");
+		}
+
+		public void DoSocketMeshPlacement()
+		{
+			throw new NotImplementedException("unwritten: ALocation.DoSocketMeshPlacement");
+		}
+
+		public Vector3 AttachToEmptySocket(AEntity entity)
+		{
+			throw new NotImplementedException("unwritten: ALocation.AttachToEmptySocket");
+		}
+
+		public Vector3 GetMoveToPosition()
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetMoveToPosition");
+		}
+
+		public bool CanEnterDiplomatically(int playerNum, bool p1 = false)
+		{
+			throw new NotImplementedException("unwritten: ALocation.CanEnterDiplomatically");
+		}
+
+		public bool CanSpawnDefenders(bool checkIsDefendedTag)
+		{
+			throw new NotImplementedException("unwritten: ALocation.CanSpawnDefenders");
+		}
+
+		public bool HasSpaceFor(int spaceRequired, int playerNum, int unitLayer)
+		{
+			throw new NotImplementedException("unwritten: ALocation.HasSpaceFor");
+		}
+
+		public bool HasUnitsWithRelationship(PlayerRelationshipQuery query, int playerNum, bool p2, bool p3)
+		{
+			throw new NotImplementedException("unwritten: ALocation.HasUnitsWithRelationship");
+		}
+
+		public void GetUnits(int unitLayer, List<AEntityCharacter> results)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetUnits");
+		}
+
+		public int GetUnitCount(int unitLayer)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetUnitCount");
+		}
+
+		public List<AEntityCharacter> GetDeployedUnits(int playerNum = -1)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetDeployedUnits");
+		}
+
+		public string GetUnitsTooltipTextInternal(ToolTipFormat format, List<AEntityCharacter> units, List<AEntityCharacter> otherUnits, out int count)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetUnitsTooltipTextInternal");
+		}
+
+		public bool IsCoastalWater()
+		{
+			throw new NotImplementedException("unwritten: ALocation.IsCoastalWater");
+		}
+
+		public void UpdateBorderTiles()
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateBorderTiles");
+		}
+
+		public void UpdateCityEconomy(AEntity entity)
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateCityEconomy");
+		}
+
+		public void UpdateCityStatus()
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateCityStatus");
+		}
+
+		public List<ACity> GetInfluencingCities()
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetInfluencingCities");
+		}
+
+		public void RemoveAllInfluence(List<ACity> cities)
+		{
+			throw new NotImplementedException("unwritten: ALocation.RemoveAllInfluence");
+		}
+
+		public ACity GetStrongestCityInfluence(int playerNum)
+		{
+			throw new NotImplementedException("unwritten: ALocation.GetStrongestCityInfluence");
+		}
+
+		public void RemoveBorderVisionRadiusForPlayer(int num, int playerNum, int visRadiusOverride)
+		{
+			throw new NotImplementedException("unwritten: ALocation.RemoveBorderVisionRadiusForPlayer");
+		}
+
+		public void ShowDataOverlay(bool show)
+		{
+			throw new NotImplementedException("unwritten: ALocation.ShowDataOverlay");
+		}
+
+		public void UpdateOverlay(int playerNum, bool p1)
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateOverlay");
+		}
+
+		public void UpdateUIOverlays(int playerNum)
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateUIOverlays");
+		}
+
+		public void SetUIOverlaysActive()
+		{
+			throw new NotImplementedException("unwritten: ALocation.SetUIOverlaysActive");
+		}
+
+		public void UpdateTargetingOverlays(bool isOnScreen)
+		{
+			throw new NotImplementedException("unwritten: ALocation.UpdateTargetingOverlays");
+		}
+
+		public void SetWaterOverlay()
+		{
+			throw new NotImplementedException("unwritten: ALocation.SetWaterOverlay");
+		}
+
+		public void ClearHexGridLines()
+		{
+			throw new NotImplementedException("unwritten: ALocation.ClearHexGridLines");
+		}
+
+		public AEconOverlay CreateEconOverlay(GameObject prefab, Transform parent, Vector3 offset, bool in2D)
+		{
+			throw new NotImplementedException("unwritten: ALocation.CreateEconOverlay");
+		}
+
+		public void OnLocationHover(bool isHover)
+		{
+			throw new NotImplementedException("unwritten: ALocation.OnLocationHover");
+		}
+
+		public void PlaySelectionSound()
+		{
+			throw new NotImplementedException("unwritten: ALocation.PlaySelectionSound");
+		}
+
+		/// <summary>
+		/// Copies the location's saved fields into the state.
+		/// </summary>
+		public void Capture(ALocationState state)
+		{
+			state.ID = ID;
+			state.TileCoord = TileCoord;
+			state.TerrainType = TerrainType;
+			state.TerrainVariation = TerrainVariation;
+			state.BlockMovement = BlockMovement;
+			state.PlayerNum = PlayerNum;
+			state.IsRevealedStorage = IsRevealedStorage;
+			state.RoadState = Roads != null ? Roads.RoadBits : (ushort)0;
+
+			AGameData gameData = GetComponent<AGameData>();
+			if (gameData != null)
+			{
+				state.GameData = new AGameDataState();
+				gameData.CaptureState(state.GameData);
+			}
+
+			state.IsVisibleStoragePlayers.Clear();
+			state.IsVisibleStorageCount.Clear();
+			foreach (KeyValuePair<int, int> kv in IsVisibleStorage)
+			{
+				state.IsVisibleStoragePlayers.Add(kv.Key);
+				state.IsVisibleStorageCount.Add(kv.Value);
+			}
+
+			state.TransportRegionPlayers.Clear();
+			state.TransportRegionValues.Clear();
+			foreach (KeyValuePair<int, int> kv in TransportRegions)
+			{
+				state.TransportRegionPlayers.Add(kv.Key);
+				state.TransportRegionValues.Add(kv.Value);
+			}
+
+			state.DecorSocketRemovalZones.Clear();
+			foreach (ADecorRemovalZone zone in DecorSocketRemovalZones)
+			{
+				state.DecorSocketRemovalZones.Add(zone.Capture());
+			}
+
+			state.RoadTrackers.Clear();
+			state.RoadTrackers.AddRange(RoadTrackers);
+
+			state.ChunkSculptStates.Clear();
+			state.ChunkSculptStates.AddRange(TerrainChunkRegenStates.Values);
+
+			state.EdgeInfoState.Clear();
+			foreach (ALocationEdgeInfo edge in EdgeInfo)
+			{
+				state.EdgeInfoState.Add(edge.GetStateValue());
+			}
+
+			// A copy, since the socket manager hands out its live list.
+			List<string> meshIDs = SocketManager.GetCaptureState();
+			state.IndexedMeshIDs = meshIDs != null ? new List<string>(meshIDs) : new List<string>();
+		}
+
+		/// <summary>
+		/// Restores the saved fields from the state; rebuilding the visuals is left to the caller.
+		/// </summary>
+		public void Apply(ALocationState state)
+		{
+			ID = state.ID;
+			TileCoord = state.TileCoord;
+			TerrainType = state.TerrainType;
+			TerrainVariation = state.TerrainVariation;
+			BlockMovement = state.BlockMovement;
+			PlayerNum = state.PlayerNum;
+			IsRevealedStorage = state.IsRevealedStorage;
+			if (Roads != null)
+			{
+				Roads.RoadBits = state.RoadState;
+			}
+
+			AGameData gameData = GetComponent<AGameData>();
+			if (gameData != null && state.GameData != null)
+			{
+				gameData.ApplyState(state.GameData);
+			}
+
+			IsVisibleStorage.Clear();
+			for (int i = 0; i < state.IsVisibleStoragePlayers.Count && i < state.IsVisibleStorageCount.Count; i++)
+			{
+				IsVisibleStorage[state.IsVisibleStoragePlayers[i]] = state.IsVisibleStorageCount[i];
+			}
+
+			TransportRegions.Clear();
+			for (int i = 0; i < state.TransportRegionPlayers.Count && i < state.TransportRegionValues.Count; i++)
+			{
+				TransportRegions[state.TransportRegionPlayers[i]] = state.TransportRegionValues[i];
+			}
+
+			DecorSocketRemovalZones.Clear();
+			foreach (ADecorRemovalZoneState zoneState in state.DecorSocketRemovalZones)
+			{
+				DecorSocketRemovalZones.Add(ADecorRemovalZone.FromState(zoneState));
+			}
+
+			RoadTrackers.Clear();
+			RoadTrackers.AddRange(state.RoadTrackers);
+
+			TerrainChunkRegenStates.Clear();
+			foreach (ATerrainChunkRegenData regen in state.ChunkSculptStates)
+			{
+				TerrainChunkRegenStates[regen.ChunkIndex] = regen;
+			}
+
+			EdgeInfo.Clear();
+			foreach (int edgeState in state.EdgeInfoState)
+			{
+				EdgeInfo.Add(ALocationEdgeInfo.FromStateValue(edgeState));
+			}
+
+			SocketManager.ApplyState(state.IndexedMeshIDs != null ? new List<string>(state.IndexedMeshIDs) : null);
+			CachedTile = null;
+		}
 	}
 
 }

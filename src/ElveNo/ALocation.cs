@@ -68,8 +68,8 @@ namespace ElveNo
 		public bool IsFlattened;
 
 		private float NeedRebuildVisualsTime;
-		private MovementType MoveTypeCached = null;
-		private MovementType MoveTypeCached2 = null;
+		private MovementType MoveTypeCached = MovementType.MT_None;
+		private MovementType MoveTypeCached2 = MovementType.MT_None;
 
 		private void Awake()
 		{
@@ -337,7 +337,7 @@ namespace ElveNo
 			UpdateCityEconomy(a);
 
 			APlayer p = a.GetPlayer();
-			if (p!=null && p.PlayerType == APlayer.EPlayerType.Local && ( AGame.Instance.CurrPlayer!=null && AGame.Instance.CurrPlayer.PlayerNum == p.PlayerNum) ) {
+			if (p!=null && p.PlayerType == APlayerType.PT_Human && ( AGame.Instance.CurrPlayer!=null && AGame.Instance.CurrPlayer.PlayerNum == p.PlayerNum) ) {
 				UpdateCityStatus();
 			}
 
@@ -625,7 +625,7 @@ namespace ElveNo
 			UpdateCityEconomy(a);
 
 			APlayer p = a.GetPlayer();
-			if (p!=null && p.PlayerType == APlayer.EPlayerType.Local && AGame.Instance.GetVisualizedPlayerNum()==p.PlayerNum) {
+			if (p!=null && p.PlayerType == APlayerType.PT_Human && AGame.Instance.GetVisualizedPlayerNum()==p.PlayerNum) {
 				UpdateCityStatus();
 			}	
 
@@ -667,7 +667,7 @@ namespace ElveNo
 			foreach (AEntity e in elist) {
 				if (e.GetComponent<AEntityBuilding>() == null || includeBuildings) {
 					// A player number that resolves to no player treats every entity as hostile.
-					if (player == null || player.IsHostileTo(e.PlayerNum)) {
+					if (player == null || player.IsHostileTo(e.PlayerNum, true)) {
 						ret.Add(e);
 					}
 				}				

@@ -298,7 +298,7 @@ namespace ElveNo
 		{
 			switch(selectionRule)
 			{
-				case AOverlayLocSelectionType.LST_AllTiles:
+				case AOverlayLocSelectionType.OLS_PlayerOwned:
 					List<ACity> playerCities = AGame.Instance.GetPlayer(playerNum).GetAllCities();
 					foreach(ACity curCity in playerCities)
 					{

@@ -366,7 +366,7 @@ namespace ElveNo {
             }
             ATerrainType fromType = fromLocation.GetTerrainType();
             ATerrainTransition transition = GetAdjacentTransition(isForHeights, fromLocation, adjLoc);
-            float distanceWeight = fromType.GetDistanceWeightForTransition(transition, adjData.AdjDistance);
+            float distanceWeight = fromType.GetDistanceWeightForTransition(transition, adjData.AdjDistance, 1.0f);
             // Marks the texel as in transition only for partial weights; 0 or 1 means it sits
             // wholly on one side.
             if (adjLoc != null && distanceWeight > 0 && distanceWeight < 1) {

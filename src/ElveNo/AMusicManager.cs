@@ -592,7 +592,7 @@ namespace ElveNo
       }
     }
 
-    public void BeginFadeOut(float fadeTime, bool killAtEnd)
+    public void BeginFadeOut(float fadeTime, bool killAtEnd = false)
     {
       // this will initiate the music fading out over time until it dies in Update()
       FadeOutStartTime = Time.fixedTime;

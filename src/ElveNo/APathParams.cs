@@ -142,7 +142,7 @@ namespace ElveNo
 			}
 			// Any fit at or above Landable counts as valid. isInvalidTerrain is set only when this
 			// check fails.
-			if (AEntityCharacter.ValidateGroupMove(movingUnits, moveToLoc, true, false, true, false, this.AllowAmphibiousAssault, this.AllowNavalBombardment, false, true) >= TerraFit.Landable)
+			if (AEntityCharacter.ValidateGroupMove(movingUnits, moveToLoc, true, false, true, false, this.AllowAmphibiousAssault, this.AllowNavalBombardment, false, true) >= MoveResult.MV_Allowed)
 			{
 				return true;
 			}

@@ -157,7 +157,7 @@ namespace ElveNo {
 					}
 				} else {
 					PlayerAIPersonality personality = ai.GetPersonality();
-					if (personality != PlayerAIPersonality.PAP_None) {
+					if (personality != PlayerAIPersonality.AIP_Default) {
 						sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-PlayerViewStatsPanel-PersonalityFormat"), AGame.Instance.GetPersonalityDisplayName(personality, true)));
 					}
 				}
@@ -681,7 +681,7 @@ namespace ElveNo {
 		public bool CheckHelpAlert(string helpTopic)
 		{
 			// Only local players get help alerts; AI and remote players always return false.
-			if (PlayerType != PlayerType.PT_Local)
+			if (PlayerType != APlayerType.PT_Human)
 			{
 				return false; // only the local player
 			}
@@ -1193,7 +1193,7 @@ namespace ElveNo {
 				}
 			}
 
-			if (PlayerType == PlayerType.PT_Local) {
+			if (PlayerType == APlayerType.PT_Human) {
 				// Income help alerts fire only on gains.
 				if (deltaVal > 0f) {
 					CheckForIncomeHelpAlerts(dataName);

@@ -117,7 +117,7 @@ namespace ElveNo {
                     AAlertManager.Instance.CreateGameAlert(
                         AGameAlertSeverity.GAS_Required,
                         AGameAlertType.GAT_CityAttackAvailable,
-                        PlayerNum).TargetEntity = city.GetTile();
+                        PlayerNum, true, false).TargetEntity = city.GetTile();
                 }
             }
         }
@@ -207,13 +207,13 @@ namespace ElveNo {
                 if (sde.Key.StartsWith(cPersistentActionCardPerRegion)) {
                     foreach (ACity city in GetAllCities()) {
                         AEntityTile tileLoc = city.GetTile();
-                        if (c.CanPlay(tileLoc, true, null, true, this) == AICardStatus.CRS_OK) {
+                        if (c.CanPlay(tileLoc, true, null, true, this) == CanPlayResult.CPR_CanPlay) {
                             c.PlayPassive(tileLoc, this, false, true);
                             didExec = true;
                         }
                     }
                 } else {
-                    if (c.CanPlay(null, true, null, true, this) == AICardStatus.CRS_OK) {
+                    if (c.CanPlay(null, true, null, true, this) == CanPlayResult.CPR_CanPlay) {
                         c.PlayPassive(null, this, false, true);
                         didExec = true;
                     }
@@ -694,7 +694,7 @@ namespace ElveNo {
 
             ACardEffects.ExecuteEffectAdjustGameData(gameData, xoi, gameObject, null, false);
 
-            if (PlayerType == APlayerType.PT_Local) {
+            if (PlayerType == APlayerType.PT_Human) {
                 ATelemetryManager.Instance.OnSocialFabric(socialMeterType, deltaVal);
             }
         }

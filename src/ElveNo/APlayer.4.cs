@@ -168,7 +168,7 @@ namespace ElveNo {
     public void UpdateDeployedUnitIncomeProjections(bool generateResources) {
       //STEP 1
       //income from our own units deployed outside of our own cities
-      List<AEntityCharacter> deployedUnits = GetAllDeployedUnits();
+      List<AEntityCharacter> deployedUnits = GetAllDeployedUnits(-1);
       
       Dictionary<string,float> deployedIncomeAmounts = null;
       Dictionary<string,float> deployedForeignIncomeAmounts = null;
@@ -732,7 +732,7 @@ namespace ElveNo {
     }
 
     protected void DoAutoReport() {
-      if (PlayerType != PlayerType.PT_Local) {
+      if (PlayerType != APlayerType.PT_Human) {
         return;
       }
       ATelemetryManager.Instance.OnTakePlayerSnapshot(this);
@@ -879,7 +879,7 @@ namespace ElveNo {
     
     public bool HasPossibleGovernment() {
       ADomainManager domainMgr = GetComponent<ADomainManager>();
-      string firstDomainID = domainMgr.GetFirstChosenDomain();
+      string firstDomainID = domainMgr.GetFirstChosenDomain(true);
       int firstTier = domainMgr.GetDomainTier(firstDomainID);
       List<string> specializationsKnownForSelectedDomains = domainMgr.GetAllKnownDomainSpecializations(true,-1, firstTier);
       
@@ -910,7 +910,7 @@ namespace ElveNo {
       }
       // Only the first effect of the first choice is read, and the card is assumed to have both.
       ACardEffect firstEffect = checkStatsCard.Choices[0].Effects[0];
-      AOperatorParms parms = ACardEffect.SplitOperatorPayload(firstEffect.PayloadWrapper, null, this, null, null);
+      ACardOperatorInfo parms = ACardEffect.SplitOperatorPayload(firstEffect.PayloadWrapper, null, this, null, null);
 
       return parms.Val;
     }
@@ -1052,5 +1052,518 @@ namespace ElveNo {
     public string GetReminderKey(PlayerReminderType reminderType, string keyID) {
       return reminderType + "-" + keyID;
     }
+
+    #region Members used by the other parts (declared from their callers)
+
+    // Entities of this player
+    public List<AEntity> Entities = new List<AEntity>();
+    // Entity count per type ID
+    public Dictionary<string, int> EntityCounts = new Dictionary<string, int>();
+    public Dictionary<string, int> EntityCountByTagCache = new Dictionary<string, int>();
+    // Entities whose game data is linked to a player game data key
+    public Dictionary<string, List<AEntity>> DataLinkEntities = new Dictionary<string, List<AEntity>>();
+    // Unique IDs of the entities spawned per spawn region key
+    public Dictionary<string, List<string>> EntitiesBySpawnRegionDict = new Dictionary<string, List<string>>();
+
+    public List<ADeck> Decks = new List<ADeck>();
+    public List<string> Unlocks = new List<string>();
+    // Zone ID -> specialization name
+    public Dictionary<int, string> Specializations = new Dictionary<int, string>();
+    public List<string> MovementTypeOverrides = new List<string>();
+    public List<string> HelpTopicHistory = new List<string>();
+    public int HelpBlockUntilTurn = -1;
+    public List<ADataAlert> DataAlerts = new List<ADataAlert>();
+    public List<AReligionSource> ReligionSources = new List<AReligionSource>();
+    public List<AHierarchicalDebugCollection> PreviousTurnDebugs = new List<AHierarchicalDebugCollection>();
+    public System.Random AIRand;
+
+    // Subregions waiting to merge, index-aligned with their targets
+    public List<ACity> PendingRegionMergeFrom = new List<ACity>();
+    public List<ACity> PendingRegionMergeTo = new List<ACity>();
+
+    // Tile count per transport region ID
+    public Dictionary<int, int> TransportRegionNumTiles = new Dictionary<int, int>();
+    // Move cost adjustment per terrain type ID
+    public Dictionary<string, float> TerrainMoveCostAdjustCache = new Dictionary<string, float>();
+
+    // Reused query buffers
+    public List<string> TempDomainRewardQueryList = new List<string>();
+    public List<AGameDataEntry> TempEntityTrackingQuery = new List<AGameDataEntry>();
+    public List<AGameDataEntry> TempGameDataEntryList = new List<AGameDataEntry>();
+    public List<AGameDataStringEntry> TempActionGameDataStringList = new List<AGameDataStringEntry>();
+    public List<AGameDataStringEntry> TempTriggerGameDataStringList = new List<AGameDataStringEntry>();
+    public List<AGameDataStringEntry> TempPersistentTriggerGameDataStringList = new List<AGameDataStringEntry>();
+
+    // ---- Accessors ----
+
+    public bool GetIsEliminated() {
+      return IsEliminated;
+    }
+
+    public ACard GetCurrentTech() {
+      return CurrentTech;
+    }
+
+    public int GetColorProfileIndex() {
+      return SetupState.ColorProfileIndex;
+    }
+
+    public string GetSelectedCulturePower() {
+      return SelectedCulturePowerID;
+    }
+
+    public void SetSelectedCulturePower(string powerID) {
+      SelectedCulturePowerID = powerID;
+    }
+
+    public void AddDeck(ADeck deck) {
+      Decks.Add(deck);
+    }
+
+    public ADeck GetDeck(string deckName) {
+      foreach (ADeck d in Decks) {
+        if (d.DeckName == deckName) {
+          return d;
+        }
+      }
+      return null;
+    }
+
+    public ACard FindCard(string cardID, DeckZone zone) {
+      foreach (ADeck d in Decks) {
+        ACard c = d.FindFirstCardByName(cardID, zone);
+        if (c != null) {
+          return c;
+        }
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// Splits a key made by GetReminderKey into its reminder type and key ID.
+    /// </summary>
+    public bool SplitReminderKey(string reminderKey, out PlayerReminderType reminderType, out string keyID) {
+      reminderType = default(PlayerReminderType);
+      keyID = null;
+      if (string.IsNullOrEmpty(reminderKey)) {
+        return false;
+      }
+      int idx = reminderKey.IndexOf('-');
+      if (idx < 0 || !Enum.TryParse(reminderKey.Substring(0, idx), out reminderType)) {
+        return false;
+      }
+      keyID = reminderKey.Substring(idx + 1);
+      return true;
+    }
+
+    // ---- Game values ----
+
+    public string GetGameValueInternalName(string gameValName) {
+      return GetGameValueInternalName(gameValName, AGame.cGameValBase);
+    }
+
+    /// <summary>
+    /// Game data key of a game value part: "GameVal-&lt;name&gt;-&lt;part&gt;" (part: Base, Variance, IsInt).
+    /// </summary>
+    public string GetGameValueInternalName(string gameValName, string valuePart) {
+      if (gameValName.StartsWith("#")) {
+        gameValName = gameValName.Remove(0, 1);
+      }
+      return cGameValRootKey + gameValName + "-" + valuePart;
+    }
+
+    public float GetGameValue(string gameValName) {
+      return GetGameValue(gameValName, false, true, 0f);
+    }
+
+    public float GetGameValue(string gameValName, bool includeVariance, bool warnIfMissing = true, float defaultVal = 0f) {
+      float val;
+      if (TryGetGameValueSpecial(gameValName, out val)) {
+        return val;
+      }
+      if (!TryGetGameValue(gameValName, out val)) {
+        if (warnIfMissing) {
+          ALogger.LogWarningFormat("GetGameValue: no game value {0} for player {1}", gameValName, PlayerNum);
+        }
+        return defaultVal;
+      }
+      if (includeVariance && GetGameValueVariance(gameValName) != 0f) {
+        throw new NotImplementedException("unwritten: APlayer.GetGameValue");
+      }
+      return val;
+    }
+
+    public int GetGameValueInt(string gameValName) {
+      return GetGameValueInt(gameValName, false, true, 0);
+    }
+
+    public int GetGameValueInt(string gameValName, bool includeVariance, bool warnIfMissing = true, int defaultVal = 0) {
+      return Mathf.RoundToInt(GetGameValue(gameValName, includeVariance, warnIfMissing, defaultVal));
+    }
+
+    /// <summary>
+    /// Highest value the game value can take: base plus variance.
+    /// </summary>
+    public float GetGameValueMax(string gameValName) {
+      return GetGameValue(gameValName, false, true, 0f) + GetGameValueVariance(gameValName);
+    }
+
+    public bool GetAsFloatOrGameValue(string rawText, bool includeVariance, out float floatVal) {
+      throw new NotImplementedException("unwritten: APlayer.GetAsFloatOrGameValue");
+    }
+
+    public bool GetAsFloatOrGameValue(string rawText, bool includeVariance, AEntity effectExecutor, out float floatVal) {
+      throw new NotImplementedException("unwritten: APlayer.GetAsFloatOrGameValue");
+    }
+
+    /// <summary>
+    /// Sets the base values of the game values in the wrapper (dev config overrides).
+    /// </summary>
+    public void OverrideGameDataValues(AGameValuesWrapper overrides) {
+      if (overrides == null || overrides.Entries == null) {
+        return;
+      }
+      AGameData gameData = gameObject.GetComponent<AGameData>();
+      foreach (AGameValueEntry entry in overrides.Entries) {
+        gameData.SetBaseValue(GetGameValueInternalName(entry.Name, AGame.cGameValBase), entry.Base, true);
+        if (entry.Variance != 0f) {
+          gameData.SetBaseValue(GetGameValueInternalName(entry.Name, AGame.cGameValVariance), entry.Variance, true);
+        }
+        if (entry.IsInt) {
+          gameData.SetBaseValueAsBool(GetGameValueInternalName(entry.Name, AGame.cGameValIsInt), true);
+        }
+      }
+    }
+
+    public float GetProjectedResource(string resKey) {
+      throw new NotImplementedException("unwritten: APlayer.GetProjectedResource");
+    }
+
+    public float GetInterestIncomeFactor(string resKey, out float maxAmount) {
+      throw new NotImplementedException("unwritten: APlayer.GetInterestIncomeFactor");
+    }
+
+    public float GetCultureMeterMax() {
+      throw new NotImplementedException("unwritten: APlayer.GetCultureMeterMax");
+    }
+
+    // ---- Identity and display ----
+
+    public bool IsReal() {
+      throw new NotImplementedException("unwritten: APlayer.IsReal");
+    }
+
+    public bool IsVisualized() {
+      throw new NotImplementedException("unwritten: APlayer.IsVisualized");
+    }
+
+    public bool IsSplinterPlayer(int fromPlayerNum) {
+      AGameData gd = GetComponent<AGameData>();
+      return gd.GetFloatValueAsBool(cIsSplinterPlayer) && gd.GetFloatValueAsInt(cSplinterPlayerOrigin) == fromPlayerNum;
+    }
+
+    public string GetDisplayName() {
+      throw new NotImplementedException("unwritten: APlayer.GetDisplayName");
+    }
+
+    public Sprite GetFlagSprite() {
+      throw new NotImplementedException("unwritten: APlayer.GetFlagSprite");
+    }
+
+    public Color GetPlayerColor(bool secondary) {
+      throw new NotImplementedException("unwritten: APlayer.GetPlayerColor");
+    }
+
+    public string GetTagExpansionText(string tag, TagExpansionFormatType format, out int resultsCount) {
+      throw new NotImplementedException("unwritten: APlayer.GetTagExpansionText");
+    }
+
+    public void UpdatePhase(int turnCount, GamePhase currPhase) {
+      throw new NotImplementedException("unwritten: APlayer.UpdatePhase");
+    }
+
+    public void ActivePlayerUpdate() {
+      throw new NotImplementedException("unwritten: APlayer.ActivePlayerUpdate");
+    }
+
+    public void ResetTurnTemps() {
+      throw new NotImplementedException("unwritten: APlayer.ResetTurnTemps");
+    }
+
+    public void DetermineElimination() {
+      throw new NotImplementedException("unwritten: APlayer.DetermineElimination");
+    }
+
+    public void CaptureUndo() {
+      throw new NotImplementedException("unwritten: APlayer.CaptureUndo");
+    }
+
+    // ---- Diplomacy ----
+
+    public static bool CompareRelationships(DiplomaticRelationship a, DiplomaticRelationship b, EffectOperator op) {
+      return ACardOperatorInfo.CheckOperator((int)a, (int)b, op);
+    }
+
+    public string GetRelationshipValueKey(int fromPlayerNum, int toPlayerNum) {
+      return string.Format("{0}-{1}-{2}", cPlayerRelationship, fromPlayerNum, toPlayerNum);
+    }
+
+    public float GetRelationshipValue(int otherPlayerNum, System.Text.StringBuilder tooltip = null) {
+      throw new NotImplementedException("unwritten: APlayer.GetRelationshipValue");
+    }
+
+    public DiplomaticRelationship GetDiplomaticRelationship(int otherPlayerNum) {
+      throw new NotImplementedException("unwritten: APlayer.GetDiplomaticRelationship");
+    }
+
+    public void SetDiplomaticRelationship(int otherPlayerNum, DiplomaticRelationship relationship, bool notify, bool fromTreaty = false) {
+      throw new NotImplementedException("unwritten: APlayer.SetDiplomaticRelationship");
+    }
+
+    public bool CheckRelationships(AEntity ent, PlayerRelationshipQuery query, PlayerRelationshipQuery query2) {
+      throw new NotImplementedException("unwritten: APlayer.CheckRelationships");
+    }
+
+    public bool HasDiscoveredPlayer(int otherPlayerNum, out int metTurn) {
+      throw new NotImplementedException("unwritten: APlayer.HasDiscoveredPlayer");
+    }
+
+    public void SetDiscoveredPlayer(int otherPlayerNum, bool discovered) {
+      throw new NotImplementedException("unwritten: APlayer.SetDiscoveredPlayer");
+    }
+
+    public bool HasEmbassy(int otherPlayerNum) {
+      return GetComponent<AGameData>().GetFloatValueAsBool(cHasEmbassy + "-" + otherPlayerNum);
+    }
+
+    public bool IsAtWar() {
+      throw new NotImplementedException("unwritten: APlayer.IsAtWar");
+    }
+
+    public void SetLastTurnAtPeace() {
+      throw new NotImplementedException("unwritten: APlayer.SetLastTurnAtPeace");
+    }
+
+    public float GetTotalWarUnrest() {
+      throw new NotImplementedException("unwritten: APlayer.GetTotalWarUnrest");
+    }
+
+    // ---- Messages ----
+
+    public APlayerMessage GetPlayerMessage(int messageID) {
+      throw new NotImplementedException("unwritten: APlayer.GetPlayerMessage");
+    }
+
+    public void SetActivePlayerMessage(int messageID) {
+      throw new NotImplementedException("unwritten: APlayer.SetActivePlayerMessage");
+    }
+
+    public void ClearActivePlayerMessage() {
+      throw new NotImplementedException("unwritten: APlayer.ClearActivePlayerMessage");
+    }
+
+    // ---- Techs and ages ----
+
+    public string GetAge() {
+      throw new NotImplementedException("unwritten: APlayer.GetAge");
+    }
+
+    public int GetAgeNumber(bool zeroBased = false) {
+      throw new NotImplementedException("unwritten: APlayer.GetAgeNumber");
+    }
+
+    public ACard GetSelectedAgeAdvance(int ageNumber) {
+      throw new NotImplementedException("unwritten: APlayer.GetSelectedAgeAdvance");
+    }
+
+    public bool HasResearched(ACard tech) {
+      throw new NotImplementedException("unwritten: APlayer.HasResearched");
+    }
+
+    public bool HasResearched(string techID) {
+      throw new NotImplementedException("unwritten: APlayer.HasResearched");
+    }
+
+    public bool HasCompletedTech(ACard tech) {
+      throw new NotImplementedException("unwritten: APlayer.HasCompletedTech");
+    }
+
+    public void SetResearched(string techID) {
+      throw new NotImplementedException("unwritten: APlayer.SetResearched");
+    }
+
+    public List<string> GetAllCompletedTechs() {
+      throw new NotImplementedException("unwritten: APlayer.GetAllCompletedTechs");
+    }
+
+    public float GetTechProgress(ACard tech, bool includeIncome) {
+      throw new NotImplementedException("unwritten: APlayer.GetTechProgress");
+    }
+
+    public float GetTechProgress(ACard tech, out int turnCount, out float techRate, out float techCost) {
+      throw new NotImplementedException("unwritten: APlayer.GetTechProgress");
+    }
+
+    public float GetTechPointsForTech(ACard tech) {
+      throw new NotImplementedException("unwritten: APlayer.GetTechPointsForTech");
+    }
+
+    public bool CheckUnlock(string unlockKey) {
+      throw new NotImplementedException("unwritten: APlayer.CheckUnlock");
+    }
+
+    public void UnlockEntity(string entityTypeID) {
+      throw new NotImplementedException("unwritten: APlayer.UnlockEntity");
+    }
+
+    public bool IsTileTypeHidden(string tileTypeID) {
+      throw new NotImplementedException("unwritten: APlayer.IsTileTypeHidden");
+    }
+
+    public List<ACard> GetStartupBonusCards() {
+      throw new NotImplementedException("unwritten: APlayer.GetStartupBonusCards");
+    }
+
+    public void RecomputeSimDeckValues() {
+      throw new NotImplementedException("unwritten: APlayer.RecomputeSimDeckValues");
+    }
+
+    public void CheckTrigger(string triggerKey, AEntity source, bool notify) {
+      throw new NotImplementedException("unwritten: APlayer.CheckTrigger");
+    }
+
+    // ---- Culture powers ----
+
+    public bool CanUseCulturePower(ACulturePower power) {
+      throw new NotImplementedException("unwritten: APlayer.CanUseCulturePower");
+    }
+
+    public string GetCanUseCulturePowerFailureText(ACulturePower power) {
+      throw new NotImplementedException("unwritten: APlayer.GetCanUseCulturePowerFailureText");
+    }
+
+    public bool CheckPowerCooldown(ACulturePower power, out int cooldownRemaining) {
+      throw new NotImplementedException("unwritten: APlayer.CheckPowerCooldown");
+    }
+
+    public float GetCultureUpkeepRegionProgressiveCost(int regionCount) {
+      throw new NotImplementedException("unwritten: APlayer.GetCultureUpkeepRegionProgressiveCost");
+    }
+
+    public void UpdateCultureCosts() {
+      throw new NotImplementedException("unwritten: APlayer.UpdateCultureCosts");
+    }
+
+    // ---- Economy and cities ----
+
+    public void ComputeUpkeep() {
+      throw new NotImplementedException("unwritten: APlayer.ComputeUpkeep");
+    }
+
+    public void ComputeCityCount() {
+      throw new NotImplementedException("unwritten: APlayer.ComputeCityCount");
+    }
+
+    public void ComputeTotalPopulation(bool notify) {
+      throw new NotImplementedException("unwritten: APlayer.ComputeTotalPopulation");
+    }
+
+    public void GetPopulationByReligion(string religionID, bool includeVassals, out float religionPop, out float totalPop) {
+      throw new NotImplementedException("unwritten: APlayer.GetPopulationByReligion");
+    }
+
+    public bool CanReleaseRegions() {
+      throw new NotImplementedException("unwritten: APlayer.CanReleaseRegions");
+    }
+
+    public bool CanRush(PlayerRushType rushType, out string failureText) {
+      throw new NotImplementedException("unwritten: APlayer.CanRush");
+    }
+
+    public void GetRushCost(AEntityInfo entityInfo, float progress, ACity city, out string costResource, out float costValue) {
+      throw new NotImplementedException("unwritten: APlayer.GetRushCost");
+    }
+
+    public List<AEntityInfo> GetPossibleBuildsLight(bool includeLocked, bool includeUnits, bool includeBuildings) {
+      throw new NotImplementedException("unwritten: APlayer.GetPossibleBuildsLight");
+    }
+
+    public List<AEntityInfoCollectionEntry> GetPossibleBuilds(string withTag, bool includeCurrent, ALocation atLocation, UpgradeFilterType upgradeFilter, ProductionFilter productionFilter, bool includeLocked, bool includeHidden, bool includeDividers, bool ignoreCosts) {
+      throw new NotImplementedException("unwritten: APlayer.GetPossibleBuilds");
+    }
+
+    public Dictionary<string, ATradeSource> GetTradeImportSources() {
+      throw new NotImplementedException("unwritten: APlayer.GetTradeImportSources");
+    }
+
+    public void ResetTradeCache() {
+      throw new NotImplementedException("unwritten: APlayer.ResetTradeCache");
+    }
+
+    public void UpdateIncomeBuffs() {
+      throw new NotImplementedException("unwritten: APlayer.UpdateIncomeBuffs");
+    }
+
+    public void UpdateInterestBuff() {
+      throw new NotImplementedException("unwritten: APlayer.UpdateInterestBuff");
+    }
+
+    public void UpdateResourceProjectionsInAllCities(bool fullRefresh = false) {
+      throw new NotImplementedException("unwritten: APlayer.UpdateResourceProjectionsInAllCities");
+    }
+
+    public void UpdateGoodsEconomyInAllCities() {
+      throw new NotImplementedException("unwritten: APlayer.UpdateGoodsEconomyInAllCities");
+    }
+
+    // ---- Map and movement ----
+
+    public ATileCoord GetSafeSpawnLocation() {
+      throw new NotImplementedException("unwritten: APlayer.GetSafeSpawnLocation");
+    }
+
+    public MovementType GetTransportLoadType() {
+      throw new NotImplementedException("unwritten: APlayer.GetTransportLoadType");
+    }
+
+    public float GetMoveCost(AEntityCharacter forUnit, int toTileHash) {
+      throw new NotImplementedException("unwritten: APlayer.GetMoveCost");
+    }
+
+    public void UpdateMoveCost(int tileHash, float moveCost) {
+      throw new NotImplementedException("unwritten: APlayer.UpdateMoveCost");
+    }
+
+    public float SetOrUpdateOnscreenCenterCheckCoord(ATileCoord coord) {
+      throw new NotImplementedException("unwritten: APlayer.SetOrUpdateOnscreenCenterCheckCoord");
+    }
+
+    public void RefreshRevealedExtents() {
+      throw new NotImplementedException("unwritten: APlayer.RefreshRevealedExtents");
+    }
+
+    // ---- Save ----
+
+    public void Capture(APlayerState state) {
+      throw new NotImplementedException("unwritten: APlayer.Capture");
+    }
+
+    public void Apply(APlayerState state) {
+      throw new NotImplementedException("unwritten: APlayer.Apply");
+    }
+
+    public void CaptureCulturePowers(List<ACulturePower> powers) {
+      throw new NotImplementedException("unwritten: APlayer.CaptureCulturePowers");
+    }
+
+    public void ApplyCulturePowers(List<ACulturePower> powers) {
+      throw new NotImplementedException("unwritten: APlayer.ApplyCulturePowers");
+    }
+
+    public void PostLoad() {
+      throw new NotImplementedException("unwritten: APlayer.PostLoad");
+    }
+
+    #endregion
   }
 }

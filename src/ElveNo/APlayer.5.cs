@@ -311,7 +311,7 @@ namespace ElveNo
         /// The "PerPopulation" and "Base" strings name generator types that go with
         /// cDeployedResourceGenerator. They are not keys of their own.
         /// </summary>
-        public static string cDeployedResourceGenerator = "StatDeployedResourceGenerator", cDeployedResourceGeneratorTypePerPopulation = "PerPopulation",
+        public const string cDeployedResourceGenerator = "StatDeployedResourceGenerator", cDeployedResourceGeneratorTypePerPopulation = "PerPopulation",
             cDeployedResourceGeneratorTypeBase = "Base", cDeployedProsperityGenerator = "StatDeployedProsperity";
 
         // ---- Age data ----

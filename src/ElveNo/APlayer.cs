@@ -114,7 +114,7 @@ namespace ElveNo
 
 			gameObject.GetComponent<AGameData>().SetBaseValue(cPlayerFlag, st.Flag);
 
-			if (PlayerType == APlayerType.PT_Local) {
+			if (PlayerType == APlayerType.PT_Human) {
 				RegionOverlay = new ARegionOverlay(RegionOverlayPrefab, this);
 			}
 		}
@@ -445,7 +445,7 @@ namespace ElveNo
 
 		public void SetRegionOverlayIsActive(bool isActive)
 		{
-			if (PlayerType != APlayerType.PT_Local) {
+			if (PlayerType != APlayerType.PT_Human) {
 				return;
 			}
 
@@ -735,7 +735,7 @@ namespace ElveNo
 			return retval;
 		}
 
-		public int GetCityCount(bool includeSubregions)
+		public int GetCityCount(bool includeSubregions = false)
 		{
 			int count = 0;
 			List<ACity> allCities = GetAllCities();

@@ -483,5 +483,79 @@ namespace ElveNo
             // or 9.
             return (PlayerAIPersonality)(useRand.Next(1,ct));
         }
+
+        #region Members used by the other parts (declared from their callers)
+
+        // Game data keys and tags
+        public static string cPlayerAIAttribute = "PlayerAIAttribute";
+        public static string cAIPersonality = "AIPersonality";
+        public static string cWarDesireGeneral = "WarDesireGeneral";
+        public static string cWarningIssuedRoot = "AIWarningIssued-";
+        public static string cWarPreparationPlayer = "AIWarPreparationPlayer";
+        public static string cAIAttackTarget = "AIAttackTarget";
+        public static string cApprenticeGenerated = "ApprenticeGenerated";
+        public static string cTagAIBehaviorRoot = "AIBehavior";
+        public static string cTagAILimitType = "AILimitType";
+        public static string cTagAIIgnoreLimitType = "AIIgnoreLimitType";
+        // Card tags and tag roots read by the AI
+        public static string cCardTagAIUseUnitAction = "AIUseUnitAction";
+        public static string cCardTagAIUseCondition = "AIUseCondition";
+        public static string cCardTagAIUseActionConditionHealer = "Healer";
+        public static string cAIResourceMinimum = "AIResourceMinimum";
+        public static string cAIChaosResponseWeight = "AIChaosResponseWeight";
+        public static string cAIResponseWeights = "AIResponseWeights";
+        // Game values
+        public static string cGameValueUnitCountLimitRoot = "AIUnitCountLimit-";
+        public static string cGameValueUnitTagCountLimitRoot = "AIUnitTagCountLimit-";
+        public static string cGameValueAIWarPreparationBaseRequirement = "AIWarPreparationBaseRequirement";
+        public static string cGameValueAIWarPreparationPerAge = "AIWarPreparationPerAge";
+
+        // Raw war desire is clamped to plus or minus this before it is normalized
+        public static float cMaxWarDesireRaw = 100.0f;
+
+        public bool DoneSetup = false;
+        public bool RebuildGoalTags = false;
+        public bool TransportRegionDirty = false;
+        public int NextOperationID = 0;
+        public int NumTurnsNoDomain = 0;
+
+        protected AIDifficultyLevel Difficulty;
+
+        public APlayerAIDataView GetDataView()
+        {
+            return DataView;
+        }
+
+        public AIDifficultyLevel GetDifficulty()
+        {
+            return Difficulty;
+        }
+
+        public void SetDifficulty(AIDifficultyLevel difficulty)
+        {
+            Difficulty = difficulty;
+        }
+
+        public void Setup(bool fromLoad)
+        {
+            throw new NotImplementedException("unwritten: APlayerAI.Setup");
+        }
+
+        public void CreateFreeUnits(AIDifficultyLevel difficulty, ATileCoord spawnCoord)
+        {
+            throw new NotImplementedException("unwritten: APlayerAI.CreateFreeUnits");
+        }
+
+        public void NotifyForcedMovement(AEntityCharacter movedUnit, ALocation toLocation)
+        {
+            throw new NotImplementedException("unwritten: APlayerAI.NotifyForcedMovement");
+        }
+
+        public void SendWarTargetWarning(int targetPlayerNum)
+        {
+            throw new NotImplementedException("unwritten: APlayerAI.SendWarTargetWarning");
+        }
+
+        #endregion
     }
 }

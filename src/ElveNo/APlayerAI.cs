@@ -7,7 +7,6 @@ using JBooth.MicroSplat;
 using System.Security.Cryptography;
 using Unity.Collections;
 using Unity.Jobs;
-using Amazon.S3;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Cinemachine;
@@ -726,7 +725,7 @@ namespace ElveNo
 
         private bool DoCanPathStuckCheck(AArmyStack useStack, ATileCoord tc)
         {
-            if(useStack.IsBadlyStuck(true) && !useStack.CanPathTo(tc))
+            if(useStack.IsBadlyStuck(true) && !useStack.CanPathTo(tc, true, false))
             {
                 return true;
             }
@@ -839,7 +838,7 @@ namespace ElveNo
                 APlayer otherPlayer = AGame.Instance.GetPlayer(targetPlayerNum);
                 // Only local human players are sent the warning, but the warning turn is recorded
                 // for every target.
-                if (otherPlayer.PlayerType == APlayerType.PT_Local)
+                if (otherPlayer.PlayerType == APlayerType.PT_Human)
                 {
                     SendWarTargetWarning(otherPlayer.PlayerNum);
                 }

@@ -26,8 +26,6 @@ using Ceras.Formatters;
 
 using JBooth.MicroSplat;
 
-using Amazon.S3;
-using Amazon.S3.Transfer;
 
 
 namespace ElveNo

@@ -27,8 +27,6 @@ using Ceras.Formatters;
 
 using JBooth.MicroSplat;
 
-using Amazon.S3;
-using Amazon.S3.Transfer;
 
 
 namespace ElveNo

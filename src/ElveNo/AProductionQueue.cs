@@ -593,7 +593,7 @@ namespace ElveNo
 
             // Telemetry is sent only when the city tile's owner is human, not based on the spawn
             // player.
-            if (p.PlayerType == APlayer.PlayerTypeHuman)
+            if (p.PlayerType == APlayerType.PT_Human)
             {
                 ATelemetryManager.Instance.OnProductionComplete(entInfo, productionPointsSpent);
             }

@@ -346,7 +346,7 @@ namespace ElveNo
           // Must provide a null target and null source to let us know we are asking for the card playable state only
           CanPlayResult result = card.CanPlay(null, true, null, true, ViewingPlayer, false, false);
 
-          if (ATechManager.Instance.GetLatestChosenAgeNumber() == CurrentAgeNumberZeroBased && result == CanPlayResult.cActivationValid)
+          if (ATechManager.Instance.GetLatestChosenAgeNumber() == CurrentAgeNumberZeroBased && result == CanPlayResult.CPR_CanPlay)
           {
             lockedIntoCard = card;
             break;

@@ -23,7 +23,7 @@ namespace ElveNo
         /// Removes entries whose ID starts with clearRoot, or with invertMatch set, keeps only
         /// those and removes the rest.
         /// </summary>
-        public void Clear(string clearRoot, bool invertMatch)
+        public void Clear(string clearRoot, bool invertMatch = false)
         {
             // Removals are gathered first because removing from Contents inside the foreach would
             // invalidate the enumerator.

@@ -139,7 +139,7 @@ namespace ElveNo
             List<ASaveGameInfo> saveGameList = new List<ASaveGameInfo>();
             if (ASteamManager.GetSteamFeatureState(ASteamFeature.ASF_CloudStorage) == ASteamFeatureState.SFS_FullyEnabled)
             {
-                List<String> remoteFilepaths = ASteamManager.Instance.GetRemoteFiles();
+                List<String> remoteFilepaths = new List<String>(ASteamManager.Instance.GetRemoteFiles());
                 foreach (String filepath in remoteFilepaths)
                 {
                     // This is a substring match, so any remote name that contains ".saveinfo"

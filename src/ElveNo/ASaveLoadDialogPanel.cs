@@ -191,7 +191,7 @@ namespace ElveNo
 
         }
 
-        public override bool OpenDialog(GameObject target, float visualDelay = 0.0f)
+        public override bool OpenDialog(GameObject target = null, float visualDelay = 0.0f)
         {
             ActivateUponOpen = false;
             // Setting ActivateUponOpen to false before calling the base class keeps the slot list

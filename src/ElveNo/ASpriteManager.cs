@@ -48,7 +48,7 @@ namespace ElveNo
         {
             switch (wt)
             {
-                case WorkerType.WT_None:
+                case WorkerType.WT_Empty:
                     return WorkerSlotEmptySprite;
                 case WorkerType.WT_Generic:
                     return WorkerSlotGenericSprite;
@@ -64,7 +64,7 @@ namespace ElveNo
         {
             switch (tsm)
             {
-                case TileSlotModifier.TSM_None:
+                case TileSlotModifier.TSM_Normal:
                     break;
 
             }

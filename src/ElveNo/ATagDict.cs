@@ -192,7 +192,7 @@ namespace ElveNo
         /// "3"; returns null when there is no match or the tag does not split into exactly two
         /// parts.
         /// </summary>
-        public string ParseTagAsParam(string paramRoot, bool warnIfNotFound)
+        public string ParseTagAsParam(string paramRoot, bool warnIfNotFound = false)
         {
             string key;
             string val;
@@ -204,7 +204,7 @@ namespace ElveNo
             return val;
         }
 
-        public bool ParseTagAsParam(string paramRoot, out string paramKey, out string paramVal, bool warnIfNotFound)
+        public bool ParseTagAsParam(string paramRoot, out string paramKey, out string paramVal, bool warnIfNotFound = false)
         {
             paramKey = "";
             paramVal = "";
@@ -239,7 +239,7 @@ namespace ElveNo
             return true;
         }
 
-        public List<string> ParseTagAsParams(string paramRoot, bool warnIfNotFound)
+        public List<string> ParseTagAsParams(string paramRoot, bool warnIfNotFound = false)
         {
             return AGame.Split(ParseTagAsParam(paramRoot, warnIfNotFound), ',');
         }

@@ -440,7 +440,7 @@ namespace ElveNo
                 // The availability line appears only in the column for the latest chosen age.
                 if (GetLatestChosenAgeNumber() == ageToShow)
                 {
-                    if (canPlayResult == CanPlayResult.CPR_Success)
+                    if (canPlayResult == CanPlayResult.CPR_CanPlay)
                     {
                         ageAdvanceAvailableLine = AStringTable.Instance.GetString("UI-TechTree-CrisisAgeAvailable");
                     }
@@ -470,7 +470,7 @@ namespace ElveNo
             }
 
             string ageLockedLine = "";
-            if (canPlayResult != CanPlayResult.CPR_Success && includeLockedMessage)
+            if (canPlayResult != CanPlayResult.CPR_CanPlay && includeLockedMessage)
             {
                 ageLockedLine = AStringTable.Instance.GetString("UI-TechTree-AgeLocked");
             }
@@ -1284,7 +1284,7 @@ namespace ElveNo
                         continue;
                     }
 
-                    if ((techCard.CanPlay(null, true, null, true, null, false)) == CanPlayResult.CPR_Success)
+                    if ((techCard.CanPlay(null, true, null, true, null, false)) == CanPlayResult.CPR_CanPlay)
                     {
                         techCard.Play(null, null, null);
                     }
@@ -1509,7 +1509,7 @@ namespace ElveNo
                 if (ageCard.CardTags.HasTag(ACrisisManager.cCardTagCrisisAgeAdvance))
                 {
                     // A playable crisis age advance locks out the regular age advances.
-                    if (ageCard.CanPlay(null, true, null, true, forPlayer, false) == CanPlayResult.CPR_Success)
+                    if (ageCard.CanPlay(null, true, null, true, forPlayer, false) == CanPlayResult.CPR_CanPlay)
                     {
                         return true;
                     }                                

@@ -376,7 +376,7 @@ namespace ElveNo
 				return false;
 			}
 
-			string resultID = wvt.Pick(SysRand);
+			string resultID = wvt.Pick(SysRand, null);
 			
 			prefabEntry = GetPrefabEntry(resultID);
 

@@ -349,7 +349,7 @@ namespace ElveNo
             // turn.
             if (AGame.Instance.DebugViewAIPlayers == false && AGame.Instance.IsEmergencyStopped == false)
             {
-                if (AGame.Instance.CurrPlayer.PlayerType != APlayerType.PT_LOCAL)
+                if (AGame.Instance.CurrPlayer.PlayerType != APlayerType.PT_Human)
                 {
                     return;
                 }
@@ -3158,7 +3158,7 @@ namespace ElveNo
         {
             // At the start of each local turn, automatic help popups are turned back on and
             // leftover battle effects are cleared.
-            if (turnPlayer.PlayerType == APlayerType.PT_LOCAL)
+            if (turnPlayer.PlayerType == APlayerType.PT_Human)
             {
                 AAlertManager.Instance.AutoShowHelpAlerts = true;
 
@@ -3180,7 +3180,7 @@ namespace ElveNo
         public void OnUnitMoveCompleted(AEntityCharacter movingEnt)
         {
             var player = AGame.Instance.GetPlayer(movingEnt.PlayerNum);
-            if (player.PlayerType != APlayerType.PT_LOCAL)
+            if (player.PlayerType != APlayerType.PT_Human)
                 return; // only show this dialog for human player
 
             // Online, a local player's completed move only updates the selection when that player
@@ -3213,7 +3213,7 @@ namespace ElveNo
                 bool skipToNext = false; // set this to be an auto-detect setting based on entering range of city likely
                 if (!movingEnt.IsArmyIdle() && skipToNext)
                 {
-                    AGame.Instance.CycleNextOrEnd();
+                    AGame.Instance.CycleNextOrEnd(false);
                 }
 
                 AInputHandler.Instance.DoIdleCheck();
@@ -3277,7 +3277,7 @@ namespace ElveNo
                 SetMainUIVisibility(false);
 
                 ShowArmyPanel(false, null, true);
-                AAmbientSoundManager.Instance.PlayAmbientOverride("City", "", playDelay: 0.25f);
+                AAmbientSoundManager.Instance.PlayAmbientOverride("City", "", fadeTime: 0.25f);
 
                 // Vassal cities get their own panel. Every other city uses the main city panel.
                 if (cityTile.GetCity(false).IsVassal())
@@ -3489,7 +3489,7 @@ namespace ElveNo
         public void UpdatePhase(int turnCount, GamePhase currPhase)
         {
             if (currPhase == GamePhase.cPhasePlayerAction &&
-                AGame.Instance.CurrPlayer.PlayerType == APlayerType.PT_LOCAL)
+                AGame.Instance.CurrPlayer.PlayerType == APlayerType.PT_Human)
             {
                 bool doturn = true;
 
@@ -3543,7 +3543,7 @@ namespace ElveNo
             }
 
             if (currPhase == GamePhase.cPhasePlayerAction &&
-                AGame.Instance.CurrPlayer.PlayerType != APlayerType.PT_LOCAL)
+                AGame.Instance.CurrPlayer.PlayerType != APlayerType.PT_Human)
             {
                 ShowAITurnText(AGame.Instance.CurrPlayer);
             }

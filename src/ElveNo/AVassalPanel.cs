@@ -214,7 +214,7 @@ namespace ElveNo
 				bool showValid = false;
 				// The button counts as valid only with free region capacity and a card that can be
 				// played on this tile.
-				if (plrRegionCapacity > 0 && CachedIntegrateCard != null && CachedIntegrateCard.CanPlay(CityTile, false, null, true, vassalPlayer, false, false) == CanPlayEnum.CPE_Yes) {
+				if (plrRegionCapacity > 0 && CachedIntegrateCard != null && CachedIntegrateCard.CanPlay(CityTile, false, null, true, vassalPlayer, false, false) == CanPlayResult.CPR_CanPlay) {
 					showValid = true;
 				}
 

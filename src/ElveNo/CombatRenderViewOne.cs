@@ -186,7 +186,7 @@ namespace ElveNo
 			foreach (ACombatProxy proxy in round.Proxies)
 			{
 				// Only consider unit proxies for this side
-				if ( (proxy.ProxyType == ACombatProxy.ProxyTypes.Proxy_Unit) && (proxy.PlayerNum == PlayerID) )
+				if ( (proxy.ProxyType == ACombatProxyType.Proxy_Unit) && (proxy.PlayerNum == PlayerID) )
 				{
 					UpdateOrCreateUnit(proxy, isFirstRound, eventID);
 				}

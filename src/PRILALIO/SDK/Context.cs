@@ -1,5 +1,5 @@
 using PRILALIO.SDK.Network;
-using PRILALIO.SDK.Network.Unity;
+using PRILALIO.SDK.Network.DotNet;
 using PRILALIO.SDK.Internal.Cache;
 using PRILALIO.SDK.Internal.Logging;
 using PRILALIO.SDK.Internal.Util;
@@ -346,7 +346,7 @@ namespace PRILALIO.SDK
 
 		private HTTP CreateHttpClient()
 		{
-			return new UnityWebRequest(SynchronizationContext.Current, Logger);
+			return new HTTPDotNet(Logger);
 		}
 		
 		private IAchievementsService ConstructAchievementsService()

@@ -1,3 +1,4 @@
+using PRILALIO.SDK.Internal.API.Builders;
 using External.TinyIoc;
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Contracts.Logging;

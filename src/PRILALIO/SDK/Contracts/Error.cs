@@ -19,6 +19,8 @@ namespace PRILALIO.SDK.Contracts
 			Raw = raw;
 		}
 
+		public Error(Enum subCategory, string details) : this(subCategory, details, "") { }
+
 		public Error(Enum subCategory, string details, string raw)
 		{
 			// The category is taken from the enum type's name, so each sub-category enum type must

@@ -32,7 +32,7 @@ namespace PRILALIO.SDK.Util
         /// </summary>
         /// <param name="IETFTag">The IETF language tag</param>
         /// <returns>The language, or Undefined if the code isn't valid or defined</returns>
-        public static Language GetLanguage(string IETFTag)
+        public static Language GetLanguage(this string IETFTag)
         {
             // IETF tags use hyphens, which enum names cannot contain, so "en-US" is looked up as
             // "en_US". Matching is case-sensitive, and numeric strings also parse. Null or
@@ -50,7 +50,7 @@ namespace PRILALIO.SDK.Util
         /// </summary>
         /// <param name="iso31661alpha2code">The country's ISO 3166 alpha-2 code. e.g. GB, US</param>
         /// <returns>The country, or Undefined if the code isn't valid or defined</returns>
-        public static Country GetCountry(string iso31661alpha2code)
+        public static Country GetCountry(this string iso31661alpha2code)
         {
             // Matching is case-sensitive and also accepts numeric strings. Null or unmatched input
             // gives Undefined.

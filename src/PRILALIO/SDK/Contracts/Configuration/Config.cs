@@ -26,6 +26,13 @@ namespace PRILALIO.SDK.Contracts.Configuration
 
 		// General SDK-wide options
 		public BackendEnvironment? Environment { get; set; }
+		/// <summary>
+		/// Base address of the backend, e.g. http://127.0.0.1:8642. For Local it defaults to the
+		/// PRILALIO_BACKEND_URL environment variable, else 127.0.0.1 on DefaultLocalBackendPort;
+		/// other environments have no built-in host.
+		/// </summary>
+		public string BackendBaseUrl { get; set; }
+		public const int DefaultLocalBackendPort = 8642;
 		public string GameVersion { get; set; }
 		public string GameChecksum { get; set;}
 		public Ecosystem? Ecosystem { get; set; }
@@ -58,6 +65,8 @@ namespace PRILALIO.SDK.Contracts.Configuration
 		{
 			if (cfg.Environment != null)
 				this.Environment = cfg.Environment;
+			if (cfg.BackendBaseUrl != null)
+				this.BackendBaseUrl = cfg.BackendBaseUrl;
 			if (cfg.GameVersion != null)
 				this.GameVersion = cfg.GameVersion;
 			if (cfg.GameChecksum != null)
@@ -114,6 +123,10 @@ namespace PRILALIO.SDK.Contracts.Configuration
 				LogLevel = Enums.LogLevel.L3_Error;
 			if (Environment == null)
 				Environment = Enums.BackendEnvironment.Sandbox;
+			if (BackendBaseUrl == null)
+				BackendBaseUrl = System.Environment.GetEnvironmentVariable("PRILALIO_BACKEND_URL");
+			if (string.IsNullOrEmpty(BackendBaseUrl) && Environment == Enums.BackendEnvironment.Local)
+				BackendBaseUrl = "http://127.0.0.1:" + DefaultLocalBackendPort;
 			if (Language == null)
 				Language = PRILALIO.SDK.Contracts.Enums.Language.en;
 			if (Ecosystem == null)

@@ -1,7 +1,6 @@
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Internal.Cache.Models;
 using System.Threading.Tasks;
-using static PRILALIO.SDK.Internal.Logging.Debug.Log;
 
 namespace PRILALIO.SDK.Internal.Cache
 {

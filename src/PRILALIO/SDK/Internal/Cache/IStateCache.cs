@@ -2,8 +2,6 @@ using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Contracts.Service.Legal.Models;
 using PRILALIO.SDK.Internal.Cache.Models;
 using System.Threading.Tasks;
-using static PRILALIO.SDK.Internal.Logging.Debug.Log;
-using static PRILALIO.SDK.Shared.State.Cache.Context;
 
 namespace PRILALIO.SDK.Internal.Cache
 {

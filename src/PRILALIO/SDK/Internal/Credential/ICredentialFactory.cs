@@ -1,5 +1,4 @@
 using PRILALIO.SDK.Contracts.Enums;
-using PRILALIO.SDK.Contracts.Constant;
 using PRILALIO.SDK.Contracts.Credential;
 using PRILALIO.SDK.Contracts.Exceptions;
 using PRILALIO.SDK.Contracts.Logging;
@@ -7,7 +6,6 @@ using PRILALIO.SDK.Contracts.Service.ThirdParty.Enums;
 using PRILALIO.SDK.Internal.Cache;
 using static PRILALIO.SDK.Contracts.Service.ThirdParty.Enums.Provider;
 using static PRILALIO.SDK.Internal.Logging.Logger;
-using static PRILALIO.SDK.Internal.Util.Defensive;
 
 namespace PRILALIO.SDK.Internal.Credential
 {

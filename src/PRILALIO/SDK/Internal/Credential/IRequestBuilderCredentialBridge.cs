@@ -1,7 +1,5 @@
-using PRILALIO.SDK.Contracts.Constant;
 using PRILALIO.SDK.Contracts.Credential;
 using PRILALIO.SDK.Internal.Util;
-using static PRILALIO.SDK.Contracts.Constant.HTTPHeader;
 
 namespace PRILALIO.SDK.Internal.Credential
 {

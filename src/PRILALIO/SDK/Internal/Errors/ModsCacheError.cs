@@ -1,7 +1,7 @@
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Internal.Util;
 
-namespace PRILALIO.SDK.Internal.Errors
+namespace PRILALIO.SDK.Internal.Service.Mods
 {
 	internal class ModsCacheError : Result
 	{

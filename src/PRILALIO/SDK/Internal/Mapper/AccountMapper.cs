@@ -42,9 +42,9 @@ namespace PRILALIO.SDK.Internal.Mapper
             details.CreationDate =
 	            HelperExtensionMethods.ParseDateTime(
 		            input: ulp(response.account.creationDate),
-		            identifier: "creation date",
-		            service: "GetDetailsResult",
-		            method: nameof(AccountMapper),
+		            timeDescriptor: "creation date",
+		            serviceName: "GetDetailsResult",
+		            functionName: nameof(AccountMapper),
 		            logger: logger,
 		            fd: fd);
             details.Referer = ulp(response.account.referer);
@@ -71,9 +71,9 @@ namespace PRILALIO.SDK.Internal.Mapper
             details.DateOfBirth =
 	            HelperExtensionMethods.ParseDateTime(
 		            input: ulp(response.accountDetails.dateOfBirth),
-		            identifier: "date of birth",
-		            service: "GetDetailsResult",
-		            method: nameof(AccountMapper),
+		            timeDescriptor: "date of birth",
+		            serviceName: "GetDetailsResult",
+		            functionName: nameof(AccountMapper),
 		            logger: logger,
 		            fd: fd);
 

@@ -23,7 +23,7 @@ namespace PRILALIO.SDK.Internal.Mapper
         /// <summary>
         /// Builds the base Result and casts it to the requested Result subtype.
         /// </summary>
-        public static T ToResult<T>(this FileIOStatus fileIoStatus) where T : Result
+        public static T ToResult<T>(this FileIOStatus fileIoStatus) where T : Result, new()
         {
             return fileIoStatus.ToResult().CastTo<T>();
         }

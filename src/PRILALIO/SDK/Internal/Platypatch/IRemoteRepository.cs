@@ -35,6 +35,11 @@ namespace PRILALIO.SDK.Internal.Platypatch
         /// Downloads every file listed in the manifest under absoluteLocalRootPath;
         /// doNotSetTransferStateToSuccessful leaves the final transfer state to the caller.
         /// </summary>
+        /// <summary>
+        /// Downloads the patch archive (operations file, new files, VCDIFF diffs) that turns
+        /// fromVersion into version, to absoluteLocalZipPath, together with its patch manifest.
+        /// </summary>
+        Task<DownloadPatchZipResult> DownloadPatch(string version, string fromVersion, string absoluteLocalZipPath, FlowData flowData = default);
         Task<DownloadFilesResult> DownloadFilesInManifest(FolderManifest manifest, string absoluteLocalRootPath, IProgressController progressController = null, bool doNotSetTransferStateToSuccessful = false, FlowData flowData = default);
     }
 }

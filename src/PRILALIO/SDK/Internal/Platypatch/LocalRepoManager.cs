@@ -1,3 +1,4 @@
+using Errors = PRILALIO.SDK.Contracts.Enums.Errors;
 using System;
 using System.IO;
 using System.Linq;

@@ -1,3 +1,4 @@
+using Errors = PRILALIO.SDK.Contracts.Enums.Errors;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -171,8 +172,7 @@ namespace PRILALIO.SDK.Internal.Platypatch
 
             var result =_fileSystemOperation.ApplyFlags(entry,
                 targetAbsoluteRoot,
-                fd,
-                progressController: null);
+                fd);
             taskSource.SetResult(result);
             return taskSource.Task;
         }
@@ -406,7 +406,7 @@ namespace PRILALIO.SDK.Internal.Platypatch
             // file.
             if (string.IsNullOrEmpty(Path.GetFileName(path)) || Directory.Exists(path))
             {
-                result = await _fileIo.DeleteDirectory(path, forceDelete: false);
+                result = await _fileIo.DeleteDirectory(path, recursive: false);
             }
             else
             {

@@ -15,9 +15,9 @@ namespace PRILALIO.SDK.Internal.Platypatch
 			PgpKeyMessage platypatchRootKey = environment.GetPlatypatchRootKey();
 			// The environment's root key goes in already validated and anchors trust; repo keys
 			// added through Initialize start unvalidated.
-			KeyRing.Add(platypatchRootKey, isValidated: true);
+			KeyRing.Add(platypatchRootKey, isRootKey: true);
 		}
 
-		public void Initialize(PgpKeyMessage repoKey) => KeyRing.Add(repoKey, isValidated: false);
+		public void Initialize(PgpKeyMessage repoKey) => KeyRing.Add(repoKey, isRootKey: false);
 	}
 }

@@ -39,15 +39,15 @@ namespace PRILALIO.SDK.Internal.Service
         }
 
         protected T NotLoggedIn<T>(string action)
-            where T : Result
+            where T : Result, new()
         {
             // A base Result is built and then cast, so T must be a type CastTo can produce from a
             // plain Result.
             return new Result
             {
                 Success = false,
-                Error = new Error(Enums.Errors.InvalidState.NotLoggedIn,
-                    string.Format(StandardConstantValues.Defaults.Culture,
+                Error = new Error(Contracts.Enums.Errors.InvalidState.NotLoggedIn,
+                    string.Format(Contracts.StandardConstantValues.Defaults.Culture,
                         "In order to {0}, you must first be logged in", action))
             }.CastTo<T>();
         }

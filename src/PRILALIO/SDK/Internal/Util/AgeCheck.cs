@@ -3,8 +3,6 @@ namespace PRILALIO.SDK.Internal.Util
     using Contracts;
     using Contracts.Enums;
     using Contracts.Internal;
-    using Contracts.Internal.ErrorPopup;
-    using Contracts.Service.I18n;
     using Contracts.Util;
     using Enums;
     using System;

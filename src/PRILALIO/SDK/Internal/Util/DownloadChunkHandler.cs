@@ -3,7 +3,6 @@ using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Events;
 using PRILALIO.SDK.Internal.Events.Download;
 using PRILALIO.SDK.Network.Models;
-using PRILALIO.SDK.Network.Utils;
 
 namespace PRILALIO.SDK.Internal.Util
 {

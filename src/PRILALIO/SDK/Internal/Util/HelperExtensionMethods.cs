@@ -45,7 +45,7 @@ namespace PRILALIO.SDK.Internal.Util
 
             // Uses the shared default culture rather than the thread culture, so parsing does not
             // depend on the device's locale.
-            if (DateTime.TryParse(input, StandardConstantValues.Defaults.Culture, System.Globalization.DateTimeStyles.None, out var dateTime)) 
+            if (DateTime.TryParse(input, Contracts.StandardConstantValues.Defaults.Culture, System.Globalization.DateTimeStyles.None, out var dateTime)) 
                 return dateTime;
             
             // Invalid. Ignore input and continue.

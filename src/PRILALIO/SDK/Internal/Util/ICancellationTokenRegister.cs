@@ -1,3 +1,4 @@
+using System.Threading;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Internal.Enums;
 

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Contracts.Attributes;
 using PRILALIO.SDK.Contracts.Internal;

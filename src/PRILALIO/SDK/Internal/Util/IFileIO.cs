@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
 using PRILALIO.SDK.Contracts.Attributes;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Contracts.Util;

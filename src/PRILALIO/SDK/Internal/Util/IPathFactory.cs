@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using PRILALIO.SDK.Contracts.Attributes;
 using PRILALIO.SDK.Contracts.Configuration;
 using PRILALIO.SDK.Contracts.Service.Mods.Enums;

@@ -1,3 +1,4 @@
+using Errors = PRILALIO.SDK.Contracts.Enums.Errors;
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Contracts.Internal;

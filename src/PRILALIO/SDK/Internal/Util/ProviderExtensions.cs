@@ -37,7 +37,7 @@ namespace PRILALIO.SDK.Internal.Util
         /// Lookup is case-insensitive because the input is lowercased against lowercase keys; null
         /// or unrecognised names map to Provider.Unknown.
         /// </summary>
-        internal static Provider GetProvider(string provider)
+        internal static Provider GetProvider(this string provider)
         {
             if (provider == null)
                 return Provider.Unknown;

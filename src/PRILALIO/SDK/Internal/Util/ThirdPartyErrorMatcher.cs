@@ -1,3 +1,4 @@
+using Errors = PRILALIO.SDK.Contracts.Enums.Errors;
 using System;
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Contracts.Service.ThirdParty.Enums;

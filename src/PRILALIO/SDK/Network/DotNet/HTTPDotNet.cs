@@ -634,7 +634,7 @@ namespace PRILALIO.SDK.Network.DotNet
                     {
                         // Not fatal, since we remove conflicting transfers. Can happen if the client explicitly starts a transfer with the same name as one that's already on-going.
                         // Abort it and start a new.
-                        if (t.State == ETransferState.InProgress)
+                        if (t.State == ETransferState.Ongoing)
                         {
                             Log(
                                 string.Format(

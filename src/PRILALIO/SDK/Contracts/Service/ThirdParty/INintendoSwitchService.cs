@@ -8,6 +8,6 @@ namespace PRILALIO.SDK.Contracts.Service.ThirdParty
         /// <summary>
         /// Synchronous, unlike most service calls here.
         /// </summary>
-        Result ResolveNetworkIssues();
+        Contracts.Result ResolveNetworkIssues();
     }
 }

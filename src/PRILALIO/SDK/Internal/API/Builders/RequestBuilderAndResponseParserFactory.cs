@@ -1,3 +1,4 @@
+using PRILALIO.SDK.Internal.Platypatch;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Internal.Util;
 using PRILALIO.SDK.Network.Models;

@@ -1,4 +1,3 @@
-using PRILALIO.SDK.Contracts.Enums.Events;
 using PRILALIO.SDK.Contracts.Events.Mods;
 using System;
 

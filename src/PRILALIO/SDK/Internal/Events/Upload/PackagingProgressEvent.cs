@@ -1,6 +1,5 @@
 using System;
 using PRILALIO.SDK.Contracts.Enums;
-using PRILALIO.SDK.Contracts.Enums.Events;
 using PRILALIO.SDK.Contracts.Events.Upload;
 
 namespace PRILALIO.SDK.Internal.Events.Upload

@@ -13,7 +13,7 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp {
         public bool IsValid(PgpSignatureMessage message, byte[] data, KeyRing keyRing) {
             SignaturePacket signature = message.Packets.OfType<SignaturePacket>().FirstOrDefault();
 
-            if (signature == null || signature.SignatureType != Enums.SignatureType.BinaryDocument) {
+            if (signature == null || signature.SignatureType != Enums.SignatureType.SignatureOfBinaryDocument) {
                 throw new Exception(string.Format("Unsupported signature type {0}", signature?.SignatureType));
             }
 
@@ -51,7 +51,7 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp {
             switch (parentSignature.SignatureType) {
                 case Enums.SignatureType.PositiveCertificationOfUserIdAndPublicKeyPacket:
                 case Enums.SignatureType.PersonaCertificationOfUserIdAndPublicKeyPacket:
-                case Enums.SignatureType.PositiveCertificationOfUserIdAndPublicKeyPacket2:
+                case Enums.SignatureType.GenericCertificationOfUserIdAndPublicKeyPacket:
                     // Build the data to be validated
                     PublicKeyPacket publicKey = message.Packets.OfType<PublicKeyPacket>().First<PublicKeyPacket>();
                     UserIdPacket userIdPacket = message.Packets.OfType<UserIdPacket>().First<UserIdPacket>();

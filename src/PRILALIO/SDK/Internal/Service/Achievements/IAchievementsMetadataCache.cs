@@ -1,10 +1,8 @@
-using PRILALIO.SDK.Contracts.Service.Achievements.Enums;
 using PRILALIO.SDK.Contracts.Service.Achievements.Models;
 using PRILALIO.SDK.Internal.Cache.Models;
 using PRILALIO.SDK.Internal.Service.Achievements.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static PRILALIO.SDK.Internal.Logging.Debug.Log;
 
 namespace PRILALIO.SDK.Internal.Service.Achievements
 {

@@ -4,25 +4,18 @@ using System.IO;
 
 using PRILALIO.SDK.Contracts.Attributes;
 using static PRILALIO.SDK.Network.Enums.ContentType;
-using static PRILALIO.SDK.Contracts.Constant.ContentType;
-using static PRILALIO.SDK.Network.Enums.TransferType;
 using static PRILALIO.SDK.Network.Models.TransferStatus;
 
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Network.Enums;
-using PRILALIO.SDK.Network.Events;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Contracts.Logging;
 using PRILALIO.SDK.Network.Models;
-using static PRILALIO.SDK.Network.Request;
 using PRILALIO.SDK.Internal.Service.Mods.Enums;
-using PRILALIO.SDK.Internal.Service.Mods.Result;
 using PRILALIO.SDK.Contracts.Service.Mods.Enums;
 using PRILALIO.SDK.Contracts.Service.Mods.Models;
 using PRILALIO.SDK.Internal.Service.Mods.Request;
-using static PRILALIO.SDK.Internal.Logging.LogSystem;
 using static PRILALIO.SDK.Internal.Service.Mods.Enums.FileType;
-using static PRILALIO.SDK.Internal.Util.Defensive;
 using PublishResult = PRILALIO.SDK.Contracts.Service.Mods.Result.PublishResult;
 using PublishUpdateResult = PRILALIO.SDK.Contracts.Service.Mods.Result.PublishUpdateResult;
 using PublishModVersionResult = PRILALIO.SDK.Contracts.Service.Mods.Result.PublishUpdateResult;

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Contracts.Attributes;
 using PRILALIO.SDK.Contracts.Configuration;
@@ -5,7 +8,6 @@ using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Contracts.Service.Mods.Enums;
 using PRILALIO.SDK.Contracts.Service.Mods.Models;
 using PRILALIO.SDK.Contracts.Service.Mods.Result;
-using PRILALIO.SDK.Internal.Errors;
 using PRILALIO.SDK.Internal.Service.Mods.Models;
 
 namespace PRILALIO.SDK.Internal.Service.Mods;

@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 using PRILALIO.SDK.Contracts;
 using PRILALIO.SDK.Contracts.Attributes;
 

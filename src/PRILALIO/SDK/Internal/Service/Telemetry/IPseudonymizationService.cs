@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using PRILALIO.SDK.Internal.Service.Telemetry.Result;
 
 namespace PRILALIO.SDK.Internal.Service.Telemetry;

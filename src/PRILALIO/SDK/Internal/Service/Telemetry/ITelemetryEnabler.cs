@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 namespace PRILALIO.SDK.Internal.Service.Telemetry;
 
 internal interface ITelemetryEnabler

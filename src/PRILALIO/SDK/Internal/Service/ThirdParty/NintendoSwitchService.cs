@@ -25,7 +25,7 @@ namespace PRILALIO.SDK.Internal.Service.ThirdParty
         {
             // Not supported on platform
             return new Result {
-                Error = new Error(Enums.Errors.InternalError.ThirdPartyException,
+                Error = new Error(Contracts.Enums.Errors.InternalError.ThirdPartyException,
                     "Operation unsupported on platform"),
                 Success = false
             };

@@ -1,3 +1,4 @@
+using System;
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Internal.Enums;
 using PRILALIO.SDK.Network.Models;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Contracts.Network;
-using PRILALIO.SDK.Contracts.Service.ContentDelivery;
 using PRILALIO.SDK.Network.Models;
 
 namespace PRILALIO.SDK.Internal.Util.Progress

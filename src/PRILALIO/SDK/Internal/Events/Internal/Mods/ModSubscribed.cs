@@ -1,5 +1,4 @@
 using System;
-using PRILALIO.SDK.Contracts.Enums.Events;
 using PRILALIO.SDK.Contracts.Events.Mods;
 
 namespace PRILALIO.SDK.Internal.Events.Internal.Mods

@@ -78,7 +78,7 @@ internal class CreateAccountInputData
 			{
 				language = Language.ToIetfTagLanguageString(),
 				country = Country.ToString(),
-				dateOfBirth = DateOfBirth.ToString("yyyy-MM-dd", StandardConstantValues.Defaults.Culture),
+				dateOfBirth = DateOfBirth.ToString("yyyy-MM-dd", Contracts.StandardConstantValues.Defaults.Culture),
 				firstName = FirstName,
 				lastName = LastName,
 				addressLine1 = AddressLine1,

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PRILALIO.SDK.Contracts.Model;
 
 namespace PRILALIO.SDK.Internal.Service.Achievements.Models
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PRILALIO.SDK.Internal.Extensions;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Contracts.Logging;
 

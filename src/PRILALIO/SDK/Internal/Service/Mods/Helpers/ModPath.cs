@@ -1,4 +1,3 @@
-using PRILALIO.SDK.Internal.Extensions;
 using System.IO;
 using PRILALIO.SDK.Internal.Util;
 using PRILALIO.SDK.Contracts.Logging;

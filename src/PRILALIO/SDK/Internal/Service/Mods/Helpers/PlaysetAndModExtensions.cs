@@ -2,7 +2,6 @@ using System;
 using PRILALIO.SDK.Contracts.Service.Mods.Models;
 using PRILALIO.SDK.Contracts.Service.Mods.Enums;
 using PRILALIO.SDK.Internal.Service.Mods.Models;
-using PRILALIO.SDK.Internal.Extensions;
 using PRILALIO.SDK.Contracts.Logging;
 using PRILALIO.SDK.Contracts.Internal;
 using PRILALIO.SDK.Contracts.Enums;

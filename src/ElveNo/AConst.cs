@@ -1,0 +1,6 @@
+/// <summary>
+/// Global constants class (imported with "using static AConst;").
+/// </summary>
+public static class AConst
+{
+}

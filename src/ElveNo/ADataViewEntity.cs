@@ -1,0 +1,31 @@
+using System;
+
+namespace ElveNo
+{
+	/// <summary>
+	/// An entity as the AI last saw it: where and when.
+	/// </summary>
+	[Serializable]
+	public class ADataViewEntity
+	{
+		public string EntityID;
+		public int PlayerNum;
+		public ATileCoord KnownPosition;
+		public int LastSeen;
+
+		public bool IsValid()
+		{
+			throw new NotImplementedException("unwritten: ADataViewEntity.IsValid");
+		}
+
+		public float GetCombatPower(out bool isOwn)
+		{
+			throw new NotImplementedException("unwritten: ADataViewEntity.GetCombatPower");
+		}
+
+		public float GetAirPower()
+		{
+			throw new NotImplementedException("unwritten: ADataViewEntity.GetAirPower");
+		}
+	}
+}

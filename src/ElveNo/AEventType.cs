@@ -1,0 +1,10 @@
+namespace ElveNo
+{
+    /// <summary>
+    /// Kinds of events sent through AEventBroadcaster.
+    /// </summary>
+    public enum AEventType
+    {
+        AEV_GameDataChange,
+    }
+}

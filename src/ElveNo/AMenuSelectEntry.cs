@@ -1,0 +1,9 @@
+namespace ElveNo
+{
+	/// <summary>
+	/// One entry of an AMenu.
+	/// </summary>
+	public class AMenuSelectEntry
+	{
+	}
+}

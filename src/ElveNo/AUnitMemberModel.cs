@@ -1,0 +1,9 @@
+namespace ElveNo
+{
+    /// <summary>
+    /// Model data of one member of a unit formation.
+    /// </summary>
+    public class AUnitMemberModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Vectrosity's EndCap.
+namespace Vectrosity
+{
+    public enum EndCap
+    {
+        None,
+        Back
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Vectrosity's Joins.
+namespace Vectrosity
+{
+    public enum Joins
+    {
+        None,
+        Weld
+    }
+}
