@@ -14,6 +14,8 @@ using PRILALIO.SDK.Events;
 using PRILALIO.SDK.Internal.Events.Mods;
 using PRILALIO.SDK.Internal.Service.Mods.Helpers;
 using PRILALIO.SDK.Internal.Service.Mods.Models;
+using PRILALIO.SDK.Internal.Mapper;
+using PRILALIO.SDK.Internal.Util;
 
 namespace PRILALIO.SDK.Internal.Service.Mods
 {
@@ -322,7 +324,7 @@ namespace PRILALIO.SDK.Internal.Service.Mods
 
                 if (playset == null)
                 {
-                    PlaysetGeneralMetaData created = set.ToPlaysetGeneralMetadataSynced();
+                    PlaysetGeneralMetaData created = ToSyncedGeneralMetaData(set);
                     playset = new CachedPlaysetMetaData(created);
                     await _cache.AddPlayset(key, playset).ConfigureAwait(false);
                 }
@@ -437,16 +439,13 @@ namespace PRILALIO.SDK.Internal.Service.Mods
         {
             return new Result { Success = false, Error = new Error(error, details) };
         }
-    }
 
-    internal static class PlaysetSyncExtensions
-    {
         /// <summary>
         /// The general metadata of a backend playset, marked as synced so it is keyed by its id.
         /// </summary>
-        internal static PlaysetGeneralMetaData ToPlaysetGeneralMetadataSynced(this Playset playset)
+        private static PlaysetGeneralMetaData ToSyncedGeneralMetaData(Playset playset)
         {
-            PlaysetGeneralMetaData general = Mapper.PlaysetMapper.ToPlaysetGeneralMetadata(playset);
+            PlaysetGeneralMetaData general = playset.ToPlaysetGeneralMetadata();
             general.Updated = playset.Updated;
             general.PlaysetModsLatestUpdated = playset.LatestModUpdate;
             general.UpdatedSyncedWithBackend = DateTime.UtcNow;
