@@ -4,67 +4,159 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace ElveNo.Start
 {
     public static class Program
     {
+        /// <summary>Command-line setting: the folder for saves and settings (Application.persistentDataPath).</summary>
+        public const string cArgPersistentDataPath = "-persistentdatapath";
+        /// <summary>Command-line setting: the folder of the game's data files (Resources.Root).</summary>
+        public const string cArgResourcesRoot = "-resourcesroot";
+        /// <summary>Environment settings used when the command line names none.</summary>
+        public const string cEnvPersistentDataPath = "ELVENO_PERSISTENT_DATA_PATH";
+        public const string cEnvResourcesRoot = "ELVENO_RESOURCES_ROOT";
+
         public static int Main(string[] args)
         {
-            return Run(Console.In, Console.Out);
+            // The game's log lines go to standard error; the replies to the typed lines to standard output.
+            TextWriter output = Console.Out;
+            Console.SetOut(Console.Error);
+            return Run(args, Console.In, output);
         }
 
         public static int Run(TextReader input, TextWriter output)
         {
+            return Run(new string[0], input, output);
+        }
+
+        /// <summary>
+        /// Sets the data folders, builds the main-menu world, runs the first frame, then carries out
+        /// the typed lines until "quit", the end of the input, or the game quitting. Returns the exit code.
+        /// </summary>
+        public static int Run(string[] args, TextReader input, TextWriter output)
+        {
+            Configure(args);
+            Application.quitRequested = false;
+            Application.quitExitCode = 0;
+            AWorldBuilder.BuildMainMenu();
             HeadlessEngine.RunFrame();
+
             string line;
-            while ((line = input.ReadLine()) != null)
+            while (!Application.quitRequested && (line = input.ReadLine()) != null)
             {
                 string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
+                if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal))
                 {
                     continue;
                 }
                 string arg = words.Length > 1 ? words[1].Trim() : "";
-                switch (words[0])
+                if (words[0] == "quit")
                 {
-                    case "quit":
-                        HeadlessEngine.Reset();
-                        return 0;
-                    case "wait":
-                        HeadlessEngine.RunFrames(arg.Length > 0 ? int.Parse(arg, CultureInfo.InvariantCulture) : 1);
-                        break;
-                    case "key":
-                        Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
-                        HeadlessEngine.RunFrame();
-                        break;
-                    case "mouse":
-                        string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                        Input.SetMousePosition(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
-                        HeadlessEngine.RunFrame();
-                        break;
-                    case "press":
-                        Input.PressKey(KeyCode.Mouse0 + int.Parse(arg, CultureInfo.InvariantCulture));
-                        HeadlessEngine.RunFrame();
-                        break;
-                    case "click":
-                        Click(FindPath(arg), output);
-                        HeadlessEngine.RunFrame();
-                        break;
-                    case "show":
-                        Show(FindPath(arg), output, "");
-                        break;
-                    default:
-                        output.WriteLine("unknown command: " + words[0]);
-                        break;
+                    break;
+                }
+                try
+                {
+                    Execute(words[0], arg, output);
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+                {
+                    output.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")");
                 }
             }
+            int exitCode = Application.quitRequested ? Application.quitExitCode : 0;
+            if (Application.quitRequested)
+            {
+                output.WriteLine("the game quit");
+            }
             HeadlessEngine.Reset();
-            return 0;
+            Application.quitRequested = false;
+            return exitCode;
         }
 
-        // An object path: the root object's name, then child names, separated by '/'.
-        private static GameObject FindPath(string path)
+        /// <summary>Data folders from the command line or the environment; the defaults are the stand-in's.</summary>
+        private static void Configure(string[] args)
+        {
+            string persistent = GetSetting(args, cArgPersistentDataPath, cEnvPersistentDataPath);
+            if (!string.IsNullOrEmpty(persistent))
+            {
+                Directory.CreateDirectory(persistent);
+                Application.persistentDataPath = Path.GetFullPath(persistent);
+            }
+            string resources = GetSetting(args, cArgResourcesRoot, cEnvResourcesRoot);
+            Resources.Root = !string.IsNullOrEmpty(resources)
+                ? Path.GetFullPath(resources)
+                : Path.Combine(AppContext.BaseDirectory, "Resources");
+        }
+
+        private static string GetSetting(string[] args, string argName, string envName)
+        {
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (string.Equals(args[i], argName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return args[i + 1];
+                }
+            }
+            return Environment.GetEnvironmentVariable(envName);
+        }
+
+        private static void Execute(string command, string arg, TextWriter output)
+        {
+            switch (command)
+            {
+                case "wait":
+                    RunFrames(arg.Length > 0 ? int.Parse(arg, CultureInfo.InvariantCulture) : 1);
+                    break;
+                case "key":
+                    // "key Escape", or a combination held together for the frame: "key LeftAlt+F4"
+                    foreach (string keyName in arg.Split('+', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), keyName.Trim(), true));
+                    }
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "mouse":
+                    string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Input.SetMousePosition(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "press":
+                    Input.PressKey(KeyCode.Mouse0 + int.Parse(arg, CultureInfo.InvariantCulture));
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "click":
+                    Click(FindPath(arg), arg, output);
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "show":
+                    GameObject target = FindPath(arg);
+                    if (target == null)
+                    {
+                        output.WriteLine("no such object: " + arg);
+                    }
+                    else
+                    {
+                        Show(target, output, "");
+                    }
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + command);
+                    break;
+            }
+        }
+
+        private static void RunFrames(int count)
+        {
+            for (int i = 0; i < count && !Application.quitRequested; i++)
+            {
+                HeadlessEngine.RunFrame();
+            }
+        }
+
+        /// <summary>An object path: the root object's name, then child names, separated by '/'.</summary>
+        public static GameObject FindPath(string path)
         {
             string[] parts = path.Split('/', 2);
             foreach (GameObject root in HeadlessEngine.GetRootGameObjects())
@@ -85,37 +177,56 @@ namespace ElveNo.Start
             return null;
         }
 
-        private static void Click(GameObject target, TextWriter output)
+        /// <summary>
+        /// The object's pointer-click handlers (a Button invokes its onClick), as the event system would;
+        /// an exception from a handler is logged, as the engine does, and the host goes on.
+        /// </summary>
+        public static void Click(GameObject target, string path, TextWriter output)
         {
             if (target == null)
             {
-                output.WriteLine("no such object");
+                output.WriteLine("no such object: " + path);
+                return;
+            }
+            if (!target.activeInHierarchy)
+            {
+                output.WriteLine("not shown: " + path);
                 return;
             }
             PointerEventData eventData = new PointerEventData(EventSystem.current);
             foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
             {
-                handler.OnPointerClick(eventData);
+                try
+                {
+                    handler.OnPointerClick(eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    output.WriteLine("click failed: " + e.GetType().Name + ": " + e.Message);
+                }
             }
         }
 
-        private static void Show(GameObject target, TextWriter output, string indent)
+        /// <summary>Prints the object and its children: name, "(inactive)", "(disabled)" for a button that can't be clicked, texts.</summary>
+        public static void Show(GameObject target, TextWriter output, string indent)
         {
-            if (target == null)
-            {
-                output.WriteLine("no such object");
-                return;
-            }
             string texts = "";
             foreach (TMPro.TMP_Text text in target.GetComponents<TMPro.TMP_Text>())
             {
                 texts += " \"" + text.text + "\"";
             }
-            foreach (UnityEngine.UI.Text text in target.GetComponents<UnityEngine.UI.Text>())
+            foreach (Text text in target.GetComponents<Text>())
             {
                 texts += " \"" + text.text + "\"";
             }
-            output.WriteLine(indent + target.name + (target.activeSelf ? "" : " (inactive)") + texts);
+            string state = target.activeSelf ? "" : " (inactive)";
+            Selectable selectable = target.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable)
+            {
+                state += " (disabled)";
+            }
+            output.WriteLine(indent + target.name + state + texts);
             foreach (Transform child in target.transform)
             {
                 Show(child.gameObject, output, indent + "  ");

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -8,9 +10,47 @@ namespace ElveNo
 	/// </summary>
 	public class AAlertPanel : MonoBehaviour
 	{
+		// One entry per alert (a copy of the template, under the container; this object when none)
+		public GameObject EntryPrefab;
+		public Transform EntryContainer;
+
+		protected List<GameObject> Entries = new List<GameObject>();
+
+		/// <summary>
+		/// Rebuilds the list from the current alerts of the player on screen, each entry showing
+		/// the alert's tooltip text.
+		/// </summary>
 		public void Refresh()
 		{
-			throw new NotImplementedException("unwritten: AAlertPanel.Refresh");
+			foreach (GameObject entry in Entries)
+			{
+				if (entry != null)
+				{
+					Destroy(entry);
+				}
+			}
+			Entries.Clear();
+			if (EntryPrefab == null || AGame.Instance == null)
+			{
+				return;
+			}
+			Transform container = (EntryContainer != null) ? EntryContainer : transform;
+			int playerNum = AGame.Instance.GetVisualizedPlayerNum();
+			foreach (AGameAlert alert in AAlertManager.Instance.CurrentAlerts)
+			{
+				if (alert.PlayerNum != playerNum)
+				{
+					continue;
+				}
+				GameObject entry = Instantiate(EntryPrefab, container);
+				entry.SetActive(true);
+				TextMeshProUGUI text = entry.GetComponentInChildren<TextMeshProUGUI>(true);
+				if (text != null)
+				{
+					text.text = alert.GetTooltipText();
+				}
+				Entries.Add(entry);
+			}
 		}
 	}
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
 using Ceras;
 using Ceras.AotSerialization;
+using Ceras.Exceptions;
 
 namespace ElveNo
 {
@@ -58,11 +60,33 @@ namespace ElveNo
         public float LoadScreenProgress;
         public ASaveGameInfo LoadScreenSaveInfo;
 
+        /// <summary>
+        /// What a launched or loaded game is built from: the game world (the AGame object with
+        /// its managers, the player template and the locations root) and the in-game UI canvas
+        /// (AUIManager and its panels). Both are prefabs, instantiated by the launch.
+        /// </summary>
+        public GameObject GameWorldPrefab;
+        public GameObject GameUIPrefab;
+
+        /// <summary>
+        /// The running copies of GameWorldPrefab and GameUIPrefab (null in the main menu).
+        /// </summary>
+        public GameObject GameWorld;
+        public GameObject GameUI;
+
+        /// <summary>
+        /// The main menu canvas as the menu scene holds it; GoToMainMenu makes it again once a
+        /// game has replaced it.
+        /// </summary>
+        public GameObject MainMenuUIPrefab;
+
         protected static bool IsLoading;
 
         void Awake()
         {
             Instance = this;
+            // A new application state has nothing loading yet.
+            IsLoading = false;
         }
 
         void OnApplicationFocus(bool hasFocus)
@@ -80,7 +104,8 @@ namespace ElveNo
 
         public static void Quit()
         {
-            throw new NotImplementedException("unwritten: AApplicationState.Quit");
+            ALogger.Log(LogType.LT_StatusLog, "Quit");
+            Application.Quit();
         }
 
         public string GetCustomNationPath()
@@ -110,9 +135,101 @@ namespace ElveNo
 
         #region Game flow
 
+        /// <summary>
+        /// Starts a new game: builds the game world, creates the players of the params, prepares
+        /// the game and makes the map (frames go on while it loads; IsGameLoading tells).
+        /// </summary>
         public void LaunchNewGame(AMapCreateParams mapParams)
         {
-            throw new NotImplementedException("unwritten: AApplicationState.LaunchNewGame");
+            IsLoading = true;
+            StartCoroutine(LaunchNewGameRoutine(mapParams));
+        }
+
+        protected IEnumerator LaunchNewGameRoutine(AMapCreateParams mapParams)
+        {
+            UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 0.1f);
+            // Like loading the game scene again, a new game replaces the world of the one before.
+            if (GameWorld != null)
+            {
+                GameObject oldWorld = GameWorld;
+                AGame.Instance.ResetPlayers();
+                Destroy(GameWorld);
+                if (GameUI != null)
+                {
+                    Destroy(GameUI);
+                }
+                GameWorld = null;
+                GameUI = null;
+                // Destroyed objects go at the end of a frame.
+                while (oldWorld != null)
+                {
+                    yield return null;
+                }
+            }
+            bool builtWorld = CreateGameWorld();
+            if (builtWorld)
+            {
+                // The new world's objects start (Start) before their first frame.
+                yield return null;
+            }
+
+            AGame game = AGame.Instance;
+            game.ResetPlayers();
+            AMapController.Instance.MapParams = mapParams;
+            foreach (APlayerSetupState setupState in mapParams.PlayerSetup)
+            {
+                game.CreatePlayer(setupState.PlayerType, setupState, false);
+            }
+            UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 0.3f);
+
+            // The overlays must exist before the first player is made current (OnMapCreated).
+            AMapOverlayManager.StartUp();
+            // Prepares the game and makes the map, which ends with AGame.OnMapCreated.
+            game.DoPregamePrep(true);
+            UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 0.9f);
+
+            if (AInfopediaData.Instance != null && AInfopediaData.Instance.InfopediaXML != null)
+            {
+                AInfopediaData.Instance.LoadData();
+            }
+            // Init appends, so the stack compositions are read once per run.
+            if (AStackCompositionManager.Instance != null && AStackCompositionManager.Instance.IdealStacksInfoXML != null
+                && AStackCompositionManager.Instance.IdealStackCompositions.Count == 0)
+            {
+                AStackCompositionManager.Instance.Init();
+            }
+            AMainMenuPanel.PostLoadCleanUp();
+
+            UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 1f);
+            IsLoading = false;
+        }
+
+        /// <summary>
+        /// The game world as a scene would hold it: copies of GameWorldPrefab and GameUIPrefab, made
+        /// active (their Start runs on the next frame). False when a world already exists (or there
+        /// is no template).
+        /// </summary>
+        public bool CreateGameWorld()
+        {
+            if (GameWorld != null || AGame.Instance != null)
+            {
+                return false;
+            }
+            if (GameWorldPrefab == null)
+            {
+                ALogger.LogWarning("AApplicationState: no game world template to launch a game in");
+                return false;
+            }
+            GameWorld = Instantiate(GameWorldPrefab);
+            GameWorld.name = GameWorldPrefab.name;
+            GameWorld.SetActive(true);
+            if (GameUIPrefab != null && GameUI == null)
+            {
+                GameUI = Instantiate(GameUIPrefab);
+                GameUI.name = GameUIPrefab.name;
+                GameUI.SetActive(true);
+            }
+            return true;
         }
 
         /// <summary>
@@ -121,12 +238,125 @@ namespace ElveNo
         /// </summary>
         public void LoadGame(string filename, ASaveDirectoryType saveType, MemoryStream worldStateStream = null)
         {
-            throw new NotImplementedException("unwritten: AApplicationState.LoadGame");
+            string errorText;
+            AWorldState worldState = ReadWorldState(filename, worldStateStream, out errorText);
+            if (worldState == null)
+            {
+                ALogger.LogWarning("LoadGame: " + filename + " (" + saveType + ") not loaded: " + errorText);
+                AUIHelpers.OpenMessageDialog(errorText, null, "", 0.0f);
+                return;
+            }
+
+            IsLoading = true;
+            StartCoroutine(LoadGameRoutine(worldState));
         }
 
+        protected IEnumerator LoadGameRoutine(AWorldState worldState)
+        {
+            UpdateLoadScreen("UI-MainMenu-LoadGameText", "UI-MainMenu-LoadGameTextSmall", 0.1f, LoadScreenSaveInfo);
+            // A load from a running game starts from a fresh world, as from the main menu.
+            if (GameWorld != null)
+            {
+                Destroy(GameWorld);
+                GameWorld = null;
+                if (GameUI != null)
+                {
+                    Destroy(GameUI);
+                    GameUI = null;
+                }
+                yield return null;
+            }
+            if (CreateGameWorld())
+            {
+                // The new world's objects start (Start) before their first frame.
+                yield return null;
+            }
+
+            // The overlays must exist before the saved current player is made current.
+            AMapOverlayManager.StartUp();
+            AGame.Instance.DoPregamePrep(false);
+            // The loaded map takes its size and biome set from its saved params, as a new map does
+            // (the saved seed is kept).
+            AMapController.Instance.MapParams = worldState.MapParams;
+            AMapController.Instance.DoSetup(true);
+            UpdateLoadScreen("UI-MainMenu-LoadGameText", "UI-MainMenu-LoadGameTextSmall", 0.5f, LoadScreenSaveInfo);
+            worldState.Apply();
+            AGame.Instance.IsFromAutoSaveLoad = worldState.IsAutoSave;
+
+            if (AInfopediaData.Instance != null && AInfopediaData.Instance.InfopediaXML != null)
+            {
+                AInfopediaData.Instance.LoadData();
+            }
+            if (AStackCompositionManager.Instance != null && AStackCompositionManager.Instance.IdealStacksInfoXML != null
+                && AStackCompositionManager.Instance.IdealStackCompositions.Count == 0)
+            {
+                AStackCompositionManager.Instance.Init();
+            }
+            AMainMenuPanel.PostLoadCleanUp();
+
+            UpdateLoadScreen("UI-MainMenu-LoadGameText", "UI-MainMenu-LoadGameTextSmall", 1.0f, LoadScreenSaveInfo);
+            IsLoading = false;
+        }
+
+        /// <summary>
+        /// Reads the world state of a save from the stream, or from the file when there is no
+        /// stream. Returns null with errorText set when it is missing or not a readable save.
+        /// </summary>
+        public static AWorldState ReadWorldState(string filename, MemoryStream worldStateStream, out string errorText)
+        {
+            errorText = "";
+            byte[] bytes;
+            try
+            {
+                bytes = (worldStateStream != null) ? worldStateStream.ToArray() : File.ReadAllBytes(filename);
+            }
+            catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException || exc is ArgumentException || exc is NotSupportedException)
+            {
+                errorText = exc.Message;
+                return null;
+            }
+            try
+            {
+                AWorldState worldState = CreateSaveSerializer().Deserialize<AWorldState>(bytes);
+                if (worldState == null)
+                {
+                    errorText = "The save holds no world state.";
+                }
+                return worldState;
+            }
+            catch (CerasException exc)
+            {
+                errorText = exc.Message;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Leaves the running game: its world and UI go, and the main menu comes back.
+        /// </summary>
         public void GoToMainMenu()
         {
-            throw new NotImplementedException("unwritten: AApplicationState.GoToMainMenu");
+            if (GameWorld != null)
+            {
+                Destroy(GameWorld);
+                GameWorld = null;
+            }
+            if (GameUI != null)
+            {
+                Destroy(GameUI);
+                GameUI = null;
+            }
+            if (AMainMenuPanel.Instance == null)
+            {
+                if (MainMenuUIPrefab == null)
+                {
+                    ALogger.LogWarning("AApplicationState: no main menu template to go back to");
+                    return;
+                }
+                GameObject menu = Instantiate(MainMenuUIPrefab);
+                menu.name = MainMenuUIPrefab.name;
+                menu.SetActive(true);
+            }
         }
 
         #endregion
@@ -148,12 +378,8 @@ namespace ElveNo
                 return null;
             }
 
-            AWorldState worldState = new AWorldState();
-            worldState.IsAutoSave = isAutoSave;
-            worldState.Capture();
-
-            ASaveGameInfo saveInfo = new ASaveGameInfo();
-            worldState.CaptureInfo(saveInfo, filename, isAutoSave, isCloudSave);
+            ASaveGameInfo saveInfo;
+            AWorldState worldState = CaptureWorldState(filename, isAutoSave, isCloudSave, out saveInfo);
 
             try
             {
@@ -185,14 +411,66 @@ namespace ElveNo
             return saveInfo;
         }
 
-        public ASaveGameInfo SaveGameToMemory(string filename, bool notifyFileChange, out MemoryStream customState, out MemoryStream worldState, out string debugCustomState)
+        protected AWorldState CaptureWorldState(string filename, bool isAutoSave, bool isCloudSave, out ASaveGameInfo saveInfo)
         {
-            throw new NotImplementedException("unwritten: AApplicationState.SaveGameToMemory");
+            AWorldState worldState = new AWorldState();
+            worldState.IsAutoSave = isAutoSave;
+            worldState.Capture();
+
+            saveInfo = new ASaveGameInfo();
+            worldState.CaptureInfo(saveInfo, filename, isAutoSave, isCloudSave);
+            return worldState;
         }
 
+        /// <summary>
+        /// Saves the running game to memory, for cloud storage: worldState holds the save's
+        /// bytes (Ceras), stored as filename; customState its save game info (XML), stored under
+        /// the name debugCustomState gives (filename + ".saveinfo").
+        /// </summary>
+        public ASaveGameInfo SaveGameToMemory(string filename, bool notifyFileChange, out MemoryStream customState, out MemoryStream worldState, out string debugCustomState)
+        {
+            ASaveGameInfo saveInfo;
+            AWorldState state = CaptureWorldState(filename, false, true, out saveInfo);
+
+            worldState = new MemoryStream(CreateSaveSerializer().Serialize(state));
+
+            XmlSerializer serializer = new XmlSerializer(typeof(ASaveGameInfo));
+            customState = new MemoryStream();
+            serializer.Serialize(customState, saveInfo);
+            customState.Position = 0;
+            debugCustomState = filename + ASaveGameHelper.cSaveInfoExtension;
+
+            if (notifyFileChange)
+            {
+                CallFileChangeNotifications();
+            }
+            return saveInfo;
+        }
+
+        /// <summary>
+        /// Writes the running game's debug snapshots (Ceras) to the file; nothing when the game
+        /// keeps none.
+        /// </summary>
         public void SaveDebugSnapshots(string path, bool notifyFileChange)
         {
-            throw new NotImplementedException("unwritten: AApplicationState.SaveDebugSnapshots");
+            AGameSnapshot snapshots = AGame.Instance.DebugSnapshots;
+            if (snapshots == null)
+            {
+                return;
+            }
+            try
+            {
+                File.WriteAllBytes(path, CreateSaveSerializer().Serialize(snapshots));
+            }
+            catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
+            {
+                ALogger.LogWarning("SaveDebugSnapshots: unable to write " + path + ": " + exc.Message);
+                return;
+            }
+            if (notifyFileChange)
+            {
+                CallFileChangeNotifications();
+            }
         }
 
         /// <summary>
@@ -221,6 +499,7 @@ namespace ElveNo
                     }
                     break;
                 }
+                case SaveSerializationType.Default:
                 case SaveSerializationType.Ceras:
                 {
                     CerasSerializer serializer = CreateSaveSerializer();
@@ -230,7 +509,8 @@ namespace ElveNo
                     break;
                 }
                 default:
-                    throw new NotImplementedException("unwritten: AApplicationState.WriteSerializedFile");
+                    // BinaryFormatter is gone from the runtime.
+                    throw new NotSupportedException("Serialization type " + serializationType + " is not supported.");
             }
         }
 

@@ -58,9 +58,17 @@ namespace ElveNo
 			return total;
 		}
 
+		/// <summary>
+		/// What the group adds to the AI's preparation for a war: its combat power when it is an
+		/// offense group; groups on a behaviour (settlers, explorers...) add nothing.
+		/// </summary>
 		public float GetWarPreparationPower(int againstPlayer)
 		{
-			throw new NotImplementedException("unwritten: AArmyGroup.GetWarPreparationPower");
+			if (Role == null || Role.RoleType != AArmyGroupRoleType.AGR_Offense)
+			{
+				return 0.0f;
+			}
+			return GetCombatPower();
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -9,34 +11,167 @@ namespace ElveNo
 	/// </summary>
 	public class AArmyPanel : MonoBehaviour
 	{
+		public TextMeshProUGUI TitleText;
+		public GameObject UnitListContainer;
+		public GameObject UnitEntryPrefab;
+		public GameObject ActionContainer;
+		public GameObject ActionEntryPrefab;
+
+		[HideInInspector] public ALocation CurrentLocation;
+		[HideInInspector] public bool IsLocked;
+
+		// The units picked out of the stack to move apart
+		protected List<AEntity> SplitSelection = new List<AEntity>();
+		protected List<AEntity> ShownUnits = new List<AEntity>();
+		protected List<GameObject> UnitEntries = new List<GameObject>();
+
 		public void SetLocation(ALocation loc, bool resetArmySelection)
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.SetLocation");
+			if (resetArmySelection || loc != CurrentLocation)
+			{
+				SplitSelection.Clear();
+			}
+			CurrentLocation = loc;
+			Refresh();
 		}
 
 		public bool GetArmySplitSelectStatus(AEntity e)
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.GetArmySplitSelectStatus");
+			return SplitSelection.Contains(e);
 		}
 
+		/// <summary>
+		/// Toggles a unit in or out of the split selection (a click on its entry).
+		/// </summary>
+		public void ToggleSplitSelect(AEntity e)
+		{
+			if (IsLocked || e == null)
+			{
+				return;
+			}
+			if (!SplitSelection.Remove(e))
+			{
+				SplitSelection.Add(e);
+			}
+			Refresh();
+		}
+
+		/// <summary>
+		/// One entry per unit at the location (the visualized player's own), the selected unit
+		/// and the split selection marked.
+		/// </summary>
 		public void Refresh()
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.Refresh");
+			foreach (GameObject entry in UnitEntries)
+			{
+				Destroy(entry);
+			}
+			UnitEntries.Clear();
+			ShownUnits = GetUnits();
+			SplitSelection.RemoveAll(e => e == null || !ShownUnits.Contains(e));
+			if (TitleText != null)
+			{
+				TitleText.text = (CurrentLocation == null) ? "" : string.Format(AStringTable.Instance.GetString("UI-ArmyPanel-TitleFormat"), ShownUnits.Count);
+			}
+			if (UnitListContainer == null || UnitEntryPrefab == null)
+			{
+				return;
+			}
+			AEntity selected = (AInputHandler.Instance != null) ? AInputHandler.Instance.GetSafeSelectedEntity() : null;
+			for (int i = 0; i < ShownUnits.Count; i++)
+			{
+				AEntity unit = ShownUnits[i];
+				string mark = (unit == selected) ? "> " : (GetArmySplitSelectStatus(unit) ? "+ " : "");
+				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(UnitEntryPrefab, UnitListContainer, i, null, mark + unit.GetDisplayName());
+				entry.name = unit.name;
+				Button button = entry.GetComponent<Button>();
+				if (button != null)
+				{
+					button.interactable = !IsLocked;
+					button.onClick.AddListener(() => ToggleSplitSelect(unit));
+				}
+				UnitEntries.Add(entry);
+			}
 		}
 
+		/// <summary>
+		/// Per frame from the UI manager: units that came or went (or died) redo the list.
+		/// </summary>
 		public void DoUpdate()
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.DoUpdate");
+			if (!gameObject.activeInHierarchy || CurrentLocation == null || IsLocked)
+			{
+				return;
+			}
+			List<AEntity> now = GetUnits();
+			bool changed = now.Count != ShownUnits.Count;
+			for (int i = 0; !changed && i < now.Count; i++)
+			{
+				changed = now[i] != ShownUnits[i];
+			}
+			if (changed)
+			{
+				Refresh();
+			}
 		}
 
+		/// <summary>
+		/// While a unit moves, the panel takes no clicks.
+		/// </summary>
 		public void SetLocked(bool locked)
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.SetLocked");
+			IsLocked = locked;
+			foreach (GameObject entry in UnitEntries)
+			{
+				Button button = entry.GetComponent<Button>();
+				if (button != null)
+				{
+					button.interactable = !locked;
+				}
+			}
 		}
 
+		/// <summary>
+		/// The actions of a single unit, one entry each, named after the action.
+		/// </summary>
 		public void SetActionsSingleUnit(List<string> actionNames, GameObject actionTarget)
 		{
-			throw new NotImplementedException("unwritten: AArmyPanel.SetActionsSingleUnit");
+			if (ActionContainer == null)
+			{
+				return;
+			}
+			foreach (Transform child in ActionContainer.transform)
+			{
+				Destroy(child.gameObject);
+			}
+			if (actionNames == null || ActionEntryPrefab == null)
+			{
+				return;
+			}
+			for (int i = 0; i < actionNames.Count; i++)
+			{
+				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(ActionEntryPrefab, ActionContainer, i, null, AStringTable.Instance.GetString("UI-UnitAction-" + actionNames[i]));
+				entry.name = actionNames[i];
+			}
+		}
+
+		// The units at the location the visualized player sees as its own
+		protected List<AEntity> GetUnits()
+		{
+			List<AEntity> units = new List<AEntity>();
+			if (CurrentLocation == null)
+			{
+				return units;
+			}
+			int playerNum = AGame.Instance.GetVisualizedPlayerNum();
+			foreach (AEntity e in CurrentLocation.GetEntities(playerNum))
+			{
+				if (e is AEntityCharacter && e != null)
+				{
+					units.Add(e);
+				}
+			}
+			return units;
 		}
 	}
 }

@@ -57,12 +57,60 @@ namespace ElveNo
 		/// </summary>
 		public bool ApplyDecay(int currentTurn, List<string> keysAffected)
 		{
-			throw new NotImplementedException("unwritten: ABuff.ApplyDecay");
+			int turns = currentTurn - LastAppliedDecayTurn;
+			if (turns <= 0 || Decay == 0.0f)
+			{
+				return false;
+			}
+			LastAppliedDecayTurn = currentTurn;
+			StrengthModifier -= Decay * turns;
+			bool reachedLimit = false;
+			// A positive decay weakens the buff down to DecayLimit, a negative one strengthens it up to it
+			if ((Decay > 0.0f && StrengthModifier <= DecayLimit) || (Decay < 0.0f && StrengthModifier >= DecayLimit))
+			{
+				StrengthModifier = DecayLimit;
+				reachedLimit = true;
+			}
+			foreach (BuffEffectEntry entry in Effects)
+			{
+				if (!keysAffected.Contains(entry.Key))
+				{
+					keysAffected.Add(entry.Key);
+				}
+			}
+			// Decayed to nothing: the buff has run out
+			return reachedLimit && Mathf.Approximately(StrengthModifier, 0.0f);
 		}
 
 		public string GetTooltipText()
 		{
-			throw new NotImplementedException("unwritten: ABuff.GetTooltipText");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.Append(string.IsNullOrEmpty(DisplayName) ? ID : DisplayName);
+			if (ExpirationTurn > 0 && AGame.Instance != null)
+			{
+				sb.AppendFormat(" ({0})", Math.Max(0, ExpirationTurn - AGame.Instance.TurnCount));
+			}
+			foreach (BuffEffectEntry entry in Effects)
+			{
+				float mod = entry.Modifier * (StrengthModifier != 0.0f ? StrengthModifier : 1.0f);
+				string valText = entry.DisplayAsPercentage ? string.Format("{0}%", mod * 100f) : mod.ToString();
+				string keyName = AGame.Instance != null ? AGame.Instance.GetGameDataDisplayName(entry.Key) : entry.Key;
+				switch (entry.ModifierType)
+				{
+					case GameDataModifierType.GDMT_Add:
+						sb.AppendFormat("\n{0}{1} {2}", mod >= 0 ? "+" : "", valText, keyName);
+						break;
+					case GameDataModifierType.GDMT_Multiply:
+					case GameDataModifierType.GDMT_BaseMultiply:
+						sb.AppendFormat("\nx{0} {1}", valText, keyName);
+						break;
+					case GameDataModifierType.GDMT_FirstSet:
+					case GameDataModifierType.GDMT_FinalSet:
+						sb.AppendFormat("\n{0} = {1}", keyName, valText);
+						break;
+				}
+			}
+			return sb.ToString();
 		}
 	}
 }

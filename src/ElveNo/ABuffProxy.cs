@@ -18,6 +18,22 @@ namespace ElveNo
         {
         }
 
+        /// <summary>
+        /// The proxy of a live buff: its ID, display name and a copy of its effects.
+        /// </summary>
+        public ABuffProxy(ABuff buff)
+        {
+            BuffID = buff.ID;
+            BuffName = buff.DisplayName;
+            if (buff.Effects != null)
+            {
+                foreach (BuffEffectEntry entry in buff.Effects)
+                {
+                    Effects.Add(new BuffEffectEntry(entry));
+                }
+            }
+        }
+
         public ABuffProxy(ABuffProxy copyFrom)
         {
             if (copyFrom.Effects != null)

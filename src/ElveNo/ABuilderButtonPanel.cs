@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -8,29 +9,52 @@ namespace ElveNo
 	/// </summary>
 	public class ABuilderButtonPanel : MonoBehaviour
 	{
+		// The builder button and the mark that tells an improvement can be built
+		public Button BuilderButton;
+		public GameObject AlertIndicator;
+
+		/// <summary>
+		/// The builder button opens and closes the improvement picker; the picker starts closed.
+		/// </summary>
 		public void Setup()
 		{
-			throw new NotImplementedException("unwritten: ABuilderButtonPanel.Setup");
+			if (BuilderButton != null)
+			{
+				BuilderButton.onClick.RemoveAllListeners();
+				BuilderButton.onClick.AddListener(() => ShowBuildImprovementPickerPanel(!GetIsOpened(), false));
+			}
+			ShowBuildImprovementPickerPanel(false, false);
+			SetAlertStatus(false);
 		}
 
+		// Shows or hides the builder button (with the main UI)
 		public void SetVisibility(bool visible)
 		{
-			throw new NotImplementedException("unwritten: ABuilderButtonPanel.SetVisibility");
+			gameObject.SetActive(visible);
 		}
+
+		// The build-improvement picker (a scene setting)
+		public GameObject BuildImprovementPickerPanel;
 
 		public bool GetIsOpened()
 		{
-			throw new NotImplementedException("unwritten: ABuilderButtonPanel.GetIsOpened");
+			return BuildImprovementPickerPanel != null && BuildImprovementPickerPanel.activeSelf;
 		}
 
 		public void ShowBuildImprovementPickerPanel(bool showPanel, bool secondaryPanelControl)
 		{
-			throw new NotImplementedException("unwritten: ABuilderButtonPanel.ShowBuildImprovementPickerPanel");
+			if (BuildImprovementPickerPanel != null)
+			{
+				BuildImprovementPickerPanel.SetActive(showPanel);
+			}
 		}
 
 		public void SetAlertStatus(bool showAlert)
 		{
-			throw new NotImplementedException("unwritten: ABuilderButtonPanel.SetAlertStatus");
+			if (AlertIndicator != null)
+			{
+				AlertIndicator.SetActive(showAlert);
+			}
 		}
 	}
 }

@@ -145,12 +145,29 @@ namespace ElveNo
 
 		public static ACard FindFromText(string cardText, out ADeck fromDeck)
 		{
-			throw new NotImplementedException("unwritten: ACard.FindFromText");
+			fromDeck = null;
+			if (string.IsNullOrEmpty(cardText) || ADeckManager.Instance == null)
+			{
+				return null;
+			}
+			string cardID = cardText.Trim();
+			foreach (ADeck d in ADeckManager.Instance.GetAllManagedDecks())
+			{
+				ACard c = d.FindFirstCardByName(cardID, DeckZone.DZ_Definition);
+				if (c != null)
+				{
+					fromDeck = d;
+					return c;
+				}
+			}
+			return null;
 		}
 
 		public static string GetUniqueEntityBufferName(string bufferRoot, ACard fromCard, APlayer player)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetUniqueEntityBufferName");
+			string cardID = fromCard != null ? fromCard.ID : "";
+			int playerNum = player != null ? player.PlayerNum : -1;
+			return string.Format("{0}-{1}-{2}", bufferRoot, cardID, playerNum);
 		}
 
 		#endregion
@@ -183,22 +200,48 @@ namespace ElveNo
 
 		public string GetCardTitle()
 		{
-			throw new NotImplementedException("unwritten: ACard.GetCardTitle");
+			return AStringTable.Instance.GetString(ID + "-CardTitle");
 		}
 
 		public string GetChoiceTitle(int choiceIndex)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetChoiceTitle");
+			if (choiceIndex < 0 || choiceIndex >= Choices.Count)
+			{
+				return "";
+			}
+			ACardChoice choice = Choices[choiceIndex];
+			if (!string.IsNullOrEmpty(choice.TooltipHeaderKey))
+			{
+				return AStringTable.Instance.GetString(choice.TooltipHeaderKey);
+			}
+			return AStringTable.Instance.GetString(string.Format("{0}-{1}", ID, choice.ChoiceID));
 		}
 
 		public ADeck GetDeck(int playerNum)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetDeck");
+			// Cards are named after their deck: "<DECK>-<NAME>"
+			string deckName, rest;
+			SplitID(ID, out deckName, out rest);
+			return ADeckManager.Instance.GetDeckAuto(deckName, playerNum);
 		}
 
 		public int CheckCooldown(AEntity forEntity)
 		{
-			throw new NotImplementedException("unwritten: ACard.CheckCooldown");
+			int cooldown;
+			CardTags.GetTagParamAsInt(cCardTagCooldown, out cooldown);
+			if (cooldown <= 0 || forEntity == null)
+			{
+				return 0;
+			}
+			AGameData gd = forEntity.GetComponent<AGameData>();
+			string key = cCooldownDataPrefix + ID;
+			if (gd == null || !gd.HasBaseValue(key))
+			{
+				return 0;
+			}
+			int lastPlayed = gd.GetFloatValueAsInt(key);
+			int remaining = lastPlayed + cooldown - AGame.Instance.TurnCount;
+			return remaining > 0 ? remaining : 0;
 		}
 
 		#endregion
@@ -207,22 +250,156 @@ namespace ElveNo
 
 		public CanPlayResult CanPlay(AEntity effectExecutor, bool ignoreCosts, GameObject externalTargetObj = null, bool checkPrereqs = false, APlayer currPlayerOverride = null, bool ignoreUseCount = false, bool ignoreActionPoints = false)
 		{
-			throw new NotImplementedException("unwritten: ACard.CanPlay");
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			if (UseActionPoint && !ignoreActionPoints)
+			{
+				if (effectExecutor == null)
+				{
+					return CanPlayResult.CPR_ExecutorRequired;
+				}
+				if (effectExecutor.GetComponent<AGameData>().GetFloatValue(cActionPoints, 0f) < 1f)
+				{
+					return CanPlayResult.CPR_NoActionPoints;
+				}
+			}
+			if (!ignoreUseCount && RefreshUseCountValue > 0 && UseCount <= 0)
+			{
+				return CanPlayResult.CPR_NoUsesLeft;
+			}
+			if (PlayLimit > 0 && GetPlayLimitCount(player) >= PlayLimit)
+			{
+				return CanPlayResult.CPR_PlayLimit;
+			}
+			if (CheckCooldown(effectExecutor) > 0)
+			{
+				return CanPlayResult.CPR_Cooldown;
+			}
+			if (checkPrereqs && !ArePrereqsMet(effectExecutor, player, externalTargetObj))
+			{
+				return CanPlayResult.CPR_NoValidChoices;
+			}
+			if (Choices.Count == 0)
+			{
+				return CanPlayResult.CPR_CanPlay;
+			}
+			// CX_All plays every choice, so every choice must hold; the others need one valid choice
+			bool requireAll = ExecutionType == CardEffectExecutionType.CX_All;
+			bool anyValid = false;
+			bool allValid = true;
+			bool affordableIgnored = false;
+			for (int i = 0; i < Choices.Count; i++)
+			{
+				if (IsChoiceValid(i, effectExecutor, player, externalTargetObj, false, ignoreCosts, false))
+				{
+					anyValid = true;
+				}
+				else
+				{
+					allValid = false;
+					if (!ignoreCosts && IsChoiceValid(i, effectExecutor, player, externalTargetObj, false, true, false))
+					{
+						affordableIgnored = true;
+					}
+				}
+			}
+			if (requireAll ? allValid : anyValid)
+			{
+				return CanPlayResult.CPR_CanPlay;
+			}
+			// A choice blocked only by its cost means the player cannot afford it
+			return affordableIgnored ? CanPlayResult.CPR_CannotAfford : CanPlayResult.CPR_NoValidChoices;
 		}
 
 		public void Play(AEntity effectExecutor = null, GameObject externalTargetObj = null, APlayer currPlayerOverride = null)
 		{
-			throw new NotImplementedException("unwritten: ACard.Play");
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			switch (ExecutionType)
+			{
+				case CardEffectExecutionType.CX_Passive:
+					PlayPassive(effectExecutor, player, false, false);
+					return;
+				case CardEffectExecutionType.CX_All:
+					for (int i = 0; i < Choices.Count; i++)
+					{
+						ExecuteChoice(i, effectExecutor, externalTargetObj, player, true);
+					}
+					break;
+				case CardEffectExecutionType.CX_Choice:
+				case CardEffectExecutionType.CX_FirstValid:
+					int choice = GetDefaultChoice(effectExecutor, player, externalTargetObj);
+					if (choice >= 0 && choice < Choices.Count)
+					{
+						ExecuteChoice(choice, effectExecutor, externalTargetObj, player, true);
+					}
+					break;
+			}
+			OnPlayed(effectExecutor, externalTargetObj, player);
 		}
 
 		public void PlayPassive(AEntity effectExecutor, APlayer currPlayerOverride, bool playActive, bool fromTurnStart = false)
 		{
-			throw new NotImplementedException("unwritten: ACard.PlayPassive");
+			// playActive set: the passive effects are reversed (their buffs removed)
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			for (int choiceIndex = 0; choiceIndex < Choices.Count; choiceIndex++)
+			{
+				if (!playActive)
+				{
+					if (IsChoiceValid(choiceIndex, effectExecutor, player, EntitySource, false, true, false))
+					{
+						ExecuteChoice(choiceIndex, effectExecutor, EntitySource, player, false);
+					}
+					continue;
+				}
+				List<ACardEffect> effects = Choices[choiceIndex].Effects;
+				for (int effectIndex = 0; effectIndex < effects.Count; effectIndex++)
+				{
+					ACardEffect eff = effects[effectIndex];
+					if (eff.EffectType != CardEffectType.CE_AdjustGameData || !eff.ReverseOnPassive)
+					{
+						continue;
+					}
+					ACardTargetInfo targetInfo = ACardEffect.SplitTargetInfo(eff.Target, effectExecutor, this, eff.TargetLimit, EntitySource, player);
+					List<GameObject> targets = new List<GameObject>();
+					if (targetInfo != null)
+					{
+						targets.AddRange(targetInfo.Targets);
+					}
+					else if (effectExecutor != null)
+					{
+						targets.Add(effectExecutor.gameObject);
+					}
+					else if (player != null)
+					{
+						targets.Add(player.gameObject);
+					}
+					string buffName = ACardEffects.GetBuffEffectName(ID, choiceIndex, effectIndex);
+					foreach (GameObject target in targets)
+					{
+						AGameData gd = target.GetComponent<AGameData>();
+						if (gd != null)
+						{
+							gd.RemoveBuff(buffName, true);
+						}
+					}
+				}
+			}
 		}
 
 		public void OptionChoice(int choiceIndex, AEntity effectExecutor)
 		{
-			throw new NotImplementedException("unwritten: ACard.OptionChoice");
+			if (choiceIndex < 0 || choiceIndex >= Choices.Count)
+			{
+				ALogger.LogWarningFormat("OptionChoice {0}: no choice {1}", ID, choiceIndex);
+				return;
+			}
+			// Without an executor the game itself owns the choice (game settings)
+			if (effectExecutor == null)
+			{
+				effectExecutor = AGame.Instance.GetComponent<AEntity>();
+			}
+			APlayer player = GetPlayingPlayer(effectExecutor, null);
+			ExecuteChoice(choiceIndex, effectExecutor, EntitySource, player, true);
+			OnPlayed(effectExecutor, EntitySource, player);
 		}
 
 		#endregion
@@ -231,27 +408,271 @@ namespace ElveNo
 
 		public int GetDefaultChoice(AEntity effectExecutor, APlayer currPlayerOverride, GameObject externalTargetObj)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetDefaultChoice");
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			for (int i = 0; i < Choices.Count; i++)
+			{
+				if (IsChoiceValid(i, effectExecutor, player, externalTargetObj, false, false, false))
+				{
+					return i;
+				}
+			}
+			return Choices.Count > 0 ? 0 : -1;
 		}
 
 		public List<int> GetValidChoices(AEntity effectExecutor, bool ignoreCosts, GameObject externalTargetObj, bool checkPrereqs, APlayer currPlayerOverride)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetValidChoices");
+			List<int> valid = new List<int>();
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			if (checkPrereqs && !ArePrereqsMet(effectExecutor, player, externalTargetObj))
+			{
+				return valid;
+			}
+			for (int i = 0; i < Choices.Count; i++)
+			{
+				if (IsChoiceValid(i, effectExecutor, player, externalTargetObj, false, ignoreCosts, false))
+				{
+					valid.Add(i);
+				}
+			}
+			return valid;
 		}
 
 		public bool IsChoiceValid(int choiceIndex, AEntity effectExecutor, APlayer currPlayerOverride, GameObject externalTargetObj, bool checkPrereqs, bool ignoreCosts, bool tooltipOnly)
 		{
-			throw new NotImplementedException("unwritten: ACard.IsChoiceValid");
+			if (choiceIndex < 0 || choiceIndex >= Choices.Count)
+			{
+				return false;
+			}
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			if (checkPrereqs && !ArePrereqsMet(effectExecutor, player, externalTargetObj))
+			{
+				return false;
+			}
+			if (!tooltipOnly)
+			{
+				AGame.Instance.ClearEntityBuffer(GetUniqueEntityBufferName(ACardRequirement.cEntityBufferReqTarget, this, player));
+			}
+			foreach (ACardRequirement req in Choices[choiceIndex].Requirements)
+			{
+				if (req.IsCost && ignoreCosts)
+				{
+					continue;
+				}
+				if (req.OnlyCheckForExecution && tooltipOnly)
+				{
+					continue;
+				}
+				if (!req.IsMet(effectExecutor, player, externalTargetObj, this, tooltipOnly))
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		public string GetChoiceTooltip(int choiceIndex, RequirementDisplayLevel displayLevel = RequirementDisplayLevel.RDL_Full, AEntity effectExecutor = null, bool showHeader = false, APlayer currPlayerOverride = null, GameObject externalTargetObj = null, bool showCosts = true, ToolTipFormat format = ToolTipFormat.TTF_Normal, string prefix = "", bool showRequirements = true)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetChoiceTooltip");
+			if (choiceIndex < 0 || choiceIndex >= Choices.Count)
+			{
+				return "";
+			}
+			APlayer player = GetPlayingPlayer(effectExecutor, currPlayerOverride);
+			ACardChoice choice = Choices[choiceIndex];
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			if (showHeader)
+			{
+				sb.AppendLine(prefix + GetChoiceTitle(choiceIndex));
+			}
+			if (showCosts)
+			{
+				string cost = choice.GetCostAsText(effectExecutor, player, externalTargetObj, true);
+				if (!string.IsNullOrEmpty(cost))
+				{
+					sb.AppendLine(prefix + cost);
+				}
+			}
+			if (showRequirements && displayLevel != RequirementDisplayLevel.RDL_None)
+			{
+				foreach (ACardRequirement req in choice.Requirements)
+				{
+					if (req.IsCost || req.Hidden)
+					{
+						continue;
+					}
+					bool met = req.IsMet(effectExecutor, player, externalTargetObj, this, true);
+					if ((met && req.HideIfMet) || (!met && req.HideIfUnmet))
+					{
+						continue;
+					}
+					sb.AppendLine(prefix + req.GetDisplayText(met));
+				}
+			}
+			foreach (ACardEffect eff in choice.Effects)
+			{
+				if (eff.Hidden || eff.HiddenInTooltip)
+				{
+					continue;
+				}
+				string effText = eff.GetEffectDisplayText(effectExecutor, player, externalTargetObj);
+				if (!string.IsNullOrEmpty(effText))
+				{
+					sb.AppendLine(prefix + effText);
+				}
+			}
+			return sb.ToString().TrimEnd('\n', '\r');
 		}
 
 		public string GetCombinedChoiceTooltip(AEntity effectExecutor, string prefix, APlayer currPlayerOverride, GameObject externalTargetObj, bool showCosts)
 		{
-			throw new NotImplementedException("unwritten: ACard.GetCombinedChoiceTooltip");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			for (int i = 0; i < Choices.Count; i++)
+			{
+				string t = GetChoiceTooltip(i, RequirementDisplayLevel.RDL_Full, effectExecutor, Choices.Count > 1, currPlayerOverride, externalTargetObj, showCosts, ToolTipFormat.TTF_Normal, prefix, true);
+				if (!string.IsNullOrEmpty(t))
+				{
+					if (sb.Length > 0)
+					{
+						sb.Append("\n");
+					}
+					sb.Append(t);
+				}
+			}
+			return sb.ToString();
+		}
+
+		#endregion
+
+		#region Play helpers
+
+		// Card tag "Cooldown:<turns>"; the entity keeps the turn it last played the card
+		public static string cCardTagCooldown = "Cooldown";
+		public static string cCooldownDataPrefix = "Cooldown-";
+		// Executor game data spent by cards with UseActionPoint
+		public static string cActionPoints = "ActionPoints";
+		// Play count of cards with a play limit (per player or on the game)
+		public static string cPlayLimitDataPrefix = "PlayLimit-";
+
+		public GameObject GetEntitySource()
+		{
+			return EntitySource;
+		}
+
+		// The player a card is played for: the override, else the executor's owner, else the current player
+		protected APlayer GetPlayingPlayer(AEntity effectExecutor, APlayer currPlayerOverride)
+		{
+			if (currPlayerOverride != null)
+			{
+				return currPlayerOverride;
+			}
+			if (effectExecutor != null && effectExecutor.PlayerNum > 0)
+			{
+				APlayer owner = effectExecutor.GetPlayer();
+				if (owner != null)
+				{
+					return owner;
+				}
+			}
+			return AGame.Instance.CurrPlayer;
+		}
+
+		protected bool ArePrereqsMet(AEntity effectExecutor, APlayer player, GameObject externalTargetObj)
+		{
+			foreach (ACardRequirement req in Prereqs)
+			{
+				if (!req.IsMet(effectExecutor, player, externalTargetObj, this, false))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		protected string GetPlayLimitKey()
+		{
+			return cPlayLimitDataPrefix + (string.IsNullOrEmpty(PlayLimitTracker) ? ID : PlayLimitTracker);
+		}
+
+		protected AGameData GetPlayLimitData(APlayer player)
+		{
+			if (PlayLimitTrackerPerPlayer && player != null)
+			{
+				return player.GetComponent<AGameData>();
+			}
+			return AGame.Instance.GetComponent<AGameData>();
+		}
+
+		protected int GetPlayLimitCount(APlayer player)
+		{
+			AGameData gd = GetPlayLimitData(player);
+			return gd != null ? gd.GetFloatValueAsInt(GetPlayLimitKey()) : 0;
+		}
+
+		/// <summary>
+		/// Pays the choice's costs (when payCosts) and runs its effects in order.
+		/// </summary>
+		protected void ExecuteChoice(int choiceIndex, AEntity effectExecutor, GameObject externalTargetObj, APlayer player, bool payCosts)
+		{
+			ACardChoice choice = Choices[choiceIndex];
+			if (payCosts)
+			{
+				foreach (ACardRequirement req in choice.Requirements)
+				{
+					if (req.IsCost)
+					{
+						req.PayCost(effectExecutor, player, externalTargetObj, this);
+					}
+				}
+			}
+			for (int effectIndex = 0; effectIndex < choice.Effects.Count; effectIndex++)
+			{
+				bool clearUndo;
+				ACardEffect eff = choice.Effects[effectIndex];
+				if (!eff.ExecuteEffect(effectExecutor, this, choiceIndex, effectIndex, ACardEffect.cSpecialValueChallengeResultUnset, externalTargetObj, player, out clearUndo))
+				{
+					ALogger.LogWarningFormat("Card {0} choice {1} effect {2} ({3}) did not complete", ID, choiceIndex, effectIndex, eff.EffectType);
+				}
+			}
+		}
+
+		// Bookkeeping after a play: action point, use count, cooldown, play limit, linked cards
+		protected void OnPlayed(AEntity effectExecutor, GameObject externalTargetObj, APlayer player)
+		{
+			if (UseActionPoint && effectExecutor != null)
+			{
+				effectExecutor.GetComponent<AGameData>().AdjustBaseValue(cActionPoints, -1f, true);
+			}
+			if (RefreshUseCountValue > 0)
+			{
+				UseCount--;
+			}
+			int cooldown;
+			if (effectExecutor != null && CardTags.GetTagParamAsInt(cCardTagCooldown, out cooldown) && cooldown > 0)
+			{
+				effectExecutor.GetComponent<AGameData>().SetBaseValue(cCooldownDataPrefix + ID, AGame.Instance.TurnCount);
+			}
+			if (PlayLimit > 0)
+			{
+				AGameData gd = GetPlayLimitData(player);
+				if (gd != null)
+				{
+					gd.AdjustBaseValue(GetPlayLimitKey(), 1f, true);
+				}
+			}
+			foreach (string linkedID in LinkedCards)
+			{
+				ACard linked = FindFromText(linkedID);
+				if (linked == null)
+				{
+					ALogger.LogWarningFormat("Card {0}: linked card {1} not found", ID, linkedID);
+					continue;
+				}
+				ACard linkedCopy = new ACard(linked);
+				linkedCopy.LinkCardSource = this;
+				if (linkedCopy.CanPlay(effectExecutor, false, externalTargetObj, true, player) == CanPlayResult.CPR_CanPlay)
+				{
+					linkedCopy.Play(effectExecutor, externalTargetObj, player);
+				}
+			}
 		}
 
 		#endregion

@@ -1020,72 +1020,709 @@ namespace ElveNo
 
         public static ACardTargetInfo SplitTargetInfo(ASplitTargetInfoParams splitParams)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.SplitTargetInfo");
+            // No target text: the caller picks its own fallback (executor or active player).
+            if (string.IsNullOrEmpty(splitParams.RawTarget))
+            {
+                return null;
+            }
+            ACardTargetInfo info = new ACardTargetInfo();
+            info.RawParams = AGame.Split(splitParams.RawTarget, ',');
+            CardTargetType targetType;
+            if (!Enum.TryParse(info.RawParams[0], out targetType))
+            {
+                ALogger.LogWarningFormat("SplitTargetInfo: unknown target type {0}", splitParams.RawTarget);
+                return info;
+            }
+            info.TargetType = targetType;
+            string param = info.RawParams.Count > 1 ? info.RawParams[1] : "";
+            APlayer currPlayer = splitParams.CurrentPlayerOverride != null ? splitParams.CurrentPlayerOverride : AGame.Instance.CurrPlayer;
+            AEntity executor = splitParams.ActionExecutor;
+            GameObject external = splitParams.ExternalTarget;
+            List<GameObject> targets = info.Targets;
+
+            switch (targetType)
+            {
+                case CardTargetType.GAME:
+                    targets.Add(AGame.Instance.gameObject);
+                    break;
+
+                case CardTargetType.PLAYER:
+                    if (param == "All")
+                    {
+                        foreach (APlayer p in AGame.Instance.Players)
+                        {
+                            if (p.IsReal() && !p.GetIsEliminated())
+                            {
+                                targets.Add(p.gameObject);
+                            }
+                        }
+                    }
+                    else if (param == "Target")
+                    {
+                        APlayer targetPlayer = GetPlayerOfObject(external);
+                        if (targetPlayer != null)
+                        {
+                            targets.Add(targetPlayer.gameObject);
+                        }
+                    }
+                    else if (param == cSpecialEntityExecutor || param == "Owner")
+                    {
+                        if (executor != null)
+                        {
+                            APlayer owner = executor.GetPlayer();
+                            if (owner != null)
+                            {
+                                targets.Add(owner.gameObject);
+                            }
+                        }
+                        else if (currPlayer != null)
+                        {
+                            targets.Add(currPlayer.gameObject);
+                        }
+                    }
+                    else if (currPlayer != null)
+                    {
+                        targets.Add(currPlayer.gameObject);
+                    }
+                    break;
+
+                case CardTargetType.ENT:
+                    if (param == cSpecialEntityExecutor)
+                    {
+                        if (executor != null)
+                        {
+                            targets.Add(executor.gameObject);
+                        }
+                    }
+                    else if (param == "Target")
+                    {
+                        if (external != null && external.GetComponent<AEntity>() != null)
+                        {
+                            targets.Add(external);
+                        }
+                    }
+                    else if (param == cSpecialEntityReqTarget)
+                    {
+                        string bufferName = ACard.GetUniqueEntityBufferName(ACardRequirement.cEntityBufferReqTarget, splitParams.FromCard, currPlayer);
+                        List<AEntity> buffer = AGame.Instance.GetEntityBuffer(bufferName);
+                        if (buffer != null)
+                        {
+                            foreach (AEntity e in buffer)
+                            {
+                                if (e != null)
+                                {
+                                    targets.Add(e.gameObject);
+                                }
+                            }
+                        }
+                    }
+                    else if (param == cSpecialEntityFindByType || param == cSpecialEntityFindByTypeForPlayer || param == cSpecialEntityFindByTag)
+                    {
+                        if (info.RawParams.Count >= 3 && currPlayer != null)
+                        {
+                            bool byTag = param == cSpecialEntityFindByTag;
+                            string key = AGame.SanitizeTag(info.RawParams[2]);
+                            foreach (AEntity e in currPlayer.Entities)
+                            {
+                                if (e != null && !e.IsRemoved && (byTag ? e.HasTag(key) : e.TypeID == key))
+                                {
+                                    targets.Add(e.gameObject);
+                                }
+                            }
+                        }
+                    }
+                    else if (param == cSpecialEntityCity)
+                    {
+                        if (executor != null && executor.CurrentLoc != null)
+                        {
+                            AEntityTile tile = executor.CurrentLoc.GetTile();
+                            if (tile != null && tile.CityCenter != null)
+                            {
+                                targets.Add(tile.CityCenter.gameObject);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        ALogger.LogWarningFormat("SplitTargetInfo: unknown entity target {0}", splitParams.RawTarget);
+                    }
+                    break;
+
+                case CardTargetType.LOC:
+                    if (param == cSpecialEntityExecutor)
+                    {
+                        if (executor != null && executor.CurrentLoc != null)
+                        {
+                            targets.Add(executor.CurrentLoc.gameObject);
+                        }
+                    }
+                    else if (param == "Target")
+                    {
+                        if (external != null)
+                        {
+                            ALocation loc = external.GetComponent<ALocation>();
+                            AEntity ent = external.GetComponent<AEntity>();
+                            if (loc == null && ent != null)
+                            {
+                                loc = ent.CurrentLoc;
+                            }
+                            if (loc != null)
+                            {
+                                targets.Add(loc.gameObject);
+                            }
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty(param))
+                    {
+                        ALocation loc = ALocation.GetLocation(param);
+                        if (loc != null)
+                        {
+                            targets.Add(loc.gameObject);
+                        }
+                    }
+                    break;
+
+                case CardTargetType.ENTTAG:
+                case CardTargetType.ENTTYPE:
+                    if (currPlayer != null)
+                    {
+                        string key = AGame.SanitizeTag(param);
+                        foreach (AEntity e in currPlayer.Entities)
+                        {
+                            if (e == null || e.IsRemoved)
+                            {
+                                continue;
+                            }
+                            bool match = targetType == CardTargetType.ENTTAG ? e.HasTag(key) : e.TypeID == key;
+                            if (match)
+                            {
+                                targets.Add(e.gameObject);
+                            }
+                        }
+                    }
+                    break;
+
+                case CardTargetType.ENTTAGATLOC:
+                    {
+                        ALocation loc = null;
+                        if (external != null)
+                        {
+                            loc = external.GetComponent<ALocation>();
+                        }
+                        if (loc == null && executor != null)
+                        {
+                            loc = executor.CurrentLoc;
+                        }
+                        if (loc != null)
+                        {
+                            string key = AGame.SanitizeTag(param);
+                            foreach (AEntity e in loc.Entities)
+                            {
+                                if (e != null && !e.IsRemoved && e.HasTag(key))
+                                {
+                                    targets.Add(e.gameObject);
+                                }
+                            }
+                        }
+                    }
+                    break;
+
+                case CardTargetType.DECK:
+                case CardTargetType.NONE:
+                default:
+                    // Deck targets are resolved by the deck manager; the others hold no objects.
+                    break;
+            }
+
+            if (splitParams.TargetLimit > 0 && targets.Count > splitParams.TargetLimit)
+            {
+                targets.RemoveRange(splitParams.TargetLimit, targets.Count - splitParams.TargetLimit);
+            }
+            return info;
+        }
+
+        // The player that owns an object: the player itself, an entity's owner or a location's owner.
+        private static APlayer GetPlayerOfObject(GameObject obj)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+            APlayer p = obj.GetComponent<APlayer>();
+            if (p != null)
+            {
+                return p;
+            }
+            AEntity e = obj.GetComponent<AEntity>();
+            if (e != null)
+            {
+                return e.GetPlayer();
+            }
+            ALocation l = obj.GetComponent<ALocation>();
+            if (l != null)
+            {
+                return AGame.Instance.GetPlayer(l.PlayerNum);
+            }
+            return null;
         }
 
         public static ACardOperatorInfo SplitOperatorPayload(AStringWrapper payload, AEntity actionExecutor, APlayer currPlayerOverride, GameObject externalTargetObj, GameObject standardTargetObj)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.SplitOperatorPayload");
+            return SplitOperatorPayloadSpecial(payload, null, false, actionExecutor, currPlayerOverride, externalTargetObj, standardTargetObj);
         }
 
+        /// <summary>
+        /// Reads "Data,OP[,Val[,Val2]]". Val is a number, a range "lo - hi" (Val and Val2), a game
+        /// value "#NAME", or a bracketed special value "[...]" kept in SpecialValueText and, when
+        /// evaluateSpecialValue is set, looked up through specialValueLookup.
+        /// </summary>
         public static ACardOperatorInfo SplitOperatorPayloadSpecial(AStringWrapper payload, SpecialDataValueDelegate specialValueLookup, bool evaluateSpecialValue, AEntity actionExecutor, APlayer currPlayerOverride, GameObject externalTargetObj, GameObject standardTargetObj = null)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.SplitOperatorPayloadSpecial");
+            if (payload == null || payload.IsEmpty)
+            {
+                return null;
+            }
+            string[] parts = payload.GetSplit(',');
+            if (parts.Length < 2)
+            {
+                ALogger.LogWarningFormat("SplitOperatorPayload: malformed payload {0}", payload.Value);
+                return null;
+            }
+            ACardOperatorInfo opInfo = new ACardOperatorInfo();
+            opInfo.Data = parts[0].Trim();
+            opInfo.IsGameValue = opInfo.Data.StartsWith("#");
+            if (!Enum.TryParse(parts[1].Trim(), out opInfo.Op))
+            {
+                ALogger.LogWarningFormat("SplitOperatorPayload: unknown operator {0} in {1}", parts[1], payload.Value);
+                return null;
+            }
+            if (parts.Length < 3)
+            {
+                return opInfo;
+            }
+            string valText = parts[2].Trim();
+            APlayer plr = currPlayerOverride != null ? currPlayerOverride : AGame.Instance.CurrPlayer;
+            if (valText.StartsWith("["))
+            {
+                opInfo.SpecialValueText = valText;
+                if (evaluateSpecialValue && specialValueLookup != null)
+                {
+                    opInfo.Val = specialValueLookup(actionExecutor, valText, plr);
+                }
+            }
+            else if (valText.StartsWith("#"))
+            {
+                float gameVal;
+                if (plr != null && plr.GetAsFloatOrGameValue(valText, true, actionExecutor, out gameVal))
+                {
+                    opInfo.Val = gameVal;
+                }
+            }
+            else
+            {
+                float v1, v2;
+                AGame.ParseAsFloatOrRange(valText, out v1, out v2);
+                opInfo.Val = v1;
+                opInfo.Val2 = v2;
+            }
+            if (parts.Length >= 4)
+            {
+                float v2;
+                if (float.TryParse(parts[3].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v2))
+                {
+                    opInfo.Val2 = v2;
+                }
+            }
+            return opInfo;
         }
 
+        /// <summary>
+        /// "[Exec:key]" the executor's value, "[Player:key]" the player's value, "[Challenge]" the
+        /// current challenge result, "[#NAME]" a game value; anything else is read as a number.
+        /// </summary>
         public float OnSpecialValueLookup(AEntity actionExecutor, string specialValText, APlayer currPlayerOverride)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValueLookup");
+            string inner = specialValText.Trim('[', ']');
+            string kind, key;
+            AGame.Split(inner, ':', out kind, out key);
+            AEntity exec = actionExecutor != null ? actionExecutor : CurrentExecutor;
+            APlayer plr = currPlayerOverride != null ? currPlayerOverride : AGame.Instance.CurrPlayer;
+            if (kind == "Exec" && exec != null)
+            {
+                return exec.GetComponent<AGameData>().GetFloatValue(key, 0f);
+            }
+            if (kind == "Player" && plr != null)
+            {
+                return plr.GetComponent<AGameData>().GetFloatValue(key, 0f);
+            }
+            if (kind == "Challenge")
+            {
+                return CurrentChallengeResult;
+            }
+            float val;
+            if (inner.StartsWith("#") && plr != null && plr.GetAsFloatOrGameValue(inner, true, exec, out val))
+            {
+                return val;
+            }
+            if (float.TryParse(inner, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val))
+            {
+                return val;
+            }
+            ALogger.LogWarningFormat("Unknown special value {0}", specialValText);
+            return 0f;
         }
 
         public bool OnSpecialValueDisplayText(AEntity actionExecutor, string specialValText, APlayer currPlayerOverride, out string operatorResourceDisplay, out string specialValueOverrideText, string prefix)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValueDisplayText");
+            // Special values show like plain ones: the default operator text is used.
+            operatorResourceDisplay = "";
+            specialValueOverrideText = "";
+            return true;
         }
 
         public string OnSpecialValuePrefix(ACardOperatorInfo opInfo, float specialValue)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.OnSpecialValuePrefix");
+            return GetOperatorDisplay(opInfo.Op, "", specialValue, 0f).Trim();
         }
 
         public string GetOperatorDisplay(EffectOperator op, string data, float val, float val2)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetOperatorDisplay");
+            string dataName = string.IsNullOrEmpty(data) ? "" : AGame.Instance.GetGameDataDisplayName(data);
+            string valText = val2 != 0f ? string.Format("{0}-{1}", val, val2) : val.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            if (DisplayAsPercentage)
+            {
+                valText += "%";
+            }
+            switch (op)
+            {
+                case EffectOperator.ADD:
+                    return DisplayWithoutOperator ? string.Format("{0} {1}", valText, dataName) : string.Format("+{0} {1}", valText, dataName);
+                case EffectOperator.SUB:
+                    return string.Format("-{0} {1}", valText, dataName);
+                case EffectOperator.MUL:
+                    return string.Format("x{0} {1}", valText, dataName);
+                case EffectOperator.DIV:
+                    return string.Format("/{0} {1}", valText, dataName);
+                case EffectOperator.SET:
+                    return string.Format("{1} = {0}", valText, dataName);
+                case EffectOperator.CAP:
+                    return string.Format("{1} <= {0}", valText, dataName);
+                case EffectOperator.TOMAX:
+                    return string.Format("{0} to max", dataName);
+                case EffectOperator.TOMIN:
+                    return string.Format("{0} to min", dataName);
+                case EffectOperator.BOOL_TRUE:
+                    return dataName;
+                case EffectOperator.BOOL_FALSE:
+                    return string.Format("no {0}", dataName);
+            }
+            return string.Format("{0} {1} {2}", dataName, op, valText);
         }
 
+        /// <summary>
+        /// "[key]" gives the executor's string data of that key, else the active player's.
+        /// </summary>
         public string GetValueBracketNotationString(string rawText, AEntity effectExecutor, APlayer activePlayer, GameObject externalTarget)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetValueBracketNotationString");
+            string key = rawText.Trim('[', ']');
+            string val = null;
+            if (effectExecutor != null)
+            {
+                val = effectExecutor.GetComponent<AGameData>().GetStringValue(key);
+            }
+            if (string.IsNullOrEmpty(val) && activePlayer != null)
+            {
+                val = activePlayer.GetComponent<AGameData>().GetStringValue(key);
+            }
+            if (string.IsNullOrEmpty(val))
+            {
+                ALogger.LogWarningFormat("No string value for {0}", rawText);
+                return rawText;
+            }
+            return val;
         }
 
+        /// <summary>
+        /// "[TARGET]" becomes the target's unique ID (entity) or player number, "[EXEC]" the
+        /// executor's unique ID, so a buff name can be made per target or per source.
+        /// </summary>
         public string ApplyBuffStringReplacements(string rawText, GameObject targetObj, AEntity effectExecutor)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.ApplyBuffStringReplacements");
+            string result = rawText;
+            if (result.Contains("[TARGET]"))
+            {
+                string targetID = "";
+                if (targetObj != null)
+                {
+                    AEntity e = targetObj.GetComponent<AEntity>();
+                    APlayer p = targetObj.GetComponent<APlayer>();
+                    targetID = e != null ? e.GetUniqueID() : (p != null ? p.PlayerNum.ToString() : targetObj.name);
+                }
+                result = result.Replace("[TARGET]", targetID);
+            }
+            if (result.Contains("[EXEC]"))
+            {
+                result = result.Replace("[EXEC]", effectExecutor != null ? effectExecutor.GetUniqueID() : "");
+            }
+            return result;
         }
 
+        /// <summary>
+        /// PayloadParam holds "Key:Value" entries separated by ';' (a key alone has an empty value).
+        /// </summary>
         public bool GetPayloadParamAsString(string paramKey, out string paramVal, bool allowEmpty)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsString");
+            paramVal = "";
+            if (string.IsNullOrEmpty(PayloadParam))
+            {
+                return false;
+            }
+            foreach (string entry in PayloadParam.Split(';'))
+            {
+                string key = entry.Trim();
+                string val = "";
+                int idx = key.IndexOf(':');
+                if (idx >= 0)
+                {
+                    val = key.Substring(idx + 1).Trim();
+                    key = key.Substring(0, idx).Trim();
+                }
+                if (key == paramKey)
+                {
+                    paramVal = val;
+                    return allowEmpty || !string.IsNullOrEmpty(val);
+                }
+            }
+            return false;
         }
 
         public bool GetPayloadParamAsBool(string paramKey)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsBool");
+            string val;
+            if (!GetPayloadParamAsString(paramKey, out val, true))
+            {
+                return false;
+            }
+            if (string.IsNullOrEmpty(val))
+            {
+                return true;
+            }
+            bool b;
+            if (bool.TryParse(val, out b))
+            {
+                return b;
+            }
+            return val != "0";
         }
 
         public bool GetPayloadParamAsFloat(string paramKey, out float paramVal)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsFloat");
+            paramVal = 0f;
+            string val;
+            if (!GetPayloadParamAsString(paramKey, out val, false))
+            {
+                return false;
+            }
+            return float.TryParse(val, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out paramVal);
         }
 
         public bool GetPayloadParamAsInt(string paramKey, out int paramVal)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsInt");
+            paramVal = 0;
+            string val;
+            if (!GetPayloadParamAsString(paramKey, out val, false))
+            {
+                return false;
+            }
+            return int.TryParse(val, out paramVal);
         }
 
+        /// <summary>
+        /// As GetPayloadParamAsInt; with allowGameValue a "#NAME" value is read as the active
+        /// player's game value.
+        /// </summary>
         public bool GetPayloadParamAsInt(string paramKey, bool allowGameValue, AEntity effectExecutor, APlayer activePlayer, GameObject externalTarget, GameObject standardTarget, out int paramVal)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.GetPayloadParamAsInt");
+            paramVal = 0;
+            string val;
+            if (!GetPayloadParamAsString(paramKey, out val, false))
+            {
+                return false;
+            }
+            if (allowGameValue && val.StartsWith("#"))
+            {
+                APlayer plr = activePlayer != null ? activePlayer : AGame.Instance.CurrPlayer;
+                float gameVal;
+                if (plr != null && plr.GetAsFloatOrGameValue(val, true, effectExecutor, out gameVal))
+                {
+                    paramVal = Mathf.RoundToInt(gameVal);
+                    return true;
+                }
+                return false;
+            }
+            return int.TryParse(val, out paramVal);
+        }
+
+        /// <summary>
+        /// One tooltip line for the effect: the operator text of a game data change, else the
+        /// effect's string-table entry for its payload.
+        /// </summary>
+        public string GetEffectDisplayText(AEntity effectExecutor, APlayer activePlayer, GameObject externalTarget)
+        {
+            if (EffectType == CardEffectType.CE_AdjustGameData)
+            {
+                if (PayloadWrapper == null)
+                {
+                    PayloadWrapper = new AStringWrapper(Payload);
+                }
+                ACardOperatorInfo opInfo = SplitOperatorPayloadSpecial(PayloadWrapper, OnSpecialValueLookup, true, effectExecutor, activePlayer, externalTarget);
+                return opInfo != null ? GetOperatorDisplay(opInfo.Op, opInfo.Data, opInfo.Val, opInfo.Val2) : "";
+            }
+            if (EffectType == CardEffectType.CE_None || EffectType == CardEffectType.CE_DebugLog)
+            {
+                return "";
+            }
+            return AStringTable.Instance.GetString(string.Format("Card-Effect-{0}", EffectType));
+        }
+
+        /// <summary>
+        /// Every filter must hold: CEF_Worker an executor with the worker tag (or FilterParam's tag),
+        /// CEF_Attachment an executor holding the card (or FilterParam's card) as an attachment.
+        /// </summary>
+        public bool PassesFilters(AEntity effectExecutor, ACard fromCard)
+        {
+            foreach (AFilterEntry filter in EffectFilters)
+            {
+                switch (filter.Filter)
+                {
+                    case CardEffectFilter.CEF_Worker:
+                        {
+                            string tag = string.IsNullOrEmpty(filter.FilterParam) ? cFilterTagWorker : filter.FilterParam;
+                            if (effectExecutor == null || !effectExecutor.HasTag(tag))
+                            {
+                                return false;
+                            }
+                        }
+                        break;
+                    case CardEffectFilter.CEF_Attachment:
+                        {
+                            string cardID = string.IsNullOrEmpty(filter.FilterParam) ? (fromCard != null ? fromCard.ID : "") : filter.FilterParam;
+                            if (effectExecutor == null || effectExecutor.Attachments == null || effectExecutor.Attachments.FindFirstCardByName(cardID, DeckZone.DZ_Current) == null)
+                            {
+                                return false;
+                            }
+                        }
+                        break;
+                }
+            }
+            return true;
+        }
+
+        public static string cFilterTagWorker = "Worker";
+
+        /// <summary>
+        /// Runs this effect through its registered handler. Returns the handler's result; false
+        /// when no handler is registered for the effect type.
+        /// </summary>
+        public bool ExecuteEffect(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
+        {
+            clearUndoBuffer = false;
+            SafeSetupDelegates();
+            if (PayloadWrapper == null)
+            {
+                PayloadWrapper = new AStringWrapper(Payload);
+            }
+            if (!PassesFilters(effectExecutor, fromCard))
+            {
+                // A filtered-out effect is skipped, which counts as done
+                return true;
+            }
+            CardEffectDelegate handler;
+            if (!EffectDelegates.TryGetValue(EffectType, out handler))
+            {
+                ALogger.LogWarningFormat("No handler for card effect {0} on card {1}", EffectType, fromCard != null ? fromCard.ID : "");
+                return false;
+            }
+            RandomSeed = UnityEngine.Random.Range(0, int.MaxValue);
+            return handler(effectExecutor, fromCard, choiceIndex, effectIndex, challengeResult, externalTarget, activePlayer, out clearUndoBuffer);
+        }
+
+        // PayloadParam of CE_PlayCard: turns until a delayed play
+        public static string cPayloadParamDelay = "Delay";
+        // Player data of a treaty with another player
+        public static string cTreatyDataPrefix = "Treaty-";
+
+        // The effect's targets; without a target the executor, else (playerFallback or no executor) the active player
+        protected List<GameObject> GetEffectTargets(AEntity effectExecutor, ACard fromCard, GameObject externalTarget, APlayer activePlayer, bool playerFallback)
+        {
+            List<GameObject> targets = new List<GameObject>();
+            ACardTargetInfo info = SplitTargetInfo(GetTargetInfoParams(effectExecutor, fromCard, false, activePlayer, externalTarget));
+            if (info != null)
+            {
+                targets.AddRange(info.Targets);
+            }
+            else if (!playerFallback && effectExecutor != null)
+            {
+                targets.Add(effectExecutor.gameObject);
+            }
+            else if (activePlayer != null)
+            {
+                targets.Add(activePlayer.gameObject);
+            }
+            return targets;
+        }
+
+        protected static ALocation GetLocationOf(GameObject obj)
+        {
+            ALocation loc = obj.GetComponent<ALocation>();
+            if (loc == null)
+            {
+                AEntity e = obj.GetComponent<AEntity>();
+                loc = e != null ? e.CurrentLoc : null;
+            }
+            return loc;
+        }
+
+        protected static void SetTreaty(APlayer player, int otherPlayerNum, string treaty)
+        {
+            AGameData gd = player.GetComponent<AGameData>();
+            string suffix = "-" + otherPlayerNum;
+            if (treaty == "Cancel")
+            {
+                List<string> keys = new List<string>();
+                foreach (AGameDataEntry e in gd.FindAllWithPrefix(cTreatyDataPrefix))
+                {
+                    if (e.Key.EndsWith(suffix))
+                    {
+                        keys.Add(e.Key);
+                    }
+                }
+                gd.RemoveBaseValues(keys, true);
+                return;
+            }
+            gd.SetBaseValue(cTreatyDataPrefix + treaty + suffix, 1f);
+        }
+
+        // The slots of the target tiles keep their worker and take the modifier
+        protected void SetSlotModifiers(AEntity effectExecutor, ACard fromCard, GameObject externalTarget, APlayer activePlayer, TileSlotModifier modifier)
+        {
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                AEntityTile tile = obj.GetComponent<AEntityTile>();
+                if (tile == null && loc != null)
+                {
+                    tile = loc.GetTile();
+                }
+                if (tile == null || tile.TileSlots == null)
+                {
+                    continue;
+                }
+                foreach (ATileSlot slot in tile.TileSlots)
+                {
+                    slot.SetWorker(slot.GetWorkerType(), slot.GetWorkerData(), modifier);
+                }
+            }
         }
 
         // ---- Effect handlers (registered in SafeSetupDelegates) ----
@@ -1106,77 +1743,265 @@ namespace ElveNo
 
         public bool DoCardEffectDebugLog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDebugLog");
+            clearUndoBuffer = false;
+            ALogger.LogStatus(string.Format("Card {0} choice {1} effect {2}: {3}", fromCard != null ? fromCard.ID : "", choiceIndex, effectIndex, Payload));
+            return true;
         }
 
         public bool DoCardEffectDestroyEntity(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDestroyEntity");
+            clearUndoBuffer = true;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AEntity e = obj.GetComponent<AEntity>();
+                if (e != null)
+                {
+                    e.DestroyEntity();
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectDestroyRegion(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDestroyRegion");
+            clearUndoBuffer = true;
+            // A region is a city centre and every tile whose city centre it is
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AEntityTile tile = obj.GetComponent<AEntityTile>();
+                if (tile == null)
+                {
+                    continue;
+                }
+                AEntityTile center = tile.CityCenter != null ? tile.CityCenter : tile;
+                APlayer owner = center.GetPlayer();
+                if (owner != null)
+                {
+                    foreach (AEntity e in new List<AEntity>(owner.Entities))
+                    {
+                        AEntityTile regionTile = e != null ? e.GetComponent<AEntityTile>() : null;
+                        if (regionTile != null && regionTile != center && regionTile.CityCenter == center)
+                        {
+                            regionTile.DestroyEntity();
+                        }
+                    }
+                }
+                center.DestroyEntity();
+            }
+            return true;
         }
 
         public bool DoCardEffectPlayCard(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayCard");
+            clearUndoBuffer = true;
+            ADeck fromDeck = null;
+            ACard card;
+            if (EffectType == CardEffectType.CE_DrawAndPlay)
+            {
+                // Payload names the deck to draw from
+                fromDeck = ADeckManager.Instance.GetDeckAuto(Payload, activePlayer.PlayerNum);
+                card = fromDeck != null ? fromDeck.Draw(activePlayer) : null;
+            }
+            else
+            {
+                card = ACard.FindFromText(Payload, out fromDeck);
+            }
+            if (card == null)
+            {
+                ALogger.LogWarningFormat("{0}: no card from {1}", EffectType, Payload);
+                return false;
+            }
+            int delay;
+            if (GetPayloadParamAsInt(cPayloadParamDelay, out delay) && delay > 0)
+            {
+                AGame.Instance.AddDelayedCard(card.ID, activePlayer.PlayerNum, AGame.Instance.TurnCount + delay);
+                return true;
+            }
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                AEntity targetEnt = obj.GetComponent<AEntity>();
+                APlayer targetPlayer = obj.GetComponent<APlayer>();
+                AEntity exec = targetEnt != null ? targetEnt : effectExecutor;
+                APlayer plr = targetPlayer != null ? targetPlayer : activePlayer;
+                if (card.CanPlay(exec, false, externalTarget, true, plr) == CanPlayResult.CPR_CanPlay)
+                {
+                    card.Play(exec, externalTarget, plr);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectWorldText(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectWorldText");
+            clearUndoBuffer = false;
+            string text = AStringTable.Instance.GetString(Payload);
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AGame.Instance.CreateTextFlyoff(text, obj);
+            }
+            return true;
         }
 
         public bool DoCardEffectRemoveEntitySpawns(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveEntitySpawns");
+            clearUndoBuffer = true;
+            // Every entity of the target players spawned by the region named in the payload goes
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr == null)
+                {
+                    continue;
+                }
+                foreach (AEntity e in new List<AEntity>(plr.Entities))
+                {
+                    if (e != null && e.GetComponent<AGameData>().GetStringValue(AEntity.cSpawnRegion) == Payload)
+                    {
+                        e.DestroyEntity();
+                    }
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectFakeCard(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectFakeCard");
+            clearUndoBuffer = true;
+            AQueuedCard queued = new AQueuedCard();
+            queued.IsFake = true;
+            queued.FakeCard = Payload;
+            queued.PlayerNum = activePlayer.PlayerNum;
+            queued.Entity = effectExecutor;
+            AGame.Instance.AddToCardQueue(queued);
+            return true;
         }
 
         public bool DoCardEffectPopupText(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPopupText");
+            clearUndoBuffer = false;
+            // Shown to the visualized player only, as a fake card dialog with the payload's text
+            if (activePlayer != null && activePlayer.IsVisualized())
+            {
+                AQueuedCard queued = new AQueuedCard();
+                queued.IsFake = true;
+                queued.FakeCard = Payload;
+                queued.PlayerNum = activePlayer.PlayerNum;
+                AGame.Instance.AddToCardQueue(queued);
+            }
+            return true;
         }
 
         public bool DoCardEffectPlaySound(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlaySound");
+            clearUndoBuffer = false;
+            if (ASoundManager.Instance != null && activePlayer != null && activePlayer.IsVisualized())
+            {
+                ASoundManager.Instance.PlaySoundForEvent(Payload, 0.0f);
+            }
+            return true;
         }
 
         public bool DoCardEffectUseCount(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectUseCount");
+            clearUndoBuffer = true;
+            // "cardID,delta": the executor's card gets delta more uses
+            string cardID, deltaText;
+            AGame.Split(Payload, ',', out cardID, out deltaText);
+            int delta;
+            if (effectExecutor == null || !int.TryParse(deltaText, out delta))
+            {
+                ALogger.LogWarningFormat("CE_UseCount bad payload {0}", Payload);
+                return false;
+            }
+            ACard card = effectExecutor.GetActionCard(cardID);
+            if (card == null)
+            {
+                return false;
+            }
+            card.UseCount += delta;
+            return true;
         }
 
         public bool DoCardEffectRevealTiles(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRevealTiles");
+            clearUndoBuffer = true;
+            // Payload: radius around each target revealed for the active player
+            int radius;
+            int.TryParse(Payload, out radius);
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation center = GetLocationOf(obj);
+                if (center == null)
+                {
+                    continue;
+                }
+                foreach (ATileCoord coord in AMapController.Instance.FindTilesInAreaWithMovementType(center.TileCoord, radius, MovementType.MT_None, activePlayer.PlayerNum))
+                {
+                    ALocation loc = AMapController.Instance.GetLocation(coord);
+                    if (loc != null)
+                    {
+                        loc.SetRevealed(true, activePlayer.PlayerNum);
+                    }
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectClearTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectClearTile");
+            clearUndoBuffer = true;
+            // The tile improvements on the target locations are removed
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc == null)
+                {
+                    continue;
+                }
+                foreach (AEntity e in new List<AEntity>(loc.Entities))
+                {
+                    if (e != null && !e.IsRemoved && e.HasTag(AEntityTile.cTagTileImprovement))
+                    {
+                        e.DestroyEntity();
+                    }
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectApplySlotModifier(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectApplySlotModifier");
+            clearUndoBuffer = true;
+            // Payload: the modifier every slot of the target tiles gets
+            TileSlotModifier modifier;
+            if (!Enum.TryParse(Payload, out modifier))
+            {
+                ALogger.LogWarningFormat("CE_ApplySlotModifier bad payload {0}", Payload);
+                return false;
+            }
+            SetSlotModifiers(effectExecutor, fromCard, externalTarget, activePlayer, modifier);
+            return true;
         }
 
         public bool DoCardEffectClearSlotModifier(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectClearSlotModifier");
+            clearUndoBuffer = true;
+            SetSlotModifiers(effectExecutor, fromCard, externalTarget, activePlayer, TileSlotModifier.TSM_Normal);
+            return true;
         }
 
         public bool DoCardEffectPlayFX(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayFX");
+            clearUndoBuffer = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc != null)
+                {
+                    AGame.Instance.CreateFXPrefab(Payload, loc, null);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectGatherResources(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1186,7 +2011,31 @@ namespace ElveNo
 
         public bool DoCardEffectCreateTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCreateTile");
+            clearUndoBuffer = true;
+            // Payload: the tile type built on each target location for the active player (replacing an empty tile)
+            AEntityInfo info = AEntityInfoManager.Instance.Get(Payload);
+            if (info == null)
+            {
+                ALogger.LogWarningFormat("CE_CreateTile unknown tile {0}", Payload);
+                return false;
+            }
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc == null)
+                {
+                    continue;
+                }
+                AEntityTile existing = loc.GetTile();
+                if (existing != null && existing.HasTag(AEntityTile.cSpecialTileEmpty))
+                {
+                    existing.DestroyEntity();
+                }
+                AEntity created = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, activePlayer, loc), info.ID, loc, activePlayer.PlayerNum, false);
+                any |= created != null;
+            }
+            return any;
         }
 
         public bool DoCardEffectSpecial(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1196,22 +2045,67 @@ namespace ElveNo
 
         public bool DoCardEffectUnlockContent(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectUnlockContent");
+            clearUndoBuffer = true;
+            // Payload: the unlock key (an entity type or content) the target players gain
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    plr.UnlockEntity(Payload);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectResearchTech(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectResearchTech");
+            // Payload: the tech to research for each target player
+            clearUndoBuffer = true;
+            ACardTargetInfo targetInfo = SplitTargetInfo(GetTargetInfoParams(effectExecutor, fromCard, false, activePlayer, externalTarget));
+            bool any = false;
+            foreach (GameObject target in targetInfo.Targets)
+            {
+                APlayer plr = (target != null) ? target.GetComponent<APlayer>() : null;
+                if (plr == null)
+                {
+                    continue;
+                }
+                plr.SetResearched(Payload);
+                any = true;
+            }
+            return any;
         }
 
         public bool DoCardEffectChooseAge(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectChooseAge");
+            clearUndoBuffer = true;
+            // Payload: the age card the player chose; it is recorded and played for the player
+            ACard ageCard = ACard.FindFromText(Payload);
+            if (ageCard == null)
+            {
+                ALogger.LogWarningFormat("CE_ChooseAge unknown age {0}", Payload);
+                return false;
+            }
+            activePlayer.OnAddChosenAge(ageCard.ID);
+            ageCard.Play(null, null, activePlayer);
+            return true;
         }
 
         public bool DoCardEffectChangeTerritoryControl(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectChangeTerritoryControl");
+            clearUndoBuffer = true;
+            // The target locations pass to the active player (or, with payload NEUTRAL, to nobody)
+            int newOwner = Payload == "NEUTRAL" ? 0 : activePlayer.PlayerNum;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc != null && loc.PlayerNum != newOwner)
+                {
+                    loc.SetPlayer(newOwner);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectRevealHiddenTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1221,22 +2115,63 @@ namespace ElveNo
 
         public bool DoCardEffectRebuildVisuals(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRebuildVisuals");
+            clearUndoBuffer = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc != null)
+                {
+                    loc.RebuildVisuals(false);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectBorderVision(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectBorderVision");
+            clearUndoBuffer = true;
+            // Every location the target players own is revealed to the active player
+            HashSet<int> owners = new HashSet<int>();
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    owners.Add(plr.PlayerNum);
+                }
+            }
+            foreach (ALocation loc in AMapController.Instance.Locations.Values)
+            {
+                if (owners.Contains(loc.PlayerNum))
+                {
+                    loc.SetRevealed(true, activePlayer.PlayerNum);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectAssignSpecialization(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAssignSpecialization");
+            clearUndoBuffer = true;
+            ADomainManager dm = activePlayer.GetComponent<ADomainManager>();
+            if (dm == null)
+            {
+                return false;
+            }
+            dm.SelectDomainSpecialization(Payload, true, false);
+            return true;
         }
 
         public bool DoCardEffectRemoveSpecialization(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveSpecialization");
+            clearUndoBuffer = true;
+            ADomainManager dm = activePlayer.GetComponent<ADomainManager>();
+            if (dm == null)
+            {
+                return false;
+            }
+            dm.RemoveDomainSpecialization(Payload, activePlayer);
+            return true;
         }
 
         public bool DoCardEffectRefillCultureMeter(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1246,17 +2181,68 @@ namespace ElveNo
 
         public bool DoCardEffectShowDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectShowDialog");
+            clearUndoBuffer = false;
+            // Payload: the card shown to the active player through the card queue
+            ADeck fromDeck;
+            ACard card = ACard.FindFromText(Payload, out fromDeck);
+            if (card == null)
+            {
+                ALogger.LogWarningFormat("CE_ShowDialog unknown card {0}", Payload);
+                return false;
+            }
+            AQueuedCard queued = new AQueuedCard();
+            queued.Card = card;
+            queued.FromDeck = fromDeck;
+            queued.Entity = effectExecutor;
+            queued.PlayerNum = activePlayer.PlayerNum;
+            queued.PlayType = CardPlayType.CPT_Event;
+            AGame.Instance.AddToCardQueue(queued);
+            return true;
         }
 
         public bool DoCardEffectAdjustPopulation(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAdjustPopulation");
+            clearUndoBuffer = true;
+            int delta;
+            if (!int.TryParse(Payload, out delta))
+            {
+                ALogger.LogWarningFormat("CE_AdjustPopulation bad payload {0}", Payload);
+                return false;
+            }
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AGameData gd = obj.GetComponent<AGameData>();
+                if (gd != null && obj.GetComponent<ACity>() != null)
+                {
+                    gd.AdjustBaseValue(ACity.cPopulation, delta, true);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectCityProduction(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCityProduction");
+            clearUndoBuffer = true;
+            // Payload: the entity type put first in the target city's production queue
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ACity city = obj.GetComponent<ACity>();
+                if (city == null)
+                {
+                    AEntityTile tile = obj.GetComponent<AEntityTile>();
+                    if (tile != null && tile.CityCenter != null)
+                    {
+                        city = tile.CityCenter.GetComponent<ACity>();
+                    }
+                }
+                if (city != null)
+                {
+                    city.PrimaryProductionQueue.AddToProductionQueue(Payload, 0);
+                    any = true;
+                }
+            }
+            return any;
         }
 
         public bool DoCardEffectPlayerMessage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1266,7 +2252,27 @@ namespace ElveNo
 
         public bool DoCardEffectDiplomaticRelationship(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectDiplomaticRelationship");
+            // Payload: the DiplomaticRelationship the playing player takes up with each target player
+            clearUndoBuffer = true;
+            DiplomaticRelationship relationship;
+            if (activePlayer == null || !Enum.TryParse(Payload, out relationship))
+            {
+                ALogger.LogWarningFormat("Bad diplomatic relationship payload {0}", Payload);
+                return false;
+            }
+            ACardTargetInfo targetInfo = SplitTargetInfo(GetTargetInfoParams(effectExecutor, fromCard, false, activePlayer, externalTarget));
+            bool any = false;
+            foreach (GameObject target in targetInfo.Targets)
+            {
+                APlayer other = (target != null) ? target.GetComponent<APlayer>() : null;
+                if (other == null || other == activePlayer)
+                {
+                    continue;
+                }
+                activePlayer.SetDiplomaticRelationship(other.PlayerNum, relationship, true);
+                any = true;
+            }
+            return any;
         }
 
         public bool DoCardEffectCrisisHistory(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1276,27 +2282,79 @@ namespace ElveNo
 
         public bool DoCardEffectMovementTypeOverride(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectMovementTypeOverride");
+            clearUndoBuffer = true;
+            // "terrainID,MovementType" for the target players
+            string terrainID, mtText;
+            AGame.Split(Payload, ',', out terrainID, out mtText);
+            MovementType mt;
+            if (!Enum.TryParse(mtText, out mt))
+            {
+                ALogger.LogWarningFormat("CE_MovementTypeOverride bad payload {0}", Payload);
+                return false;
+            }
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    plr.AddMovementTypeOverride(terrainID, mt);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectRecalculateMoveCosts(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRecalculateMoveCosts");
+            clearUndoBuffer = false;
+            foreach (ALocation loc in AMapController.Instance.Locations.Values)
+            {
+                loc.UpdateMoveCostForPlayer(activePlayer.PlayerNum);
+            }
+            return true;
         }
 
         public bool DoCardEffectAddHelpTopic(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAddHelpTopic");
+            clearUndoBuffer = false;
+            string topic, link;
+            AGame.Split(Payload, ',', out topic, out link);
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    plr.AddHelpTopic(topic, link);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectInvokePower(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectInvokePower");
+            clearUndoBuffer = true;
+            // Payload: the culture power used by the active player on the external target (or the executor)
+            ACulturePowerManager powerManager = activePlayer.GetComponent<ACulturePowerManager>();
+            if (powerManager == null)
+            {
+                return false;
+            }
+            GameObject target = externalTarget != null ? externalTarget : (effectExecutor != null ? effectExecutor.gameObject : null);
+            return powerManager.UsePower(Payload, activePlayer, target);
         }
 
         public bool DoCardEffectRemoveBuffs(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRemoveBuffs");
+            clearUndoBuffer = true;
+            // Payload: the buff ID root removed from every target (all buffs for an empty payload)
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AGameData gd = obj.GetComponent<AGameData>();
+                if (gd != null)
+                {
+                    gd.RemoveBuffs(Payload);
+                }
+            }
+            return true;
         }
 
         public bool DoCardEffectSpawnLandmark(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1306,12 +2364,50 @@ namespace ElveNo
 
         public bool DoClearAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoClearAlert");
+            clearUndoBuffer = false;
+            // Payload: the alert type cleared for the executor (all of that type)
+            AGameAlertType alertType;
+            if (!Enum.TryParse(Payload, out alertType))
+            {
+                ALogger.LogWarningFormat("CE_ClearAlert bad payload {0}", Payload);
+                return false;
+            }
+            AAlertManager am = activePlayer.GetComponent<AAlertManager>();
+            if (am == null)
+            {
+                return false;
+            }
+            am.ClearAlerts(alertType, effectExecutor);
+            return true;
         }
 
         public bool DoCreateAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCreateAlert");
+            clearUndoBuffer = false;
+            // Payload: the alert type raised for the active player, aimed at the executor
+            AGameAlertType alertType;
+            if (!Enum.TryParse(Payload, out alertType))
+            {
+                ALogger.LogWarningFormat("CE_CreateAlert bad payload {0}", Payload);
+                return false;
+            }
+            AAlertManager am = activePlayer.GetComponent<AAlertManager>();
+            if (am == null)
+            {
+                return false;
+            }
+            AGameAlert alert = am.CreateGameAlert(AGameAlertSeverity.GAS_Normal, alertType, activePlayer.PlayerNum, false, true, fromCard != null ? fromCard.ID : "");
+            if (alert == null)
+            {
+                return true;
+            }
+            alert.TargetEntity = effectExecutor;
+            if (effectExecutor != null && effectExecutor.CurrentLoc != null)
+            {
+                alert.TargetCoord = effectExecutor.CurrentLoc.TileCoord;
+            }
+            am.AddSafe(alert, true);
+            return true;
         }
 
         public bool DoDataAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1326,17 +2422,74 @@ namespace ElveNo
 
         public bool DoMessageDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoMessageDialog");
+            clearUndoBuffer = false;
+            // Payload: the text key shown to the active player in a message card
+            AQueuedCard queued = new AQueuedCard();
+            queued.IsFake = true;
+            queued.FakeCard = Payload;
+            queued.PlayerNum = activePlayer.PlayerNum;
+            AGame.Instance.AddToCardQueue(queued);
+            return true;
         }
 
         public bool DoCardEffectPlayerTreaty(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayerTreaty");
+            clearUndoBuffer = true;
+            // Treaties are kept on both players as "Treaty-<type>-<other player>"; "Cancel" ends them all
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer other = obj.GetComponent<APlayer>();
+                if (other == null || other == activePlayer)
+                {
+                    continue;
+                }
+                SetTreaty(activePlayer, other.PlayerNum, Payload);
+                SetTreaty(other, activePlayer.PlayerNum, Payload);
+            }
+            return true;
         }
+
+        public static string cReligionPayloadCreate = "CREATE";
 
         public bool DoCardEffectAdjustReligion(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectAdjustReligion");
+            // Payload CREATE: the target player founds a religion in its largest region (a human
+            // names it in the create dialog, the AI picks a default one); any other payload is the
+            // religion the target player takes up
+            clearUndoBuffer = true;
+            ACardTargetInfo targetInfo = SplitTargetInfo(GetTargetInfoParams(effectExecutor, fromCard, false, activePlayer, externalTarget));
+            bool any = false;
+            foreach (GameObject target in targetInfo.Targets)
+            {
+                APlayer plr = (target != null) ? target.GetComponent<APlayer>() : null;
+                if (plr == null)
+                {
+                    continue;
+                }
+                if (Payload == cReligionPayloadCreate)
+                {
+                    ACity city = (effectExecutor != null && effectExecutor.GetComponent<ACity>() != null) ? effectExecutor.GetComponent<ACity>() : plr.GetCityWithLargestPopulation();
+                    if (city == null)
+                    {
+                        continue;
+                    }
+                    if (plr.PlayerType == APlayerType.PT_AI)
+                    {
+                        plr.GetComponent<APlayerAI>().CreateNewReligion(city.GetTileCoord());
+                    }
+                    else if (plr.IsVisualized())
+                    {
+                        ACommandManager.Instance.PendingReligionCity = city;
+                        AUIManager.Instance.ShowReligionCreateDialog();
+                    }
+                }
+                else
+                {
+                    plr.SetReligion(Payload);
+                }
+                any = true;
+            }
+            return any;
         }
 
         public bool DoFakeConvertUnits(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -1346,12 +2499,46 @@ namespace ElveNo
 
         public bool DoChangeTerrain(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoChangeTerrain");
+            clearUndoBuffer = true;
+            // Payload: the terrain type the target locations become
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc != null)
+                {
+                    loc.TerrainType = Payload;
+                    loc.RebuildVisuals(false);
+                }
+            }
+            return true;
         }
 
         public bool DoApplyDamage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoApplyDamage");
+            clearUndoBuffer = true;
+            // Payload: health taken from each target unit; a unit left with none dies at the phase's end
+            float damage;
+            if (!float.TryParse(Payload, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out damage))
+            {
+                ALogger.LogWarningFormat("CE_ApplyDamage bad payload {0}", Payload);
+                return false;
+            }
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                AEntityCharacter unit = obj.GetComponent<AEntityCharacter>();
+                if (unit == null)
+                {
+                    continue;
+                }
+                AGameData gd = unit.GetComponent<AGameData>();
+                float health = Mathf.Max(0f, gd.GetFloatValue(AEntityCharacter.cStatHealth) - damage);
+                gd.SetBaseValue(AEntityCharacter.cStatHealth, health);
+                if (health <= 0f)
+                {
+                    AGame.Instance.AddPendingDead(unit);
+                }
+            }
+            return true;
         }
 
         public bool DoRebuildLighting(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -8,9 +10,69 @@ namespace ElveNo
 	/// </summary>
 	public class ACardPlayDialog : ADialogBase
 	{
+		protected ACard ShownCard;
+		protected int ForPlayerNum;
+		protected AEntity TriggeringEntity;
+		protected CardPlayType PlayType;
+
+		// One button per choice ("Choice<n>" under the dialog), rebuilt for each card
+		protected List<Button> ChoiceButtons = new List<Button>();
+
 		public void SetCard(ACard card, int forPlayerNum, AEntity triggeringEntity, CardPlayType cardPlayType, bool showChoices)
 		{
-			throw new NotImplementedException("unwritten: ACardPlayDialog.SetCard");
+			ShownCard = card;
+			ForPlayerNum = forPlayerNum;
+			TriggeringEntity = triggeringEntity;
+			PlayType = cardPlayType;
+
+			foreach (Button old in ChoiceButtons)
+			{
+				if (old != null)
+				{
+					Destroy(old.gameObject);
+				}
+			}
+			ChoiceButtons.Clear();
+
+			APlayer player = AGame.Instance.GetPlayer(forPlayerNum);
+			// A card without choices to pick from gets one button that plays it whole.
+			int buttonCount = (showChoices && card.ExecutionType == CardEffectExecutionType.CX_Choice) ? card.Choices.Count : 1;
+			for (int i = 0; i < buttonCount; i++)
+			{
+				GameObject buttonObj = new GameObject("Choice" + i);
+				buttonObj.transform.SetParent(transform, false);
+				Button button = buttonObj.AddComponent<Button>();
+				bool valid = buttonCount == 1 || card.IsChoiceValid(i, triggeringEntity, player, null, false, false, false);
+				button.interactable = valid;
+				int choiceIndex = i;
+				button.onClick.AddListener(() => OnChoiceSelected(choiceIndex));
+				ChoiceButtons.Add(button);
+			}
+		}
+
+		/// <summary>
+		/// Plays the picked choice for the dialog's player, then closes.
+		/// </summary>
+		public void OnChoiceSelected(int choiceIndex)
+		{
+			if (ShownCard == null)
+			{
+				return;
+			}
+			APlayer player = AGame.Instance.GetPlayer(ForPlayerNum);
+			APlayer prevPlayer = AGame.Instance.CurrPlayer;
+			AGame.Instance.CurrPlayer = player;
+			if (ShownCard.ExecutionType == CardEffectExecutionType.CX_Choice)
+			{
+				ShownCard.OptionChoice(choiceIndex, TriggeringEntity);
+			}
+			else
+			{
+				ShownCard.Play(TriggeringEntity, null, player);
+			}
+			AGame.Instance.CurrPlayer = prevPlayer;
+			ShownCard = null;
+			CloseDialog();
 		}
 	}
 }

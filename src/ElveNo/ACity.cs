@@ -70,6 +70,54 @@ namespace ElveNo
 		// Town coordinates read from a save, linked again in PostLoad
 		protected List<ATileCoord> PendingLinkedTownLocations = new List<ATileCoord>();
 
+		// City game data keys
+		public static string cSiegeDebuffID = "SiegeDebuff";
+		public static string cTagProjectOutput = "ProjectOutput:";
+		public static string cIsVassal = "IsVassal";
+		public static string cIsSubregion = "IsSubregion";
+		public static string cRegionLevel = "RegionLevel";
+		public static string cPopulationLimitBonus = "PopulationLimitBonus";
+		public static string cFoodStored = "FoodStored";
+		public static string cUnrest = "Unrest";
+		public static string cStatUnrestSuppression = "StatUnrestSuppression";
+		public static string cStatHealth = "StatHealth";
+		public static string cStatHealthMax = "StatHealthMax";
+		public static string cExpansionCostKey = "ExpansionCost";
+		public static string cExpansionPointsPerTile = "ExpansionPointsPerTile";
+		public static string cLinkedCity = "LinkedCity";
+		public static string cTradeSlotsImport = "TradeSlotsImport";
+		public static string cTradeSlotsExport = "TradeSlotsExport";
+		public static string cBonusWorkers = "BonusWorkers";
+		public static string cWorkerCodeLockedRoot = "WorkerCodeLocked-";
+		public static string cTradeSource = "Trade";
+		public static string cUnrestIconRoot = "Unrest-";
+		public static string cCityIncomeBuffRoot = "CityIncome";
+
+		// Game values of growth
+		public static string cGameValueGrowthFoodBase = "#CITY_GROWTH_FOOD_BASE";
+		public static string cGameValueGrowthFoodPerPop = "#CITY_GROWTH_FOOD_PER_POP";
+
+		// Unrest points per unrest level, and the highest level (an outbreak)
+		public static float cUnrestPerLevel = 2.0f;
+		public static int cMaxUnrestLevel = 3;
+		// People a region feeds, houses and keeps content without any supply
+		public static int cNeedFreePopulation = 2;
+		// Religion points one person holds
+		public static float cReligionPointsPerPop = 10.0f;
+		// Culture paid per person of a vassal broken up
+		public static float cDestroyVassalCulturePerPop = 5.0f;
+
+		// Runtime state (rebuilt from the game data and the map after a load)
+		protected AResourceManifest CityIncome = new AResourceManifest();
+		protected Dictionary<string, float> NeedSatisfaction = new Dictionary<string, float>();
+		protected Dictionary<string, float> PrevReligionPoints = new Dictionary<string, float>();
+		protected List<AReligionSource> ReligiousSourcesVisData = new List<AReligionSource>();
+		protected List<AReligionSource> PrevReligiousSourcesVisData = new List<AReligionSource>();
+		protected List<AEntity> BuiltEntities = new List<AEntity>();
+		protected ACityFrame CityFrame;
+		protected bool HasCityAttackBeenUsed = false;
+		protected bool ProductionQueueReady = false;
+
 		public static bool IsReligionReal(string religionID)
 		{
 			return !string.IsNullOrEmpty(religionID) &&
@@ -80,17 +128,39 @@ namespace ElveNo
 
 		public static string GetSiegeDebuffID()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetSiegeDebuffID");
+			return cSiegeDebuffID;
 		}
 
 		public static List<AResourceEntry> GetCityProjectOutput(AEntityInfo entityInfo, APlayer player)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetCityProjectOutput");
+			List<AResourceEntry> outputs = new List<AResourceEntry>();
+			// A project converts production into what its "ProjectOutput:<resource>,<points per unit>,<amount>" tags name
+			foreach (string tag in entityInfo.GetTagsFromRoot(cTagProjectOutput))
+			{
+				List<string> parts = AGame.Split(tag, ',');
+				float pointsPerUnit;
+				float amount = 1f;
+				if (parts.Count < 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pointsPerUnit) || pointsPerUnit <= 0f)
+				{
+					ALogger.LogWarningFormat("City project {0} has malformed output {1}", entityInfo.ID, tag);
+					continue;
+				}
+				if (parts.Count > 2)
+				{
+					float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount);
+				}
+				if (player != null)
+				{
+					amount *= 1f + player.GetComponent<AGameData>().GetFloatValue(APlayer.cProjectOutputFactor);
+				}
+				outputs.Add(new AResourceEntry(cProductionPoints, pointsPerUnit, parts[0], amount, ResourceConversionType.RCT_Produced));
+			}
+			return outputs;
 		}
 
 		public static string GetExpansionProgressKey(ATileCoord coord)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetExpansionProgressKey");
+			return cExpansionPoints + "-" + coord.ToString();
 		}
 
 		#region Accessors
@@ -171,92 +241,195 @@ namespace ElveNo
 
 		public string GetDisplayName()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetDisplayName");
+			AEntityTile tile = GetTile();
+			string name = GetComponent<AGameData>().GetStringValue(AEntity.cEntityName);
+			if (!string.IsNullOrEmpty(name))
+			{
+				return name;
+			}
+			return tile != null ? tile.TypeID : gameObject.name;
 		}
 
 		public bool IsVassal()
 		{
-			throw new NotImplementedException("unwritten: ACity.IsVassal");
+			return GetComponent<AGameData>().GetFloatValueAsBool(cIsVassal);
 		}
 
 		public bool IsOutpost()
 		{
-			throw new NotImplementedException("unwritten: ACity.IsOutpost");
+			AEntityTile tile = GetTile();
+			return tile != null && tile.HasTag(cTagOutpost);
 		}
 
 		public bool IsSubregion()
 		{
-			throw new NotImplementedException("unwritten: ACity.IsSubregion");
+			return GetComponent<AGameData>().GetFloatValueAsBool(cIsSubregion);
 		}
 
 		public int GetPopulation(bool includePending = true)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetPopulation");
+			int pop = GetComponent<AGameData>().GetFloatValueAsInt(cPopulation);
+			if (!includePending)
+			{
+				// People promised to the units in the queue are not counted
+				for (int i = 0; i < PrimaryProductionQueue.GetCount(); i++)
+				{
+					AEntityInfo queued = PrimaryProductionQueue.GetQueuedItem(i);
+					if (queued != null)
+					{
+						pop -= queued.GetStartingDataValueAsInt(cPopulationCost, GetPlayer());
+					}
+				}
+			}
+			return Mathf.Max(0, pop);
 		}
 
 		public int GetRegionLevel()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetRegionLevel");
+			return Mathf.Max(1, GetComponent<AGameData>().GetFloatValueAsInt(cRegionLevel, 1));
 		}
 
 		public int GetMaximumPopulation()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetMaximumPopulation");
+			APlayer plr = GetPlayer();
+			float perLevel = (plr != null) ? plr.GetGameValue(APlayer.cGameValuePopulationLimitPerRegionLevel, false, false, 5f) : 5f;
+			return Mathf.RoundToInt(perLevel * GetRegionLevel()) + GetComponent<AGameData>().GetFloatValueAsInt(cPopulationLimitBonus);
 		}
 
 		public string GetPopulationTooltipText(bool showDetails)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetPopulationTooltipText");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-City-PopulationFormat"), GetPopulation(), GetMaximumPopulation()));
+			if (showDetails)
+			{
+				sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-City-GrowthFormat"), GetFoodStored(), GetGrowthCost(), GetProjectedIncome(cResCityFood)));
+				foreach (string need in ActiveNeeds)
+				{
+					sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-City-UnmetNeedFormat"), need));
+				}
+			}
+			return AGame.TrimTrailingWhitespace(sb.ToString(), false);
 		}
 
 		public void KillPopulation(int count, bool notify)
 		{
-			throw new NotImplementedException("unwritten: ACity.KillPopulation");
+			if (count <= 0)
+			{
+				return;
+			}
+			AWorkerManager wm = GetComponent<AWorkerManager>();
+			int killed = (wm != null) ? wm.KillWorkers(count) : count;
+			AGameData gd = GetComponent<AGameData>();
+			int newPop = Mathf.Max(0, GetPopulation() - killed);
+			gd.SetBaseValue(cPopulation, newPop);
+			APlayer plr = GetPlayer();
+			if (plr != null)
+			{
+				plr.ComputeTotalPopulation(notify);
+			}
+			FullRefreshEconomy(notify);
 		}
 
 		public void SetSelected(bool selected)
 		{
-			throw new NotImplementedException("unwritten: ACity.SetSelected");
+			ACityFrame frame = GetCityFrame();
+			if (frame != null)
+			{
+				frame.Refresh();
+			}
 		}
 
 		public void UpdateFrame()
 		{
-			throw new NotImplementedException("unwritten: ACity.UpdateFrame");
+			ACityFrame frame = GetCityFrame();
+			if (frame != null)
+			{
+				frame.Refresh();
+			}
 		}
 
 		public void SetCityFrameVisibility(bool visible)
 		{
-			throw new NotImplementedException("unwritten: ACity.SetCityFrameVisibility");
+			ACityFrame frame = GetCityFrame();
+			if (frame != null)
+			{
+				frame.gameObject.SetActive(visible);
+			}
 		}
 
 		public ACityFrame GetCityFrame()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetCityFrame");
+			if (CityFrame == null)
+			{
+				CityFrame = GetComponentInChildren<ACityFrame>(true);
+			}
+			return CityFrame;
 		}
 
 		public bool HasCityAttackAvailable(bool checkActionPoints = false)
 		{
-			throw new NotImplementedException("unwritten: ACity.HasCityAttackAvailable");
+			if (IsOutpost() || HasCityAttackBeenUsed)
+			{
+				return false;
+			}
+			AEntityTile tile = GetTile();
+			if (tile == null || !tile.HasActionCard(cCityAttackCardName))
+			{
+				return false;
+			}
+			if (checkActionPoints)
+			{
+				APlayer plr = GetPlayer();
+				return plr != null && plr.GetComponent<AGameData>().GetFloatValue(ACard.cActionPoints) > 0f;
+			}
+			return true;
 		}
 
 		public void ResetVisibilityFromCityAttack()
 		{
-			throw new NotImplementedException("unwritten: ACity.ResetVisibilityFromCityAttack");
+			HasCityAttackBeenUsed = false;
+			UpdateFrame();
 		}
 
 		public bool HasBuildingAction(string actionCardName)
 		{
-			throw new NotImplementedException("unwritten: ACity.HasBuildingAction");
+			foreach (AEntity building in GetBuildings())
+			{
+				if (building != null && building.HasActionCard(actionCardName))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public bool HasSiegeDebuff()
 		{
-			throw new NotImplementedException("unwritten: ACity.HasSiegeDebuff");
+			AGameData gd = GetComponent<AGameData>();
+			return gd.FindExistingBuff(cSiegeDebuffID) != null;
 		}
 
 		public bool HasInjuredDefenders()
 		{
-			throw new NotImplementedException("unwritten: ACity.HasInjuredDefenders");
+			ALocation loc = GetLocation();
+			if (loc == null)
+			{
+				return false;
+			}
+			foreach (AEntity ent in loc.GetEntities(PlayerNum))
+			{
+				AEntityCharacter unit = (ent != null) ? ent.GetComponent<AEntityCharacter>() : null;
+				if (unit == null)
+				{
+					continue;
+				}
+				AGameData ugd = unit.GetComponent<AGameData>();
+				if (ugd.GetFloatValue(cStatHealth) < ugd.GetFloatValue(cStatHealthMax))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		#endregion
@@ -265,67 +438,219 @@ namespace ElveNo
 
 		public List<AEntityTile> GetControlledTiles(string filterTag = "")
 		{
-			throw new NotImplementedException("unwritten: ACity.GetControlledTiles");
+			List<AEntityTile> tiles = new List<AEntityTile>();
+			foreach (ATileCoord coord in ControlledLocations)
+			{
+				AEntityTile tile = AMapController.Instance.GetTile(coord);
+				if (tile == null)
+				{
+					continue;
+				}
+				if (!string.IsNullOrEmpty(filterTag) && !tile.HasTag(filterTag))
+				{
+					continue;
+				}
+				tiles.Add(tile);
+			}
+			return tiles;
 		}
 
 		public List<AEntityTile> GetAllTiles()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetAllTiles");
+			List<AEntityTile> tiles = GetControlledTiles();
+			AEntityTile own = GetTile();
+			if (own != null && !tiles.Contains(own))
+			{
+				tiles.Insert(0, own);
+			}
+			return tiles;
 		}
 
 		public IEnumerable<ALocation> GetAllBorderLocations()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetAllBorderLocations");
+			List<ALocation> border = new List<ALocation>();
+			foreach (ATileCoord coord in ControlledLocations)
+			{
+				foreach (ATileCoord adj in AMapController.GetAdjacentCoords(coord))
+				{
+					if (ControlledLocations.Contains(adj))
+					{
+						continue;
+					}
+					ALocation loc = AMapController.Instance.GetLocation(adj);
+					if (loc != null && !border.Contains(loc))
+					{
+						border.Add(loc);
+					}
+				}
+			}
+			return border;
 		}
 
 		public void RemoveControlledLocation(ATileCoord coord, bool updateBorders)
 		{
-			throw new NotImplementedException("unwritten: ACity.RemoveControlledLocation");
+			if (!ControlledLocations.Remove(coord))
+			{
+				return;
+			}
+			AEntityTile tile = AMapController.Instance.GetTile(coord);
+			if (tile != null && tile.CityCenter == GetTile())
+			{
+				AWorkerManager wm = GetComponent<AWorkerManager>();
+				if (wm != null)
+				{
+					wm.RemoveAllWorkers(tile);
+				}
+				tile.CityCenter = null;
+			}
+			ClearTileYieldCache();
+			if (updateBorders)
+			{
+				FullRefreshEconomy(false);
+			}
 		}
 
 		public List<AEntityBuilding> GetTileImprovements(string withTag, bool includeRazed, bool includeQueued)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetTileImprovements");
+			List<AEntityBuilding> found = new List<AEntityBuilding>();
+			foreach (AEntityTile tile in GetAllTiles())
+			{
+				if (tile.CurrentLoc == null)
+				{
+					continue;
+				}
+				foreach (AEntity ent in tile.CurrentLoc.GetEntitiesWithTag(AEntityTile.cTagTileImprovement, includeRazed))
+				{
+					AEntityBuilding building = ent.GetComponent<AEntityBuilding>();
+					if (building == null)
+					{
+						continue;
+					}
+					if (!string.IsNullOrEmpty(withTag) && !building.HasTag(withTag))
+					{
+						continue;
+					}
+					found.Add(building);
+				}
+			}
+			return found;
 		}
 
 		public List<AEntity> GetBuildings(bool includeQueued = false)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetBuildings");
+			List<AEntity> buildings = new List<AEntity>();
+			ALocation loc = GetLocation();
+			if (loc != null)
+			{
+				foreach (AEntity ent in loc.GetEntitiesWithTag(cTagBuilding))
+				{
+					if (ent != null && ent.gameObject != gameObject && !buildings.Contains(ent))
+					{
+						buildings.Add(ent);
+					}
+				}
+			}
+			foreach (AEntity built in BuiltEntities)
+			{
+				if (built != null && !built.IsRemoved && !buildings.Contains(built) && built.HasTag(cTagBuilding))
+				{
+					buildings.Add(built);
+				}
+			}
+			if (includeQueued)
+			{
+				// Queued items have no entity yet: they are counted by the callers through the queue
+			}
+			return buildings;
 		}
 
 		public int GetBuildingCount(string typeID)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetBuildingCount");
+			int count = 0;
+			foreach (AEntity building in GetBuildings())
+			{
+				if (building.TypeID == typeID)
+				{
+					count++;
+				}
+			}
+			return count;
 		}
 
 		public bool HasBuilding(string typeID)
 		{
-			throw new NotImplementedException("unwritten: ACity.HasBuilding");
+			return GetBuildingCount(typeID) > 0;
 		}
 
 		public int GetTileImprovementCount(string typeID)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetTileImprovementCount");
+			int count = 0;
+			foreach (AEntityBuilding imp in GetTileImprovements("", false, false))
+			{
+				if (imp.TypeID == typeID)
+				{
+					count++;
+				}
+			}
+			return count;
 		}
 
 		public AEntityTile FindClosestSettlement(ATileCoord coord)
 		{
-			throw new NotImplementedException("unwritten: ACity.FindClosestSettlement");
+			AEntityTile best = GetTile();
+			int bestDist = (best != null && best.CurrentLoc != null) ? best.CurrentLoc.TileCoord.TileDistance(coord) : int.MaxValue;
+			foreach (ATown town in LinkedTowns)
+			{
+				if (town == null)
+				{
+					continue;
+				}
+				int dist = town.GetTileCoord().TileDistance(coord);
+				if (dist < bestDist)
+				{
+					bestDist = dist;
+					best = town.GetTile();
+				}
+			}
+			return best;
 		}
 
 		public ATileCoord GetSpawnLocation(AEntityInfo entityInfo)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetSpawnLocation");
+			// A unit may be set to come out at a chosen tile type ("SpawnAtType-<entity>")
+			string spawnAt = GetComponent<AGameData>().GetStringValue(cSpawnAtTypeRoot + "-" + entityInfo.ID);
+			if (!string.IsNullOrEmpty(spawnAt))
+			{
+				foreach (AEntityTile tile in GetControlledTiles())
+				{
+					if (tile.TypeID == spawnAt)
+					{
+						return tile.CurrentLoc.TileCoord;
+					}
+				}
+			}
+			return GetTileCoord();
 		}
 
 		public int GetTurnsToBuild(AEntityInfo entityInfo)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetTurnsToBuild");
+			return PrimaryProductionQueue.GetTurnsToBuild(entityInfo);
 		}
 
 		public void OnBuildQueueCompleted(AEntity builtEntity)
 		{
-			throw new NotImplementedException("unwritten: ACity.OnBuildQueueCompleted");
+			if (builtEntity == null)
+			{
+				return;
+			}
+			BuiltEntities.Add(builtEntity);
+			APlayer plr = GetPlayer();
+			if (PrimaryProductionQueue.IsEmpty() && plr != null && plr.PlayerType == APlayerType.PT_Human)
+			{
+				AGameAlert alert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_CityQueueEmpty, PlayerNum);
+				alert.TargetCoord = GetTileCoord();
+			}
+			FullRefreshEconomy(true);
 		}
 
 		#endregion
@@ -334,22 +659,39 @@ namespace ElveNo
 
 		public bool GetIsExpansionAllowed()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetIsExpansionAllowed");
+			return !IsOutpost() && !IsVassal() && !IsBeingDestroyed;
 		}
 
 		public float ComputeExpansionCost(ALocation location, int forPlayer)
 		{
-			throw new NotImplementedException("unwritten: ACity.ComputeExpansionCost");
+			if (location == null)
+			{
+				return 0f;
+			}
+			APlayer plr = AGame.Instance.GetPlayer(forPlayer);
+			// The terrain's own cost, grown with each tile the region already holds
+			float terrainCost = 1f;
+			AEntityTile tile = location.GetTile();
+			if (tile != null)
+			{
+				terrainCost = Mathf.Max(1f, tile.GetComponent<AGameData>().GetFloatValue(cExpansionCostKey, 1f));
+			}
+			float cost = GetExpansionPointsPerTile() * terrainCost * (1f + 0.25f * ControlledLocations.Count);
+			if (plr != null && plr.GetSocialFabricActive())
+			{
+				cost *= 1f - plr.GetGameValue(APlayer.cGameValueSocialFabricExpansionCostReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainExploration);
+			}
+			return Mathf.Max(1f, cost);
 		}
 
 		public float GetExpansionProgress(ATileCoord coord)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetExpansionProgress");
+			return GetComponent<AGameData>().GetFloatValue(GetExpansionProgressKey(coord));
 		}
 
 		public float GetExpansionPointsPerTile()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetExpansionPointsPerTile");
+			return Mathf.Max(1f, GetComponent<AGameData>().GetFloatValue(cExpansionPointsPerTile, 10f));
 		}
 
 		#endregion
@@ -358,37 +700,82 @@ namespace ElveNo
 
 		public int GetUnrestLevel()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetUnrestLevel");
+			float unrest = GetComponent<AGameData>().GetFloatValue(cUnrest);
+			return Mathf.Clamp(Mathf.FloorToInt(unrest / cUnrestPerLevel), 0, cMaxUnrestLevel);
 		}
 
 		public float GetUnrestDelta()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetUnrestDelta");
+			float delta = 0f;
+			foreach (KeyValuePair<string, float> need in NeedSatisfaction)
+			{
+				if (need.Value < 1f)
+				{
+					delta += 1f - need.Value;
+				}
+			}
+			APlayer plr = GetPlayer();
+			if (plr != null)
+			{
+				delta += plr.GetTotalWarUnrest();
+				if (plr.GetSocialFabricActive())
+				{
+					delta -= plr.GetGameValue(APlayer.cGameValueSocialFabricUnrestReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
+				}
+			}
+			delta -= GetComponent<AGameData>().GetFloatValue(cStatUnrestSuppression);
+			// Met needs calm the region down by one a turn
+			if (delta <= 0f && GetComponent<AGameData>().GetFloatValue(cUnrest) > 0f)
+			{
+				return Mathf.Max(-1f, delta - 1f);
+			}
+			return delta;
 		}
 
 		public string GetUnrestDeltaTooltip()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetUnrestDeltaTooltip");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-City-UnrestDeltaFormat"), GetUnrestDelta()));
+			foreach (KeyValuePair<string, float> need in NeedSatisfaction)
+			{
+				if (need.Value < 1f)
+				{
+					sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-City-UnmetNeedFormat"), need.Key));
+				}
+			}
+			return AGame.TrimTrailingWhitespace(sb.ToString(), false);
 		}
 
 		public Sprite GetUnrestIcon(int unrestLevel)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetUnrestIcon");
+			return AGame.LoadIcon(cUnrestIconRoot + unrestLevel);
 		}
 
 		public void ComputeUnrest(bool notify)
 		{
-			throw new NotImplementedException("unwritten: ACity.ComputeUnrest");
+			ComputeIncome();
+			ComputeNeeds();
+			AGameData gd = GetComponent<AGameData>();
+			float unrest = Mathf.Max(0f, gd.GetFloatValue(cUnrest) + GetUnrestDelta());
+			gd.SetBaseValue(cUnrest, unrest);
+			if (notify)
+			{
+				UpdateFrame();
+			}
 		}
 
 		public Sprite GetOutbreakSprite(out int outbreakScale)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetOutbreakSprite");
+			int level = GetUnrestLevel();
+			outbreakScale = level;
+			return (level >= cMaxUnrestLevel) ? GetUnrestIcon(level) : null;
 		}
 
 		public string GetOutbreakChanceText()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetOutbreakChanceText");
+			int level = GetUnrestLevel();
+			float chance = (level >= cMaxUnrestLevel) ? 1f : level / (float)cMaxUnrestLevel;
+			return string.Format(AStringTable.Instance.GetString("UI-City-OutbreakChanceFormat"), Mathf.RoundToInt(chance * 100f));
 		}
 
 		#endregion
@@ -397,42 +784,155 @@ namespace ElveNo
 
 		public Dictionary<string, float> GetReligions(bool includeSecular, bool includeNone = false, bool usePrevious = false)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetReligions");
+			Dictionary<string, float> result = new Dictionary<string, float>();
+			Dictionary<string, float> points = usePrevious ? PrevReligionPoints : GetReligionPoints();
+			float capacity = Mathf.Max(1f, GetPopulation() * cReligionPointsPerPop);
+			float total = 0f;
+			foreach (float val in points.Values)
+			{
+				total += val;
+			}
+			float denom = Mathf.Max(capacity, total);
+			float religious = 0f;
+			foreach (KeyValuePair<string, float> entry in points)
+			{
+				if (entry.Value <= 0f)
+				{
+					continue;
+				}
+				float frac = entry.Value / denom;
+				result[entry.Key] = frac;
+				religious += frac;
+			}
+			float rest = Mathf.Max(0f, 1f - religious);
+			APlayer plr = GetPlayer();
+			bool secular = plr != null && plr.GetGameValue(cGameValueReligionSecularism, false, false, 0f) > 0f;
+			if (secular && includeSecular)
+			{
+				result[cReligionSecular] = rest;
+			}
+			else if (includeNone)
+			{
+				result[cReligionNone] = rest;
+			}
+			return result;
 		}
 
 		public bool HasAnyReligion()
 		{
-			throw new NotImplementedException("unwritten: ACity.HasAnyReligion");
+			foreach (float val in GetReligionPoints().Values)
+			{
+				if (val > 0f)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public void AdjustReligionPoints(string religionID, float delta, bool notify, ATileCoord fromCoord)
 		{
-			throw new NotImplementedException("unwritten: ACity.AdjustReligionPoints");
+			if (!IsReligionReal(religionID) || IsOutpost())
+			{
+				return;
+			}
+			AGameData gd = GetComponent<AGameData>();
+			string key = cReligionPoints + "-" + religionID;
+			float capacity = Mathf.Max(1f, GetPopulation() * cReligionPointsPerPop);
+			float newVal = Mathf.Clamp(gd.GetFloatValue(key) + delta, 0f, capacity);
+			// Pressure from one religion pushes the others back by as much as the region cannot hold
+			float total = newVal;
+			foreach (KeyValuePair<string, float> entry in GetReligionPoints())
+			{
+				if (entry.Key != religionID)
+				{
+					total += entry.Value;
+				}
+			}
+			float overflow = total - capacity;
+			if (overflow > 0f)
+			{
+				foreach (KeyValuePair<string, float> entry in GetReligionPoints())
+				{
+					if (entry.Key == religionID || overflow <= 0f)
+					{
+						continue;
+					}
+					float take = Mathf.Min(entry.Value, overflow);
+					gd.SetBaseValue(cReligionPoints + "-" + entry.Key, entry.Value - take);
+					overflow -= take;
+				}
+			}
+			gd.SetBaseValue(key, newVal);
+			if (fromCoord.IsValid())
+			{
+				AReligionSource visSource = new AReligionSource();
+				visSource.FromCoord = fromCoord;
+				visSource.ReligionID = religionID;
+				visSource.Value = delta;
+				ReligiousSourcesVisData.Add(visSource);
+			}
+			if (notify)
+			{
+				UpdateFrame();
+			}
 		}
 
 		public Dictionary<string, int> GetReligiousPopulation()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetReligiousPopulation");
+			Dictionary<string, int> pops = new Dictionary<string, int>();
+			int population = GetPopulation();
+			int assigned = 0;
+			foreach (KeyValuePair<string, float> entry in GetReligions(true, true, false))
+			{
+				int followers = Mathf.FloorToInt(entry.Value * population);
+				pops[entry.Key] = followers;
+				assigned += followers;
+			}
+			// What the rounding leaves goes to the non-believers
+			string restKey = pops.ContainsKey(cReligionSecular) ? cReligionSecular : cReligionNone;
+			int prev;
+			pops.TryGetValue(restKey, out prev);
+			pops[restKey] = prev + (population - assigned);
+			return pops;
 		}
 
 		public float GetFaithFromPopulation(string religionID, int population)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetFaithFromPopulation");
+			if (!IsReligionReal(religionID))
+			{
+				return 0f;
+			}
+			APlayer plr = GetPlayer();
+			float perPop = (plr != null) ? plr.GetGameValue(APlayer.cGameValueReligionFaithGeneratedPerReligiousPopulation, false, false, 1f) : 1f;
+			return population * perPop;
 		}
 
 		public Sprite GetDominantReligionSprite()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetDominantReligionSprite");
+			string dominant = GetDominantReligion();
+			if (!IsReligionReal(dominant))
+			{
+				return null;
+			}
+			AReligionInfo info;
+			return AGame.Instance.GetReligionInfo(dominant, out info) ? info.LoadSprite() : null;
 		}
 
 		public string GetReligionPresenceTooltipText()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetReligionPresenceTooltipText");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (KeyValuePair<string, int> entry in GetReligiousPopulation())
+			{
+				string name = IsReligionReal(entry.Key) ? AGame.Instance.GetReligionDisplayName(entry.Key, AGame.Instance.GetVisualizedPlayer()) : AStringTable.Instance.GetString("UI-Religion-" + entry.Key);
+				sb.AppendLine(string.Format("{0}: {1}", name, entry.Value));
+			}
+			return AGame.TrimTrailingWhitespace(sb.ToString(), false);
 		}
 
 		public List<AReligionSource> GetPrevReligiousSourcesVisData()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetPrevReligiousSourcesVisData");
+			return PrevReligiousSourcesVisData;
 		}
 
 		#endregion
@@ -441,37 +941,121 @@ namespace ElveNo
 
 		public void GetIntegrationProgress(out float curProgress, out float totalProgress, out float progressPerTurn)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetIntegrationProgress");
+			AGameData gd = GetComponent<AGameData>();
+			curProgress = gd.GetFloatValue(cStatVassalIntegration);
+			APlayer plr = GetPlayer();
+			totalProgress = (plr != null) ? plr.GetGameValue(cGameValueVassalIntegrationCostNext, false, false, 100f) : 100f;
+			progressPerTurn = GetVassalProsperity();
 		}
 
 		public float GetVassalProsperity()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetVassalProsperity");
+			float prosperity = GetComponent<AGameData>().GetFloatValue(cStatVassalProsperity);
+			APlayer plr = GetPlayer();
+			float max = (plr != null) ? plr.GetGameValue(cGameValueVassalProsperityMax, false, false, 10f) : 10f;
+			return Mathf.Clamp(prosperity, 0f, max);
 		}
 
 		public AResourceEntry GetDestroyVassalPenalty(out float nextCost)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetDestroyVassalPenalty");
+			// Breaking a vassal costs culture by its population; the next one costs the same again
+			float cost = GetPopulation() * cDestroyVassalCulturePerPop * (1f + GetComponent<AGameData>().GetFloatValue(cStatVassalIntegration) / 100f);
+			nextCost = cost;
+			return new AResourceEntry(APlayer.cResCulture, cost);
 		}
 
 		public bool CheckCanDestroyVassal(out string failureText)
 		{
-			throw new NotImplementedException("unwritten: ACity.CheckCanDestroyVassal");
+			failureText = "";
+			if (!IsVassal())
+			{
+				failureText = AStringTable.Instance.GetString("UI-Vassal-NotAVassal");
+				return false;
+			}
+			float nextCost;
+			AResourceEntry penalty = GetDestroyVassalPenalty(out nextCost);
+			APlayer plr = GetPlayer();
+			if (plr == null || plr.GetComponent<AGameData>().GetFloatValue(penalty.ID) < penalty.Count)
+			{
+				failureText = AStringTable.Instance.GetString("UI-Vassal-CannotAffordDestroy");
+				return false;
+			}
+			return true;
 		}
 
 		public void GetPossibleLinkedCities(List<ACity> cities)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetPossibleLinkedCities");
+			cities.Clear();
+			APlayer plr = GetPlayer();
+			if (plr == null)
+			{
+				return;
+			}
+			foreach (ACity other in plr.GetAllCities())
+			{
+				if (other == this || other.IsOutpost() || other.IsSubregion() || other.IsVassal())
+				{
+					continue;
+				}
+				cities.Add(other);
+			}
 		}
 
 		public void MergeSubregion(ACity subregion, bool notify)
 		{
-			throw new NotImplementedException("unwritten: ACity.MergeSubregion");
+			if (subregion == null || subregion == this)
+			{
+				return;
+			}
+			foreach (ATileCoord coord in new List<ATileCoord>(subregion.GetControlledLocations()))
+			{
+				if (!ControlledLocations.Contains(coord))
+				{
+					ControlledLocations.Add(coord);
+				}
+				AEntityTile tile = AMapController.Instance.GetTile(coord);
+				if (tile != null)
+				{
+					tile.CityCenter = GetTile();
+				}
+			}
+			foreach (ATown town in new List<ATown>(subregion.GetTowns()))
+			{
+				AddLinkedTown(town);
+			}
+			AGameData gd = GetComponent<AGameData>();
+			gd.AdjustBaseValue(cPopulation, subregion.GetPopulation(), true);
+			AWorkerManager wm = GetComponent<AWorkerManager>();
+			if (wm != null)
+			{
+				wm.AddWorkers(subregion.GetPopulation());
+			}
+			subregion.GetComponent<AGameData>().SetBaseValue(cPopulation, 0);
+			subregion.GetComponent<AGameData>().SetBaseValueAsBool(cIsSubregion, false);
+			FullRefreshEconomy(notify);
 		}
 
 		public ACity GetLinkedCity()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetLinkedCity");
+			string linkID = GetComponent<AGameData>().GetStringValue(cLinkedCity);
+			if (string.IsNullOrEmpty(linkID))
+			{
+				return null;
+			}
+			APlayer plr = GetPlayer();
+			if (plr == null)
+			{
+				return null;
+			}
+			foreach (ACity other in plr.GetAllCities())
+			{
+				AEntityTile tile = other.GetTile();
+				if (tile != null && tile.GetUniqueID() == linkID)
+				{
+					return other;
+				}
+			}
+			return null;
 		}
 
 		#endregion
@@ -480,62 +1064,826 @@ namespace ElveNo
 
 		public void GetTradeSlots(out int imports, out int exports)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetTradeSlots");
+			AGameData gd = GetComponent<AGameData>();
+			// One import and one export per region level, plus what buildings add
+			imports = GetRegionLevel() + gd.GetFloatValueAsInt(cTradeSlotsImport);
+			exports = GetRegionLevel() + gd.GetFloatValueAsInt(cTradeSlotsExport);
 		}
 
+		/// <summary>
+		/// Goods this region offers on the world market: those it exports.
+		/// </summary>
 		public IEnumerable<string> GetProvidedImportGoods()
 		{
-			throw new NotImplementedException("unwritten: ACity.GetProvidedImportGoods");
+			List<string> goods = new List<string>();
+			foreach (ATradeEntry trade in TradeEntries)
+			{
+				if (trade != null && trade.Active && !trade.Import && !string.IsNullOrEmpty(trade.GoodsType) && !goods.Contains(trade.GoodsType))
+				{
+					goods.Add(trade.GoodsType);
+				}
+			}
+			return goods;
 		}
 
 		public AResourceManifest GetIncomingGoods(bool incomeOutput, bool useIngressEgress)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetIncomingGoods");
+			AResourceManifest incoming = new AResourceManifest();
+			foreach (AResourceEntry entry in CityIncome.Contents)
+			{
+				if (entry.ID.StartsWith(AGame.cGameDataGoodsPrefix))
+				{
+					incoming.AddEntry(new AResourceEntry(entry.ID, entry.Count, ResourceConversionType.RCT_Produced, entry.Source));
+				}
+			}
+			if (useIngressEgress)
+			{
+				foreach (ATradeEntry trade in TradeEntries)
+				{
+					if (trade == null || !trade.Active || string.IsNullOrEmpty(trade.GoodsType))
+					{
+						continue;
+					}
+					string key = AGame.cGameDataGoodsPrefix + trade.GoodsType;
+					float amount = trade.Import ? 1f : -1f;
+					incoming.AddEntry(new AResourceEntry(key, amount, trade.Import ? ResourceConversionType.RCT_Produced : ResourceConversionType.RCT_Consumed, cTradeSource));
+				}
+			}
+			if (incomeOutput)
+			{
+				incoming.CollapseSources(ResourceConversionType.RCT_Produced);
+			}
+			return incoming;
 		}
 
 		public void FullRefreshEconomy(bool notify)
 		{
-			throw new NotImplementedException("unwritten: ACity.FullRefreshEconomy");
+			ClearTileYieldCache();
+			ComputeIncome();
+			ComputeNeeds();
+			ApplyIncomeProjections();
+			if (notify)
+			{
+				UpdateFrame();
+			}
 		}
 
 		public void CheckRefreshEconomy()
 		{
-			throw new NotImplementedException("unwritten: ACity.CheckRefreshEconomy");
+			FullRefreshEconomy(false);
 		}
 
 		public void UpdateGoodsEconomy()
 		{
-			throw new NotImplementedException("unwritten: ACity.UpdateGoodsEconomy");
+			FullRefreshEconomy(false);
 		}
 
 		public void ClearTileYieldCache()
 		{
-			throw new NotImplementedException("unwritten: ACity.ClearTileYieldCache");
+			foreach (AEntityTile tile in GetControlledTiles())
+			{
+				if (tile != GetTile())
+				{
+					tile.ClearPredictedYieldCache();
+				}
+			}
 		}
 
 		public void HasAnyFreeWorkers(out int numFreeWorkers)
 		{
-			throw new NotImplementedException("unwritten: ACity.HasAnyFreeWorkers");
+			AWorkerManager wm = GetComponent<AWorkerManager>();
+			numFreeWorkers = (wm != null) ? wm.GetWorkerPoolCountAnyData(WorkerType.WT_Generic) : 0;
 		}
 
 		public void DetermineBonusWorkers()
 		{
-			throw new NotImplementedException("unwritten: ACity.DetermineBonusWorkers");
+			// Every so many people the region gets one more worker beside its population
+			APlayer plr = GetPlayer();
+			float interval = (plr != null) ? plr.GetGameValue(cGameValueCityBonusWorkerPopulationInterval, false, false, 0f) : 0f;
+			AGameData gd = GetComponent<AGameData>();
+			int wanted = (interval > 0f) ? Mathf.FloorToInt(GetPopulation() / interval) : 0;
+			int have = gd.GetFloatValueAsInt(cBonusWorkers);
+			if (wanted > have)
+			{
+				AWorkerManager wm = GetComponent<AWorkerManager>();
+				if (wm != null)
+				{
+					wm.AddWorkers(wanted - have);
+				}
+				gd.SetBaseValue(cBonusWorkers, wanted);
+			}
 		}
 
 		public bool GetWorkerCodeLockStatus(string workerCode)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetWorkerCodeLockStatus");
+			return GetComponent<AGameData>().GetFloatValueAsBool(cWorkerCodeLockedRoot + workerCode);
 		}
 
 		public void SetWorkerCodeLockStatus(string workerCode, bool locked)
 		{
-			throw new NotImplementedException("unwritten: ACity.SetWorkerCodeLockStatus");
+			// Kept in the region's game data, so it is saved with it
+			GetComponent<AGameData>().SetBaseValueAsBool(cWorkerCodeLockedRoot + workerCode, locked);
 		}
+
 
 		public string GetTitleTextFromWorkerCode(string workerCode)
 		{
-			throw new NotImplementedException("unwritten: ACity.GetTitleTextFromWorkerCode");
+			return AStringTable.Instance.GetString("Game-WorkerCode-" + workerCode);
+		}
+
+		#endregion
+
+		#region Turn
+
+		public void Start()
+		{
+			InitProductionQueue();
+		}
+
+		/// <summary>
+		/// Hooks the production queue to this city (its game data holds the progress) once the
+		/// object exists; the predicted production is this turn's income.
+		/// </summary>
+		public void InitProductionQueue()
+		{
+			if (ProductionQueueReady)
+			{
+				PrimaryProductionQueue.SetSpawnPlayer(PlayerNum);
+				return;
+			}
+			PrimaryProductionQueue.Init(gameObject, PlayerNum, () => GetProjectedIncome(cProductionPoints));
+			ProductionQueueReady = true;
+		}
+
+		/// <summary>
+		/// The owner's turn start: income is worked out, food grows the population, production
+		/// goes into the queue, the player's resources and the religion pressure are handed on,
+		/// and the needs decide the unrest.
+		/// </summary>
+		public void DoTurnMechanics()
+		{
+			if (IsBeingDestroyed)
+			{
+				return;
+			}
+			InitProductionQueue();
+			PrimaryProductionQueue.SetSpawnPlayer(PlayerNum);
+			PrevReligionPoints = GetReligionPoints();
+			PrevReligiousSourcesVisData = new List<AReligionSource>(ReligiousSourcesVisData);
+			ReligiousSourcesVisData.Clear();
+			HasCityAttackBeenUsed = false;
+
+			FullRefreshEconomy(false);
+			AGameData gd = GetComponent<AGameData>();
+			APlayer plr = GetPlayer();
+
+			// Trade: imports are paid to the exporting player, the goods come in
+			PayForImports(plr);
+
+			// Growth
+			float food = GetFoodStored() + GetProjectedIncome(cResCityFood);
+			int pop = GetPopulation();
+			if (food >= GetGrowthCost() && pop < GetMaximumPopulation())
+			{
+				food -= GetGrowthCost();
+				gd.SetBaseValue(cPopulation, pop + 1);
+				AWorkerManager wm = GetComponent<AWorkerManager>();
+				if (wm != null)
+				{
+					wm.AddWorkers(1);
+				}
+				if (plr != null)
+				{
+					plr.ComputeTotalPopulation(true);
+				}
+			}
+			gd.SetBaseValue(cFoodStored, Mathf.Max(0f, food));
+
+			// Production
+			float production = GetProjectedIncome(cProductionPoints) + gd.GetFloatValue(cOverflowProductionPoints);
+			if (!PrimaryProductionQueue.IsEmpty() && production > 0f)
+			{
+				float consumed;
+				float leftover = PrimaryProductionQueue.UseProductionPoints(production, gd, out consumed);
+				gd.SetBaseValue(cOverflowProductionPoints, leftover);
+			}
+
+			// The player's share of the income (coin, knowledge, culture...)
+			if (plr != null)
+			{
+				AGameData pgd = plr.GetComponent<AGameData>();
+				foreach (AResourceEntry entry in CityIncome.Contents)
+				{
+					if (entry.ID.StartsWith(AGame.cGameDataResourcePrefix) && !entry.ID.StartsWith(AGame.cGameDataResourceCityPrefix) && entry.Count != 0f)
+					{
+						pgd.AdjustBaseValue(entry.ID, entry.Count, true);
+					}
+				}
+			}
+
+			// Faith spreads the region's religion: at home, and to the regions around
+			SpreadReligion(plr);
+
+			// Vassals grow toward integration
+			if (IsVassal())
+			{
+				gd.AdjustBaseValue(cStatVassalIntegration, GetVassalProsperity(), true);
+			}
+
+			DetermineBonusWorkers();
+			FullRefreshEconomy(false);
+			ComputeUnrest(true);
+		}
+
+		public float GetFoodStored()
+		{
+			return GetComponent<AGameData>().GetFloatValue(cFoodStored);
+		}
+
+		/// <summary>
+		/// Food needed for the next person: base plus so much per person already there.
+		/// </summary>
+		public float GetGrowthCost()
+		{
+			APlayer plr = GetPlayer();
+			float baseCost = (plr != null) ? plr.GetGameValue(cGameValueGrowthFoodBase, false, false, 10f) : 10f;
+			float perPop = (plr != null) ? plr.GetGameValue(cGameValueGrowthFoodPerPop, false, false, 5f) : 5f;
+			return baseCost + perPop * GetPopulation();
+		}
+
+		/// <summary>
+		/// This turn's income of a key (resource, production, goods) from the last refresh.
+		/// </summary>
+		public float GetProjectedIncome(string key)
+		{
+			float total = 0f;
+			foreach (AResourceEntry entry in CityIncome.Contents)
+			{
+				if (entry.ID == key)
+				{
+					total += entry.Count;
+				}
+			}
+			return total;
+		}
+
+		public AResourceManifest GetCityIncome()
+		{
+			return CityIncome;
+		}
+
+		public float GetNeedSatisfaction(string needKey)
+		{
+			float val;
+			return NeedSatisfaction.TryGetValue(needKey, out val) ? val : 1f;
+		}
+
+		public List<string> GetActiveNeeds()
+		{
+			return ActiveNeeds;
+		}
+
+		/// <summary>
+		/// Income of the region: the city's own yields, its buildings', the worked tiles', and the
+		/// goods that trade brings in or takes out.
+		/// </summary>
+		protected void ComputeIncome()
+		{
+			CityIncome.Clear();
+			AddDataIncome(GetComponent<AGameData>(), "City");
+			foreach (AEntity building in GetBuildings())
+			{
+				AGameData bgd = building.GetComponent<AGameData>();
+				if (bgd != null)
+				{
+					AddDataIncome(bgd, building.TypeID);
+				}
+			}
+			AEntityTile own = GetTile();
+			foreach (AEntityTile tile in GetControlledTiles())
+			{
+				if (tile == own || tile.TileSlots == null)
+				{
+					continue;
+				}
+				// Each worker on the tile makes the tile's yield once
+				int worked = 0;
+				foreach (ATileSlot slot in tile.TileSlots)
+				{
+					if (slot != null && slot.IsWorked())
+					{
+						worked++;
+					}
+				}
+				if (worked > 0)
+				{
+					AResourceManifest tileYield = new AResourceManifest();
+					tile.GetWorkableYield(tileYield);
+					foreach (AResourceEntry entry in tileYield.Contents)
+					{
+						CityIncome.AddEntry(new AResourceEntry(entry.ID, entry.Count * worked, ResourceConversionType.RCT_Produced, tile.TypeID));
+					}
+				}
+			}
+			foreach (ATradeEntry trade in TradeEntries)
+			{
+				if (trade == null || !trade.Active || string.IsNullOrEmpty(trade.GoodsType))
+				{
+					continue;
+				}
+				string key = AGame.cGameDataGoodsPrefix + trade.GoodsType;
+				if (trade.Import)
+				{
+					CityIncome.AddEntry(new AResourceEntry(key, 1f, ResourceConversionType.RCT_Produced, cTradeSource));
+				}
+				else if (GetProjectedIncome(key) >= 1f)
+				{
+					CityIncome.AddEntry(new AResourceEntry(key, -1f, ResourceConversionType.RCT_Consumed, cTradeSource));
+				}
+			}
+		}
+
+		protected void AddDataIncome(AGameData data, string source)
+		{
+			foreach (KeyValuePair<string, float> entry in data.BaseStorage)
+			{
+				string key = entry.Key;
+				if (entry.Value == 0f || key == cOverflowProductionPoints)
+				{
+					continue;
+				}
+				bool isIncome = key == cProductionPoints ||
+					key.StartsWith(AGame.cGameDataGoodsPrefix) ||
+					key.StartsWith(cNeedAdjust) ||
+					(key.StartsWith(AGame.cGameDataResourcePrefix) && key.IndexOf('-') < 0);
+				if (isIncome)
+				{
+					CityIncome.AddEntry(new AResourceEntry(key, entry.Value, ResourceConversionType.RCT_Produced, source));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each need (food, housing, happiness) is met by the goods the region has and by its
+		/// buildings' "NeedAdjust-&lt;need&gt;"; the first people need nothing. A need met below 1 is
+		/// active and raises unrest.
+		/// </summary>
+		protected void ComputeNeeds()
+		{
+			NeedSatisfaction.Clear();
+			ActiveNeeds.Clear();
+			if (APopulationManager.Instance == null)
+			{
+				return;
+			}
+			APlayer plr = GetPlayer();
+			Dictionary<string, float> supply = new Dictionary<string, float>();
+			foreach (AResourceEntry entry in CityIncome.Contents)
+			{
+				if (entry.ID.StartsWith(cNeedAdjust + "-"))
+				{
+					AddTo(supply, entry.ID.Substring(cNeedAdjust.Length + 1), entry.Count);
+				}
+				else if (entry.ID.StartsWith(AGame.cGameDataGoodsPrefix) && AGoodsManager.Instance != null)
+				{
+					AGoodsInfo gi = AGoodsManager.Instance.GetInfo(entry.ID);
+					if (gi == null)
+					{
+						continue;
+					}
+					foreach (KeyValuePair<string, int> consume in gi.ConsumeVal)
+					{
+						AddTo(supply, consume.Key, consume.Value * entry.Count);
+					}
+				}
+			}
+			float maxSat = (plr != null) ? plr.GetGameValue(cGameValueMaxNeedSatisfaction, false, false, 1f) : 1f;
+			int demand = GetPopulation() - cNeedFreePopulation;
+			foreach (ANeedInfo need in APopulationManager.Instance.NeedInfoDict.Values)
+			{
+				float have;
+				supply.TryGetValue(need.GameDataKey, out have);
+				float sat = (demand <= 0) ? maxSat : Mathf.Min(maxSat, have / demand);
+				NeedSatisfaction[need.ID] = sat;
+				if (sat < 1f)
+				{
+					ActiveNeeds.Add(need.ID);
+				}
+			}
+		}
+
+		protected static void AddTo(Dictionary<string, float> dict, string key, float amount)
+		{
+			float prev;
+			dict.TryGetValue(key, out prev);
+			dict[key] = prev + amount;
+		}
+
+		/// <summary>
+		/// The income shows on the city's (and, for player resources, the owner's) projected
+		/// resources as buffs named after this city.
+		/// </summary>
+		protected void ApplyIncomeProjections()
+		{
+			AEntityTile tile = GetTile();
+			string cityID = (tile != null) ? tile.GetUniqueID() : gameObject.name;
+			string buffRoot = AGame.cProjectedResourceBuff + ":" + cCityIncomeBuffRoot + cityID;
+			AResourceManifest collapsed = new AResourceManifest();
+			foreach (AResourceEntry entry in CityIncome.Contents)
+			{
+				bool merged = false;
+				foreach (AResourceEntry have in collapsed.Contents)
+				{
+					if (have.ID == entry.ID)
+					{
+						have.Count += entry.Count;
+						merged = true;
+						break;
+					}
+				}
+				if (!merged)
+				{
+					collapsed.Contents.Add(new AResourceEntry(entry.ID, entry.Count));
+				}
+			}
+			AGameData gd = GetComponent<AGameData>();
+			gd.RemoveBuffs(buffRoot);
+			gd.CreateBuffsFromManifest(collapsed, "Region", cCityIncomeBuffRoot + cityID, true);
+			APlayer plr = GetPlayer();
+			if (plr != null)
+			{
+				AResourceManifest playerShare = new AResourceManifest();
+				foreach (AResourceEntry entry in collapsed.Contents)
+				{
+					if (entry.ID.StartsWith(AGame.cGameDataResourcePrefix) && !entry.ID.StartsWith(AGame.cGameDataResourceCityPrefix))
+					{
+						playerShare.Contents.Add(entry);
+					}
+				}
+				AGameData pgd = plr.GetComponent<AGameData>();
+				pgd.RemoveBuffs(buffRoot);
+				pgd.CreateBuffsFromManifest(playerShare, "Region", cCityIncomeBuffRoot + cityID, true);
+			}
+		}
+
+		/// <summary>
+		/// Each active import costs the good's trade value (with the import markup), paid to the
+		/// player whose region exports it.
+		/// </summary>
+		protected void PayForImports(APlayer plr)
+		{
+			if (plr == null)
+			{
+				return;
+			}
+			Dictionary<string, ATradeSource> sources = plr.GetTradeImportSources();
+			AGameData pgd = plr.GetComponent<AGameData>();
+			foreach (ATradeEntry trade in TradeEntries)
+			{
+				if (trade == null || !trade.Active || !trade.Import || string.IsNullOrEmpty(trade.GoodsType))
+				{
+					continue;
+				}
+				ATradeSource source;
+				float cost = GetImportCost(plr, trade.GoodsType);
+				pgd.AdjustBaseValue(APlayer.cResCoin, -cost, true);
+				if (sources.TryGetValue(trade.GoodsType, out source) && source.SourcePlayer != plr.PlayerNum)
+				{
+					APlayer seller = AGame.Instance.GetPlayer(source.SourcePlayer);
+					if (seller != null)
+					{
+						seller.GetComponent<AGameData>().AdjustBaseValue(APlayer.cResCoin, cost, true);
+					}
+				}
+			}
+		}
+
+		public static float GetImportCost(APlayer plr, string goodsType)
+		{
+			AGoodsInfo gi = AGoodsManager.Instance.GetInfo(goodsType);
+			float value = (gi != null) ? gi.GetTradeValue() : 0f;
+			float markup = (plr != null) ? plr.GetGameValue(APlayer.cGameValueImportMarkup, false, false, 0f) : 0f;
+			return value * (1f + markup);
+		}
+
+		/// <summary>
+		/// Sets the good of a trade slot (imports first, then exports). Refused with the reason:
+		/// a slot that does not exist, a good that cannot be traded, an import nobody offers (or
+		/// whose offers are all taken), an export of a good the region does not have.
+		/// </summary>
+		public bool SetTradeEntry(int tradeEntryIndex, string goodsType, out string failureText)
+		{
+			failureText = "";
+			int imports, exports;
+			GetTradeSlots(out imports, out exports);
+			if (tradeEntryIndex < 0 || tradeEntryIndex >= imports + exports)
+			{
+				failureText = AStringTable.Instance.GetString("UI-Trade-NoSuchSlot");
+				return false;
+			}
+			bool forImport = tradeEntryIndex < imports;
+			if (string.IsNullOrEmpty(goodsType) || !AGoodsManager.Instance.IsGoodsValidForTrade(goodsType))
+			{
+				failureText = AStringTable.Instance.GetString("UI-Trade-CannotTrade");
+				return false;
+			}
+			APlayer plr = GetPlayer();
+			if (forImport)
+			{
+				if (plr == null || !plr.HasTradeImportAccess(goodsType))
+				{
+					failureText = AStringTable.Instance.GetString("UI-Trade-NoImportAccess");
+					return false;
+				}
+				ATradeSource source;
+				if (plr.GetTradeImportSources().TryGetValue(goodsType, out source) &&
+					CountActiveImports(goodsType) >= CountActiveExports(goodsType, plr.PlayerNum))
+				{
+					failureText = AStringTable.Instance.GetString("UI-Trade-ImportLimit");
+					return false;
+				}
+			}
+			else
+			{
+				FullRefreshEconomy(false);
+				if (GetProjectedIncome(AGame.cGameDataGoodsPrefix + goodsType) < 1f)
+				{
+					failureText = AStringTable.Instance.GetString("UI-Trade-NothingToExport");
+					return false;
+				}
+			}
+			while (TradeEntries.Count <= tradeEntryIndex)
+			{
+				TradeEntries.Add(new ATradeEntry());
+			}
+			ATradeEntry entry = TradeEntries[tradeEntryIndex];
+			entry.Active = true;
+			entry.Import = forImport;
+			entry.GoodsType = goodsType;
+			ResetTradeCaches();
+			FullRefreshEconomy(true);
+			return true;
+		}
+
+		public void ClearTradeEntry(int tradeEntryIndex)
+		{
+			ATradeEntry entry = GetTradeEntry(tradeEntryIndex);
+			if (entry == null)
+			{
+				return;
+			}
+			entry.Active = false;
+			entry.GoodsType = "";
+			ResetTradeCaches();
+			FullRefreshEconomy(true);
+		}
+
+		protected static void ResetTradeCaches()
+		{
+			foreach (APlayer p in AGame.Instance.Players)
+			{
+				p.ResetTradeCache();
+				p.ResetWorldMarketGoodsCache();
+			}
+		}
+
+		/// <summary>
+		/// Active imports of a good in every region of the game.
+		/// </summary>
+		public static int CountActiveImports(string goodsType)
+		{
+			int count = 0;
+			foreach (APlayer p in AGame.Instance.Players)
+			{
+				foreach (ACity c in p.GetAllCities())
+				{
+					foreach (ATradeEntry t in c.TradeEntries)
+					{
+						if (t != null && t.Active && t.Import && t.GoodsType == goodsType)
+						{
+							count++;
+						}
+					}
+				}
+			}
+			return count;
+		}
+
+		/// <summary>
+		/// Active exports of a good by the players other than exceptPlayer.
+		/// </summary>
+		public static int CountActiveExports(string goodsType, int exceptPlayer)
+		{
+			int count = 0;
+			foreach (APlayer p in AGame.Instance.Players)
+			{
+				if (p.PlayerNum == exceptPlayer)
+				{
+					continue;
+				}
+				foreach (ACity c in p.GetAllCities())
+				{
+					foreach (ATradeEntry t in c.TradeEntries)
+					{
+						if (t != null && t.Active && !t.Import && t.GoodsType == goodsType)
+						{
+							count++;
+						}
+					}
+				}
+			}
+			return count;
+		}
+
+		public List<ATradeEntry> GetTradeEntries()
+		{
+			return TradeEntries;
+		}
+
+		/// <summary>
+		/// Religion points of the region per religion ("ReligionPoints-&lt;religion&gt;").
+		/// </summary>
+		public Dictionary<string, float> GetReligionPoints()
+		{
+			Dictionary<string, float> points = new Dictionary<string, float>();
+			string prefix = cReligionPoints + "-";
+			foreach (AGameDataEntry entry in GetComponent<AGameData>().FindAllWithPrefix(prefix))
+			{
+				string rel = entry.Key.Substring(prefix.Length);
+				if (IsReligionReal(rel))
+				{
+					points[rel] = entry.Value;
+				}
+			}
+			return points;
+		}
+
+		public string GetDominantReligion()
+		{
+			string best = cReligionNone;
+			float bestVal = 0f;
+			foreach (KeyValuePair<string, float> entry in GetReligionPoints())
+			{
+				if (entry.Value > bestVal)
+				{
+					bestVal = entry.Value;
+					best = entry.Key;
+				}
+			}
+			return best;
+		}
+
+		/// <summary>
+		/// The region's faith (its own and its believers') strengthens each religion at home and
+		/// sends pressure out through the owner's religion sources.
+		/// </summary>
+		protected void SpreadReligion(APlayer plr)
+		{
+			if (plr == null || IsOutpost())
+			{
+				return;
+			}
+			float ownFaith = GetProjectedIncome(cResCityFaith);
+			Dictionary<string, int> believers = GetReligiousPopulation();
+			string stateReligion = plr.GetReligion();
+			foreach (KeyValuePair<string, int> entry in believers)
+			{
+				if (!IsReligionReal(entry.Key))
+				{
+					continue;
+				}
+				float faith = GetFaithFromPopulation(entry.Key, entry.Value);
+				if (entry.Key == stateReligion)
+				{
+					faith += ownFaith;
+				}
+				if (faith <= 0f)
+				{
+					continue;
+				}
+				AdjustReligionPoints(entry.Key, faith, false, ATileCoord.Invalid);
+				AReligionSource source = new AReligionSource();
+				source.FromCoord = GetTileCoord();
+				source.ReligionID = entry.Key;
+				source.Value = faith;
+				plr.AddOrUpdateReligionSource(source);
+			}
+			if (IsReligionReal(stateReligion) && !believers.ContainsKey(stateReligion) && ownFaith > 0f)
+			{
+				AdjustReligionPoints(stateReligion, ownFaith, false, ATileCoord.Invalid);
+			}
+		}
+
+		/// <summary>
+		/// The region's tiles of a worker code (farms, mines...), the city tile left out.
+		/// </summary>
+		public List<AEntityTile> GetTilesWithWorkerCode(string workerCode)
+		{
+			List<AEntityTile> tiles = new List<AEntityTile>();
+			AEntityTile own = GetTile();
+			foreach (AEntityTile tile in GetControlledTiles())
+			{
+				if (tile != own && tile.TileSlots != null && tile.GetWorkerCode() == workerCode)
+				{
+					tiles.Add(tile);
+				}
+			}
+			return tiles;
+		}
+
+		/// <summary>
+		/// Puts free workers on the empty slots of a worker code's tiles, or takes them off back
+		/// into the pool, one by one. Refused (with the reason, nothing moved) when the code is
+		/// locked, no worker is free, the slots are full, or no worker is there to take off.
+		/// </summary>
+		public bool AdjustWorkerCount(string workerCode, int delta, out string failureText)
+		{
+			failureText = "";
+			if (delta == 0)
+			{
+				return true;
+			}
+			if (GetWorkerCodeLockStatus(workerCode))
+			{
+				failureText = AStringTable.Instance.GetString("UI-Workers-Locked");
+				return false;
+			}
+			AWorkerManager wm = GetComponent<AWorkerManager>();
+			List<ATileSlot> empty = new List<ATileSlot>();
+			List<ATileSlot> worked = new List<ATileSlot>();
+			foreach (AEntityTile tile in GetTilesWithWorkerCode(workerCode))
+			{
+				foreach (ATileSlot slot in tile.TileSlots)
+				{
+					if (slot == null || !slot.CanWork())
+					{
+						continue;
+					}
+					if (slot.GetWorkerType() == WorkerType.WT_Empty)
+					{
+						empty.Add(slot);
+					}
+					else if (slot.GetWorkerType() == WorkerType.WT_Generic && slot.GetTileSlotModifier() == TileSlotModifier.TSM_Normal)
+					{
+						worked.Add(slot);
+					}
+				}
+			}
+			if (delta > 0)
+			{
+				int free;
+				HasAnyFreeWorkers(out free);
+				if (free < delta)
+				{
+					failureText = AStringTable.Instance.GetString("UI-Workers-NoneFree");
+					return false;
+				}
+				if (empty.Count < delta)
+				{
+					failureText = AStringTable.Instance.GetString("UI-Workers-SlotsFull");
+					return false;
+				}
+				for (int i = 0; i < delta; i++)
+				{
+					if (!wm.ReduceWorkerPool(WorkerType.WT_Generic))
+					{
+						break;
+					}
+					empty[i].SetWorker(WorkerType.WT_Generic, "", TileSlotModifier.TSM_Normal);
+				}
+			}
+			else
+			{
+				if (worked.Count < -delta)
+				{
+					failureText = AStringTable.Instance.GetString("UI-Workers-NoneToRemove");
+					return false;
+				}
+				for (int i = 0; i < -delta; i++)
+				{
+					ATileSlot slot = worked[worked.Count - 1 - i];
+					wm.AddWorkerToPool(slot.GetWorkerType(), slot.GetWorkerData());
+					slot.SetWorker(WorkerType.WT_Empty, "", TileSlotModifier.TSM_Normal);
+				}
+			}
+			FullRefreshEconomy(true);
+			return true;
+		}
+
+		/// <summary>
+		/// Frees the region under its own banner while it stays bound to its overlord.
+		/// </summary>
+		public void SetVassal(bool isVassal)
+		{
+			AGameData gd = GetComponent<AGameData>();
+			gd.SetBaseValueAsBool(cIsVassal, isVassal);
+			if (isVassal)
+			{
+				PrimaryProductionQueue.ClearProductionQueue();
+				gd.SetBaseValue(cStatVassalIntegration, 0f);
+				gd.SetBaseValue(cStatVassalProsperity, Mathf.Max(1f, GetPopulation()));
+			}
+			FullRefreshEconomy(true);
 		}
 
 		#endregion
@@ -569,9 +1917,22 @@ namespace ElveNo
 			PrimaryProductionQueue.ApplyState(state.ProductionQueue);
 		}
 
+		// Links the towns read from the save again, now that every town entity exists.
 		public void PostLoad()
 		{
-			throw new NotImplementedException("unwritten: ACity.PostLoad");
+			LinkedTowns.Clear();
+			foreach (ATileCoord townCoord in PendingLinkedTownLocations)
+			{
+				AEntityTile townTile = AMapController.Instance.GetTile(townCoord);
+				ATown town = (townTile != null) ? townTile.GetComponent<ATown>() : null;
+				if (town == null)
+				{
+					ALogger.LogWarningFormat("City {0}: no town at {1} after load", name, townCoord.ToString());
+					continue;
+				}
+				AddLinkedTown(town);
+			}
+			PendingLinkedTownLocations.Clear();
 		}
 
 		#endregion

@@ -21,6 +21,21 @@ namespace ElveNo
         }
 
         /// <summary>
+        /// The proxy of a live modifier: its stat, value, operator and conditions; no rounds used
+        /// yet.
+        /// </summary>
+        public ACombatModifierProxy(ACombatModifier modifier)
+        {
+            ModOp = modifier.ModOp;
+            ModVal = modifier.ModVal;
+            ModStat = modifier.ModStat;
+            if (modifier.ModConditions != null)
+            {
+                ModConditions = new List<ACombatModifierCondition>(modifier.ModConditions);
+            }
+        }
+
+        /// <summary>
         /// Copies the values and the dictionary; the condition objects are shared (they are not
         /// changed after creation).
         /// </summary>

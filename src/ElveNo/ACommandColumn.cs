@@ -8,24 +8,47 @@ namespace ElveNo
 	/// </summary>
 	public class ACommandColumn : MonoBehaviour
 	{
+		// The module of that type among this column's children; null when there is none
 		public ACommandColumnModule GetCommandModule(CommandColumnModuleType moduleType)
 		{
-			throw new NotImplementedException("unwritten: ACommandColumn.GetCommandModule");
+			foreach (ACommandColumnModule module in GetComponentsInChildren<ACommandColumnModule>(true))
+			{
+				if (module.ModuleType == moduleType)
+				{
+					return module;
+				}
+			}
+			return null;
 		}
 
+		// Every module shows the visualized player's state again
 		public void RefreshAll()
 		{
-			throw new NotImplementedException("unwritten: ACommandColumn.RefreshAll");
+			foreach (ACommandColumnModule module in GetComponentsInChildren<ACommandColumnModule>(true))
+			{
+				module.Refresh();
+			}
 		}
 
+		// Whether a module has its picker flyout open
 		public bool HasOpenFlyouts()
 		{
-			throw new NotImplementedException("unwritten: ACommandColumn.HasOpenFlyouts");
+			foreach (ACommandColumnModule module in GetComponentsInChildren<ACommandColumnModule>(true))
+			{
+				if (module.GetIsCulturePowerPickerOpen())
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public void CloseFlyouts()
 		{
-			throw new NotImplementedException("unwritten: ACommandColumn.CloseFlyouts");
+			foreach (ACommandColumnModule module in GetComponentsInChildren<ACommandColumnModule>(true))
+			{
+				module.ShowCulturePowerPicker(false);
+			}
 		}
 	}
 }

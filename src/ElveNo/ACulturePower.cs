@@ -30,24 +30,71 @@ namespace ElveNo
 		[XmlIgnore]
 		public AParamHelper ParamHelper = new AParamHelper();
 
+		// Param naming the card or thing that granted the power
+		public static string cParamSource = "Source";
+
 		public string GetDisplayName()
 		{
-			throw new NotImplementedException("unwritten: ACulturePower.GetDisplayName");
+			return AStringTable.Instance.GetString(string.Format("Game-CulturePower-{0}-DisplayName", ID));
 		}
 
 		public string GetTooltip(ACulturePowerManager powerManager, APlayer forPlayer, GameObject targetObj, ToolTipFormat format)
 		{
-			throw new NotImplementedException("unwritten: ACulturePower.GetTooltip");
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			sb.AppendLine(GetDisplayName());
+			sb.Append(AStringTable.Instance.GetString(string.Format("Game-CulturePower-{0}-Tooltip", ID)));
+			if (Cooldown > 0)
+			{
+				sb.Append("\n");
+				sb.AppendFormat(AStringTable.Instance.GetString("UI-CulturePower-Cooldown-Tooltip"), Cooldown);
+			}
+			if (forPlayer != null)
+			{
+				foreach (AResourceEntry cost in GetCosts(forPlayer))
+				{
+					sb.Append("\n");
+					sb.Append(cost.GetDisplayWithMarkup(true));
+				}
+			}
+			return sb.ToString();
 		}
 
 		public bool GetSourceInfo(out Sprite sourceIcon, out string sourceTooltip)
 		{
-			throw new NotImplementedException("unwritten: ACulturePower.GetSourceInfo");
+			// A power granted by something else names its source in the "Source" param
+			sourceIcon = null;
+			sourceTooltip = "";
+			string source = ParamHelper.GetStringParam(cParamSource);
+			if (string.IsNullOrEmpty(source))
+			{
+				return false;
+			}
+			sourceIcon = AGame.LoadIcon(source);
+			sourceTooltip = AStringTable.Instance.GetString(source + "-CardTitle");
+			return true;
 		}
 
 		public List<AResourceEntry> GetCosts(APlayer forPlayer)
 		{
-			throw new NotImplementedException("unwritten: ACulturePower.GetCosts");
+			// Cost holds "Key,Amount" pairs separated by '|'
+			List<AResourceEntry> costs = new List<AResourceEntry>();
+			if (string.IsNullOrEmpty(Cost))
+			{
+				return costs;
+			}
+			foreach (string entry in Cost.Split('|'))
+			{
+				string key, amountText;
+				AGame.Split(entry, ',', out key, out amountText);
+				float amount;
+				if (string.IsNullOrEmpty(key) || !float.TryParse(amountText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+				{
+					ALogger.LogWarningFormat("Culture power {0}: bad cost {1}", ID, entry);
+					continue;
+				}
+				costs.Add(new AResourceEntry(key.Trim(), amount));
+			}
+			return costs;
 		}
 	}
 }

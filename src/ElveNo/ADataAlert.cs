@@ -31,9 +31,47 @@ namespace ElveNo
 			HighestFrac = 0.0f;
 		}
 
+		/// <summary>
+		/// Raises an alert for every threshold the value has newly reached (a popup for a human
+		/// player); true once every threshold has been reached, so the data alert is done.
+		/// </summary>
 		public bool CheckAlert(APlayer player)
 		{
-			throw new NotImplementedException("unwritten: ADataAlert.CheckAlert");
+			float val = player.GetComponent<AGameData>().GetFloatValue(DataKey);
+			float frac = (MaxVal > 0.0f) ? val / MaxVal : 0.0f;
+			if (frac > HighestFrac)
+			{
+				HighestFrac = frac;
+			}
+			while (AlertsTriggered.Count < Thresholds.Count)
+			{
+				AlertsTriggered.Add(false);
+			}
+
+			bool allTriggered = true;
+			for (int i = 0; i < Thresholds.Count; i++)
+			{
+				if (AlertsTriggered[i])
+				{
+					continue;
+				}
+				if (frac < Thresholds[i])
+				{
+					allTriggered = false;
+					continue;
+				}
+				AlertsTriggered[i] = true;
+				if (player.PlayerType == APlayerType.PT_Human)
+				{
+					// Shown with the string "<MessageKey>-<threshold percent>": {0} the value, {1}
+					// the threshold's value
+					int percent = UnityEngine.Mathf.RoundToInt(Thresholds[i] * 100.0f);
+					AGameAlert alert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Popup, AGameAlertType.GAT_DataAlert, player.PlayerNum);
+					alert.TargetStringParam = string.Format("{0}|{1}|{2}", DataKey, percent, MessageKey);
+					alert.TargetParam = UnityEngine.Mathf.RoundToInt(Thresholds[i] * MaxVal);
+				}
+			}
+			return allTriggered;
 		}
 	}
 }

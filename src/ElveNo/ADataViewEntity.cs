@@ -15,7 +15,9 @@ namespace ElveNo
 
 		public bool IsValid()
 		{
-			throw new NotImplementedException("unwritten: ADataViewEntity.IsValid");
+			// The entity still exists and is in play
+			AEntity ent = AGame.Instance.FindEntityByID(EntityID, false);
+			return ent != null && !ent.IsEliminated();
 		}
 
 		public float GetCombatPower(out bool isOwn)

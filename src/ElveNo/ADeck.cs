@@ -182,17 +182,57 @@ namespace ElveNo
 
 		public void ResetShuffle()
 		{
-			throw new NotImplementedException("unwritten: ADeck.ResetShuffle");
+			// Current gets Count copies of every definition card; History starts over
+			Current.Clear();
+			History.Clear();
+			foreach (ACard def in Definition)
+			{
+				for (int i = 0; i < Math.Max(1, def.Count); i++)
+				{
+					Current.Add(new ACard(def));
+				}
+			}
+			if (!MaintainOrderWhenShuffled)
+			{
+				ACard.ShuffleList(Current, null);
+			}
 		}
 
 		public ACard Draw(APlayer forPlayer)
 		{
-			throw new NotImplementedException("unwritten: ADeck.Draw");
+			return DrawFiltered("", forPlayer);
 		}
 
 		public ACard DrawFiltered(string filter, APlayer forPlayer)
 		{
-			throw new NotImplementedException("unwritten: ADeck.DrawFiltered");
+			// The first card of Current that has the filter tag (any card for an empty filter) and
+			// whose prerequisites the player meets goes to History and is returned.
+			for (int pass = 0; pass < 2; pass++)
+			{
+				for (int i = 0; i < Current.Count; i++)
+				{
+					ACard c = Current[i];
+					if (!string.IsNullOrEmpty(filter) && !c.HasTag(filter))
+					{
+						continue;
+					}
+					if (forPlayer != null && c.Prereqs.Count > 0 && c.CanPlay(null, true, null, true, forPlayer, true, true) == CanPlayResult.CPR_NoValidChoices)
+					{
+						continue;
+					}
+					Current.RemoveAt(i);
+					History.Add(c);
+					return c;
+				}
+				// Nothing left to draw: a deck that reshuffles when empty tries once more
+				if (pass == 0 && ReshuffleWhenEmpty && Definition.Count > 0)
+				{
+					ResetShuffle();
+					continue;
+				}
+				break;
+			}
+			return null;
 		}
 
 		#endregion
@@ -201,22 +241,115 @@ namespace ElveNo
 
 		public void Validate()
 		{
-			throw new NotImplementedException("unwritten: ADeck.Validate");
+			if (string.IsNullOrEmpty(DeckName))
+			{
+				ALogger.LogWarning("Deck without a name!");
+			}
+			HashSet<string> ids = new HashSet<string>();
+			foreach (ACard c in Definition)
+			{
+				if (string.IsNullOrEmpty(c.ID))
+				{
+					ALogger.LogWarningFormat("Deck {0} has a card without an ID", DeckName);
+					continue;
+				}
+				if (!ids.Add(c.ID))
+				{
+					ALogger.LogWarningFormat("Deck {0} defines card {1} twice", DeckName, c.ID);
+				}
+				if (c.ExecutionType == CardEffectExecutionType.CX_Choice && c.Choices.Count == 0)
+				{
+					ALogger.LogWarningFormat("Deck {0}: choice card {1} has no choices", DeckName, c.ID);
+				}
+			}
 		}
 
 		public void PostSerialize()
 		{
-			throw new NotImplementedException("unwritten: ADeck.PostSerialize");
+			// Rebuilds what the serializer leaves out: tag lookups and effect payload wrappers
+			foreach (List<ACard> zone in new List<ACard>[] { Definition, Current, History })
+			{
+				if (zone == null)
+				{
+					continue;
+				}
+				foreach (ACard c in zone)
+				{
+					if (c.CardTags == null)
+					{
+						c.CardTags = new ATagDict();
+					}
+					c.CardTags.UpdateTags();
+					foreach (ACardChoice choice in c.Choices)
+					{
+						foreach (ACardEffect eff in choice.Effects)
+						{
+							eff.PayloadWrapper = new AStringWrapper(eff.Payload);
+						}
+					}
+				}
+			}
 		}
 
 		public void GenerateImports()
 		{
-			throw new NotImplementedException("unwritten: ADeck.GenerateImports");
+			// A card naming another in Import takes that card's choices, prerequisites and linked
+			// cards where it has none of its own, and the tags it lacks.
+			foreach (ACard c in Definition)
+			{
+				if (string.IsNullOrEmpty(c.Import))
+				{
+					continue;
+				}
+				ACard source = FindFirstCardByName(c.Import, DeckZone.DZ_Definition);
+				if (source == null)
+				{
+					source = ACard.FindFromText(c.Import);
+				}
+				if (source == null || source == c)
+				{
+					ALogger.LogWarningFormat("Deck {0}: card {1} imports unknown card {2}", DeckName, c.ID, c.Import);
+					continue;
+				}
+				if (c.Choices.Count == 0)
+				{
+					foreach (ACardChoice choice in source.Choices)
+					{
+						c.Choices.Add(new ACardChoice(choice));
+					}
+				}
+				if (c.Prereqs.Count == 0)
+				{
+					c.Prereqs.AddRange(source.Prereqs);
+				}
+				if (c.LinkedCards.Count == 0)
+				{
+					c.LinkedCards.AddRange(source.LinkedCards);
+				}
+				if (string.IsNullOrEmpty(c.Subtype))
+				{
+					c.Subtype = source.Subtype;
+				}
+				foreach (string tag in source.CardTags.Tags)
+				{
+					if (!c.CardTags.HasTag(tag))
+					{
+						c.CardTags.AddTag(tag);
+					}
+				}
+				// Imported once
+				c.Import = null;
+			}
 		}
 
 		public Sprite LoadCardBackSprite(out bool needsPortraitOrientation)
 		{
-			throw new NotImplementedException("unwritten: ADeck.LoadCardBackSprite");
+			needsPortraitOrientation = false;
+			if (string.IsNullOrEmpty(CardBackSpriteName))
+			{
+				return null;
+			}
+			return Resources.Load<Sprite>("Cards/Backs/" + CardBackSpriteName);
 		}
 
 		#endregion

@@ -9,24 +9,39 @@ namespace ElveNo
     /// </summary>
     public class AEntityBuilding : AEntity
     {
+        // Game data: set while the building stands razed (no output until rebuilt)
+        public static string cIsRazed = "IsRazed";
+
+        // Whether the building's model and name frame are shown
+        public bool IsRevealed = true;
+        // The name shown on the frame over the building
+        public string NameFrameText = "";
+        // The name frame object, when the prefab has one (shown while revealed and named)
+        public GameObject NameFrame;
+
         public bool IsRazed()
         {
-            throw new NotImplementedException("unwritten: AEntityBuilding.IsRazed");
+            AGameData gd = GetComponent<AGameData>();
+            return gd != null && gd.GetFloatValueAsBool(cIsRazed);
         }
 
         public void SetRevealed(bool isRevealed)
         {
-            throw new NotImplementedException("unwritten: AEntityBuilding.SetRevealed");
+            IsRevealed = isRevealed;
         }
 
         public void UpdateNameFrame(bool isRevealed, string myName)
         {
-            throw new NotImplementedException("unwritten: AEntityBuilding.UpdateNameFrame");
+            // Until revealed the frame shows no name
+            NameFrameText = isRevealed ? (myName ?? "") : "";
         }
 
         public void UpdateNameFrameState()
         {
-            throw new NotImplementedException("unwritten: AEntityBuilding.UpdateNameFrameState");
+            if (NameFrame != null)
+            {
+                NameFrame.SetActive(IsRevealed && !string.IsNullOrEmpty(NameFrameText));
+            }
         }
     }
 }

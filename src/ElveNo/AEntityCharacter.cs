@@ -846,52 +846,130 @@ namespace ElveNo
 
         public AEntityCharacter GetContainedUnit(bool p0 = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetContainedUnit");
+            // The unit this one carries (its unique ID kept in the entity's game data)
+            return FindUnitByUniqueID(GetComponent<AGameData>().GetStringValue(cContainedUnit));
         }
 
-        public bool IsAlive(bool p0 = false)
+        /// <summary>
+        /// Health above zero (less the simulated combat damage when asked).
+        /// </summary>
+        public bool IsAlive(bool useSimulatedDamage = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.IsAlive");
+            return GetStatLessSimulatedDamage(cStatHealth, cSimulatedDamageHealth, useSimulatedDamage) > 0f;
         }
 
         public float GetMoraleFrac(bool useSimulatedDamage = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoraleFrac");
+            return GetStatFrac(cStatCommand, cSimulatedDamageCommand, useSimulatedDamage);
         }
 
         public float GetHealthFrac(bool useSimulatedDamage = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetHealthFrac");
+            return GetStatFrac(cStatHealth, cSimulatedDamageHealth, useSimulatedDamage);
+        }
+
+        private float GetStatLessSimulatedDamage(string statName, string simDamageName, bool useSimulatedDamage)
+        {
+            AGameData data = GetComponent<AGameData>();
+            if (data == null)
+            {
+                return 0f;
+            }
+            float val = data.GetFloatValue(statName);
+            if (useSimulatedDamage)
+            {
+                val -= data.GetFloatValue(simDamageName);
+            }
+            return val;
+        }
+
+        // The stat as a fraction of its Max (0..1); without a Max, 1 while above zero
+        private float GetStatFrac(string statName, string simDamageName, bool useSimulatedDamage)
+        {
+            AGameData data = GetComponent<AGameData>();
+            if (data == null)
+            {
+                return 0f;
+            }
+            float val = GetStatLessSimulatedDamage(statName, simDamageName, useSimulatedDamage);
+            float max = data.GetFloatValueCap(statName, AGameData.cCapMax);
+            if (max <= 0f)
+            {
+                return val > 0f ? 1f : 0f;
+            }
+            return Mathf.Clamp01(val / max);
         }
 
         public float GetMoveStat()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveStat");
+            // Move points left this turn; StatMovementMax holds the turn's full amount
+            AGameData gd = GetComponent<AGameData>();
+            return gd != null ? gd.GetFloatValue(cStatMovement, 0f) : 0f;
         }
 
         public MovementType GetMovementType()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMovementType");
+            if (MoveType != MovementType.MT_Unspecified)
+            {
+                return MoveType;
+            }
+            AEntityInfo info = GetEntityInfo();
+            return info != null ? info.GetMovementType() : MovementType.MT_Land;
         }
 
         public void GetArmyUnits(List<AEntityCharacter> results, bool selectedOnly, bool includeContained = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyUnits");
+            // The army: this player's live units of this unit's layer standing on its location
+            // (the location caches the list it asks for here)
+            results.Clear();
+            ALocation loc = GetLocation(includeContained, false);
+            if (loc == null)
+            {
+                results.Add(this);
+                return;
+            }
+            foreach (AEntity e in loc.Entities)
+            {
+                AEntityCharacter unit = e as AEntityCharacter;
+                if (unit == null || unit.IsRemoved || unit.PlayerNum != PlayerNum || unit.UnitLayer != UnitLayer)
+                {
+                    continue;
+                }
+                if (selectedOnly)
+                {
+                    ASelectable sel = unit.GetComponent<ASelectable>();
+                    if (sel == null || !sel.IsSelected)
+                    {
+                        continue;
+                    }
+                }
+                results.Add(unit);
+            }
         }
 
         public List<AEntityCharacter> GetArmyUnits(bool selectedOnly, bool includeContained)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyUnits");
+            List<AEntityCharacter> results = new List<AEntityCharacter>();
+            GetArmyUnits(results, selectedOnly, includeContained);
+            return results;
         }
 
         public float GetMoveStatMax()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveStatMax");
+            AGameData gd = GetComponent<AGameData>();
+            if (gd == null)
+            {
+                return 0f;
+            }
+            return gd.HasKey(cStatMovement + AGameData.cCapMax) ? gd.GetFloatValueCap(cStatMovement, AGameData.cCapMax) : GetMoveStat();
         }
 
-        public bool IsUnbroken(bool p0 = false)
+        /// <summary>
+        /// Alive and with command left (not routed).
+        /// </summary>
+        public bool IsUnbroken(bool useSimulatedDamage = false)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.IsUnbroken");
+            return IsAlive(useSimulatedDamage) && GetStatLessSimulatedDamage(cStatCommand, cSimulatedDamageCommand, useSimulatedDamage) > 0f;
         }
 
         public static MoveResult ValidateGroupMove(IEnumerable<AEntity> linkEnts, ALocation targetLoc, bool p2, bool p3, bool p4, bool p5, bool transportOnly, bool allowNavalBombardment, bool p8, bool p9)
@@ -899,9 +977,20 @@ namespace ElveNo
             throw new NotImplementedException("unwritten: AEntityCharacter.ValidateGroupMove");
         }
 
+        /// <summary>
+        /// The sum of the units' combat power; null or destroyed units count nothing.
+        /// </summary>
         public static float GetStackCombatPower(List<AEntityCharacter> enemyStack)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetStackCombatPower");
+            float total = 0f;
+            foreach (AEntityCharacter unit in enemyStack)
+            {
+                if (unit != null)
+                {
+                    total += unit.GetCombatPower();
+                }
+            }
+            return total;
         }
 
         public MoveResult CanMoveTo(ALocation targetLoc, bool p1, bool p2)
@@ -911,12 +1000,20 @@ namespace ElveNo
 
         public bool UseAirMovement()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.UseAirMovement");
+            return UnitLayer == AGame.cUnitLayerAir;
         }
 
+        /// <summary>
+        /// The unit's attack plus defense (with buffs), as at full health; non-combatants have none.
+        /// </summary>
         public float GetHealthyCombatPower()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetHealthyCombatPower");
+            AGameData data = GetComponent<AGameData>();
+            if (data == null || HasTag(ACombatManager.cTagNonCombatant))
+            {
+                return 0f;
+            }
+            return data.GetFloatValue(ACombatManager.cStatAttack) + data.GetFloatValue(ACombatManager.cStatDefense);
         }
 
         public void UpdateMapSpriteVisibility(int visPlayerNum)
@@ -929,29 +1026,57 @@ namespace ElveNo
             throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveResultForLocation");
         }
 
+        /// <summary>
+        /// The name of the army the unit belongs to (its ArmyName string data; empty if unnamed).
+        /// </summary>
         public string GetArmyName()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyName");
+            AGameData data = GetComponent<AGameData>();
+            return data != null ? data.GetStringValue(cArmyNameKey) : "";
         }
 
         public static float GetStackAvailMoves(List<AEntityCharacter> army)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetStackAvailMoves");
+            // A stack moves as far as its slowest unit
+            if (army == null || army.Count == 0)
+            {
+                return 0f;
+            }
+            float moves = float.MaxValue;
+            foreach (AEntityCharacter unit in army)
+            {
+                moves = Mathf.Min(moves, unit.GetMoveStat());
+            }
+            return moves;
         }
 
         public int TurnsSinceSpawned()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.TurnsSinceSpawned");
+            AGameData gd = GetComponent<AGameData>();
+            if (gd == null || !gd.HasBaseValue(cSpawnTurn))
+            {
+                return 0;
+            }
+            return AGame.Instance.TurnCount - gd.GetFloatValueAsInt(cSpawnTurn);
         }
 
         public int GetNeutralSubtype()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetNeutralSubtype");
+            AGameData gd = GetComponent<AGameData>();
+            return gd != null ? gd.GetFloatValueAsInt(cNeutralSubtype) : 0;
         }
 
         public bool GetMultiTurnMoveTarget(out ATileCoord prevDestination)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMultiTurnMoveTarget");
+            AGameData gd = GetComponent<AGameData>();
+            string target = gd != null ? gd.GetStringValue(cMultiTurnMoveTarget) : null;
+            if (string.IsNullOrEmpty(target))
+            {
+                prevDestination = new ATileCoord(-1, -1);
+                return false;
+            }
+            prevDestination = new ATileCoord(target);
+            return true;
         }
 
         public static bool ImmediatelyCreateMovePathUsingSlowestUnit(ALocation currLoc, List<AEntityCharacter> groupToMove, ATileCoord tileCoord, ref List<ALocation> completePathLocList, out float moveCost)
@@ -961,22 +1086,40 @@ namespace ElveNo
 
         public void SetMultiTurnMoveTarget(ATileCoord prevDestination, bool p1)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetMultiTurnMoveTarget");
+            // p1: the whole army takes the target
+            List<AEntityCharacter> units = p1 ? GetArmyUnits(false, false) : new List<AEntityCharacter> { this };
+            foreach (AEntityCharacter unit in units)
+            {
+                unit.GetComponent<AGameData>().SetBaseValue(cMultiTurnMoveTarget, prevDestination.ToString());
+            }
         }
 
         public static void ResetGroupPendingDestinationAndMTM(List<AEntityCharacter> groupToMove, AEntityCharacter leastMoveableUnit)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.ResetGroupPendingDestinationAndMTM");
+            foreach (AEntityCharacter unit in groupToMove)
+            {
+                unit.GetComponent<AGameData>().RemoveStringValue(cMultiTurnMoveTarget);
+            }
         }
 
         public string GetAttachedLeaderName()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetAttachedLeaderName");
+            // The name of a leader unit standing in this unit's army, or empty
+            foreach (AEntityCharacter unit in GetArmyUnits(false, false))
+            {
+                if (unit.HasTag(cTagLeader))
+                {
+                    return unit.GetDisplayName();
+                }
+            }
+            return "";
         }
 
         public int GetRevealRadius()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetRevealRadius");
+            // StatRevealRadius, one tile when the unit has none
+            AGameData gd = GetComponent<AGameData>();
+            return (gd != null && gd.HasKey(cStatRevealRadius)) ? gd.GetFloatValueAsInt(cStatRevealRadius) : 1;
         }
 
         public void ClearArmyGuardStatus()
@@ -986,17 +1129,30 @@ namespace ElveNo
 
         public bool CanContinueMultiTurnMove()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.CanContinueMultiTurnMove");
+            ATileCoord target;
+            if (!GetMultiTurnMoveTarget(out target) || CurrentLoc == null)
+            {
+                return false;
+            }
+            return GetMoveStat() > 0f && !CurrentLoc.TileCoord.Equals(target);
         }
 
+        /// <summary>
+        /// The healthy combat power scaled by the health fraction (as combat effectiveness is);
+        /// nothing for a dead or routed unit.
+        /// </summary>
         public float GetCombatPower()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetCombatPower");
+            if (!IsUnbroken())
+            {
+                return 0f;
+            }
+            return GetHealthyCombatPower() * GetHealthFrac();
         }
 
         public void SetStackSplitDeselectFlagStatus(bool deselectStatus)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetStackSplitDeselectFlagStatus");
+            StackSplitDeselectFlag = deselectStatus;
         }
 
         public void SetUnitModelVisibility(bool shouldBeActive)
@@ -1014,9 +1170,29 @@ namespace ElveNo
             throw new NotImplementedException("unwritten: AEntityCharacter.ReturnHome");
         }
 
+        /// <summary>
+        /// Puts the unit on targetLoc at once (one step of a move order, a retreat or an advance
+        /// after combat): it leaves its location, joins the target's and counts as moved this turn.
+        /// Written minimally for the combat path: move costs, audio and reveal are not handled here.
+        /// </summary>
         public void MoveTo(ALocation targetLoc, bool p1, bool p2, bool p3, bool p4, bool p5, out MoveResult moveResult, bool p7)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.MoveTo");
+            if (targetLoc == null || targetLoc == CurrentLoc)
+            {
+                moveResult = MoveResult.MV_AlreadyPresent;
+                return;
+            }
+            if (CurrentLoc != null)
+            {
+                CurrentLoc.RemoveEntity(this, false);
+            }
+            targetLoc.AddEntity(this, false);
+            AGameData data = GetComponent<AGameData>();
+            if (data != null)
+            {
+                data.SetBaseValueAsBool(cMovedThisTurn, true);
+            }
+            moveResult = MoveResult.MV_Allowed;
         }
 
         public void AdjustForTerrainHeight()
@@ -1051,27 +1227,105 @@ namespace ElveNo
 
         public static MovementType GetArmyMovementType(List<AEntityCharacter> army)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetArmyMovementType");
+            // One kind of movement for the whole army, else none that suits all
+            MovementType mt = MovementType.MT_Unspecified;
+            foreach (AEntityCharacter unit in army)
+            {
+                MovementType unitMt = unit.GetMovementType();
+                if (mt == MovementType.MT_Unspecified)
+                {
+                    mt = unitMt;
+                }
+                else if (mt != unitMt)
+                {
+                    return MovementType.MT_None;
+                }
+            }
+            return mt;
         }
 
+        /// <summary>
+        /// Rebuilds the unit's combat modifiers from its player's game values: the fortify factors
+        /// for a fortified unit (defense when defending, attack) and the amphibious factors for an
+        /// attack from water onto land.
+        /// </summary>
         public void SetupCombatModifiers()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetupCombatModifiers");
+            CombatModifiers.Clear();
+            APlayer plr = GetPlayer();
+            if (plr == null)
+            {
+                return;
+            }
+            AddGameValueCombatModifier(plr, APlayer.cGameValueFortifyDefenseFactor, ACombatManager.cModStatDefense, CombatRole.CR_Defender, ACombatModifierType.CMT_GameData, ACombatManager.cDataIsFortified);
+            AddGameValueCombatModifier(plr, APlayer.cGameValueFortifyAttackFactor, ACombatManager.cModStatAttack, CombatRole.CR_Any, ACombatModifierType.CMT_GameData, ACombatManager.cDataIsFortified);
+            AddGameValueCombatModifier(plr, APlayer.cGameValueAmphibAttackFactor, ACombatManager.cModStatAttack, CombatRole.CR_Attacker, ACombatModifierType.CMT_Amphibious, null);
+            AddGameValueCombatModifier(plr, APlayer.cGameValueAmphibDefenseFactor, ACombatManager.cModStatDefense, CombatRole.CR_Attacker, ACombatModifierType.CMT_Amphibious, null);
+        }
+
+        private void AddGameValueCombatModifier(APlayer plr, string gameValue, string modStat, CombatRole role, ACombatModifierType condType, string condParam)
+        {
+            // A factor of 1 changes nothing and is left out
+            if (!plr.TryGetGameValue(gameValue, out float factor) || factor == 1f)
+            {
+                return;
+            }
+            ACombatModifier modifier = new ACombatModifier();
+            modifier.ModStat = modStat;
+            modifier.ModVal = factor;
+            modifier.ModOp = EffectOperator.MUL;
+            modifier.ModConditions.Add(new ACombatModifierCondition { ModType = ACombatModifierType.CMT_Role, ModRole = role });
+            modifier.ModConditions.Add(new ACombatModifierCondition { ModType = condType, ModParam = condParam, IsTagParam = false });
+            if (!CombatModifiers.ContainsKey(modStat))
+            {
+                CombatModifiers.Add(modStat, new List<ACombatModifier>());
+            }
+            CombatModifiers[modStat].Add(modifier);
+        }
+
+        /// <summary>
+        /// The unit's combat modifiers on modStat (ACombatManager.cModStatAttack/Defense), or null.
+        /// </summary>
+        public List<ACombatModifier> GetCombatModifiers(string modStat)
+        {
+            CombatModifiers.TryGetValue(modStat, out List<ACombatModifier> modifiers);
+            return modifiers;
+        }
+
+        /// <summary>
+        /// Every combat modifier of the unit, for the combat capture.
+        /// </summary>
+        public List<ACombatModifier> GetAllCombatModifiers()
+        {
+            List<ACombatModifier> all = new List<ACombatModifier>();
+            foreach (List<ACombatModifier> modifiers in CombatModifiers.Values)
+            {
+                all.AddRange(modifiers);
+            }
+            return all;
         }
 
         public AEntityCharacter GetContainerUnit()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetContainerUnit");
+            return FindUnitByUniqueID(GetComponent<AGameData>().GetStringValue(cContainerUnit));
         }
 
         public AEntityTile GetDeployedTile()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetDeployedTile");
+            string tileID = GetComponent<AGameData>().GetStringValue(cDeployedTile);
+            if (string.IsNullOrEmpty(tileID))
+            {
+                return null;
+            }
+            List<AEntityTile> tiles = new List<AEntityTile>();
+            AGame.Instance.EntityRegistry.GetEntitiesByType(tiles, null, false, -1, t => t.GetUniqueID() == tileID);
+            return tiles.Count > 0 ? tiles[0] : null;
         }
 
         public void OnUnitSpawned(bool newEntChar)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.OnUnitSpawned");
+            // The unit's age (TurnsSinceSpawned) counts from here
+            GetComponent<AGameData>().SetBaseValue(cSpawnTurn, AGame.Instance.TurnCount);
         }
 
         public void RemoveRevealingTile(ARevealCloudCover p0)
@@ -1082,6 +1336,24 @@ namespace ElveNo
         public void AddRevealingTile(ARevealCloudCover p0)
         {
             throw new NotImplementedException("unwritten: AEntityCharacter.AddRevealingTile");
+        }
+
+        // Unit game data: the turn it appeared, its neutral subtype, its multi-turn move target, its sight
+        public static string cNeutralSubtype = "NeutralSubtype";
+        public static string cStatRevealRadius = "StatRevealRadius";
+
+        // Set while a stack split should deselect the units left behind
+        public bool StackSplitDeselectFlag;
+
+        protected static AEntityCharacter FindUnitByUniqueID(string uniqueID)
+        {
+            if (string.IsNullOrEmpty(uniqueID))
+            {
+                return null;
+            }
+            List<AEntityCharacter> units = new List<AEntityCharacter>();
+            AGame.Instance.EntityRegistry.GetEntitiesByType(units, null, false, -1, u => u.GetUniqueID() == uniqueID);
+            return units.Count > 0 ? units[0] : null;
         }
     }
 

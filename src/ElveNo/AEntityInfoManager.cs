@@ -90,12 +90,75 @@ namespace ElveNo
 
         public string GetEntityInfoDisplayName(string typeID)
         {
-            throw new NotImplementedException("unwritten: AEntityInfoManager.GetEntityInfoDisplayName");
+            AEntityInfo info = Get(typeID);
+            if (info == null)
+            {
+                return typeID;
+            }
+            return info.GetDisplayName(null);
         }
 
         public void ResolveImports()
         {
-            throw new NotImplementedException("unwritten: AEntityInfoManager.ResolveImports");
+            // An entity info that names another in Import takes that one's lists first (its own entries after
+            // them, so its starting data is applied last) and its names where it has none. The imported info is
+            // resolved first; a missing or circular import is left out with a warning.
+            HashSet<string> resolving = new HashSet<string>();
+            foreach (AEntityInfo info in EntityInfos.Values)
+            {
+                ResolveImport(info, resolving);
+            }
+        }
+
+        protected void ResolveImport(AEntityInfo info, HashSet<string> resolving)
+        {
+            if (info.ImportResolved || string.IsNullOrEmpty(info.Import))
+            {
+                info.ImportResolved = true;
+                return;
+            }
+            AEntityInfo imported = Get(info.Import);
+            if (imported == null || !resolving.Add(info.ID))
+            {
+                ALogger.LogWarning(string.Format("Entity info {0}: cannot import {1}", info.ID, info.Import));
+                info.ImportResolved = true;
+                return;
+            }
+            ResolveImport(imported, resolving);
+            resolving.Remove(info.ID);
+
+            info.ActionCards = MergeImported(imported.ActionCards, info.ActionCards);
+            info.ActionCardsTurnStart = MergeImported(imported.ActionCardsTurnStart, info.ActionCardsTurnStart);
+            info.Attachments = MergeImported(imported.Attachments, info.Attachments);
+            info.PlacementData = MergeImported(imported.PlacementData, info.PlacementData);
+            info.RevealHiddenData = MergeImported(imported.RevealHiddenData, info.RevealHiddenData);
+            info.StartingData = MergeImported(imported.StartingData, info.StartingData);
+            info.Tags = MergeImported(imported.Tags, info.Tags);
+            if (string.IsNullOrEmpty(info.Icon)) info.Icon = imported.Icon;
+            if (string.IsNullOrEmpty(info.IconName)) info.IconName = imported.IconName;
+            if (string.IsNullOrEmpty(info.Portrait)) info.Portrait = imported.Portrait;
+            if (string.IsNullOrEmpty(info.TileSpriteName)) info.TileSpriteName = imported.TileSpriteName;
+            info.ImportResolved = true;
+        }
+
+        protected static List<string> MergeImported(List<string> imported, List<string> own)
+        {
+            List<string> result = new List<string>();
+            if (imported != null)
+            {
+                result.AddRange(imported);
+            }
+            if (own != null)
+            {
+                foreach (string entry in own)
+                {
+                    if (imported == null || !imported.Contains(entry))
+                    {
+                        result.Add(entry);
+                    }
+                }
+            }
+            return result;
         }
     }
 }

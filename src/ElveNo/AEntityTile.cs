@@ -26,17 +26,33 @@ namespace ElveNo
 
         public ACity GetCity(bool p0 = false)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetCity");
+            // The region this tile belongs to: the city on its city centre (or on itself)
+            AEntityTile center = (CityCenter != null) ? CityCenter : this;
+            return center.GetComponent<ACity>();
         }
 
         public bool IsCity(bool overrideCode = false)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsCity");
+            // A region's own tile; outposts count only when overrideCode asks for every region
+            ACity city = GetComponent<ACity>();
+            if (city == null || IsRemoved)
+            {
+                return false;
+            }
+            return overrideCode || !city.IsOutpost();
         }
 
         public void UpdateWorkerSlots(bool p0, bool p1)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.UpdateWorkerSlots");
+            // A changed tile changes its region's income (the slots draw themselves)
+            if (p0)
+            {
+                ACity city = GetCity(false);
+                if (city != null)
+                {
+                    city.CheckRefreshEconomy();
+                }
+            }
         }
 
         public bool IsSettlement()
@@ -46,7 +62,9 @@ namespace ElveNo
 
         public AWorkerManager GetWorkerManager()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetWorkerManager");
+            // Workers belong to the region: the pool sits on the city centre
+            AEntityTile center = (CityCenter != null) ? CityCenter : this;
+            return center.GetComponent<AWorkerManager>();
         }
 
         public bool IsBlocked(bool p0)
@@ -71,12 +89,20 @@ namespace ElveNo
 
         public bool IsWorkable()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsWorkable");
+            // A tile with slots and something a worker makes there
+            if (TileSlots == null || TileSlots.Count == 0)
+            {
+                return false;
+            }
+            AResourceManifest yield = new AResourceManifest();
+            GetWorkableYield(yield);
+            return !yield.IsEmpty(false);
         }
 
         public string GetWorkerCode()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetWorkerCode");
+            // Tiles of one type are worked as one group
+            return TypeID;
         }
 
         public float GetTileImprovementSortValue()
@@ -86,7 +112,7 @@ namespace ElveNo
 
         public string GetWorkerSortName()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetWorkerSortName");
+            return GetWorkerCode();
         }
 
         public void SetTownInfluence(ATown aTown, bool p1)
@@ -106,7 +132,12 @@ namespace ElveNo
 
         public void UpdateWorkerSim()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.UpdateWorkerSim");
+            // Workers change what the region makes
+            ACity city = GetCity(false);
+            if (city != null)
+            {
+                city.ClearTileYieldCache();
+            }
         }
 
         public List<string> GenerateDataOverlayKeys(bool p0)
@@ -126,12 +157,47 @@ namespace ElveNo
 
         public void GetWorkableYield(AResourceManifest workableMan)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetWorkableYield");
+            // What one worker on this tile makes: its "WorkableRes-<resource>" and
+            // "WorkableGoods-<good>" values
+            AGameData gd = GetComponent<AGameData>();
+            if (gd == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<string, float> entry in gd.BaseStorage)
+            {
+                if (entry.Value == 0f)
+                {
+                    continue;
+                }
+                if (entry.Key.StartsWith(AWorkerManager.cWorkableRes + "-"))
+                {
+                    workableMan.AddEntry(new AResourceEntry(entry.Key.Substring(AWorkerManager.cWorkableRes.Length + 1), entry.Value, ResourceConversionType.RCT_Produced, TypeID));
+                }
+                else if (entry.Key.StartsWith(AWorkerManager.cWorkableGoods + "-"))
+                {
+                    workableMan.AddEntry(new AResourceEntry(AGame.cGameDataGoodsPrefix + entry.Key.Substring(AWorkerManager.cWorkableGoods.Length + 1), entry.Value, ResourceConversionType.RCT_Produced, TypeID));
+                }
+            }
         }
 
         public AWorkerFrameType GetWorkerFrameType()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetWorkerFrameType");
+            // Goods tiles, resource tiles, and tiles with nothing to work
+            AResourceManifest yield = new AResourceManifest();
+            GetWorkableYield(yield);
+            if (yield.IsEmpty(false))
+            {
+                return AWorkerFrameType.WFT_None;
+            }
+            foreach (AResourceEntry entry in yield.Contents)
+            {
+                if (entry.ID.StartsWith(AGame.cGameDataGoodsPrefix))
+                {
+                    return AWorkerFrameType.WFT_Goods;
+                }
+            }
+            return AWorkerFrameType.WFT_Other;
         }
 
         public bool HasTileImprovementWithTag(string tag, bool p1)
@@ -161,7 +227,8 @@ namespace ElveNo
 
         public bool IsSubregion()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsSubregion");
+            ACity city = GetComponent<ACity>();
+            return city != null && city.IsSubregion();
         }
 
         public bool OnWorldClick(GameObject usedBy, int buttonNum)
@@ -186,7 +253,7 @@ namespace ElveNo
 
         public void ClearPredictedYieldCache()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.ClearPredictedYieldCache");
+            // Yields are read from the game data each time; nothing is cached here
         }
 
         public AEntityBuilding GetTileImprovement(string p0)
@@ -211,12 +278,34 @@ namespace ElveNo
 
         public bool IsWorked(out int workerCount)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsWorked");
+            workerCount = 0;
+            if (TileSlots != null)
+            {
+                foreach (ATileSlot slot in TileSlots)
+                {
+                    if (slot != null && slot.IsWorked())
+                    {
+                        workerCount++;
+                    }
+                }
+            }
+            return workerCount > 0;
         }
 
         public int GetTotalWorkerCapacity()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetTotalWorkerCapacity");
+            int capacity = 0;
+            if (TileSlots != null)
+            {
+                foreach (ATileSlot slot in TileSlots)
+                {
+                    if (slot != null && slot.CanWork())
+                    {
+                        capacity++;
+                    }
+                }
+            }
+            return capacity;
         }
 
         public List<AEntityBuilding> GetTileImprovements(List<AEntityBuilding> results, bool p1, bool p2)

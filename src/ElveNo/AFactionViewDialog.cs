@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 namespace ElveNo
@@ -8,9 +10,42 @@ namespace ElveNo
 	/// </summary>
 	public class AFactionViewDialog : ADialogBase
 	{
+		// The player's faction and rank
+		public GameObject FactionText;
+		// One line per active faction: standing and members
+		public GameObject StandingsText;
+
 		public void Refresh()
 		{
-			throw new NotImplementedException("unwritten: AFactionViewDialog.Refresh");
+			APlayer plr = AGame.Instance.GetVisualizedPlayer();
+			if (plr == null)
+			{
+				return;
+			}
+			string faction = plr.GetFaction();
+			if (string.IsNullOrEmpty(faction))
+			{
+				AUIHelpers.SetUIText(FactionText, AStringTable.Instance.GetString("UI-Faction-None"));
+			}
+			else
+			{
+				AUIHelpers.SetUIText(FactionText, string.Format("{0} {1}/{2}", AStringTable.Instance.GetString("Game-Faction-" + faction),
+					AFactionManager.Instance.GetPersonalRank(faction, plr), AFactionManager.Instance.GetFactionRank(faction)));
+			}
+			StringBuilder sb = new StringBuilder();
+			Dictionary<string, float> standings = AFactionManager.Instance.GetFactionStandings();
+			foreach (KeyValuePair<string, List<APlayer>> entry in AFactionManager.Instance.GetActiveFactions())
+			{
+				float standing;
+				standings.TryGetValue(entry.Key, out standing);
+				List<string> members = new List<string>();
+				foreach (APlayer member in entry.Value)
+				{
+					members.Add(member.GetNationName(true));
+				}
+				sb.AppendLine(string.Format("{0} {1:0} {2}", AStringTable.Instance.GetString("Game-Faction-" + entry.Key), standing, string.Join(", ", members)));
+			}
+			AUIHelpers.SetUIText(StandingsText, sb.ToString().TrimEnd());
 		}
 	}
 }

@@ -271,7 +271,8 @@ namespace ElveNo
     /// Saves are loadable only when their SaveFormat equals this number exactly; raise it whenever
     /// the save layout changes.
     /// </summary>
-    public static int cCurrentSaveGameFormat = 18;
+    // 19: saves written by the replacement serializer, whose bytes differ from format 18.
+    public static int cCurrentSaveGameFormat = 19;
 
     // Returns the filename of the hotseat save status file for the given game.
     public static string GetHotseatSaveStatusFilename(string gameID)
@@ -414,12 +415,62 @@ namespace ElveNo
     public void SetAutosaveFrequency(int turns)
     {
       AutosaveFrequency = turns;
+      ShouldDoAutosaves = turns > 0;
       NextAutosaveTurn = (turns > 0) ? TurnCount + turns : -1;
+    }
+
+    // File of the autosave, overwritten by each autosave.
+    public static string GetAutosaveFilename()
+    {
+      return ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_Default) + "/AUTOSAVE" + ASaveGameHelper.cSaveExtensionAuto;
+    }
+
+    // Autosaves once the first player's action phase of an autosave turn has begun, so the save
+    // resumes in that phase rather than re-running the turn start.
+    protected void CheckAutosave()
+    {
+      if (!ShouldDoAutosaves || IsGameOver || NextAutosaveTurn < 0 || TurnCount < NextAutosaveTurn || CurrentPhase != GamePhase.cPhasePlayerAction)
+      {
+        return;
+      }
+      NextAutosaveTurn = TurnCount + Math.Max(AutosaveFrequency, 1);
+      string errorText;
+      if (AApplicationState.Instance.SaveGame(GetAutosaveFilename(), true, out errorText, true, false) == null)
+      {
+        ALogger.LogWarning("Autosave failed: " + errorText);
+      }
     }
 
     public APlayer CreatePlayer(APlayerType playerType, APlayerSetupState setupState, bool isFromSave)
     {
-      throw new NotImplementedException("unwritten: AGame.CreatePlayer");
+      // A copy of the player template, numbered in order of creation; a new player (not one from a save)
+      // also gets its first-time setup. A player without a colour takes the first one nobody has.
+      GameObject playerObj = Instantiate(NewPlayerPrefab);
+      int playerNum = NextFreePlayerNumber++;
+      playerObj.name = "Player" + playerNum;
+
+      if (setupState.ColorProfileIndex <= 0 && !isFromSave)
+      {
+        int colorIndex = 1;
+        while (Players.Exists(p => p != null && p.SetupState != null && p.SetupState.ColorProfileIndex == colorIndex))
+        {
+          colorIndex++;
+        }
+        setupState.ColorProfileIndex = colorIndex;
+      }
+      setupState.PlayerType = playerType;
+
+      playerObj.SetActive(true);
+      APlayer newPlayer = playerObj.GetComponent<APlayer>();
+      newPlayer.PlayerNum = playerNum;
+      newPlayer.DoSetup(setupState);
+      Players.Add(newPlayer);
+
+      if (!isFromSave)
+      {
+        newPlayer.DoFirstTimeSetup();
+      }
+      return newPlayer;
     }
 
     // Removes every player, so they can be made again (e.g. from a save).
@@ -441,7 +492,63 @@ namespace ElveNo
 
     public void EnsureAIPersonalityDistribution()
     {
-      throw new NotImplementedException("unwritten: AGame.EnsureAIPersonalityDistribution");
+      // Every AI gets a personality: the one its setup names, or else the next one of a shuffled list
+      // of the personalities no other AI has yet (all over again once every one is taken).
+      List<PlayerAIPersonality> unused = new List<PlayerAIPersonality>();
+      List<APlayer> unassigned = new List<APlayer>();
+      for (int i = 1; i < (int)PlayerAIPersonality.AIP_Max; ++i)
+      {
+        unused.Add((PlayerAIPersonality)i);
+      }
+      foreach (APlayer plr in Players)
+      {
+        if (plr.PlayerType != APlayerType.PT_AI)
+        {
+          continue;
+        }
+        PlayerAIPersonality personality;
+        if (plr.SetupState != null && !string.IsNullOrEmpty(plr.SetupState.Personality)
+            && Enum.TryParse(plr.SetupState.Personality, out personality) && personality != PlayerAIPersonality.AIP_Default && personality != PlayerAIPersonality.AIP_Max)
+        {
+          unused.Remove(personality);
+          plr.GetComponent<APlayerAI>().ConfigureAIAttributes(personality);
+        }
+        else
+        {
+          unassigned.Add(plr);
+        }
+      }
+      List<PlayerAIPersonality> pool = new List<PlayerAIPersonality>();
+      foreach (APlayer plr in unassigned)
+      {
+        if (pool.Count == 0)
+        {
+          if (unused.Count == 0)
+          {
+            for (int i = 1; i < (int)PlayerAIPersonality.AIP_Max; ++i)
+            {
+              unused.Add((PlayerAIPersonality)i);
+            }
+          }
+          pool.AddRange(unused);
+          unused.Clear();
+          // Fisher-Yates with the game's generator.
+          for (int i = pool.Count - 1; i > 0; --i)
+          {
+            int j = GameRand.Next(i + 1);
+            PlayerAIPersonality tmp = pool[i];
+            pool[i] = pool[j];
+            pool[j] = tmp;
+          }
+        }
+        PlayerAIPersonality pick = pool[0];
+        pool.RemoveAt(0);
+        if (plr.SetupState != null)
+        {
+          plr.SetupState.Personality = pick.ToString();
+        }
+        plr.GetComponent<APlayerAI>().ConfigureAIAttributes(pick);
+      }
     }
 
     // All cities of all players, put in the given list (cleared first) or in a new one.
@@ -533,9 +640,10 @@ namespace ElveNo
       GetComponent<AGameData>().SetBaseValueAsBool(cEntityDiscovery + "-" + entityTypeID, discovered);
     }
 
+    // The turn count that buffs and decays of an object are measured against: the game's turn.
     public int GetEffectiveTurnCountForObject(GameObject obj)
     {
-      throw new NotImplementedException("unwritten: AGame.GetEffectiveTurnCountForObject");
+      return TurnCount;
     }
 
     public List<AEntityInfo> GetAllResourceTileTypes()
@@ -561,9 +669,47 @@ namespace ElveNo
       throw new NotImplementedException("unwritten: AGame.GetTurnCountDisplayText");
     }
 
+    // Delayed cards are kept in the game's string data as "DelayedCard-<turn>-<n>" = "<cardID>,<playerNum>".
+    public static string cDelayedCardPrefix = "DelayedCard-";
+
+    public void AddDelayedCard(string cardID, int playerNum, int playOnTurn)
+    {
+      AGameData gd = GetComponent<AGameData>();
+      string root = cDelayedCardPrefix + playOnTurn + "-";
+      int n = 0;
+      while (!string.IsNullOrEmpty(gd.GetStringValue(root + n)))
+        n++;
+      gd.SetBaseValue(root + n, cardID + "," + playerNum);
+    }
+
+    // Queues the cards delayed until this turn and drops their entries.
     public void CheckForDelayedCards(int turnCount)
     {
-      throw new NotImplementedException("unwritten: AGame.CheckForDelayedCards");
+      AGameData gd = GetComponent<AGameData>();
+      string root = cDelayedCardPrefix + turnCount + "-";
+      List<AGameDataStringEntry> due = gd.FindAllStringsWithPrefix(root, false);
+      if (due == null)
+        return;
+      foreach (AGameDataStringEntry entry in new List<AGameDataStringEntry>(due))
+      {
+        string cardID, playerText;
+        Split(entry.Value, ',', out cardID, out playerText);
+        gd.RemoveStringValue(entry.Key);
+        ADeck fromDeck;
+        ACard card = ACard.FindFromText(cardID, out fromDeck);
+        int playerNum;
+        if (card == null || !int.TryParse(playerText, out playerNum))
+        {
+          ALogger.LogWarningFormat("Delayed card {0} could not be found", entry.Value);
+          continue;
+        }
+        AQueuedCard queued = new AQueuedCard();
+        queued.Card = card;
+        queued.PlayerNum = playerNum;
+        queued.FromDeck = fromDeck;
+        queued.PlayType = CardPlayType.CPT_Event;
+        AddToCardQueue(queued);
+      }
     }
 
     // Queued path requests of units, worked off once per frame.
@@ -571,7 +717,27 @@ namespace ElveNo
     {
       if (PathRequestedUnits.Count == 0)
         return;
-      throw new NotImplementedException("unwritten: AGame.UpdatePathUnits");
+      // Each unit waiting for a path heads on toward its multi-turn move target
+      List<APathRequestParams> requests = new List<APathRequestParams>(PathRequestedUnits);
+      PathRequestedUnits.Clear();
+      foreach (APathRequestParams req in requests)
+      {
+        AEntityCharacter unit = req.PathingEntity;
+        if (unit == null || unit.CurrentLoc == null)
+          continue;
+        ATileCoord target;
+        if (!unit.GetMultiTurnMoveTarget(out target))
+          continue;
+        ALocation targetLoc = AMapController.Instance.GetLocation(target);
+        if (targetLoc == null)
+        {
+          if (req.ShowWarnings)
+            ALogger.LogWarningFormat("UpdatePathUnits: no location at {0} for unit {1}", target, unit.GetUniqueID());
+          continue;
+        }
+        List<AEntityCharacter> group = unit.GetArmyUnits(false, false);
+        AEntityCharacter.OrderGroupTowardsLocation(group, targetLoc, MoveResult.MV_Allowed, unit.CurrentLoc.TileCoord.TileDistance(target));
+      }
     }
 
     #endregion
@@ -592,14 +758,101 @@ namespace ElveNo
     // Shows (human) or plays (AI) the next queued card; returns false when the queue is empty.
     public bool CheckCardQueue()
     {
-      if (CardQueue.Count == 0)
+      // A card shown in a dialog holds the queue until the dialog closes.
+      if (CardQueueDialogCard != null)
+        return true;
+      while (CardQueue.Count > 0)
+      {
+        AQueuedCard queued = CardQueue[0];
+        CardQueue.RemoveAt(0);
+        if (ProcessQueuedCard(queued))
+          return true;
+      }
+      if (CardQueueCompleteCallback != null)
+      {
+        UnityEngine.Events.UnityAction callback = CardQueueCompleteCallback;
+        CardQueueCompleteCallback = null;
+        callback();
+      }
+      return false;
+    }
+
+    // Shows the card to a local human (true: a dialog now waits), or carries it out at once.
+    protected bool ProcessQueuedCard(AQueuedCard queued)
+    {
+      APlayer player = GetPlayer(queued.PlayerNum);
+      bool showDialog = player != null && player.PlayerType == APlayerType.PT_Human && player.IsVisualized() && AUIManager.Instance != null;
+      if (queued.IsFake)
+      {
+        if (showDialog && AUIManager.Instance.PseudoCardPlayDialog != null)
+        {
+          CardQueueDialogCard = queued;
+          AUIManager.Instance.ShowFakeCardDialog(queued.FakeCard, queued.PlayerNum, OnCardQueueDialogClosed);
+          return true;
+        }
         return false;
-      throw new NotImplementedException("unwritten: AGame.CheckCardQueue");
+      }
+      if (queued.Card == null)
+        return false;
+      // A card queued with a target is handed to that target (added), not played.
+      if (!string.IsNullOrEmpty(queued.Target))
+      {
+        ACardEffects.ExecuteEffectAddCard(queued.Entity, queued.Target, queued.ExtraInfo, queued.Card, queued.TargetLimit, null, player);
+        return false;
+      }
+      if (showDialog && AUIManager.Instance.ExplorationEventDialog != null && AUIManager.Instance.ExplorationEventDialog.GetComponent<ACardPlayDialog>() != null)
+      {
+        CardQueueDialogCard = queued;
+        queued.DialogShown = true;
+        AUIManager.Instance.ShowCardDialog(queued.Card, queued.PlayerNum, queued.Entity, OnCardQueueDialogClosed, queued.PlayType, queued.FromDeck, null, queued.VisualDelay);
+        return true;
+      }
+      PlayCardAutomatically(queued.Card, queued.Entity, player);
+      return false;
+    }
+
+    // Without a dialog the card's default choice is taken (the AI's pick).
+    protected void PlayCardAutomatically(ACard card, AEntity entity, APlayer player)
+    {
+      if (card.CanPlay(entity, false, null, true, player) != CanPlayResult.CPR_CanPlay)
+      {
+        ALogger.LogWarningFormat("Queued card {0} cannot be played for player {1}", card.ID, player != null ? player.PlayerNum : -1);
+        return;
+      }
+      APlayer prevPlayer = CurrPlayer;
+      if (player != null)
+        CurrPlayer = player;
+      if (card.ExecutionType == CardEffectExecutionType.CX_Choice)
+        card.OptionChoice(card.GetDefaultChoice(entity, player, null), entity);
+      else
+        card.Play(entity, null, player);
+      CurrPlayer = prevPlayer;
+    }
+
+    protected void OnCardQueueDialogClosed(string payload, ADialogBase fromDialog)
+    {
+      CardQueueDialogCard = null;
+      CheckCardQueue();
     }
 
     public void ShowOrPlayCard(ACard card, int playerNum)
     {
-      throw new NotImplementedException("unwritten: AGame.ShowOrPlayCard");
+      APlayer player = GetPlayer(playerNum);
+      GameObject source = card.GetEntitySource();
+      AEntity executor = source != null ? source.GetComponent<AEntity>() : null;
+      // Choices are offered to a local human through the card queue; everything else plays now.
+      if (card.ExecutionType == CardEffectExecutionType.CX_Choice && player != null && player.PlayerType == APlayerType.PT_Human)
+      {
+        AQueuedCard queued = new AQueuedCard();
+        queued.Card = card;
+        queued.PlayerNum = playerNum;
+        queued.Entity = executor;
+        queued.PlayType = CardPlayType.CPT_Default;
+        AddToCardQueue(queued);
+        CheckCardQueue();
+        return;
+      }
+      PlayCardAutomatically(card, executor, player);
     }
 
     #endregion
@@ -616,8 +869,72 @@ namespace ElveNo
 
     public void GameOver(string gameOverType, APlayer forPlayer, bool isForced)
     {
-      throw new NotImplementedException("unwritten: AGame.GameOver");
+      if (IsGameOver && !isForced)
+        return;
+      IsGameOver = true;
+      GameOverType = gameOverType;
+      int plrNum = (forPlayer != null) ? forPlayer.PlayerNum : -1;
+      ALogger.Log(LogType.LT_StatusLog, string.Format("Game over: {0} for player {1} on turn {2}", gameOverType, plrNum, TurnCount));
+      GameResultLog.AddEntry(ResultLogEntryType.RLE_GameOver, plrNum, -1, gameOverType, TurnCount.ToString(), "");
+
+      if (AAchievementManager.Instance != null && forPlayer != null && forPlayer.PlayerType == APlayerType.PT_Human && forPlayer.IsVisualized())
+        AAchievementManager.Instance.OnGameOver(gameOverType);
+
+      // The result dialog: the victory one or the defeat one
+      bool isVictory = IsGameOverResultVictory(gameOverType);
+      GameObject dialogObj = isVictory ? AUIManager.Instance.GameOverWinDialog : AUIManager.Instance.GameOverLoseDialog;
+      if (dialogObj != null)
+      {
+        AGameOverDialog dialog = dialogObj.GetComponent<AGameOverDialog>();
+        dialog.Setup(gameOverType, isForced);
+        dialog.OpenDialog(null);
+      }
     }
+
+    /// <summary>
+    /// Victory and defeat by elimination: the game is lost once every human is out, and won by the
+    /// last nation standing.
+    /// </summary>
+    public void CheckGameOverConditions()
+    {
+      if (IsGameOver)
+        return;
+      List<APlayer> remaining = GetRemainingPlayers(false, false);
+      bool hadHumans = CountPlayers(APlayerType.PT_Human, true) > 0;
+      if (hadHumans && CountPlayers(APlayerType.PT_Human, false) == 0)
+      {
+        GameOver(cGameOverLosePrefix + cGameOverTypeEliminated, GetVisualizedPlayer(), false);
+        return;
+      }
+      if (remaining.Count == 1)
+      {
+        APlayer winner = remaining[0];
+        if (winner.PlayerType == APlayerType.PT_Human || !hadHumans)
+          GameOver(cGameOverWinPrefix + cGameOverTypeConquest, winner, false);
+        else
+          GameOver(cGameOverLosePrefix + cGameOverTypeConquest, GetVisualizedPlayer(), false);
+      }
+    }
+
+    /// <summary>
+    /// At the start of player 1's turn, before the turn count moves on: once the turn about to
+    /// begin is past the limit the game ends, won when the player on screen has the highest
+    /// score, lost otherwise.
+    /// </summary>
+    public void CheckTurnLimit()
+    {
+      if (IsGameOver || TurnCountLimit <= 0 || TurnCount + 1 <= TurnCountLimit)
+        return;
+      APlayer visPlayer = GetVisualizedPlayer();
+      int best = GetHighestScorePlayer();
+      if (visPlayer != null && best == visPlayer.PlayerNum)
+        GameOver(cGameOverWinPrefix + cGameOverTypeTurnLimit, visPlayer, false);
+      else
+        GameOver(cGameOverLosePrefix + cGameOverTypeTurnLimit, visPlayer, false);
+    }
+
+    // Result keys after the win/lose prefix
+    public static string cGameOverTypeEliminated = "Eliminated", cGameOverTypeConquest = "Conquest", cGameOverTypeTurnLimit = "TurnLimit";
 
     // Whether the game is over; isVictory tells whether it ended in a win.
     public bool GetIsGameOver(out bool isVictory)
@@ -688,68 +1005,475 @@ namespace ElveNo
 
     #region Religion
 
+    // Entity type whose name a founded religion may override (its temple)
+    public static string cReligionBuildingEntity = "B_TEMPLE";
+    // Region game data naming the religion founded there
+    public static string cReligionBirthplace = "ReligionBirthplace";
+    // Root of the IDs of religions made up by players
+    public static string cCustomReligionRoot = "REL_CUSTOM_";
+    // Resources path of the default religions
+    public static string cDefaultReligionsPath = "Data/Religions";
+
+    /// <summary>
+    /// A founded religion (or, failing that, a default one) by ID.
+    /// </summary>
     public bool GetReligionInfo(string religionKey, out AReligionInfo religionInfo)
     {
-      throw new NotImplementedException("unwritten: AGame.GetReligionInfo");
+      foreach (string text in ExistingReligions)
+      {
+        AReligionInfo info = AReligionInfo.CreateFromText(text);
+        if (info.ID == religionKey)
+        {
+          religionInfo = info;
+          return true;
+        }
+      }
+      return GetDefaultReligionInfo(religionKey, out religionInfo);
     }
 
     public bool GetDefaultReligionInfo(string religionKey, out AReligionInfo religionInfo)
     {
-      throw new NotImplementedException("unwritten: AGame.GetDefaultReligionInfo");
+      foreach (AReligionInfo info in GetDefaultReligions())
+      {
+        if (info.ID == religionKey)
+        {
+          religionInfo = info;
+          return true;
+        }
+      }
+      religionInfo = null;
+      return false;
+    }
+
+    protected List<AReligionInfo> GetDefaultReligions()
+    {
+      if (DefaultReligions == null)
+      {
+        DefaultReligions = new List<AReligionInfo>();
+        TextAsset asset = Resources.Load(cDefaultReligionsPath) as TextAsset;
+        if (asset == null)
+        {
+          ALogger.LogWarning("No default religions at " + cDefaultReligionsPath);
+          return DefaultReligions;
+        }
+        System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(List<string>));
+        using (System.IO.Stream stream = GenerateStreamFromString(asset.text))
+        {
+          foreach (string line in (List<string>)xs.Deserialize(stream))
+          {
+            DefaultReligions.Add(AReligionInfo.CreateFromText(line));
+          }
+        }
+      }
+      return DefaultReligions;
     }
 
     public string GetReligionDisplayName(string religionKey, APlayer forPlayer = null)
     {
-      throw new NotImplementedException("unwritten: AGame.GetReligionDisplayName");
+      AReligionInfo info;
+      if (GetReligionInfo(religionKey, out info))
+      {
+        return info.DisplayName;
+      }
+      return AStringTable.Instance.GetString("UI-Religion-" + religionKey);
     }
 
+    /// <summary>
+    /// The player holding the region where a religion was founded (0 when nobody does).
+    /// </summary>
     public int GetReligionController(string religionKey, out AEntityTile birthLocation)
     {
-      throw new NotImplementedException("unwritten: AGame.GetReligionController");
+      birthLocation = null;
+      foreach (ACity city in GetAllCities())
+      {
+        if (city.GetComponent<AGameData>().GetStringValue(cReligionBirthplace) == religionKey)
+        {
+          birthLocation = city.GetTile();
+          return city.IsVassal() ? 0 : city.PlayerNum;
+        }
+      }
+      return 0;
     }
 
+    /// <summary>
+    /// Followers of each founded religion over every region (and the non-believers under the
+    /// none key), as counts or as fractions of the world's people.
+    /// </summary>
     public Dictionary<string, float> GetGlobalReligionPopulation(bool asFraction, bool includeUnfounded = false)
     {
-      throw new NotImplementedException("unwritten: AGame.GetGlobalReligionPopulation");
+      Dictionary<string, float> pops = new Dictionary<string, float>();
+      foreach (string text in ExistingReligions)
+      {
+        pops[AReligionInfo.CreateFromText(text).ID] = 0f;
+      }
+      if (includeUnfounded)
+      {
+        foreach (AReligionInfo info in GetDefaultReligions())
+        {
+          if (!pops.ContainsKey(info.ID))
+          {
+            pops[info.ID] = 0f;
+          }
+        }
+      }
+      float total = 0f;
+      foreach (ACity city in GetAllCities())
+      {
+        foreach (KeyValuePair<string, int> entry in city.GetReligiousPopulation())
+        {
+          float prev;
+          pops.TryGetValue(entry.Key, out prev);
+          pops[entry.Key] = prev + entry.Value;
+          total += entry.Value;
+        }
+      }
+      if (asFraction && total > 0f)
+      {
+        foreach (string key in new List<string>(pops.Keys))
+        {
+          pops[key] = pops[key] / total;
+        }
+      }
+      return pops;
     }
 
+    /// <summary>
+    /// IDs of the default religions nobody has founded yet.
+    /// </summary>
     public List<string> GetAvailableDefaultReligions()
     {
-      throw new NotImplementedException("unwritten: AGame.GetAvailableDefaultReligions");
+      List<string> available = new List<string>();
+      foreach (AReligionInfo info in GetDefaultReligions())
+      {
+        if (!IsReligionFounded(info.ID))
+        {
+          available.Add(info.ID);
+        }
+      }
+      return available;
+    }
+
+    public bool IsReligionFounded(string religionKey)
+    {
+      foreach (string text in ExistingReligions)
+      {
+        if (AReligionInfo.CreateFromText(text).ID == religionKey)
+        {
+          return true;
+        }
+      }
+      return false;
     }
 
     public void SetupReligionNameOverrides(AReligionInfo religionInfo, string buildingName)
     {
-      throw new NotImplementedException("unwritten: AGame.SetupReligionNameOverrides");
+      religionInfo.EntityTypeDisplayNameOverrides[cReligionBuildingEntity] = buildingName;
     }
 
+    /// <summary>
+    /// A blank religion for a player to name, with the first free icon.
+    /// </summary>
     public AReligionInfo CreateNewCustomReligion(APlayer forPlayer)
     {
-      throw new NotImplementedException("unwritten: AGame.CreateNewCustomReligion");
+      AReligionInfo info = new AReligionInfo();
+      int index = 0;
+      AReligionInfo existing;
+      while (GetReligionInfo(cCustomReligionRoot + index, out existing))
+      {
+        index++;
+      }
+      info.ID = cCustomReligionRoot + index;
+      info.DisplayName = (forPlayer != null) ? forPlayer.GetNationName(true) : info.ID;
+      int icon = 0;
+      while (icon < cReligionIconCount && !IsReligionIconIndexAvailable(icon))
+      {
+        icon++;
+      }
+      info.IconName = cReligionIconNameRoot + (icon % cReligionIconCount);
+      return info;
     }
 
     public bool IsReligionIconIndexAvailable(int iconIndex)
     {
-      throw new NotImplementedException("unwritten: AGame.IsReligionIconIndexAvailable");
+      string iconName = cReligionIconNameRoot + iconIndex;
+      foreach (string text in ExistingReligions)
+      {
+        if (AReligionInfo.CreateFromText(text).IconName == iconName)
+        {
+          return false;
+        }
+      }
+      return true;
     }
 
     public List<int> GetPlayersWithStateReligion(string religionKey)
     {
-      throw new NotImplementedException("unwritten: AGame.GetPlayersWithStateReligion");
+      List<int> players = new List<int>();
+      foreach (APlayer plr in Players)
+      {
+        if (plr != null && plr.IsReal() && !plr.IsEliminated && plr.GetReligion() == religionKey)
+        {
+          players.Add(plr.PlayerNum);
+        }
+      }
+      return players;
     }
 
     public int GetFoundedReligionCount()
     {
-      throw new NotImplementedException("unwritten: AGame.GetFoundedReligionCount");
+      return ExistingReligions.Count;
+    }
+
+    /// <summary>
+    /// Founds a religion in a region of the founder: refused (with the reason) when the player
+    /// may not found one (secular, or the limit reached), the religion exists already, or the
+    /// region is not the founder's. The region is filled with believers, it becomes the
+    /// birthplace, and a player without a religion takes it up.
+    /// </summary>
+    public bool FoundReligion(AReligionInfo religionInfo, ACity city, APlayer founder, out string failureText)
+    {
+      failureText = "";
+      if (religionInfo == null || string.IsNullOrEmpty(religionInfo.ID) || !ACity.IsReligionReal(religionInfo.ID))
+      {
+        failureText = AStringTable.Instance.GetString("UI-Religion-Invalid");
+        return false;
+      }
+      if (founder == null || !founder.CanCreateNewReligion())
+      {
+        failureText = AStringTable.Instance.GetString("UI-Religion-CannotCreate");
+        return false;
+      }
+      if (IsReligionFounded(religionInfo.ID))
+      {
+        failureText = AStringTable.Instance.GetString("UI-Religion-AlreadyFounded");
+        return false;
+      }
+      if (city == null || city.PlayerNum != founder.PlayerNum || city.IsOutpost())
+      {
+        failureText = AStringTable.Instance.GetString("UI-Religion-InvalidRegion");
+        return false;
+      }
+      ExistingReligions.Add(religionInfo.GetAsText());
+      city.GetComponent<AGameData>().SetBaseValue(cReligionBirthplace, religionInfo.ID);
+      city.AdjustReligionPoints(religionInfo.ID, city.GetPopulation() * ACity.cReligionPointsPerPop, true, ATileCoord.Invalid);
+      if (!ACity.IsReligionReal(founder.GetReligion()))
+      {
+        founder.SetReligion(religionInfo.ID);
+      }
+      AAchievementManager.Instance.OnReligionCreated(founder);
+      return true;
     }
 
     #endregion
 
     #region Combat
 
+    /// <summary>
+    /// Fights the attack of an army from attackFromLoc on targetLoc. With a simulation, the
+    /// combat is run simulationCount times on the simulation seeds, the results are added to the
+    /// simulation, every unit is put back as it was and gets the average damage as simulated
+    /// damage (the odds preview). Otherwise the combat is fought once: the capture is stored (and
+    /// shown by the combat viewer as the option says), the dead go to PendingDead, the defenders
+    /// left at targetLoc retreat to a free neighbouring tile (or die), and when the attacker wins
+    /// and advances its unbroken units move in and an enemy city there is taken.
+    /// </summary>
     protected void DoPendingCombatInternal(ALocation attackFromLoc, ALocation targetLoc, List<AEntityCharacter> attackers, bool advanceAfterCombat, bool isAirAttack, int simulationCount, ACombatSimulation simulation = null)
     {
-      throw new NotImplementedException("unwritten: AGame.DoPendingCombatInternal");
+      ACombatManager combatManager = ACombatManager.Instance;
+      List<AEntityCharacter> attackUnits = new List<AEntityCharacter>(attackers);
+      ACombatManager.DetermineAttackingArmyUnits(attackUnits, targetLoc, simulation == null, out bool allAir, out ALocation fromLoc);
+      if (attackUnits.Count == 0 || targetLoc == null)
+      {
+        return;
+      }
+      if (attackFromLoc == null)
+      {
+        attackFromLoc = fromLoc;
+      }
+
+      int attackerPlayer = attackUnits[0].PlayerNum;
+      int unitLayer = (isAirAttack || allAir) ? cUnitLayerAll : attackUnits[0].UnitLayer;
+      List<AEntityCharacter> defenders = new List<AEntityCharacter>();
+      List<AEntityCharacter> defenderNonCombatants = new List<AEntityCharacter>();
+      ACombatManager.DetermineDefendingUnits(targetLoc, attackerPlayer, unitLayer, defenders, defenderNonCombatants);
+
+      if (simulation != null)
+      {
+        RunCombatSimulations(combatManager, attackFromLoc, targetLoc, attackUnits, defenders, Math.Max(1, simulationCount), simulation);
+        return;
+      }
+
+      ACombatCapture capture = null;
+      if (defenders.Count > 0)
+      {
+        capture = combatManager.CreateCapture(attackFromLoc, targetLoc, attackUnits, defenders);
+      }
+      ACombatSimulationResult result = combatManager.ResolveCombat(attackFromLoc, targetLoc, attackUnits, defenders, UnityEngine.Random.Range(1, int.MaxValue), capture);
+      if (capture != null)
+      {
+        capture.WinningPlayer = result.WinningPlayer;
+        combatManager.StoreCombat(capture);
+      }
+
+      ApplyCombatResult(result, targetLoc, attackUnits, defenders, defenderNonCombatants, advanceAfterCombat);
+
+      attackFromLoc?.ClearCachedCombatSimulation();
+      targetLoc.ClearCachedCombatSimulation();
+
+      if (capture != null && AUIManager.Instance != null && (IsVisualizedPlayer(capture.AttackerPlayer) || IsVisualizedPlayer(capture.DefenderPlayer)))
+      {
+        AUIManager.Instance.CheckOptionsAndOpenCombatViewer(capture.ID, targetLoc.TileCoord);
+      }
+    }
+
+    private void RunCombatSimulations(ACombatManager combatManager, ALocation attackFromLoc, ALocation targetLoc, List<AEntityCharacter> attackUnits, List<AEntityCharacter> defenders, int simulationCount, ACombatSimulation simulation)
+    {
+      List<AEntityCharacter> allUnits = new List<AEntityCharacter>(attackUnits);
+      allUnits.AddRange(defenders);
+      float[] startHealth = new float[allUnits.Count];
+      float[] startCommand = new float[allUnits.Count];
+      float[] healthLost = new float[allUnits.Count];
+      float[] commandLost = new float[allUnits.Count];
+      for (int u = 0; u < allUnits.Count; ++u)
+      {
+        AGameData data = allUnits[u].GetComponent<AGameData>();
+        startHealth[u] = data.GetRawValue(AEntityCharacter.cStatHealth, out bool healthSet);
+        startCommand[u] = data.GetRawValue(AEntityCharacter.cStatCommand, out bool commandSet);
+      }
+
+      string resultKey = ACombatSimulationResult.GetResultKey(targetLoc);
+      if (!simulation.Results.TryGetValue(resultKey, out List<ACombatSimulationResult> results))
+      {
+        results = new List<ACombatSimulationResult>();
+        simulation.Results.Add(resultKey, results);
+      }
+
+      for (int i = 0; i < simulationCount; ++i)
+      {
+        results.Add(combatManager.ResolveCombat(attackFromLoc, targetLoc, attackUnits, defenders, combatManager.GetCombatSimulationSeed(i), null));
+        // Put every unit back as it was before this run
+        for (int u = 0; u < allUnits.Count; ++u)
+        {
+          AGameData data = allUnits[u].GetComponent<AGameData>();
+          healthLost[u] += startHealth[u] - data.GetRawValue(AEntityCharacter.cStatHealth, out bool healthSet);
+          commandLost[u] += startCommand[u] - data.GetRawValue(AEntityCharacter.cStatCommand, out bool commandSet);
+          if (healthSet)
+          {
+            data.SetBaseValue(AEntityCharacter.cStatHealth, startHealth[u]);
+          }
+          if (commandSet)
+          {
+            data.SetBaseValue(AEntityCharacter.cStatCommand, startCommand[u]);
+          }
+        }
+      }
+
+      for (int u = 0; u < allUnits.Count; ++u)
+      {
+        AGameData data = allUnits[u].GetComponent<AGameData>();
+        data.SetBaseValue(AEntityCharacter.cSimulatedDamageHealth, healthLost[u] / simulationCount);
+        data.SetBaseValue(AEntityCharacter.cSimulatedDamageCommand, commandLost[u] / simulationCount);
+      }
+    }
+
+    private void ApplyCombatResult(ACombatSimulationResult result, ALocation targetLoc, List<AEntityCharacter> attackUnits, List<AEntityCharacter> defenders, List<AEntityCharacter> defenderNonCombatants, bool advanceAfterCombat)
+    {
+      GrantCombatXP(attackUnits, result.AttackerWon);
+      GrantCombatXP(defenders, !result.AttackerWon);
+
+      List<AEntityCharacter> leaving = new List<AEntityCharacter>();
+      foreach (AEntityCharacter unit in attackUnits)
+      {
+        if (!unit.IsAlive())
+        {
+          AddPendingDead(unit);
+        }
+      }
+      foreach (AEntityCharacter unit in defenders)
+      {
+        if (!unit.IsAlive())
+        {
+          AddPendingDead(unit);
+        }
+        else if (result.AttackerWon)
+        {
+          leaving.Add(unit);
+        }
+      }
+
+      if (!result.AttackerWon)
+      {
+        return;
+      }
+
+      // Whoever is left on the lost tile (routed units, non-combatants) retreats, per player
+      leaving.AddRange(defenderNonCombatants);
+      while (leaving.Count > 0)
+      {
+        int plr = leaving[0].PlayerNum;
+        List<AEntityCharacter> group = leaving.FindAll(u => u.PlayerNum == plr);
+        leaving.RemoveAll(u => u.PlayerNum == plr);
+        RetreatUnits(group, targetLoc);
+      }
+
+      if (!advanceAfterCombat)
+      {
+        return;
+      }
+
+      int attackerPlayer = attackUnits[0].PlayerNum;
+      foreach (AEntityCharacter unit in attackUnits)
+      {
+        if (unit.IsUnbroken())
+        {
+          unit.MoveTo(targetLoc, false, false, false, true, false, out MoveResult moveResult, true);
+        }
+      }
+
+      // The winner takes an enemy city standing on the tile
+      AEntityTile tile = targetLoc.GetTile();
+      if (tile != null && tile.GetComponent<ACity>() != null && targetLoc.PlayerNum > 0 && targetLoc.PlayerNum != attackerPlayer)
+      {
+        targetLoc.SetPlayer(attackerPlayer);
+      }
+    }
+
+    /// <summary>
+    /// Moves the units off fromLoc to a free neighbouring tile they may enter; with none, they die.
+    /// </summary>
+    private void RetreatUnits(List<AEntityCharacter> units, ALocation fromLoc)
+    {
+      AEntityCharacter first = units[0];
+      ALocation retreatLoc = fromLoc.GetClosestValid(first.PlayerNum, units.Count, 1, first.MoveType, first.UnitLayer);
+      foreach (AEntityCharacter unit in units)
+      {
+        if (retreatLoc == null)
+        {
+          AddPendingDead(unit);
+        }
+        else
+        {
+          unit.MoveTo(retreatLoc, false, false, false, true, false, out MoveResult moveResult, true);
+        }
+      }
+    }
+
+    // Surviving units gain combat XP: the winner's game value for the winning side, the survivor's
+    // for the other
+    private void GrantCombatXP(List<AEntityCharacter> units, bool isWinner)
+    {
+      foreach (AEntityCharacter unit in units)
+      {
+        if (!unit.IsAlive())
+        {
+          continue;
+        }
+        APlayer plr = GetPlayer(unit.PlayerNum);
+        if (plr != null && plr.TryGetGameValue(isWinner ? APlayer.cGameValCombatXPWinner : APlayer.cGameValCombatXPSurvivor, out float xp) && xp != 0f)
+        {
+          unit.GetComponent<AGameData>().AdjustBaseValue(AEntityCharacter.cStatCombatXP, xp, true);
+        }
+      }
     }
 
     #endregion
@@ -758,12 +1482,132 @@ namespace ElveNo
 
     public void Capture(AGameState state)
     {
-      throw new NotImplementedException("unwritten: AGame.Capture");
+      state.TurnCount = TurnCount;
+      state.CurrentPhase = CurrentPhase;
+      state.IsGameOver = IsGameOver;
+      AGameData gameData = GetComponent<AGameData>();
+      if (gameData != null)
+      {
+        state.GameData = new AGameDataState();
+        gameData.CaptureState(state.GameData);
+      }
+      state.ResultLog = GameResultLog;
+      state.GameID = GameID;
+      state.FullLogText = FullLogTextSB.ToString();
+      state.CurrentPlayerID = GetCurrentPlayerNum();
+      state.OnlineGame = OnlineGame;
+      state.GameIsValidForTelemetry = GameIsValidForTelemetry;
+      state.NextFreeStackID = NextFreeStackID;
+      state.ShouldDoAutosaves = ShouldDoAutosaves;
+      state.NextAutosaveTurn = NextAutosaveTurn;
+      state.NextFreeFakeNeutralPlayerOffset = NextFreeFakeNeutralPlayerOffset;
+      state.NextFreeCommandID = NextFreeCommandID;
+      if (ACommandManager.Instance != null)
+      {
+        state.CommandManagerLastExecutedCommandID = ACommandManager.Instance.LastExecutedCommandID;
+        state.CommandManagerExecutableCommandID = ACommandManager.Instance.ExecutableCommandID;
+      }
+      state.CombatSimulationSeeds = new List<int>();
+      if (ACombatManager.Instance != null)
+      {
+        state.CombatSimulationSeeds.AddRange(ACombatManager.Instance.CombatSimulationSeeds);
+      }
+      state.EntityInfo = new List<AEntityInfoEntry>();
+      if (AEntityInfoManager.Instance != null)
+      {
+        foreach (KeyValuePair<string, AEntityInfo> kv in AEntityInfoManager.Instance.EntityInfos)
+        {
+          AEntityInfoEntry entry = new AEntityInfoEntry();
+          entry.TypeID = kv.Key;
+          entry.Info = kv.Value;
+          state.EntityInfo.Add(entry);
+        }
+      }
+      state.NameTables = new List<AEntityNameTableState>();
+      foreach (AEntityNameTable table in NameTables.Values)
+      {
+        AEntityNameTableState tableState = new AEntityNameTableState();
+        tableState.ID = table.ID;
+        tableState.TableType = table.TableType;
+        tableState.Names = new List<string>(table.Names);
+        tableState.UsageCounts = new List<int>(table.UsageCounts);
+        state.NameTables.Add(tableState);
+      }
+      state.Seed = AGameConstants.Instance != null ? AGameConstants.Instance.GetSeed() : 0;
+      state.GameRand = GameRand;
+      state.TurnCountLimit = TurnCountLimit;
+      state.TurnCountWarning = TurnCountWarning;
+      state.TurnYearConversionSet = TurnYearConversionActiveSet;
+      state.ChosenAges = new List<string>(ChosenAges);
+      state.ExistingReligions = new List<string>(ExistingReligions);
     }
 
     public void Apply(AGameState state)
     {
-      throw new NotImplementedException("unwritten: AGame.Apply");
+      TurnCount = state.TurnCount;
+      CurrentPhase = state.CurrentPhase;
+      IsGameOver = state.IsGameOver;
+      AGameData gameData = GetComponent<AGameData>();
+      if (gameData != null && state.GameData != null)
+      {
+        gameData.ApplyState(state.GameData);
+      }
+      GameResultLog = state.ResultLog ?? new AGameResultLog();
+      GameID = state.GameID;
+      FullLogTextSB.Clear();
+      FullLogTextSB.Append(state.FullLogText);
+      OnlineGame = state.OnlineGame;
+      GameIsValidForTelemetry = state.GameIsValidForTelemetry;
+      NextFreeStackID = state.NextFreeStackID;
+      ShouldDoAutosaves = state.ShouldDoAutosaves;
+      NextAutosaveTurn = state.NextAutosaveTurn;
+      NextFreeFakeNeutralPlayerOffset = state.NextFreeFakeNeutralPlayerOffset;
+      NextFreeCommandID = state.NextFreeCommandID;
+      if (ACommandManager.Instance != null)
+      {
+        ACommandManager.Instance.LastExecutedCommandID = state.CommandManagerLastExecutedCommandID;
+        ACommandManager.Instance.ExecutableCommandID = state.CommandManagerExecutableCommandID;
+      }
+      if (ACombatManager.Instance != null && state.CombatSimulationSeeds != null)
+      {
+        ACombatManager.Instance.CombatSimulationSeeds = new List<int>(state.CombatSimulationSeeds);
+      }
+      if (AEntityInfoManager.Instance != null && state.EntityInfo != null)
+      {
+        foreach (AEntityInfoEntry entry in state.EntityInfo)
+        {
+          AEntityInfoManager.Instance.EntityInfos[entry.TypeID] = entry.Info;
+        }
+      }
+      if (state.NameTables != null)
+      {
+        NameTables.Clear();
+        foreach (AEntityNameTableState tableState in state.NameTables)
+        {
+          AEntityNameTable table = new AEntityNameTable();
+          table.Init(tableState.ID, tableState.TableType, tableState.Names);
+          for (int i = 0; i < table.UsageCounts.Count && i < tableState.UsageCounts.Count; i++)
+          {
+            table.UsageCounts[i] = tableState.UsageCounts[i];
+          }
+          NameTables[tableState.ID] = table;
+        }
+      }
+      if (AGameConstants.Instance != null)
+      {
+        AGameConstants.Instance.SetSeed(state.Seed);
+      }
+      // The saved generator carries on where it stopped; a save without one starts from the seed.
+      GameRand = state.GameRand ?? new System.Random(state.Seed);
+      TurnCountLimit = state.TurnCountLimit;
+      TurnCountWarning = state.TurnCountWarning;
+      TurnYearConversionActiveSet = state.TurnYearConversionSet;
+      if (TurnYearConversionActiveSet >= 0 && TurnYearConversionActiveSet < TurnYearConversionSets.Count)
+      {
+        TurnYearConversions = TurnYearConversionSets[TurnYearConversionActiveSet];
+      }
+      ChosenAges = new List<string>(state.ChosenAges ?? new List<string>());
+      ExistingReligions = new List<string>(state.ExistingReligions ?? new List<string>());
     }
 
     #endregion

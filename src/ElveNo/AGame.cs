@@ -106,6 +106,7 @@ public partial class AGame : MonoBehaviour
         LoadColorProfile();
 
         AOptionsManager.AddIntChangedListener(AOptionsManager.cOptionAutosaveFrequency, SetAutosaveFrequency);
+        AOptionsManager.Invoke(AOptionsManager.cOptionAutosaveFrequency);
 
         if (SharedAttachments != null)
         {
@@ -1058,6 +1059,7 @@ public partial class AGame : MonoBehaviour
         // commands time to run.
         NextPhaseTargetFrame = FrameCount + 2;
         SendPhaseUpdates();
+        CheckAutosave();
     }
 
     public void SendPhaseUpdates()

@@ -50,7 +50,25 @@ namespace ElveNo
 
 		public string GetConsumeValuesAsText(APlayer forPlayer, bool includeBonuses, float totalAmount)
 		{
-			throw new NotImplementedException("unwritten: AGoodsInfo.GetConsumeValuesAsText");
+			// What consuming totalAmount of the good gives, e.g. "Food 4, Happiness 2"
+			AResourceManifest consume = new AResourceManifest();
+			if (includeBonuses)
+			{
+				AGoodsManager.GetGoodsConsumeValue(this, forPlayer, consume);
+			}
+			else
+			{
+				foreach (KeyValuePair<string, int> entry in ConsumeVal)
+				{
+					consume.AddEntry(new AResourceEntry(entry.Key, entry.Value));
+				}
+			}
+			List<string> parts = new List<string>();
+			foreach (AResourceEntry entry in consume.Contents)
+			{
+				parts.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.##}", entry.ID, entry.Count * totalAmount));
+			}
+			return string.Join(", ", parts);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -48,9 +49,28 @@ namespace ElveNo
         protected bool IsLobbyHost;
         protected bool HasDoneSetup;
 
+        /// <summary>
+        /// The hotseat games this player knows of, by game ID.
+        /// </summary>
+        public Dictionary<string, AHotseatGameInfo> HotseatGames = new Dictionary<string, AHotseatGameInfo>();
+
+        /// <summary>
+        /// Uploads read back from ".pending" files, waiting for the one under way to finish.
+        /// </summary>
+        protected Queue<ACloudSavePair> QueuedUploads = new Queue<ACloudSavePair>();
+
         void Awake()
         {
             Instance = this;
+        }
+
+        void Update()
+        {
+            // The next resumed upload starts once the one under way has been answered
+            if (QueuedUploads.Count > 0)
+            {
+                ProcessNextQueuedUpload();
+            }
         }
 
         public void SafeSetup()
@@ -70,9 +90,156 @@ namespace ElveNo
             }
         }
 
+        /// <summary>
+        /// Shows the lobby screen and resumes the uploads a former run left pending. The cloud
+        /// needs a logged-in account: without one the lobby stays closed.
+        /// </summary>
         public static void Activate(bool isJoiningLobby)
         {
-            throw new NotImplementedException("unwritten: AHotseatLobbyManager.Activate");
+            if (Instance == null)
+            {
+                ALogger.LogWarning("No hotseat lobby manager");
+                return;
+            }
+            Instance.SafeSetup();
+            if (!IsCloudAvailable())
+            {
+                ALogger.LogWarning("Hotseat lobby needs a PRILALIO login");
+                return;
+            }
+            Instance.IsLobbyHost = !isJoiningLobby;
+            if (Instance.LobbyPanel != null)
+            {
+                Instance.LobbyPanel.SetActive(true);
+            }
+            Instance.ResumePendingUploads();
+        }
+
+        public static bool IsCloudAvailable()
+        {
+            return AParadoxSDKManager.Instance != null && AParadoxSDKManager.Instance.IsLoggedIn;
+        }
+
+        /// <summary>
+        /// Reads every ".pending" file of the hotseat save folder and uploads what each still lacks,
+        /// one pair after the other.
+        /// </summary>
+        public void ResumePendingUploads()
+        {
+            string folder = ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_CloudHotseat);
+            if (!Directory.Exists(folder))
+            {
+                return;
+            }
+            foreach (string pendingFile in Directory.GetFiles(folder, "*" + ASaveGameHelper.cPendingUploadExtension))
+            {
+                ACloudSavePair pair = ASaveGameHelper.LoadPendingUploadDataFile(pendingFile);
+                if (pair == null)
+                {
+                    continue;
+                }
+                pair.PendingUploadFilepath = pendingFile;
+                GetOrAddGame(pair.GameID).PendingUpload = pair;
+                QueuedUploads.Enqueue(pair);
+            }
+            ProcessNextQueuedUpload();
+        }
+
+        protected void ProcessNextQueuedUpload()
+        {
+            if (ASaveGameHelper.PendingCloudSavePair != null || QueuedUploads.Count == 0 || !IsCloudAvailable())
+            {
+                return;
+            }
+            ASaveGameHelper.ProcessCloudSavePair(QueuedUploads.Dequeue());
+        }
+
+        public AHotseatGameInfo GetOrAddGame(string gameID)
+        {
+            string key = gameID ?? "";
+            AHotseatGameInfo info;
+            if (!HotseatGames.TryGetValue(key, out info))
+            {
+                info = new AHotseatGameInfo();
+                info.GameID = key;
+                HotseatGames[key] = info;
+            }
+            return info;
+        }
+
+        /// <summary>
+        /// Where a hotseat game's save file lies on this machine.
+        /// </summary>
+        public static string GetHotseatSaveLocalFilepath(string gameID)
+        {
+            return ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_CloudHotseat) + "/HOTSEAT-" + gameID + ASaveGameHelper.cSaveExtension;
+        }
+
+        /// <summary>
+        /// Saves the running game as the hotseat game's save and info, and uploads both to the cloud
+        /// for the next player.
+        /// </summary>
+        public bool UploadHotseatGame(string gameID)
+        {
+            if (!IsCloudAvailable())
+            {
+                ALogger.LogWarning("Hotseat cloud save needs a PRILALIO login");
+                return false;
+            }
+            string saveFile = GetHotseatSaveLocalFilepath(gameID);
+            string errorText;
+            ASaveGameInfo saveInfo = AApplicationState.Instance.SaveGame(saveFile, false, out errorText, false, true);
+            if (saveInfo == null)
+            {
+                ALogger.LogWarning("Hotseat save failed: " + errorText);
+                return false;
+            }
+            AHotseatGameInfo game = GetOrAddGame(gameID);
+            game.SaveGameInfo = saveInfo;
+            game.MyLastSaveTime = DateTime.Now;
+            game.ProcessingState = AHotseatGameProcessingState.HSGPS_HasPendingUploads;
+            ASaveGameHelper.UploadHotseatFilesToPRILALIOCloud(saveFile, saveFile + ASaveGameHelper.cSaveInfoExtension, gameID);
+            return true;
+        }
+
+        /// <summary>
+        /// Fetches another player's hotseat save and info by their public addresses, and loads the
+        /// game to continue its turn.
+        /// </summary>
+        public void DownloadHotseatGame(string gameID, string saveURL, string infoURL)
+        {
+            AHotseatGameInfo game = GetOrAddGame(gameID);
+            if (!IsCloudAvailable())
+            {
+                ALogger.LogWarning("Hotseat download needs a PRILALIO login");
+                return;
+            }
+            string saveFile = GetHotseatSaveLocalFilepath(gameID);
+            game.ProcessingState = AHotseatGameProcessingState.HSGPS_WaitingOnOthersInfoDL;
+            AParadoxSDKManager.Instance.DownloadPublicFile(infoURL, saveFile + ASaveGameHelper.cSaveInfoExtension, (ACloudServiceResult infoResult) =>
+            {
+                if (!infoResult.Success)
+                {
+                    ALogger.LogWarning("Hotseat info download failed: " + infoResult.ErrorMsg);
+                    game.ProcessingState = AHotseatGameProcessingState.HSGPS_Unprocessed;
+                    return;
+                }
+                game.ProcessingState = AHotseatGameProcessingState.HSGPS_WaitingOnPrevPlayerSaveDL;
+                AParadoxSDKManager.Instance.DownloadPublicFile(saveURL, saveFile, (ACloudServiceResult saveResult) =>
+                {
+                    if (!saveResult.Success)
+                    {
+                        ALogger.LogWarning("Hotseat save download failed: " + saveResult.ErrorMsg);
+                        game.ProcessingState = AHotseatGameProcessingState.HSGPS_Unprocessed;
+                        return;
+                    }
+                    game.ProcessingState = AHotseatGameProcessingState.HSGPS_FullyProcessed;
+                    game.SaveGameToLoad = saveFile;
+                    game.IsReadyForMeToPlay = true;
+                    Deactivate();
+                    AApplicationState.Instance.LoadGame(saveFile, ASaveDirectoryType.SDT_CloudHotseat);
+                }, ASaveGameHelper.cPendingSaveData);
+            }, ASaveGameHelper.cPendingInfoData);
         }
 
         /// <summary>
@@ -100,7 +267,8 @@ namespace ElveNo
             {
                 return;
             }
-            throw new NotImplementedException("unwritten: AHotseatLobbyManager.DisconnectFromLobbyManager");
+            LobbyState = AHotSeatLobbyState.HSLS_Uncommitted;
+            IsLobbyHost = false;
         }
 
         public bool IsInActiveLobby()
@@ -126,14 +294,38 @@ namespace ElveNo
             return cHotseatRemoteFolder + "/" + Path.GetFileName(localFilepath);
         }
 
+        /// <summary>
+        /// Both files of a pair are stored: the game is up to date in the cloud, and its public save
+        /// address goes to the local player for the others to fetch.
+        /// </summary>
         public void PendingUploadSuccess(ACloudSavePair cloudSavePair)
         {
-            throw new NotImplementedException("unwritten: AHotseatLobbyManager.PendingUploadSuccess");
+            if (cloudSavePair != null)
+            {
+                AHotseatGameInfo game = GetOrAddGame(cloudSavePair.GameID);
+                game.PendingUpload = null;
+                game.ProcessingState = AHotseatGameProcessingState.HSGPS_FullyProcessed;
+                string saveURL = AParadoxSDKManager.Instance != null ? AParadoxSDKManager.Instance.GetPublicURL(cloudSavePair.SaveFile.RemotePath) : null;
+                if (!string.IsNullOrEmpty(saveURL) && AGame.Instance != null && AGame.Instance.CurrPlayer != null)
+                {
+                    AGame.Instance.CurrPlayer.PublicSaveURL = saveURL;
+                }
+            }
+            ProcessNextQueuedUpload();
         }
 
+        /// <summary>
+        /// An upload stopped: the game keeps the pair, resumed from its ".pending" file next time.
+        /// </summary>
         public void PendingUploadFailure(ACloudSavePair cloudSavePair)
         {
-            throw new NotImplementedException("unwritten: AHotseatLobbyManager.PendingUploadFailure");
+            if (cloudSavePair == null)
+            {
+                return;
+            }
+            AHotseatGameInfo game = GetOrAddGame(cloudSavePair.GameID);
+            game.PendingUpload = cloudSavePair;
+            game.ProcessingState = AHotseatGameProcessingState.HSGPS_HasPendingUploads;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -9,9 +10,58 @@ namespace ElveNo
 	/// </summary>
 	public class AImportExportSelectorPanel : ADialogBase
 	{
+		// Holds one button (GoodsButtonPrefab) per good to pick
+		public GameObject GoodsContainer;
+		public GameObject GoodsButtonPrefab;
+		public GameObject TitleText;
+
+		protected ACity City;
+		protected int TradeEntryIndex = -1;
+		protected bool ForImport;
+		protected List<GameObject> GoodsButtons = new List<GameObject>();
+
 		public void Setup(List<string> possibleGoods, bool forImport, ACity city, int tradeEntryIndex)
 		{
-			throw new NotImplementedException("unwritten: AImportExportSelectorPanel.Setup");
+			City = city;
+			ForImport = forImport;
+			TradeEntryIndex = tradeEntryIndex;
+			AUIHelpers.SetUIText(TitleText, AStringTable.Instance.GetString(forImport ? "UI-Trade-SelectImport" : "UI-Trade-SelectExport"));
+			foreach (GameObject old in GoodsButtons)
+			{
+				if (old != null)
+				{
+					Destroy(old);
+				}
+			}
+			GoodsButtons.Clear();
+			if (GoodsContainer == null || GoodsButtonPrefab == null)
+			{
+				return;
+			}
+			foreach (string goods in possibleGoods)
+			{
+				GameObject buttonObj = Instantiate(GoodsButtonPrefab, GoodsContainer.transform);
+				buttonObj.name = goods;
+				buttonObj.SetActive(true);
+				AUIHelpers.SetFirstChildTMPTextOrTextRecursively(buttonObj.transform, AGame.Instance.GetGoodsDisplayName(goods));
+				string picked = goods;
+				Button button = buttonObj.GetComponent<Button>();
+				if (button != null)
+				{
+					button.onClick.AddListener(() => OnGoodsPicked(picked));
+				}
+				GoodsButtons.Add(buttonObj);
+			}
+		}
+
+		public void OnGoodsPicked(string goodsID)
+		{
+			if (City == null)
+			{
+				return;
+			}
+			ACommandManager.Instance.CommandSetImportExportGood(City, TradeEntryIndex, goodsID);
+			CloseDialog();
 		}
 	}
 }

@@ -38,24 +38,72 @@ namespace ElveNo
 
 		protected bool AllowCameraScrolling = true;
 
+		// The camera heights of the closest and farthest zoom
+		public float MinCameraHeight = 10f;
+		public float MaxCameraHeight = 60f;
+
+		// The object following the pointer in a targeting mode
+		[HideInInspector] public GameObject CursorHoverObject;
+
 		public void Awake()
 		{
 			Instance = this;
 		}
 
+		/// <summary>
+		/// Per frame (from AGame.Update): the turn hotkeys of the local player in their action
+		/// phase: next thing, end turn, undo. Nothing while typing, loading or locked.
+		/// </summary>
 		public void UpdateInput()
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.UpdateInput");
+			AGame game = AGame.Instance;
+			if (game == null || game.CurrPlayer == null || IsEditingText || IsInputLocked())
+			{
+				return;
+			}
+			if (game.CurrentPhase != GamePhase.cPhasePlayerAction || game.CurrPlayer.PlayerType != APlayerType.PT_Human)
+			{
+				return;
+			}
+			AHotkeyManager hotkeys = AOptionsManager.GetHotkeyManager();
+			if (hotkeys == null)
+			{
+				return;
+			}
+			if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.EndTurn).GetKeyDown())
+			{
+				game.DoNextThing(false, false, true);
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.DoNextKey).GetKeyDown())
+			{
+				game.DoNextThing(false);
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.UndoKey).GetKeyDown())
+			{
+				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(game.GetVisualizedPlayer());
+				if (undoMan != null && undoMan.CanPotentiallyUndo())
+				{
+					ACommandManager.Instance.CommandUndo();
+				}
+			}
 		}
 
+		/// <summary>
+		/// No map or turn input while a game is loading or the view is frozen (hotseat hand-over).
+		/// </summary>
 		public bool IsInputLocked()
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.IsInputLocked");
+			if (AApplicationState.IsGameLoading())
+			{
+				return true;
+			}
+			return AGame.Instance != null && AGame.Instance.ViewFrozen;
 		}
 
+		// Whether a key bound to the hotkey (in the key mappings) is held.
 		public static bool GetHotkey(HotkeyType hotkeyType)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.GetHotkey");
+			return AOptionsManager.GetHotkeyManager().GetHotkeyKeyCodePair(hotkeyType).GetKey();
 		}
 
 		public static bool IsAltActive()
@@ -68,14 +116,98 @@ namespace ElveNo
 			AllowCameraScrolling = v;
 		}
 
+		/// <summary>
+		/// Selects a unit, a city or a tile: the old selection is let go, the camera looks at the
+		/// selected location (unless skipped), and the panel for it shows: the army panel for a unit,
+		/// the region panel for a city, the tile info panel for anything else. Null clears it.
+		/// </summary>
 		public void SetSelection(ASelectable selectable, bool skipSelectedLocationZoom = false, bool playsound = true, bool closeInfopanel = true, bool closeMenus = true)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.SetSelection");
+			AUIManager ui = AUIManager.Instance;
+			if (closeMenus)
+			{
+				CloseAllDialogs();
+			}
+			if (SelectedEntity != null)
+			{
+				ASelectable oldSelectable = SelectedEntity.GetComponent<ASelectable>();
+				if (oldSelectable != null && oldSelectable != selectable)
+				{
+					oldSelectable.IsSelected = false;
+				}
+			}
+			if (selectable == null)
+			{
+				ClearSelection(closeInfopanel, false);
+				if (ui != null)
+				{
+					ui.ShowArmyPanel(false, null, true);
+					ui.SetSelected(null);
+				}
+				return;
+			}
+
+			selectable.IsSelected = true;
+			AEntity ent = selectable.GetComponent<AEntity>();
+			SelectedEntity = ent;
+			SelectedLocation = (ent != null) ? ent.CurrentLoc : selectable.GetComponent<ALocation>();
+			if (!skipSelectedLocationZoom && SelectedLocation != null)
+			{
+				CameraLookAt(SelectedLocation, GetDefaultCameraInterpolationTime());
+			}
+			if (ui == null)
+			{
+				return;
+			}
+
+			AEntityTile tile = ent as AEntityTile;
+			if (ent is AEntityCharacter)
+			{
+				ui.ShowArmyPanel(true, SelectedLocation, true);
+			}
+			else
+			{
+				ui.ShowArmyPanel(false, null, true);
+				if (tile != null && tile.IsCity(true))
+				{
+					ui.RegionInfoPanel2.GetComponent<ARegionInfoPanel2>().SetCurrentRegion(tile.GetCity(false), true);
+				}
+				if (ent != null)
+				{
+					ui.SelectedInfoPanel.GetComponent<ATileInfoPanel>().SetTile(SelectedLocation);
+					ui.SelectedInfoPanel.SetActive(true);
+				}
+				else if (closeInfopanel)
+				{
+					ui.SelectedInfoPanel.SetActive(false);
+				}
+			}
+			ui.SetSelected(selectable);
 		}
 
+		/// <summary>
+		/// Nothing selected any more; the selected info panel closes with closeInfopanel.
+		/// </summary>
 		public void ClearSelection(bool closeInfopanel = false, bool closeMenus = false)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.ClearSelection");
+			if (SelectedEntity != null)
+			{
+				ASelectable selectable = SelectedEntity.GetComponent<ASelectable>();
+				if (selectable != null)
+				{
+					selectable.IsSelected = false;
+				}
+			}
+			SelectedEntity = null;
+			SelectedLocation = null;
+			if (closeInfopanel && AUIManager.Instance != null && AUIManager.Instance.SelectedInfoPanel != null)
+			{
+				AUIManager.Instance.SelectedInfoPanel.SetActive(false);
+			}
+			if (closeMenus)
+			{
+				CloseAllDialogs();
+			}
 		}
 
 		/// <summary>
@@ -90,49 +222,164 @@ namespace ElveNo
 			return SelectedEntity;
 		}
 
+		/// <summary>
+		/// A destroyed entity lets go of the selection and the pointer when it held them.
+		/// </summary>
 		public void UpdateFromDestroyedEntity(AEntity e)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.UpdateFromDestroyedEntity");
+			if (e == null)
+			{
+				return;
+			}
+			if (CurrentMouseoverObject == e.gameObject)
+			{
+				CurrentMouseoverObject = null;
+			}
+			if (ControlledObj == e.gameObject)
+			{
+				ControlledObj = null;
+			}
+			if (SelectedEntity == e)
+			{
+				SetSelection(null, true, false, true, false);
+			}
 		}
 
+		/// <summary>
+		/// Selects the city's tile and opens its city view on the given tab.
+		/// </summary>
 		public void DoCitySelection(AEntityTile cityTile, ACityPanelTabMode tabMode)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.DoCitySelection");
+			if (cityTile == null)
+			{
+				return;
+			}
+			ASelectable selectable = cityTile.GetComponent<ASelectable>();
+			if (selectable != null)
+			{
+				SetSelection(selectable, false, true, true, true);
+			}
+			else
+			{
+				CloseAllDialogs();
+				SelectedEntity = cityTile;
+				SelectedLocation = cityTile.CurrentLoc;
+				CameraLookAt(SelectedLocation, GetDefaultCameraInterpolationTime());
+			}
+			AUIManager ui = AUIManager.Instance;
+			ui.OnCitySelected(cityTile);
+			if (ui.CityPanel.activeSelf)
+			{
+				ui.CityPanel.GetComponent<ACityPanel>().SetTabMode(tabMode);
+			}
 		}
 
+		/// <summary>
+		/// After the selected unit acted: when it is no longer idle, the next button points on (to
+		/// the next idle unit or the end of the turn) and the selection panels refresh.
+		/// </summary>
 		public void DoIdleCheck()
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.DoIdleCheck");
+			AEntity ent = GetSafeSelectedEntity();
+			if (ent == null || AUIManager.Instance == null)
+			{
+				return;
+			}
+			if (!ent.IsArmyIdle())
+			{
+				AUIManager.Instance.RefreshAllPanels(UIRefreshType.cUIRefreshSelection);
+				AUIManager.Instance.UpdateNextTurnButton();
+			}
 		}
 
+		/// <summary>
+		/// Closes every dialog that is open (a dialog may refuse, see ADialogBase.AllowClose).
+		/// </summary>
 		public void CloseAllDialogs()
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.CloseAllDialogs");
+			foreach (ADialogBase dialog in FindObjectsOfType<ADialogBase>())
+			{
+				if (dialog != null && dialog.IsDialogOpen())
+				{
+					dialog.CloseDialog();
+				}
+			}
 		}
 
 		public void SetCursorMode(CursorMode mode)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.SetCursorMode");
+			CursorMode = mode;
+			if (mode == CursorMode.CM_Normal)
+			{
+				CursorBuildImprovementType = null;
+			}
 		}
 
+		/// <summary>
+		/// The object that follows the pointer in a targeting mode, made from the prefab (by its
+		/// Resources path); an empty name only removes the old one.
+		/// </summary>
 		public void SetCursorModeHoverPrefab(string prefabName)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.SetCursorModeHoverPrefab");
+			if (CursorHoverObject != null)
+			{
+				Destroy(CursorHoverObject);
+				CursorHoverObject = null;
+			}
+			if (string.IsNullOrEmpty(prefabName))
+			{
+				return;
+			}
+			GameObject prefab = Resources.Load<GameObject>(prefabName);
+			if (prefab == null)
+			{
+				ALogger.LogWarning("Cursor hover prefab not found: " + prefabName);
+				return;
+			}
+			CursorHoverObject = Instantiate(prefab);
 		}
 
 		public float GetDefaultCameraInterpolationTime()
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.GetDefaultCameraInterpolationTime");
+			return cCameraStandardInterpolationTime * AUIManager.UIAnimationScalar;
 		}
 
+		/// <summary>
+		/// Moves the game camera so it looks at the location from where it looks now (same height and
+		/// angle). There is no interpolation headless: the move is made at once.
+		/// </summary>
 		public void CameraLookAt(ALocation loc, float interpTime = 0.0f)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.CameraLookAt");
+			if (loc == null || GameCamera == null)
+			{
+				return;
+			}
+			Transform cam = GameCamera.transform;
+			Vector3 forward = cam.forward;
+			Vector3 offset;
+			if (forward.y < -0.01f)
+			{
+				// The camera's offset from the ground point it looks at is kept.
+				Vector3 lookPoint = cam.position + forward * (cam.position.y / -forward.y);
+				offset = cam.position - lookPoint;
+			}
+			else
+			{
+				offset = new Vector3(0f, cam.position.y, 0f);
+			}
+			cam.position = loc.transform.position + offset;
 		}
 
+		/// <summary>
+		/// How far the camera is zoomed out: 0 at its lowest height, 1 at its highest.
+		/// </summary>
 		public float GetZoomPercent(Camera cam)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.GetZoomPercent");
+			if (cam == null)
+			{
+				return 0f;
+			}
+			return Mathf.InverseLerp(MinCameraHeight, MaxCameraHeight, cam.transform.position.y);
 		}
 
 		/// <summary>
@@ -141,7 +388,10 @@ namespace ElveNo
 		/// </summary>
 		public void TempJumpGameCamera(Vector3 worldPos, out Vector3 prevPosition, out Quaternion prevRotation, float interpTime)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.TempJumpGameCamera");
+			Transform cam = GameCamera.transform;
+			prevPosition = cam.position;
+			prevRotation = cam.rotation;
+			cam.position = worldPos + (cam.position - GetWorldPosFromViewport(new Vector3(0.5f, 0.5f, 0f), false));
 		}
 
 		public void RestoreGameCamera(Vector3 position, Quaternion rotation)
@@ -150,14 +400,28 @@ namespace ElveNo
 			GameCamera.transform.rotation = rotation;
 		}
 
+		/// <summary>
+		/// The ground point (height 0) seen at a viewport point, by the camera's headless projection
+		/// (viewport x and y span the screen size across the camera's right and up axes).
+		/// </summary>
 		public Vector3 GetWorldPosFromViewport(Vector3 viewportPos, bool useFixedZ, Vector3? referencePositionIfForestHidden = null)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.GetWorldPosFromViewport");
+			Transform cam = GameCamera.transform;
+			Vector3 across = cam.right * ((viewportPos.x - 0.5f) * Screen.width) + cam.up * ((viewportPos.y - 0.5f) * Screen.height);
+			Vector3 start = cam.position + across;
+			Vector3 forward = cam.forward;
+			if (Mathf.Abs(forward.y) < 0.0001f)
+			{
+				return new Vector3(start.x, 0f, start.z);
+			}
+			Vector3 ground = start + forward * (start.y / -forward.y);
+			ground.y = 0f;
+			return ground;
 		}
 
 		public Vector3 GetWorldPosFromScreen(Vector3 screenPos)
 		{
-			throw new NotImplementedException("unwritten: AInputHandler.GetWorldPosFromScreen");
+			return GetWorldPosFromViewport(new Vector3(screenPos.x / Screen.width, screenPos.y / Screen.height, 0f), false);
 		}
 	}
 }

@@ -402,7 +402,18 @@ namespace ElveNo {
 
 		public void UpdatePhase(int turnCount, GamePhase currPhase)
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdatePhase");
+			// When a player's turn starts, the location pushes its move cost for that player (roads, what the
+			// player has revealed and its terrain bonuses may have changed) and drops its cached combat result.
+			if (currPhase != GamePhase.cPhaseTurnStart || IsHiddenLocation)
+			{
+				return;
+			}
+			ClearCachedCombatSimulation();
+			APlayer curr = AGame.Instance.CurrPlayer;
+			if (curr != null)
+			{
+				UpdateMoveCostForPlayer(curr.PlayerNum);
+			}
 		}
 
 		public void SetSelected(bool selected)
@@ -434,7 +445,20 @@ namespace ElveNo {
 
 		public void RebuildVisuals(bool p0 = true, bool p1 = true)
 		{
-			throw new NotImplementedException("unwritten: ALocation.RebuildVisuals");
+			// Headless, the visuals are the overlays' shown state for the player whose view is shown: black
+			// where the player has not revealed the location, fog where it is revealed but not seen now.
+			int viewer = (AGame.Instance != null) ? AGame.Instance.GetVisualizedPlayerNum() : -1;
+			bool revealed = viewer < 0 || GetIsRevealed(viewer);
+			bool visible = viewer < 0 || GetIsVisible(viewer);
+			if (BlackmapOverlay != null)
+			{
+				BlackmapOverlay.SetActive(!revealed);
+			}
+			if (FogOverlay != null)
+			{
+				FogOverlay.SetActive(revealed && !visible);
+			}
+			NeedRebuildVisualsTime = 0f;
 		}
 
 		public void RebuildSocketMeshes(bool p0 = true)
@@ -442,9 +466,13 @@ namespace ElveNo {
 			throw new NotImplementedException("unwritten: ALocation.RebuildSocketMeshes");
 		}
 
+		/// <summary>
+		/// Places this location's socket meshes again after its contents changed (nothing while it
+		/// has none).
+		/// </summary>
 		public void DoSocketMeshPlacement()
 		{
-			throw new NotImplementedException("unwritten: ALocation.DoSocketMeshPlacement");
+			SocketManager.RebuildSocketMeshes();
 		}
 
 		public Vector3 AttachToEmptySocket(AEntity entity)
@@ -457,9 +485,32 @@ namespace ElveNo {
 			throw new NotImplementedException("unwritten: ALocation.GetMoveToPosition");
 		}
 
+		/// <summary>
+		/// Unowned land, the player's own, and the land of a player it is allied with, has open
+		/// borders with or is hostile to or at war with may be entered; peace (or no contact)
+		/// closes it.
+		/// </summary>
 		public bool CanEnterDiplomatically(int playerNum, bool p1 = false)
 		{
-			throw new NotImplementedException("unwritten: ALocation.CanEnterDiplomatically");
+			if (PlayerNum <= 0 || PlayerNum == playerNum || AGame.Instance.IsFakeNeutralPlayer(PlayerNum))
+			{
+				return true;
+			}
+			APlayer owner = AGame.Instance.GetPlayer(PlayerNum);
+			if (owner == null)
+			{
+				return true;
+			}
+			switch (owner.GetDiplomaticRelationship(playerNum))
+			{
+				case DiplomaticRelationship.DR_Alliance:
+				case DiplomaticRelationship.DR_OpenBorders:
+				case DiplomaticRelationship.DR_Hostile:
+				case DiplomaticRelationship.DR_War:
+					return true;
+				default:
+					return false;
+			}
 		}
 
 		public bool CanSpawnDefenders(bool checkIsDefendedTag)
@@ -467,9 +518,27 @@ namespace ElveNo {
 			throw new NotImplementedException("unwritten: ALocation.CanSpawnDefenders");
 		}
 
+		/// <summary>
+		/// Whether spaceRequired more units of the player fit on the layer here under the player's
+		/// maximum army size (no limit when it has none).
+		/// </summary>
 		public bool HasSpaceFor(int spaceRequired, int playerNum, int unitLayer)
 		{
-			throw new NotImplementedException("unwritten: ALocation.HasSpaceFor");
+			APlayer player = AGame.Instance.GetPlayer(playerNum);
+			int maxArmySize = (player != null) ? player.GetMaxArmySize() : 0;
+			if (maxArmySize <= 0)
+			{
+				return true;
+			}
+			int present = 0;
+			foreach (AEntityCharacter unit in GetEntitiesWithComponent<AEntityCharacter>())
+			{
+				if (unit.PlayerNum == playerNum && (unitLayer == AGame.cUnitLayerAll || unit.UnitLayer == unitLayer))
+				{
+					++present;
+				}
+			}
+			return present + spaceRequired <= maxArmySize;
 		}
 
 		public bool HasUnitsWithRelationship(PlayerRelationshipQuery query, int playerNum, bool p2, bool p3)
@@ -509,12 +578,28 @@ namespace ElveNo {
 
 		public void UpdateCityEconomy(AEntity entity)
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateCityEconomy");
+			// A building added to or taken from a city's tile changes what the city makes.
+			if (entity == null || !entity.HasTag(AEntity.cTagBuilding))
+			{
+				return;
+			}
+			AEntityTile tile = GetTile();
+			ACity city = (tile != null) ? tile.GetCity() : null;
+			if (city != null)
+			{
+				city.CheckRefreshEconomy();
+			}
 		}
 
 		public void UpdateCityStatus()
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateCityStatus");
+			// The city shown on this tile shows its new state.
+			AEntityTile tile = GetTile();
+			ACity city = (tile != null) ? tile.GetCity() : null;
+			if (city != null)
+			{
+				city.UpdateFrame();
+			}
 		}
 
 		public List<ACity> GetInfluencingCities()
@@ -539,7 +624,13 @@ namespace ElveNo {
 
 		public void ShowDataOverlay(bool show)
 		{
-			throw new NotImplementedException("unwritten: ALocation.ShowDataOverlay");
+			foreach (GameObject overlay in DataOverlays)
+			{
+				if (overlay != null)
+				{
+					overlay.SetActive(show);
+				}
+			}
 		}
 
 		public void UpdateOverlay(int playerNum, bool p1)

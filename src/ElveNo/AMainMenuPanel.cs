@@ -427,8 +427,8 @@ namespace ElveNo
             bool hasGame = CheckHasGameToContinue(out continueInfo);
             // Continue and load share one rule: both are shown, but enabled only when a most
             // recent save exists.
-            SetupMainMenuButton(ContinueButton, OnContinueButtonClicked, hasGame, true, null);
-            SetupMainMenuButton(LoadButton, OnLoadGameButtonClicked, hasGame, true, null);
+            SetupMainMenuButton(ContinueButton, OnContinueButtonClicked, true, hasGame, null);
+            SetupMainMenuButton(LoadButton, OnLoadGameButtonClicked, true, hasGame, null);
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
 using UnityEngine;
 
 namespace ElveNo
@@ -41,6 +43,34 @@ namespace ElveNo
         public bool ForceNewMap;
         public bool AllowLocationRebuild;
 
+        /// <summary>
+        /// The terrain types (ArrayOfATerrainType), read by DoSetup.
+        /// </summary>
+        public TextAsset TerrainTypesXML;
+        public Dictionary<string, ATerrainType> Terrains = new Dictionary<string, ATerrainType>();
+        /// <summary>
+        /// The terrain of every location before the biome layers paint the map.
+        /// </summary>
+        public string DefaultTerrainTypeID = "TerrainTypeOcean";
+        /// <summary>
+        /// Outer radius of a hex (centre to corner) in world units; the inner radius is the
+        /// outer times cInnerRadiusFactor.
+        /// </summary>
+        public float HexRadius = cDefaultHexRadius;
+        public float WaterLevel;
+        /// <summary>
+        /// Locations whose decor must be placed again (true: cleared first).
+        /// </summary>
+        public Dictionary<ALocation, bool> DecorRebuildLocations = new Dictionary<ALocation, bool>();
+
+        public const float cDefaultHexRadius = 5.7f;
+        public const float cInnerRadiusFactor = 0.8660254f;
+        /// <summary>
+        /// Tag of the player-start entity's tags naming what each player starts with
+        /// ("StartEntity:B_HOMELAND").
+        /// </summary>
+        public static string cStartEntityTagRoot = "StartEntity:";
+
         public void Awake()
         {
             Instance = this;
@@ -68,17 +98,46 @@ namespace ElveNo
 
         public static Vector3 GetAdjustedHexVertex(Vector3 locPos, int meshPlacementDir, float distFromCenter = 0f)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetAdjustedHexVertex");
+            Vector3 vertex = GetHexVertex(meshPlacementDir, Instance != null ? Instance.GetHexVertexRadius() : cDefaultHexRadius);
+            if (distFromCenter > 0f)
+            {
+                vertex = vertex.normalized * distFromCenter;
+            }
+            return locPos + vertex;
         }
 
         public static int GetDeltaDirection(ATileCoord fromCoord, ATileCoord toCoord)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetDeltaDirection");
+            ACubeTileCoord from = new ACubeTileCoord(fromCoord);
+            int width = Instance != null ? Instance.Width : 0;
+            for (int dir = 0; dir < cCubeNeighbourOffsets.Length; ++dir)
+            {
+                ATileCoord adj = (from + cCubeNeighbourOffsets[dir]).ConvertToTileCoord();
+                if (width > 0)
+                {
+                    adj.X = (short)(((adj.X % width) + width) % width);
+                }
+                if (adj == toCoord)
+                {
+                    return dir;
+                }
+            }
+            return -1;
         }
 
         public ATerrainType GetTerrain(string terrainID)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTerrain");
+            if (string.IsNullOrEmpty(terrainID))
+            {
+                return null;
+            }
+            ATerrainType terrain;
+            if (Terrains.TryGetValue(terrainID, out terrain))
+            {
+                return terrain;
+            }
+            ALogger.LogWarning("GetTerrain: no terrain type " + terrainID);
+            return null;
         }
 
         public AEdgeVector3 CreateEdgeVector(ALocation adjLoc, int edgeIndex, float p2 = 0f, bool isClockwiseTraversal = false)
@@ -88,7 +147,7 @@ namespace ElveNo
 
         public float GetHexVertexRadius()
         {
-            throw new NotImplementedException("unwritten: AMapController.GetHexVertexRadius");
+            return HexRadius;
         }
 
         public AEntityTile GetTile(ATileCoord coord)
@@ -113,12 +172,14 @@ namespace ElveNo
 
         public void GetHexDims(out float hexWidth, out float hexLength)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetHexDims");
+            // Flat-topped hexes: two radii across the corners, two inner radii across the edges.
+            hexWidth = HexRadius * 2f;
+            hexLength = GetHexInnerRadius() * 2f;
         }
 
         public float GetHexInnerRadius()
         {
-            throw new NotImplementedException("unwritten: AMapController.GetHexInnerRadius");
+            return HexRadius * cInnerRadiusFactor;
         }
 
         /// <summary>
@@ -150,7 +211,16 @@ namespace ElveNo
 
         public Vector3 GetWorldPos(ATileCoord tileCoord, bool p1 = false)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetWorldPos");
+            // Columns are 1.5 radii apart; odd columns sit half a row up (the offset layout of ACubeTileCoord).
+            // p1 asks for the position on the terrain surface rather than at height 0.
+            float x = tileCoord.X * HexRadius * 1.5f;
+            float z = (tileCoord.Y - 0.5f * (tileCoord.X & 1)) * GetHexInnerRadius() * 2f;
+            Vector3 pos = new Vector3(x, 0f, z);
+            if (p1 && AMeshTerrain.Instance != null && AMeshTerrain.Instance.TerrainChunks.Count > 0)
+            {
+                pos.y = AMeshTerrain.Instance.GetHeightAt(pos);
+            }
+            return pos;
         }
 
         /// <summary>
@@ -176,17 +246,22 @@ namespace ElveNo
 
         public List<AEntityTile> GetAllTilesInRegion(ACity theCity)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetAllTilesInRegion");
+            // The tiles of the city's region: its own tile and the tiles it controls.
+            return (theCity != null) ? theCity.GetAllTiles() : new List<AEntityTile>();
         }
 
         public static Vector3 GetHexVertex(int i, float vertexRadius, float p2 = 0f)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetHexVertex");
+            // Vertex i of a flat-topped hex, counted from the +x corner; p2 turns the corners by that many degrees.
+            float angle = (60f * i + p2) * Mathf.Deg2Rad;
+            return new Vector3((float)Math.Cos(angle) * vertexRadius, 0f, (float)Math.Sin(angle) * vertexRadius);
         }
 
         public ALocation GetLocationFromWorldPos(Vector3 wpos)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetLocationFromWorldPos");
+            float x;
+            float y;
+            return GetLocation(GetTileCoordFromWorldPos(wpos, out x, out y));
         }
 
         public AEntityTile GetMapTile(ATileCoord coord)
@@ -201,47 +276,291 @@ namespace ElveNo
 
         public List<ALocation> GetContiguousLocationsOfTerrainType(ALocation p0, string p1, bool p2)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetContiguousLocationsOfTerrainType");
+            // The locations of the terrain type joined to p0 through neighbours of that type (p0 itself first
+            // when p2 is set; p0 must have the type for anything to be found).
+            List<ALocation> results = new List<ALocation>();
+            if (p0 == null || p0.TerrainType != p1)
+            {
+                return results;
+            }
+            HashSet<ALocation> seen = new HashSet<ALocation> { p0 };
+            Queue<ALocation> open = new Queue<ALocation>();
+            open.Enqueue(p0);
+            while (open.Count > 0)
+            {
+                ALocation loc = open.Dequeue();
+                if (loc != p0 || p2)
+                {
+                    results.Add(loc);
+                }
+                foreach (ALocation adj in GetAdjacentLocations(loc.TileCoord))
+                {
+                    if (adj.TerrainType == p1 && seen.Add(adj))
+                    {
+                        open.Enqueue(adj);
+                    }
+                }
+            }
+            return results;
         }
 
         public static ATileCoord GetTileCoordInDirection(ATileCoord tileCoord, int dir)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTileCoordInDirection");
+            if (dir < 0 || dir >= cCubeNeighbourOffsets.Length)
+            {
+                return ATileCoord.MakeInvalid();
+            }
+            ATileCoord adj = (new ACubeTileCoord(tileCoord) + cCubeNeighbourOffsets[dir]).ConvertToTileCoord();
+            int width = Instance != null ? Instance.Width : 0;
+            if (width > 0)
+            {
+                adj.X = (short)(((adj.X % width) + width) % width);
+            }
+            return adj;
         }
 
         public static Vector3 GetHexEdgeCenterPos(int edgeDir, float radius = 0f)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetHexEdgeCenterPos");
+            // The middle of edge edgeDir lies between vertices edgeDir and edgeDir + 1.
+            if (radius <= 0f)
+            {
+                radius = Instance != null ? Instance.GetHexVertexRadius() : cDefaultHexRadius;
+            }
+            return (GetHexVertex(edgeDir, radius) + GetHexVertex((edgeDir + 1) % 6, radius)) * 0.5f;
         }
 
         public static List<ATileCoord> GetTileCoordsInArea(ATileCoord centerCoord, int radius)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTileCoordsInArea");
+            // Every coord within radius (the centre first), wrapped horizontally; rows outside the map are left out
+            // when a map exists.
+            List<ATileCoord> results = new List<ATileCoord>();
+            ACubeTileCoord center = new ACubeTileCoord(centerCoord);
+            int width = Instance != null ? Instance.Width : 0;
+            int height = Instance != null ? Instance.Height : 0;
+            HashSet<ATileCoord> seen = new HashSet<ATileCoord>();
+            for (int dist = 0; dist <= radius; ++dist)
+            {
+                for (int dx = -dist; dx <= dist; ++dx)
+                {
+                    for (int dy = Math.Max(-dist, -dx - dist); dy <= Math.Min(dist, -dx + dist); ++dy)
+                    {
+                        int dz = -dx - dy;
+                        if (Math.Max(Math.Abs(dx), Math.Max(Math.Abs(dy), Math.Abs(dz))) != dist)
+                        {
+                            continue;
+                        }
+                        ATileCoord tc = (center + new ACubeTileCoord(dx, dy, dz)).ConvertToTileCoord();
+                        if (width > 0)
+                        {
+                            tc.X = (short)(((tc.X % width) + width) % width);
+                            if (tc.Y < 0 || tc.Y >= height)
+                            {
+                                continue;
+                            }
+                        }
+                        if (seen.Add(tc))
+                        {
+                            results.Add(tc);
+                        }
+                    }
+                }
+            }
+            return results;
         }
 
         public bool IsShortestDisplacementWrapped(ATileCoord tileCoord, ATileCoord p1, out Vector3 shortestDisplacement)
         {
-            throw new NotImplementedException("unwritten: AMapController.IsShortestDisplacementWrapped");
+            // The displacement from the first coord to the second, taking the shorter way round the world.
+            Vector3 fromPos = GetWorldPos(tileCoord);
+            Vector3 toPos = GetWorldPos(p1);
+            shortestDisplacement = toPos - fromPos;
+            float worldWidth = Width * HexRadius * 1.5f;
+            if (worldWidth <= 0f)
+            {
+                return false;
+            }
+            if (shortestDisplacement.x > worldWidth * 0.5f)
+            {
+                shortestDisplacement.x -= worldWidth;
+                return true;
+            }
+            if (shortestDisplacement.x < -worldWidth * 0.5f)
+            {
+                shortestDisplacement.x += worldWidth;
+                return true;
+            }
+            return false;
         }
 
         public List<ATileCoord> GenerateStartPositionsRandom()
         {
-            throw new NotImplementedException("unwritten: AMapController.GenerateStartPositionsRandom");
+            // Random valid starts, as far apart as the map allows: the spacing shrinks until every player fits.
+            int playerCount = AGame.Instance.GetRealPlayerCount(true);
+            List<ATileCoord> candidates = GetValidStartCoords();
+            int spacing = Mathf.Max(2, Mathf.FloorToInt(Mathf.Sqrt((float)Width * Height / Mathf.Max(1, playerCount)) * 0.6f));
+            for (; spacing >= 1; --spacing)
+            {
+                List<ATileCoord> pool = new List<ATileCoord>(candidates);
+                List<ATileCoord> picked = new List<ATileCoord>();
+                while (picked.Count < playerCount && pool.Count > 0)
+                {
+                    int index = UnityEngine.Random.Range(0, pool.Count);
+                    ATileCoord tc = pool[index];
+                    pool.RemoveAt(index);
+                    if (IsFarEnoughFrom(tc, picked, spacing))
+                    {
+                        picked.Add(tc);
+                    }
+                }
+                if (picked.Count >= playerCount)
+                {
+                    return picked;
+                }
+            }
+            ALogger.LogWarning("GenerateStartPositionsRandom: not enough valid start locations for " + playerCount + " players");
+            return new List<ATileCoord>();
         }
 
         public List<ATileCoord> GenerateStartPositionSeparated(StartPositionControls positionControls)
         {
-            throw new NotImplementedException("unwritten: AMapController.GenerateStartPositionSeparated");
+            // Players sit around an ellipse about the map centre at evenly spread angles (radii as fractions of
+            // half the map, with the knobs' variance), each moved to the nearest valid start not too close to the others.
+            int playerCount = AGame.Instance.GetRealPlayerCount(true);
+            List<ATileCoord> candidates = GetValidStartCoords();
+            List<ATileCoord> results = new List<ATileCoord>();
+            if (playerCount <= 0 || candidates.Count == 0)
+            {
+                ALogger.LogWarning("GenerateStartPositionSeparated: no players or no valid start locations");
+                return results;
+            }
+            float minRadius = positionControls.ByPlayerCountMinRadiusFromCenter;
+            float maxRadius = positionControls.ByPlayerCountMaxRadiusFromCenter;
+            if (maxRadius <= 0f)
+            {
+                maxRadius = 0.6f;
+            }
+            if (minRadius <= 0f || minRadius > maxRadius)
+            {
+                minRadius = maxRadius;
+            }
+            // More players push the ring outwards.
+            float radiusFrac = (playerCount <= 2) ? minRadius : Mathf.Lerp(minRadius, maxRadius, Mathf.Clamp01((playerCount - 2) / 6f));
+            float radiusX = Width * 0.5f * radiusFrac;
+            float radiusY = Height * 0.5f * radiusFrac;
+            if (!positionControls.ScaleFromCenterRadiusByAspectRatio)
+            {
+                radiusX = radiusY = Mathf.Min(Width, Height) * 0.5f * radiusFrac;
+            }
+            float startAngle = UnityEngine.Random.Range(0f, 360f);
+            int spacing = Mathf.Max(2, Mathf.FloorToInt(2f * Mathf.PI * Mathf.Min(radiusX, radiusY) / playerCount * 0.5f));
+            for (int i = 0; i < playerCount; ++i)
+            {
+                float angle = startAngle + 360f * i / playerCount;
+                angle += UnityEngine.Random.Range(-positionControls.PositionPerpendicularVariance.x, positionControls.PositionPerpendicularVariance.x) * 360f / playerCount;
+                float radialScale = 1f + UnityEngine.Random.Range(-positionControls.PositionRadialVariance.x, positionControls.PositionRadialVariance.x);
+                float rad = angle * Mathf.Deg2Rad;
+                float tx = Width * 0.5f + (float)Math.Cos(rad) * radiusX * radialScale;
+                float ty = Height * 0.5f + (float)Math.Sin(rad) * radiusY * radialScale;
+                ATileCoord target = new ATileCoord(Mathf.Clamp(Mathf.RoundToInt(tx), 0, Width - 1), Mathf.Clamp(Mathf.RoundToInt(ty), 0, Height - 1));
+                ATileCoord best = ATileCoord.MakeInvalid();
+                for (int useSpacing = spacing; useSpacing >= 1 && !best.IsValid(); --useSpacing)
+                {
+                    int bestDist = int.MaxValue;
+                    foreach (ATileCoord tc in candidates)
+                    {
+                        if (!IsFarEnoughFrom(tc, results, useSpacing))
+                        {
+                            continue;
+                        }
+                        int dist = tc.TileDistance(target, true);
+                        if (dist < bestDist)
+                        {
+                            bestDist = dist;
+                            best = tc;
+                        }
+                    }
+                }
+                if (!best.IsValid())
+                {
+                    ALogger.LogWarning("GenerateStartPositionSeparated: no valid start location for player " + (i + 1));
+                    continue;
+                }
+                results.Add(best);
+            }
+            return results;
         }
 
         public List<ATileCoord> GenerateStartPositionHalves()
         {
-            throw new NotImplementedException("unwritten: AMapController.GenerateStartPositionHalves");
+            // Players alternate between the west and the east half of the map; in each half the starts are spread
+            // from north to south, each at the nearest valid start to its target.
+            int playerCount = AGame.Instance.GetRealPlayerCount(true);
+            List<ATileCoord> candidates = GetValidStartCoords();
+            List<ATileCoord> results = new List<ATileCoord>();
+            int westCount = (playerCount + 1) / 2;
+            int eastCount = playerCount / 2;
+            int spacing = Mathf.Max(2, Mathf.Min(Width / 4, Height / Mathf.Max(1, westCount + 1)));
+            for (int i = 0; i < playerCount; ++i)
+            {
+                bool west = (i % 2) == 0;
+                int indexInHalf = i / 2;
+                int countInHalf = west ? westCount : eastCount;
+                int tx = west ? Width / 4 : (Width * 3) / 4;
+                int ty = Mathf.RoundToInt(Height * (indexInHalf + 1f) / (countInHalf + 1f));
+                ATileCoord target = new ATileCoord(tx, Mathf.Clamp(ty, 0, Height - 1));
+                ATileCoord best = ATileCoord.MakeInvalid();
+                for (int useSpacing = spacing; useSpacing >= 1 && !best.IsValid(); --useSpacing)
+                {
+                    int bestDist = int.MaxValue;
+                    foreach (ATileCoord tc in candidates)
+                    {
+                        bool inWest = tc.X < Width / 2;
+                        if (inWest != west || !IsFarEnoughFrom(tc, results, useSpacing))
+                        {
+                            continue;
+                        }
+                        int dist = tc.TileDistance(target, false);
+                        if (dist < bestDist)
+                        {
+                            bestDist = dist;
+                            best = tc;
+                        }
+                    }
+                }
+                if (best.IsValid())
+                {
+                    results.Add(best);
+                }
+                else
+                {
+                    ALogger.LogWarning("GenerateStartPositionHalves: no valid start location for player " + (i + 1));
+                }
+            }
+            return results;
         }
 
         public int CountLocationsInAreaByTerrainTag(ATileCoord testCoord, int avoidDist, string avoidTerrainTag, bool p3)
         {
-            throw new NotImplementedException("unwritten: AMapController.CountLocationsInAreaByTerrainTag");
+            // p3: count the centre too.
+            int count = 0;
+            foreach (ATileCoord tc in GetTileCoordsInArea(testCoord, avoidDist))
+            {
+                if (!p3 && tc == testCoord)
+                {
+                    continue;
+                }
+                ALocation loc = GetLocation(tc);
+                if (loc == null)
+                {
+                    continue;
+                }
+                ATerrainType tt = loc.GetTerrainType();
+                if (tt != null && tt.Tags.Contains(avoidTerrainTag))
+                {
+                    count++;
+                }
+            }
+            return count;
         }
 
         public List<ATileCoord> FindTilesInAreaWithMovementType(ATileCoord tileCoord, int radius, MovementType mt, int playerNum)
@@ -251,17 +570,112 @@ namespace ElveNo
 
         public void DoSetup(bool w)
         {
-            throw new NotImplementedException("unwritten: AMapController.DoSetup");
+            // Terrain types and generators are read once; a new game also takes its size from the create params
+            // and loads their biome set.
+            if (Terrains.Count == 0 && TerrainTypesXML != null)
+            {
+                LoadTerrainTypes();
+            }
+            ABiomeManager biomeManager = ABiomeManager.Instance;
+            if (biomeManager.GeneratorXML != null && biomeManager.MapGenerators.Count == 0)
+            {
+                biomeManager.LoadGeneratorsFromXML();
+            }
+            if (!w || MapParams == null)
+            {
+                return;
+            }
+            string biomeSetID = string.IsNullOrEmpty(MapParams.BiomeSetID) ? biomeManager.DefaultBiomeSetID : MapParams.BiomeSetID;
+            if (!biomeManager.LoadBiomeSet(biomeSetID))
+            {
+                ALogger.LogWarning("DoSetup: unable to load biome set " + biomeSetID);
+            }
+            if (MapParams.Width <= 0 || MapParams.Height <= 0)
+            {
+                ABiomeDataMapSizeInfo sizeInfo = null;
+                biomeManager.ResolveMapSizeInfo(biomeManager.CurrentBiomeSetName, MapParams.SizeID, ref sizeInfo);
+                MapParams.Width = sizeInfo.Width;
+                MapParams.Height = sizeInfo.Height;
+            }
+            Width = MapParams.Width;
+            Height = MapParams.Height;
+            // A seed of -1 asks for a random map; the seed drawn is kept in the params.
+            if (MapParams.Seed == -1)
+            {
+                MapParams.Seed = new System.Random().Next(0, int.MaxValue);
+            }
+            biomeManager.AssignedStartingPositions.Clear();
         }
 
         public void CreateNewMap()
         {
-            throw new NotImplementedException("unwritten: AMapController.CreateNewMap");
+            // An existing map is kept unless a new one is forced.
+            if (Locations.Count > 0 && !ForceNewMap)
+            {
+                return;
+            }
+            ForceNewMap = false;
+            DestroyAllLocations();
+
+            ABiomeManager biomeManager = ABiomeManager.Instance;
+            // Everything random in the generation comes from the map seed, so the same seed gives the same map.
+            UnityEngine.Random.InitState(MapParams.Seed);
+            biomeManager.SetNextNoiseSeed(MapParams.Seed);
+            biomeManager.AssignedStartingPositions.Clear();
+
+            for (int y = 0; y < Height; ++y)
+            {
+                for (int x = 0; x < Width; ++x)
+                {
+                    CreateLocation(new ATileCoord(x, y));
+                }
+            }
+
+            string sizeID = MapParams.SizeID;
+            string mapTypeID = MapParams.BiomeSetID;
+            foreach (ABiomeData biome in biomeManager.Biomes.Values)
+            {
+                if (!biome.Skip && biome.AutoPlace)
+                {
+                    biome.Create(sizeID, mapTypeID);
+                }
+            }
+
+            biomeManager.GetStartingTilePositions(sizeID);
+
+            int layerInstance = 0;
+            foreach (APlayer player in AGame.Instance.Players)
+            {
+                if (!player.IsReal())
+                {
+                    continue;
+                }
+                foreach (ABiomeData biome in biomeManager.Biomes.Values)
+                {
+                    if (!biome.Skip && biome.AutoPlace)
+                    {
+                        biome.CreatePerPlayer(player, layerInstance, mapTypeID);
+                    }
+                }
+                layerInstance++;
+            }
+
+            PlacePlayerStarts();
+
+            AGame.Instance.OnMapCreated();
         }
 
         public bool HasTileOfTypeInRadius(ATileCoord tileCoord, string cType, int radius)
         {
-            throw new NotImplementedException("unwritten: AMapController.HasTileOfTypeInRadius");
+            foreach (ATileCoord tc in GetTileCoordsInArea(tileCoord, radius))
+            {
+                ALocation loc = GetLocation(tc);
+                if (loc != null && loc.HasEntityOfType(cType))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public void GetPossibleEdgeMoves(ATileCoord tileCoord, int dir, bool isClockwiseCheck, out ATileCoord tc1, out ATileCoord tc2, out int dir1, out int dir2)
@@ -281,42 +695,120 @@ namespace ElveNo
 
         public void CreateMapTile(string emptySettledTileID, ATileCoord tileCoord, int toPlayer)
         {
-            throw new NotImplementedException("unwritten: AMapController.CreateMapTile");
+            ALocation loc = GetLocation(tileCoord);
+            if (loc == null)
+            {
+                ALogger.LogWarning("CreateMapTile: no location at " + tileCoord);
+                return;
+            }
+            AEntityInfo info = AEntityInfoManager.Instance.Get(emptySettledTileID);
+            if (info == null)
+            {
+                ALogger.LogWarning("CreateMapTile: no entity info " + emptySettledTileID);
+                return;
+            }
+            APlayer player = (toPlayer > 0) ? AGame.Instance.GetPlayer(toPlayer) : null;
+            AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, player, loc), emptySettledTileID, loc, toPlayer, false);
         }
 
         public void GetAllLocationsAtDistance(List<ALocation> list, ATileCoord tileCoord, int i)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetAllLocationsAtDistance");
+            list.Clear();
+            foreach (ATileCoord tc in GetTileCoordsInArea(tileCoord, i))
+            {
+                if (tc.TileDistance(tileCoord, true) != i)
+                {
+                    continue;
+                }
+                ALocation loc = GetLocation(tc);
+                if (loc != null)
+                {
+                    list.Add(loc);
+                }
+            }
         }
 
         public List<AEntityTile> GetTilesInArea(ATileCoord tileCoord, int maxTilesToCheck)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTilesInArea");
+            // The tiles standing within the given radius.
+            List<AEntityTile> results = new List<AEntityTile>();
+            foreach (ATileCoord tc in GetTileCoordsInArea(tileCoord, maxTilesToCheck))
+            {
+                AEntityTile tile = GetTile(tc);
+                if (tile != null)
+                {
+                    results.Add(tile);
+                }
+            }
+            return results;
         }
 
         public void AddDecorRebuildLocation(ALocation p0, bool doesClearDecor)
         {
-            throw new NotImplementedException("unwritten: AMapController.AddDecorRebuildLocation");
+            // Decor is not drawn headless; the locations whose decor must be placed again are kept.
+            if (p0 != null)
+            {
+                DecorRebuildLocations[p0] = doesClearDecor || (DecorRebuildLocations.ContainsKey(p0) && DecorRebuildLocations[p0]);
+            }
         }
 
         public ATileCoord GetTileCoordFromWorldPos(Vector3 worldPos, out float x, out float y)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTileCoordFromWorldPos");
+            // Inverse of GetWorldPos: fractional axial coords, rounded to the nearest hex; x and y get the
+            // fractional column and row.
+            float q = worldPos.x / (HexRadius * 1.5f);
+            float zRows = worldPos.z / (GetHexInnerRadius() * 2f);
+            ACubeTileCoord cube = ACubeTileCoord.FromAxialRounded(q, zRows - q * 0.5f);
+            ATileCoord tc = cube.ConvertToTileCoord();
+            x = q;
+            y = zRows + 0.5f * (tc.X & 1);
+            if (Width > 0)
+            {
+                tc.X = (short)(((tc.X % Width) + Width) % Width);
+            }
+            return tc;
         }
 
         public Vector3 GetWrappedWorldPos(Vector3 position)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetWrappedWorldPos");
+            float worldWidth = Width * HexRadius * 1.5f;
+            if (worldWidth <= 0f)
+            {
+                return position;
+            }
+            position.x = ((position.x % worldWidth) + worldWidth) % worldWidth;
+            return position;
         }
 
         public static ATileCoord GetClosestTileCoord(ATileCoord toCoord, List<ATileCoord> allOurCoords)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetClosestTileCoord");
+            ATileCoord best = ATileCoord.MakeInvalid();
+            int bestDist = int.MaxValue;
+            foreach (ATileCoord tc in allOurCoords)
+            {
+                int dist = tc.TileDistance(toCoord, true);
+                if (dist < bestDist)
+                {
+                    bestDist = dist;
+                    best = tc;
+                }
+            }
+            return best;
         }
 
         public List<ACity> FindAllCitiesInRadius(ATileCoord fromCoord, int maxRange)
         {
-            throw new NotImplementedException("unwritten: AMapController.FindAllCitiesInRadius");
+            // Every region of every player whose city tile lies within maxRange tiles
+            List<ACity> found = new List<ACity>();
+            foreach (ACity city in AGame.Instance.GetAllCities())
+            {
+                ALocation loc = city.GetLocation();
+                if (loc != null && loc.TileCoord.TileDistance(fromCoord) <= maxRange)
+                {
+                    found.Add(city);
+                }
+            }
+            return found;
         }
 
         public List<ATileCoord> GetTileCoordsByMovementCost(AEntityCharacter pathUnit, ATileCoord stackCoord, APathParams pathParams)
@@ -329,9 +821,17 @@ namespace ElveNo
             throw new NotImplementedException("unwritten: AMapController.ClearMoveRangeOverlay");
         }
 
+        /// <summary>
+        /// Called when a player's cities change. The map keeps no city list of its own (its city
+        /// queries, like FindAllCitiesInRadius, ask the players), so only the minimap needs to
+        /// draw the regions again.
+        /// </summary>
         public void ResetCityCache()
         {
-            throw new NotImplementedException("unwritten: AMapController.ResetCityCache");
+            if (AMinimapPanel.Instance != null)
+            {
+                AMinimapPanel.Instance.RequestFullUpdate();
+            }
         }
 
         public ATileCoord FindNearestLocationWithCapacity(ATileCoord useTileCoord, int spawnPlayerNum, int p2, MovementType movementType, int unitLayer, int p5)
@@ -346,27 +846,180 @@ namespace ElveNo
 
         public float GetWaterLevel()
         {
-            throw new NotImplementedException("unwritten: AMapController.GetWaterLevel");
+            return WaterLevel;
         }
 
         public List<AEntityTile> GetAllTilesGlobal()
         {
-            throw new NotImplementedException("unwritten: AMapController.GetAllTilesGlobal");
+            List<AEntityTile> results = new List<AEntityTile>();
+            foreach (ALocation loc in Locations.Values)
+            {
+                AEntityTile tile = loc.GetTile();
+                if (tile != null)
+                {
+                    results.Add(tile);
+                }
+            }
+            return results;
         }
 
         public void GetOnScreenLocations(List<ALocation> locals)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetOnScreenLocations");
+            // The locations the camera shows (their IsOnscreen flag).
+            locals.Clear();
+            foreach (ALocation loc in Locations.Values)
+            {
+                if (loc.IsOnscreen)
+                {
+                    locals.Add(loc);
+                }
+            }
         }
 
         public void DestroyAllLocations()
         {
-            throw new NotImplementedException("unwritten: AMapController.DestroyAllLocations");
+            foreach (ALocation loc in Locations.Values)
+            {
+                if (loc != null)
+                {
+                    AGame.Instance.Locations.Remove(loc);
+                    AGame.Instance.RemovePhaseUpdater(loc);
+                    Destroy(loc.gameObject);
+                }
+            }
+            Locations.Clear();
         }
 
         public ALocation CreateLocation(ATileCoord tileCoord)
         {
-            throw new NotImplementedException("unwritten: AMapController.CreateLocation");
+            // A location object under the game's "Locations" root, named by its ID, at the hex's world position.
+            ALocation existing = GetLocation(tileCoord);
+            if (existing != null)
+            {
+                return existing;
+            }
+            string id = string.Format("Location_{0}_{1}", tileCoord.X, tileCoord.Y);
+            GameObject locObj = new GameObject(id);
+            if (AGame.Instance != null && AGame.Instance.LocationsRoot != null)
+            {
+                locObj.transform.SetParent(AGame.Instance.LocationsRoot.transform, false);
+            }
+            locObj.transform.position = GetWorldPos(tileCoord);
+            locObj.AddComponent<AGameData>();
+            ALocation loc = locObj.AddComponent<ALocation>();
+            loc.ID = id;
+            loc.TileCoord = tileCoord;
+            loc.TerrainType = DefaultTerrainTypeID;
+            loc.UseTerrain = true;
+            Locations[tileCoord.GetHashCode()] = loc;
+            return loc;
         }
+            protected void LoadTerrainTypes()
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(List<ATerrainType>));
+            List<ATerrainType> terrains;
+            using (Stream stream = AGame.GenerateStreamFromString(TerrainTypesXML.text))
+            {
+                terrains = serializer.Deserialize(stream) as List<ATerrainType>;
+            }
+            Terrains.Clear();
+            foreach (ATerrainType terrain in terrains)
+            {
+                terrain.Init();
+                Terrains[terrain.ID] = terrain;
+            }
+        }
+
+        /// <summary>
+        /// Where a player may start: land that is not a mountain, with no neighbour whose terrain
+        /// forbids a start beside it, and away from the top and bottom rows.
+        /// </summary>
+        protected List<ATileCoord> GetValidStartCoords()
+        {
+            List<ATileCoord> results = new List<ATileCoord>();
+            List<ALocation> adjacent = new List<ALocation>();
+            for (int y = 2; y < Height - 2; ++y)
+            {
+                for (int x = 0; x < Width; ++x)
+                {
+                    ALocation loc = GetLocation(new ATileCoord(x, y));
+                    ATerrainType tt = (loc != null) ? loc.GetTerrainType() : null;
+                    if (tt == null || !tt.Tags.Contains(ATerrainType.cTerrainTagLand) || tt.Tags.Contains(ATerrainType.cTerrainTagMountain)
+                        || tt.Tags.Contains(ATerrainType.cTerrainTagInvalidPlayerStartAdjacent))
+                    {
+                        continue;
+                    }
+                    bool valid = true;
+                    foreach (ALocation adj in GetAdjacentLocations(loc.TileCoord, adjacent))
+                    {
+                        ATerrainType adjType = adj.GetTerrainType();
+                        if (adjType != null && adjType.Tags.Contains(ATerrainType.cTerrainTagInvalidPlayerStartAdjacent))
+                        {
+                            valid = false;
+                            break;
+                        }
+                    }
+                    if (valid)
+                    {
+                        results.Add(loc.TileCoord);
+                    }
+                }
+            }
+            return results;
+        }
+
+        protected static bool IsFarEnoughFrom(ATileCoord tc, List<ATileCoord> others, int minDistance)
+        {
+            foreach (ATileCoord other in others)
+            {
+                if (tc.TileDistance(other, true) < minDistance)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Gives every real player at its start position what the player-start entity names
+        /// (its "StartEntity:" tags: the homeland city and the starting units).
+        /// </summary>
+        protected void PlacePlayerStarts()
+        {
+            AEntityInfo startInfo = AEntityInfoManager.Instance.Get(APlayer.cCreepyFakeStartingDataEntity);
+            if (startInfo == null)
+            {
+                ALogger.LogWarning("PlacePlayerStarts: no entity info " + APlayer.cCreepyFakeStartingDataEntity);
+                return;
+            }
+            foreach (APlayer player in AGame.Instance.Players)
+            {
+                if (!player.IsReal() || !ABiomeManager.Instance.AssignedStartingPositions.ContainsKey(player.PlayerNum))
+                {
+                    continue;
+                }
+                ALocation loc = GetLocation(ABiomeManager.Instance.GetAssignedStartingLocation(player.PlayerNum));
+                if (loc == null)
+                {
+                    continue;
+                }
+                foreach (string tag in startInfo.Tags)
+                {
+                    if (!tag.StartsWith(cStartEntityTagRoot))
+                    {
+                        continue;
+                    }
+                    string typeID = tag.Substring(cStartEntityTagRoot.Length);
+                    AEntityInfo info = AEntityInfoManager.Instance.Get(typeID);
+                    if (info == null)
+                    {
+                        ALogger.LogWarning("PlacePlayerStarts: no entity info " + typeID);
+                        continue;
+                    }
+                    AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, player, loc), typeID, loc, player.PlayerNum, false);
+                }
+            }
+        }
+
     }
 }

@@ -18,9 +18,30 @@ namespace ElveNo
 
 		public List<AMegaprojectInfo> Projects = new List<AMegaprojectInfo>();
 
+		// The megaproject definitions (Data/Megaprojects.xml)
+		public TextAsset MegaprojectsXML;
+
 		public void Awake()
 		{
 			Instance = this;
+		}
+
+		public void Start()
+		{
+			LoadProjects();
+		}
+
+		public void LoadProjects()
+		{
+			if (MegaprojectsXML == null)
+			{
+				return;
+			}
+			System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(List<AMegaprojectInfo>));
+			using (System.IO.Stream stream = AGame.GenerateStreamFromString(MegaprojectsXML.text))
+			{
+				Projects = (List<AMegaprojectInfo>)xs.Deserialize(stream);
+			}
 		}
 
 		public AMegaprojectInfo GetInfo(string projectID)
@@ -37,7 +58,13 @@ namespace ElveNo
 
 		public string GetStageDisplayName(string projectID, string stageID)
 		{
-			throw new NotImplementedException("unwritten: AMegaprojectManager.GetStageDisplayName");
+			// A stage is named by its card; a project without a named stage by the project's string
+			ACard stageCard = ADeckManager.Instance.FindCardAuto(stageID);
+			if (stageCard != null)
+			{
+				return stageCard.GetCardTitle();
+			}
+			return AStringTable.Instance.GetString("Game-Megaproject-" + projectID);
 		}
 	}
 }

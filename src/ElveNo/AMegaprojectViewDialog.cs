@@ -8,9 +8,79 @@ namespace ElveNo
 	/// </summary>
 	public class AMegaprojectViewDialog : ADialogBase
 	{
+		public GameObject LaunchAnim;
+		protected StageLaunchAnimState LaunchState = StageLaunchAnimState.SLAS_None;
+		protected float LaunchTime = 0f;
+		// The last stage attempt's outcome, shown when the countdown ends
+		public bool LastLaunchSucceeded = false;
+
+		public StageLaunchAnimState GetLaunchState()
+		{
+			return LaunchState;
+		}
+
+		/// <summary>
+		/// Moves the launch overlay to a state: started shows it, the countdown runs the clock,
+		/// the result shows success or failure, none hides it.
+		/// </summary>
 		public void ShowLaunchAnim(StageLaunchAnimState animState)
 		{
-			throw new NotImplementedException("unwritten: AMegaprojectViewDialog.ShowLaunchAnim");
+			LaunchState = animState;
+			if (LaunchAnim == null)
+			{
+				return;
+			}
+			AMegaprojectLaunchAnim anim = LaunchAnim.GetComponent<AMegaprojectLaunchAnim>();
+			switch (animState)
+			{
+				case StageLaunchAnimState.SLAS_None:
+					LaunchAnim.SetActive(false);
+					break;
+				case StageLaunchAnimState.SLAS_Started:
+					LaunchAnim.SetActive(true);
+					LaunchTime = 0f;
+					if (anim != null)
+					{
+						anim.Setup();
+						SetActiveSafe(anim.SuccessTextObj, false);
+						SetActiveSafe(anim.FailureTextObj, false);
+					}
+					break;
+				case StageLaunchAnimState.SLAS_Countdown:
+					LaunchAnim.SetActive(true);
+					LaunchTime = 0f;
+					break;
+				case StageLaunchAnimState.SLAS_Result:
+					LaunchAnim.SetActive(true);
+					if (anim != null)
+					{
+						SetActiveSafe(anim.SuccessTextObj, LastLaunchSucceeded);
+						SetActiveSafe(anim.FailureTextObj, !LastLaunchSucceeded);
+					}
+					break;
+			}
+		}
+
+		public override void Update()
+		{
+			base.Update();
+			if (LaunchState == StageLaunchAnimState.SLAS_Countdown && LaunchAnim != null)
+			{
+				LaunchTime += Time.deltaTime;
+				AMegaprojectLaunchAnim anim = LaunchAnim.GetComponent<AMegaprojectLaunchAnim>();
+				if (anim != null)
+				{
+					anim.UpdateLaunchAnim(LaunchTime);
+				}
+			}
+		}
+
+		protected static void SetActiveSafe(GameObject obj, bool active)
+		{
+			if (obj != null)
+			{
+				obj.SetActive(active);
+			}
 		}
 	}
 }

@@ -5,5 +5,8 @@ namespace ElveNo
 	/// </summary>
 	public class AMenuSelectEntry
 	{
+		// The entry's text and what the menu reports when it is chosen
+		public string DisplayText;
+		public string Payload;
 	}
 }

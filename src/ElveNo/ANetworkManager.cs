@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml.Serialization;
 using UnityEngine;
 
 namespace ElveNo
@@ -62,7 +67,11 @@ namespace ElveNo
         {
             if (preferPRILALIO && AParadoxSDKManager.Instance != null && AParadoxSDKManager.Instance.IsLoggedIn)
             {
-                throw new NotImplementedException("unwritten: ANetworkManager.GetLocalUserName");
+                string sdkName = AParadoxSDKManager.Instance.UserName;
+                if (!string.IsNullOrEmpty(sdkName))
+                {
+                    return sdkName;
+                }
             }
             if (ASteamManager.Instance != null && ASteamManager.Instance.IsLoggedOn())
             {
@@ -88,14 +97,91 @@ namespace ElveNo
             LocalPlayerNum = playerNum;
         }
 
+        /// <summary>
+        /// TCP port of online games.
+        /// </summary>
+        public int Port = cDefaultPort;
+        public const int cDefaultPort = 7777;
+
+        /// <summary>
+        /// Host: one connection per client. Client: the one connection to the host.
+        /// </summary>
+        public List<ANetworkConnection> Connections = new List<ANetworkConnection>();
+
+        /// <summary>
+        /// This machine has said it is done with the current phase.
+        /// </summary>
+        public bool LocalReadyForPhaseAdvance;
+
+        /// <summary>
+        /// Client: the host's world arrived and is loaded. Host: its own world is up.
+        /// </summary>
+        public bool LocalMapLoadComplete;
+
+        /// <summary>
+        /// Chat lines received or sent, oldest first.
+        /// </summary>
+        public List<string> ChatLines = new List<string>();
+
+        /// <summary>
+        /// Host events received (client) or sent (host), in order.
+        /// </summary>
+        public List<NetworkEventType> ReceivedEvents = new List<NetworkEventType>();
+
+        public event NetworkMessageDelegate MessageReceived;
+
+        protected TcpListener Listener;
+        protected ulong NextConnectionID = 2;
+        protected float PhaseBeginTime;
+        public const float cPhaseTimeLimit = 300f;
+
         public void SetupHost()
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.SetupHost");
+            Disconnect();
+            Listener = new TcpListener(IPAddress.Any, Port);
+            Listener.Start();
+            Port = ((IPEndPoint)Listener.LocalEndpoint).Port;
+            IsHost = true;
+            IsClient = false;
+            LocalPlayerNum = 1;
+            ResetPhaseFlags();
+            ALogger.Log("Hosting online game on port " + Port);
         }
 
+        /// <summary>
+        /// Joins the host at the address typed in ("host" or "host:port").
+        /// </summary>
         public void SetupClient(string hostAddress)
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.SetupClient");
+            Disconnect();
+            string host = (hostAddress ?? "").Trim();
+            int port = Port;
+            int colon = host.LastIndexOf(':');
+            if (colon > 0 && int.TryParse(host.Substring(colon + 1), out int typedPort))
+            {
+                port = typedPort;
+                host = host.Substring(0, colon);
+            }
+            ANetworkConnection conn = new ANetworkConnection();
+            try
+            {
+                conn.Client = new TcpClient();
+                conn.Client.NoDelay = true;
+                conn.Client.Connect(host, port);
+            }
+            catch (SocketException exc)
+            {
+                ALogger.LogWarning("Could not connect to " + hostAddress + ": " + exc.Message);
+                conn.Close();
+                return;
+            }
+            conn.ID = 1;
+            conn.DisplayName = host;
+            Connections.Add(conn);
+            IsClient = true;
+            IsHost = false;
+            ResetPhaseFlags();
+            Send(conn, NewMessage(NetworkMessageType.NMT_Handshake, GetLocalUserName("Player")));
         }
 
         /// <summary>
@@ -107,37 +193,556 @@ namespace ElveNo
             {
                 return;
             }
-            throw new NotImplementedException("unwritten: ANetworkManager.Disconnect");
+            foreach (ANetworkConnection conn in Connections)
+            {
+                if (conn.Client != null && conn.Client.Connected)
+                {
+                    TrySend(conn, NewMessage(NetworkMessageType.NMT_Disconnect, ""));
+                }
+                conn.Close();
+            }
+            Connections.Clear();
+            if (Listener != null)
+            {
+                Listener.Stop();
+                Listener = null;
+            }
+            IsHost = false;
+            IsClient = false;
+            LocalMapLoadComplete = false;
+            LocalReadyForPhaseAdvance = false;
+        }
+
+        void OnDestroy()
+        {
+            Disconnect();
+        }
+
+        void Update()
+        {
+            if (!IsOnlineGame())
+            {
+                return;
+            }
+            if (IsHost && Listener != null)
+            {
+                while (Listener.Pending())
+                {
+                    ANetworkConnection conn = new ANetworkConnection();
+                    conn.Client = Listener.AcceptTcpClient();
+                    conn.Client.NoDelay = true;
+                    conn.ID = NextConnectionID++;
+                    Connections.Add(conn);
+                }
+            }
+            foreach (ANetworkConnection conn in new List<ANetworkConnection>(Connections))
+            {
+                ReadMessages(conn);
+            }
+            if (IsHost && AGame.Instance != null && !AApplicationState.IsGameLoading())
+            {
+                // A new game launched by the host is up: its world goes out as a loaded one does
+                if (!LocalMapLoadComplete)
+                {
+                    HostGameMapLoadComplete();
+                }
+                if (PendingMapSend)
+                {
+                    SendMapToClients();
+                }
+            }
+        }
+
+        protected ANetworkMessage NewMessage(NetworkMessageType type, string text)
+        {
+            ANetworkMessage msg = new ANetworkMessage();
+            msg.MessageType = type;
+            msg.FromID = IsHost ? 1UL : GetLocalUserID();
+            msg.TextPayload = text ?? "";
+            return msg;
+        }
+
+        /// <summary>
+        /// A record is its header (XML size, byte buffer size), the message as XML, then its bytes.
+        /// </summary>
+        protected void Send(ANetworkConnection conn, ANetworkMessage msg)
+        {
+            if (!TrySend(conn, msg))
+            {
+                DropConnection(conn);
+            }
+        }
+
+        protected static bool TrySend(ANetworkConnection conn, ANetworkMessage msg)
+        {
+            if (conn.Client == null)
+            {
+                return false;
+            }
+            byte[] buffer = msg.ByteBuffer ?? new byte[0];
+            msg.ByteBufferSize = buffer.Length;
+            MemoryStream xml = new MemoryStream();
+            new XmlSerializer(typeof(ANetworkMessage)).Serialize(xml, msg);
+            byte[] xmlBytes = xml.ToArray();
+            MemoryStream record = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(record);
+            writer.Write(xmlBytes.Length);
+            writer.Write(buffer.Length);
+            writer.Write(xmlBytes);
+            writer.Write(buffer);
+            writer.Flush();
+            try
+            {
+                NetworkStream stream = conn.Client.GetStream();
+                stream.Write(record.GetBuffer(), 0, (int)record.Length);
+                return true;
+            }
+            catch (Exception exc) when (exc is IOException || exc is SocketException || exc is ObjectDisposedException || exc is InvalidOperationException)
+            {
+                ALogger.LogWarning("Network send failed: " + exc.Message);
+                return false;
+            }
+        }
+
+        protected void Broadcast(ANetworkMessage msg)
+        {
+            foreach (ANetworkConnection conn in new List<ANetworkConnection>(Connections))
+            {
+                Send(conn, msg);
+            }
+        }
+
+        protected void ReadMessages(ANetworkConnection conn)
+        {
+            try
+            {
+                if (conn.Client == null)
+                {
+                    return;
+                }
+                if (conn.Client.Client == null)
+                {
+                    // The socket has been closed on this side
+                    DropConnection(conn);
+                    return;
+                }
+                int available = conn.Client.Available;
+                if (available > 0)
+                {
+                    byte[] bytes = new byte[available];
+                    int read = conn.Client.GetStream().Read(bytes, 0, available);
+                    conn.RawStream.Seek(0, SeekOrigin.End);
+                    conn.RawStream.Write(bytes, 0, read);
+                }
+                else if (conn.Client.Client.Poll(0, SelectMode.SelectRead))
+                {
+                    // Readable with nothing to read: the other side has gone
+                    DropConnection(conn);
+                    return;
+                }
+            }
+            catch (Exception exc) when (exc is IOException || exc is SocketException || exc is ObjectDisposedException || exc is InvalidOperationException)
+            {
+                DropConnection(conn);
+                return;
+            }
+
+            while (true)
+            {
+                long unread = conn.RawStream.Length - conn.RawStreamReadPos;
+                byte[] data = conn.RawStream.GetBuffer();
+                if (conn.CurrentHeader == null)
+                {
+                    if (unread < 8)
+                    {
+                        break;
+                    }
+                    conn.CurrentHeader = new ANetworkMessageHeader();
+                    conn.CurrentHeader.MessageSize = BitConverter.ToInt32(data, conn.RawStreamReadPos);
+                    conn.CurrentHeader.BufferSize = BitConverter.ToInt32(data, conn.RawStreamReadPos + 4);
+                    conn.RawStreamReadPos += 8;
+                    continue;
+                }
+                int needed = conn.CurrentHeader.MessageSize + conn.CurrentHeader.BufferSize;
+                if (unread < needed)
+                {
+                    break;
+                }
+                ANetworkMessage msg;
+                using (MemoryStream xml = new MemoryStream(data, conn.RawStreamReadPos, conn.CurrentHeader.MessageSize))
+                {
+                    msg = (ANetworkMessage)new XmlSerializer(typeof(ANetworkMessage)).Deserialize(xml);
+                }
+                msg.ByteBuffer = new byte[conn.CurrentHeader.BufferSize];
+                Buffer.BlockCopy(data, conn.RawStreamReadPos + conn.CurrentHeader.MessageSize, msg.ByteBuffer, 0, conn.CurrentHeader.BufferSize);
+                conn.RawStreamReadPos += needed;
+                bool consistent = msg.ByteBufferSize == conn.CurrentHeader.BufferSize;
+                conn.CurrentHeader = null;
+                if (!consistent)
+                {
+                    ALogger.LogWarning("Network message buffer size mismatch from " + conn.ID);
+                    continue;
+                }
+                HandleMessage(conn, msg);
+                if (conn.Client == null)
+                {
+                    return;
+                }
+            }
+            // Drop the consumed bytes
+            if (conn.RawStreamReadPos > 0 && conn.RawStreamReadPos == conn.RawStream.Length)
+            {
+                conn.RawStream.SetLength(0);
+                conn.RawStreamReadPos = 0;
+            }
+        }
+
+        protected void DropConnection(ANetworkConnection conn)
+        {
+            ALogger.LogWarning("Network connection lost: " + conn.DisplayName + " (" + conn.ID + ")");
+            conn.Close();
+            Connections.Remove(conn);
+            if (IsClient && Connections.Count == 0)
+            {
+                // Without the host there is no online game
+                IsClient = false;
+                LocalMapLoadComplete = false;
+            }
+        }
+
+        protected void HandleMessage(ANetworkConnection conn, ANetworkMessage msg)
+        {
+            switch (msg.MessageType)
+            {
+                case NetworkMessageType.NMT_Handshake:
+                    if (IsHost)
+                    {
+                        conn.DisplayName = msg.TextPayload;
+                        conn.PrilalioID = msg.FromID.ToString(CultureInfo.InvariantCulture);
+                        if (!UserIDs.Contains(msg.FromID))
+                        {
+                            UserIDs.Add(msg.FromID);
+                        }
+                        Send(conn, NewMessage(NetworkMessageType.NMT_Handshake, GetLocalUserName("Host")));
+                    }
+                    else
+                    {
+                        conn.DisplayName = msg.TextPayload;
+                    }
+                    break;
+                case NetworkMessageType.NMT_Disconnect:
+                    DropConnection(conn);
+                    break;
+                case NetworkMessageType.NMT_Chat:
+                    AddChatLine(msg.TextPayload);
+                    if (IsHost)
+                    {
+                        // The host passes a client's line on to the others
+                        foreach (ANetworkConnection other in new List<ANetworkConnection>(Connections))
+                        {
+                            if (other != conn)
+                            {
+                                Send(other, msg);
+                            }
+                        }
+                    }
+                    break;
+                case NetworkMessageType.NTM_Event:
+                    NetworkEventType eventType;
+                    if (Enum.TryParse(msg.TextPayload, out eventType))
+                    {
+                        OnHostEvent(eventType);
+                    }
+                    break;
+                case NetworkMessageType.NTM_SyncArchive:
+                    // The host's world: load it as the online game
+                    if (IsClient && AApplicationState.Instance != null)
+                    {
+                        AApplicationState.Instance.LoadGame(ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_NetworkMultiplayer) + "/ONLINE" + ASaveGameHelper.cSaveExtension,
+                            ASaveDirectoryType.SDT_NetworkMultiplayer, new MemoryStream(msg.ByteBuffer));
+                    }
+                    break;
+                case NetworkMessageType.NTM_MapLoadComplete:
+                    conn.MapLoadComplete = true;
+                    break;
+                case NetworkMessageType.NTM_GamePhaseReady:
+                    conn.ReadyForPhaseAdvance = true;
+                    break;
+                case NetworkMessageType.NTM_GamePhaseNotification:
+                    ApplyPhaseNotification(msg.TextPayload);
+                    break;
+            }
+            if (MessageReceived != null)
+            {
+                MessageReceived(conn, msg);
+            }
+        }
+
+        public void SendChatMessage(string text)
+        {
+            if (!IsOnlineGame() || string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            string line = GetLocalUserName(IsHost ? "Host" : "Player") + ": " + text;
+            AddChatLine(line);
+            Broadcast(NewMessage(NetworkMessageType.NMT_Chat, line));
+        }
+
+        protected void AddChatLine(string line)
+        {
+            ChatLines.Add(line);
+            if (AUIManager.Instance != null && AUIManager.Instance.ChatPanel != null)
+            {
+                ALobbyChatPanel chat = AUIManager.Instance.ChatPanel.GetComponent<ALobbyChatPanel>();
+                if (chat != null)
+                {
+                    chat.AddChatLine(line);
+                }
+            }
+        }
+
+        protected void OnHostEvent(NetworkEventType eventType)
+        {
+            ReceivedEvents.Add(eventType);
+            if (eventType == NetworkEventType.NET_GameLaunchBegin && AMainMenuPanel.Instance != null)
+            {
+                AMainMenuPanel.Instance.OnOnlineClientGameLaunch();
+            }
         }
 
         public void SendHostEventMessage(NetworkEventType eventType)
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.SendHostEventMessage");
+            if (!IsHost)
+            {
+                return;
+            }
+            ReceivedEvents.Add(eventType);
+            Broadcast(NewMessage(NetworkMessageType.NTM_Event, eventType.ToString()));
         }
 
+        protected void ResetPhaseFlags()
+        {
+            LocalReadyForPhaseAdvance = false;
+            foreach (ANetworkConnection conn in Connections)
+            {
+                conn.ReadyForPhaseAdvance = false;
+            }
+            PhaseBeginTime = Time.realtimeSinceStartup;
+        }
+
+        /// <summary>
+        /// The number of the player a client connection plays: the player carrying its platform ID,
+        /// else the seats after the host's in connection order.
+        /// </summary>
+        protected int GetConnectionPlayerNum(ANetworkConnection conn)
+        {
+            if (AGame.Instance != null && !string.IsNullOrEmpty(conn.PrilalioID) && conn.PrilalioID != "0")
+            {
+                foreach (APlayer p in AGame.Instance.Players)
+                {
+                    if (p.IsReal() && p.PlayerType == APlayerType.PT_Human && p.PlatformID == conn.PrilalioID && p.PlayerNum != LocalPlayerNum)
+                    {
+                        return p.PlayerNum;
+                    }
+                }
+            }
+            return LocalPlayerNum + 1 + Connections.IndexOf(conn);
+        }
+
+        /// <summary>
+        /// Host, each frame of an online game: once every client has the map, move to the next phase
+        /// when it runs by itself, or when the player whose phase it is has said ready.
+        /// </summary>
         public void HostCheckPhaseAdvance()
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.HostCheckPhaseAdvance");
+            AGame game = AGame.Instance;
+            if (!IsHost || game == null || game.IsGameOver || !AllMapsLoaded())
+            {
+                return;
+            }
+            bool advance;
+            // Offline the upkeep managers move those phases on; online the host paces every phase
+            // but the players' own
+            if (game.CurrentPhase != GamePhase.cPhasePlayerAction || game.DoesPhaseAutoAdvance(game.CurrentPhase))
+            {
+                advance = game.NextPhaseTargetFrame > 0 && game.FrameCount >= game.NextPhaseTargetFrame &&
+                    !ACommandManager.Instance.HasAnyQueuedOrPendingCommands() && game.IsCardQueueEmpty();
+            }
+            else
+            {
+                advance = IsCurrentPlayerReady();
+            }
+            if (!advance)
+            {
+                return;
+            }
+
+            // The single-player order of phases and players, decided here and sent to everyone
+            GamePhase phase = game.CurrentPhase;
+            if (phase == GamePhase.cPhaseEnd)
+            {
+                phase = GamePhase.cPhaseTurnStart;
+            }
+            else
+            {
+                int next = (int)phase + 1;
+                if (next == (int)GamePhase.cPhaseEnd)
+                {
+                    game.AdvanceToNextPlayer();
+                }
+                phase = (GamePhase)next;
+            }
+            string notification = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", (int)phase, game.GetCurrentPlayerNum(), game.TurnCount);
+            Broadcast(NewMessage(NetworkMessageType.NTM_GamePhaseNotification, notification));
+            ApplyPhaseNotification(notification);
         }
 
+        protected bool IsCurrentPlayerReady()
+        {
+            AGame game = AGame.Instance;
+            int current = game.GetCurrentPlayerNum();
+            foreach (ANetworkConnection conn in Connections)
+            {
+                if (GetConnectionPlayerNum(conn) == current)
+                {
+                    return conn.ReadyForPhaseAdvance;
+                }
+            }
+            // The host's own player, the AI and the neutrals
+            return LocalReadyForPhaseAdvance;
+        }
+
+        protected bool AllMapsLoaded()
+        {
+            if (!LocalMapLoadComplete)
+            {
+                return false;
+            }
+            foreach (ANetworkConnection conn in Connections)
+            {
+                if (!conn.MapLoadComplete)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// "phase,player,turn" from the host: every machine moves to that phase and player.
+        /// </summary>
+        protected void ApplyPhaseNotification(string notification)
+        {
+            ResetPhaseFlags();
+            string[] parts = (notification ?? "").Split(',');
+            int phase, playerNum;
+            if (parts.Length < 2 || !int.TryParse(parts[0], out phase) || !int.TryParse(parts[1], out playerNum))
+            {
+                ALogger.LogWarning("Bad phase notification: " + notification);
+                return;
+            }
+            AGame game = AGame.Instance;
+            if (game == null)
+            {
+                return;
+            }
+            APlayer player = null;
+            foreach (APlayer p in game.Players)
+            {
+                if (p.PlayerNum == playerNum)
+                {
+                    player = p;
+                    break;
+                }
+            }
+            if (player == null)
+            {
+                ALogger.LogWarning("Phase notification for unknown player " + playerNum);
+                return;
+            }
+            game.CurrentPhase = (GamePhase)phase;
+            game.DoNetworkGamePhase(player);
+            if (ACommandManager.Instance != null && player.PlayerNum == LocalPlayerNum && (GamePhase)phase == GamePhase.cPhasePlayerAction)
+            {
+                ACommandManager.Instance.SetCommandLocked(false);
+            }
+        }
+
+        /// <summary>
+        /// This machine is done with the phase: the host notes it, a client tells the host.
+        /// </summary>
         public void SetReadyForNextPhase()
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.SetReadyForNextPhase");
+            if (LocalReadyForPhaseAdvance)
+            {
+                return;
+            }
+            LocalReadyForPhaseAdvance = true;
+            if (IsClient)
+            {
+                Broadcast(NewMessage(NetworkMessageType.NTM_GamePhaseReady, ((int)(AGame.Instance != null ? AGame.Instance.CurrentPhase : GamePhase.cPhaseTurnStart)).ToString(CultureInfo.InvariantCulture)));
+            }
         }
 
+        /// <summary>
+        /// Ready machines and connected machines (host included), and the time left of the phase.
+        /// </summary>
         public void GetReadyPlayerInfo(out int readyPlayersCount, out int alivePlayersCount, out float timeRemaining)
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.GetReadyPlayerInfo");
+            readyPlayersCount = LocalReadyForPhaseAdvance ? 1 : 0;
+            alivePlayersCount = 1;
+            foreach (ANetworkConnection conn in Connections)
+            {
+                alivePlayersCount++;
+                if (conn.ReadyForPhaseAdvance)
+                {
+                    readyPlayersCount++;
+                }
+            }
+            timeRemaining = Mathf.Max(0f, cPhaseTimeLimit - (Time.realtimeSinceStartup - PhaseBeginTime));
         }
 
+        /// <summary>
+        /// The host's world is up: it goes to every client, which loads it and answers when done.
+        /// </summary>
         public void HostGameMapLoadComplete()
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.HostGameMapLoadComplete");
+            LocalMapLoadComplete = true;
+            // Sent once the load has finished (see Update)
+            PendingMapSend = IsHost;
         }
 
+        protected bool PendingMapSend;
+
+        protected void SendMapToClients()
+        {
+            PendingMapSend = false;
+            // Everyone starts the game's phase afresh
+            ResetPhaseFlags();
+            if (AApplicationState.Instance == null)
+            {
+                return;
+            }
+            SendHostEventMessage(NetworkEventType.NET_BeginBufferSync);
+            MemoryStream customState, worldState;
+            string debugCustomState;
+            AApplicationState.Instance.SaveGameToMemory("ONLINE", false, out customState, out worldState, out debugCustomState);
+            ANetworkMessage msg = NewMessage(NetworkMessageType.NTM_SyncArchive, "");
+            msg.ByteBuffer = worldState.ToArray();
+            Broadcast(msg);
+        }
+
+        /// <summary>
+        /// The client has loaded the host's world: it tells the host.
+        /// </summary>
         public void ClientGameMapLoadComplete()
         {
-            throw new NotImplementedException("unwritten: ANetworkManager.ClientGameMapLoadComplete");
+            LocalMapLoadComplete = true;
+            if (IsClient)
+            {
+                Broadcast(NewMessage(NetworkMessageType.NTM_MapLoadComplete, ""));
+            }
         }
 
         public void Capture(ANetworkManagerState state)

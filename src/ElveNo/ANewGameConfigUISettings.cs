@@ -12,7 +12,11 @@ namespace ElveNo
         public bool AllowCustomNations = true;
         public bool ShowStartButton;
         public bool ShowBackButton;
-        public bool AutoPopulatePlayers;
+        /// <summary>
+        /// The panel fills its player rows itself (the map size's most players); a lobby that
+        /// feeds the rows through the callbacks turns this off.
+        /// </summary>
+        public bool AutoPopulatePlayers = true;
         /// <summary>
         /// When set, the panel's content is moved under this object.
         /// </summary>

@@ -1,5 +1,7 @@
 using System;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -8,14 +10,66 @@ namespace ElveNo
 	/// </summary>
 	public class ANextTurnButton : MonoBehaviour
 	{
+		// The button (the one on this object when not set) and its label
+		public Button NextButton;
+		public TextMeshProUGUI Label;
+
+		protected bool IsSetup = false;
+
+		/// <summary>
+		/// A click does the next thing the player has to do, or ends the turn when nothing is left.
+		/// </summary>
 		public void Setup()
 		{
-			throw new NotImplementedException("unwritten: ANextTurnButton.Setup");
+			if (IsSetup)
+			{
+				return;
+			}
+			IsSetup = true;
+			if (NextButton == null)
+			{
+				NextButton = GetComponent<Button>();
+			}
+			if (NextButton != null)
+			{
+				NextButton.onClick.AddListener(OnNextTurnClicked);
+			}
+			if (Label == null)
+			{
+				Label = GetComponentInChildren<TextMeshProUGUI>(true);
+			}
 		}
 
+		public void OnNextTurnClicked()
+		{
+			if (AGame.Instance != null && AGame.Instance.CurrPlayer != null)
+			{
+				AGame.Instance.DoNextThing(false);
+			}
+		}
+
+		/// <summary>
+		/// The label tells what a click does: deal with the first required alert, go to the next
+		/// idle unit, or end the turn.
+		/// </summary>
 		public void UpdateNextTurnButton()
 		{
-			throw new NotImplementedException("unwritten: ANextTurnButton.UpdateNextTurnButton");
+			AGame game = AGame.Instance;
+			if (game == null || game.CurrPlayer == null || Label == null)
+			{
+				return;
+			}
+			string key = "UI-NextButton-EndTurn";
+			AGameAlert alert = AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, game.GetCurrentPlayerNum());
+			if (alert != null)
+			{
+				key = "UI-NextButton-Alert-" + alert.AlertType.ToString();
+			}
+			else if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(AInputHandler.Instance.SelectedEntity) != null)
+			{
+				key = "UI-NextButton-NextUnit";
+			}
+			Label.text = AStringTable.Instance.GetString(key);
 		}
 	}
 }

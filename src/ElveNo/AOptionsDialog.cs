@@ -46,6 +46,9 @@ namespace ElveNo
 
         public override bool OpenDialog(GameObject target, float visualDelay = 0.0f)
         {
+            // A dialog that was made hidden has not woken yet; the rows it makes (the key mapping
+            // rows) look it up through Instance.
+            Instance = this;
             PopulateOptions();
             return base.OpenDialog(target, visualDelay);
         }
@@ -55,7 +58,158 @@ namespace ElveNo
         /// </summary>
         public void PopulateOptions()
         {
-            throw new NotImplementedException("unwritten: AOptionsDialog.PopulateOptions");
+            // Rows of an earlier opening are removed, so opening again does not stack them.
+            foreach (AOptionUITab tab in Tabs.Values)
+            {
+                foreach (AOptionEntry entry in tab.DynamicEntries)
+                {
+                    if (entry != null && entry.EntryObj != null)
+                    {
+                        Destroy(entry.EntryObj);
+                    }
+                }
+                tab.DynamicEntries.Clear();
+            }
+
+            // Each tab's rows go under the tab panel (AOptionTabPanel) named after it.
+            Dictionary<string, AOptionTabPanel> panels = new Dictionary<string, AOptionTabPanel>();
+            foreach (AOptionTabPanel panel in GetComponentsInChildren<AOptionTabPanel>(true))
+            {
+                panels[panel.gameObject.name] = panel;
+            }
+
+            bool hasHotkeyTab = false;
+            foreach (AOptionTab optionTab in AOptionsManager.GetOptionTabs())
+            {
+                AOptionUITab uiTab;
+                if (!Tabs.TryGetValue(optionTab.name, out uiTab))
+                {
+                    uiTab = new AOptionUITab();
+                    // A tab without a panel of its own has its rows under the dialog.
+                    uiTab.DynPanel = gameObject;
+                    AOptionTabPanel panel;
+                    if (panels.TryGetValue(optionTab.name, out panel))
+                    {
+                        uiTab.DynPanel = (panel.DynamicContent != null) ? panel.DynamicContent : panel.gameObject;
+                    }
+                    Tabs[optionTab.name] = uiTab;
+                }
+                hasHotkeyTab |= optionTab.EnableHotkeyButtons;
+                if (optionTab.Options == null)
+                {
+                    continue;
+                }
+
+                foreach (AOptionConfig config in optionTab.Options)
+                {
+                    if (!config.ShowInOptions || !config.AutoCreate || !ShouldShowContentOption(config.RequiredContentID))
+                    {
+                        continue;
+                    }
+
+                    string tooltip, hotkeyText;
+                    string label = config.GetLocalizedLabelAndTooltip(cOptionLocPrefix, out tooltip, out hotkeyText);
+
+                    AOptionEntry newEntry = null;
+                    switch (config.OptionType)
+                    {
+                        case AOptionType.OptionHeader:
+                            newEntry = AddHeaderOption(HeaderPrefab, uiTab, config, label, tooltip, true);
+                            break;
+                        case AOptionType.OptionToggle:
+                            newEntry = AddToggleOption(TogglePrefab, uiTab, config, label, tooltip, true, OnToggleValueChanged);
+                            break;
+                        case AOptionType.OptionSlider:
+                            newEntry = AddSliderOption(ValueSliderPrefab, uiTab, config, label, tooltip, true, OnSliderValueChanged);
+                            break;
+                        case AOptionType.OptionDropdown:
+                            newEntry = AddDropdownOption(DropdownPrefab, uiTab, config, label, tooltip, true, OnDropdownValueChanged, null, null, cOptionLocPrefix);
+                            break;
+                        case AOptionType.OptionButton:
+                            newEntry = AddButtonOption(ButtonPrefab, uiTab, config, label, tooltip);
+                            break;
+                        case AOptionType.OptionKeyMapping:
+                        case AOptionType.OptionConfigurableKeyMapping:
+                            newEntry = AHotkeyManager.CreateOptionEntry(uiTab, config, hotkeyText, label, tooltip);
+                            break;
+                        default:
+                            ALogger.LogWarning(string.Format("Unsupported option {0} of type {1}", config.Key, config.OptionType));
+                            break;
+                    }
+
+                    if (newEntry != null)
+                    {
+                        uiTab.DynamicEntries.Add(newEntry);
+                    }
+                }
+            }
+
+            SetHotkeyButtonsActive(hasHotkeyTab);
+            SetButtonAction(ApplyHotkeyMappingsObj, OnApplyHotkeysClicked);
+            SetButtonAction(ResetHotkeyMappingsObj, OnResetHotkeysClicked);
+            UpdateOptionVisibility(Tabs);
+        }
+
+        public static string cOptionLocPrefix = "UI-Options-";
+
+        protected static AOptionEntry AddButtonOption(GameObject prefab, AOptionUITab tab, AOptionConfig config, string label, string tooltip)
+        {
+            if (prefab == null)
+            {
+                return null;
+            }
+            GameObject obj = CreateRow(prefab, tab, label, tooltip);
+            Button button = obj.GetComponentInChildren<Button>(true);
+            if (button != null)
+            {
+                AOptionCallbacks callbacks = AOptionsManager.GetOrCreateOption(config.Key).Callbacks;
+                button.onClick.AddListener(delegate
+                {
+                    callbacks.OnButtonClick.Invoke();
+                });
+            }
+            return CreateEntry(obj, button, config);
+        }
+
+        // Each change is kept in the options file at once.
+        public void OnToggleValueChanged(Toggle toggle, string optionKey)
+        {
+            AOptionsManager.Instance.SetValue(optionKey, toggle.isOn);
+            AOptionsManager.Instance.SaveValues();
+        }
+
+        public void OnSliderValueChanged(GameObject parentObj, Slider slider, string optionKey, string valueFormat)
+        {
+            AUIHelpers.SetChildText(parentObj.transform, "ValueText", string.Format(valueFormat, slider.value));
+            AOptionsManager.Instance.SetValue(optionKey, slider.value);
+            AOptionsManager.Instance.SaveValues();
+        }
+
+        public void OnDropdownValueChanged(GameObject parentObj, TMP_Dropdown dropdown, string optionKey)
+        {
+            // The value of a dropdown option is the index of its choice.
+            AOptionsManager.Instance.SetValue(optionKey, dropdown.value.ToString(CultureInfo.InvariantCulture));
+            AOptionsManager.Instance.SaveValues();
+        }
+
+        protected static void SetButtonAction(GameObject buttonObj, UnityEngine.Events.UnityAction action)
+        {
+            Button button = (buttonObj != null) ? buttonObj.GetComponent<Button>() : null;
+            if (button != null)
+            {
+                button.onClick.RemoveAllListeners();
+                button.onClick.AddListener(action);
+            }
+        }
+
+        public void OnApplyHotkeysClicked()
+        {
+            AOptionsManager.GetHotkeyManager().SaveHotkeyFile();
+        }
+
+        public void OnResetHotkeysClicked()
+        {
+            AOptionsManager.GetHotkeyManager().ResetHotkeyMappings();
         }
 
         public void SetHotkeyButtonsActive(bool active)

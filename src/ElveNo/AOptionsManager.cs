@@ -67,6 +67,18 @@ namespace ElveNo
             LoadValues();
         }
 
+        void Start()
+        {
+            // The values read in Awake reach the listeners that registered during Awake.
+            foreach (string key in new List<string>(Options.Keys))
+            {
+                if (HasValue(key))
+                {
+                    Invoke(key);
+                }
+            }
+        }
+
         #region Definitions
 
         protected void LoadOptionConfigs()
@@ -496,6 +508,21 @@ namespace ElveNo
                 return AOptionsDialog.Instance.gameObject;
             }
 
+            // A dialog made earlier that has not been opened yet has not woken, so Instance does
+            // not point at it: look for it under the parent before making another.
+            if (parent != null)
+            {
+                foreach (Transform child in parent)
+                {
+                    AOptionsDialog existing = child.GetComponent<AOptionsDialog>();
+                    if (existing != null)
+                    {
+                        existing.IsMainMenu = isMainMenu;
+                        return existing.gameObject;
+                    }
+                }
+            }
+
             if (Instance == null || Instance.OptionsDialogPrefab == null)
             {
                 return null;
@@ -519,8 +546,33 @@ namespace ElveNo
             {
                 HotkeyManager = new AHotkeyManager();
                 HotkeyManager.LoadHotkeysFromFile(false);
+                BindDefaultHotkeys(HotkeyManager);
             }
             return HotkeyManager;
+        }
+
+        // Hotkeys the key mappings file doesn't bind get the default keys of their options, so
+        // they work before the options dialog was ever opened.
+        protected static void BindDefaultHotkeys(AHotkeyManager hotkeyManager)
+        {
+            foreach (AOptionConfig config in Options.Values)
+            {
+                if (config.OptionType != AOptionType.OptionKeyMapping && config.OptionType != AOptionType.OptionConfigurableKeyMapping)
+                {
+                    continue;
+                }
+                HotkeyType hotkey;
+                if (string.IsNullOrEmpty(config.DefaultValue) || !Enum.TryParse(config.Key, out hotkey) || hotkeyManager.IsHotkeyBound(hotkey))
+                {
+                    continue;
+                }
+                string primary, secondary;
+                AHotkeyManager.GetKeyCodeFromString(config.DefaultValue, out primary, out secondary);
+                KeyCode primaryKey, secondaryKey;
+                Enum.TryParse(primary, out primaryKey);
+                Enum.TryParse(secondary, out secondaryKey);
+                hotkeyManager.SetHotkey(hotkey, new AKeyCodePair(primaryKey, secondaryKey), false, false, false);
+            }
         }
 
         public static void SetHotkey(HotkeyType hotkeyType, KeyCode keyCode, bool forPrimaryKey, bool validateBinding)
@@ -553,7 +605,12 @@ namespace ElveNo
                 onContinue?.Invoke();
                 return;
             }
-            throw new NotImplementedException("unwritten: AOptionsManager.OpenYorNReloadHotkeyDialog");
+            string query = (AStringTable.Instance != null) ? AStringTable.Instance.GetString("UI-Options-DiscardHotkeyChanges") : "";
+            AUIHelpers.DialogYorN(query, () =>
+            {
+                ReloadHotkeyMappings();
+                onContinue?.Invoke();
+            }, null);
         }
 
         #endregion

@@ -1187,8 +1187,17 @@ namespace ElveNo {
         }
         return defaultVal;
       }
-      if (includeVariance && GetGameValueVariance(gameValName) != 0f) {
-        throw new NotImplementedException("unwritten: APlayer.GetGameValue");
+      float variance = GetGameValueVariance(gameValName);
+      if (includeVariance && variance != 0f) {
+        // A value with variance falls anywhere from base to base + variance (whole steps for an
+        // integer value), drawn from the game's seeded random
+        bool isInt = GetComponent<AGameData>().GetFloatValueAsBool(GetGameValueInternalName(gameValName, AGame.cGameValIsInt));
+        if (isInt) {
+          val += AGame.Instance.GameRand.Next(0, Mathf.RoundToInt(variance) + 1);
+        }
+        else {
+          val += (float)AGame.Instance.GameRand.NextDouble() * variance;
+        }
       }
       return val;
     }
@@ -1208,12 +1217,38 @@ namespace ElveNo {
       return GetGameValue(gameValName, false, true, 0f) + GetGameValueVariance(gameValName);
     }
 
+    /// <summary>
+    /// A number written out, or a game value named "#NAME"; false when it is neither.
+    /// </summary>
     public bool GetAsFloatOrGameValue(string rawText, bool includeVariance, out float floatVal) {
-      throw new NotImplementedException("unwritten: APlayer.GetAsFloatOrGameValue");
+      floatVal = 0f;
+      if (string.IsNullOrEmpty(rawText)) {
+        return false;
+      }
+      string text = rawText.Trim();
+      if (text.StartsWith("#")) {
+        if (TryGetGameValueSpecial(text, out floatVal) || TryGetGameValueSpecial(text.Substring(1), out floatVal)) {
+          return true;
+        }
+        float baseVal;
+        if (!TryGetGameValue(text, out baseVal)) {
+          return false;
+        }
+        floatVal = GetGameValue(text, includeVariance, false, 0f);
+        return true;
+      }
+      return float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatVal);
     }
 
+    /// <summary>
+    /// As above, with the game values of the player owning the effect's executor when it has one.
+    /// </summary>
     public bool GetAsFloatOrGameValue(string rawText, bool includeVariance, AEntity effectExecutor, out float floatVal) {
-      throw new NotImplementedException("unwritten: APlayer.GetAsFloatOrGameValue");
+      APlayer valuePlayer = (effectExecutor != null) ? effectExecutor.GetPlayer() : null;
+      if (valuePlayer == null || valuePlayer == this) {
+        return GetAsFloatOrGameValue(rawText, includeVariance, out floatVal);
+      }
+      return valuePlayer.GetAsFloatOrGameValue(rawText, includeVariance, out floatVal);
     }
 
     /// <summary>
@@ -1235,12 +1270,20 @@ namespace ElveNo {
       }
     }
 
+    /// <summary>
+    /// This turn's projected income of a resource ("ProjectedResource-&lt;key&gt;", with its buffs).
+    /// </summary>
     public float GetProjectedResource(string resKey) {
-      throw new NotImplementedException("unwritten: APlayer.GetProjectedResource");
+      return GetComponent<AGameData>().GetFloatValue(string.Format("{0}-{1}", AGame.cProjectedResource, resKey));
     }
 
+    /// <summary>
+    /// Interest on a stored resource: the rate ("#INTEREST_INCOME_&lt;key&gt;") and the most it pays
+    /// ("#INTEREST_CAP_&lt;key&gt;"); 0 when the game has none for it.
+    /// </summary>
     public float GetInterestIncomeFactor(string resKey, out float maxAmount) {
-      throw new NotImplementedException("unwritten: APlayer.GetInterestIncomeFactor");
+      maxAmount = GetGameValue(cGameValueInterestCapRoot + resKey, false, false, 0f);
+      return GetGameValue(cGameValueInterestIncomeRoot + resKey, false, false, 0f);
     }
 
     public float GetCultureMeterMax() {
@@ -1250,11 +1293,12 @@ namespace ElveNo {
     // ---- Identity and display ----
 
     public bool IsReal() {
-      throw new NotImplementedException("unwritten: APlayer.IsReal");
+      // The neutral player (camps, wildlife) is no nation: it is never counted among the players
+      return PlayerType != APlayerType.PT_Neutral;
     }
 
     public bool IsVisualized() {
-      throw new NotImplementedException("unwritten: APlayer.IsVisualized");
+      return AGame.Instance.IsVisualizedPlayer(PlayerNum);
     }
 
     public bool IsSplinterPlayer(int fromPlayerNum) {
@@ -1263,15 +1307,22 @@ namespace ElveNo {
     }
 
     public string GetDisplayName() {
-      throw new NotImplementedException("unwritten: APlayer.GetDisplayName");
+      if (PlayerType == APlayerType.PT_Human && !string.IsNullOrEmpty(PlayerName)) {
+        return PlayerName;
+      }
+      return GetNationName(true);
     }
 
     public Sprite GetFlagSprite() {
-      throw new NotImplementedException("unwritten: APlayer.GetFlagSprite");
+      if (FlagSpriteCache == null && SetupState != null) {
+        FlagSpriteCache = SetupState.GetFlagSprite();
+      }
+      return FlagSpriteCache;
     }
 
     public Color GetPlayerColor(bool secondary) {
-      throw new NotImplementedException("unwritten: APlayer.GetPlayerColor");
+      int playerIndex = AGame.Instance.Players.IndexOf(this);
+      return secondary ? AGame.Instance.GetPlayerSecondaryColor(playerIndex) : AGame.Instance.GetPlayerColor(playerIndex);
     }
 
     public string GetTagExpansionText(string tag, TagExpansionFormatType format, out int resultsCount) {
@@ -1279,23 +1330,97 @@ namespace ElveNo {
     }
 
     public void UpdatePhase(int turnCount, GamePhase currPhase) {
-      throw new NotImplementedException("unwritten: APlayer.UpdatePhase");
+      // Every player hears every phase; only the player whose turn it is acts on it
+      if (AGame.Instance.CurrPlayer != this) {
+        return;
+      }
+
+      if (currPhase == GamePhase.cPhaseTurnStart) {
+        DetermineElimination();
+        if (PlayerNum == 1) {
+          AGame.Instance.CheckTurnLimit();
+        }
+        if (!IsAtWar()) {
+          SetLastTurnAtPeace();
+        }
+        // Cities collect and build, then the knowledge goes into research
+        foreach (ACity city in GetAllCities()) {
+          city.DoTurnMechanics();
+        }
+        PulseReligionSources();
+        UpdateResearch();
+      }
+      else if (currPhase == GamePhase.cPhasePlayerAction) {
+        if (IsEliminated) {
+          return;
+        }
+        // Alerts raised for this player while others played come up now
+        AAlertManager.Instance.HandlePendingAlerts(PlayerNum);
+
+        // Players that don't choose themselves answer messages with the default choice
+        if (PlayerType == APlayerType.PT_Neutral || (PlayerType == APlayerType.PT_Human && AutoEndTurn)) {
+          AutoRespondToPlayerMessages();
+        }
+        if (IsAITurnDriven()) {
+          if (PlayerType == APlayerType.PT_Neutral) {
+            GetComponent<ANeutralAI>().BeginTurn();
+          }
+          else {
+            GetComponent<APlayerAI>().BeginTurn();
+          }
+        }
+      }
+      else if (currPhase == GamePhase.cPhaseEnd) {
+        // The hand-over (the end phase runs under the player whose turn comes next): the last
+        // turn's actions can no longer be taken back, and the alerts still up go (persistent
+        // ones wait for their player's next turn)
+        AUndoManager.ClearForAllPlayers();
+        AAlertManager.Instance.ClearAllAlerts(true, false);
+      }
     }
 
     public void ActivePlayerUpdate() {
-      throw new NotImplementedException("unwritten: APlayer.ActivePlayerUpdate");
+      // Per frame, for the player on screen: alerts that came up while watching this player's
+      // turn are shown right away
+      if (AGame.Instance.CurrPlayer == this && AGame.Instance.CurrentPhase == GamePhase.cPhasePlayerAction) {
+        AAlertManager.Instance.HandlePendingAlerts(PlayerNum);
+      }
     }
 
     public void ResetTurnTemps() {
-      throw new NotImplementedException("unwritten: APlayer.ResetTurnTemps");
+      // Values that only hold for one turn
+      GetComponent<AGameData>().SetBaseValueAsBool(cHasSentPlayerAction, false);
+      ResetTradeCache();
+      ResetWorldMarketGoodsCache();
+      CenterCheckReferenceTime = 0f;
     }
 
     public void DetermineElimination() {
-      throw new NotImplementedException("unwritten: APlayer.DetermineElimination");
+      if (IsEliminated || !IsReal()) {
+        return;
+      }
+      // A nation is out once it holds no city and has no unit left to found one
+      if (GetCityCount(true) > 0 || HasAnyUnits()) {
+        return;
+      }
+
+      IsEliminated = true;
+      ALogger.Log(LogType.LT_StatusLog, string.Format("Player {0} has been eliminated on turn {1}", PlayerNum, AGame.Instance.TurnCount));
+      AGame.Instance.GameResultLog.AddEntry(ResultLogEntryType.RLE_PlayerElim, PlayerNum, -1, AGame.Instance.TurnCount.ToString(), "", "");
+      foreach (APlayer other in AGame.Instance.Players) {
+        if (other != this && other.IsReal() && !other.IsEliminated && other.PlayerType == APlayerType.PT_Human) {
+          AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_PlayerEliminated, other.PlayerNum).SourcePlayerNum = PlayerNum;
+        }
+      }
+      AGame.Instance.OnPlayerEliminated(this);
+      AGame.Instance.CheckGameOverConditions();
     }
 
     public void CaptureUndo() {
-      throw new NotImplementedException("unwritten: APlayer.CaptureUndo");
+      AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(this);
+      if (undoMan != null) {
+        undoMan.CaptureUndoStateGameData(this);
+      }
     }
 
     // ---- Diplomacy ----
@@ -1309,27 +1434,119 @@ namespace ElveNo {
     }
 
     public float GetRelationshipValue(int otherPlayerNum, System.Text.StringBuilder tooltip = null) {
-      throw new NotImplementedException("unwritten: APlayer.GetRelationshipValue");
+      // How this player regards the other: kept on this player's data under (other, this)
+      float val = GetComponent<AGameData>().GetFloatValue(GetRelationshipValueKey(otherPlayerNum, PlayerNum));
+      val = Mathf.Clamp(val, cRelationshipMin, cRelationshipMax);
+      if (tooltip != null) {
+        tooltip.AppendLine(string.Format("{0}: {1:0}", AGame.Instance.GetPlayer(otherPlayerNum)?.GetDisplayName(), val));
+      }
+      return val;
     }
 
     public DiplomaticRelationship GetDiplomaticRelationship(int otherPlayerNum) {
-      throw new NotImplementedException("unwritten: APlayer.GetDiplomaticRelationship");
+      if (otherPlayerNum == PlayerNum) {
+        return DiplomaticRelationship.DR_Self;
+      }
+      APlayer other = AGame.Instance.GetPlayer(otherPlayerNum);
+      // The neutral side is always hostile
+      if (other == null || !other.IsReal() || !IsReal()) {
+        return DiplomaticRelationship.DR_War;
+      }
+      return (DiplomaticRelationship)GetComponent<AGameData>().GetFloatValueAsInt(cDiplomaticRelationship + "-" + otherPlayerNum);
     }
 
     public void SetDiplomaticRelationship(int otherPlayerNum, DiplomaticRelationship relationship, bool notify, bool fromTreaty = false) {
-      throw new NotImplementedException("unwritten: APlayer.SetDiplomaticRelationship");
+      APlayer other = AGame.Instance.GetPlayer(otherPlayerNum);
+      if (other == null || other == this) {
+        return;
+      }
+      DiplomaticRelationship prev = GetDiplomaticRelationship(otherPlayerNum);
+      if (prev == relationship) {
+        return;
+      }
+      // Both sides keep the same relationship, and a count per kind of relationship
+      foreach (APlayer side in new APlayer[] { this, other }) {
+        int sideOther = (side == this) ? otherPlayerNum : PlayerNum;
+        AGameData gd = side.GetComponent<AGameData>();
+        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + prev, -1.0f);
+        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + relationship, 1.0f);
+        gd.SetBaseValue(cDiplomaticRelationship + "-" + sideOther, (float)(int)relationship);
+        if (prev == DiplomaticRelationship.DR_War || relationship == DiplomaticRelationship.DR_War) {
+          side.SetLastTurnAtPeace();
+        }
+      }
+      AGame.Instance.GameResultLog.AddEntry(ResultLogEntryType.RLE_Diplomacy, PlayerNum, otherPlayerNum, relationship.ToString(), prev.ToString(), fromTreaty ? "Treaty" : "");
+
+      if (notify) {
+        foreach (APlayer side in new APlayer[] { this, other }) {
+          int sideOther = (side == this) ? otherPlayerNum : PlayerNum;
+          if (side.PlayerType == APlayerType.PT_AI) {
+            side.GetComponent<APlayerAI>().OnDiplomaticRelationshipChanged(sideOther, relationship);
+          }
+          else if (side.PlayerType == APlayerType.PT_Human) {
+            AGameAlert alert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_OtherPlayerDiploChange, side.PlayerNum);
+            alert.SourcePlayerNum = sideOther;
+            alert.TargetParam = (int)relationship;
+          }
+        }
+      }
     }
 
+    /// <summary>
+    /// Whether an entity's owner stands to this player as the query asks (and as the second
+    /// query, unless it is the default). Enemies are the players at war with this one and the
+    /// neutral side.
+    /// </summary>
     public bool CheckRelationships(AEntity ent, PlayerRelationshipQuery query, PlayerRelationshipQuery query2) {
-      throw new NotImplementedException("unwritten: APlayer.CheckRelationships");
+      if (ent == null) {
+        return false;
+      }
+      if (!MatchRelationshipQuery(ent.PlayerNum, query)) {
+        return false;
+      }
+      return query2 == PlayerRelationshipQuery.PRQ_Default || MatchRelationshipQuery(ent.PlayerNum, query2);
+    }
+
+    public bool MatchRelationshipQuery(int otherPlayerNum, PlayerRelationshipQuery query) {
+      APlayer other = AGame.Instance.GetPlayer(otherPlayerNum);
+      bool isSelf = otherPlayerNum == PlayerNum;
+      bool otherReal = other != null && other.IsReal();
+      bool atWar = !isSelf && otherReal && GetDiplomaticRelationship(otherPlayerNum) == DiplomaticRelationship.DR_War;
+      switch (query) {
+        case PlayerRelationshipQuery.PRQ_Default:
+        case PlayerRelationshipQuery.PRQ_AnyPlayer:
+          return true;
+        case PlayerRelationshipQuery.PRQ_AnyOtherPlayer:
+        case PlayerRelationshipQuery.PRQ_NotMatch:
+          return !isSelf;
+        case PlayerRelationshipQuery.PRQ_Match:
+          return isSelf;
+        case PlayerRelationshipQuery.PRQ_Neutral:
+          return !isSelf && !otherReal;
+        case PlayerRelationshipQuery.PRQ_Enemy:
+          return !isSelf && (!otherReal || atWar);
+        case PlayerRelationshipQuery.PRQ_EnemyPlayer:
+          return atWar;
+        case PlayerRelationshipQuery.PRQ_NotEnemy:
+          return isSelf || (otherReal && !atWar);
+      }
+      return false;
     }
 
     public bool HasDiscoveredPlayer(int otherPlayerNum, out int metTurn) {
-      throw new NotImplementedException("unwritten: APlayer.HasDiscoveredPlayer");
+      // Stored as the turn of the meeting plus one, so 0 means never met
+      int stored = GetComponent<AGameData>().GetFloatValueAsInt(cPlayerDiscoveredRoot + otherPlayerNum);
+      metTurn = stored - 1;
+      return stored > 0;
     }
 
     public void SetDiscoveredPlayer(int otherPlayerNum, bool discovered) {
-      throw new NotImplementedException("unwritten: APlayer.SetDiscoveredPlayer");
+      AGameData gd = GetComponent<AGameData>();
+      int metTurn;
+      if (discovered && HasDiscoveredPlayer(otherPlayerNum, out metTurn)) {
+        return;
+      }
+      gd.SetBaseValue(cPlayerDiscoveredRoot + otherPlayerNum, discovered ? AGame.Instance.TurnCount + 1 : 0);
     }
 
     public bool HasEmbassy(int otherPlayerNum) {
@@ -1337,83 +1554,323 @@ namespace ElveNo {
     }
 
     public bool IsAtWar() {
-      throw new NotImplementedException("unwritten: APlayer.IsAtWar");
+      foreach (APlayer other in AGame.Instance.Players) {
+        if (other == this || !other.IsReal() || other.IsEliminated) {
+          continue;
+        }
+        if (GetDiplomaticRelationship(other.PlayerNum) == DiplomaticRelationship.DR_War) {
+          return true;
+        }
+      }
+      return false;
     }
 
     public void SetLastTurnAtPeace() {
-      throw new NotImplementedException("unwritten: APlayer.SetLastTurnAtPeace");
+      GetComponent<AGameData>().SetBaseValue(cLastTurnAtPeace, AGame.Instance.TurnCount);
     }
 
+    /// <summary>
+    /// Unrest each region of this player gains a turn from its wars: the war weariness set on the
+    /// player ("WarUnrestPerWar", 0 by default) for each player it is at war with.
+    /// </summary>
     public float GetTotalWarUnrest() {
-      throw new NotImplementedException("unwritten: APlayer.GetTotalWarUnrest");
+      float perWar = GetComponent<AGameData>().GetFloatValue(cWarUnrestPerWar);
+      if (perWar == 0f) {
+        return 0f;
+      }
+      int wars = 0;
+      foreach (APlayer other in AGame.Instance.Players) {
+        if (other != this && other.IsReal() && !other.IsEliminated && GetDiplomaticRelationship(other.PlayerNum) == DiplomaticRelationship.DR_War) {
+          wars++;
+        }
+      }
+      return wars * perWar;
     }
+
+    public static string cWarUnrestPerWar = "WarUnrestPerWar";
 
     // ---- Messages ----
 
     public APlayerMessage GetPlayerMessage(int messageID) {
-      throw new NotImplementedException("unwritten: APlayer.GetPlayerMessage");
+      APlayerMessage msg;
+      PlayerMessages.TryGetValue(messageID, out msg);
+      return msg;
     }
 
     public void SetActivePlayerMessage(int messageID) {
-      throw new NotImplementedException("unwritten: APlayer.SetActivePlayerMessage");
+      ActivePlayerMessageID = messageID;
     }
 
     public void ClearActivePlayerMessage() {
-      throw new NotImplementedException("unwritten: APlayer.ClearActivePlayerMessage");
+      ActivePlayerMessageID = -1;
+    }
+
+    // Messages received, by ID; the one being read
+    public Dictionary<int, APlayerMessage> PlayerMessages = new Dictionary<int, APlayerMessage>();
+    public int NextPlayerMessageID = 0;
+    public int ActivePlayerMessageID = -1;
+    // Game data key root of the turn another player was met ("PlayerDiscovered-<num>")
+    public static string cPlayerDiscoveredRoot = "PlayerDiscovered-";
+
+    /// <summary>
+    /// Keeps a message sent to this player and brings it to the player: an alert for a human (a
+    /// choice must be answered before the turn ends), the AI's pending choices for an AI.
+    /// </summary>
+    public int ReceivePlayerMessage(APlayerMessage msg, bool isResponse) {
+      int messageID = NextPlayerMessageID++;
+      PlayerMessages[messageID] = msg;
+      AGame.Instance.GameResultLog.AddEntry(ResultLogEntryType.RLE_DiplomacyMessage, msg.FromPlayer, PlayerNum, msg.MessageType.ToString(), isResponse ? "Response" : "", "");
+
+      if (PlayerType == APlayerType.PT_AI) {
+        GetComponent<APlayerAI>().HandlePlayerMessage(messageID, msg);
+      }
+      else if (PlayerType == APlayerType.PT_Human) {
+        AGameAlertSeverity sev = (msg.MessageType == PlayerMessageType.PMT_Choice) ? AGameAlertSeverity.GAS_Required : AGameAlertSeverity.GAS_Normal;
+        AGameAlert alert = AAlertManager.Instance.AddPendingGameAlert(sev, AGameAlertType.GAT_PlayerMessage, PlayerNum);
+        alert.TargetParam = messageID;
+        alert.SourcePlayerNum = msg.FromPlayer;
+      }
+      return messageID;
+    }
+
+    public void ClearCurrentTech() {
+      CurrentTech = null;
+    }
+
+    /// <summary>
+    /// Whether the AI plays this player's turn: AI and neutral players, and humans whose turns
+    /// are set to be played automatically.
+    /// </summary>
+    public bool IsAITurnDriven() {
+      return PlayerType != APlayerType.PT_Human || AutoEndTurn;
     }
 
     // ---- Techs and ages ----
 
+    /// <summary>
+    /// The base tech of the age this player is in ("TECHAGE2-BASE"); empty before the first age.
+    /// </summary>
     public string GetAge() {
-      throw new NotImplementedException("unwritten: APlayer.GetAge");
+      return GetComponent<AGameData>().GetStringValue(cCurrentAge);
     }
 
     public int GetAgeNumber(bool zeroBased = false) {
-      throw new NotImplementedException("unwritten: APlayer.GetAgeNumber");
+      string age = GetAge();
+      if (string.IsNullOrEmpty(age)) {
+        return zeroBased ? 0 : 1;
+      }
+      ACard ageCard = ADeckManager.Instance.FindCardAuto(age);
+      // The AgeTech tag holds the 1-based age number
+      int ageNum = (ageCard != null) ? ATechManager.Instance.GetAgeForBaseTech(ageCard) : 1;
+      if (ageNum < 1) {
+        ageNum = 1;
+      }
+      return zeroBased ? ageNum - 1 : ageNum;
     }
 
+    /// <summary>
+    /// The advance into the (0-based) age ageNumber this player has researched or is researching.
+    /// </summary>
     public ACard GetSelectedAgeAdvance(int ageNumber) {
-      throw new NotImplementedException("unwritten: APlayer.GetSelectedAgeAdvance");
+      string selected = GetComponent<AGameData>().GetStringValue(cSelectedAgeAdvance + "-" + ageNumber);
+      if (!string.IsNullOrEmpty(selected)) {
+        return ADeckManager.Instance.FindCardAuto(selected);
+      }
+      if (CurrentTech != null && ATechManager.Instance.IsAgeAdvanceTech(CurrentTech) &&
+        ATechManager.Instance.GetAgeForAdvanceTech(CurrentTech) - 1 == ageNumber) {
+        return CurrentTech;
+      }
+      return null;
     }
 
     public bool HasResearched(ACard tech) {
-      throw new NotImplementedException("unwritten: APlayer.HasResearched");
+      return tech != null && HasResearched(tech.ID);
     }
 
     public bool HasResearched(string techID) {
-      throw new NotImplementedException("unwritten: APlayer.HasResearched");
+      return GetComponent<AGameData>().GetFloatValueAsBool(GetTechCompletionKey(techID));
     }
 
     public bool HasCompletedTech(ACard tech) {
-      throw new NotImplementedException("unwritten: APlayer.HasCompletedTech");
+      return HasResearched(tech);
     }
 
+    /// <summary>
+    /// Completes a tech: it is marked done, its card is played for this player (its unlocks), a
+    /// base tech moves the player into its age, and the research moves on from it.
+    /// </summary>
     public void SetResearched(string techID) {
-      throw new NotImplementedException("unwritten: APlayer.SetResearched");
+      ACard tech = ADeckManager.Instance.FindCardAuto(techID);
+      if (tech == null) {
+        ALogger.LogWarningFormat("SetResearched: no tech {0} for player {1}", techID, PlayerNum);
+        return;
+      }
+      AGameData gd = GetComponent<AGameData>();
+      bool repeatable = tech.CardTags.HasTag(cCardTagTechRepeatable);
+      if (HasResearched(techID) && !repeatable) {
+        return;
+      }
+      gd.SetBaseValue(GetTechCompletionKey(techID), 1f);
+      gd.SetBaseValue(GetTechProgressKey(techID), 0f);
+      if (CurrentTech != null && CurrentTech.ID == techID) {
+        CurrentTech = null;
+      }
+
+      if (ATechManager.Instance.IsAgeAdvanceTech(tech)) {
+        int targetAge = ATechManager.Instance.GetAgeForAdvanceTech(tech) - 1;
+        gd.SetBaseValue(cSelectedAgeAdvance + "-" + targetAge, techID);
+      }
+
+      // The tech's effects (unlocks, game data) are its card played for this player
+      tech.Play(null, gameObject, this);
+
+      if (tech.CardTags.HasTag(cCardTagAgeBaseTech)) {
+        int newAge = ATechManager.Instance.GetAgeForBaseTech(tech);
+        string oldAge = GetAge();
+        ACard oldAgeCard = string.IsNullOrEmpty(oldAge) ? null : ADeckManager.Instance.FindCardAuto(oldAge);
+        if (oldAgeCard == null || ATechManager.Instance.GetAgeForBaseTech(oldAgeCard) < newAge) {
+          gd.SetBaseValue(cCurrentAge, techID);
+          ATechManager.Instance.AddChosenAge(techID);
+          if (IsReal() && oldAgeCard != null && PlayerType == APlayerType.PT_Human) {
+            AGameAlert ageAlert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_LeadingAge, PlayerNum);
+            ageAlert.TargetParam = newAge;
+          }
+        }
+      }
+      else if (PlayerType == APlayerType.PT_Human && tech.CardTags.HasTag(cCardTagShowTechNotification)) {
+        AGameAlert techAlert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_TechNotify, PlayerNum);
+        techAlert.TargetParam = tech.InstanceID;
+      }
     }
 
     public List<string> GetAllCompletedTechs() {
-      throw new NotImplementedException("unwritten: APlayer.GetAllCompletedTechs");
+      List<string> techs = new List<string>();
+      string prefix = cTechCompletion + "-";
+      foreach (AGameDataEntry entry in GetComponent<AGameData>().FindAllWithPrefix(prefix)) {
+        if (entry.Value > 0f) {
+          techs.Add(entry.Key.Substring(prefix.Length));
+        }
+      }
+      return techs;
     }
 
+    /// <summary>
+    /// Research progress of a tech as a fraction of its cost (1 when done); with income, this
+    /// turn's projected knowledge counts as spent on it if it is the current tech.
+    /// </summary>
     public float GetTechProgress(ACard tech, bool includeIncome) {
-      throw new NotImplementedException("unwritten: APlayer.GetTechProgress");
+      if (tech == null) {
+        return 0f;
+      }
+      if (HasCompletedTech(tech)) {
+        return 1f;
+      }
+      float cost = ATechManager.Instance.GetCostForTech(tech, this, null);
+      float points = GetTechPointsForTech(tech);
+      if (includeIncome && CurrentTech != null && CurrentTech.ID == tech.ID) {
+        points += GetProjectedResource(cResKnowledge);
+      }
+      return (cost > 0f) ? Mathf.Clamp01(points / cost) : 1f;
     }
 
+    /// <summary>
+    /// As above, with the turns left at the projected knowledge rate (-1 when nothing comes in).
+    /// </summary>
     public float GetTechProgress(ACard tech, out int turnCount, out float techRate, out float techCost) {
-      throw new NotImplementedException("unwritten: APlayer.GetTechProgress");
+      techCost = (tech != null) ? ATechManager.Instance.GetCostForTech(tech, this, null) : 0f;
+      techRate = GetProjectedResource(cResKnowledge);
+      float points = GetTechPointsForTech(tech);
+      if (tech == null || HasCompletedTech(tech)) {
+        turnCount = 0;
+        return 1f;
+      }
+      float remaining = techCost - points;
+      turnCount = (techRate > 0f) ? Mathf.Max(1, Mathf.CeilToInt(remaining / techRate)) : -1;
+      return (techCost > 0f) ? Mathf.Clamp01(points / techCost) : 1f;
     }
 
     public float GetTechPointsForTech(ACard tech) {
-      throw new NotImplementedException("unwritten: APlayer.GetTechPointsForTech");
+      if (tech == null) {
+        return 0f;
+      }
+      return GetComponent<AGameData>().GetFloatValue(GetTechProgressKey(tech.ID));
     }
 
+    /// <summary>
+    /// Picks the tech the knowledge goes into. Refused (false, with the reason) when it is done,
+    /// its prerequisites are missing or it lies in an age not open to this player.
+    /// </summary>
+    public bool SetCurrentTech(ACard tech, out string failureText) {
+      failureText = "";
+      if (tech == null) {
+        failureText = AStringTable.Instance.GetString("UI-Research-InvalidTech");
+        return false;
+      }
+      if (HasCompletedTech(tech) && !tech.CardTags.HasTag(cCardTagTechRepeatable)) {
+        failureText = AStringTable.Instance.GetString("UI-Research-AlreadyResearched");
+        return false;
+      }
+      if (!ATechManager.Instance.CheckTechRequirement(tech, this)) {
+        failureText = AStringTable.Instance.GetString("UI-Research-MissingPrerequisite");
+        return false;
+      }
+      CurrentTech = tech;
+      return true;
+    }
+
+    /// <summary>
+    /// Turn start: the stored knowledge goes into the current tech; the tech completes once its
+    /// points reach its cost, and what is left over stays stored.
+    /// </summary>
+    public void UpdateResearch() {
+      if (CurrentTech == null) {
+        if (PlayerType == APlayerType.PT_Human && IsReal()) {
+          AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_NoTechSelected, PlayerNum);
+        }
+        return;
+      }
+      AGameData gd = GetComponent<AGameData>();
+      float stored = gd.GetFloatValue(cResKnowledge);
+      if (stored <= 0f) {
+        return;
+      }
+      ACard tech = CurrentTech;
+      float cost = ATechManager.Instance.GetCostForTech(tech, this, null, true);
+      float points = GetTechPointsForTech(tech);
+      float spend = Mathf.Min(stored, Mathf.Max(0f, cost - points));
+      gd.AdjustBaseValue(cResKnowledge, -spend, true);
+      gd.SetBaseValue(GetTechProgressKey(tech.ID), points + spend);
+      if (points + spend >= cost) {
+        SetResearched(tech.ID);
+      }
+    }
+
+    public static string GetTechCompletionKey(string techID) {
+      return cTechCompletion + "-" + techID;
+    }
+
+    public static string GetTechProgressKey(string techID) {
+      return cTechProgress + "-" + techID;
+    }
+
+    /// <summary>
+    /// Whether an entity type (or other unlock) is open to this player: unlocked outright or made
+    /// available by game data ("Available&lt;ID&gt;", set by techs).
+    /// </summary>
     public bool CheckUnlock(string unlockKey) {
-      throw new NotImplementedException("unwritten: APlayer.CheckUnlock");
+      if (string.IsNullOrEmpty(unlockKey)) {
+        return true;
+      }
+      if (Unlocks.Contains(unlockKey)) {
+        return true;
+      }
+      return GetComponent<AGameData>().GetFloatValueAsBool(AGame.cGameDataAvailablePrefix + unlockKey);
     }
 
     public void UnlockEntity(string entityTypeID) {
-      throw new NotImplementedException("unwritten: APlayer.UnlockEntity");
+      if (!Unlocks.Contains(entityTypeID)) {
+        Unlocks.Add(entityTypeID);
+      }
     }
 
     public bool IsTileTypeHidden(string tileTypeID) {
@@ -1421,11 +1878,50 @@ namespace ElveNo {
     }
 
     public List<ACard> GetStartupBonusCards() {
-      throw new NotImplementedException("unwritten: APlayer.GetStartupBonusCards");
+      // The cards of the startup bonuses chosen for this player (the random choice is resolved before
+      // the launch; an unknown name is skipped with a warning).
+      List<ACard> cards = new List<ACard>();
+      if (SetupState == null || SetupState.StartupBonuses == null) {
+        return cards;
+      }
+      foreach (string bonusName in SetupState.StartupBonuses) {
+        if (string.IsNullOrEmpty(bonusName) || APlayerConfigManager.Instance.IsTheRandomSetting(bonusName)) {
+          continue;
+        }
+        ACard card = ADeckManager.Instance.FindCardAuto(bonusName);
+        if (card == null) {
+          ALogger.LogWarning("Player " + PlayerNum + ": no startup bonus card " + bonusName);
+          continue;
+        }
+        cards.Add(card);
+      }
+      return cards;
     }
 
+    // For each sim deck (the chaos and innovation decks, named after their resource without the
+    // "Res" prefix) the number of its cards whose prerequisites the player meets now, kept as
+    // "SimDeckValue-<resource>"; entity counts change it, as prerequisites count buildings.
+    public static string cSimDeckValueRoot = "SimDeckValue-";
+
     public void RecomputeSimDeckValues() {
-      throw new NotImplementedException("unwritten: APlayer.RecomputeSimDeckValues");
+      AGameData gd = GetComponent<AGameData>();
+      foreach (string simDeckType in AGame.Instance.SimDeckTypes) {
+        string deckName = simDeckType.StartsWith(AGame.cGameDataResourcePrefix) ? simDeckType.Substring(AGame.cGameDataResourcePrefix.Length).ToUpperInvariant() : simDeckType;
+        ADeck deck = GetDeck(deckName);
+        if (deck == null && ADeckManager.Instance != null) {
+          deck = ADeckManager.Instance.GetDeck(deckName, true);
+        }
+        if (deck == null) {
+          continue;
+        }
+        int valid = 0;
+        foreach (ACard c in deck.Definition) {
+          if (c.CanPlay(null, true, null, true, this, true, true) != CanPlayResult.CPR_NoValidChoices) {
+            valid++;
+          }
+        }
+        gd.SetBaseValue(cSimDeckValueRoot + simDeckType, valid);
+      }
     }
 
     public void CheckTrigger(string triggerKey, AEntity source, bool notify) {
@@ -1456,70 +1952,418 @@ namespace ElveNo {
 
     // ---- Economy and cities ----
 
+    /// <summary>
+    /// Upkeep of every entity ("Upkeep-&lt;resource&gt;" on its game data) shows as a negative
+    /// projection and is kept in "Upkeep-&lt;resource&gt;" on the player.
+    /// </summary>
     public void ComputeUpkeep() {
-      throw new NotImplementedException("unwritten: APlayer.ComputeUpkeep");
+      AGameData gd = GetComponent<AGameData>();
+      Dictionary<string, float> totals = new Dictionary<string, float>();
+      if (!gd.GetFloatValueAsBool(cPlayerNoUpkeep)) {
+        foreach (AEntity ent in Entities) {
+          if (ent == null || ent.IsRemoved) {
+            continue;
+          }
+          AGameData egd = ent.GetComponent<AGameData>();
+          if (egd == null) {
+            continue;
+          }
+          foreach (AGameDataEntry entry in egd.FindAllWithPrefix(cUpkeepPrefix)) {
+            string resKey = entry.Key.Substring(cUpkeepPrefix.Length);
+            float prev;
+            totals.TryGetValue(resKey, out prev);
+            totals[resKey] = prev + entry.Value;
+          }
+        }
+      }
+      string buffRoot = AGame.cProjectedResourceBuff + ":UPKEEP";
+      gd.RemoveBuffs(buffRoot);
+      gd.RemoveBaseValues(cUpkeepPrefix, true);
+      foreach (KeyValuePair<string, float> total in totals) {
+        gd.SetBaseValue(cUpkeepPrefix + total.Key, total.Value);
+        gd.AddBuff(buffRoot + ":" + total.Key, string.Format("{0}-{1}", AGame.cProjectedResource, total.Key), -total.Value, GameDataModifierType.GDMT_Add);
+      }
     }
 
     public void ComputeCityCount() {
-      throw new NotImplementedException("unwritten: APlayer.ComputeCityCount");
+      int regions = 0;
+      int vassals = 0;
+      foreach (ACity city in GetAllCities()) {
+        if (city.IsVassal()) {
+          vassals++;
+        }
+        else if (!city.IsOutpost() && !city.IsSubregion()) {
+          regions++;
+        }
+      }
+      AGameData gd = GetComponent<AGameData>();
+      gd.SetBaseValue(cStatRegionCount, regions);
+      gd.SetBaseValue(cStatVassalCount, vassals);
     }
 
     public void ComputeTotalPopulation(bool notify) {
-      throw new NotImplementedException("unwritten: APlayer.ComputeTotalPopulation");
+      int total = 0;
+      foreach (ACity city in GetAllCities()) {
+        if (!city.IsVassal()) {
+          total += city.GetPopulation();
+        }
+      }
+      GetComponent<AGameData>().SetBaseValue(cTotalPopulation, total);
+      if (notify && IsVisualized()) {
+        AUIManager.Instance.RefreshAllPanels(UIRefreshType.cUIRefreshAll);
+      }
     }
 
     public void GetPopulationByReligion(string religionID, bool includeVassals, out float religionPop, out float totalPop) {
-      throw new NotImplementedException("unwritten: APlayer.GetPopulationByReligion");
+      religionPop = 0f;
+      totalPop = 0f;
+      foreach (ACity city in GetAllCities()) {
+        if (!includeVassals && city.IsVassal()) {
+          continue;
+        }
+        int followers;
+        if (city.GetReligiousPopulation().TryGetValue(religionID, out followers)) {
+          religionPop += followers;
+        }
+        totalPop += city.GetPopulation();
+      }
     }
 
+    /// <summary>
+    /// A player may free regions as vassals while it keeps at least one full region of its own.
+    /// </summary>
     public bool CanReleaseRegions() {
-      throw new NotImplementedException("unwritten: APlayer.CanReleaseRegions");
+      int fullRegions = 0;
+      foreach (ACity city in GetAllCities()) {
+        if (!city.IsVassal() && !city.IsOutpost() && !city.IsSubregion()) {
+          fullRegions++;
+        }
+      }
+      return fullRegions > 1;
     }
 
     public bool CanRush(PlayerRushType rushType, out string failureText) {
-      throw new NotImplementedException("unwritten: APlayer.CanRush");
+      failureText = "";
+      string key;
+      switch (rushType) {
+        case PlayerRushType.PRT_Production:
+          key = cCanRushProduction;
+          break;
+        case PlayerRushType.PRT_Culture:
+          key = cCanRushCulture;
+          break;
+        case PlayerRushType.PRT_Tech:
+          key = cCanRushTech;
+          break;
+        default:
+          return false;
+      }
+      if (!GetComponent<AGameData>().GetFloatValueAsBool(key)) {
+        failureText = AStringTable.Instance.GetString("UI-Rush-Locked-" + rushType);
+        return false;
+      }
+      return true;
     }
 
+    /// <summary>
+    /// Rushing pays coin for the production still missing: the remaining points times the rush
+    /// conversion ("#RUSH_CONVERSION", coin per point). progress is the fraction already built.
+    /// </summary>
     public void GetRushCost(AEntityInfo entityInfo, float progress, ACity city, out string costResource, out float costValue) {
-      throw new NotImplementedException("unwritten: APlayer.GetRushCost");
+      costResource = cResCoin;
+      float cost = (city != null) ? city.PrimaryProductionQueue.GetCost(entityInfo, city) : entityInfo.GetConstructionCost(this, ACity.cProductionPoints, city);
+      float remaining = cost * (1f - Mathf.Clamp01(progress));
+      costValue = Mathf.Ceil(remaining * GetGameValue(cGameValRushConversion, false, false, 2f));
+    }
+
+    /// <summary>
+    /// Buys the rest of an item in a city's queue: refused (with the reason) when rushing is
+    /// locked, the item is a project, or the coin is short; otherwise it completes next turn.
+    /// </summary>
+    public bool RushProduction(AEntityInfo entityInfo, ACity city, out string failureText) {
+      if (!CanRush(PlayerRushType.PRT_Production, out failureText)) {
+        return false;
+      }
+      if (entityInfo == null || city == null || entityInfo.HasTag(ACity.cTagCityProject)) {
+        failureText = AStringTable.Instance.GetString("UI-Rush-Invalid");
+        return false;
+      }
+      int queueIndex = city.PrimaryProductionQueue.GetProductionQueue().IndexOf(entityInfo);
+      if (queueIndex < 0) {
+        failureText = AStringTable.Instance.GetString("UI-Rush-NotQueued");
+        return false;
+      }
+      string costRes;
+      float costVal;
+      GetRushCost(entityInfo, city.PrimaryProductionQueue.GetProgress(entityInfo), city, out costRes, out costVal);
+      AGameData gd = GetComponent<AGameData>();
+      if (gd.GetFloatValue(costRes) < costVal) {
+        failureText = AStringTable.Instance.GetString("UI-Rush-CannotAfford");
+        return false;
+      }
+      gd.AdjustBaseValue(costRes, -costVal, true);
+      float cost = city.PrimaryProductionQueue.GetCost(entityInfo, city);
+      city.PrimaryProductionQueue.SetProgressForQueueItem(queueIndex, cost, false);
+      return true;
     }
 
     public List<AEntityInfo> GetPossibleBuildsLight(bool includeLocked, bool includeUnits, bool includeBuildings) {
-      throw new NotImplementedException("unwritten: APlayer.GetPossibleBuildsLight");
+      List<AEntityInfo> builds = new List<AEntityInfo>();
+      if (includeUnits) {
+        foreach (AEntityInfo ei in AEntityInfoManager.Instance.GetAllWithTag(ACity.cTagTrainableUnit)) {
+          if (includeLocked || IsBuildUnlocked(ei)) {
+            builds.Add(ei);
+          }
+        }
+      }
+      if (includeBuildings) {
+        foreach (AEntityInfo ei in AEntityInfoManager.Instance.GetAllWithTag(ACity.cTagCityBuilding)) {
+          if (!builds.Contains(ei) && (includeLocked || IsBuildUnlocked(ei))) {
+            builds.Add(ei);
+          }
+        }
+      }
+      return builds;
     }
 
+    /// <summary>
+    /// Whether this player may build an entity type: its "RequiredTech:" tags are researched, or
+    /// it is unlocked outright.
+    /// </summary>
+    public bool IsBuildUnlocked(AEntityInfo ei) {
+      if (Unlocks.Contains(ei.ID)) {
+        return true;
+      }
+      foreach (string tech in ei.GetTagsFromRoot(cTagRequiredTech)) {
+        if (!HasResearched(tech)) {
+          return false;
+        }
+      }
+      return true;
+    }
+
+    public static string cTagRequiredTech = "RequiredTech:", cTagRequiredBuilding = "RequiredBuilding:";
+
+    /// <summary>
+    /// Entity types with the tag this player can build at a location: unlocked (unless
+    /// includeLocked), not hidden from the build menu (unless includeHidden), with the buildings
+    /// they require present in the region, and not already there once (unless includeCurrent).
+    /// </summary>
     public List<AEntityInfoCollectionEntry> GetPossibleBuilds(string withTag, bool includeCurrent, ALocation atLocation, UpgradeFilterType upgradeFilter, ProductionFilter productionFilter, bool includeLocked, bool includeHidden, bool includeDividers, bool ignoreCosts) {
-      throw new NotImplementedException("unwritten: APlayer.GetPossibleBuilds");
+      List<AEntityInfoCollectionEntry> results = new List<AEntityInfoCollectionEntry>();
+      AEntityTile tile = (atLocation != null) ? atLocation.GetTile() : null;
+      ACity city = null;
+      if (tile != null) {
+        city = tile.GetComponent<ACity>();
+        if (city == null && tile.CityCenter != null) {
+          city = tile.CityCenter.GetComponent<ACity>();
+        }
+      }
+      foreach (AEntityInfo ei in AEntityInfoManager.Instance.GetAllWithTag(withTag)) {
+        if (!includeHidden && ei.HasTag(ACity.cTagHideInBuildingMenu)) {
+          continue;
+        }
+        if (!includeLocked && !IsBuildUnlocked(ei)) {
+          continue;
+        }
+        bool missingBuilding = false;
+        foreach (string req in ei.GetTagsFromRoot(cTagRequiredBuilding)) {
+          if (city == null || (city.GetTile() == null || city.GetTile().TypeID != req) && !city.HasBuilding(req)) {
+            missingBuilding = true;
+          }
+        }
+        if (missingBuilding) {
+          continue;
+        }
+        if (!includeCurrent && city != null && !ei.HasTag(AEntityCharacter.cTagUnit) && city.HasBuilding(ei.ID)) {
+          continue;
+        }
+        AEntityInfoCollectionEntry entry = new AEntityInfoCollectionEntry();
+        entry.EntityInfo = ei;
+        entry.Count = 1;
+        results.Add(entry);
+      }
+      return results;
     }
 
+    /// <summary>
+    /// The goods this player can import, each with the regions of the other players that export
+    /// it (cached until ResetTradeCache).
+    /// </summary>
     public Dictionary<string, ATradeSource> GetTradeImportSources() {
-      throw new NotImplementedException("unwritten: APlayer.GetTradeImportSources");
+      if (CachedImportSources != null) {
+        return CachedImportSources;
+      }
+      CachedImportSources = new Dictionary<string, ATradeSource>();
+      HashSet<string> importable = GetTradeImports();
+      foreach (APlayer other in AGame.Instance.Players) {
+        if (other == this || !other.IsReal() || other.GetIsEliminated()) {
+          continue;
+        }
+        foreach (ACity city in other.GetAllCities()) {
+          foreach (string goods in city.GetProvidedImportGoods()) {
+            if (!importable.Contains(goods)) {
+              continue;
+            }
+            ATradeSource source;
+            if (!CachedImportSources.TryGetValue(goods, out source)) {
+              source = new ATradeSource();
+              source.GoodsID = goods;
+              source.PlayerNum = PlayerNum;
+              source.SourcePlayer = other.PlayerNum;
+              CachedImportSources.Add(goods, source);
+            }
+            ATileCoord coord = city.GetTileCoord();
+            if (!source.SourceTiles.Contains(coord.GetHashCode())) {
+              source.AddSourceCoord(coord);
+            }
+          }
+        }
+      }
+      return CachedImportSources;
     }
 
+    // The import sources are worked out again the next time they are asked for.
     public void ResetTradeCache() {
-      throw new NotImplementedException("unwritten: APlayer.ResetTradeCache");
+      CachedImportSources = null;
     }
 
+    /// <summary>
+    /// The income bonuses of the social fabric (each point of a meter adds to the income of its
+    /// resource) as projection buffs.
+    /// </summary>
     public void UpdateIncomeBuffs() {
-      throw new NotImplementedException("unwritten: APlayer.UpdateIncomeBuffs");
+      AGameData gd = GetComponent<AGameData>();
+      string buffRoot = AGame.cProjectedResourceBuff + ":SOCIALFABRIC";
+      gd.RemoveBuffs(buffRoot);
+      if (!GetSocialFabricActive()) {
+        return;
+      }
+      float perPoint = GetGameValue(cGameValueSocialFabricBonusIncomePerPoint, false, false, 0f);
+      if (perPoint == 0f) {
+        return;
+      }
+      foreach (string meter in GetSocialFabricMeterTypes()) {
+        string resKey = GetSocialFabricMeterRewardType(meter);
+        float val = GetSocialFabricValue(meter, true);
+        if (string.IsNullOrEmpty(resKey) || val <= 0f) {
+          continue;
+        }
+        gd.AddBuff(buffRoot + ":" + meter, string.Format("{0}-{1}", AGame.cProjectedResource, resKey), val * perPoint, GameDataModifierType.GDMT_Add);
+      }
     }
 
+    /// <summary>
+    /// Interest on stored coin shows as projected income: the stored amount times the rate, up
+    /// to the cap.
+    /// </summary>
     public void UpdateInterestBuff() {
-      throw new NotImplementedException("unwritten: APlayer.UpdateInterestBuff");
+      AGameData gd = GetComponent<AGameData>();
+      string buffID = AGame.cProjectedResourceBuff + ":INTEREST:" + cResCoin;
+      float maxAmount;
+      float rate = GetInterestIncomeFactor(cResCoin, out maxAmount);
+      float interest = Mathf.Max(0f, gd.GetFloatValue(cResCoin)) * rate;
+      if (maxAmount > 0f) {
+        interest = Mathf.Min(interest, maxAmount);
+      }
+      if (gd.FindExistingBuff(buffID) != null) {
+        gd.RemoveBuff(buffID, true);
+      }
+      if (interest >= 1f) {
+        gd.AddBuff(buffID, string.Format("{0}-{1}", AGame.cProjectedResource, cResCoin), Mathf.Floor(interest), GameDataModifierType.GDMT_Add);
+      }
     }
 
     public void UpdateResourceProjectionsInAllCities(bool fullRefresh = false) {
-      throw new NotImplementedException("unwritten: APlayer.UpdateResourceProjectionsInAllCities");
+      foreach (ACity city in GetAllCities()) {
+        if (fullRefresh) {
+          city.FullRefreshEconomy(false);
+        }
+        else {
+          city.CheckRefreshEconomy();
+        }
+      }
+    }
+
+    /// <summary>
+    /// Launches a stage of a megaproject: the project becomes this player's (its first stage
+    /// open), the stage card is played (paying its cost), the stage is completed and the next one
+    /// opens; one attempt a turn. Refused (with the reason) when another project is under way,
+    /// the stage is not open, this turn's attempt is used, or the cost cannot be paid.
+    /// </summary>
+    public bool AttemptMegaprojectStage(string projectID, string stageID, out string failureText) {
+      failureText = "";
+      AMegaprojectInfo info = AMegaprojectManager.Instance.GetInfo(projectID);
+      if (info == null || info.Stages.Count == 0) {
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-Invalid");
+        return false;
+      }
+      string active = GetActiveMegaproject();
+      if (!string.IsNullOrEmpty(active) && active != projectID && !IsMegaprojectComplete(active)) {
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-OtherActive");
+        return false;
+      }
+      if (string.IsNullOrEmpty(active) || active != projectID) {
+        GetComponent<AGameData>().SetBaseValue(AMegaprojectManager.cActiveMegaproject, projectID);
+        if (GetMegaprojectStageStateFromData(projectID, info.Stages[0].StageID) == MegaprojectStageState.MSS_Locked ||
+          GetMegaprojectStageStateFromData(projectID, info.Stages[0].StageID) == MegaprojectStageState.MSS_None) {
+          SetMegaprojectStageState(projectID, info.Stages[0].StageID, MegaprojectStageState.MSS_FirstAttempt);
+        }
+      }
+      MegaprojectStageState state = GetMegaprojectStageState(projectID, stageID);
+      if (state == MegaprojectStageState.MSS_Completed || state == MegaprojectStageState.MSS_Locked || state == MegaprojectStageState.MSS_None) {
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-StageLocked");
+        return false;
+      }
+      if (state == MegaprojectStageState.MSS_Cooldown) {
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-Cooldown");
+        return false;
+      }
+      ACard stageCard = ADeckManager.Instance.FindCardAuto(stageID);
+      if (stageCard == null) {
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-Invalid");
+        return false;
+      }
+      if (stageCard.CanPlay(null, false, gameObject, false, this) != CanPlayResult.CPR_CanPlay) {
+        SetMegaprojectStageState(projectID, stageID, MegaprojectStageState.MSS_PreviousAttempt);
+        failureText = AStringTable.Instance.GetString("UI-Megaprojects-CannotAfford");
+        return false;
+      }
+      stageCard.Play(null, gameObject, this);
+      SetMegaprojectStageState(projectID, stageID, MegaprojectStageState.MSS_Completed);
+      SetNextMegaprojectAttemptTurn(projectID, AGame.Instance.TurnCount + 1);
+      string nextStage = GetNextMegaprojectStage(projectID, stageID);
+      if (!string.IsNullOrEmpty(nextStage)) {
+        SetMegaprojectStageState(projectID, nextStage, MegaprojectStageState.MSS_FirstAttempt);
+      }
+      foreach (APlayer other in GetAllOtherPlayers(true)) {
+        if (other.PlayerType == APlayerType.PT_Human) {
+          AGameAlert alert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_MegaprojectProgress, other.PlayerNum);
+          alert.SourcePlayerNum = PlayerNum;
+          alert.TargetStringParam = projectID + "," + stageID;
+        }
+      }
+      return true;
     }
 
     public void UpdateGoodsEconomyInAllCities() {
-      throw new NotImplementedException("unwritten: APlayer.UpdateGoodsEconomyInAllCities");
+      foreach (ACity city in GetAllCities()) {
+        city.UpdateGoodsEconomy();
+      }
     }
 
     // ---- Map and movement ----
 
     public ATileCoord GetSafeSpawnLocation() {
-      throw new NotImplementedException("unwritten: APlayer.GetSafeSpawnLocation");
+      // Where units given to the player can appear: its first city, else its start position.
+      List<ACity> cities = GetAllCities();
+      if (cities.Count > 0 && cities[0] != null) {
+        AEntity cityEnt = cities[0].GetComponent<AEntity>();
+        if (cityEnt != null && cityEnt.CurrentLoc != null) {
+          return cityEnt.CurrentLoc.TileCoord;
+        }
+      }
+      return ABiomeManager.Instance.GetAssignedStartingLocation(PlayerNum);
     }
 
     public MovementType GetTransportLoadType() {
@@ -1538,30 +2382,159 @@ namespace ElveNo {
       throw new NotImplementedException("unwritten: APlayer.SetOrUpdateOnscreenCenterCheckCoord");
     }
 
+    /// <summary>
+    /// The box of the tiles this player has seen, kept as tile coords in the game data
+    /// (NS_RevealedExtentsMin / Max; empty while nothing is revealed).
+    /// </summary>
     public void RefreshRevealedExtents() {
-      throw new NotImplementedException("unwritten: APlayer.RefreshRevealedExtents");
+      int minX = int.MaxValue, minY = int.MaxValue, maxX = int.MinValue, maxY = int.MinValue;
+      foreach (ALocation loc in AMapController.Instance.GetAllLocations()) {
+        if (loc == null || !loc.GetIsRevealed(PlayerNum)) {
+          continue;
+        }
+        minX = Mathf.Min(minX, loc.TileCoord.X);
+        minY = Mathf.Min(minY, loc.TileCoord.Y);
+        maxX = Mathf.Max(maxX, loc.TileCoord.X);
+        maxY = Mathf.Max(maxY, loc.TileCoord.Y);
+      }
+      AGameData gd = GetComponent<AGameData>();
+      if (minX > maxX) {
+        gd.SetBaseValue(cRevealedExtentsMin, "");
+        gd.SetBaseValue(cRevealedExtentsMax, "");
+        return;
+      }
+      gd.SetBaseValue(cRevealedExtentsMin, new ATileCoord(minX, minY).ToString());
+      gd.SetBaseValue(cRevealedExtentsMax, new ATileCoord(maxX, maxY).ToString());
     }
 
     // ---- Save ----
 
     public void Capture(APlayerState state) {
-      throw new NotImplementedException("unwritten: APlayer.Capture");
+      state.PlayerNum = PlayerNum;
+      state.PlayerType = PlayerType;
+      state.PlayerName = PlayerName;
+      state.PlatformID = PlatformID;
+      state.IsEliminated = IsEliminated;
+      state.ReadyForCommands = ReadyForCommands;
+      state.SetupState = SetupState;
+
+      AGameData gameData = GetComponent<AGameData>();
+      if (gameData != null) {
+        state.GameData = new AGameDataState();
+        gameData.CaptureState(state.GameData);
+      }
+      APlayerAI ai = GetComponent<APlayerAI>();
+      if (ai != null) {
+        ai.Capture(state);
+      }
+      AArmyGroupController groupController = GetComponent<AArmyGroupController>();
+      if (groupController != null) {
+        state.GroupController = new AArmyGroupControllerState();
+        state.GroupController.PlayerNum = PlayerNum;
+        groupController.Capture(state.GroupController);
+      }
+
+      state.CurrentTech = (CurrentTech != null) ? CurrentTech.ID : null;
+      state.AIRand = AIRand;
+      state.ActionCards.Clear();
+      if (ActionCards != null) {
+        foreach (ACard card in ActionCards) {
+          state.ActionCards.Add(card.ID);
+        }
+      }
+      state.Unlocks = new List<string>(Unlocks);
+      state.SpecAges.Clear();
+      state.SpecNames.Clear();
+      foreach (KeyValuePair<int, string> spec in Specializations) {
+        state.SpecAges.Add(spec.Key);
+        state.SpecNames.Add(spec.Value);
+      }
+      state.Decks = new List<ADeck>(Decks);
+      state.NextFreeTransportRegionID = NextFreeTransportRegionID;
+      state.MovementTypeOverrides = new List<string>(MovementTypeOverrides);
+      state.DataAlerts = new List<ADataAlert>(DataAlerts);
+      state.HelpTopicHistory = new List<string>(HelpTopicHistory);
+      state.PreviousTurnDebugs = new List<AHierarchicalDebugCollection>(PreviousTurnDebugs);
     }
 
     public void Apply(APlayerState state) {
-      throw new NotImplementedException("unwritten: APlayer.Apply");
+      PlayerNum = state.PlayerNum;
+      PlayerType = state.PlayerType;
+      PlayerName = state.PlayerName;
+      PlatformID = state.PlatformID;
+      IsEliminated = state.IsEliminated;
+      ReadyForCommands = state.ReadyForCommands;
+      if (state.SetupState != null) {
+        SetupState = state.SetupState;
+      }
+
+      AGameData gameData = GetComponent<AGameData>();
+      if (gameData != null && state.GameData != null) {
+        gameData.ApplyState(state.GameData);
+      }
+      APlayerAI ai = GetComponent<APlayerAI>();
+      if (ai != null && state.AIState != null) {
+        ai.Apply(state);
+      }
+      AArmyGroupController groupController = GetComponent<AArmyGroupController>();
+      if (groupController != null && state.GroupController != null) {
+        groupController.Apply(state.GroupController);
+      }
+
+      CurrentTech = string.IsNullOrEmpty(state.CurrentTech) ? null : ADeckManager.Instance.FindCardAuto(state.CurrentTech);
+      // A save without a generator (never used yet) keeps the one made at setup.
+      if (state.AIRand != null) {
+        AIRand = state.AIRand;
+      }
+      if (ActionCards == null) {
+        ActionCards = new List<ACard>();
+      }
+      ActionCards.Clear();
+      foreach (string cardID in state.ActionCards) {
+        AddActionCard(cardID);
+      }
+      Unlocks = new List<string>(state.Unlocks);
+      Specializations.Clear();
+      for (int i = 0; i < state.SpecAges.Count && i < state.SpecNames.Count; i++) {
+        Specializations[state.SpecAges[i]] = state.SpecNames[i];
+      }
+      Decks = new List<ADeck>(state.Decks);
+      NextFreeTransportRegionID = state.NextFreeTransportRegionID;
+      MovementTypeOverrides = new List<string>(state.MovementTypeOverrides);
+      DataAlerts = new List<ADataAlert>(state.DataAlerts);
+      HelpTopicHistory = new List<string>(state.HelpTopicHistory);
+      PreviousTurnDebugs = new List<AHierarchicalDebugCollection>(state.PreviousTurnDebugs);
     }
 
     public void CaptureCulturePowers(List<ACulturePower> powers) {
-      throw new NotImplementedException("unwritten: APlayer.CaptureCulturePowers");
+      ACulturePowerManager powerManager = GetComponent<ACulturePowerManager>();
+      if (powerManager != null) {
+        powerManager.Capture(powers);
+      }
     }
 
     public void ApplyCulturePowers(List<ACulturePower> powers) {
-      throw new NotImplementedException("unwritten: APlayer.ApplyCulturePowers");
+      ACulturePowerManager powerManager = GetComponent<ACulturePowerManager>();
+      if (powerManager != null) {
+        powerManager.Apply(powers);
+      }
     }
 
+    // Runs once every player, city and town of a loaded game exists.
     public void PostLoad() {
-      throw new NotImplementedException("unwritten: APlayer.PostLoad");
+      APlayerAI ai = GetComponent<APlayerAI>();
+      if (ai != null && ai.DataView != null) {
+        ai.PostLoad();
+      }
+      AArmyGroupController groupController = GetComponent<AArmyGroupController>();
+      if (groupController != null) {
+        foreach (AArmyGroup group in groupController.GetAllGroups()) {
+          foreach (AArmyStack stack in group.Stacks) {
+            stack.PostLoad();
+          }
+        }
+      }
+      FindPlayerEntitiesSlow();
     }
 
     #endregion

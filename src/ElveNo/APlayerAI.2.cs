@@ -489,6 +489,10 @@ namespace ElveNo
         // Game data keys and tags
         public static string cPlayerAIAttribute = "PlayerAIAttribute";
         public static string cAIPersonality = "AIPersonality";
+        /// <summary>
+        /// Entity info ID root of an AI's free units per difficulty ("AI_FREEUNITS_ADL_Hard").
+        /// </summary>
+        public static string cFreeUnitsEntityRoot = "AI_FREEUNITS_";
         public static string cWarDesireGeneral = "WarDesireGeneral";
         public static string cWarningIssuedRoot = "AIWarningIssued-";
         public static string cWarPreparationPlayer = "AIWarPreparationPlayer";
@@ -536,24 +540,318 @@ namespace ElveNo
             Difficulty = difficulty;
         }
 
+        /// <summary>
+        /// Prepares the AI: its data view, its difficulty and the behaviours its army groups run.
+        /// From a save, the saved state is applied afterwards (see Apply).
+        /// </summary>
         public void Setup(bool fromLoad)
         {
-            throw new NotImplementedException("unwritten: APlayerAI.Setup");
+            APlayer plr=GetComponent<APlayer>();
+            DataView.PlayerAI=this;
+            DataView.PlayerNum=plr.PlayerNum;
+            if(!fromLoad && plr.SetupState!=null)
+            {
+                Difficulty=(AIDifficultyLevel)plr.SetupState.AIDifficulty;
+            }
+            if(plr.AIRand==null)
+            {
+                plr.AIRand=new System.Random(AGame.Instance.GameRand.Next());
+            }
+            Behaviors.Clear();
+            Behaviors[BehaviorType.BT_Explore]=DoBehaviorExplore;
+            Behaviors[BehaviorType.BT_Attack]=DoBehaviorAttack;
+            DoneSetup=true;
+        }
+
+        /// <summary>
+        /// Starts this AI's turn (at its player action phase). The turn runs over the next frames
+        /// and ends itself, unless AI players are being watched or the game was stopped.
+        /// </summary>
+        public void BeginTurn()
+        {
+            if(ANetworkManager.CheckIsOnline() && !ANetworkManager.CheckHasAIAuthority())
+            {
+                return;
+            }
+            if(!DoneSetup)
+            {
+                Setup(false);
+            }
+            StartCoroutine(RunTurn(AGame.Instance.TurnCount));
+        }
+
+        protected IEnumerator RunTurn(int turnCount)
+        {
+            // One frame for the phase change to settle (the UI shows whose turn it is)
+            yield return null;
+            if(!IsStillMyTurn(turnCount)) yield break;
+            TakeTurn();
+            // Moves and cards issued this turn run before the turn is handed on
+            yield return null;
+            if(!IsStillMyTurn(turnCount)) yield break;
+            EndTurn();
+        }
+
+        protected bool IsStillMyTurn(int turnCount)
+        {
+            AGame game=AGame.Instance;
+            return !game.IsGameOver && game.TurnCount==turnCount && game.CurrPlayer==GetComponent<APlayer>() && game.CurrentPhase==GamePhase.cPhasePlayerAction;
+        }
+
+        /// <summary>
+        /// What the AI does in its turn: answer the choices sent to it, then let every army group
+        /// run its behaviour.
+        /// </summary>
+        public void TakeTurn()
+        {
+            APlayer plr=GetComponent<APlayer>();
+            AArmyGroupController agc=GetComponent<AArmyGroupController>();
+            DoPendingChoiceMessages();
+            UpdateDataView();
+            agc.RecheckGroups(plr);
+            foreach(AArmyGroup group in new List<AArmyGroup>(agc.GetAllGroups()))
+            {
+                if(group.DelayTurns>0)
+                {
+                    group.DelayTurns--;
+                    continue;
+                }
+                if(group.Role.RoleType!=AArmyGroupRoleType.AGR_Behavior) continue;
+                UnitBehaviorDelegate behavior;
+                if(Behaviors.TryGetValue(group.Role.BehaviorType,out behavior))
+                {
+                    behavior(group);
+                }
+            }
+            AGame.Instance.ExecuteCommands(false);
+            ValidateEndOfTurnState();
+        }
+
+        /// <summary>
+        /// Ends the AI's player action phase, as the next-turn button does for a human. A watched
+        /// AI (or a stopped game) waits for the watcher to end it.
+        /// </summary>
+        public void EndTurn()
+        {
+            APlayer plr=GetComponent<APlayer>();
+            if(plr.AutoEndTurn && plr.OnAutoTurnCompleteDelegate!=null)
+            {
+                plr.OnAutoTurnCompleteDelegate(plr);
+            }
+            AGame game=AGame.Instance;
+            if(plr.PlayerType==APlayerType.PT_AI && (game.DebugViewAIPlayers || game.IsEmergencyStopped))
+            {
+                return;
+            }
+            if(ANetworkManager.CheckIsOnline())
+            {
+                ANetworkManager.Instance.SetReadyForNextPhase();
+            }
+            else
+            {
+                game.NextPhaseSinglePlayer("AI end turn");
+            }
+        }
+
+        /// <summary>
+        /// Refreshes what the AI knows of the other players' units: where it last saw them.
+        /// </summary>
+        protected void UpdateDataView()
+        {
+            APlayer plr=GetComponent<APlayer>();
+            int turn=AGame.Instance.TurnCount;
+            foreach(APlayer other in AGame.Instance.Players)
+            {
+                if(other==plr) continue;
+                foreach(AEntity ent in other.Entities)
+                {
+                    if(ent==null || ent.CurrentLoc==null || ent.GetComponent<AEntityCharacter>()==null) continue;
+                    string id=ent.GetUniqueID();
+                    ADataViewEntity dve;
+                    if(!DataView.Entities.TryGetValue(id,out dve))
+                    {
+                        dve=new ADataViewEntity();
+                        dve.EntityID=id;
+                        dve.PlayerNum=other.PlayerNum;
+                        DataView.Entities[id]=dve;
+                        DataView.RawEntities.Add(dve);
+                    }
+                    dve.KnownPosition=ent.CurrentLoc.TileCoord;
+                    dve.LastSeen=turn;
+                }
+            }
+            // Forget what no longer exists
+            List<string> gone=new List<string>();
+            foreach(KeyValuePair<string,ADataViewEntity> kv in DataView.Entities)
+            {
+                if(kv.Value==null || !kv.Value.IsValid()) gone.Add(kv.Key);
+            }
+            foreach(string id in gone)
+            {
+                DataView.RemoveEntity(id);
+            }
+        }
+
+        /// <summary>
+        /// Explore: each stack of the group steps to a neighbouring tile it can enter, preferring
+        /// tiles away from home.
+        /// </summary>
+        protected bool DoBehaviorExplore(AArmyGroup forGroup)
+        {
+            APlayer plr=GetComponent<APlayer>();
+            bool moved=false;
+            foreach(AArmyStack stk in forGroup.Stacks)
+            {
+                List<AEntityCharacter> units=new List<AEntityCharacter>();
+                stk.GetUnits(units);
+                if(units.Count==0 || !stk.HasMovesRemaining()) continue;
+                ALocation best=null;
+                int bestDist=-1;
+                foreach(ALocation loc in AMapController.Instance.GetAdjacentLocations(stk.TileCoord))
+                {
+                    if(units[0].CanMoveTo(loc,false,true)!=MoveResult.MV_Allowed) continue;
+                    int dist=loc.TileCoord.TileDistance(forGroup.HomeCoord)*100+plr.AIRand.Next(100);
+                    if(dist>bestDist)
+                    {
+                        bestDist=dist;
+                        best=loc;
+                    }
+                }
+                if(best==null) continue;
+                List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
+                ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
+                moved=true;
+            }
+            return moved;
+        }
+
+        /// <summary>
+        /// Attack: the group heads for the closest enemy unit it knows of (its task target when it
+        /// has one), one tile per turn.
+        /// </summary>
+        protected bool DoBehaviorAttack(AArmyGroup forGroup)
+        {
+            APlayer plr=GetComponent<APlayer>();
+            bool moved=false;
+            foreach(AArmyStack stk in forGroup.Stacks)
+            {
+                List<AEntityCharacter> units=new List<AEntityCharacter>();
+                stk.GetUnits(units);
+                if(units.Count==0 || !stk.HasMovesRemaining()) continue;
+                bool hasTarget=false;
+                ATileCoord target=stk.TileCoord;
+                if(forGroup.CurrentTask!=null)
+                {
+                    target=forGroup.CurrentTask.TargetCoord;
+                    hasTarget=true;
+                }
+                else
+                {
+                    int bestDist=int.MaxValue;
+                    foreach(ADataViewEntity dve in DataView.Entities.Values)
+                    {
+                        if(dve==null || plr.GetDiplomaticRelationship(dve.PlayerNum)!=DiplomaticRelationship.DR_War) continue;
+                        int d=stk.TileCoord.TileDistance(dve.KnownPosition);
+                        if(d<bestDist)
+                        {
+                            bestDist=d;
+                            target=dve.KnownPosition;
+                            hasTarget=true;
+                        }
+                    }
+                }
+                if(!hasTarget || target.Equals(stk.TileCoord)) continue;
+                ALocation best=null;
+                int bestStep=int.MaxValue;
+                foreach(ALocation loc in AMapController.Instance.GetAdjacentLocations(stk.TileCoord))
+                {
+                    if(units[0].CanMoveTo(loc,false,true)!=MoveResult.MV_Allowed) continue;
+                    int d=loc.TileCoord.TileDistance(target);
+                    if(d<bestStep)
+                    {
+                        bestStep=d;
+                        best=loc;
+                    }
+                }
+                if(best==null) continue;
+                List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
+                ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
+                moved=true;
+            }
+            return moved;
         }
 
         public void CreateFreeUnits(AIDifficultyLevel difficulty, ATileCoord spawnCoord)
         {
-            throw new NotImplementedException("unwritten: APlayerAI.CreateFreeUnits");
+            // The AI's handicap for the difficulty: what the entity info "AI_FREEUNITS_<difficulty>" names in its
+            // "StartEntity:" tags appears at the spawn coord (none when the data has no such entry).
+            AEntityInfo freeUnitsInfo = AEntityInfoManager.Instance.Get(cFreeUnitsEntityRoot + difficulty);
+            if (freeUnitsInfo == null)
+            {
+                return;
+            }
+            ALocation spawnLoc = AMapController.Instance.GetLocation(spawnCoord);
+            if (spawnLoc == null)
+            {
+                ALogger.LogWarning("CreateFreeUnits: no location at " + spawnCoord);
+                return;
+            }
+            APlayer player = GetComponent<APlayer>();
+            foreach (string tag in freeUnitsInfo.Tags)
+            {
+                if (!tag.StartsWith(AMapController.cStartEntityTagRoot))
+                {
+                    continue;
+                }
+                string typeID = tag.Substring(AMapController.cStartEntityTagRoot.Length);
+                AEntityInfo info = AEntityInfoManager.Instance.Get(typeID);
+                if (info == null)
+                {
+                    ALogger.LogWarning("CreateFreeUnits: no entity info " + typeID);
+                    continue;
+                }
+                AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, player, spawnLoc), typeID, spawnLoc, player.PlayerNum, false);
+            }
         }
 
+        /// <summary>
+        /// A unit is about to be moved away without the AI asking (e.g. pushed out of a tile):
+        /// the stack holding it goes along, and the group looks over its units again next turn. A
+        /// unit in no group gets a new group where it lands.
+        /// </summary>
         public void NotifyForcedMovement(AEntityCharacter movedUnit, ALocation toLocation)
         {
-            throw new NotImplementedException("unwritten: APlayerAI.NotifyForcedMovement");
+            AArmyGroupController agc=GetComponent<AArmyGroupController>();
+            foreach(AArmyGroup group in agc.GetAllGroups())
+            {
+                foreach(AArmyStack stk in group.Stacks)
+                {
+                    if(stk.ContainsUnit(movedUnit))
+                    {
+                        stk.TileCoord=toLocation.TileCoord;
+                        stk.ResetStuck();
+                        group.RecheckGroup=true;
+                        return;
+                    }
+                }
+            }
+            if(movedUnit.HasTag(AArmyGroup.cArmyGroupIgnoreUnit,false)) return;
+            if(agc.FindGroup(toLocation.TileCoord)==null)
+            {
+                agc.CreateGroup(toLocation.TileCoord,true);
+            }
         }
 
+        /// <summary>
+        /// Tells the player the AI is preparing a war against them (a war target message).
+        /// </summary>
         public void SendWarTargetWarning(int targetPlayerNum)
         {
-            throw new NotImplementedException("unwritten: APlayerAI.SendWarTargetWarning");
+            APlayerMessage msg=new APlayerMessage();
+            msg.FromPlayer=GetComponent<APlayer>().PlayerNum;
+            msg.ToPlayer=targetPlayerNum;
+            msg.MessageType=PlayerMessageType.PMT_WarTarget;
+            ACommandManager.Instance.CommandPlayerMessage(msg,false);
         }
 
         #endregion

@@ -53,9 +53,18 @@ namespace ElveNo
             PlatformID = source.PlatformID;
         }
 
+        /// <summary>
+        /// Resources folder of the flag sprites, each named by its Flag ID.
+        /// </summary>
+        public static string cFlagSpritePath = "UI/Icons/Flags/";
+
         public Sprite GetFlagSprite()
         {
-            throw new NotImplementedException("unwritten: APlayerSetupState.GetFlagSprite");
+            if (string.IsNullOrEmpty(Flag))
+            {
+                return null;
+            }
+            return Resources.Load<Sprite>(cFlagSpritePath + Flag);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -8,9 +9,22 @@ namespace ElveNo
 	/// </summary>
 	public class APriorityAlertPanel : ADialogBase
 	{
+		public TextMeshProUGUI TitleText;
+		public TextMeshProUGUI MessageText;
+
+		[HideInInspector] public AGameAlert CurrentAlert;
+
 		public void SetAlert(AGameAlert alert)
 		{
-			throw new NotImplementedException("unwritten: APriorityAlertPanel.SetAlert");
+			CurrentAlert = alert;
+			if (TitleText != null)
+			{
+				TitleText.text = AStringTable.Instance.GetString("UI-Alert-" + alert.AlertType.ToString() + "-Title");
+			}
+			if (MessageText != null)
+			{
+				MessageText.text = alert.GetTooltipText();
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ElveNo
@@ -8,24 +9,106 @@ namespace ElveNo
 	/// </summary>
 	public class AResearchPresentAge : MonoBehaviour
 	{
+		public GameObject AgeTitleText;
+		// "researched / techs" of the age
+		public GameObject ProgressText;
+		public GameObject FutureAgesAnchor;
+
+		protected AResearchDialog ResearchDialog;
+		protected APlayer Player;
+		protected string AgeID;
+		protected bool IsPastAge;
+		protected string ForcedFutureAge;
+		protected List<GameObject> FutureAgePanels = new List<GameObject>();
+
 		public void InitializeToAge(AResearchDialog researchDialog, APlayer player, string ageID, bool isPastAge)
 		{
-			throw new NotImplementedException("unwritten: AResearchPresentAge.InitializeToAge");
+			ResearchDialog = researchDialog;
+			Player = player;
+			AgeID = ageID;
+			IsPastAge = isPastAge;
+			ACard ageCard = ADeckManager.Instance.FindCardAuto(ageID);
+			AUIHelpers.SetUIText(AgeTitleText, ageCard != null ? ATechManager.Instance.GetAgeTitle(ageCard) : ageID);
+			if (!isPastAge && researchDialog != null)
+			{
+				researchDialog.PopulateFutureAges(this, ForcedFutureAge);
+			}
+			Refresh();
 		}
 
 		public void SetForcedFutureAge(string ageID)
 		{
-			throw new NotImplementedException("unwritten: AResearchPresentAge.SetForcedFutureAge");
+			ForcedFutureAge = ageID;
+			foreach (GameObject panel in FutureAgePanels)
+			{
+				if (panel != null)
+				{
+					Destroy(panel);
+				}
+			}
+			FutureAgePanels.Clear();
+			if (ResearchDialog != null && !IsPastAge)
+			{
+				ResearchDialog.PopulateFutureAges(this, ForcedFutureAge);
+			}
 		}
 
 		public void Refresh()
 		{
-			throw new NotImplementedException("unwritten: AResearchPresentAge.Refresh");
+			if (Player == null || string.IsNullOrEmpty(AgeID))
+			{
+				return;
+			}
+			ACard baseTech = ATechManager.Instance.GetBaseTechFromAge(AgeID);
+			if (baseTech == null)
+			{
+				return;
+			}
+			int researched = 0;
+			int total = 0;
+			foreach (ACard tech in ATechManager.Instance.GetAllTechsFromAge(baseTech, "", CardSubtype.CST_Tech))
+			{
+				if (tech.CardTags.HasTag(ATechManager.cCardTagAgeAdvance) || tech.CardTags.HasTag(APlayer.cCardTagAgeBaseTech))
+				{
+					continue;
+				}
+				total++;
+				if (Player.HasCompletedTech(tech))
+				{
+					researched++;
+				}
+			}
+			AUIHelpers.SetUIText(ProgressText, string.Format("{0}/{1}", researched, total));
 		}
 
 		public GameObject AddFutureAgePanel(GameObject prefab, ACard ageAdvance, ACard currentAgeCard, bool canResearch, AAgeType ageType, ACard lockedInCrisisCard)
 		{
-			throw new NotImplementedException("unwritten: AResearchPresentAge.AddFutureAgePanel");
+			if (prefab == null || ageAdvance == null)
+			{
+				return null;
+			}
+			Transform parent = (FutureAgesAnchor != null) ? FutureAgesAnchor.transform : transform;
+			GameObject panel = Instantiate(prefab, parent);
+			panel.name = ageAdvance.ID;
+			panel.SetActive(true);
+			ACard ageTech = ATechManager.Instance.GetAgeTechFromAdvanceTech(ageAdvance);
+			string title = (ageTech != null) ? ATechManager.Instance.GetAgeTitle(ageTech) : ageAdvance.ID;
+			AUIHelpers.SetFirstChildTMPTextOrTextRecursively(panel.transform, title);
+			ATechPanel techPanel = panel.GetComponent<ATechPanel>();
+			if (techPanel != null)
+			{
+				techPanel.InitializeForTech(null, Player, ageAdvance);
+			}
+			if (!canResearch || lockedInCrisisCard != null)
+			{
+				UnityEngine.UI.Button button = panel.GetComponentInChildren<UnityEngine.UI.Button>(true);
+				if (button != null)
+				{
+					button.interactable = false;
+				}
+			}
+			FutureAgePanels.Add(panel);
+			return panel;
 		}
 	}
 }

@@ -504,11 +504,11 @@ namespace ElveNo
                 string debugCustomState;
 
                 // For cloud saves, the state is serialized to memory and written as two remote
-                // files. The filename holds the custom state, and the debugCustomState output
-                // names the world-state file.
+                // files. The filename holds the world state, and the debugCustomState output
+                // names the custom-state (save info) file.
                 NewlyCreatedSGI = AApplicationState.Instance.SaveGameToMemory(filename, true, out customState, out worldState, out debugCustomState);
-                ASteamManager.Instance.SaveCloudFile(filename, customState.ToArray() );
-                ASteamManager.Instance.SaveCloudFile(debugCustomState, worldState.ToArray() );
+                ASteamManager.Instance.SaveCloudFile(filename, worldState.ToArray() );
+                ASteamManager.Instance.SaveCloudFile(debugCustomState, customState.ToArray() );
             }
         }
 

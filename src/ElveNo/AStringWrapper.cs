@@ -9,11 +9,7 @@ namespace ElveNo
     public class AStringWrapper
     {
         private string _value;
-        /// <summary>
-        /// Value has no setter and nothing assigns it, so it does not return the stored string;
-        /// _value holds it.
-        /// </summary>
-        public string Value { get; }
+        public string Value { get { return _value; } }
         public bool IsEmpty;
         private Dictionary<char, string[]> SplitCache = new Dictionary<char, string[]>();
 

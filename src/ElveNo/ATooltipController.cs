@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -19,6 +21,29 @@ namespace ElveNo
 
 		public static ATooltipController Instance;
 
+		/// <summary>
+		/// The tooltip box and its text; the box is shown only while there is text to show.
+		/// </summary>
+		public GameObject TooltipPanel;
+		public TMP_Text TooltipText;
+
+		/// <summary>
+		/// UI elements under the pointer with their priorities, in the order the pointer entered them.
+		/// </summary>
+		protected List<GameObject> HoveredObjects = new List<GameObject>();
+		protected Dictionary<GameObject, int> HoveredPriorities = new Dictionary<GameObject, int>();
+
+		/// <summary>
+		/// The map object under the pointer and the extra text shown with it.
+		/// </summary>
+		protected GameObject MouseoverObject;
+		protected string MouseoverExtraText = "";
+
+		/// <summary>
+		/// The text the tooltip shows now ("" for none).
+		/// </summary>
+		public string CurrentText { get; protected set; } = "";
+
 		public void Awake()
 		{
 			Instance = this;
@@ -30,22 +55,102 @@ namespace ElveNo
 			{
 				return;
 			}
-			throw new NotImplementedException("unwritten: ATooltipController.ClearTooltips");
+			Instance.HoveredObjects.Clear();
+			Instance.HoveredPriorities.Clear();
+			Instance.MouseoverObject = null;
+			Instance.MouseoverExtraText = "";
+			Instance.Refresh();
 		}
 
 		public void PointerEntered(GameObject obj, int priority)
 		{
-			throw new NotImplementedException("unwritten: ATooltipController.PointerEntered");
+			if (obj == null)
+			{
+				return;
+			}
+			HoveredObjects.Remove(obj);
+			HoveredObjects.Add(obj);
+			HoveredPriorities[obj] = priority;
+			Refresh();
 		}
 
 		public void PointerExited(GameObject obj)
 		{
-			throw new NotImplementedException("unwritten: ATooltipController.PointerExited");
+			if (obj == null)
+			{
+				return;
+			}
+			HoveredObjects.Remove(obj);
+			HoveredPriorities.Remove(obj);
+			Refresh();
 		}
 
+		/// <summary>
+		/// The object under the pointer on the map (null for none) and extra text that replaces its
+		/// tooltip text; UI elements under the pointer take precedence.
+		/// </summary>
 		public void SetMouseoverText(GameObject obj, Vector3 screenPos, Vector3 worldPos, string extraText, TooltipExtraTextPurpose purpose)
 		{
-			throw new NotImplementedException("unwritten: ATooltipController.SetMouseoverText");
+			MouseoverObject = obj;
+			MouseoverExtraText = extraText ?? "";
+			Refresh();
+		}
+
+		/// <summary>
+		/// Shows the text of the highest-priority hovered element (the latest entered among equals),
+		/// else the map object's extra text or its own tooltip text.
+		/// </summary>
+		protected void Refresh()
+		{
+			HoveredObjects.RemoveAll(o => o == null);
+			GameObject best = null;
+			int bestPriority = int.MinValue;
+			foreach (GameObject obj in HoveredObjects)
+			{
+				int priority = HoveredPriorities.ContainsKey(obj) ? HoveredPriorities[obj] : 0;
+				if (priority >= bestPriority)
+				{
+					best = obj;
+					bestPriority = priority;
+				}
+			}
+
+			string text = "";
+			if (best != null)
+			{
+				text = GetObjectText(best);
+			}
+			else if (!string.IsNullOrEmpty(MouseoverExtraText))
+			{
+				text = MouseoverExtraText;
+			}
+			else if (MouseoverObject != null)
+			{
+				text = GetObjectText(MouseoverObject);
+			}
+
+			CurrentText = text;
+			if (TooltipText != null)
+			{
+				TooltipText.text = text;
+			}
+			if (TooltipPanel != null)
+			{
+				TooltipPanel.SetActive(!string.IsNullOrEmpty(text));
+			}
+		}
+
+		protected static string GetObjectText(GameObject obj)
+		{
+			IToolTipText source = obj.GetComponent<IToolTipText>();
+			string text;
+			bool replaceDisplayName;
+			Vector2 offset;
+			if (source != null && source.GetToolTipText(out text, out replaceDisplayName, out offset))
+			{
+				return text ?? "";
+			}
+			return "";
 		}
 	}
 }

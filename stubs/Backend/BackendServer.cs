@@ -177,6 +177,12 @@ namespace Backend
                     return Loyalty(call);
                 case "inventory":
                     return Inventory(call);
+                case "mods":
+                    return Mods(call);
+                case "platypatch":
+                    return Platypatch(call);
+                case "uploads":
+                    return PresignedUpload(call);
                 default:
                     return NoRoute(call);
             }

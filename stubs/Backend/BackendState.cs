@@ -72,6 +72,14 @@ namespace Backend
         [JsonIgnore]
         public List<string> PasswordResetRequests { get; } = new List<string>();
 
+        /// <summary>
+        /// The mod tags the games allow, by game namespace.
+        /// </summary>
+        public Dictionary<string, List<string>> ModTags { get; set; } = new Dictionary<string, List<string>>();
+
+        [JsonIgnore]
+        public ModsState Mods { get; } = new ModsState();
+
         public static BackendState Load(string path)
         {
             var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };

@@ -34,6 +34,23 @@ namespace UnityEngine
             get { return false; }
         }
 
+        /// <summary>Host side: true once the game has called Quit; the host ends its frame loop.</summary>
+        public static bool quitRequested { get; set; }
+
+        /// <summary>Host side: the exit code the game asked for with Quit.</summary>
+        public static int quitExitCode { get; set; }
+
+        public static void Quit()
+        {
+            Quit(0);
+        }
+
+        public static void Quit(int exitCode)
+        {
+            quitRequested = true;
+            quitExitCode = exitCode;
+        }
+
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL: " + url);

@@ -32,7 +32,7 @@ namespace ElveNo.Tests.Sdk
 
         protected Task<IContext> NewContext(bool telemetry = false)
         {
-            return Context.Create(Platform.Linux, Namespace, new Config
+            return Context.Create(PRILALIO.SDK.Contracts.Enums.Platform.Linux, Namespace, new Config
             {
                 Environment = BackendEnvironment.Local,
                 BackendBaseUrl = Backend.BaseUrl,

@@ -214,6 +214,17 @@ namespace PRILALIO.SDK.Internal.Platypatch
                     }
 
                     Result applied = await patchManager.ApplyOperations(operations, zip.PatchManifest, absoluteDestination, progressController, fd).ConfigureAwait(false);
+
+                    // The patch manager writes each diff next to its file; they are not part of the install.
+                    foreach (PatchOperation patched in operations.Where(o => o.Type == PatchOperationType.Patch))
+                    {
+                        string diffPath = Path.Combine(absoluteDestination, PRILALIO.SDK.Util.PathHelper.SanitizePath(patched.RelativePath + ".vcdiff"));
+                        if (_fileIo.PathExists(diffPath))
+                        {
+                            await _fileIo.Delete(diffPath).ConfigureAwait(false);
+                        }
+                    }
+
                     if (!applied.Success)
                     {
                         return applied;

@@ -134,7 +134,7 @@ namespace PRILALIO.SDK.Internal.Platypatch
             }
 
             // Clear means just "rm -rf" the whole dir.
-            return ResultMappers.ToResult(await this._fileIo.DeleteDirectory(_absoluteRepoPath).ConfigureAwait(false));
+            return ResultMappers.ToResult(await this._fileIo.DeleteDirectory(_absoluteRepoPath, true).ConfigureAwait(false));
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace PRILALIO.SDK.Internal.Platypatch
             if (noRepoFilesLeft && (noRepoFoldersLeft || onlyCpatchLeft))
             {
                 // The directory is now empty. There is no point in having it around.
-                return ResultMappers.ToResult(await _fileIo.DeleteDirectory(_absoluteRepoPath).ConfigureAwait(false));
+                return ResultMappers.ToResult(await _fileIo.DeleteDirectory(_absoluteRepoPath, true).ConfigureAwait(false));
             }
             else
             {
@@ -287,7 +287,7 @@ namespace PRILALIO.SDK.Internal.Platypatch
                 string ourCpatchFolder = Path.Combine(_absoluteRepoPath, ".cpatch", _appName);
                 // Other apps may keep their own folders under .cpatch, so only this app's folder
                 // goes.
-                return ResultMappers.ToResult(await _fileIo.DeleteDirectory(ourCpatchFolder).ConfigureAwait(false));
+                return ResultMappers.ToResult(await _fileIo.DeleteDirectory(ourCpatchFolder, true).ConfigureAwait(false));
             }
         }
 

@@ -14,6 +14,7 @@ using PRILALIO.SDK.Events;
 using PRILALIO.SDK.Internal.Events.Internal.Mods;
 using PRILALIO.SDK.Internal.Service.Mods.Helpers;
 using PRILALIO.SDK.Internal.Service.Mods.Models;
+using PRILALIO.SDK.Internal.Util;
 
 namespace PRILALIO.SDK.Internal.Service.Mods
 {
@@ -31,16 +32,18 @@ namespace PRILALIO.SDK.Internal.Service.Mods
         private readonly IModsBackendApiService _backend;
         private readonly IModsCache _cache;
         private readonly IModsDownloaderService _downloader;
+        private readonly IPathFactory _pathFactory;
         private readonly IInternalEventHub _eventHub;
         private readonly ILogger _logger;
 
         [Preserve]
         public ModsSubscriptionService(IModsBackendApiService backend, IModsCache cache, IModsDownloaderService downloader,
-            IInternalEventHub eventHub = null, ILogger logger = null)
+            IPathFactory pathFactory, IInternalEventHub eventHub = null, ILogger logger = null)
         {
             _backend = backend;
             _cache = cache;
             _downloader = downloader;
+            _pathFactory = pathFactory;
             _eventHub = eventHub;
             _logger = logger;
         }
@@ -218,6 +221,7 @@ namespace PRILALIO.SDK.Internal.Service.Mods
                 return marked;
             }
 
+            await PrepareUpgrade(modDetails, playset, fd).ConfigureAwait(false);
             Result installed = await EnsureInstalled(_cache, _downloader, modDetails, fd).ConfigureAwait(false);
             if (!installed.Success)
             {
@@ -244,6 +248,65 @@ namespace PRILALIO.SDK.Internal.Service.Mods
             }
 
             return Result.ResultSuccessful();
+        }
+
+        /// <summary>
+        /// When the playset moves from an installed version of the mod to a new one, the old
+        /// install is copied to the new version's folder first, so platypatch updates the copy
+        /// (with the repository's patch when it has one) instead of downloading every file. A
+        /// failed download removes the copy; the old install is left as it was.
+        /// </summary>
+        private async Task PrepareUpgrade(ModDetails modDetails, CachedPlaysetMetaData playset, FlowData fd)
+        {
+            if (await _cache.GetSubscribedMod(modDetails.Id, modDetails.Version).ConfigureAwait(false) != null)
+            {
+                return;
+            }
+
+            string folderName = ModPath.GetModFolderName(modDetails.Id, modDetails.Version, false, _logger);
+            string target = folderName == null ? null : _pathFactory.GetModsPath(folderName);
+            if (target == null || System.IO.Directory.Exists(target))
+            {
+                return;
+            }
+
+            foreach (PlaysetSubscribedModMetaData old in playset.SubscribedModsTracked.Where(m => m.Id == modDetails.Id && m.Version != modDetails.Version).ToList())
+            {
+                string source = (await _cache.GetSubscribedMod(old.Id, old.Version).ConfigureAwait(false))?.LocalData?.FolderAbsolutePath;
+                if (string.IsNullOrEmpty(source) || !System.IO.Directory.Exists(source))
+                {
+                    continue;
+                }
+
+                try
+                {
+                    CopyFolder(source, target);
+                }
+                catch (Exception ex)
+                {
+                    _logger?.Log("Copying " + source + " for the update failed: " + ex.Message, LogLevel.L2_Warning, fd);
+                    if (System.IO.Directory.Exists(target))
+                    {
+                        System.IO.Directory.Delete(target, true);
+                    }
+                }
+
+                return;
+            }
+        }
+
+        private static void CopyFolder(string source, string target)
+        {
+            System.IO.Directory.CreateDirectory(target);
+            foreach (string directory in System.IO.Directory.GetDirectories(source, "*", System.IO.SearchOption.AllDirectories))
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(target, System.IO.Path.GetRelativePath(source, directory)));
+            }
+
+            foreach (string file in System.IO.Directory.GetFiles(source, "*", System.IO.SearchOption.AllDirectories))
+            {
+                System.IO.File.Copy(file, System.IO.Path.Combine(target, System.IO.Path.GetRelativePath(source, file)), true);
+            }
         }
 
         private async Task<Result> UnsubscribeManaged(int modId, List<CachedPlaysetMetaData> playsets, FlowData fd)

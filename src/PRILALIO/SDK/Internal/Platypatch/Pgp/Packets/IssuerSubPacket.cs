@@ -14,7 +14,7 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp.Packets {
 
         protected override void ParseInternal(BinaryReader reader) {
             SignerKeyId = reader.ReadUInt64BigEndian();
-            SignerkeyIdString = SignerKeyId.ToString("X");
+            SignerkeyIdString = SignerKeyId.ToString("X16");
         }
     }
 }

@@ -1,0 +1,440 @@
+// The start's scene builder, game part: the game world and the in-game UI canvas, built as prefabs the launch instantiates.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace ElveNo.Start
+{
+    public static partial class AWorldBuilder
+    {
+        public const string cGameWorldName = "GameWorld";
+        public const string cGameUIName = "UICanvas";
+        public const string cPlayerTemplateName = "PlayerTemplate";
+
+        /// <summary>
+        /// The game world prefab: the AGame object (with its game data) and, as its children, the
+        /// managers, the locations root (named "Locations"), the graveyard and green room locations and
+        /// the shared attachments. The player template (AGame.NewPlayerPrefab) is a separate prefab, so
+        /// instantiating the world does not make a player.
+        /// </summary>
+        public static GameObject BuildGameWorldPrefab()
+        {
+            GameObject world = CreateChild(cGameWorldName, PrefabsRoot());
+
+            AGame game = world.AddComponent<AGame>();
+            world.AddComponent<AGameData>();
+            game.ColorProfileXML = LoadData("Data/ColorProfiles");
+            game.GameValuesXML = LoadData("Data/GameValues");
+            game.NamesXML = LoadData("Data/Names");
+            game.AutoExecuteCommands = true;
+            game.AutoSkipHumanTurns = false;
+            game.DebugViewAIPlayers = false;
+            game.ShouldDoAutosaves = false;
+            game.NewPlayerPrefab = BuildPlayerTemplate();
+            game.LocationsRoot = CreateChild("Locations", world);
+            game.Graveyard = CreateChild("Graveyard", world).AddComponent<ALocation>();
+            game.GreenRoom = CreateChild("GreenRoom", world).AddComponent<ALocation>();
+            GameObject shared = CreateChild("SharedAttachments", world);
+            shared.AddComponent<AEntity>();
+            shared.AddComponent<AGameData>();
+            game.SharedAttachments = shared;
+            game.BattlefieldAttachmentPoint = CreateChild("BattlefieldAttachmentPoint", world);
+            game.DataMeterPrefab = CreateChild("DataMeter", PrefabsRoot());
+            game.DebugMarkerPrefab = CreateChild("DebugMarker", PrefabsRoot());
+            game.ConstructionSprite = Resources.Load<Sprite>("UI/Icons/Construction");
+            game.LocationDefaultMat = Resources.Load<Material>("Materials/LocationDefault");
+            game.LocationHoverMat = Resources.Load<Material>("Materials/LocationHover");
+
+            // Managers
+            Manager<ADeckManager>(world);
+            Manager<ATechManager>(world);
+            Manager<AGoodsManager>(world).GoodsInfoXML = LoadData("Data/Goods");
+            AAlertManager alerts = Manager<AAlertManager>(world);
+            alerts.AlertWorldPrefab = CreateChild("AlertWorld", PrefabsRoot());
+            alerts.AlertForcedHomePrefab = CreateChild("AlertForcedHome", PrefabsRoot());
+            Manager<APopulationManager>(world).NeedInfoXML = LoadData("Data/NeedInfo");
+            Manager<AActivityManager>(world);
+            Manager<AUnitManager>(world);
+            Manager<APathManager>(world);
+            Manager<AFactionManager>(world);
+            Manager<AFXManager>(world);
+            ASpriteManager sprites = Manager<ASpriteManager>(world);
+            SetSprites(sprites, "UI/Icons/Slots/");
+            Manager<AResourceManager>(world);
+            Manager<ADiceManager>(world).DieFlyoffPrefab = CreateChild("DieFlyoff", PrefabsRoot());
+            Manager<AGameEventManager>(world);
+            Manager<AGameConstants>(world);
+            AEnvironmentActorManager environment = Manager<AEnvironmentActorManager>(world);
+            environment.EnvironmentActorXML = LoadData("Data/EnvironmentActors");
+            environment.TreeMaterials = new List<Material>();
+            ASocketMeshManager sockets = Manager<ASocketMeshManager>(world);
+            sockets.SocketMeshXMLs = new List<TextAsset>();
+            sockets.SocketPriorityXMLs = new List<TextAsset>();
+            ALightingManager lighting = Manager<ALightingManager>(world);
+            lighting.DirectionalLight = CreateChild("DirectionalLight", world).AddComponent<Light>();
+            lighting.WaterMaterials = new List<Material>();
+            lighting.CloudMaterial = Resources.Load<Material>("Materials/Clouds");
+            lighting.BattlefieldCloudMaterial = Resources.Load<Material>("Materials/BattlefieldClouds");
+            lighting.DefaultLightingProfile = CreateChild("DefaultLightingProfile", world).AddComponent<ALightingProfile>();
+            Manager<ALooseMeshManager>(world);
+            Manager<AMath>(world);
+            Manager<AInfopediaData>(world).InfopediaXML = LoadData("Data/Infopedia");
+            AAirCombatOverlay airOverlay = Manager<AAirCombatOverlay>(world);
+            airOverlay.OverlayObjectPrefab = CreateChild("AirOverlayObject", PrefabsRoot());
+            airOverlay.NoAirMoveAllowedOverlayPrefab = CreateChild("NoAirMoveAllowedOverlay", PrefabsRoot());
+            Manager<AMapController>(world).TerrainTypesXML = LoadData("Data/TerrainTypes");
+            Manager<AMeshTerrain>(world);
+            Camera camera = CreateChild("GameCamera", world).AddComponent<Camera>();
+            Manager<AInputHandler>(world).GameCamera = camera;
+            Manager<ACommandManager>(world);
+            Manager<ACombatManager>(world);
+            Manager<AEntityInfoManager>(world).EntityInfoXMLs = LoadAllData("Data/Entities").ToArray();
+            Manager<ALandmarkManager>(world).LandmarksXML = LoadData("Data/Landmarks");
+            Manager<ACrisisManager>(world);
+            Manager<ADestroyOnTurnEndManager>(world);
+            Manager<ATelemetryManager>(world);
+            Manager<AMegaprojectManager>(world);
+
+            RegisterResourcePrefabs();
+            return world;
+        }
+
+        /// <summary>
+        /// The prefabs the game loads by path from Resources: the region event trigger (with no
+        /// events of its own), the text and item flyoffs and the world overlay text.
+        /// </summary>
+        private static void RegisterResourcePrefabs()
+        {
+            GameObject trigger = CreateChild("CommonRegionTrigger", PrefabsRoot());
+            trigger.AddComponent<AGameEventTrigger>();
+            Resources.Register("Events/Triggers/CommonRegionTrigger", trigger);
+
+            GameObject textFlyoff = CreateChild("TextFlyoff", PrefabsRoot());
+            textFlyoff.AddComponent<MeshRenderer>();
+            textFlyoff.AddComponent<TextMeshPro>();
+            CreateChild("SortLayerSprite", textFlyoff).AddComponent<SpriteRenderer>();
+            AInterpolateTo textMove = textFlyoff.AddComponent<AInterpolateTo>();
+            textMove.InterpLength = 1f;
+            textMove.KillObject = true;
+            Resources.Register("Misc/TextFlyoff", textFlyoff);
+
+            GameObject itemFlyoff = CreateChild("ItemFlyoff", PrefabsRoot());
+            itemFlyoff.AddComponent<SpriteRenderer>();
+            AInterpolateTo itemMove = itemFlyoff.AddComponent<AInterpolateTo>();
+            itemMove.InterpLength = 1f;
+            itemMove.KillObject = true;
+            Resources.Register("Prefabs/ItemFlyoff", itemFlyoff);
+
+            GameObject overlayText = CreateUI("WorldOverlayText", PrefabsRoot());
+            overlayText.AddComponent<TextMeshProUGUI>();
+            Resources.Register("Prefabs/UI/WorldOverlayText", overlayText);
+        }
+
+        /// <summary>
+        /// The player template AGame.CreatePlayer instantiates: the player, its game data, AI, domain,
+        /// undo, culture powers, leaders, army groups and neutral AI.
+        /// </summary>
+        public static GameObject BuildPlayerTemplate()
+        {
+            GameObject player = CreateChild(cPlayerTemplateName, PrefabsRoot());
+            player.AddComponent<AGameData>();
+            GameObject regionOverlay = CreateChild("RegionOverlay", PrefabsRoot());
+            regionOverlay.AddComponent<MeshFilter>();
+            regionOverlay.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/RegionOverlay");
+            player.AddComponent<APlayer>().RegionOverlayPrefab = regionOverlay;
+            player.AddComponent<APlayerAI>();
+            player.AddComponent<ADomainManager>();
+            player.AddComponent<AUndoManager>();
+            ACulturePowerManager culture = player.AddComponent<ACulturePowerManager>();
+            culture.CulturePowerXMLs = LoadAllData("Data/CulturePowers");
+            if (culture.CulturePowerXMLs.Count == 0 && LoadData("Data/CulturePowers") != null)
+            {
+                culture.CulturePowerXMLs.Add(LoadData("Data/CulturePowers"));
+            }
+            player.AddComponent<ALeaderManager>().LeadersXML = Resources.Load<TextAsset>("Data/Leaders");
+            player.AddComponent<AArmyGroupController>();
+            player.AddComponent<ANeutralAI>();
+            return player;
+        }
+
+        /// <summary>
+        /// The in-game UI prefab: the canvas named "UICanvas" with AUIManager, and under it one object
+        /// per panel or dialog field of AUIManager (named after the field), carrying the panel's own
+        /// component where the game has one. Dialogs start hidden, panels shown.
+        /// </summary>
+        public static GameObject BuildGameUIPrefab()
+        {
+            GameObject canvasObj = CreateUI(cGameUIName, PrefabsRoot());
+            canvasObj.AddComponent<Canvas>();
+            AUIManager ui = canvasObj.AddComponent<AUIManager>();
+            ui.UICanvas = canvasObj;
+            ui.NotificationtFontSizeBounds = new Vector2(24f, 36f);
+            ui.NotificationDuration = 2f;
+            ui.TurnStartReminderInterval1 = 2f;
+            ui.TurnStartReminderInterval2 = 0.5f;
+
+            Dictionary<string, Type> panelTypes = new Dictionary<string, Type>
+            {
+                { "LoggerOutputPanel", typeof(ALoggerOutputPanel) },
+                { "NextTurnButton", typeof(ANextTurnButton) },
+                { "MiscButtonPanel", typeof(AMiscButtonPanel) },
+                { "UndoButton", typeof(AUndoButton) },
+                { "BuilderButtonPanel", typeof(ABuilderButtonPanel) },
+                { "ChatPanel", typeof(ALobbyChatPanel) },
+                { "OutlinerPanel", typeof(AOutlinerPanel) },
+                { "RegionInfoPanel2", typeof(ARegionInfoPanel2) },
+                { "ArmyPanel", typeof(AArmyPanel) },
+                { "CommandColumnHeader", typeof(ACommandColumnHeader) },
+                { "CommandColumn", typeof(ACommandColumn) },
+                { "TimelinePanel", typeof(ATimelineDialogPanel) },
+                { "SelectedInfoPanel", typeof(ATileInfoPanel) },
+                { "AlertPanel", typeof(AAlertPanel) },
+                { "PlayerDiplomacyDialog", typeof(APlayerViewDialog) },
+                { "ResearchDialog", typeof(AResearchDialog) },
+                { "SpecialPowerPanel", typeof(ASpecialPowerPanel) },
+                { "ResourcePanel2", typeof(AResourcePanel2) },
+                { "CityPanel", typeof(ACityPanel) },
+                { "MinimapPanel", typeof(AMinimapPanel) },
+                { "GameMenu", typeof(ADialogBase) },
+                { "EventPanel", typeof(AEventPanel) },
+                { "PriorityAlertPanel", typeof(APriorityAlertPanel) },
+                { "CombatViewer", typeof(ACombatViewerNew) },
+                { "GameLog", typeof(AGameLog) },
+                { "GameOverWinDialog", typeof(AGameOverDialog) },
+                { "GameOverLoseDialog", typeof(AGameOverDialog) },
+                { "InfopediaDialog", typeof(AInfopediaDialog) },
+                { "TechViewDialog", typeof(ATechViewDialog) },
+                { "DomainDialogPanel", typeof(ADomainDialogPanel2) },
+                { "DebugDeckPanel", typeof(ADebugDeckPanel) },
+            };
+            HashSet<string> shownAtStart = new HashSet<string>
+            {
+                "LoggerOutputPanel", "NextTurnButton", "MiscButtonPanel", "UndoButton", "BuilderButtonPanel",
+                "ChatPanel", "OutlinerPanel", "RegionInfoPanel2", "ArmyPanel", "CommandColumnHeader",
+                "CommandColumn", "SelectedInfoPanel", "AlertPanel", "SpecialPowerPanel", "ResourcePanel2",
+                "MinimapPanel", "NotificationText", "MultiplayerStatusText", "Watermark", "TurnCountPanel",
+                "GoodsIconPanel", "WorldOverlayPanel", "EventTrackerPanel", "FPSText",
+            };
+            HashSet<string> prefabs = new HashSet<string>
+            {
+                "WorldTextMeshPrefab", "WorldOverlayPrefab", "HoverHaloPrefab", "PopupTextPrefab",
+                "ResourceIconFlyoffPrefab", "CardFlyoffPrefab", "EventTrackerPrefab", "ObservedBattleFXPrefab",
+            };
+            HashSet<string> texts = new HashSet<string>
+            {
+                "NotificationText", "TurnStartReminderText", "TargetingModeText", "AITurnTextLabel",
+                "HotseatBlockerText", "MultiplayerStatusText", "DebugInfoText", "AIStatusText", "FPSText",
+                "MusicInfoTrackName", "MusicInfoExtra",
+            };
+
+            foreach (FieldInfo field in typeof(AUIManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType != typeof(GameObject) || field.GetValue(ui) != null)
+                {
+                    continue;
+                }
+                string name = field.Name;
+                if (name == "MessageDialog" || name == "SaveLoadDialog" || name == "OptionsDialog" || name == "HotseatSaveConfirmationDialog")
+                {
+                    continue;
+                }
+                GameObject obj;
+                if (prefabs.Contains(name))
+                {
+                    obj = CreateUI(name, PrefabsRoot());
+                }
+                else if (texts.Contains(name))
+                {
+                    obj = CreateText(name, canvasObj, null).gameObject;
+                }
+                else
+                {
+                    obj = CreateUI(name, canvasObj);
+                }
+                Type panelType;
+                if (panelTypes.TryGetValue(name, out panelType))
+                {
+                    obj.AddComponent(panelType);
+                }
+                if (!prefabs.Contains(name) && !shownAtStart.Contains(name))
+                {
+                    obj.SetActive(false);
+                }
+                field.SetValue(ui, obj);
+            }
+
+            // The watermark is a legacy text; the turn start reminder animates
+            ui.Watermark.AddComponent<Text>();
+            ui.TurnStartReminder.AddComponent<Animator>();
+            ui.HotseatBlockerNextButton.AddComponent<Button>();
+            // The next turn button is clicked; the AI turn banner shows the nation's flag and colour
+            ui.NextTurnButton.AddComponent<Button>();
+            CreateText("Label", ui.NextTurnButton, null);
+            ui.AITurnTextFlag.AddComponent<Image>();
+            ui.AITurnTextColorStrip.AddComponent<Image>();
+            AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
+            undo.ButtonObj = CreateButton("Button", ui.UndoButton, null).gameObject;
+            undo.UndoActionImage = CreateUI("UndoActionImage", ui.UndoButton);
+            ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
+            chat.ChatInput = CreateUI("ChatInput", ui.ChatPanel);
+            chat.ChatInput.AddComponent<TMP_InputField>();
+            ALoggerOutputPanel logger = ui.LoggerOutputPanel.GetComponent<ALoggerOutputPanel>();
+            logger.TextContentsPanel = CreateUI("TextContents", ui.LoggerOutputPanel);
+            logger.EntryPrefab = CreateText("LogEntry", PrefabsRoot(), null).gameObject;
+            ACommandColumnHeader header = ui.CommandColumnHeader.GetComponent<ACommandColumnHeader>();
+            header.TurnLabelText = CreateText("TurnLabelText", ui.CommandColumnHeader, null).gameObject;
+            header.TurnNumberText = CreateText("TurnNumberText", ui.CommandColumnHeader, null).gameObject;
+            header.YearLabelText = CreateText("YearLabelText", ui.CommandColumnHeader, null).gameObject;
+            header.YearText = CreateText("YearText", ui.CommandColumnHeader, null).gameObject;
+            header.CurrentAgeNameText = CreateText("CurrentAgeNameText", ui.CommandColumnHeader, null).gameObject;
+            header.AgeRuleContainer = CreateUI("AgeRuleContainer", ui.CommandColumnHeader);
+            header.AgeRulePrefab = CreateText("AgeRule", PrefabsRoot(), null).gameObject;
+
+            BuildInGamePanels(ui, canvasObj);
+
+            // The dialogs shared with the main menu: message dialog, save/load dialog; the options
+            // dialog is made from the options manager's prefab when the UI starts.
+            ui.MessageDialog = CreateMessageDialog("MessageDialog", canvasObj).gameObject;
+            ui.SaveLoadDialog = CreateSaveLoadDialog(canvasObj).gameObject;
+            ui.HotseatSaveConfirmationDialog = CreateCloudSaveConfirmDialog("HotseatSaveConfirmationDialog", canvasObj).gameObject;
+            return canvasObj;
+        }
+
+        /// <summary>
+        /// The in-game panels' own parts: buttons, texts, containers and entry templates, the help
+        /// dialog and the pop-up menu prefab.
+        /// </summary>
+        private static void BuildInGamePanels(AUIManager ui, GameObject canvasObj)
+        {
+            // An entry template: a button with a text
+            GameObject entryPrefab = CreateButton("Entry", PrefabsRoot(), null).gameObject;
+
+            AMiscButtonPanel misc = ui.MiscButtonPanel.GetComponent<AMiscButtonPanel>();
+            misc.SettingsButton = CreateButton("SettingsButton", ui.MiscButtonPanel, "UI-Settings");
+            misc.DiplomacyButton = CreateButton("DiplomacyButton", ui.MiscButtonPanel, "UI-Diplomacy");
+            misc.GameLogButton = CreateButton("GameLogButton", ui.MiscButtonPanel, "UI-GameLog");
+            misc.TimelineButton = CreateButton("TimelineButton", ui.MiscButtonPanel, "UI-Timeline");
+            misc.ResearchButton = CreateButton("ResearchButton", ui.MiscButtonPanel, "UI-Research");
+            misc.InfopediaButton = CreateButton("InfopediaButton", ui.MiscButtonPanel, "UI-Infopedia");
+            misc.HelpButton = CreateButton("HelpButton", ui.MiscButtonPanel, "UI-Help");
+
+            ABuilderButtonPanel builder = ui.BuilderButtonPanel.GetComponent<ABuilderButtonPanel>();
+            builder.BuilderButton = CreateButton("BuilderButton", ui.BuilderButtonPanel, "UI-Builder");
+            builder.AlertIndicator = CreateUI("AlertIndicator", ui.BuilderButtonPanel);
+            builder.BuildImprovementPickerPanel = CreateUI("BuildImprovementPickerPanel", ui.BuilderButtonPanel);
+
+            AArmyPanel army = ui.ArmyPanel.GetComponent<AArmyPanel>();
+            army.TitleText = CreateText("TitleText", ui.ArmyPanel, null);
+            army.UnitListContainer = CreateUI("Units", ui.ArmyPanel);
+            army.UnitEntryPrefab = entryPrefab;
+            army.ActionContainer = CreateUI("Actions", ui.ArmyPanel);
+            army.ActionEntryPrefab = entryPrefab;
+
+            ARegionInfoPanel2 region = ui.RegionInfoPanel2.GetComponent<ARegionInfoPanel2>();
+            region.RegionNameText = CreateText("RegionNameText", ui.RegionInfoPanel2, null);
+            region.RegionStatusText = CreateText("RegionStatusText", ui.RegionInfoPanel2, null);
+            region.ResourcesPanel = CreateUI("ResourcesPanel", ui.RegionInfoPanel2);
+            region.ResourcesPanelContainer = CreateUI("Entries", region.ResourcesPanel);
+            region.DomainXPPanel = CreateUI("DomainXPPanel", ui.RegionInfoPanel2);
+            region.DomainXPPanelContainer = CreateUI("Entries", region.DomainXPPanel);
+            region.ResourceEntryPrefab = CreateText("ResourceEntry", PrefabsRoot(), null).gameObject;
+
+            ATileInfoPanel tileInfo = ui.SelectedInfoPanel.GetComponent<ATileInfoPanel>();
+            tileInfo.TitleText = CreateText("TitleText", ui.SelectedInfoPanel, null);
+            tileInfo.DetailText = CreateText("DetailText", ui.SelectedInfoPanel, null);
+
+            AOutlinerPanel outliner = ui.OutlinerPanel.GetComponent<AOutlinerPanel>();
+            outliner.CityListContainer = CreateUI("Cities", ui.OutlinerPanel);
+            outliner.UnitListContainer = CreateUI("Units", ui.OutlinerPanel);
+            outliner.EntryPrefab = entryPrefab;
+
+            AAlertPanel alertPanel = ui.AlertPanel.GetComponent<AAlertPanel>();
+            alertPanel.EntryPrefab = entryPrefab;
+            alertPanel.EntryContainer = CreateUI("Entries", ui.AlertPanel).transform;
+
+            AResourcePanel2 resources = ui.ResourcePanel2.GetComponent<AResourcePanel2>();
+            foreach (string key in new[] { APlayer.cResCoin, APlayer.cResKnowledge, APlayer.cResCulture, APlayer.cResImprovementPoints })
+            {
+                resources.ResourceKeys.Add(key);
+                TextMeshProUGUI text = CreateText(key, ui.ResourcePanel2, null);
+                text.gameObject.AddComponent<ATooltip>();
+                resources.ResourceTexts.Add(text);
+            }
+
+            APriorityAlertPanel priority = ui.PriorityAlertPanel.GetComponent<APriorityAlertPanel>();
+            priority.TitleText = CreateText("TitleText", ui.PriorityAlertPanel, null);
+            priority.MessageText = CreateText("MessageText", ui.PriorityAlertPanel, null);
+
+            AInfopediaDialog pedia = ui.InfopediaDialog.GetComponent<AInfopediaDialog>();
+            pedia.TitleText = CreateText("TitleText", ui.InfopediaDialog, null);
+            pedia.BodyText = CreateText("BodyText", ui.InfopediaDialog, null);
+            pedia.TopicImage = CreateUI("TopicImage", ui.InfopediaDialog).AddComponent<Image>();
+            pedia.RelatedContainer = CreateUI("Related", ui.InfopediaDialog);
+            pedia.RelatedEntryPrefab = entryPrefab;
+            AClickBinding.Bind(CreateButton("BackButton", ui.InfopediaDialog, "UI-Back"), pedia, "GoBack");
+            AClickBinding.Bind(CreateButton("CloseButton", ui.InfopediaDialog, "UI-Close"), pedia, "CloseDialog");
+
+            // The help dialog: text, title, image, its buttons (each a button whose label is "panel/label"),
+            // the don't-show toggle and the history buttons
+            AHelpDialog help = ui.ViewHelpDialog.AddComponent<AHelpDialog>();
+            help.HelpTitleText = CreateText("HelpTitleText", ui.ViewHelpDialog, null).gameObject;
+            help.HelpTextArea = CreateText("HelpTextArea", ui.ViewHelpDialog, null).gameObject;
+            help.HelpImage = CreateUI("HelpImage", ui.ViewHelpDialog);
+            help.HelpImage.AddComponent<Image>();
+            help.HelpVideo = CreateUI("HelpVideo", ui.ViewHelpDialog);
+            help.HelpVideo.AddComponent<UnityEngine.Video.VideoPlayer>();
+            help.HelpButtonPanel = CreateUI("HelpButtonPanel", ui.ViewHelpDialog);
+            GameObject helpButton = CreateUI("HelpButton", PrefabsRoot());
+            helpButton.AddComponent<Image>();
+            helpButton.AddComponent<Button>();
+            CreateText("label", CreateUI("panel", helpButton), null);
+            help.ButtonPrefab = helpButton;
+            help.HelpDontShowToggle = CreateUI("HelpDontShowToggle", ui.ViewHelpDialog);
+            help.HelpDontShowToggle.AddComponent<Toggle>();
+            help.HelpDontShowToggleText = CreateText("HelpDontShowToggleText", ui.ViewHelpDialog, null).gameObject;
+            help.HelpCycleNextButton = CreateButton("HelpCycleNextButton", ui.ViewHelpDialog, null).gameObject;
+            help.HelpCyclePrevButton = CreateButton("HelpCyclePrevButton", ui.ViewHelpDialog, null).gameObject;
+
+            // The game menu: back to the game
+            AClickBinding.Bind(CreateButton("ResumeButton", ui.GameMenu, "UI-Resume"), ui.GameMenu.GetComponent<ADialogBase>(), "CloseDialog");
+
+            // Pop-up menus (AUIManager.OpenMenu) go on the menu layer, made from the string list menu
+            CreateUI("MenuLayerPanel", canvasObj);
+            GameObject menu = CreateUI("StringListMenu", PrefabsRoot());
+            AMenu menuComp = menu.AddComponent<AMenu>();
+            menuComp.EntryPrefab = entryPrefab;
+            Resources.Register("UI/StringListMenu", menu);
+        }
+
+        // Helpers ---------------------------------------------------------------------------------------------
+
+        private static GameObject CreateChild(string name, GameObject parent)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>A manager object under the world, named after its component.</summary>
+        private static T Manager<T>(GameObject world) where T : Component
+        {
+            string name = typeof(T).Name.Substring(1);
+            return CreateChild(name, world).AddComponent<T>();
+        }
+
+        /// <summary>Every Sprite field of the component, from the folder (blank placeholders headless).</summary>
+        private static void SetSprites(Component component, string folder)
+        {
+            foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.FieldType == typeof(Sprite) && field.GetValue(component) == null)
+                {
+                    field.SetValue(component, Resources.Load<Sprite>(folder + field.Name));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace ElveNo.Tests.Cards
+{
+    /// <summary>
+    /// The jobs of the card engine, each as the game runs it: an entity made from its info, a tech
+    /// played, an event offered through the card queue, a buff that runs out, a culture power used.
+    /// </summary>
+    public class CardJobTests
+    {
+        [Fact]
+        public void EntityIsCreatedFromItsInfoOnALocationForAPlayer()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            ALocation loc = CardWorld.Location(3, 4);
+            AEntityInfo info = AEntityInfoManager.Instance.Get("U_WARRIOR");
+
+            AEntity unit = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, p1, loc), "U_WARRIOR", loc, 1, false);
+
+            Assert.IsType<AEntityCharacter>(unit);
+            Assert.Equal(1, unit.PlayerNum);
+            Assert.Same(loc, unit.CurrentLoc);
+            Assert.Contains(unit, loc.Entities);
+            Assert.Contains(unit, p1.Entities);
+            Assert.True(unit.HasTag("Combatant"));
+            Assert.Equal(20f, CardWorld.Data(unit, "StatHealth"));
+            Assert.Equal(MovementType.MT_Land, ((AEntityCharacter)unit).MoveType);
+            AEntity second = AEntity.CreateEntity(null, "U_WARRIOR", loc, 1, false);
+            Assert.NotEqual(unit.InstanceID, second.InstanceID);
+
+            Assert.Contains(unit, p1.Entities);
+        }
+
+        [Fact]
+        public void PlayingATechChangesThePlayersGameData()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            ACard tech = CardWorld.Card("TECHAGE1-AGRICULTURE");
+
+            Assert.Equal(CanPlayResult.CPR_CanPlay, tech.CanPlay(null, true, null, true, p1));
+            tech.Play(null, null, p1);
+
+            Assert.Equal(1f, CardWorld.Data(p1, "AvailableB_GRANARY"));
+            Assert.Equal(1f, CardWorld.Data(p1, "AvailableB_TILEIMP_BAKERY"));
+            Assert.Equal(0f, CardWorld.Data(game.GetPlayer(2), "AvailableB_GRANARY"));
+        }
+
+        [Fact]
+        public void QueuedEventOffersItsChoicesAndTheChosenOneApplies()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            CardWorld.Set(p1, "ResCoin", 12f);
+            AQueuedCard queued = new AQueuedCard();
+            queued.Card = CardWorld.Card("EVENTS-WANDERINGSCHOLAR");
+            queued.PlayerNum = 1;
+            queued.PlayType = CardPlayType.CPT_Event;
+            game.AddToCardQueue(queued);
+
+            Assert.True(game.CheckCardQueue());
+            GameObject dialog = AUIManager.Instance.ExplorationEventDialog;
+            Assert.True(dialog.activeSelf);
+            Button host = dialog.transform.Find("Choice0").GetComponent<Button>();
+            Assert.True(host.interactable);
+            Assert.NotNull(dialog.transform.Find("Choice1"));
+
+            host.onClick.Invoke();
+
+            Assert.Equal(2f, CardWorld.Data(p1, "ResCoin"));
+            Assert.Equal(15f, CardWorld.Data(p1, "ResKnowledge"));
+            Assert.False(dialog.activeSelf);
+            Assert.True(game.IsCardQueueEmpty());
+            Assert.False(game.CheckCardQueue());
+        }
+
+        [Fact]
+        public void BuffRaisesAValueAndEndsWhenItsTimeRunsOut()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            AEntity unit = AEntity.CreateEntity(null, "U_WARRIOR", CardWorld.Location(1, 1), 1, false);
+            AEntity settler = AEntity.CreateEntity(null, "U_SETTLER", CardWorld.Location(2, 1), 1, false);
+            AGameData gd = unit.GetComponent<AGameData>();
+
+            CardWorld.Card("EVENTS-WARDRUMS").Play(null, null, p1);
+
+            Assert.Equal(8f, gd.GetFloatValue("StatCommand"));
+            Assert.Equal(0f, CardWorld.Data(settler, "StatCommand"));
+            Assert.NotNull(gd.FindExistingBuff("WARDRUMS"));
+            // Refreshed to the card's 2 turns, it ends at the turn before start + 2
+            gd.UpdateBuffs();
+            Assert.Equal(8f, gd.GetFloatValue("StatCommand"));
+            game.TurnCount += 1;
+            gd.UpdateBuffs();
+            Assert.Null(gd.FindExistingBuff("WARDRUMS"));
+            Assert.Equal(5f, gd.GetFloatValue("StatCommand"));
+        }
+
+        [Fact]
+        public void CulturePowerIsUsedPaidForAndCoolsDown()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            ACulturePowerManager powers = p1.GetComponent<ACulturePowerManager>();
+            if (powers.GetCulturePower("CP_INSPIRE") == null)
+            {
+                powers.LoadXMLs();
+            }
+            CardWorld.Set(p1, "ResCulture", 45f);
+            List<string> usable = new List<string>();
+            powers.GetUsablePowers(usable, "Government", p1, null, CulturePowerType.CPT_Direct, CulturePowerType.CPT_None);
+            Assert.Equal(new List<string> { "CP_INSPIRE" }, usable);
+
+            Assert.True(powers.UsePower("CP_INSPIRE", p1, null));
+
+            Assert.Equal(25f, CardWorld.Data(p1, "ResCulture"));
+            Assert.Equal(15f, CardWorld.Data(p1, "ResKnowledge"));
+            // Affordable again, but on its 3-turn cooldown
+            Assert.False(powers.UsePower("CP_INSPIRE", p1, null));
+            Assert.Equal(25f, CardWorld.Data(p1, "ResCulture"));
+            game.TurnCount += 3;
+            Assert.True(powers.UsePower("CP_INSPIRE", p1, null));
+            Assert.Equal(30f, CardWorld.Data(p1, "ResKnowledge"));
+        }
+    }
+}

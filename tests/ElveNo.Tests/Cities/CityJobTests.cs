@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace ElveNo.Tests.Cities
+{
+    /// <summary>
+    /// One test per job of the cities and economy: research, production and growth, workers,
+    /// trade, religion, diplomacy, megaprojects.
+    /// </summary>
+    public class CityJobTests
+    {
+        [Fact]
+        public void TechIsResearchedOverTurnsAndTheAdvanceOpensTheNextAge()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            Assert.Equal(1, plr.GetAgeNumber());
+            ACard agriculture = ADeckManager.Instance.FindCardAuto("TECHAGE1-AGRICULTURE");
+            ACommandManager.Instance.CommandSetCurrentTech(plr.PlayerNum, agriculture);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Same(agriculture, plr.GetCurrentTech());
+
+            // 20 points: 12 knowledge a turn finishes it in the second turn
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResKnowledge, 12f);
+            CityWorld.TurnStart(plr);
+            Assert.False(plr.HasResearched("TECHAGE1-AGRICULTURE"));
+            Assert.Equal(12f, plr.GetTechPointsForTech(agriculture));
+            gd.AdjustBaseValue(APlayer.cResKnowledge, 12f, true);
+            CityWorld.TurnStart(plr);
+            Assert.True(plr.HasResearched("TECHAGE1-AGRICULTURE"));
+            Assert.Null(plr.GetCurrentTech());
+            Assert.Equal(4f, CityWorld.Res(plr, APlayer.cResKnowledge));
+            Assert.True(plr.CheckUnlock("B_GRANARY"));
+
+            // The advance into age 2 wants two techs of age 1: refused with one, taken with two
+            ACard advance = ADeckManager.Instance.FindCardAuto("TECHAGE1-ADVANCE_AGE2");
+            ACommandManager.Instance.CommandSetCurrentTech(plr.PlayerNum, advance);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Null(plr.GetCurrentTech());
+            Assert.Equal(AStringTable.Instance.GetString("UI-Research-MissingPrerequisite"), ACommandManager.Instance.LastRefusalText);
+            plr.SetResearched("TECHAGE1-TOOLMAKING");
+            Assert.True(plr.SetCurrentTech(advance, out string failure), failure);
+            gd.SetBaseValue(APlayer.cResKnowledge, 1000f);
+            CityWorld.TurnStart(plr);
+            Assert.True(plr.HasResearched("TECHAGE1-ADVANCE_AGE2"));
+            Assert.Equal("TECHAGE2-BASE", plr.GetAge());
+            Assert.Equal(2, plr.GetAgeNumber());
+            Assert.Contains("TECHAGE2-BASE", game.ChosenAges);
+        }
+
+        [Fact]
+        public void CityGrowsAndBuildsTheQueuedBuildingAfterItsTurns()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ACity city = CityWorld.City(1, 3, 3, 1, (ACity.cProductionPoints, 10f), (ACity.cResCityFood, 8f), (APlayer.cResCoin, 3f));
+            ACommandManager.Instance.CommandSetProduction(city, "B_GRANARY", 0);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.True(city.PrimaryProductionQueue.ContainsEntity("B_GRANARY"));
+            float coin = CityWorld.Res(plr, APlayer.cResCoin);
+
+            // 30 points at 10 a turn; growth to 2 wants 10 + 5 food, 8 a turn
+            CityWorld.TurnStart(plr);
+            CityWorld.TurnStart(plr);
+            Assert.Equal(20f, city.PrimaryProductionQueue.GetProductionPoints(AEntityInfoManager.Instance.Get("B_GRANARY")));
+            Assert.Equal(2, city.GetPopulation());
+            Assert.Equal(1f, city.GetFoodStored());
+            Assert.Equal(0, city.GetBuildingCount("B_GRANARY"));
+            CityWorld.TurnStart(plr);
+            Assert.Equal(1, city.GetBuildingCount("B_GRANARY"));
+            Assert.True(city.PrimaryProductionQueue.IsEmpty());
+            Assert.Equal(coin + 9f, CityWorld.Res(plr, APlayer.cResCoin));
+
+            // The granary's food counts from then on
+            Assert.Equal(10f, city.GetProjectedIncome(ACity.cResCityFood));
+        }
+
+        [Fact]
+        public void WorkersMovedOntoTilesChangeTheYieldAndAFullSlotIsRefused()
+        {
+            CityWorld.Create(2);
+            ACity city = CityWorld.City(1, 3, 3, 3);
+            CityWorld.WorkTile(city, 4, 3, "T_FARM", 2, ACity.cResCityFood, 2f);
+            CityWorld.WorkTile(city, 3, 4, "T_MINE", 1, ACity.cProductionPoints, 3f);
+            city.FullRefreshEconomy(false);
+            Assert.Equal(0f, city.GetProjectedIncome(ACity.cResCityFood));
+
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, "T_FARM", 2);
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, "T_MINE", 1);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(4f, city.GetProjectedIncome(ACity.cResCityFood));
+            Assert.Equal(3f, city.GetProjectedIncome(ACity.cProductionPoints));
+            city.HasAnyFreeWorkers(out int free);
+            Assert.Equal(0, free);
+
+            // One back off the farm, and the mine has no room for it
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, "T_FARM", -1);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(2f, city.GetProjectedIncome(ACity.cResCityFood));
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, "T_MINE", 1);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(AStringTable.Instance.GetString("UI-Workers-SlotsFull"), ACommandManager.Instance.LastRefusalText);
+            Assert.Equal(3f, city.GetProjectedIncome(ACity.cProductionPoints));
+            city.HasAnyFreeWorkers(out free);
+            Assert.Equal(1, free);
+        }
+
+        [Fact]
+        public void GoodsExportedByOnePlayerAreImportedByAnother()
+        {
+            CityWorld.Create(2);
+            APlayer seller = CityWorld.Player(1);
+            APlayer buyer = CityWorld.Player(2);
+            CityWorld.Meet(seller, buyer, DiplomaticRelationship.DR_Peace);
+            ACity maker = CityWorld.City(1, 3, 3, 1, (AGame.cGameDataGoodsPrefix + "Tools", 2f));
+            ACity user = CityWorld.City(2, 8, 8, 1);
+            seller.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 0f);
+            buyer.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 50f);
+
+            // Export slot after the one import slot of a level 1 region
+            ACommandManager.Instance.CommandSetImportExportGood(maker, 1, "Tools");
+            ACommandManager.Instance.CommandSetImportExportGood(user, 0, "Tools");
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("", ACommandManager.Instance.LastRefusalText);
+            Assert.Equal(1f, maker.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+            Assert.Equal(1f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+
+            // The buyer pays the trade value with the markup to the seller
+            CityWorld.TurnStart(buyer);
+            float price = ACity.GetImportCost(buyer, "Tools");
+            Assert.Equal(6f, price, 3);
+            Assert.Equal(50f - price, CityWorld.Res(buyer, APlayer.cResCoin), 3);
+            Assert.Equal(price, CityWorld.Res(seller, APlayer.cResCoin), 3);
+
+            // Cleared, the goods stop moving
+            ACommandManager.Instance.CommandClearImportExportGood(user, 0);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(0f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+        }
+
+        [Fact]
+        public void ReligionFoundedInARegionSpreadsToTheRegionsAround()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer founder = CityWorld.Player(1);
+            ACity home = CityWorld.City(1, 3, 3, 4, (ACity.cResCityFaith, 5f));
+            ACity near = CityWorld.City(2, 5, 3, 4);
+            Assert.Contains("REL_SUN", game.GetAvailableDefaultReligions());
+            game.GetDefaultReligionInfo("REL_SUN", out AReligionInfo sun);
+
+            ACommandManager.Instance.CommandCreateReligion(sun, home.GetTileCoord(), true);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(1, game.GetFoundedReligionCount());
+            Assert.DoesNotContain("REL_SUN", game.GetAvailableDefaultReligions());
+            Assert.Equal("REL_SUN", founder.GetReligion());
+            Assert.Equal(1, game.GetReligionController("REL_SUN", out AEntityTile birthplace));
+            Assert.Same(home.GetTile(), birthplace);
+            Assert.Equal(4, home.GetReligiousPopulation()["REL_SUN"]);
+            Assert.False(near.HasAnyReligion());
+
+            // The founder's turn: the faith presses on the region two tiles away
+            CityWorld.TurnStart(founder);
+            Assert.True(near.HasAnyReligion());
+            Assert.True(near.GetReligions(false)["REL_SUN"] > 0f);
+            Assert.True(game.GetGlobalReligionPopulation(false)["REL_SUN"] >= 4f);
+        }
+
+        [Fact]
+        public void WarIsDeclaredAndPeaceMadeFromThePlayerView()
+        {
+            CityWorld.Create(2);
+            APlayer me = CityWorld.Player(1);
+            APlayer them = CityWorld.Player(2);
+            CityWorld.Meet(me, them, DiplomaticRelationship.DR_Peace);
+            ACard war = ADeckManager.Instance.FindCardAuto(APlayerViewDialog.cDeclareWarCard);
+            ACard peace = ADeckManager.Instance.FindCardAuto(APlayerViewDialog.cMakePeaceCard);
+
+            ACommandManager.Instance.CommandSendPlayerAction(me.PlayerNum, war, them.PlayerNum);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(DiplomaticRelationship.DR_War, me.GetDiplomaticRelationship(them.PlayerNum));
+            Assert.Equal(DiplomaticRelationship.DR_War, them.GetDiplomaticRelationship(me.PlayerNum));
+            Assert.True(me.IsAtWar());
+
+            ACommandManager.Instance.CommandSendPlayerAction(me.PlayerNum, peace, them.PlayerNum);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(DiplomaticRelationship.DR_Peace, them.GetDiplomaticRelationship(me.PlayerNum));
+            Assert.False(me.IsAtWar());
+        }
+
+        [Fact]
+        public void MegaprojectStageIsLaunchedAndTheNextOneOpens()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResCoin, 100f);
+            float knowledge = gd.GetFloatValue(APlayer.cResKnowledge);
+
+            ACommandManager.Instance.CommandMegaprojectAttemptStage(plr.PlayerNum, "MEGAPROJECT_GREATLIBRARY", "MEGAPROJECTS-GREATLIBRARY_STAGE1");
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("MEGAPROJECT_GREATLIBRARY", plr.GetActiveMegaproject());
+            Assert.Equal(MegaprojectStageState.MSS_Completed, plr.GetMegaprojectStageStateFromData("MEGAPROJECT_GREATLIBRARY", "MEGAPROJECTS-GREATLIBRARY_STAGE1"));
+            Assert.Equal(40f, gd.GetFloatValue(APlayer.cResCoin));
+            Assert.Equal(knowledge + 30f, gd.GetFloatValue(APlayer.cResKnowledge));
+            Assert.Equal("MEGAPROJECTS-GREATLIBRARY_STAGE2", plr.GetLatestMegaprojectStage("MEGAPROJECT_GREATLIBRARY"));
+            Assert.False(plr.IsMegaprojectComplete("MEGAPROJECT_GREATLIBRARY"));
+        }
+
+        [Fact]
+        public void SocialFabricPointsAreSpentFromTheWildcardsAndRefusedBeyondThem()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            game.CurrPlayer = plr;
+            plr.InitSocialFabric();
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            float before = plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
+
+            ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { ADomainManager.cDomainGovernment, 3 } });
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(before, plr.GetSocialFabricValue(ADomainManager.cDomainGovernment));
+            Assert.Equal(AStringTable.Instance.GetString("UI-SocialFabric-NotEnoughPoints"), ACommandManager.Instance.LastRefusalText);
+
+            ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { ADomainManager.cDomainGovernment, 2 } });
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(before + 2f, plr.GetSocialFabricValue(ADomainManager.cDomainGovernment));
+            Assert.Equal(0f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ElveNo.Start;
+using UnityEngine;
+using Xunit;
+
+namespace ElveNo.Tests.NewGame
+{
+    /// <summary>
+    /// New game from the main menu: the settings panel, quick start, the verification test launch and
+    /// the seed rule, through AApplicationState.LaunchNewGame as the program runs it.
+    /// </summary>
+    public class NewGameTests
+    {
+        private static void BuildMenu()
+        {
+            HeadlessEngine.Reset();
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ElveNoNewGame-" + Guid.NewGuid().ToString("N"));
+            AWorldBuilder.BuildMainMenu();
+            HeadlessEngine.RunFrames(3);
+        }
+
+        private static void RunUntilLoaded()
+        {
+            HeadlessEngine.RunFrame();
+            for (int i = 0; i < 20 && AApplicationState.IsGameLoading(); ++i)
+            {
+                HeadlessEngine.RunFrame();
+            }
+            Assert.False(AApplicationState.IsGameLoading());
+        }
+
+        /// <summary>
+        /// Through the settings panel: map size, player count and seed chosen, then Start.
+        /// </summary>
+        private static void LaunchFromSettingsPanel(string sizeID, int playerCount, string seedText)
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.CustomGameButton.onClick.Invoke();
+            HeadlessEngine.RunFrame();
+            ANewGameSettingsPanel panel = AMainMenuPanel.Instance.NewGameSettingsPanel;
+            Assert.True(panel.gameObject.activeInHierarchy);
+
+            panel.MapSizeDropdown.value = ABiomeManager.Instance.GetAllMapSizeIDs().IndexOf(sizeID);
+            panel.PlayerCountDropdown.value = panel.PlayerCountDropdown.options.FindIndex(o => o.text == playerCount.ToString());
+            panel.MapSeedEntryPanel.text = seedText;
+            panel.StartButton.onClick.Invoke();
+            RunUntilLoaded();
+        }
+
+        private static string[] TerrainSnapshot()
+        {
+            AMapController map = AMapController.Instance;
+            string[] terrain = new string[map.Width * map.Height];
+            for (int y = 0; y < map.Height; ++y)
+            {
+                for (int x = 0; x < map.Width; ++x)
+                {
+                    terrain[y * map.Width + x] = map.GetLocation(new ATileCoord(x, y)).TerrainType;
+                }
+            }
+            return terrain;
+        }
+
+        private static bool IsLand(ALocation loc)
+        {
+            return loc.GetTerrainType().Tags.Contains(ATerrainType.cTerrainTagLand);
+        }
+
+        [Fact]
+        public void SettingsPanelLaunchesMapOfChosenSizeWithPlayersAtTheirStarts()
+        {
+            LaunchFromSettingsPanel("Small", 3, "1234");
+
+            AMapController map = AMapController.Instance;
+            Assert.Equal(1234, map.MapParams.Seed);
+            Assert.Equal(48, map.Width);
+            Assert.Equal(48, map.Height);
+            Assert.Equal(48 * 48, map.GetAllLocations().Count);
+            List<ALocation> all = map.GetAllLocations();
+            Assert.Contains(all, IsLand);
+            Assert.Contains(all, loc => !IsLand(loc));
+
+            List<APlayer> players = AGame.Instance.Players;
+            Assert.Equal(3, players.Count);
+            Assert.Equal(APlayerType.PT_Human, players[0].PlayerType);
+            Assert.Equal(players[0], AGame.Instance.CurrPlayer);
+            HashSet<string> personalities = new HashSet<string>();
+            HashSet<string> nations = new HashSet<string>();
+            foreach (APlayer plr in players)
+            {
+                // The panel gives no nation twice.
+                Assert.True(nations.Add(plr.SetupState.ConfigID), plr.SetupState.ConfigID + " twice");
+                ALocation start = map.GetLocation(ABiomeManager.Instance.GetAssignedStartingLocation(plr.PlayerNum));
+                Assert.True(IsLand(start));
+                // The homeland and the starting units stand on the player's start.
+                Assert.Contains(start.Entities, ent => ent.PlayerNum == plr.PlayerNum && ent.TypeID == "B_HOMELAND");
+                Assert.Contains(start.Entities, ent => ent.PlayerNum == plr.PlayerNum && ent.TypeID == "U_SETTLER");
+                if (plr.PlayerType == APlayerType.PT_AI)
+                {
+                    personalities.Add(plr.GetComponent<APlayerAI>().GetPersonality().ToString());
+                }
+            }
+            // Every AI has its own personality.
+            Assert.Equal(2, personalities.Count);
+            Assert.DoesNotContain(PlayerAIPersonality.AIP_Default.ToString(), personalities);
+        }
+
+        [Fact]
+        public void SameSeedGivesSameMapAndAnotherSeedAnother()
+        {
+            LaunchFromSettingsPanel("Small", 4, "77");
+            AMapCreateParams launched = AMapController.Instance.MapParams;
+            string[] first = TerrainSnapshot();
+            List<ATileCoord> firstStarts = new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values);
+
+            // A new game replaces the running one; the same seed makes the same map and starts.
+            AApplicationState.Instance.LaunchNewGame(CopyParams(launched, 77));
+            RunUntilLoaded();
+            Assert.Equal(4, AGame.Instance.Players.Count);
+            Assert.Equal(first, TerrainSnapshot());
+            Assert.Equal(firstStarts, new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values));
+
+            AApplicationState.Instance.LaunchNewGame(CopyParams(launched, 78));
+            RunUntilLoaded();
+            Assert.NotEqual(first, TerrainSnapshot());
+
+            // A seed that is not a number is not taken: the map gets a random seed of its own.
+            LaunchFromSettingsPanel("Small", 4, "seventy");
+            Assert.NotEqual(-1, AMapController.Instance.MapParams.Seed);
+            Assert.Equal(48 * 48, AMapController.Instance.Locations.Count);
+        }
+
+        private static AMapCreateParams CopyParams(AMapCreateParams from, int seed)
+        {
+            AMapCreateParams copy = new AMapCreateParams();
+            copy.SizeID = from.SizeID;
+            copy.Width = from.Width;
+            copy.Height = from.Height;
+            copy.BiomeSetID = from.BiomeSetID;
+            copy.Seed = seed;
+            foreach (APlayerSetupState setup in from.PlayerSetup)
+            {
+                APlayerSetupState setupCopy = new APlayerSetupState();
+                setupCopy.CopyFrom(setup);
+                copy.PlayerSetup.Add(setupCopy);
+            }
+            return copy;
+        }
+
+        [Fact]
+        public void QuickStartLaunchesOneHumanAndSevenAIOn84x54()
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
+            HeadlessEngine.RunFrame();
+            AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
+            RunUntilLoaded();
+
+            Assert.Equal(84, AMapController.Instance.Width);
+            Assert.Equal(54, AMapController.Instance.Height);
+            Assert.Equal(8, AGame.Instance.Players.Count);
+            Assert.Single(AGame.Instance.Players, plr => plr.PlayerType == APlayerType.PT_Human);
+            Assert.Equal(8, ABiomeManager.Instance.AssignedStartingPositions.Count);
+        }
+
+        [Fact]
+        public void VerificationTestLaunchesOneHumanAndThreeAIOn48x48()
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.RunVerificationTest();
+            RunUntilLoaded();
+
+            Assert.Equal(4, AGame.Instance.Players.Count);
+            Assert.Equal("TestHuman1", AGame.Instance.Players[0].PlayerName);
+            Assert.Equal(48 * 48, AMapController.Instance.Locations.Count);
+        }
+
+        [Fact]
+        public void StartPositionsAreSpacedApartOnValidLand()
+        {
+            LaunchFromSettingsPanel("Medium", 8, "5");
+
+            AMapController map = AMapController.Instance;
+            List<ATileCoord> starts = new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values);
+            Assert.Equal(8, starts.Count);
+            for (int i = 0; i < starts.Count; ++i)
+            {
+                for (int j = i + 1; j < starts.Count; ++j)
+                {
+                    Assert.True(starts[i].TileDistance(starts[j], true) >= 5, starts[i] + " and " + starts[j] + " are too close");
+                }
+                ALocation loc = map.GetLocation(starts[i]);
+                Assert.DoesNotContain(ATerrainType.cTerrainTagMountain, loc.GetTerrainType().Tags);
+                // The per-player biome clears the ring round every start to open land.
+                foreach (ALocation adj in loc.GetAdjacentLocations())
+                {
+                    Assert.Equal("TerrainTypeGrassland", adj.TerrainType);
+                }
+            }
+        }
+    }
+}
