@@ -35,10 +35,14 @@ namespace ElveNo.Start
             game.ShouldDoAutosaves = false;
             game.NewPlayerPrefab = BuildPlayerTemplate();
             game.LocationsRoot = CreateChild("Locations", world);
+            // The graveyard and green room hold entities off the map: hidden locations, with no phase updates
             game.Graveyard = CreateChild("Graveyard", world).AddComponent<ALocation>();
+            game.Graveyard.IsHiddenLocation = true;
             game.GreenRoom = CreateChild("GreenRoom", world).AddComponent<ALocation>();
+            game.GreenRoom.IsHiddenLocation = true;
             GameObject shared = CreateChild("SharedAttachments", world);
-            shared.AddComponent<AEntity>();
+            // The entity cards attach shared things to (named "SharedAttachments" in card targets)
+            shared.AddComponent<AEntity>().TypeID = ACardEffect.cSpecialEntitySharedAttachments;
             shared.AddComponent<AGameData>();
             game.SharedAttachments = shared;
             game.BattlefieldAttachmentPoint = CreateChild("BattlefieldAttachmentPoint", world);
@@ -48,8 +52,15 @@ namespace ElveNo.Start
             game.LocationDefaultMat = Resources.Load<Material>("Materials/LocationDefault");
             game.LocationHoverMat = Resources.Load<Material>("Materials/LocationHover");
 
-            // Managers
-            Manager<ADeckManager>(world);
+            // Managers; the deck manager holds one container per deck file, loaded as it wakes
+            ADeckManager decks = Manager<ADeckManager>(world);
+            foreach (TextAsset deckFile in LoadAllData("Data/Decks"))
+            {
+                ADeckContainer container = CreateChild("Deck-" + deckFile.name, decks.gameObject).AddComponent<ADeckContainer>();
+                container.DeckXML = deckFile;
+                // The event deck is drawn from in a new order each game
+                container.ShuffleAtGameStart = deckFile.name == "EVENTS";
+            }
             Manager<ATechManager>(world);
             Manager<AGoodsManager>(world).GoodsInfoXML = LoadData("Data/Goods");
             AAlertManager alerts = Manager<AAlertManager>(world);
@@ -96,9 +107,10 @@ namespace ElveNo.Start
             Manager<ACrisisManager>(world);
             Manager<ADestroyOnTurnEndManager>(world);
             Manager<ATelemetryManager>(world);
-            Manager<AMegaprojectManager>(world);
+            Manager<AMegaprojectManager>(world).MegaprojectsXML = LoadData("Data/Megaprojects");
 
             RegisterResourcePrefabs();
+            RegisterSelectableEntityPrefabs();
             return world;
         }
 
@@ -131,6 +143,32 @@ namespace ElveNo.Start
             GameObject overlayText = CreateUI("WorldOverlayText", PrefabsRoot());
             overlayText.AddComponent<TextMeshProUGUI>();
             Resources.Register("Prefabs/UI/WorldOverlayText", overlayText);
+        }
+
+        /// <summary>
+        /// The models of units, cities and towns (loaded by AEntity.GetPrefabNameForEntityType's path,
+        /// "Entities/&lt;kind&gt;/&lt;type ID&gt;"): each can be clicked on the map to select it.
+        /// </summary>
+        private static void RegisterSelectableEntityPrefabs()
+        {
+            foreach (TextAsset entities in LoadAllData("Data/Entities"))
+            {
+                foreach (System.Text.RegularExpressions.Match info in System.Text.RegularExpressions.Regex.Matches(entities.text, "<EntityInfo>(.*?)</EntityInfo>", System.Text.RegularExpressions.RegexOptions.Singleline))
+                {
+                    string body = info.Groups[1].Value;
+                    System.Text.RegularExpressions.Match id = System.Text.RegularExpressions.Regex.Match(body, "<ID>([^<]+)</ID>");
+                    bool isUnit = body.Contains("<string>" + AEntity.cTagUnit + "</string>");
+                    bool isCity = body.Contains("<string>" + AEntity.cTagCityCenter + "</string>") || body.Contains("<string>" + AEntity.cTagTown + "</string>");
+                    if (!id.Success || (!isUnit && !isCity))
+                    {
+                        continue;
+                    }
+                    string kind = isUnit ? "Units" : (body.Contains("<string>" + AEntity.cTagBuilding + "</string>") ? "Buildings" : "Misc");
+                    GameObject model = CreateChild(id.Groups[1].Value, PrefabsRoot());
+                    model.AddComponent<ASelectable>();
+                    Resources.Register("Entities/" + kind + "/" + id.Groups[1].Value, model);
+                }
+            }
         }
 
         /// <summary>
@@ -398,6 +436,54 @@ namespace ElveNo.Start
             help.HelpCycleNextButton = CreateButton("HelpCycleNextButton", ui.ViewHelpDialog, null).gameObject;
             help.HelpCyclePrevButton = CreateButton("HelpCyclePrevButton", ui.ViewHelpDialog, null).gameObject;
 
+            foreach (CommandColumnModuleType moduleType in new[] { CommandColumnModuleType.CCM_Tech, CommandColumnModuleType.CCM_Culture, CommandColumnModuleType.CCM_Domains })
+            {
+                GameObject moduleObj = CreateUI(moduleType.ToString(), ui.CommandColumn);
+                ACommandColumnModule module = moduleObj.AddComponent<ACommandColumnModule>();
+                module.ModuleType = moduleType;
+                module.StatusText = CreateText("StatusText", moduleObj, null);
+            }
+
+            AGameLog gameLog = ui.GameLog.GetComponent<AGameLog>();
+            gameLog.EntryContainer = CreateUI("Entries", ui.GameLog);
+            gameLog.EntryPrefab = CreateText("LogLine", PrefabsRoot(), null).gameObject;
+            AClickBinding.Bind(CreateButton("CloseButton", ui.GameLog, "UI-Close"), gameLog, "CloseDialog");
+
+            ADomainDialogPanel2 domainDialog = ui.DomainDialogPanel.GetComponent<ADomainDialogPanel2>();
+            domainDialog.TitleText = CreateText("TitleText", ui.DomainDialogPanel, null);
+            domainDialog.DetailText = CreateText("DetailText", ui.DomainDialogPanel, null);
+
+            ABuildHelperDialog buildHelper = ui.BuildHelperDialog.AddComponent<ABuildHelperDialog>();
+            buildHelper.TitleText = CreateText("TitleText", ui.BuildHelperDialog, null);
+            buildHelper.EntryContainer = CreateUI("Entries", ui.BuildHelperDialog);
+            buildHelper.EntryPrefab = entryPrefab;
+
+            ANationalSpiritSelectDialog spirit = ui.NationalSpiritSelectDialog.AddComponent<ANationalSpiritSelectDialog>();
+            spirit.TitleText = CreateText("TitleText", ui.NationalSpiritSelectDialog, null);
+            spirit.EntryContainer = CreateUI("Entries", ui.NationalSpiritSelectDialog);
+            spirit.EntryPrefab = entryPrefab;
+
+            AFactionViewDialog factions = ui.FactionViewDialog.AddComponent<AFactionViewDialog>();
+            factions.FactionText = CreateText("FactionText", ui.FactionViewDialog, null).gameObject;
+            factions.StandingsText = CreateText("StandingsText", ui.FactionViewDialog, null).gameObject;
+            ui.MegaprojectViewDialog.AddComponent<AMegaprojectViewDialog>().LaunchAnim = CreateUI("LaunchAnim", ui.MegaprojectViewDialog);
+
+            ATechViewDialog techView = ui.TechViewDialog.GetComponent<ATechViewDialog>();
+            techView.TitleText = CreateText("TitleText", ui.TechViewDialog, null).gameObject;
+            techView.DescriptionText = CreateText("DescriptionText", ui.TechViewDialog, null).gameObject;
+            techView.CostText = CreateText("CostText", ui.TechViewDialog, null).gameObject;
+            foreach (GameObject overDialog in new[] { ui.GameOverWinDialog, ui.GameOverLoseDialog })
+            {
+                AGameOverDialog gameOver = overDialog.GetComponent<AGameOverDialog>();
+                gameOver.TitleText = CreateText("TitleText", overDialog, null);
+                gameOver.DescriptionText = CreateText("DescriptionText", overDialog, null);
+            }
+
+            // The minimap sits in the screen's lower right corner
+            RectTransform minimapRect = ui.MinimapPanel.GetComponent<RectTransform>();
+            minimapRect.sizeDelta = new Vector2(200f, 200f);
+            ui.MinimapPanel.transform.localPosition = new Vector3(1800f, 120f, 0f);
+
             // The game menu: back to the game
             AClickBinding.Bind(CreateButton("ResumeButton", ui.GameMenu, "UI-Resume"), ui.GameMenu.GetComponent<ADialogBase>(), "CloseDialog");
 
@@ -407,6 +493,31 @@ namespace ElveNo.Start
             AMenu menuComp = menu.AddComponent<AMenu>();
             menuComp.EntryPrefab = entryPrefab;
             Resources.Register("UI/StringListMenu", menu);
+        }
+
+        /// <summary>
+        /// The game menu's entries that leave the game's own panels: save, load, options and back
+        /// to the main menu (those the UI template does not have yet).
+        /// </summary>
+        private static void AddGameMenuEntries(AUIManager ui, AApplicationState appState)
+        {
+            GameObject menu = ui.GameMenu;
+            if (menu.transform.Find("SaveButton") == null)
+            {
+                AClickBinding.Bind(CreateButton("SaveButton", menu, "UI-GameMenu-Save"), ui, nameof(AUIManager.ShowSaveGameDialog));
+            }
+            if (menu.transform.Find("LoadButton") == null)
+            {
+                AClickBinding.Bind(CreateButton("LoadButton", menu, "MainMenu-LoadButton"), ui, nameof(AUIManager.ShowLoadGameDialog));
+            }
+            if (menu.transform.Find("OptionsButton") == null)
+            {
+                AClickBinding.Bind(CreateButton("OptionsButton", menu, "MainMenu-SettingsButton"), ui, nameof(AUIManager.ShowOptionsDialog));
+            }
+            if (menu.transform.Find("MainMenuButton") == null)
+            {
+                AClickBinding.Bind(CreateButton("MainMenuButton", menu, "UI-GameMenu-MainMenu"), appState, nameof(AApplicationState.GoToMainMenu));
+            }
         }
 
         // Helpers ---------------------------------------------------------------------------------------------

@@ -23,6 +23,9 @@ namespace ElveNo.Start
         public const string cPrefabsRootName = "Prefabs";
         public const string cMenuCanvasName = "MainMenuCanvas";
 
+        /// <summary>The Steam app the run signs in to: Steam's shared test app (the game's own id is not in the tree).</summary>
+        public const uint cSteamAppID = 480;
+
         private static GameObject s_PrefabsRoot;
 
         // The option row prefabs, shared by the options dialog and the game settings dialog
@@ -59,6 +62,21 @@ namespace ElveNo.Start
             roots.Add(appStateObj);
 
             roots.Add(CreateRoot("Network", typeof(ANetworkManager)));
+
+            // The platforms: Steam (its stand-in's achievements are the game's) and the publisher's
+            // SDK (offline when no backend answers). Both persist across scenes: a run that already
+            // has one (set up by its host) keeps it.
+            if (ASteamManager.Instance == null)
+            {
+                WriteSteamAchievements(cSteamAppID, LoadData("Data/Achievements"));
+                GameObject steamObj = CreateRoot("SteamManager");
+                steamObj.AddComponent<ASteamManager>().SteamAppID = cSteamAppID;
+                roots.Add(steamObj);
+            }
+            if (AParadoxSDKManager.Instance == null)
+            {
+                roots.Add(CreateRoot("ParadoxSDK", typeof(AParadoxSDKManager)));
+            }
 
             // 2. Content (no packages owned), achievements, strings, sound, music
             roots.Add(CreateRoot("ContentManager", typeof(AContentManager)));
@@ -117,6 +135,7 @@ namespace ElveNo.Start
             appState.MainMenuUIPrefab = BuildMenuCanvasPrefab();
             appState.GameWorldPrefab = BuildGameWorldPrefab();
             appState.GameUIPrefab = BuildGameUIPrefab();
+            AddGameMenuEntries(appState.GameUIPrefab.GetComponent<AUIManager>(), appState);
 
             // Wake the scene in order, as its objects load
             foreach (GameObject root in roots)
@@ -455,6 +474,44 @@ namespace ElveNo.Start
             dialog.HotKeyMappingPrefab = hotkey;
             dialogObj.SetActive(false);
             return dialogObj;
+        }
+
+        /// <summary>
+        /// The Steam stand-in defines the app's achievements from its achievements file (under the
+        /// persistent data path): every achievement of the game's info is listed there, by its Steam
+        /// id; those already listed keep their state.
+        /// </summary>
+        public static void WriteSteamAchievements(uint appID, TextAsset infoXML)
+        {
+            List<AAchievementInfo> infos = ReadXml<List<AAchievementInfo>>(infoXML);
+            if (infos == null)
+            {
+                return;
+            }
+            string folder = Path.Combine(Application.persistentDataPath, "SteamStandIn", appID.ToString());
+            string file = Path.Combine(folder, "achievements.txt");
+            List<string> lines = File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
+            HashSet<string> listed = new HashSet<string>();
+            foreach (string line in lines)
+            {
+                int eq = line.LastIndexOf('=');
+                listed.Add((eq >= 0 ? line.Substring(0, eq) : line).Trim());
+            }
+            bool changed = false;
+            foreach (AAchievementInfo info in infos)
+            {
+                string id = string.IsNullOrEmpty(info.SteamID) ? info.ID : info.SteamID;
+                if (!string.IsNullOrEmpty(id) && listed.Add(id))
+                {
+                    lines.Add(id);
+                    changed = true;
+                }
+            }
+            if (changed)
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllLines(file, lines);
+            }
         }
 
         // Helpers ---------------------------------------------------------------------------------------------

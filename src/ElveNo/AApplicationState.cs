@@ -257,6 +257,7 @@ namespace ElveNo
             // A load from a running game starts from a fresh world, as from the main menu.
             if (GameWorld != null)
             {
+                GameObject oldWorld = GameWorld;
                 Destroy(GameWorld);
                 GameWorld = null;
                 if (GameUI != null)
@@ -264,7 +265,11 @@ namespace ElveNo
                     Destroy(GameUI);
                     GameUI = null;
                 }
-                yield return null;
+                // Destroyed objects go at the end of a frame.
+                while (oldWorld != null)
+                {
+                    yield return null;
+                }
             }
             if (CreateGameWorld())
             {

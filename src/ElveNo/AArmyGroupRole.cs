@@ -24,7 +24,41 @@ namespace ElveNo
 
 		public bool HasArrived()
 		{
-			throw new NotImplementedException("unwritten: AArmyGroupRole.HasArrived");
+			// The group this role belongs to has a stack within its front's radius (no front: not arrived)
+			if (FrontID < 0 || AGame.Instance == null)
+			{
+				return false;
+			}
+			foreach (APlayer plr in AGame.Instance.Players)
+			{
+				AArmyGroupController agc = (plr != null) ? plr.GetComponent<AArmyGroupController>() : null;
+				if (agc == null)
+				{
+					continue;
+				}
+				foreach (AArmyGroup group in agc.GetAllGroups())
+				{
+					if (group.Role != this)
+					{
+						continue;
+					}
+					APlayerAI ai = plr.GetComponent<APlayerAI>();
+					APlayerAIDataView dataView = (ai != null) ? ai.GetDataView() : null;
+					if (dataView == null)
+					{
+						return false;
+					}
+					foreach (ADataViewFront front in dataView.Fronts)
+					{
+						if (front != null && front.FrontID == FrontID)
+						{
+							return front.GetDistance(group) <= front.TileRadius;
+						}
+					}
+					return false;
+				}
+			}
+			return false;
 		}
 
 		public string DebugRoleName()

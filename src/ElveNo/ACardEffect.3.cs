@@ -1649,6 +1649,10 @@ namespace ElveNo
 
         // PayloadParam of CE_PlayCard: turns until a delayed play
         public static string cPayloadParamDelay = "Delay";
+        // PayloadParam of CE_PlayerMessage: the PlayerMessageType sent
+        public static string cPayloadParamMessageType = "MessageType";
+        // PayloadParam of CE_DataAlert: the fractions of the max that alert, '|' separated
+        public static string cPayloadParamThresholds = "Thresholds";
         // Player data of a treaty with another player
         public static string cTreatyDataPrefix = "Treaty-";
 
@@ -2006,7 +2010,34 @@ namespace ElveNo
 
         public bool DoCardEffectGatherResources(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectGatherResources");
+            clearUndoBuffer = true;
+            // What one worker would make on each target tile is gathered at once by the active
+            // player, times the payload (1 when empty)
+            float scale = 1f;
+            if (!string.IsNullOrEmpty(Payload) && !float.TryParse(Payload, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out scale))
+            {
+                ALogger.LogWarningFormat("CE_GatherResources bad payload {0}", Payload);
+                return false;
+            }
+            AGameData playerData = activePlayer.GetComponent<AGameData>();
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                AEntityTile tile = (loc != null) ? loc.GetTile() : obj.GetComponent<AEntityTile>();
+                if (tile == null)
+                {
+                    continue;
+                }
+                AResourceManifest yield = new AResourceManifest();
+                tile.GetWorkableYield(yield);
+                foreach (AResourceEntry entry in yield.Contents)
+                {
+                    playerData.AdjustBaseValue(entry.ID, entry.Count * scale, true);
+                    any = true;
+                }
+            }
+            return any;
         }
 
         public bool DoCardEffectCreateTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2110,7 +2141,51 @@ namespace ElveNo
 
         public bool DoCardEffectRevealHiddenTile(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRevealHiddenTile");
+            clearUndoBuffer = true;
+            // Payload: the hidden tile type the target players may now see (empty: the types of
+            // the target tiles); the tiles of that type show their hidden data
+            List<string> tileTypes = new List<string>();
+            List<APlayer> players = new List<APlayer>();
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    players.Add(plr);
+                    continue;
+                }
+                ALocation loc = GetLocationOf(obj);
+                AEntityTile tile = (loc != null) ? loc.GetTile() : null;
+                if (tile != null && !tileTypes.Contains(tile.TypeID))
+                {
+                    tileTypes.Add(tile.TypeID);
+                }
+            }
+            if (!string.IsNullOrEmpty(Payload))
+            {
+                tileTypes.Clear();
+                tileTypes.Add(Payload);
+            }
+            if (players.Count == 0)
+            {
+                players.Add(activePlayer);
+            }
+            foreach (APlayer plr in players)
+            {
+                foreach (string tileType in tileTypes)
+                {
+                    plr.GetComponent<AGameData>().SetBaseValue(APlayer.cTileTypeRevealedRoot + tileType, 1f);
+                }
+            }
+            foreach (ALocation loc in AMapController.Instance.Locations.Values)
+            {
+                AEntityTile tile = loc.GetTile();
+                if (tile != null && tileTypes.Contains(tile.TypeID) && tile.HasTag(AEntityTile.cTagHiddenUntilRevealed, false))
+                {
+                    tile.ApplyRevealHiddenData(tile.IsHiddenTo(loc.PlayerNum));
+                }
+            }
+            return tileTypes.Count > 0;
         }
 
         public bool DoCardEffectRebuildVisuals(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2176,7 +2251,25 @@ namespace ElveNo
 
         public bool DoCardEffectRefillCultureMeter(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectRefillCultureMeter");
+            clearUndoBuffer = true;
+            // Each target player's culture meter is filled to its max
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr == null)
+                {
+                    continue;
+                }
+                AGameData gd = plr.GetComponent<AGameData>();
+                float max = plr.GetCultureMeterMax();
+                if (gd.GetFloatValue(APlayer.cResCulture, 0f) < max)
+                {
+                    gd.SetBaseValue(APlayer.cResCulture, max);
+                }
+                any = true;
+            }
+            return any;
         }
 
         public bool DoCardEffectShowDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2247,7 +2340,36 @@ namespace ElveNo
 
         public bool DoCardEffectPlayerMessage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectPlayerMessage");
+            clearUndoBuffer = true;
+            // Payload: the card whose choices the active player offers each target player (the
+            // PayloadParam "MessageType:<PlayerMessageType>" sets another kind, PMT_Choice by default)
+            PlayerMessageType messageType = PlayerMessageType.PMT_Choice;
+            string typeText;
+            if (GetPayloadParamAsString(cPayloadParamMessageType, out typeText, false) && !Enum.TryParse(typeText, out messageType))
+            {
+                ALogger.LogWarningFormat("CE_PlayerMessage bad message type {0}", typeText);
+                return false;
+            }
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer other = obj.GetComponent<APlayer>();
+                if (other == null || other == activePlayer)
+                {
+                    continue;
+                }
+                APlayerMessage msg = new APlayerMessage();
+                msg.FromPlayer = activePlayer.PlayerNum;
+                msg.ToPlayer = other.PlayerNum;
+                msg.MessageType = messageType;
+                if (!string.IsNullOrEmpty(Payload))
+                {
+                    msg.Params.Add(APlayerMessage.cParamMessageCardChoice + ":" + Payload);
+                }
+                other.ReceivePlayerMessage(msg, false);
+                any = true;
+            }
+            return any;
         }
 
         public bool DoCardEffectDiplomaticRelationship(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2277,7 +2399,19 @@ namespace ElveNo
 
         public bool DoCardEffectCrisisHistory(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectCrisisHistory");
+            clearUndoBuffer = true;
+            // Payload "Crisis,ChargeDelta": charge added to (or taken from) a crisis meter, with
+            // the card as its source
+            string crisisName, deltaText;
+            AGame.Split(Payload, ',', out crisisName, out deltaText);
+            float delta;
+            if (string.IsNullOrEmpty(crisisName) || !float.TryParse(deltaText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delta))
+            {
+                ALogger.LogWarningFormat("CE_CrisisHistory bad payload {0}", Payload);
+                return false;
+            }
+            ACrisisManager.Instance.AddCrisisHistory(ACrisisHistoryEntryType.CHE_Charge, crisisName, delta, fromCard != null ? fromCard.ID : "");
+            return true;
         }
 
         public bool DoCardEffectMovementTypeOverride(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2359,7 +2493,50 @@ namespace ElveNo
 
         public bool DoCardEffectSpawnLandmark(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectSpawnLandmark");
+            clearUndoBuffer = true;
+            // Payload: the landmark placed on each target location that suits it (its map tile is
+            // created there, neutral, and the landmark is recorded by coord)
+            ALandmark landmark;
+            if (ALandmarkManager.Instance == null || !ALandmarkManager.Instance.Landmarks.TryGetValue(Payload, out landmark))
+            {
+                ALogger.LogWarningFormat("CE_SpawnLandmark unknown landmark {0}", Payload);
+                return false;
+            }
+            AEntityInfo info = AEntityInfoManager.Instance.Get(landmark.MapTile);
+            if (info == null)
+            {
+                ALogger.LogWarningFormat("CE_SpawnLandmark {0}: unknown map tile {1}", Payload, landmark.MapTile);
+                return false;
+            }
+            if (!landmark.Repeatable && ALandmarkManager.Instance.PlacedLandmarks.ContainsValue(landmark.ID))
+            {
+                return false;
+            }
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                if (loc == null || !landmark.IsValid(loc.TileCoord))
+                {
+                    continue;
+                }
+                AEntityTile existing = loc.GetTile();
+                if (existing != null && existing.HasTag(AEntityTile.cSpecialTileEmpty))
+                {
+                    existing.DestroyEntity();
+                }
+                AEntity created = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, null, loc), info.ID, loc, loc.PlayerNum, false);
+                if (created != null)
+                {
+                    ALandmarkManager.Instance.PlacedLandmarks[loc.TileCoord.GetHashCode()] = landmark.ID;
+                    any = true;
+                    if (!landmark.Repeatable)
+                    {
+                        break;
+                    }
+                }
+            }
+            return any;
         }
 
         public bool DoClearAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2412,12 +2589,79 @@ namespace ElveNo
 
         public bool DoDataAlert(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoDataAlert");
+            clearUndoBuffer = false;
+            // Payload "DataKey,MaxVal,MessageKey": each target player is alerted as the value
+            // reaches the fractions of MaxVal in the PayloadParam "Thresholds:0.5|1" (1 by default)
+            string[] parts = Payload.Split(',');
+            float maxVal;
+            if (parts.Length < 3 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out maxVal))
+            {
+                ALogger.LogWarningFormat("CE_DataAlert bad payload {0}", Payload);
+                return false;
+            }
+            List<float> thresholds = new List<float>();
+            string thresholdText;
+            if (GetPayloadParamAsString(cPayloadParamThresholds, out thresholdText, false))
+            {
+                foreach (string t in thresholdText.Split('|'))
+                {
+                    float frac;
+                    if (float.TryParse(t, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out frac))
+                    {
+                        thresholds.Add(frac);
+                    }
+                }
+            }
+            if (thresholds.Count == 0)
+            {
+                thresholds.Add(1f);
+            }
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, true))
+            {
+                APlayer plr = obj.GetComponent<APlayer>();
+                if (plr != null)
+                {
+                    plr.AddDataAlert(parts[0].Trim(), thresholds, maxVal, parts[2].Trim());
+                    plr.CheckDataAlerts(parts[0].Trim());
+                }
+            }
+            return true;
         }
 
         public bool DoUnitDeploy(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoUnitDeploy");
+            clearUndoBuffer = true;
+            // The executing unit deploys into the tile it stands on (the target tile when given):
+            // it leaves the map and works for that tile's region ("DeployedTile" holds the tile)
+            AEntityCharacter unit = (effectExecutor != null) ? effectExecutor.GetComponent<AEntityCharacter>() : null;
+            if (unit == null)
+            {
+                ALogger.LogWarningFormat("CE_UnitDeploy on card {0} has no unit executor", fromCard != null ? fromCard.ID : "");
+                return false;
+            }
+            AEntityTile tile = null;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                ALocation loc = GetLocationOf(obj);
+                tile = obj.GetComponent<AEntityTile>();
+                if (tile == null && loc != null)
+                {
+                    tile = loc.GetTile();
+                }
+                if (tile != null)
+                {
+                    break;
+                }
+            }
+            if (tile == null)
+            {
+                return false;
+            }
+            AGameData gd = unit.GetComponent<AGameData>();
+            gd.SetBaseValue(AEntity.cDeployedTile, tile.GetUniqueID());
+            gd.SetBaseValue(AEntityCharacter.cIsDeployedKey, 1f);
+            activePlayer.UpdateDeployedUnitIncomeProjections(false);
+            return true;
         }
 
         public bool DoMessageDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2494,7 +2738,49 @@ namespace ElveNo
 
         public bool DoFakeConvertUnits(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoFakeConvertUnits");
+            clearUndoBuffer = true;
+            // The target units of other players are replaced by units of the same type for the
+            // active player, where they stand (a conversion done by respawning, not by an owner change)
+            bool any = false;
+            foreach (GameObject obj in GetEffectTargets(effectExecutor, fromCard, externalTarget, activePlayer, false))
+            {
+                List<AEntityCharacter> units = new List<AEntityCharacter>();
+                AEntityCharacter single = obj.GetComponent<AEntityCharacter>();
+                if (single != null)
+                {
+                    units.Add(single);
+                }
+                else
+                {
+                    ALocation loc = obj.GetComponent<ALocation>();
+                    if (loc != null)
+                    {
+                        foreach (AEntity e in loc.Entities)
+                        {
+                            AEntityCharacter ch = (e != null) ? e.GetComponent<AEntityCharacter>() : null;
+                            if (ch != null)
+                            {
+                                units.Add(ch);
+                            }
+                        }
+                    }
+                }
+                foreach (AEntityCharacter unit in units)
+                {
+                    if (unit.IsRemoved || unit.PlayerNum == activePlayer.PlayerNum || unit.CurrentLoc == null)
+                    {
+                        continue;
+                    }
+                    AEntityInfo info = AEntityInfoManager.Instance.Get(unit.TypeID);
+                    ALocation at = unit.CurrentLoc;
+                    unit.DestroyEntity();
+                    if (info != null && AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, activePlayer, at), info.ID, at, activePlayer.PlayerNum, false) != null)
+                    {
+                        any = true;
+                    }
+                }
+            }
+            return any;
         }
 
         public bool DoChangeTerrain(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
@@ -2543,7 +2829,18 @@ namespace ElveNo
 
         public bool DoRebuildLighting(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoRebuildLighting");
+            clearUndoBuffer = false;
+            // Payload: the lighting profile to load; empty goes back to the current profile
+            if (ALightingManager.Instance == null)
+            {
+                return false;
+            }
+            if (string.IsNullOrEmpty(Payload))
+            {
+                ALightingManager.Instance.ResetLightingProfile(true);
+                return true;
+            }
+            return ALightingManager.Instance.LoadLightingProfile(Payload);
         }
 
         #endregion

@@ -24,6 +24,8 @@ namespace ElveNo
 		public bool IsTerminal = true;
 		// The action itself
 		public Action Run;
+		// Online: the order the host gave the command in (0 offline, and for commands kept local)
+		public int CommandID;
 
 		public override string ToString()
 		{

@@ -75,7 +75,8 @@ namespace ElveNo
 
 		/// <summary>
 		/// Runs every pending command, then moves the first queued command up to pending (it runs on
-		/// the next call). While the local commands are locked, only a forced call runs them.
+		/// the next call). While the local commands are locked, only a forced call runs them, but
+		/// for the ones the host has ordered.
 		/// </summary>
 		public void ExecuteCommands(bool forceOverride)
 		{
@@ -83,22 +84,22 @@ namespace ElveNo
 			{
 				return;
 			}
-			if (LocalCommandLocked && !forceOverride)
-			{
-				return;
-			}
-
 			IsExecuting = true;
 			try
 			{
 				while (PendingCommands.Count > 0)
 				{
 					ACommand cmd = PendingCommands[0];
+					// Locked, only the commands the host has ordered run (other players' turns)
+					if (LocalCommandLocked && !forceOverride && cmd.CommandID <= 0)
+					{
+						return;
+					}
 					PendingCommands.RemoveAt(0);
 					ExecuteCommand(cmd);
 				}
 
-				if (QueuedCommands.Count > 0)
+				if (QueuedCommands.Count > 0 && (!LocalCommandLocked || forceOverride || QueuedCommands[0].CommandID > 0))
 				{
 					PendingCommands.Add(QueuedCommands[0]);
 					QueuedCommands.RemoveAt(0);
@@ -145,6 +146,11 @@ namespace ElveNo
 				undoMan.Clear();
 			}
 
+			if (cmd.CommandID > LastExecutedCommandID)
+			{
+				LastExecutedCommandID = cmd.CommandID;
+			}
+
 			if (cmd.Target != null)
 			{
 				ACommandExecutor executor = cmd.Target.GetComponent<ACommandExecutor>();
@@ -175,7 +181,8 @@ namespace ElveNo
 		protected ACommand IssueCommand(CommandType type, int playerNum, GameObject target, string context, Action run, bool queued = false)
 		{
 			APlayer plr = AGame.Instance.GetPlayer(playerNum);
-			if (LocalCommandLocked && plr != null && plr.PlayerType == APlayerType.PT_Human)
+			// A command the host ordered runs whatever the local lock
+			if (NetworkCommandID <= 0 && LocalCommandLocked && plr != null && plr.PlayerType == APlayerType.PT_Human)
 			{
 				ALogger.LogWarning(string.Format("Command {0} of player {1} refused: commands are locked", type, playerNum));
 				return null;
@@ -187,6 +194,7 @@ namespace ElveNo
 			cmd.Target = target;
 			cmd.Context = context;
 			cmd.Run = run;
+			cmd.CommandID = NetworkCommandID;
 			if (queued)
 			{
 				QueuedCommands.Add(cmd);
@@ -198,17 +206,399 @@ namespace ElveNo
 			return cmd;
 		}
 
+		// Online: the ID of the host-ordered command being issued from its network form (0 otherwise)
+		protected int NetworkCommandID = 0;
+		// ... and the player who made it
+		protected int NetworkPlayerNum = -1;
+
+		/// <summary>
+		/// The player a command of "the player on screen" is made by: on the machine that made it,
+		/// the one on screen; elsewhere, the one the host's order names.
+		/// </summary>
+		protected APlayer GetCommandPlayer()
+		{
+			if (NetworkCommandID > 0)
+			{
+				return AGame.Instance.GetPlayer(NetworkPlayerNum);
+			}
+			return AGame.Instance.GetVisualizedPlayer();
+		}
+
+		/// <summary>
+		/// A card as the zone of its deck (named by its ID) it lies in, and its ID; the receiving
+		/// machine finds the same card in its copy of the player's deck.
+		/// </summary>
+		protected static string NetCard(ACard card, int playerNum)
+		{
+			if (card == null)
+			{
+				return "";
+			}
+			ADeck deck = card.GetDeck(playerNum);
+			DeckZone zone = DeckZone.DZ_Definition;
+			if (deck != null && deck.Current.Contains(card))
+			{
+				zone = DeckZone.DZ_Current;
+			}
+			else if (deck != null && deck.History.Contains(card))
+			{
+				zone = DeckZone.DZ_History;
+			}
+			return NetInt((int)zone) + "|" + card.ID;
+		}
+
+		protected static ACard FindNetCard(string cardRef, int playerNum)
+		{
+			string[] parts = (cardRef ?? "").Split(new[] { '|' }, 2);
+			if (parts.Length != 2)
+			{
+				return null;
+			}
+			string deckName, rest;
+			ACard.SplitID(parts[1], out deckName, out rest);
+			ADeck deck = ADeckManager.Instance.GetDeckAuto(deckName, playerNum);
+			return (deck != null) ? deck.FindFirstCardByName(parts[1], (DeckZone)int.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture)) : null;
+		}
+
+		/// <summary>
+		/// A command's target object: an entity by its ID, a player by number.
+		/// </summary>
+		protected static string NetTarget(GameObject target)
+		{
+			if (target == null)
+			{
+				return "";
+			}
+			APlayer plr = target.GetComponent<APlayer>();
+			if (plr != null)
+			{
+				return "P" + NetInt(plr.PlayerNum);
+			}
+			AEntity ent = target.GetComponent<AEntity>();
+			return (ent != null) ? "E" + NetID(ent) : "";
+		}
+
+		protected static GameObject FindNetTarget(string targetRef)
+		{
+			if (string.IsNullOrEmpty(targetRef))
+			{
+				return null;
+			}
+			if (targetRef[0] == 'P')
+			{
+				APlayer plr = AGame.Instance.GetPlayer(int.Parse(targetRef.Substring(1), System.Globalization.CultureInfo.InvariantCulture));
+				return (plr != null) ? plr.gameObject : null;
+			}
+			AEntity ent = FindNetEntity<AEntity>(targetRef.Substring(1));
+			return (ent != null) ? ent.gameObject : null;
+		}
+
+		/// <summary>
+		/// Online, a player's command is not run where it is made: it goes to the host, which
+		/// orders it (its command ID) and runs it, and every client runs it in that order. True when
+		/// the command has been handed to the network this way; false offline and while the
+		/// ordered command is being issued here.
+		/// </summary>
+		protected bool RelayCommand(CommandType type, int playerNum, params string[] args)
+		{
+			if (NetworkCommandID > 0 || !ANetworkManager.CheckIsOnline())
+			{
+				return false;
+			}
+			APlayer plr = AGame.Instance.GetPlayer(playerNum);
+			if (LocalCommandLocked && plr != null && plr.PlayerType == APlayerType.PT_Human)
+			{
+				ALogger.LogWarning(string.Format("Command {0} of player {1} refused: commands are locked", type, playerNum));
+				return true;
+			}
+			ANetworkManager.Instance.SendGameCommand(type, playerNum, args);
+			return true;
+		}
+
+		protected static string NetID(AEntity ent)
+		{
+			return (ent != null) ? ent.GetUniqueID() : "";
+		}
+
+		protected static string NetID(ACity city)
+		{
+			return (city != null) ? NetID(city.GetTile()) : "";
+		}
+
+		protected static string NetInt(int value)
+		{
+			return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		protected static string NetBool(bool value)
+		{
+			return value ? "1" : "0";
+		}
+
+		protected static T FindNetEntity<T>(string uniqueID) where T : Component
+		{
+			if (string.IsNullOrEmpty(uniqueID))
+			{
+				return null;
+			}
+			AEntity ent = AGame.Instance.FindEntityByID(uniqueID);
+			return (ent != null) ? ent.GetComponent<T>() : null;
+		}
+
+		/// <summary>
+		/// Issues a command the host has ordered, from the arguments it was made with. False when
+		/// they name nothing in this game (the games differ) or the command type is not relayed.
+		/// </summary>
+		public bool IssueNetworkCommand(int commandID, CommandType type, int playerNum, string[] args)
+		{
+			NetworkCommandID = commandID;
+			NetworkPlayerNum = playerNum;
+			try
+			{
+				return IssueFromNetArgs(type, args);
+			}
+			catch (Exception exc) when (exc is IndexOutOfRangeException || exc is FormatException)
+			{
+				ALogger.LogWarning(string.Format("Network command {0} {1} is malformed: {2}", commandID, type, exc.Message));
+				return false;
+			}
+			finally
+			{
+				NetworkCommandID = 0;
+				NetworkPlayerNum = -1;
+			}
+		}
+
+		protected bool IssueFromNetArgs(CommandType type, string[] a)
+		{
+			ACity city = (a.Length > 0) ? FindNetEntity<ACity>(a[0]) : null;
+			ACard card;
+			switch (type)
+			{
+				case CommandType.CT_PlayCard:
+					AEntity source = FindNetEntity<AEntity>(a[0]);
+					card = FindNetCard(a[1], NetworkPlayerNum);
+					if (card == null || (source == null && a[0] != ""))
+					{
+						break;
+					}
+					CommandPlayCard(source, card);
+					return true;
+				case CommandType.CT_PlayCardOption:
+					AEntity optionSource = FindNetEntity<AEntity>(a[0]);
+					card = FindNetCard(a[1], NetworkPlayerNum);
+					if (card == null || (optionSource == null && a[0] != ""))
+					{
+						break;
+					}
+					CommandPlayCardOption(optionSource, card, int.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), NetworkPlayerNum,
+						FindNetTarget(a[3]), int.Parse(a[4], System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case CommandType.CT_SendPlayerAction:
+					card = FindNetCard(a[0], NetworkPlayerNum);
+					if (card == null)
+					{
+						break;
+					}
+					CommandSendPlayerAction(NetworkPlayerNum, card, int.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case CommandType.CT_SetCurrentTech:
+					card = FindNetCard(a[0], NetworkPlayerNum);
+					if (card == null && a[0] != "")
+					{
+						break;
+					}
+					CommandSetCurrentTech(NetworkPlayerNum, card);
+					return true;
+				case CommandType.CT_UseCulture:
+					CommandUseCulture(FindNetTarget(a[0]), a[1]);
+					return true;
+				case CommandType.CT_CancelCreateReligion:
+					CommandCancelCreateReligion();
+					return true;
+				case CommandType.CT_PlayerMessage:
+					APlayerMessage message = new APlayerMessage();
+					message.FromPlayer = NetworkPlayerNum;
+					message.ToPlayer = int.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture);
+					message.MessageType = (PlayerMessageType)int.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture);
+					for (int i = 3; i < a.Length; ++i)
+					{
+						message.Params.Add(a[i]);
+					}
+					CommandPlayerMessage(message, a[2] == "1");
+					return true;
+				case CommandType.CT_SocialFabricPoints:
+					Dictionary<string, int> points = new Dictionary<string, int>();
+					for (int i = 0; i + 1 < a.Length; i += 2)
+					{
+						points[a[i]] = int.Parse(a[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+					}
+					CommandSocialFabricPoints(points);
+					return true;
+				case CommandType.CT_Rename:
+					AEntityTile tile = FindNetEntity<AEntityTile>(a[0]);
+					if (tile == null)
+					{
+						break;
+					}
+					CommandRenameCity(tile, a[1]);
+					return true;
+				case CommandType.CT_SetProduction:
+					if (city == null)
+					{
+						break;
+					}
+					CommandSetProduction(city, a[1], int.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case CommandType.CT_AdjustWorkerCount:
+					if (city == null)
+					{
+						break;
+					}
+					CommandAdjustWorkerCount(city, a[1], int.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case CommandType.CT_SetCityLink:
+					if (city == null)
+					{
+						break;
+					}
+					CommandSetCityLink(city, FindNetEntity<ACity>(a[1]));
+					return true;
+				case CommandType.CT_ImportExport:
+					if (city == null)
+					{
+						break;
+					}
+					int tradeIndex = int.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture);
+					if (a.Length > 2)
+					{
+						CommandSetImportExportGood(city, tradeIndex, a[2]);
+					}
+					else
+					{
+						CommandClearImportExportGood(city, tradeIndex);
+					}
+					return true;
+				case CommandType.CT_RushProduction:
+					AEntityInfo info = AEntityInfoManager.Instance.Get(a[1]);
+					if (city == null || info == null)
+					{
+						break;
+					}
+					CommandRushProduction(info, city);
+					return true;
+				case CommandType.CT_ReleaseRegion:
+					if (city == null)
+					{
+						break;
+					}
+					CommandReleaseRegionAsVassal(city);
+					return true;
+				case CommandType.CT_DestroyVassal:
+					if (city == null)
+					{
+						break;
+					}
+					CommandDestroyVassal(city);
+					return true;
+				case CommandType.CT_ClearCurrentTech:
+					CommandClearCurrentTech(int.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case CommandType.CT_MoveTo:
+					// player, path flag, five move flags, then the locations, "|", then the units
+					int playerNum = int.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture);
+					bool isPath = a[1] == "1";
+					bool[] flags = new bool[5];
+					for (int i = 0; i < flags.Length; ++i)
+					{
+						flags[i] = a[2 + i] == "1";
+					}
+					List<ALocation> locs = new List<ALocation>();
+					int n = 7;
+					for (; n < a.Length && a[n] != "|"; ++n)
+					{
+						ALocation loc = AMapController.Instance.GetLocation(new ATileCoord(a[n]));
+						if (loc == null)
+						{
+							return false;
+						}
+						locs.Add(loc);
+					}
+					List<AEntityCharacter> units = new List<AEntityCharacter>();
+					for (++n; n < a.Length; ++n)
+					{
+						AEntityCharacter unit = FindNetEntity<AEntityCharacter>(a[n]);
+						if (unit == null)
+						{
+							return false;
+						}
+						units.Add(unit);
+					}
+					if (locs.Count == 0 || units.Count == 0)
+					{
+						break;
+					}
+					if (isPath)
+					{
+						CommandMoveToPath(units, locs, flags[0], flags[1], flags[2], flags[3], playerNum, flags[4]);
+					}
+					else
+					{
+						CommandMoveTo(new List<AEntity>(units), locs[0], flags[0], flags[1], flags[2], flags[3], flags[4], playerNum);
+					}
+					return true;
+			}
+			ALogger.LogWarning(string.Format("Network command {0} names nothing in this game: {1}", type, string.Join(",", a)));
+			return false;
+		}
+
+		/// <summary>
+		/// The network form of a move: see IssueFromNetArgs.
+		/// </summary>
+		protected bool RelayMove(int playerNum, bool isPath, IEnumerable<AEntity> units, List<ALocation> locs, bool useAudio, bool useFoggyPath, bool autoStopInUnmappedTile, bool allowUnstopping, bool useMovementMomentum)
+		{
+			if (NetworkCommandID > 0 || !ANetworkManager.CheckIsOnline())
+			{
+				return false;
+			}
+			List<string> args = new List<string> { NetInt(playerNum), NetBool(isPath), NetBool(useAudio), NetBool(useFoggyPath), NetBool(autoStopInUnmappedTile), NetBool(allowUnstopping), NetBool(useMovementMomentum) };
+			foreach (ALocation loc in locs)
+			{
+				if (loc != null)
+				{
+					args.Add(loc.TileCoord.ToString());
+				}
+			}
+			args.Add("|");
+			foreach (AEntity unit in units)
+			{
+				if (unit != null)
+				{
+					args.Add(NetID(unit));
+				}
+			}
+			return RelayCommand(CommandType.CT_MoveTo, playerNum, args.ToArray());
+		}
+
 		protected int GetEntityPlayerNum(AEntity ent)
 		{
 			if (ent != null)
 			{
 				return ent.PlayerNum;
 			}
+			if (NetworkCommandID > 0)
+			{
+				return NetworkPlayerNum;
+			}
 			return AGame.Instance.GetVisualizedPlayerNum();
 		}
 
 		public void CommandPlayCard(AEntity source, ACard card)
 		{
+			if (RelayCommand(CommandType.CT_PlayCard, GetEntityPlayerNum(source), NetID(source), NetCard(card, GetEntityPlayerNum(source))))
+			{
+				return;
+			}
 			GameObject target = (source != null) ? source.gameObject : null;
 			IssueCommand(CommandType.CT_PlayCard, GetEntityPlayerNum(source), target, card.ID, () =>
 			{
@@ -218,6 +608,10 @@ namespace ElveNo
 
 		public void CommandPlayCardOption(AEntity source, ACard card, int choiceIndex, int playerNum, GameObject target, int contextID)
 		{
+			if (RelayCommand(CommandType.CT_PlayCardOption, playerNum, NetID(source), NetCard(card, playerNum), NetInt(choiceIndex), NetTarget(target), NetInt(contextID)))
+			{
+				return;
+			}
 			ACommand cmd = IssueCommand(CommandType.CT_PlayCardOption, playerNum, target, card.ID, () =>
 			{
 				card.OptionChoice(choiceIndex, source);
@@ -237,6 +631,10 @@ namespace ElveNo
 
 		public void CommandMoveTo(List<AEntity> entities, ALocation toLoc, bool useAudio, bool useFoggyPath, bool autoStopInUnmappedTile, bool allowUnstopping, bool useMovementMomentum, int playerNum)
 		{
+			if (RelayMove(playerNum, false, entities, new List<ALocation> { toLoc }, useAudio, useFoggyPath, autoStopInUnmappedTile, allowUnstopping, useMovementMomentum))
+			{
+				return;
+			}
 			List<AEntityCharacter> units = new List<AEntityCharacter>();
 			foreach (AEntity ent in entities)
 			{
@@ -256,6 +654,10 @@ namespace ElveNo
 		public void CommandMoveToPath(List<AEntityCharacter> entities, List<ALocation> path, bool useAudio, bool useFoggyPath, bool autoStopInUnmappedTile, bool allowUnstopping, int playerNum, bool useMovementMomentum)
 		{
 			if (entities == null || entities.Count == 0 || path == null)
+			{
+				return;
+			}
+			if (RelayMove(playerNum, true, entities.ConvertAll(e => (AEntity)e), path, useAudio, useFoggyPath, autoStopInUnmappedTile, allowUnstopping, useMovementMomentum))
 			{
 				return;
 			}
@@ -379,7 +781,11 @@ namespace ElveNo
 
 		public void CommandCancelCreateReligion()
 		{
-			APlayer plr = AGame.Instance.GetVisualizedPlayer();
+			APlayer plr = GetCommandPlayer();
+			if (RelayCommand(CommandType.CT_CancelCreateReligion, plr.PlayerNum))
+			{
+				return;
+			}
 			ACommand cmd = IssueCommand(CommandType.CT_CancelCreateReligion, plr.PlayerNum, plr.gameObject, null, () =>
 			{
 				PendingReligionCity = null;
@@ -392,6 +798,10 @@ namespace ElveNo
 
 		public void CommandSetCityLink(ACity city, ACity linkCity)
 		{
+			if (RelayCommand(CommandType.CT_SetCityLink, city.PlayerNum, NetID(city), NetID(linkCity)))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_SetCityLink, city.PlayerNum, city.gameObject, null, () =>
 			{
 				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(city.GetPlayer());
@@ -417,6 +827,10 @@ namespace ElveNo
 
 		public void CommandReleaseRegionAsVassal(ACity city)
 		{
+			if (RelayCommand(CommandType.CT_ReleaseRegion, city.PlayerNum, NetID(city)))
+			{
+				return;
+			}
 			ACommand cmd = IssueCommand(CommandType.CT_ReleaseRegion, city.PlayerNum, city.gameObject, null, () =>
 			{
 				APlayer plr = city.GetPlayer();
@@ -438,6 +852,10 @@ namespace ElveNo
 
 		public void CommandDestroyVassal(ACity city)
 		{
+			if (RelayCommand(CommandType.CT_DestroyVassal, city.PlayerNum, NetID(city)))
+			{
+				return;
+			}
 			ACommand cmd = IssueCommand(CommandType.CT_DestroyVassal, city.PlayerNum, city.gameObject, null, () =>
 			{
 				string failureText;
@@ -464,6 +882,10 @@ namespace ElveNo
 
 		public void CommandRushProduction(AEntityInfo entityInfo, ACity city)
 		{
+			if (RelayCommand(CommandType.CT_RushProduction, city.PlayerNum, NetID(city), entityInfo.ID))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_RushProduction, city.PlayerNum, city.gameObject, entityInfo.ID, () =>
 			{
 				APlayer plr = city.GetPlayer();
@@ -483,6 +905,10 @@ namespace ElveNo
 
 		public void CommandClearImportExportGood(ACity city, int tradeEntryIndex)
 		{
+			if (RelayCommand(CommandType.CT_ImportExport, city.PlayerNum, NetID(city), NetInt(tradeEntryIndex)))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, null, () =>
 			{
 				city.ClearTradeEntry(tradeEntryIndex);
@@ -491,6 +917,10 @@ namespace ElveNo
 
 		public void CommandSetImportExportGood(ACity city, int tradeEntryIndex, string goodsType)
 		{
+			if (RelayCommand(CommandType.CT_ImportExport, city.PlayerNum, NetID(city), NetInt(tradeEntryIndex), goodsType ?? ""))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, goodsType, () =>
 			{
 				string failureText;
@@ -522,6 +952,10 @@ namespace ElveNo
 
 		public void CommandSetProduction(ACity city, string entityID, int socketIndex)
 		{
+			if (RelayCommand(CommandType.CT_SetProduction, city.PlayerNum, NetID(city), entityID, NetInt(socketIndex)))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_SetProduction, city.PlayerNum, city.gameObject, entityID, () =>
 			{
 				city.InitProductionQueue();
@@ -535,6 +969,10 @@ namespace ElveNo
 		/// </summary>
 		public void CommandSendPlayerAction(int playerNum, ACard card, int targetPlayerNum)
 		{
+			if (RelayCommand(CommandType.CT_SendPlayerAction, playerNum, NetCard(card, playerNum), NetInt(targetPlayerNum)))
+			{
+				return;
+			}
 			APlayer plr = AGame.Instance.GetPlayer(playerNum);
 			APlayer target = AGame.Instance.GetPlayer(targetPlayerNum);
 			ACommand cmd = IssueCommand(CommandType.CT_SendPlayerAction, playerNum, target.gameObject, card.ID, () =>
@@ -556,6 +994,10 @@ namespace ElveNo
 
 		public void CommandSetCurrentTech(int playerNum, ACard tech)
 		{
+			if (RelayCommand(CommandType.CT_SetCurrentTech, playerNum, NetCard(tech, playerNum)))
+			{
+				return;
+			}
 			APlayer plr = AGame.Instance.GetPlayer(playerNum);
 			IssueCommand(CommandType.CT_SetCurrentTech, playerNum, plr.gameObject, tech != null ? tech.ID : null, () =>
 			{
@@ -574,6 +1016,12 @@ namespace ElveNo
 
 		public void CommandPlayerMessage(APlayerMessage message, bool isResponse)
 		{
+			List<string> messageArgs = new List<string> { NetInt(message.ToPlayer), NetInt((int)message.MessageType), NetBool(isResponse) };
+			messageArgs.AddRange(message.Params);
+			if (RelayCommand(CommandType.CT_PlayerMessage, message.FromPlayer, messageArgs.ToArray()))
+			{
+				return;
+			}
 			APlayer toPlayer = AGame.Instance.GetPlayer(message.ToPlayer);
 			if (toPlayer == null)
 			{
@@ -594,8 +1042,18 @@ namespace ElveNo
 
 		public void CommandSocialFabricPoints(Dictionary<string, int> pointsSpent)
 		{
-			APlayer plr = AGame.Instance.GetVisualizedPlayer();
+			APlayer plr = GetCommandPlayer();
 			Dictionary<string, int> points = new Dictionary<string, int>(pointsSpent);
+			List<string> pointArgs = new List<string>();
+			foreach (KeyValuePair<string, int> entry in points)
+			{
+				pointArgs.Add(entry.Key);
+				pointArgs.Add(NetInt(entry.Value));
+			}
+			if (RelayCommand(CommandType.CT_SocialFabricPoints, plr.PlayerNum, pointArgs.ToArray()))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_SocialFabricPoints, plr.PlayerNum, plr.gameObject, null, () =>
 			{
 				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(plr);
@@ -628,6 +1086,10 @@ namespace ElveNo
 
 		public void CommandClearCurrentTech(int playerNum)
 		{
+			if (RelayCommand(CommandType.CT_ClearCurrentTech, playerNum, NetInt(playerNum)))
+			{
+				return;
+			}
 			APlayer plr = AGame.Instance.GetPlayer(playerNum);
 			IssueCommand(CommandType.CT_ClearCurrentTech, playerNum, plr.gameObject, null, () =>
 			{
@@ -646,7 +1108,11 @@ namespace ElveNo
 		/// </summary>
 		public void CommandUseCulture(GameObject target, string powerID)
 		{
-			APlayer plr = AGame.Instance.GetVisualizedPlayer();
+			APlayer plr = GetCommandPlayer();
+			if (RelayCommand(CommandType.CT_UseCulture, plr.PlayerNum, NetTarget(target), powerID ?? ""))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_UseCulture, plr.PlayerNum, (target != null) ? target : plr.gameObject, powerID, () =>
 			{
 				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(plr);
@@ -682,6 +1148,10 @@ namespace ElveNo
 
 		public void CommandRenameCity(AEntityTile cityTile, string newName)
 		{
+			if (RelayCommand(CommandType.CT_Rename, cityTile.PlayerNum, NetID(cityTile), newName ?? ""))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_Rename, cityTile.PlayerNum, cityTile.gameObject, newName, () =>
 			{
 				if (string.IsNullOrEmpty(newName))
@@ -704,6 +1174,10 @@ namespace ElveNo
 		/// </summary>
 		public void CommandAdjustWorkerCount(ACity city, string workerCode, int deltaWorkerCount)
 		{
+			if (RelayCommand(CommandType.CT_AdjustWorkerCount, city.PlayerNum, NetID(city), workerCode, NetInt(deltaWorkerCount)))
+			{
+				return;
+			}
 			IssueCommand(CommandType.CT_AdjustWorkerCount, city.PlayerNum, city.gameObject, workerCode, () =>
 			{
 				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(city.GetPlayer());

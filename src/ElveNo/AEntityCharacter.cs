@@ -841,6 +841,21 @@ namespace ElveNo
 
         public int UnitLayer;
         public AUnitFormation UnitFormation;
+        // Visual state, kept as plain data (headless: nothing is drawn)
+        public bool UnitModelVisible = true;
+        public bool ArmyMarkerVisible;
+        public bool MapSpriteVisible;
+        public int ArmyMarkerUnitCount;
+        public string ArmyMarkerTooltip = "";
+        public bool IsArmyMarkerPrimary;
+        public int FormationIndex;
+        public Vector3 TeamMarkerOffset;
+
+        // The viewing player sees the unit: its own, or on a tile it sees
+        protected bool IsSeenBy(int playerNum)
+        {
+            return PlayerNum == playerNum || (CurrentLoc != null && CurrentLoc.GetIsVisible(playerNum));
+        }
         public MovementType MoveType;
         public int HexUnitStation;
 
@@ -974,7 +989,41 @@ namespace ElveNo
 
         public static MoveResult ValidateGroupMove(IEnumerable<AEntity> linkEnts, ALocation targetLoc, bool p2, bool p3, bool p4, bool p5, bool transportOnly, bool allowNavalBombardment, bool p8, bool p9)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.ValidateGroupMove");
+            // The group moves as one: every unit must have move points left (unless p2 asks only
+            // whether the target suits the units), then the target is judged for the whole group
+            List<AEntityCharacter> units = new List<AEntityCharacter>();
+            foreach (AEntity ent in linkEnts)
+            {
+                AEntityCharacter unit = (ent != null) ? ent.GetComponent<AEntityCharacter>() : null;
+                if (unit != null && !unit.IsRemoved)
+                {
+                    units.Add(unit);
+                }
+            }
+            if (units.Count == 0 || targetLoc == null)
+            {
+                return MoveResult.MV_Invalid;
+            }
+            if (units[0].CurrentLoc == targetLoc)
+            {
+                return MoveResult.MV_AlreadyPresent;
+            }
+            foreach (AEntityCharacter unit in units)
+            {
+                if (unit.IsContained())
+                {
+                    return MoveResult.MV_Contained;
+                }
+                if (unit.GetMoveStatMax() <= 0f)
+                {
+                    return MoveResult.MV_Immobile;
+                }
+                if (!p2 && unit.GetMoveStat() <= 0f)
+                {
+                    return MoveResult.MV_NoActionPoints;
+                }
+            }
+            return GetMoveResultForLocation(units, targetLoc, units[0].PlayerNum, p3, p4, p5, transportOnly, allowNavalBombardment, p8, p9);
         }
 
         /// <summary>
@@ -995,7 +1044,8 @@ namespace ElveNo
 
         public MoveResult CanMoveTo(ALocation targetLoc, bool p1, bool p2)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.CanMoveTo");
+            // This unit alone; p1 also asks for move points left this turn
+            return ValidateGroupMove(new List<AEntity> { this }, targetLoc, !p1, false, true, false, false, false, false, p2);
         }
 
         public bool UseAirMovement()
@@ -1018,12 +1068,114 @@ namespace ElveNo
 
         public void UpdateMapSpriteVisibility(int visPlayerNum)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateMapSpriteVisibility");
+            // The unit's map sprite shows where the viewing player sees the unit
+            MapSpriteVisible = IsSeenBy(visPlayerNum);
         }
 
         public static MoveResult GetMoveResultForLocation(List<AEntityCharacter> pathingUnits, ALocation nextLoc, int playerNum, bool p3, bool p4, bool p5, bool allowAmphibiousAssault, bool allowNavalBombardment, bool p8, bool p9, APathParams internalPathParams = null)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.GetMoveResultForLocation");
+            // What entering nextLoc means for the units (or, in a search without units, for the
+            // path's player and movement type): refused by terrain, borders or units that bar the
+            // way, a fight with hostile units or a hostile city, or a plain move
+            if (nextLoc == null)
+            {
+                return MoveResult.MV_Invalid;
+            }
+            AEntityCharacter firstUnit = (pathingUnits != null && pathingUnits.Count > 0) ? pathingUnits[0] : null;
+            if (firstUnit != null)
+            {
+                playerNum = firstUnit.PlayerNum;
+                if (firstUnit.CurrentLoc == nextLoc)
+                {
+                    return MoveResult.MV_AlreadyPresent;
+                }
+            }
+            else if (playerNum < 0 && internalPathParams != null)
+            {
+                playerNum = internalPathParams.PlayerNum;
+            }
+            MovementType moveType = (firstUnit != null) ? GetArmyMovementType(pathingUnits) : ((internalPathParams != null) ? internalPathParams.MoveType : MovementType.MT_None);
+            MovementType transportType = (internalPathParams != null) ? internalPathParams.TransportMoveType : MovementType.MT_None;
+            bool isAir = moveType == MovementType.MT_Air;
+
+            // Terrain
+            bool terrainOk;
+            if (moveType == MovementType.MT_None || moveType == MovementType.MT_Unspecified)
+            {
+                terrainOk = !nextLoc.BlockMovement;
+            }
+            else
+            {
+                bool requiresTransport;
+                terrainOk = nextLoc.CanMoveToByType(moveType, transportType, playerNum, out requiresTransport);
+            }
+
+            // Units of other players on the tile: hostile living ones are fought, others bar the way
+            APlayer player = AGame.Instance.GetPlayer(playerNum);
+            bool nonCombatantArmy = (firstUnit != null) ? HasOnlyNonCombatants(pathingUnits, false) : (internalPathParams != null && internalPathParams.IsNonCombatantArmy);
+            bool hostileUnits = false;
+            bool hostileCombatants = false;
+            bool otherUnits = false;
+            foreach (AEntityCharacter unit in nextLoc.GetEntitiesWithComponent<AEntityCharacter>())
+            {
+                if (unit == null || unit.IsRemoved || unit.PlayerNum == playerNum || !unit.IsAlive() || unit.IsContained())
+                {
+                    continue;
+                }
+                if (isAir != (unit.UnitLayer == AGame.cUnitLayerAir))
+                {
+                    continue;
+                }
+                if (player == null || player.IsHostileTo(unit.PlayerNum, true))
+                {
+                    hostileUnits = true;
+                    hostileCombatants |= !unit.HasTag(ACombatManager.cTagNonCombatant);
+                }
+                else
+                {
+                    otherUnits = true;
+                }
+            }
+            AEntityTile tile = nextLoc.GetTile();
+            bool hostileCity = tile != null && tile.GetComponent<ACity>() != null && nextLoc.PlayerNum > 0 && nextLoc.PlayerNum != playerNum
+                && (player == null || player.IsHostileTo(nextLoc.PlayerNum, true));
+
+            if (isAir)
+            {
+                return hostileUnits ? MoveResult.MV_BeginAirCombat : MoveResult.MV_AllowedAir;
+            }
+            if (!terrainOk)
+            {
+                // A loaded ship may land its troops on hostile units on the shore
+                if ((hostileUnits || hostileCity) && allowAmphibiousAssault && firstUnit != null && HasUnitWithAmphibiousAssaultAbility(pathingUnits) && nextLoc.CanMoveToByType(MovementType.MT_Land, playerNum))
+                {
+                    return MoveResult.MV_WaterToGroundCombat;
+                }
+                return MoveResult.MV_Invalid;
+            }
+            if (otherUnits)
+            {
+                return MoveResult.MV_Diplomacy;
+            }
+            if (hostileUnits || hostileCity)
+            {
+                if (nonCombatantArmy)
+                {
+                    return MoveResult.MV_Invalid;
+                }
+                if (hostileUnits && !hostileCombatants && !hostileCity)
+                {
+                    // Only civilians stand there: they are sent home
+                    return MoveResult.MV_SendNonComHome;
+                }
+                return MoveResult.MV_BeginCombat;
+            }
+            bool respectBorders = (internalPathParams != null) ? internalPathParams.RespectBorders : (firstUnit == null || !HasTagForAllInGroup(pathingUnits, cTagEnterPeacefulTerritory, true));
+            if (respectBorders && !nextLoc.CanEnterDiplomatically(playerNum))
+            {
+                return MoveResult.MV_Diplomacy;
+            }
+            return MoveResult.MV_Allowed;
         }
 
         /// <summary>
@@ -1081,7 +1233,72 @@ namespace ElveNo
 
         public static bool ImmediatelyCreateMovePathUsingSlowestUnit(ALocation currLoc, List<AEntityCharacter> groupToMove, ATileCoord tileCoord, ref List<ALocation> completePathLocList, out float moveCost)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.ImmediatelyCreateMovePathUsingSlowestUnit");
+            // The path of the group (as fast as its slowest unit) to tileCoord, start tile first,
+            // cut where the slowest unit's move points for this turn run out; moveCost is the cost
+            // of the whole path. False when there is no path.
+            moveCost = 0f;
+            if (completePathLocList == null)
+            {
+                completePathLocList = new List<ALocation>();
+            }
+            completePathLocList.Clear();
+            if (currLoc == null || groupToMove == null || groupToMove.Count == 0)
+            {
+                return false;
+            }
+            AEntityCharacter slowest = GetLeastMoveableUnit(groupToMove);
+            APathParams pathParams = GeneratePathParams(groupToMove, APathManager.cPathCostUnlimited, true);
+            float pathCost;
+            List<ATileCoord> path = APathManager.Instance.FindPathImmediate(currLoc.TileCoord, tileCoord, pathParams, out pathCost, slowest);
+            if (path == null || path.Count == 0)
+            {
+                return false;
+            }
+            List<ATileCoord> steps = new List<ATileCoord>(path);
+            moveCost = pathCost;
+            float movesLeft = slowest.GetMoveStat();
+            float spent = 0f;
+            ATileCoord prev = currLoc.TileCoord;
+            completePathLocList.Add(currLoc);
+            foreach (ATileCoord coord in steps)
+            {
+                if (coord.Equals(currLoc.TileCoord))
+                {
+                    continue;
+                }
+                float stepCost = APathManager.Instance.GetCost(slowest, prev.GetHashCode(), coord.GetHashCode());
+                // A unit with any move points left may always take one step
+                if (spent > 0f && spent + stepCost > movesLeft)
+                {
+                    break;
+                }
+                if (movesLeft <= 0f)
+                {
+                    break;
+                }
+                ALocation loc = AMapController.Instance.GetLocation(coord);
+                if (loc == null)
+                {
+                    break;
+                }
+                completePathLocList.Add(loc);
+                spent += stepCost;
+                prev = coord;
+            }
+            // What is left for later turns is kept as the group's multi-turn move target
+            if (!prev.Equals(tileCoord))
+            {
+                slowest.SetMultiTurnMoveTarget(tileCoord, true);
+            }
+            else
+            {
+                ResetGroupPendingDestinationAndMTM(groupToMove, slowest);
+            }
+            if (completePathLocList.Count == 1)
+            {
+                completePathLocList.Clear();
+            }
+            return true;
         }
 
         public void SetMultiTurnMoveTarget(ATileCoord prevDestination, bool p1)
@@ -1124,7 +1341,15 @@ namespace ElveNo
 
         public void ClearArmyGuardStatus()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.ClearArmyGuardStatus");
+            // The whole army wakes up: no unit keeps its guard flags
+            foreach (AEntityCharacter unit in GetArmyUnits(false, false))
+            {
+                AGameData gd = unit.GetComponent<AGameData>();
+                if (gd != null && gd.HasBaseValue(cArmyGuardStatus))
+                {
+                    gd.SetBaseValue(cArmyGuardStatus, 0f);
+                }
+            }
         }
 
         public bool CanContinueMultiTurnMove()
@@ -1157,23 +1382,58 @@ namespace ElveNo
 
         public void SetUnitModelVisibility(bool shouldBeActive)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetUnitModelVisibility");
+            UnitModelVisible = shouldBeActive;
         }
 
         public void UpdateArmyMarkerVisibility(bool shouldBeActive, int visualizedPlayerNum)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateArmyMarkerVisibility");
+            // The army marker shows with the models, where the viewing player sees the unit
+            ArmyMarkerVisible = shouldBeActive && IsSeenBy(visualizedPlayerNum);
         }
 
         public void ReturnHome()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.ReturnHome");
+            // The unit goes back to the nearest of its player's cities; with no city to go to it is
+            // disbanded
+            APlayer plr = GetPlayer();
+            ALocation home = null;
+            int bestDist = int.MaxValue;
+            if (plr != null)
+            {
+                foreach (ACity city in plr.GetAllCities())
+                {
+                    AEntityTile cityTile = (city != null) ? city.GetTile() : null;
+                    ALocation loc = (cityTile != null) ? cityTile.CurrentLoc : null;
+                    if (loc == null)
+                    {
+                        continue;
+                    }
+                    int dist = (CurrentLoc != null) ? CurrentLoc.TileCoord.TileDistance(loc.TileCoord) : 0;
+                    if (dist < bestDist)
+                    {
+                        bestDist = dist;
+                        home = loc;
+                    }
+                }
+            }
+            if (home == null)
+            {
+                DestroyEntity();
+                return;
+            }
+            if (home == CurrentLoc)
+            {
+                return;
+            }
+            MoveResult moveResult;
+            MoveTo(home, false, false, false, false, false, out moveResult, false);
         }
 
         /// <summary>
         /// Puts the unit on targetLoc at once (one step of a move order, a retreat or an advance
         /// after combat): it leaves its location, joins the target's and counts as moved this turn.
-        /// Written minimally for the combat path: move costs, audio and reveal are not handled here.
+        /// The step costs the unit its move points for the target tile (never below zero).
+        /// Audio and reveal are not handled here.
         /// </summary>
         public void MoveTo(ALocation targetLoc, bool p1, bool p2, bool p3, bool p4, bool p5, out MoveResult moveResult, bool p7)
         {
@@ -1182,6 +1442,7 @@ namespace ElveNo
                 moveResult = MoveResult.MV_AlreadyPresent;
                 return;
             }
+            ALocation fromLoc = CurrentLoc;
             if (CurrentLoc != null)
             {
                 CurrentLoc.RemoveEntity(this, false);
@@ -1191,38 +1452,73 @@ namespace ElveNo
             if (data != null)
             {
                 data.SetBaseValueAsBool(cMovedThisTurn, true);
+                if (fromLoc != null && APathManager.Instance != null && data.HasBaseValue(cStatMovement))
+                {
+                    float cost = APathManager.Instance.GetCost(this, fromLoc.TileCoord.GetHashCode(), targetLoc.TileCoord.GetHashCode());
+                    data.SetBaseValue(cStatMovement, Mathf.Max(0f, GetMoveStat() - cost));
+                }
             }
             moveResult = MoveResult.MV_Allowed;
         }
 
         public void AdjustForTerrainHeight()
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.AdjustForTerrainHeight");
+            // The unit stands on its tile's surface
+            if (CurrentLoc == null)
+            {
+                return;
+            }
+            Vector3 pos = transform.position;
+            pos.y = CurrentLoc.transform.position.y;
+            transform.position = pos;
         }
 
         public void UpdateArmyMarkerPowerLevel(int unitCount, string tooltipText, bool p2)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.UpdateArmyMarkerPowerLevel");
+            ArmyMarkerUnitCount = unitCount;
+            ArmyMarkerTooltip = tooltipText;
+            IsArmyMarkerPrimary = p2;
         }
 
         public void SetUnitPositionAndFacing(int formationIndex, Vector3 newPos, Vector3 groupfacing, bool ignoreInterpolation, bool clearLocalOffset)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetUnitPositionAndFacing");
+            FormationIndex = formationIndex;
+            transform.position = newPos;
+            if (groupfacing != Vector3.zero)
+            {
+                transform.rotation = Quaternion.LookRotation(groupfacing);
+            }
         }
 
         public void SetTeamMarkerOffset(Vector3 hexCenter, Vector3 edgeCenter, int formationIndex, int unitCount)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.SetTeamMarkerOffset");
+            // The team marker sits toward the hex edge
+            FormationIndex = formationIndex;
+            TeamMarkerOffset = edgeCenter - hexCenter;
         }
 
         public static bool DoesMoveCauseAmphibiousAssault(AEntityCharacter pathUnit, ALocation nextLoc, bool allowPathThroughBlackmap)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.DoesMoveCauseAmphibiousAssault");
+            // A ship carrying combat troops that moves onto land held by hostile units (or a hostile city)
+            if (pathUnit == null || nextLoc == null || !HasUnitWithAmphibiousAssaultAbility(new List<AEntityCharacter> { pathUnit }))
+            {
+                return false;
+            }
+            if (!allowPathThroughBlackmap && !nextLoc.GetIsRevealed(pathUnit.PlayerNum))
+            {
+                return false;
+            }
+            if (!nextLoc.CanMoveToByType(MovementType.MT_Land, pathUnit.PlayerNum))
+            {
+                return false;
+            }
+            return GetMoveResultForLocation(new List<AEntityCharacter> { pathUnit }, nextLoc, pathUnit.PlayerNum, false, true, false, true, false, false, true) == MoveResult.MV_WaterToGroundCombat;
         }
 
         public static bool DoesMoveCauseNavalBombardment(AEntityCharacter pathUnit)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.DoesMoveCauseNavalBombardment");
+            // A warship that shells the shore from the water
+            return pathUnit != null && HasUnitWithNavalBombardmentAbility(new List<AEntityCharacter> { pathUnit });
         }
 
         public static MovementType GetArmyMovementType(List<AEntityCharacter> army)
@@ -1330,12 +1626,15 @@ namespace ElveNo
 
         public void RemoveRevealingTile(ARevealCloudCover p0)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.RemoveRevealingTile");
+            RevealingCloudCovers.Remove(p0);
         }
 
         public void AddRevealingTile(ARevealCloudCover p0)
         {
-            throw new NotImplementedException("unwritten: AEntityCharacter.AddRevealingTile");
+            if (!RevealingCloudCovers.Contains(p0))
+            {
+                RevealingCloudCovers.Add(p0);
+            }
         }
 
         // Unit game data: the turn it appeared, its neutral subtype, its multi-turn move target, its sight

@@ -20,6 +20,14 @@ namespace ElveNo
         public static string cEmptyWorkerCode = "EmptyWorkerCode";
 
         public AEntityTile CityCenter;
+        // Set while the tile's hidden data is kept from view (ApplyRevealHiddenData)
+        public bool TileDataHidden;
+        // The towns whose influence reaches this tile
+        [NonSerialized]
+        public List<ATown> TownInfluence = new List<ATown>();
+        // The worked-socket visuals standing on this tile
+        [NonSerialized]
+        public List<AWorkedSocket> WorkedSockets = new List<AWorkedSocket>();
         public List<ATileSlot> TileSlots;
         public Sprite TileSprite;
         public Sprite HexIcon;
@@ -57,7 +65,8 @@ namespace ElveNo
 
         public bool IsSettlement()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsSettlement");
+            // A region's own tile (outposts too) or a town
+            return IsCity(true) || IsTown();
         }
 
         public AWorkerManager GetWorkerManager()
@@ -69,12 +78,23 @@ namespace ElveNo
 
         public bool IsBlocked(bool p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsBlocked");
+            // Hostile living units standing on the tile keep it from being worked
+            if (CurrentLoc == null || AGame.Instance.GetPlayer(PlayerNum) == null)
+            {
+                return false;
+            }
+            return CurrentLoc.HasAnyUnits(PlayerRelationshipQuery.PRQ_Enemy, PlayerNum, true);
         }
 
         public bool IsHiddenTo(int playerNum)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsHiddenTo");
+            // A tile of a hidden type (HiddenUntilRevealed) stays hidden until its type is revealed to the player
+            if (!HasTag(cTagHiddenUntilRevealed, false))
+            {
+                return false;
+            }
+            APlayer player = AGame.Instance.GetPlayer(playerNum);
+            return player == null || player.IsTileTypeHidden(TypeID);
         }
 
         public int GetAirUnitCapacity()
@@ -84,7 +104,7 @@ namespace ElveNo
 
         public bool IsTown()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsTown");
+            return !IsRemoved && GetComponent<ATown>() != null;
         }
 
         public bool IsWorkable()
@@ -107,7 +127,8 @@ namespace ElveNo
 
         public float GetTileImprovementSortValue()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetTileImprovementSortValue");
+            // Tiles with more improvements sort first
+            return GetTileImprovements(null, false, false).Count;
         }
 
         public string GetWorkerSortName()
@@ -117,17 +138,34 @@ namespace ElveNo
 
         public void SetTownInfluence(ATown aTown, bool p1)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.SetTownInfluence");
+            // The towns whose influence reaches this tile
+            if (p1)
+            {
+                if (aTown != null && !TownInfluence.Contains(aTown))
+                {
+                    TownInfluence.Add(aTown);
+                }
+            }
+            else
+            {
+                TownInfluence.Remove(aTown);
+            }
         }
 
         public void ApplyRevealHiddenData(bool p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.ApplyRevealHiddenData");
+            // A hidden tile shows nothing of itself: its renderers are off while hidden
+            TileDataHidden = p0;
+            foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
+            {
+                r.enabled = !p0;
+            }
         }
 
         public AEntity GetCityGatherTarget()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetCityGatherTarget");
+            // What the tile gathers for: its region's city centre (itself for a centre)
+            return (CityCenter != null) ? CityCenter : this;
         }
 
         public void UpdateWorkerSim()
@@ -142,7 +180,21 @@ namespace ElveNo
 
         public List<string> GenerateDataOverlayKeys(bool p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GenerateDataOverlayKeys");
+            // The tile's workable yields ("WorkableRes-..." / "WorkableGoods-..." data it has)
+            List<string> keys = new List<string>();
+            AGameData gd = GetComponent<AGameData>();
+            if (gd == null)
+            {
+                return keys;
+            }
+            foreach (KeyValuePair<string, float> entry in gd.BaseStorage)
+            {
+                if (entry.Value != 0f && (entry.Key.StartsWith(AWorkerManager.cWorkableRes + "-") || entry.Key.StartsWith(AWorkerManager.cWorkableGoods + "-")))
+                {
+                    keys.Add(entry.Key);
+                }
+            }
+            return keys;
         }
 
         public int GetRemainingAirUnitCapacity()
@@ -152,7 +204,11 @@ namespace ElveNo
 
         public void AddDefenderStatusTooltipText(StringBuilder sb)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.AddDefenderStatusTooltipText");
+            // One line per defender: its name and health
+            foreach (AUnitStatus status in GetPossibleDefenders(false))
+            {
+                sb.AppendLine(string.Format("{0} {1}%", AEntityInfoManager.Instance.GetEntityInfoDisplayName(status.TypeID), Mathf.RoundToInt(status.HealthFrac * 100f)));
+            }
         }
 
         public void GetWorkableYield(AResourceManifest workableMan)
@@ -202,27 +258,61 @@ namespace ElveNo
 
         public bool HasTileImprovementWithTag(string tag, bool p1)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.HasTileImprovementWithTag");
+            foreach (AEntityBuilding b in GetTileImprovements(null, false, false))
+            {
+                if (b.HasTag(tag, p1))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public List<string> GetRelevantProductionCodes(List<string> results, bool p1)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetRelevantProductionCodes");
+            // A tile produces under its worker code (tiles of one type are worked as one group)
+            if (results == null)
+            {
+                results = new List<string>();
+            }
+            results.Clear();
+            if (IsWorkable())
+            {
+                results.Add(GetWorkerCode());
+            }
+            return results;
         }
 
         public void GetOutputFromProductionCode(string pc, AResourceManifest outputMan)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetOutputFromProductionCode");
+            if (pc == GetWorkerCode())
+            {
+                GetWorkableYield(outputMan);
+            }
         }
 
         public List<ATown> GetTownInfluence()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetTownInfluence");
+            // A copy: callers take influences off while they go through them
+            TownInfluence.RemoveAll(t => t == null);
+            return new List<ATown>(TownInfluence);
         }
 
         public List<AUnitStatus> GetPossibleDefenders(bool p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetPossibleDefenders");
+            // The living units of the tile's player standing on it
+            List<AEntityCharacter> defenders = new List<AEntityCharacter>();
+            if (CurrentLoc != null)
+            {
+                foreach (AEntityCharacter unit in CurrentLoc.GetEntitiesWithComponent<AEntityCharacter>())
+                {
+                    if (unit != null && !unit.IsRemoved && unit.PlayerNum == PlayerNum && unit.IsAlive(p0))
+                    {
+                        defenders.Add(unit);
+                    }
+                }
+            }
+            return AEntityCharacter.GetUnitStatus(defenders, p0);
         }
 
         public bool IsSubregion()
@@ -238,7 +328,8 @@ namespace ElveNo
 
         public void PlaySelectionSound()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.PlaySelectionSound");
+            // The terrain selection sound, customised by the tile's type
+            ASoundManager.Instance.PlayCustomizedSoundEvent(ALocation.cTerrainSelectedSoundEvent, TypeID, 0f, true);
         }
 
         public void OnscreenUpdate()
@@ -248,7 +339,8 @@ namespace ElveNo
 
         public bool IsCampOrNeutralTown()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.IsCampOrNeutralTown");
+            // A neutral settlement: a town or a defended camp held by the neutral player
+            return !IsRemoved && PlayerNum == 0 && (IsTown() || HasTag(cTagHasTileDefenders));
         }
 
         public void ClearPredictedYieldCache()
@@ -258,22 +350,40 @@ namespace ElveNo
 
         public AEntityBuilding GetTileImprovement(string p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetTileImprovement");
+            // The first improvement of the type on the tile (any type for an empty one)
+            foreach (AEntityBuilding b in GetTileImprovements(null, false, false))
+            {
+                if (string.IsNullOrEmpty(p0) || b.TypeID == p0)
+                {
+                    return b;
+                }
+            }
+            return null;
         }
 
         public void AddWorkedSocket(AWorkedSocket workedSocket)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.AddWorkedSocket");
+            if (workedSocket != null && !WorkedSockets.Contains(workedSocket))
+            {
+                WorkedSockets.Add(workedSocket);
+            }
         }
 
         public AEntity CreateImprovement(string p0, bool p1, bool p2)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.CreateImprovement");
+            // An improvement of type p0 built on this tile's location for the tile's player
+            AEntityInfo info = AEntityInfoManager.Instance.Get(p0);
+            if (info == null || CurrentLoc == null)
+            {
+                ALogger.LogWarningFormat("CreateImprovement: no entity type {0} or no location for tile {1}", p0, GetUniqueID());
+                return null;
+            }
+            return AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, GetPlayer(), CurrentLoc), info.ID, CurrentLoc, PlayerNum, false);
         }
 
         public bool HasTownInfluence(ATown p0)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.HasTownInfluence");
+            return p0 != null && TownInfluence.Contains(p0);
         }
 
         public bool IsWorked(out int workerCount)
@@ -310,7 +420,25 @@ namespace ElveNo
 
         public List<AEntityBuilding> GetTileImprovements(List<AEntityBuilding> results, bool p1, bool p2)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetTileImprovements");
+            // The improvements built on this tile's location
+            if (results == null)
+            {
+                results = new List<AEntityBuilding>();
+            }
+            results.Clear();
+            if (CurrentLoc == null)
+            {
+                return results;
+            }
+            foreach (AEntity e in CurrentLoc.Entities)
+            {
+                AEntityBuilding b = (e != null && !e.IsRemoved) ? e.GetComponent<AEntityBuilding>() : null;
+                if (b != null && b.HasTag(cTagTileImprovement))
+                {
+                    results.Add(b);
+                }
+            }
+            return results;
         }
     }
 }

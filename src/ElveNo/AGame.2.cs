@@ -57,6 +57,10 @@ public partial class AGame : MonoBehaviour
       profileC.Stop();
 
       AScopedProfile profileD = new AScopedProfile("DoPregamePrep D", false);
+      if (!Players.Exists(p => p != null && p.PlayerNum == 0))
+      {
+        CreateNeutralPlayer();
+      }
       // setup players
       foreach( APlayer plr in Players )
       {

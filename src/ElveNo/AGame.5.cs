@@ -473,6 +473,24 @@ namespace ElveNo
       return newPlayer;
     }
 
+    // The neutral player (camps, wildlife, bandits) is player 0, the number ResetPlayers keeps
+    // free, in the non-player colour (profile 0); it comes after the nations in turn order.
+    public APlayer CreateNeutralPlayer()
+    {
+      GameObject playerObj = Instantiate(NewPlayerPrefab);
+      playerObj.name = "Player0";
+      APlayerSetupState setupState = new APlayerSetupState();
+      setupState.PlayerType = APlayerType.PT_Neutral;
+      setupState.ColorProfileIndex = 0;
+      playerObj.SetActive(true);
+      APlayer neutral = playerObj.GetComponent<APlayer>();
+      neutral.PlayerNum = 0;
+      neutral.DoSetup(setupState);
+      Players.Add(neutral);
+      neutral.DoFirstTimeSetup();
+      return neutral;
+    }
+
     // Removes every player, so they can be made again (e.g. from a save).
     public void ResetPlayers()
     {
@@ -646,9 +664,16 @@ namespace ElveNo
       return TurnCount;
     }
 
+    // Every tile type that can appear as a resource on some terrain ("ValidTileResourceTerrain-<terrain>" tags)
     public List<AEntityInfo> GetAllResourceTileTypes()
     {
-      throw new NotImplementedException("unwritten: AGame.GetAllResourceTileTypes");
+      List<AEntityInfo> result = new List<AEntityInfo>();
+      foreach (AEntityInfo ei in AEntityInfoManager.Instance.EntityInfos.Values)
+      {
+        if (ei != null && ei.GetTagsFromRoot(ATerrainType.cValidTileResourceTerrainRoot).Count > 0)
+          result.Add(ei);
+      }
+      return result;
     }
 
     // Fills the replacement codes of a text (for the given player).
@@ -656,7 +681,19 @@ namespace ElveNo
     {
       if (string.IsNullOrEmpty(text))
         return text;
-      throw new NotImplementedException("unwritten: AGame.ApplyReplacementStrings");
+      // "[#NAME]" becomes the player's game value (the visualized player's without one),
+      // "%PLAYER%" the player's number
+      APlayer plr = (forPlayer != null) ? forPlayer : GetVisualizedPlayer();
+      string result = System.Text.RegularExpressions.Regex.Replace(text, @"\[(#[A-Za-z0-9_]+)\]", m =>
+      {
+        if (plr == null)
+          return m.Value;
+        float val = plr.GetGameValue(m.Groups[1].Value, false, true, 0f);
+        return (val == Mathf.Floor(val)) ? ((int)val).ToString(System.Globalization.CultureInfo.InvariantCulture) : val.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+      });
+      if (plr != null)
+        result = result.Replace("%PLAYER%", plr.PlayerNum.ToString(System.Globalization.CultureInfo.InvariantCulture));
+      return result;
     }
 
     // The turn as shown to the player (turn count plus the adjustment); years once a turn-year
@@ -666,7 +703,21 @@ namespace ElveNo
       int turn = TurnCount + turnAdjust;
       if (TurnYearConversions == null || TurnYearConversions.Count == 0)
         return turn.ToString();
-      throw new NotImplementedException("unwritten: AGame.GetTurnCountDisplayText");
+      // The entry with the latest starting turn not after this turn (the first entry before any)
+      ATurnYearConversionEntry entry = TurnYearConversions[0];
+      foreach (ATurnYearConversionEntry e in TurnYearConversions)
+      {
+        if (e.StartingTurnNumber <= turn && (entry.StartingTurnNumber > turn || e.StartingTurnNumber > entry.StartingTurnNumber))
+          entry = e;
+      }
+      int years = (turn - entry.StartingTurnNumber) * entry.YearsPerTurn;
+      // A BC count runs down and passes into AD after 1 BC (there is no year 0)
+      int signedYear = entry.IsBC ? -(entry.StartingYear - years) : entry.StartingYear + years;
+      if (entry.IsBC && signedYear >= 0)
+        signedYear += 1;
+      if (signedYear < 0)
+        return string.Format(AStringTable.Instance.GetString("UI-TurnPanel-YearBC"), -signedYear);
+      return string.Format(AStringTable.Instance.GetString("UI-TurnPanel-YearAD"), signedYear);
     }
 
     // Delayed cards are kept in the game's string data as "DelayedCard-<turn>-<n>" = "<cardID>,<playerNum>".

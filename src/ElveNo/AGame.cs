@@ -1047,6 +1047,12 @@ public partial class AGame : MonoBehaviour
             // wrap back to cPhaseTurnStart both run under the new player.
             if (next == (int)GamePhase.cPhaseEnd)
             {
+                // A human's turn ends in a cloud hotseat game: the game goes to the cloud once
+                // the next human's turn is reached, and this machine sees none of it
+                if (IsCloudHotseatGame() && CurrPlayer.PlayerType == APlayerType.PT_Human)
+                {
+                    HotseatSaveNeeded = true;
+                }
                 AdvanceToNextPlayer();
             }
 
@@ -1060,6 +1066,36 @@ public partial class AGame : MonoBehaviour
         NextPhaseTargetFrame = FrameCount + 2;
         SendPhaseUpdates();
         CheckAutosave();
+        CheckHotseatSave();
+    }
+
+    /// <summary>
+    /// A hotseat game whose players take their turns on their own machines, passing the save on
+    /// through the cloud.
+    /// </summary>
+    public bool IsCloudHotseatGame()
+    {
+        return IsHotseatGame() && AMapController.Instance != null && AMapController.Instance.MapParams != null &&
+            AMapController.Instance.MapParams.UseHotseatSave;
+    }
+
+    /// <summary>
+    /// The next human's turn has begun after a cloud hotseat turn ended: the game is saved at this
+    /// point and uploaded for that player; the dialog then takes this player back to the lobby.
+    /// </summary>
+    protected void CheckHotseatSave()
+    {
+        if (!HotseatSaveNeeded || IsGameOver || CurrentPhase != GamePhase.cPhasePlayerAction ||
+            CurrPlayer.PlayerType != APlayerType.PT_Human || CurrPlayer.GetIsEliminated())
+        {
+            return;
+        }
+        HotseatSaveNeeded = false;
+        AUIManager.Instance.ShowHotseatSaveUI();
+        if (!AHotseatLobbyManager.UploadHotseatGame(GameID))
+        {
+            ASaveGameHelper.UpdateHotseatSaveUI(AStringTable.Instance.GetString("UI-HotSeatSave-UploadAborted"), true, true);
+        }
     }
 
     public void SendPhaseUpdates()

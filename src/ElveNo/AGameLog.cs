@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -11,14 +12,55 @@ namespace ElveNo
 	{
 		public int ViewingPlayerNum = -1;
 
+		// One entry per log line (a copy of the template with a text), under the container
+		public GameObject EntryPrefab;
+		public GameObject EntryContainer;
+
+		protected Dictionary<int, GameObject> EntriesByEventID = new Dictionary<int, GameObject>();
+
 		public void SetPlayer(int playerNum)
 		{
 			ViewingPlayerNum = playerNum;
+			Refresh();
 		}
 
+		/// <summary>
+		/// The game's result log as the viewing player may see it: turn, event and its details.
+		/// </summary>
+		public void Refresh()
+		{
+			foreach (GameObject entry in EntriesByEventID.Values)
+			{
+				Destroy(entry);
+			}
+			EntriesByEventID.Clear();
+			if (EntryPrefab == null || EntryContainer == null || AGame.Instance == null)
+			{
+				return;
+			}
+			int index = 0;
+			foreach (AGameResultLogEntry logEntry in AGame.Instance.GameResultLog.LogEntries)
+			{
+				if (logEntry.VisiblePlayers != -1 && logEntry.VisiblePlayers != ViewingPlayerNum && logEntry.PlayerNum != ViewingPlayerNum)
+				{
+					continue;
+				}
+				string text = string.Format("{0} {1} {2} {3} {4}", logEntry.Turn, logEntry.EntryType, logEntry.Payload1, logEntry.Payload2, logEntry.Payload3).Trim();
+				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(EntryPrefab, EntryContainer, index++, null, text);
+				entry.name = "Event" + logEntry.EventID;
+				EntriesByEventID[logEntry.EventID] = entry;
+			}
+		}
+
+		// An undone event's line goes
 		public void RemoveEntryByEventID(int eventID)
 		{
-			throw new NotImplementedException("unwritten: AGameLog.RemoveEntryByEventID");
+			GameObject entry;
+			if (EntriesByEventID.TryGetValue(eventID, out entry))
+			{
+				EntriesByEventID.Remove(eventID);
+				Destroy(entry);
+			}
 		}
 	}
 }

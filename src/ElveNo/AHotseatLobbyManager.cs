@@ -179,7 +179,7 @@ namespace ElveNo
         /// Saves the running game as the hotseat game's save and info, and uploads both to the cloud
         /// for the next player.
         /// </summary>
-        public bool UploadHotseatGame(string gameID)
+        public static bool UploadHotseatGame(string gameID)
         {
             if (!IsCloudAvailable())
             {
@@ -194,10 +194,14 @@ namespace ElveNo
                 ALogger.LogWarning("Hotseat save failed: " + errorText);
                 return false;
             }
-            AHotseatGameInfo game = GetOrAddGame(gameID);
-            game.SaveGameInfo = saveInfo;
-            game.MyLastSaveTime = DateTime.Now;
-            game.ProcessingState = AHotseatGameProcessingState.HSGPS_HasPendingUploads;
+            // In a game the lobby (part of the main menu) is gone: its bookkeeping waits for it
+            if (Instance != null)
+            {
+                AHotseatGameInfo game = Instance.GetOrAddGame(gameID);
+                game.SaveGameInfo = saveInfo;
+                game.MyLastSaveTime = DateTime.Now;
+                game.ProcessingState = AHotseatGameProcessingState.HSGPS_HasPendingUploads;
+            }
             ASaveGameHelper.UploadHotseatFilesToPRILALIOCloud(saveFile, saveFile + ASaveGameHelper.cSaveInfoExtension, gameID);
             return true;
         }

@@ -70,7 +70,24 @@ namespace ElveNo
 			{
 				return;
 			}
-			if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.EndTurn).GetKeyDown())
+			// A dialog with the focus (research, a card event, a battle) takes the keys
+			if (HasDialogFocus())
+			{
+				return;
+			}
+			if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.InfopediaKey).GetKeyDown())
+			{
+				AUIManager.Instance.ShowInfopediaDialog("");
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.TechDialogKey).GetKeyDown())
+			{
+				AUIManager.Instance.ToggleResearchDialog();
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.LookAtSelectionKey).GetKeyDown())
+			{
+				CameraLookAt(SelectedLocation, GetDefaultCameraInterpolationTime());
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.EndTurn).GetKeyDown())
 			{
 				game.DoNextThing(false, false, true);
 			}
@@ -98,6 +115,14 @@ namespace ElveNo
 				return true;
 			}
 			return AGame.Instance != null && AGame.Instance.ViewFrozen;
+		}
+
+		/// <summary>
+		/// True while a dialog that holds the focus is up: the map and turn keys wait for it.
+		/// </summary>
+		public bool HasDialogFocus()
+		{
+			return AUIManager.Instance != null && AUIManager.Instance.HasPopupActive();
 		}
 
 		// Whether a key bound to the hotkey (in the key mappings) is held.

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace ElveNo
 {
@@ -29,7 +30,58 @@ namespace ElveNo
             {
                 return text;
             }
-            throw new NotImplementedException("unwritten: ALinkManager.ReplaceEmbeddedLinks");
+            // Each "<link=type|id>text</link>" keeps its link; an empty text gets the linked
+            // object's name, and the text takes the link colour of the background it is drawn on
+            return Regex.Replace(text, "<link=([^>|]*)\\|([^>]*)>(.*?)</link>", match =>
+            {
+                string typeName = match.Groups[1].Value;
+                string id = match.Groups[2].Value;
+                string inner = match.Groups[3].Value;
+                if (string.IsNullOrEmpty(inner))
+                {
+                    inner = GetLinkDisplayName(typeName, id);
+                }
+                string color = GetLinkColor(context);
+                if (!string.IsNullOrEmpty(color))
+                {
+                    inner = "<color=" + color + ">" + inner + "</color>";
+                }
+                return "<link=" + typeName + "|" + id + ">" + inner + cLinkStop;
+            }, RegexOptions.Singleline);
+        }
+
+        // The link text colour on each background; none in world tooltips and elsewhere
+        private static string GetLinkColor(ALinkContext context)
+        {
+            switch (context)
+            {
+                case ALinkContext.ALC_UIDarkBG:
+                    return "#8CC8FF";
+                case ALinkContext.ALC_UILightBG:
+                    return "#1A4C8C";
+                default:
+                    return null;
+            }
+        }
+
+        // The name of a linked object: entity types and resources by their display names
+        private static string GetLinkDisplayName(string typeName, string id)
+        {
+            ALinkType linkType;
+            if (!Enum.TryParse(typeName, out linkType) || AGame.Instance == null)
+            {
+                return id;
+            }
+            switch (linkType)
+            {
+                case ALinkType.ALT_Unit:
+                case ALinkType.ALT_Building:
+                    return AGame.Instance.GetEntityTypeDisplayName(id);
+                case ALinkType.ALT_GeneratedResource:
+                    return AGame.Instance.GetGameDataDisplayName(id);
+                default:
+                    return id;
+            }
         }
     }
 }

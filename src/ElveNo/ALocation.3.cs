@@ -274,7 +274,11 @@ namespace ElveNo {
 		{
 			if (includeFakeReveal)
 			{
-				throw new NotImplementedException("unwritten: ALocation.GetIsRevealed");
+				// The map's first and last rows always count as revealed here (see IsFakeRevealState)
+				if (IsFakeRevealState())
+				{
+					return true;
+				}
 			}
 			if (playerNum < 0 || playerNum >= AData.cMaxBitfieldPackLength)
 			{
@@ -392,12 +396,23 @@ namespace ElveNo {
 
 		public string GetNameInEvent()
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetNameInEvent");
+			// The tile standing here names the location; a bare location has the generic name
+			AEntityTile tile = GetTile();
+			return (tile != null) ? tile.GetDisplayName() : GetDisplayName();
 		}
 
 		public bool GetToolTipText(out string addText, out bool replaceDisplayName, out Vector2 offset, ToolTipFormat format = ToolTipFormat.TTF_Normal)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetToolTipText");
+			// The location's tooltip lists the armies standing on it (land, then air)
+			offset = Vector2.zero;
+			replaceDisplayName = false;
+			List<AEntityCharacter> landUnits = new List<AEntityCharacter>();
+			List<AEntityCharacter> airUnits = new List<AEntityCharacter>();
+			GetUnits(AGame.cUnitLayerNormal, landUnits);
+			GetUnits(AGame.cUnitLayerAir, airUnits);
+			int count;
+			addText = GetUnitsTooltipTextInternal(format, landUnits, airUnits, out count);
+			return count > 0;
 		}
 
 		public void UpdatePhase(int turnCount, GamePhase currPhase)
@@ -418,29 +433,68 @@ namespace ElveNo {
 
 		public void SetSelected(bool selected)
 		{
-			throw new NotImplementedException("unwritten: ALocation.SetSelected");
+			if (IsSelected == selected)
+			{
+				return;
+			}
+			IsSelected = selected;
+			if (selected)
+			{
+				OnSelected();
+			}
+			else
+			{
+				OnDeselected();
+			}
 		}
 
 		// ---- unwritten ----
 
 		public bool GetIsRevealedAdjacent(int playerNum, bool includeFakeReveal = false)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetIsRevealedAdjacent");
+			// Revealed itself, or beside a revealed location (its edges show)
+			if (GetIsRevealed(playerNum, includeFakeReveal))
+			{
+				return true;
+			}
+			for (int dir = 0; dir < 6; dir++)
+			{
+				ALocation adj = GetAdjacentLocation(dir);
+				if (adj != null && adj.GetIsRevealed(playerNum, includeFakeReveal))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public bool IsFakeRevealState()
 		{
-			throw new NotImplementedException("unwritten: ALocation.IsFakeRevealState");
+			// The first and last rows are the map's polar edges: they count as revealed for the rules that
+			// ask for it, while their cloud cover never lifts
+			AMapController map = AMapController.Instance;
+			if (map == null || map.Height <= 0)
+			{
+				return false;
+			}
+			return TileCoord.Y == 0 || TileCoord.Y == map.Height - 1;
 		}
 
 		public bool HasUnrevealedEdge(int edgeDir, int playerNum)
 		{
-			throw new NotImplementedException("unwritten: ALocation.HasUnrevealedEdge");
+			// The neighbour across the edge exists and the player has not revealed it
+			ALocation adj = GetAdjacentLocation(edgeDir);
+			return adj != null && !adj.GetIsRevealed(playerNum, true);
 		}
 
 		public static ACloudRevealState GetCloudOverlayColor(bool isRevealed, bool isVisible, bool isAdjRevealed, bool isAdjVisible, bool isAdjRevealed2, bool isAdjVisible2)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetCloudOverlayColor");
+			// A corner is shared with two neighbours: it clears as far as the most revealed of the three,
+			// while the centre keeps this location's own cover
+			ACloudRevealState own = new ACloudRevealState(isRevealed, isVisible);
+			bool anyRevealed = isRevealed || isAdjRevealed || isAdjRevealed2;
+			bool anyVisible = isVisible || isAdjVisible || isAdjVisible2;
+			return new ACloudRevealState(anyRevealed, anyVisible, own.FullCoverage, own.PartialCoverage);
 		}
 
 		public void RebuildVisuals(bool p0 = true, bool p1 = true)
@@ -463,7 +517,12 @@ namespace ElveNo {
 
 		public void RebuildSocketMeshes(bool p0 = true)
 		{
-			throw new NotImplementedException("unwritten: ALocation.RebuildSocketMeshes");
+			SocketManager.RebuildSocketMeshes();
+			// New socket meshes move the decor around them
+			if (p0)
+			{
+				MarkForDecorRebuild(false);
+			}
 		}
 
 		/// <summary>
@@ -477,12 +536,35 @@ namespace ElveNo {
 
 		public Vector3 AttachToEmptySocket(AEntity entity)
 		{
-			throw new NotImplementedException("unwritten: ALocation.AttachToEmptySocket");
+			// The first free socket of the entity's anchor takes it; with none free it stands at the centre
+			List<AEntitySocket> sockets;
+			entity.transform.SetParent(transform);
+			entity.transform.localScale = Vector3.one;
+			if (Sockets.TryGetValue(entity.GetAttachAnchorType(), out sockets))
+			{
+				foreach (AEntitySocket socket in sockets)
+				{
+					if (socket.Entity == entity || socket.Entity == null || socket.Entity.IsRemoved)
+					{
+						socket.Entity = entity;
+						entity.transform.localPosition = socket.Offset;
+						return entity.transform.position;
+					}
+				}
+			}
+			entity.transform.localPosition = Vector3.zero;
+			return transform.position;
 		}
 
 		public Vector3 GetMoveToPosition()
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetMoveToPosition");
+			// Units gather at the hex centre, standing on the terrain where it is higher
+			Vector3 pos = transform.position;
+			if (AMeshTerrain.Instance != null && AMeshTerrain.Instance.TerrainChunks.Count > 0)
+			{
+				pos.y = Mathf.Max(pos.y, AMeshTerrain.Instance.GetHeightAt(pos));
+			}
+			return pos;
 		}
 
 		/// <summary>
@@ -515,7 +597,19 @@ namespace ElveNo {
 
 		public bool CanSpawnDefenders(bool checkIsDefendedTag)
 		{
-			throw new NotImplementedException("unwritten: ALocation.CanSpawnDefenders");
+			// A tile here that raises defenders (and, when asked, is marked as defended)
+			foreach (AEntity ent in Entities)
+			{
+				if (ent == null || ent.IsEliminated() || !ent.HasTag(AEntityTile.cTagHasTileDefenders))
+				{
+					continue;
+				}
+				if (!checkIsDefendedTag || ent.HasTag(cTagIsDefended))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -543,37 +637,180 @@ namespace ElveNo {
 
 		public bool HasUnitsWithRelationship(PlayerRelationshipQuery query, int playerNum, bool p2, bool p3)
 		{
-			throw new NotImplementedException("unwritten: ALocation.HasUnitsWithRelationship");
+			// p2: living units only; p3: a tile here that raises defenders counts as its owner's unit
+			APlayer player = AGame.Instance.GetPlayer(playerNum);
+			if (player == null)
+			{
+				return false;
+			}
+			foreach (AEntity ent in Entities)
+			{
+				if (ent == null || ent.IsRemoved)
+				{
+					continue;
+				}
+				AEntityCharacter ch = ent.GetComponent<AEntityCharacter>();
+				if (ch == null)
+				{
+					if (p3 && ent.HasTag(AEntityTile.cTagHasTileDefenders) && player.CheckRelationships(ent, query, PlayerRelationshipQuery.PRQ_Default))
+					{
+						return true;
+					}
+					continue;
+				}
+				if (p2 && !ch.IsAlive())
+				{
+					continue;
+				}
+				if (player.CheckRelationships(ent, query, PlayerRelationshipQuery.PRQ_Default))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public void GetUnits(int unitLayer, List<AEntityCharacter> results)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetUnits");
+			results.Clear();
+			foreach (AEntityCharacter unit in GetEntitiesWithComponent<AEntityCharacter>())
+			{
+				if (!unit.IsRemoved && (unitLayer == AGame.cUnitLayerAll || unit.UnitLayer == unitLayer))
+				{
+					results.Add(unit);
+				}
+			}
 		}
 
 		public int GetUnitCount(int unitLayer)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetUnitCount");
+			GetUnits(unitLayer, TempUnitCountList);
+			int count = TempUnitCountList.Count;
+			TempUnitCountList.Clear();
+			return count;
 		}
 
 		public List<AEntityCharacter> GetDeployedUnits(int playerNum = -1)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetDeployedUnits");
+			// The units standing here that are deployed to this location's tile (of one player, or all for -1)
+			List<AEntityCharacter> deployed = new List<AEntityCharacter>();
+			AEntityTile tile = GetTile();
+			if (tile == null)
+			{
+				return deployed;
+			}
+			foreach (AEntityCharacter unit in GetEntitiesWithComponent<AEntityCharacter>())
+			{
+				if (unit.IsRemoved || (playerNum != -1 && unit.PlayerNum != playerNum))
+				{
+					continue;
+				}
+				if (unit.GetDeployedTile() == tile)
+				{
+					deployed.Add(unit);
+				}
+			}
+			return deployed;
 		}
 
 		public string GetUnitsTooltipTextInternal(ToolTipFormat format, List<AEntityCharacter> units, List<AEntityCharacter> otherUnits, out int count)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetUnitsTooltipTextInternal");
+			// One line per army layer: its label, then the units (their names; the summary only counts them)
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			count = 0;
+			List<AEntityCharacter>[] groups = new List<AEntityCharacter>[] { units, otherUnits };
+			string[] labels = new string[] { cLocationLandArmiesLabel, cLocationAirArmiesLabel };
+			for (int g = 0; g < groups.Length; g++)
+			{
+				if (groups[g] == null)
+				{
+					continue;
+				}
+				int groupCount = 0;
+				System.Text.StringBuilder names = new System.Text.StringBuilder();
+				foreach (AEntityCharacter unit in groups[g])
+				{
+					if (unit == null || unit.IsRemoved)
+					{
+						continue;
+					}
+					groupCount++;
+					if (format != ToolTipFormat.TTF_Summary)
+					{
+						names.Append('\n').Append(unit.GetDisplayName());
+					}
+				}
+				if (groupCount == 0)
+				{
+					continue;
+				}
+				count += groupCount;
+				if (sb.Length > 0)
+				{
+					sb.Append('\n');
+				}
+				sb.Append(AStringTable.Instance.GetString(labels[g])).Append(' ').Append(groupCount).Append(names);
+			}
+			return sb.ToString();
 		}
 
 		public bool IsCoastalWater()
 		{
-			throw new NotImplementedException("unwritten: ALocation.IsCoastalWater");
+			// Water beside land
+			ATerrainType tt = GetTerrainType();
+			if (tt == null || !tt.Tags.Contains(AEntityCharacter.cTerrainTagWaterMovement))
+			{
+				return false;
+			}
+			foreach (ALocation adj in GetAdjacentLocations())
+			{
+				ATerrainType adjType = adj.GetTerrainType();
+				if (adjType != null && adjType.Tags.Contains(ATerrainType.cTerrainTagLand))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		public void UpdateBorderTiles()
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateBorderTiles");
+			// The owner's border runs along each edge shared with a location of another owner (or
+			// the map's edge); the lines are made again, drawn with the location's lines.
+			for (int i = 0; i < BorderDrawLines.Count; ++i)
+			{
+				VectorLine oldLine = BorderDrawLines[i];
+				VectorLine.Destroy(ref oldLine);
+			}
+			BorderDrawLines.Clear();
+			if (PlayerNum <= 0 || AGame.Instance.IsFakeNeutralPlayer(PlayerNum))
+			{
+				return;
+			}
+			APlayer owner = AGame.Instance.GetPlayer(PlayerNum);
+			float vertexRadius = AMapController.Instance.GetHexVertexRadius();
+			for (int dir = 0; dir < 6; dir++)
+			{
+				ALocation adj = GetAdjacentLocation(dir);
+				if (adj != null && adj.PlayerNum == PlayerNum)
+				{
+					continue;
+				}
+				// Edge dir lies between vertices dir and dir + 1
+				List<Vector3> points = new List<Vector3>
+				{
+					transform.position + AMapController.GetHexVertex(dir, vertexRadius),
+					transform.position + AMapController.GetHexVertex((dir + 1) % 6, vertexRadius)
+				};
+				VectorLine line = new VectorLine(string.Format("BorderLine,{0},{1}", ID, dir), points, AMapController.HexGridLineWidth, LineType.Discrete, Joins.None);
+				// In the owner's colour, once its nation (and so its colour) is set up
+				if (owner != null && owner.SetupState != null)
+				{
+					line.SetColor(owner.GetPlayerColor(false));
+				}
+				BorderDrawLines.Add(line);
+			}
+			UpdateLineTime = Time.fixedTime;
 		}
 
 		public void UpdateCityEconomy(AEntity entity)
@@ -604,22 +841,99 @@ namespace ElveNo {
 
 		public List<ACity> GetInfluencingCities()
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetInfluencingCities");
+			// A city influences the location while it has expansion progress toward it
+			List<ACity> cities = new List<ACity>();
+			string key = ACity.GetExpansionProgressKey(TileCoord);
+			foreach (ACity city in AGame.Instance.GetAllCities())
+			{
+				if (city != null && city.GetComponent<AGameData>().GetFloatValue(key) > 0f)
+				{
+					cities.Add(city);
+				}
+			}
+			return cities;
 		}
 
 		public void RemoveAllInfluence(List<ACity> cities)
 		{
-			throw new NotImplementedException("unwritten: ALocation.RemoveAllInfluence");
+			// The cities' expansion progress toward this location is dropped (it now has an owner)
+			string key = ACity.GetExpansionProgressKey(TileCoord);
+			foreach (ACity city in cities)
+			{
+				if (city != null)
+				{
+					city.GetComponent<AGameData>().RemoveBaseValue(key);
+				}
+			}
 		}
 
 		public ACity GetStrongestCityInfluence(int playerNum)
 		{
-			throw new NotImplementedException("unwritten: ALocation.GetStrongestCityInfluence");
+			// The player's city with the most expansion progress toward this location, or null
+			ACity best = null;
+			float bestProgress = 0f;
+			foreach (ACity city in GetInfluencingCities())
+			{
+				if (city.PlayerNum != playerNum)
+				{
+					continue;
+				}
+				float progress = city.GetExpansionProgress(TileCoord);
+				if (progress > bestProgress)
+				{
+					bestProgress = progress;
+					best = city;
+				}
+			}
+			return best;
 		}
 
 		public void RemoveBorderVisionRadiusForPlayer(int num, int playerNum, int visRadiusOverride)
 		{
-			throw new NotImplementedException("unwritten: ALocation.RemoveBorderVisionRadiusForPlayer");
+			// The border vision around the location passes from the old owner (num) to the new
+			// one (playerNum): each sees the tiles within its border vision range (or the override).
+			if (num == playerNum)
+			{
+				return;
+			}
+			if (num > 0 && !AGame.Instance.IsFakeNeutralPlayer(num))
+			{
+				foreach (ALocation loc in GetBorderVisionLocations(num, visRadiusOverride))
+				{
+					if (loc.GetVisibleStorage(num) > 0)
+					{
+						loc.AdjustVisible(num, -1);
+					}
+				}
+			}
+			if (playerNum > 0 && !AGame.Instance.IsFakeNeutralPlayer(playerNum))
+			{
+				foreach (ALocation loc in GetBorderVisionLocations(playerNum, -1))
+				{
+					loc.SetRevealed(true, playerNum);
+					loc.AdjustVisible(playerNum, 1);
+				}
+			}
+		}
+
+		private List<ALocation> GetBorderVisionLocations(int playerNum, int visRadiusOverride)
+		{
+			List<ALocation> locs = new List<ALocation>();
+			APlayer plr = AGame.Instance.GetPlayer(playerNum);
+			int radius = visRadiusOverride;
+			if (radius < 0)
+			{
+				radius = (plr != null) ? Mathf.RoundToInt(plr.GetGameValue(APlayer.cGameValueBorderVisionRange, false, false, 0f)) : 0;
+			}
+			foreach (ATileCoord tc in AMapController.GetTileCoordsInArea(TileCoord, radius))
+			{
+				ALocation loc = AMapController.Instance.GetLocation(tc);
+				if (loc != null)
+				{
+					locs.Add(loc);
+				}
+			}
+			return locs;
 		}
 
 		public void ShowDataOverlay(bool show)
@@ -635,47 +949,118 @@ namespace ElveNo {
 
 		public void UpdateOverlay(int playerNum, bool p1)
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateOverlay");
+			// Black where the player has not revealed the location, fog where revealed but unseen now;
+			// p1 also refreshes the water overlay and the UI overlays
+			bool revealed = playerNum < 0 || GetIsRevealed(playerNum);
+			bool visible = playerNum < 0 || GetIsVisible(playerNum);
+			if (BlackmapOverlay != null)
+			{
+				BlackmapOverlay.SetActive(!revealed);
+			}
+			if (FogOverlay != null)
+			{
+				FogOverlay.SetActive(revealed && !visible);
+			}
+			if (p1)
+			{
+				SetWaterOverlay();
+				UpdateUIOverlays(playerNum);
+			}
 		}
 
 		public void UpdateUIOverlays(int playerNum)
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateUIOverlays");
+			for (int i = UIOverlayObjects.Count - 1; i >= 0; i--)
+			{
+				AWorldUIOverlay overlay = UIOverlayObjects[i];
+				if (overlay == null)
+				{
+					UIOverlayObjects.RemoveAt(i);
+					continue;
+				}
+				overlay.UpdateOverlay(playerNum);
+			}
 		}
 
 		public void SetUIOverlaysActive()
 		{
-			throw new NotImplementedException("unwritten: ALocation.SetUIOverlaysActive");
+			foreach (AWorldUIOverlay overlay in UIOverlayObjects)
+			{
+				if (overlay != null)
+				{
+					overlay.SetVisible(false, -1);
+				}
+			}
 		}
 
 		public void UpdateTargetingOverlays(bool isOnScreen)
 		{
-			throw new NotImplementedException("unwritten: ALocation.UpdateTargetingOverlays");
+			// The combat alert icons over the location show only while it is on screen
+			foreach (AGoodsIcon icon in CombatAlertIcons)
+			{
+				if (icon != null)
+				{
+					icon.gameObject.SetActive(isOnScreen);
+				}
+			}
 		}
 
 		public void SetWaterOverlay()
 		{
-			throw new NotImplementedException("unwritten: ALocation.SetWaterOverlay");
+			// Water terrain shows its hex overlay while on screen and revealed to the player shown
+			if (WaterOverlay == null)
+			{
+				return;
+			}
+			ATerrainType tt = GetTerrainType();
+			bool isWater = tt != null && tt.Tags.Contains(ATerrainType.cTerrainTagUseWaterHexOverlay);
+			int viewer = AGame.Instance.GetVisualizedPlayerNum();
+			WaterOverlay.SetActive(isWater && IsOnscreen && GetIsRevealed(viewer));
 		}
 
 		public void ClearHexGridLines()
 		{
-			throw new NotImplementedException("unwritten: ALocation.ClearHexGridLines");
+			if (HexGridLine != null)
+			{
+				VectorLine.Destroy(ref HexGridLine);
+			}
+			HexGridLine = null;
 		}
 
 		public AEconOverlay CreateEconOverlay(GameObject prefab, Transform parent, Vector3 offset, bool in2D)
 		{
-			throw new NotImplementedException("unwritten: ALocation.CreateEconOverlay");
+			// Only over locations the player shown has revealed
+			if (prefab == null || !GetIsRevealed(AGame.Instance.GetVisualizedPlayerNum()))
+			{
+				return null;
+			}
+			GameObject overlayObj = Instantiate(prefab, parent);
+			AEconOverlay overlay = overlayObj.GetComponent<AEconOverlay>();
+			if (overlay == null)
+			{
+				Destroy(overlayObj);
+				return null;
+			}
+			overlayObj.transform.position = transform.position + offset;
+			DataOverlays.Add(overlayObj);
+			return overlay;
 		}
 
 		public void OnLocationHover(bool isHover)
 		{
-			throw new NotImplementedException("unwritten: ALocation.OnLocationHover");
+			IsHoverOver = isHover;
+			if (isHover == LastHover)
+			{
+				return;
+			}
+			LastHover = isHover;
+			// The hovered hex's grid lines are drawn again with the hover state
+			UpdateLineTime = 0f;
 		}
 
 		public void PlaySelectionSound()
 		{
-			throw new NotImplementedException("unwritten: ALocation.PlaySelectionSound");
+			ASoundManager.Instance.PlayCustomizedSoundEvent(cTerrainSelectedSoundEvent, TerrainType, 0f, true);
 		}
 
 		/// <summary>

@@ -142,7 +142,16 @@ namespace ElveNo
 
         public AEdgeVector3 CreateEdgeVector(ALocation adjLoc, int edgeIndex, float p2 = 0f, bool isClockwiseTraversal = false)
         {
-            throw new NotImplementedException("unwritten: AMapController.CreateEdgeVector");
+            // The neighbour in direction d lies at (30 - 60 d) degrees (GetWorldPos and the cube offsets), so
+            // edge d runs counter-clockwise from the corner at -60 d degrees (vertex (6 - d) % 6) to the one
+            // at 60 - 60 d (vertex (7 - d) % 6); a clockwise traversal runs it the other way. p2 scales the
+            // vertex radius (0: the full radius).
+            float radius = GetHexVertexRadius() * (p2 > 0f ? p2 : 1f);
+            Vector3 center = adjLoc.transform.position;
+            int dir = ((edgeIndex % 6) + 6) % 6;
+            Vector3 start = center + GetHexVertex((6 - dir) % 6, radius);
+            Vector3 end = center + GetHexVertex((7 - dir) % 6, radius);
+            return isClockwiseTraversal ? new AEdgeVector3(end, start) : new AEdgeVector3(start, end);
         }
 
         public float GetHexVertexRadius()
@@ -321,12 +330,14 @@ namespace ElveNo
 
         public static Vector3 GetHexEdgeCenterPos(int edgeDir, float radius = 0f)
         {
-            // The middle of edge edgeDir lies between vertices edgeDir and edgeDir + 1.
+            // The middle of the side facing the neighbour in direction edgeDir, between vertices
+            // (6 - edgeDir) % 6 and (7 - edgeDir) % 6 (see CreateEdgeVector).
             if (radius <= 0f)
             {
                 radius = Instance != null ? Instance.GetHexVertexRadius() : cDefaultHexRadius;
             }
-            return (GetHexVertex(edgeDir, radius) + GetHexVertex((edgeDir + 1) % 6, radius)) * 0.5f;
+            int dir = ((edgeDir % 6) + 6) % 6;
+            return (GetHexVertex((6 - dir) % 6, radius) + GetHexVertex((7 - dir) % 6, radius)) * 0.5f;
         }
 
         public static List<ATileCoord> GetTileCoordsInArea(ATileCoord centerCoord, int radius)
@@ -565,7 +576,22 @@ namespace ElveNo
 
         public List<ATileCoord> FindTilesInAreaWithMovementType(ATileCoord tileCoord, int radius, MovementType mt, int playerNum)
         {
-            throw new NotImplementedException("unwritten: AMapController.FindTilesInAreaWithMovementType");
+            // The coords within radius that hold a location the player may move onto with that movement
+            // type (MT_None: any location)
+            List<ATileCoord> results = new List<ATileCoord>();
+            foreach (ATileCoord tc in GetTileCoordsInArea(tileCoord, radius))
+            {
+                ALocation loc = GetLocation(tc);
+                if (loc == null)
+                {
+                    continue;
+                }
+                if (mt == MovementType.MT_None || loc.CanMoveToByType(mt, playerNum))
+                {
+                    results.Add(tc);
+                }
+            }
+            return results;
         }
 
         public void DoSetup(bool w)
@@ -680,17 +706,55 @@ namespace ElveNo
 
         public void GetPossibleEdgeMoves(ATileCoord tileCoord, int dir, bool isClockwiseCheck, out ATileCoord tc1, out ATileCoord tc2, out int dir1, out int dir2)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetPossibleEdgeMoves");
+            // At the corner where edge dir ends (the neighbour directions run clockwise, see CreateEdgeVector)
+            // a line along the edge goes on along this hex's next edge round (tc1, dir1) or along the edge
+            // between the neighbour across edge dir and the next neighbour round (tc2, dir2)
+            tc1 = tileCoord;
+            tc2 = GetTileCoordInDirection(tileCoord, dir);
+            if (isClockwiseCheck)
+            {
+                dir1 = (dir + 1) % 6;
+                dir2 = (dir + 2) % 6;
+            }
+            else
+            {
+                dir1 = (dir + 5) % 6;
+                dir2 = (dir + 4) % 6;
+            }
         }
 
         public bool EdgeCornerTouchesTag(ATileCoord cornerEdge, int checkTag, string p2)
         {
-            throw new NotImplementedException("unwritten: AMapController.EdgeCornerTouchesTag");
+            // The corner at the counter-clockwise end of edge checkTag is shared with the neighbours in
+            // directions checkTag and checkTag - 1: true when the terrain of one of the three has the tag
+            ATileCoord[] cornerCoords = new ATileCoord[]
+            {
+                cornerEdge,
+                GetTileCoordInDirection(cornerEdge, checkTag),
+                GetTileCoordInDirection(cornerEdge, (checkTag + 5) % 6)
+            };
+            foreach (ATileCoord tc in cornerCoords)
+            {
+                ALocation loc = GetLocation(tc);
+                ATerrainType tt = (loc != null) ? loc.GetTerrainType() : null;
+                if (tt != null && tt.Tags.Contains(p2))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public List<ALocation> GetOtherLocationsOnEdge(ALocation p0, int edgeIndex)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetOtherLocationsOnEdge");
+            // An edge is shared by two hexes: the other one is the neighbour across it
+            List<ALocation> results = new List<ALocation>();
+            ALocation other = (p0 != null) ? GetLocation(GetTileCoordInDirection(p0.TileCoord, edgeIndex)) : null;
+            if (other != null)
+            {
+                results.Add(other);
+            }
+            return results;
         }
 
         public void CreateMapTile(string emptySettledTileID, ATileCoord tileCoord, int toPlayer)
@@ -813,12 +877,35 @@ namespace ElveNo
 
         public List<ATileCoord> GetTileCoordsByMovementCost(AEntityCharacter pathUnit, ATileCoord stackCoord, APathParams pathParams)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetTileCoordsByMovementCost");
+            // The coords the unit can reach from the stack's tile within the path's max cost (the path
+            // manager's distance field)
+            List<ATileCoord> results = new List<ATileCoord>();
+            if (pathUnit == null || !stackCoord.IsValid() || GetLocation(stackCoord) == null)
+            {
+                return results;
+            }
+            List<AEntityCharacter> pathingUnits = new List<AEntityCharacter> { pathUnit };
+            Dictionary<int, float> field = APathManager.Instance.FindPathingDistanceField(pathingUnits, stackCoord, pathParams);
+            foreach (KeyValuePair<int, float> entry in field)
+            {
+                if (pathParams.MaxCost < 0f || entry.Value <= pathParams.MaxCost)
+                {
+                    results.Add(ATileCoord.FromHash(entry.Key));
+                }
+            }
+            return results;
         }
 
         public void ClearMoveRangeOverlay()
         {
-            throw new NotImplementedException("unwritten: AMapController.ClearMoveRangeOverlay");
+            // The range is shown by coloured hex grid edges: every location's grid goes back to its plain colour
+            foreach (ALocation loc in Locations.Values)
+            {
+                if (loc != null)
+                {
+                    loc.ResetHexGrid();
+                }
+            }
         }
 
         /// <summary>
@@ -836,12 +923,106 @@ namespace ElveNo
 
         public ATileCoord FindNearestLocationWithCapacity(ATileCoord useTileCoord, int spawnPlayerNum, int p2, MovementType movementType, int unitLayer, int p5)
         {
-            throw new NotImplementedException("unwritten: AMapController.FindNearestLocationWithCapacity");
+            // The nearest coord (the start first, then ring by ring up to p5 tiles) the player may enter
+            // diplomatically, holding no other player's units, passable with the movement type and with room
+            // for p2 more units on the layer; invalid when none
+            for (int dist = 0; dist <= p5; dist++)
+            {
+                List<ALocation> ring = new List<ALocation>();
+                if (dist == 0)
+                {
+                    ALocation start = GetLocation(useTileCoord);
+                    if (start != null)
+                    {
+                        ring.Add(start);
+                    }
+                }
+                else
+                {
+                    GetAllLocationsAtDistance(ring, useTileCoord, dist);
+                }
+                foreach (ALocation loc in ring)
+                {
+                    if (loc.CanEnterDiplomatically(spawnPlayerNum, true)
+                        && !loc.HasAnyUnits(PlayerRelationshipQuery.PRQ_NotMatch, spawnPlayerNum, false, false, PlayerRelationshipQuery.PRQ_Default, false, false)
+                        && loc.CanMoveToByType(movementType, spawnPlayerNum)
+                        && loc.HasSpaceFor(p2, spawnPlayerNum, unitLayer))
+                    {
+                        return loc.TileCoord;
+                    }
+                }
+            }
+            return ATileCoord.MakeInvalid();
         }
 
         public List<List<ALocation>> GetContiguousLocationGroups(ALocation location, int p1, bool p2, List<ALocation> p3, string p4, bool p5, List<ATileCoord> controlledLocations)
         {
-            throw new NotImplementedException("unwritten: AMapController.GetContiguousLocationGroups");
+            // The location's neighbours that are in controlledLocations (all when null), not in p3 and, when
+            // p4 is given, whose terrain has the tag p4, grouped into runs that touch round the hex (direction
+            // order from p1; a run over the last and the first direction is one group). p2 and p5 set nothing
+            // further.
+            List<List<ALocation>> groups = new List<List<ALocation>>();
+            if (location == null)
+            {
+                return groups;
+            }
+            ALocation[] ring = new ALocation[6];
+            bool[] included = new bool[6];
+            int includedCount = 0;
+            for (int i = 0; i < 6; i++)
+            {
+                int dir = (((p1 + i) % 6) + 6) % 6;
+                ALocation adj = GetLocation(GetTileCoordInDirection(location.TileCoord, dir));
+                ring[i] = adj;
+                if (adj == null || (controlledLocations != null && !controlledLocations.Contains(adj.TileCoord)) || (p3 != null && p3.Contains(adj)))
+                {
+                    continue;
+                }
+                if (!string.IsNullOrEmpty(p4))
+                {
+                    ATerrainType tt = adj.GetTerrainType();
+                    if (tt == null || !tt.Tags.Contains(p4))
+                    {
+                        continue;
+                    }
+                }
+                included[i] = true;
+                includedCount++;
+            }
+            if (includedCount == 0)
+            {
+                return groups;
+            }
+            if (includedCount == 6)
+            {
+                groups.Add(new List<ALocation>(ring));
+                return groups;
+            }
+            // Start the walk just after a gap so that no run is split across the end of the ring
+            int first = 0;
+            while (included[first])
+            {
+                first++;
+            }
+            List<ALocation> current = null;
+            for (int i = 1; i <= 6; i++)
+            {
+                int index = (first + i) % 6;
+                if (included[index])
+                {
+                    if (current == null)
+                    {
+                        current = new List<ALocation>();
+                        groups.Add(current);
+                    }
+                    current.Add(ring[index]);
+                }
+                else
+                {
+                    current = null;
+                }
+            }
+            return groups;
         }
 
         public float GetWaterLevel()

@@ -178,6 +178,7 @@ namespace ElveNo
             conn.ID = 1;
             conn.DisplayName = host;
             Connections.Add(conn);
+            LastReceivedCommandID = 0;
             IsClient = true;
             IsHost = false;
             ResetPhaseFlags();
@@ -471,6 +472,9 @@ namespace ElveNo
                 case NetworkMessageType.NTM_GamePhaseNotification:
                     ApplyPhaseNotification(msg.TextPayload);
                     break;
+                case NetworkMessageType.NTM_GameCommand:
+                    ReceiveGameCommand(conn, msg);
+                    break;
             }
             if (MessageReceived != null)
             {
@@ -742,6 +746,128 @@ namespace ElveNo
             if (IsClient)
             {
                 Broadcast(NewMessage(NetworkMessageType.NTM_MapLoadComplete, ""));
+            }
+        }
+
+        /// <summary>
+        /// Client: the ID of the last command the host ordered that reached this machine.
+        /// </summary>
+        public int LastReceivedCommandID;
+
+        /// <summary>
+        /// Host: the commands of clients it refused, with the reason (newest last).
+        /// </summary>
+        public List<string> RefusedCommands = new List<string>();
+
+        /// <summary>
+        /// A command made on this machine. The host orders it at once (the next command ID), sends
+        /// it to every client and issues it here; a client asks the host, and issues it when the
+        /// host's order comes back.
+        /// </summary>
+        public void SendGameCommand(CommandType type, int playerNum, string[] args)
+        {
+            if (IsHost)
+            {
+                HostOrderGameCommand(type, playerNum, args);
+            }
+            else if (IsClient)
+            {
+                Broadcast(NewGameCommandMessage(0, type, playerNum, args));
+            }
+        }
+
+        protected void HostOrderGameCommand(CommandType type, int playerNum, string[] args)
+        {
+            int commandID = ++ACommandManager.Instance.ExecutableCommandID;
+            Broadcast(NewGameCommandMessage(commandID, type, playerNum, args));
+            ACommandManager.Instance.IssueNetworkCommand(commandID, type, playerNum, args);
+        }
+
+        /// <summary>
+        /// "commandID,type,player" as text, the arguments in the byte buffer.
+        /// </summary>
+        protected ANetworkMessage NewGameCommandMessage(int commandID, CommandType type, int playerNum, string[] args)
+        {
+            ANetworkMessage msg = NewMessage(NetworkMessageType.NTM_GameCommand,
+                string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", commandID, (int)type, playerNum));
+            MemoryStream buffer = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(buffer);
+            writer.Write(args.Length);
+            foreach (string arg in args)
+            {
+                writer.Write(arg ?? "");
+            }
+            writer.Flush();
+            msg.ByteBuffer = buffer.ToArray();
+            return msg;
+        }
+
+        protected void ReceiveGameCommand(ANetworkConnection conn, ANetworkMessage msg)
+        {
+            string[] parts = (msg.TextPayload ?? "").Split(',');
+            int commandID, typeValue, playerNum;
+            string[] args;
+            try
+            {
+                BinaryReader reader = new BinaryReader(new MemoryStream(msg.ByteBuffer ?? new byte[0]));
+                args = new string[reader.ReadInt32()];
+                for (int i = 0; i < args.Length; ++i)
+                {
+                    args[i] = reader.ReadString();
+                }
+            }
+            catch (Exception exc) when (exc is EndOfStreamException || exc is IOException || exc is OverflowException)
+            {
+                args = null;
+            }
+            if (args == null || parts.Length != 3 || !int.TryParse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out commandID) ||
+                !int.TryParse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out typeValue) ||
+                !int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out playerNum))
+            {
+                ALogger.LogWarning("Bad game command from " + conn.ID + ": " + msg.TextPayload);
+                return;
+            }
+            CommandType type = (CommandType)typeValue;
+            if (AGame.Instance == null || ACommandManager.Instance == null)
+            {
+                return;
+            }
+
+            if (IsHost)
+            {
+                // A client asks: only for its own player, in that player's turn
+                string refusal = null;
+                AGame game = AGame.Instance;
+                if (playerNum != GetConnectionPlayerNum(conn))
+                {
+                    refusal = "player " + playerNum + " is not played by " + conn.DisplayName;
+                }
+                else if (game.GetCurrentPlayerNum() != playerNum || game.CurrentPhase != GamePhase.cPhasePlayerAction)
+                {
+                    refusal = "it is not the turn of player " + playerNum;
+                }
+                if (refusal != null)
+                {
+                    RefusedCommands.Add(type + ": " + refusal);
+                    ALogger.LogWarning("Command " + type + " refused: " + refusal);
+                    return;
+                }
+                HostOrderGameCommand(type, playerNum, args);
+            }
+            else if (IsClient)
+            {
+                // The host's order: each command once, in order
+                if (commandID <= LastReceivedCommandID)
+                {
+                    ALogger.LogWarning("Game command " + commandID + " arrived again");
+                    return;
+                }
+                LastReceivedCommandID = commandID;
+                if (commandID > ACommandManager.Instance.ExecutableCommandID)
+                {
+                    ACommandManager.Instance.ExecutableCommandID = commandID;
+                }
+                ACommandManager.Instance.IssueNetworkCommand(commandID, type, playerNum, args);
             }
         }
 

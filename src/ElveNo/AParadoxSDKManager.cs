@@ -66,6 +66,12 @@ namespace ElveNo
         /// </summary>
         protected Dictionary<string, string> PublicURLs = new Dictionary<string, string>();
 
+        /// <summary>
+        /// The startup under way (context creation and login), until its result is handed over.
+        /// </summary>
+        protected Task<StartupOutcome> StartupTask;
+        protected const int cStartupWaitOnDestroyMs = 5000;
+
         protected List<GetStatusTextResultDelegate> PendingStatusCallbacks = new List<GetStatusTextResultDelegate>();
 
         /// <summary>
@@ -94,9 +100,24 @@ namespace ElveNo
 
         void OnDestroy()
         {
+            if (SDKContext == null && StartupTask != null)
+            {
+                // A startup not handed over yet is let finish and its context shut down, so nothing
+                // of it is left running (or writing to disk) after the manager is gone
+                try
+                {
+                    if (StartupTask.Wait(cStartupWaitOnDestroyMs) && StartupTask.Result != null)
+                    {
+                        SDKContext = StartupTask.Result.Context;
+                    }
+                }
+                catch (AggregateException)
+                {
+                }
+            }
             if (SDKContext != null)
             {
-                SDKContext.Shutdown();
+                SDKContext.Shutdown().Wait(cStartupWaitOnDestroyMs);
                 SDKContext = null;
             }
             if (Instance == this)
@@ -119,7 +140,8 @@ namespace ElveNo
             Config config = BuildConfig();
             string email = GetSetting(cEmailEnvVar, cEmailArg);
             string password = GetSetting(cPasswordEnvVar, cPasswordArg);
-            RunAsync(StartupAsync(config, email, password), OnStartupDone);
+            StartupTask = StartupAsync(config, email, password);
+            RunAsync(StartupTask, OnStartupDone);
         }
 
         protected Config BuildConfig()

@@ -11,7 +11,12 @@ namespace ElveNo
     {
         public static void ClearVisuals(AEntityCharacter pathingEntity, string reason)
         {
-            throw new NotImplementedException("unwritten: APathDrawer.ClearVisuals");
+            // Headless no path is drawn (nothing in the game draws one), so there is nothing to clear: the
+            // request is only logged
+            if (pathingEntity != null)
+            {
+                ALogger.LogStatus(string.Format("ClearVisuals {0}: {1}", pathingEntity.GetUniqueID(), reason));
+            }
         }
     }
 }

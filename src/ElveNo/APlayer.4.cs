@@ -1287,7 +1287,8 @@ namespace ElveNo {
     }
 
     public float GetCultureMeterMax() {
-      throw new NotImplementedException("unwritten: APlayer.GetCultureMeterMax");
+      // The culture meter starts at "#CULTURE_START_CAP" and grows by "#CULTURE_CAP_INCREASE" with each age after the first
+      return GetGameValue(cGameValCultureStartCap, false, false, 0f) + GetGameValue(cGameValCultureCapIncrease, false, false, 0f) * (GetAgeNumber(true));
     }
 
     // ---- Identity and display ----
@@ -1326,7 +1327,25 @@ namespace ElveNo {
     }
 
     public string GetTagExpansionText(string tag, TagExpansionFormatType format, out int resultsCount) {
-      throw new NotImplementedException("unwritten: APlayer.GetTagExpansionText");
+      // The names of this player's entities with the tag: a comma list, or one per tabbed line
+      string useTag = AGame.SanitizeTag(tag);
+      List<AEntity> found = new List<AEntity>();
+      AGame.Instance.EntityRegistry.GetEntitiesByType(found, null, false, PlayerNum, e => !e.IsRemoved && e.HasTag(useTag));
+      resultsCount = found.Count;
+      System.Text.StringBuilder sb = new System.Text.StringBuilder();
+      for (int i = 0; i < found.Count; ++i) {
+        string name = found[i].GetDisplayName();
+        if (format == TagExpansionFormatType.TEFT_TabbedSeparate) {
+          sb.Append("\n\t").Append(name);
+        }
+        else {
+          if (i > 0) {
+            sb.Append(", ");
+          }
+          sb.Append(name);
+        }
+      }
+      return sb.ToString();
     }
 
     public void UpdatePhase(int turnCount, GamePhase currPhase) {
@@ -1873,8 +1892,16 @@ namespace ElveNo {
       }
     }
 
+    // Player data "TileTypeRevealed-<type>": the player sees tiles of that hidden type
+    public static string cTileTypeRevealedRoot = "TileTypeRevealed-";
+
     public bool IsTileTypeHidden(string tileTypeID) {
-      throw new NotImplementedException("unwritten: APlayer.IsTileTypeHidden");
+      // A tile type tagged HiddenUntilRevealed stays hidden until something reveals it to the player
+      AEntityInfo info = AEntityInfoManager.Instance.Get(tileTypeID);
+      if (info == null || !info.HasTag(AEntityTile.cTagHiddenUntilRevealed)) {
+        return false;
+      }
+      return !GetComponent<AGameData>().GetFloatValueAsBool(cTileTypeRevealedRoot + tileTypeID);
     }
 
     public List<ACard> GetStartupBonusCards() {
@@ -1925,29 +1952,95 @@ namespace ElveNo {
     }
 
     public void CheckTrigger(string triggerKey, AEntity source, bool notify) {
-      throw new NotImplementedException("unwritten: APlayer.CheckTrigger");
+      // Cards set up as triggers are kept in the player's string data as "<trigger>[-...]" = card ID;
+      // each one of this trigger is played with the source as its executor (shown to a human when
+      // notify asks for it, through the card queue)
+      AGameData gd = GetComponent<AGameData>();
+      List<AGameDataStringEntry> entries = new List<AGameDataStringEntry>(gd.FindAllStringsWithPrefix(triggerKey));
+      foreach (AGameDataStringEntry entry in entries) {
+        if (entry.Key != triggerKey && !entry.Key.StartsWith(triggerKey + "-")) {
+          continue;
+        }
+        if (string.IsNullOrEmpty(entry.Value)) {
+          continue;
+        }
+        ADeck fromDeck;
+        ACard card = ACard.FindFromText(entry.Value, out fromDeck);
+        if (card == null) {
+          ALogger.LogWarningFormat("Trigger {0} of player {1}: no card {2}", entry.Key, PlayerNum, entry.Value);
+          continue;
+        }
+        if (notify && PlayerType == APlayerType.PT_Human) {
+          AQueuedCard queued = new AQueuedCard();
+          queued.Card = card;
+          queued.FromDeck = fromDeck;
+          queued.Entity = source;
+          queued.PlayerNum = PlayerNum;
+          queued.PlayType = CardPlayType.CPT_Event;
+          AGame.Instance.AddToCardQueue(queued);
+        }
+        else {
+          card.Play(source, null, this);
+        }
+      }
     }
 
     // ---- Culture powers ----
 
     public bool CanUseCulturePower(ACulturePower power) {
-      throw new NotImplementedException("unwritten: APlayer.CanUseCulturePower");
+      string reason;
+      ACulturePowerManager powerManager = GetComponent<ACulturePowerManager>();
+      return powerManager != null && powerManager.CanUsePower(power, this, out reason);
     }
 
     public string GetCanUseCulturePowerFailureText(ACulturePower power) {
-      throw new NotImplementedException("unwritten: APlayer.GetCanUseCulturePowerFailureText");
+      string reason;
+      ACulturePowerManager powerManager = GetComponent<ACulturePowerManager>();
+      if (powerManager == null || powerManager.CanUsePower(power, this, out reason)) {
+        return "";
+      }
+      return AStringTable.Instance.GetString(reason);
     }
 
     public bool CheckPowerCooldown(ACulturePower power, out int cooldownRemaining) {
-      throw new NotImplementedException("unwritten: APlayer.CheckPowerCooldown");
+      // True when the power is off cooldown
+      ACulturePowerManager powerManager = GetComponent<ACulturePowerManager>();
+      cooldownRemaining = (powerManager != null) ? powerManager.GetCooldownRemaining(power, this) : 0;
+      return cooldownRemaining <= 0;
     }
 
     public float GetCultureUpkeepRegionProgressiveCost(int regionCount) {
-      throw new NotImplementedException("unwritten: APlayer.GetCultureUpkeepRegionProgressiveCost");
+      // Each region past the free ones costs more: base per region * count ^ exponent
+      if (regionCount <= 0) {
+        return 0f;
+      }
+      float basePerRegion = GetGameValue(cGameValCultureUpkeepBasePerRegion, false, false, 0f);
+      float exponent = GetGameValue(cGameValCultureUpkeepProgressiveExponent, false, false, 1f);
+      return basePerRegion * Mathf.Pow(regionCount, exponent);
     }
 
+    // Player data: set while the culture meter is full and its alert has been raised
+    public static string cCultureMeterFullNotified = "CultureMeterFullNotified";
+
     public void UpdateCultureCosts() {
-      throw new NotImplementedException("unwritten: APlayer.UpdateCultureCosts");
+      // Culture fills a meter of GetCultureMeterMax; a human is told once each time it fills
+      AGameData gd = GetComponent<AGameData>();
+      float culture = gd.GetFloatValue(cResCulture, 0f);
+      float max = GetCultureMeterMax();
+      if (max <= 0f) {
+        return;
+      }
+      bool full = culture >= max;
+      bool notified = gd.GetFloatValueAsBool(cCultureMeterFullNotified);
+      if (full && !notified) {
+        gd.SetBaseValue(cCultureMeterFullNotified, 1f);
+        if (PlayerType == APlayerType.PT_Human && AAlertManager.Instance != null) {
+          AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_CultureMeterFull, PlayerNum);
+        }
+      }
+      else if (!full && notified) {
+        gd.SetBaseValue(cCultureMeterFullNotified, 0f);
+      }
     }
 
     // ---- Economy and cities ----
@@ -2367,19 +2460,51 @@ namespace ElveNo {
     }
 
     public MovementType GetTransportLoadType() {
-      throw new NotImplementedException("unwritten: APlayer.GetTransportLoadType");
+      // The water loaded units may cross: "TransportLoadTerrainType" (a MovementType), coastal
+      // water until something opens more
+      string typeText = GetComponent<AGameData>().GetStringValue(cTransportLoadTerrainType);
+      MovementType mt;
+      if (!string.IsNullOrEmpty(typeText) && Enum.TryParse(typeText, out mt)) {
+        return mt;
+      }
+      return MovementType.MT_ShallowWater;
     }
 
+    // What moving onto each tile (by coordinate hash) costs this player, as its locations push it
+    [NonSerialized]
+    public Dictionary<int, float> MoveCosts = new Dictionary<int, float>();
+
     public float GetMoveCost(AEntityCharacter forUnit, int toTileHash) {
-      throw new NotImplementedException("unwritten: APlayer.GetMoveCost");
+      float moveCost;
+      if (MoveCosts.TryGetValue(toTileHash, out moveCost)) {
+        return moveCost;
+      }
+      // Not pushed yet: the location's own cost for this player
+      ALocation loc;
+      if (AMapController.Instance != null && AMapController.Instance.Locations.TryGetValue(toTileHash, out loc) && loc != null) {
+        return loc.GetMoveCost(PlayerNum, null, true);
+      }
+      return 1f;
     }
 
     public void UpdateMoveCost(int tileHash, float moveCost) {
-      throw new NotImplementedException("unwritten: APlayer.UpdateMoveCost");
+      MoveCosts[tileHash] = moveCost;
     }
 
+    // The tile last found at the screen's centre and since when
+    [NonSerialized]
+    public ATileCoord OnscreenCenterCheckCoord = ATileCoord.MakeInvalid();
+    [NonSerialized]
+    public float OnscreenCenterCheckTime;
+
     public float SetOrUpdateOnscreenCenterCheckCoord(ATileCoord coord) {
-      throw new NotImplementedException("unwritten: APlayer.SetOrUpdateOnscreenCenterCheckCoord");
+      // How long the tile has stayed at the centre of the screen (0 when it just got there)
+      if (!OnscreenCenterCheckCoord.Equals(coord)) {
+        OnscreenCenterCheckCoord = coord;
+        OnscreenCenterCheckTime = Time.time;
+        return 0f;
+      }
+      return Time.time - OnscreenCenterCheckTime;
     }
 
     /// <summary>

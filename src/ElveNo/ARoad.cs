@@ -16,6 +16,18 @@ namespace ElveNo
         /// </summary>
         public ushort RoadBits;
 
+        /// <summary>
+        /// The laid road: per direction with a road, the segment from the hex centre to the middle
+        /// of that side (headless, roads are data); BuiltRoadBits are the bits they were laid for.
+        /// </summary>
+        public Dictionary<int, AEdgeVector3> Segments = new Dictionary<int, AEdgeVector3>();
+        public ushort BuiltRoadBits;
+
+        /// <summary>
+        /// The bridge object on each side that has one.
+        /// </summary>
+        public Dictionary<int, GameObject> Bridges = new Dictionary<int, GameObject>();
+
         public ARoad(ALocation location)
         {
             Location = location;
@@ -23,7 +35,35 @@ namespace ElveNo
 
         public void UpdateRoads(bool forceCreate)
         {
-            throw new NotImplementedException("unwritten: ARoad.UpdateRoads");
+            // Headless a road is its segments: one from the hex centre to the middle of each side with a road
+            // (the side toward the neighbour in that direction). They are laid again when the road bits
+            // changed since they were last laid, or when forced; a changed road changes the location's move
+            // cost.
+            if (!forceCreate && BuiltRoadBits == RoadBits)
+            {
+                return;
+            }
+            Segments.Clear();
+            if (Location != null && AMapController.Instance != null)
+            {
+                Vector3 center = Location.transform.position;
+                for (int dir = 0; dir < 6; dir++)
+                {
+                    if (!HasRoadOnDir(dir))
+                    {
+                        continue;
+                    }
+                    AEdgeVector3 edge = AMapController.Instance.CreateEdgeVector(Location, dir);
+                    Segments[dir] = new AEdgeVector3(center, (edge.v1 + edge.v2) * 0.5f);
+                }
+                // The players' move cost tables (what their paths read) take the new cost
+                Location.ResetMoveCostCache();
+                if (AGame.Instance != null && AGame.Instance.Players.Count > 0)
+                {
+                    Location.UpdateMoveCostForPlayer(-1);
+                }
+            }
+            BuiltRoadBits = RoadBits;
         }
 
         public bool HasRoadOnDir(int dir)
@@ -48,17 +88,31 @@ namespace ElveNo
 
         public void ClearBridgeOnEdge(int edgeIndex)
         {
-            throw new NotImplementedException("unwritten: ARoad.ClearBridgeOnEdge");
+            GameObject bridge;
+            if (Bridges.TryGetValue(edgeIndex, out bridge))
+            {
+                Bridges.Remove(edgeIndex);
+                if (bridge != null)
+                {
+                    UnityEngine.Object.Destroy(bridge);
+                }
+            }
         }
 
         public void AddBridgeObjectToEdge(int edgeIndex, GameObject bridgeObj)
         {
-            throw new NotImplementedException("unwritten: ARoad.AddBridgeObjectToEdge");
+            // One bridge per side: a new one replaces the old
+            if (Bridges.ContainsKey(edgeIndex) && Bridges[edgeIndex] != bridgeObj)
+            {
+                ClearBridgeOnEdge(edgeIndex);
+            }
+            Bridges[edgeIndex] = bridgeObj;
         }
 
         public void Reset()
         {
-            throw new NotImplementedException("unwritten: ARoad.Reset");
+            // The terrain under the location changed: the segments are laid again on it
+            UpdateRoads(true);
         }
     }
 }

@@ -11,7 +11,13 @@ namespace ElveNo
     {
         public void Reset()
         {
-            throw new NotImplementedException("unwritten: ATerrainDecal.Reset");
+            // The decal lies on the terrain again after it was sculpted
+            Vector3 pos = transform.position;
+            if (AMeshTerrain.Instance != null && AMeshTerrain.Instance.TerrainChunks.Count > 0)
+            {
+                pos.y = AMeshTerrain.Instance.GetHeightAt(pos);
+                transform.position = pos;
+            }
         }
     }
 }

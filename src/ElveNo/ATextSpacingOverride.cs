@@ -1,4 +1,5 @@
 using System;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -8,9 +9,24 @@ namespace ElveNo
 	/// </summary>
 	public class ATextSpacingOverride : MonoBehaviour
 	{
+		// The text adjusted (the first text under this object when not set), its font size, and
+		// the length that still fits at that size
+		public TMP_Text Target;
+		public float BaseFontSize = 36f;
+		public int MaxCharacters = 12;
+
+		/// <summary>
+		/// A text longer than fits is set smaller in proportion; one that fits keeps the base size.
+		/// </summary>
 		public void ApplyOverride()
 		{
-			throw new NotImplementedException("unwritten: ATextSpacingOverride.ApplyOverride");
+			TMP_Text text = (Target != null) ? Target : GetComponentInChildren<TMP_Text>(true);
+			if (text == null)
+			{
+				return;
+			}
+			int length = (text.text != null) ? text.text.Length : 0;
+			text.fontSize = (length > MaxCharacters && MaxCharacters > 0) ? BaseFontSize * MaxCharacters / length : BaseFontSize;
 		}
 	}
 }

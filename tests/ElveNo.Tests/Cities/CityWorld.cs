@@ -26,16 +26,6 @@ namespace ElveNo.Tests.Cities
 
             AApplicationState.Instance.CreateGameWorld();
             AGame game = AGame.Instance;
-            foreach (string deck in new[] { "TECHAGE1", "TECHAGE2", "TECHAGE4", "MEGAPROJECTS", "PLAYERACTIONS" })
-            {
-                GameObject container = new GameObject("Deck-" + deck);
-                container.SetActive(false);
-                container.transform.SetParent(ADeckManager.Instance.transform, false);
-                container.AddComponent<ADeckContainer>().DeckXML = Resources.Load<TextAsset>("Data/Decks/" + deck);
-                container.SetActive(true);
-            }
-            AMegaprojectManager.Instance.MegaprojectsXML = Resources.Load<TextAsset>("Data/Megaprojects");
-            AMegaprojectManager.Instance.LoadProjects();
             AGoodsManager.Instance.LoadGoods();
             HeadlessEngine.RunFrame();
 

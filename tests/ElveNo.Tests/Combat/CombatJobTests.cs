@@ -51,7 +51,7 @@ namespace ElveNo.Tests.Combat
             }
         }
 
-        [Fact(Skip = "not working yet")]
+        [Fact]
         public void AttackOnAnEnemyCityTakesIt()
         {
             AGame game = CombatWorld.Build();

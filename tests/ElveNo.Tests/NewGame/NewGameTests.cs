@@ -82,7 +82,7 @@ namespace ElveNo.Tests.NewGame
             Assert.Contains(all, IsLand);
             Assert.Contains(all, loc => !IsLand(loc));
 
-            List<APlayer> players = AGame.Instance.Players;
+            List<APlayer> players = AGame.Instance.Players.FindAll(plr => plr.IsReal());
             Assert.Equal(3, players.Count);
             Assert.Equal(APlayerType.PT_Human, players[0].PlayerType);
             Assert.Equal(players[0], AGame.Instance.CurrPlayer);
@@ -118,7 +118,7 @@ namespace ElveNo.Tests.NewGame
             // A new game replaces the running one; the same seed makes the same map and starts.
             AApplicationState.Instance.LaunchNewGame(CopyParams(launched, 77));
             RunUntilLoaded();
-            Assert.Equal(4, AGame.Instance.Players.Count);
+            Assert.Equal(4, AGame.Instance.Players.FindAll(plr => plr.IsReal()).Count);
             Assert.Equal(first, TerrainSnapshot());
             Assert.Equal(firstStarts, new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values));
 
@@ -160,7 +160,7 @@ namespace ElveNo.Tests.NewGame
 
             Assert.Equal(84, AMapController.Instance.Width);
             Assert.Equal(54, AMapController.Instance.Height);
-            Assert.Equal(8, AGame.Instance.Players.Count);
+            Assert.Equal(8, AGame.Instance.Players.FindAll(plr => plr.IsReal()).Count);
             Assert.Single(AGame.Instance.Players, plr => plr.PlayerType == APlayerType.PT_Human);
             Assert.Equal(8, ABiomeManager.Instance.AssignedStartingPositions.Count);
         }
@@ -172,7 +172,7 @@ namespace ElveNo.Tests.NewGame
             AMainMenuPanel.Instance.RunVerificationTest();
             RunUntilLoaded();
 
-            Assert.Equal(4, AGame.Instance.Players.Count);
+            Assert.Equal(4, AGame.Instance.Players.FindAll(plr => plr.IsReal()).Count);
             Assert.Equal("TestHuman1", AGame.Instance.Players[0].PlayerName);
             Assert.Equal(48 * 48, AMapController.Instance.Locations.Count);
         }

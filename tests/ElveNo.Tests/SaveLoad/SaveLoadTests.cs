@@ -151,7 +151,7 @@ namespace ElveNo.Tests.SaveLoad
             throw new InvalidOperationException("no " + slotName + " in the save/load dialog");
         }
 
-        [Fact(Skip = "not working yet")]
+        [Fact]
         public void SavedGameLoadsBackAsTheSameGame()
         {
             StartProgram();
@@ -186,7 +186,7 @@ namespace ElveNo.Tests.SaveLoad
             Assert.Equal(before, DescribeGame());
         }
 
-        [Fact(Skip = "not working yet")]
+        [Fact]
         public void AutosaveIsWrittenEveryTwoTurnsAsSet()
         {
             StartProgram();
@@ -276,7 +276,7 @@ namespace ElveNo.Tests.SaveLoad
             Input.SetKeyHeld(KeyCode.Return, false);
         }
 
-        [Fact(Skip = "not working yet")]
+        [Fact]
         public void GameSettingChosenBeforeLaunchRulesTheNewGame()
         {
             StartProgram();
@@ -358,12 +358,11 @@ namespace ElveNo.Tests.SaveLoad
             Assert.Contains(AGame.cCurrentSaveGameFormat.ToString(), shown);
         }
 
-        [Fact(Skip = "not working yet")]
+        [Fact]
         public void SteamCloudSaveStoresTheWorldUnderItsNameAndTheInfoBeside()
         {
+            // Steam running: the program's Steam manager signs in to the (local) Steam client
             StartProgram();
-            // Steam running: its manager signs in to the (local) Steam client
-            new GameObject("SteamManager").AddComponent<ASteamManager>();
             LaunchSmallGame();
             try
             {

@@ -44,10 +44,6 @@ namespace ElveNo.Tests.Turns
             {
                 GiveUnit(plr);
             }
-            // The locations the world holds (graveyard, green room) have no phase logic written
-            // yet; the game's phase updates are left to the players and managers
-            game.RemovePhaseUpdater(game.Graveyard);
-            game.RemovePhaseUpdater(game.GreenRoom);
             AMapOverlayManager.StartUp();
             game.LoadGameValues();
             game.TurnCount = 0;

@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace ElveNo.Tests.Platform
+{
+    public class OnlineCommandRelayTests : PlatformWorld
+    {
+        private class RunLog : ICommandListener
+        {
+            public List<int> Runs = new List<int>();
+            public GameObject Target;
+
+            public void CommandExecuted(ACommand cmd)
+            {
+                Runs.Add(cmd.CommandID);
+            }
+
+            public GameObject GetListenTarget()
+            {
+                return Target;
+            }
+        }
+
+        private ANetworkManager host;
+        private ANetworkManager client;
+        private readonly List<string> heardByHost = new List<string>();
+        private readonly List<string> heardByClient = new List<string>();
+
+        /// <summary>
+        /// The host's two-human game, and a client joined in this process (sharing its game), with
+        /// the map loaded on both.
+        /// </summary>
+        private AGame StartOnlineGame()
+        {
+            StartRun("net");
+            host = ANetworkManager.Instance;
+            host.Port = 0;
+            host.SetupHost();
+            LaunchGame(APlayerType.PT_Human, APlayerType.PT_Human);
+            client = new GameObject("Client").AddComponent<ANetworkManager>();
+            ANetworkManager.Instance = host;
+            host.MessageReceived += (conn, msg) => { if (msg.MessageType == NetworkMessageType.NTM_GameCommand) heardByHost.Add(msg.TextPayload); };
+            client.MessageReceived += (conn, msg) => { if (msg.MessageType == NetworkMessageType.NTM_GameCommand) heardByClient.Add(msg.TextPayload); };
+            client.SetupClient("127.0.0.1:" + host.Port);
+            RunUntil(() => host.Connections.Count == 1);
+            client.ClientGameMapLoadComplete();
+            return AGame.Instance;
+        }
+
+        private static void WaitForTurnOf(AGame game, int playerNum)
+        {
+            RunUntil(() => game.CurrentPhase == GamePhase.cPhasePlayerAction && game.GetCurrentPlayerNum() == playerNum);
+        }
+
+        private static RunLog Watch(APlayer player)
+        {
+            RunLog log = new RunLog { Target = player.gameObject };
+            ACommandExecutor executor = log.Target.GetComponent<ACommandExecutor>() ?? log.Target.AddComponent<ACommandExecutor>();
+            executor.Listeners.Add(log);
+            return log;
+        }
+
+        [Fact]
+        public void ACommandOfEitherMachinesTurnRunsOnTheHostAndTheClientInTheHostsOrder()
+        {
+            AGame game = StartOnlineGame();
+            RunLog hostLog = Watch(game.GetPlayer(1));
+            RunLog clientLog = Watch(game.GetPlayer(2));
+
+            // The host's turn: made there, run there and sent to the client, which runs it too
+            WaitForTurnOf(game, 1);
+            ACommandManager.Instance.CommandClearCurrentTech(1);
+            RunUntil(() => hostLog.Runs.Count == 2);
+            Assert.Empty(heardByHost);
+            Assert.StartsWith("1,", heardByClient[0]);
+            Assert.Equal(new List<int> { 1, 1 }, hostLog.Runs);
+            host.SetReadyForNextPhase();
+
+            // The client's turn: asked of the host, which orders and runs it, then the client does
+            WaitForTurnOf(game, 2);
+            ANetworkManager.Instance = client;
+            ACommandManager.Instance.CommandClearCurrentTech(2);
+            Assert.False(ACommandManager.Instance.HasAnyQueuedOrPendingCommands());
+            ANetworkManager.Instance = host;
+            RunUntil(() => clientLog.Runs.Count == 2);
+            Assert.StartsWith("0,", heardByHost[0]);
+            Assert.StartsWith("2,", heardByClient[1]);
+            Assert.Equal(new List<int> { 2, 2 }, clientLog.Runs);
+            Assert.Equal(2, ACommandManager.Instance.LastExecutedCommandID);
+            Assert.Equal(2, client.LastReceivedCommandID);
+        }
+
+        [Fact]
+        public void TheHostRefusesACommandOutOfItsPlayersTurnOrForAnotherPlayer()
+        {
+            AGame game = StartOnlineGame();
+            RunLog clientLog = Watch(game.GetPlayer(2));
+            RunLog hostLog = Watch(game.GetPlayer(1));
+            WaitForTurnOf(game, 1);
+
+            // The client's player out of its turn, and the host's player from the client
+            ANetworkManager.Instance = client;
+            ACommandManager.Instance.CommandClearCurrentTech(2);
+            ACommandManager.Instance.CommandClearCurrentTech(1);
+            ANetworkManager.Instance = host;
+            RunUntil(() => host.RefusedCommands.Count == 2);
+            HeadlessEngine.RunFrames(5);
+            Assert.Empty(heardByClient);
+            Assert.Empty(clientLog.Runs);
+            Assert.Empty(hostLog.Runs);
+            Assert.Contains("not the turn", host.RefusedCommands[0]);
+            Assert.Contains("not played by", host.RefusedCommands[1]);
+            Assert.Equal(0, ACommandManager.Instance.ExecutableCommandID);
+        }
+    }
+}

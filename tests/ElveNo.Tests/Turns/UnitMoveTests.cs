@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using ElveNo.Tests.Cards;
+using UnityEngine;
+using Xunit;
+
+namespace ElveNo.Tests.Turns
+{
+    /// <summary>
+    /// Units moving as the game orders them: a path over several turns by move points, and the
+    /// rules that refuse a move (terrain, units of a player at peace, a ship on land).
+    /// </summary>
+    public class UnitMoveTests
+    {
+        // A revealed block of grassland, x 0..w-1, y 0..h-1
+        private static void Field(int w, int h, int playerNum)
+        {
+            AMapController map = AMapController.Instance;
+            if (map.Terrains.Count == 0)
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(List<ATerrainType>));
+                using (Stream stream = AGame.GenerateStreamFromString(Resources.Load<TextAsset>("Data/TerrainTypes").text))
+                {
+                    foreach (ATerrainType terrain in (List<ATerrainType>)serializer.Deserialize(stream))
+                    {
+                        terrain.Init();
+                        map.Terrains[terrain.ID] = terrain;
+                    }
+                }
+            }
+            // The map wraps east-west: kept wider than the field so its ends don't meet
+            map.Width = w * 2;
+            map.Height = h;
+            for (int x = 0; x < w; x++)
+            {
+                for (int y = 0; y < h; y++)
+                {
+                    CardWorld.Location(x, y).SetRevealed(true, playerNum);
+                }
+            }
+        }
+
+        private static void RunCommands()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                AGame.Instance.ExecuteCommands();
+                HeadlessEngine.RunFrame();
+            }
+        }
+
+        [Fact]
+        public void UnitWalksAPathOverTurnsByItsMovePoints()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(6, 3, 1);
+            ALocation start = AMapController.Instance.GetLocation(new ATileCoord(0, 1));
+            ALocation target = AMapController.Instance.GetLocation(new ATileCoord(5, 1));
+            AEntityCharacter unit = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", start, 1, false);
+            // Five move points a turn; a grassland step costs the location's move cost (2.5)
+            CardWorld.Set(unit, "StatMovement" + AGameData.cCapMax, 5f);
+            CardWorld.Set(unit, "StatMovement", 5f);
+            Assert.Equal(2.5f, start.GetMoveCost(unit, true));
+            List<AEntityCharacter> group = unit.GetArmyUnits(false, false);
+
+            AEntityCharacter.OrderGroupTowardsLocation(group, target, MoveResult.MV_Allowed, start.TileCoord.TileDistance(target.TileCoord));
+            RunCommands();
+
+            Assert.Equal(2, start.TileCoord.TileDistance(unit.CurrentLoc.TileCoord));
+            Assert.Equal(0f, unit.GetMoveStat());
+            Assert.True(unit.GetMultiTurnMoveTarget(out ATileCoord mtm));
+            Assert.Equal(target.TileCoord, mtm);
+
+            for (int turn = 0; turn < 2 && unit.CurrentLoc != target; turn++)
+            {
+                unit.DoPhaseUpdate(GamePhase.cPhaseTurnStart, true);
+                Assert.True(unit.CanContinueMultiTurnMove());
+                AEntityCharacter.OrderGroupTowardsLocation(group, target, MoveResult.MV_Allowed, unit.CurrentLoc.TileCoord.TileDistance(target.TileCoord));
+                RunCommands();
+            }
+
+            Assert.Same(target, unit.CurrentLoc);
+            Assert.False(unit.GetMultiTurnMoveTarget(out mtm));
+        }
+
+        [Fact]
+        public void MovesAreRefusedByTerrainByUnitsAtPeaceAndForShipsOnLand()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(3, 3, 1);
+            ALocation here = AMapController.Instance.GetLocation(new ATileCoord(1, 1));
+            List<ATileCoord> adj = AMapController.GetAdjacentCoords(here.TileCoord);
+            ALocation blocked = AMapController.Instance.GetLocation(adj[0]);
+            ALocation occupied = AMapController.Instance.GetLocation(adj[1]);
+            ALocation open = AMapController.Instance.GetLocation(adj[2]);
+            blocked.BlockMovement = true;
+            AEntityCharacter unit = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", here, 1, false);
+            AEntity.CreateEntity(null, "U_WARRIOR", occupied, 2, false);
+
+            Assert.Equal(MoveResult.MV_Allowed, unit.CanMoveTo(open, true, false));
+            Assert.Equal(MoveResult.MV_Invalid, unit.CanMoveTo(blocked, true, false));
+            game.GetPlayer(1).SetDiplomaticRelationship(2, DiplomaticRelationship.DR_Peace, true);
+            Assert.Equal(MoveResult.MV_Diplomacy, unit.CanMoveTo(occupied, true, false));
+            game.GetPlayer(1).SetDiplomaticRelationship(2, DiplomaticRelationship.DR_War, true);
+            Assert.Equal(MoveResult.MV_BeginCombat, unit.CanMoveTo(occupied, true, false));
+
+            CardWorld.Set(unit, "StatMovement", 0f);
+            Assert.Equal(MoveResult.MV_NoActionPoints, unit.CanMoveTo(open, true, false));
+            Assert.Equal(MoveResult.MV_Allowed, unit.CanMoveTo(open, false, false));
+
+            AEntityCharacter ship = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", here, 1, false);
+            ship.MoveType = MovementType.MT_Water;
+            Assert.Equal(MoveResult.MV_Invalid, ship.CanMoveTo(open, false, false));
+        }
+    }
+}
