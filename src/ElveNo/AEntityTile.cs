@@ -18,6 +18,7 @@ namespace ElveNo
         public static string cTagAssignNeutralName = "AssignNeutralName";
         public static string cTileData = "TileData";
         public static string cEmptyWorkerCode = "EmptyWorkerCode";
+        public static string cAirUnitCapacity = "AirUnitCapacity";
 
         public AEntityTile CityCenter;
         // Set while the tile's hidden data is kept from view (ApplyRevealHiddenData)
@@ -99,7 +100,9 @@ namespace ElveNo
 
         public int GetAirUnitCapacity()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetAirUnitCapacity");
+            // How many air units the tile can base, from its game data
+            AGameData gd = GetComponent<AGameData>();
+            return gd != null ? gd.GetFloatValueAsInt(cAirUnitCapacity) : 0;
         }
 
         public bool IsTown()
@@ -199,7 +202,9 @@ namespace ElveNo
 
         public int GetRemainingAirUnitCapacity()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.GetRemainingAirUnitCapacity");
+            ALocation loc = GetLocation(true, true);
+            int based = loc != null ? loc.GetArmy(AGame.cUnitLayerAir, false).Count : 0;
+            return GetAirUnitCapacity() - based;
         }
 
         public void AddDefenderStatusTooltipText(StringBuilder sb)
@@ -323,7 +328,13 @@ namespace ElveNo
 
         public bool OnWorldClick(GameObject usedBy, int buttonNum)
         {
-            throw new NotImplementedException("unwritten: AEntityTile.OnWorldClick");
+            // A city centre's tile selects its city; any other tile leaves the click to its location.
+            if (buttonNum != 0 || !IsCity())
+            {
+                return false;
+            }
+            AInputHandler.Instance.DoCitySelection(this, ACityPanelTabMode.CPTM_Build);
+            return true;
         }
 
         public void PlaySelectionSound()
@@ -334,7 +345,12 @@ namespace ElveNo
 
         public void OnscreenUpdate()
         {
-            throw new NotImplementedException("unwritten: AEntityTile.OnscreenUpdate");
+            // The tile shows or hides itself as the visualized player sees it.
+            bool hidden = IsHiddenTo(AGame.Instance.GetVisualizedPlayerNum());
+            if (hidden != TileDataHidden)
+            {
+                ApplyRevealHiddenData(hidden);
+            }
         }
 
         public bool IsCampOrNeutralTown()

@@ -55,11 +55,6 @@ public class FastNoise
         CalculateFractalBounding();
     }
 
-    public void SetSeed(int seed)
-    {
-        this.seed = seed;
-    }
-
     public void SetFrequency(float frequency)
     {
         this.frequency = frequency;

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, new Vector3(0f, 0f, 0f)); }

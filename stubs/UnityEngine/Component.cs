@@ -39,24 +39,9 @@ namespace UnityEngine
             return m_GameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             return m_GameObject.TryGetComponent(out component);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            m_GameObject.GetComponents(results);
         }
 
         public T GetComponentInChildren<T>()
@@ -77,11 +62,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            m_GameObject.GetComponentsInChildren(includeInactive, results);
         }
 
         public void GetComponentsInChildren<T>(List<T> results)

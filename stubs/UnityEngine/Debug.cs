@@ -10,11 +10,6 @@ namespace UnityEngine
             Console.Out.WriteLine(message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Log(string.Format(format, args));
@@ -23,11 +18,6 @@ namespace UnityEngine
         public static void LogWarning(object message)
         {
             Console.Error.WriteLine("Warning: " + message);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
         }
 
         public static void LogWarningFormat(string format, params object[] args)
@@ -40,18 +30,9 @@ namespace UnityEngine
             Console.Error.WriteLine("Error: " + message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
         public static void LogException(Exception exception)
         {
             Console.Error.WriteLine("Exception: " + exception);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color)

@@ -65,24 +65,9 @@ namespace UnityEngine
             return m_Values.ContainsKey(name);
         }
 
-        public bool HasProperty(int nameID)
-        {
-            return HasProperty(Shader.NameOf(nameID));
-        }
-
         public void SetColor(string name, Color value)
         {
             m_Values[name] = value;
-        }
-
-        public void SetColor(int nameID, Color value)
-        {
-            SetColor(Shader.NameOf(nameID), value);
-        }
-
-        public void SetColorArray(string name, Color[] values)
-        {
-            m_Values[name] = values;
         }
 
         public void SetColorArray(string name, List<Color> values)
@@ -93,11 +78,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value)
         {
             m_Values[name] = value;
-        }
-
-        public void SetVector(int nameID, Vector4 value)
-        {
-            SetVector(Shader.NameOf(nameID), value);
         }
 
         public Vector4 GetVector(string name)
@@ -111,11 +91,6 @@ namespace UnityEngine
             m_Values[name] = value;
         }
 
-        public void SetFloat(int nameID, float value)
-        {
-            SetFloat(Shader.NameOf(nameID), value);
-        }
-
         public float GetFloat(string name)
         {
             object v;
@@ -127,20 +102,10 @@ namespace UnityEngine
             m_Values[name] = value;
         }
 
-        public void SetTexture(int nameID, Texture value)
-        {
-            SetTexture(Shader.NameOf(nameID), value);
-        }
-
         public Texture GetTexture(string name)
         {
             object v;
             return m_Values.TryGetValue(name, out v) ? v as Texture : null;
-        }
-
-        public Texture GetTexture(int nameID)
-        {
-            return GetTexture(Shader.NameOf(nameID));
         }
 
         public void SetTextureOffset(string name, Vector2 value)
@@ -153,10 +118,6 @@ namespace UnityEngine
             m_Values[name] = value;
         }
 
-        public void SetBuffer(int nameID, ComputeBuffer value)
-        {
-            SetBuffer(Shader.NameOf(nameID), value);
-        }
     }
 
     public sealed class MaterialPropertyBlock
@@ -178,19 +139,9 @@ namespace UnityEngine
             m_Values[name] = value;
         }
 
-        public void SetFloat(int nameID, float value)
-        {
-            SetFloat(Shader.NameOf(nameID), value);
-        }
-
         public void SetVector(string name, Vector4 value)
         {
             m_Values[name] = value;
-        }
-
-        public void SetVector(int nameID, Vector4 value)
-        {
-            SetVector(Shader.NameOf(nameID), value);
         }
 
         public void SetVectorArray(string name, Vector4[] values)
@@ -203,29 +154,14 @@ namespace UnityEngine
             m_Values[name] = values.ToArray();
         }
 
-        public void SetVectorArray(int nameID, Vector4[] values)
-        {
-            SetVectorArray(Shader.NameOf(nameID), values);
-        }
-
         public void SetColor(string name, Color value)
         {
             m_Values[name] = value;
         }
 
-        public void SetColor(int nameID, Color value)
-        {
-            SetColor(Shader.NameOf(nameID), value);
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_Values[name] = value;
-        }
-
-        public void SetTexture(int nameID, Texture value)
-        {
-            SetTexture(Shader.NameOf(nameID), value);
         }
 
         internal void CopyFrom(MaterialPropertyBlock other)

@@ -25,43 +25,9 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float result = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
-
         public static int Min(int a, int b)
         {
             return a < b ? a : b;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int result = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
         }
 
         public static float Max(float a, float b)
@@ -69,43 +35,9 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float result = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
-        }
-
         public static int Max(int a, int b)
         {
             return a > b ? a : b;
-        }
-
-        public static int Max(params int[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0;
-            }
-            int result = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > result)
-                {
-                    result = values[i];
-                }
-            }
-            return result;
         }
 
         public static float Clamp(float value, float min, float max)

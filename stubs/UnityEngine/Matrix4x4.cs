@@ -205,14 +205,6 @@ namespace UnityEngine
             return new Vector3(x * w, y * w, z * w);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
         public Vector3 MultiplyVector(Vector3 vector)
         {
             return new Vector3(
@@ -236,15 +228,6 @@ namespace UnityEngine
                 }
             }
             return result;
-        }
-
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector)
-        {
-            return new Vector4(
-                lhs.m00 * vector.x + lhs.m01 * vector.y + lhs.m02 * vector.z + lhs.m03 * vector.w,
-                lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w,
-                lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w,
-                lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w);
         }
 
         public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)

@@ -142,11 +142,6 @@ namespace UnityEngine
             return (T)Instantiate((Object)original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
         // Find --------------------------------------------------------------------------------------------------
 
         public static T FindObjectOfType<T>() where T : Object
@@ -173,9 +168,5 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(HeadlessEngine.FindLiveObjects(type, false)).ToArray();
-        }
     }
 }

@@ -60,11 +60,6 @@ namespace UnityEngine
             return Euler(euler.x, euler.y, euler.z);
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            return AngleAxisRadians(angle * Mathf.Deg2Rad, axis);
-        }
-
         internal static Quaternion AngleAxisRadians(float radians, Vector3 axis)
         {
             Vector3 n = axis.normalized;
@@ -155,47 +150,9 @@ namespace UnityEngine
             return q.normalized;
         }
 
-        public static Quaternion Inverse(Quaternion rotation)
-        {
-            float n = Dot(rotation, rotation);
-            if (n < float.Epsilon)
-            {
-                return identity;
-            }
-            return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
-        }
-
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f)
-            {
-                return new Quaternion(
-                    a.x + (b.x - a.x) * t,
-                    a.y + (b.y - a.y) * t,
-                    a.z + (b.z - a.z) * t,
-                    a.w + (b.w - a.w) * t).normalized;
-            }
-            double theta = Math.Acos(dot);
-            double sinTheta = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - t) * theta) / sinTheta);
-            float wb = (float)(Math.Sin(t * theta) / sinTheta);
-            return new Quaternion(
-                a.x * wa + b.x * wb,
-                a.y * wa + b.y * wb,
-                a.z * wa + b.z * wb,
-                a.w * wa + b.w * wb);
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)

@@ -135,17 +135,6 @@ namespace UnityEngine
             return new List<Object>(results.Values).ToArray();
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            T[] typed = new T[all.Length];
-            for (int i = 0; i < all.Length; i++)
-            {
-                typed[i] = (T)all[i];
-            }
-            return typed;
-        }
-
         private static string Normalize(string path)
         {
             return path.Replace('\\', '/').Trim('/');

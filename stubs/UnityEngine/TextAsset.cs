@@ -40,11 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
-        }
-
         public override string ToString()
         {
             return text;

@@ -21,11 +21,6 @@ namespace UnityEngine
             get { return new Vector2(0f, 0f); }
         }
 
-        public static Vector2 one
-        {
-            get { return new Vector2(1f, 1f); }
-        }
-
         public float this[int index]
         {
             get
@@ -61,27 +56,6 @@ namespace UnityEngine
             get { return (float)Math.Sqrt(x * x + y * y); }
         }
 
-        public float sqrMagnitude
-        {
-            get { return x * x + y * y; }
-        }
-
-        public Vector2 normalized
-        {
-            get
-            {
-                Vector2 result = this;
-                result.Normalize();
-                return result;
-            }
-        }
-
-        public void Set(float newX, float newY)
-        {
-            x = newX;
-            y = newY;
-        }
-
         public void Normalize()
         {
             float mag = magnitude;
@@ -93,27 +67,6 @@ namespace UnityEngine
             {
                 this = zero;
             }
-        }
-
-        public void Scale(Vector2 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-        }
-
-        public static Vector2 Scale(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x * b.x, a.y * b.y);
-        }
-
-        public static float Dot(Vector2 lhs, Vector2 rhs)
-        {
-            return lhs.x * rhs.x + lhs.y * rhs.y;
-        }
-
-        public static float Distance(Vector2 a, Vector2 b)
-        {
-            return (a - b).magnitude;
         }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
@@ -132,11 +85,6 @@ namespace UnityEngine
             return new Vector2(a.x - b.x, a.y - b.y);
         }
 
-        public static Vector2 operator -(Vector2 a)
-        {
-            return new Vector2(-a.x, -a.y);
-        }
-
         public static Vector2 operator *(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x * b.x, a.y * b.y);
@@ -148,11 +96,6 @@ namespace UnityEngine
         }
 
         public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static Vector2 operator *(float d, Vector2 a)
         {
             return new Vector2(a.x * d, a.y * d);
         }

@@ -28,21 +28,6 @@ namespace UnityEngine
             set { m_Y = value; }
         }
 
-        public static Vector2Int operator +(Vector2Int a, Vector2Int b)
-        {
-            return new Vector2Int(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2Int operator -(Vector2Int a, Vector2Int b)
-        {
-            return new Vector2Int(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2Int operator *(Vector2Int a, int b)
-        {
-            return new Vector2Int(a.x * b, a.y * b);
-        }
-
         public static bool operator ==(Vector2Int lhs, Vector2Int rhs)
         {
             return lhs.x == rhs.x && lhs.y == rhs.y;
@@ -51,11 +36,6 @@ namespace UnityEngine
         public static bool operator !=(Vector2Int lhs, Vector2Int rhs)
         {
             return !(lhs == rhs);
-        }
-
-        public static implicit operator Vector2(Vector2Int v)
-        {
-            return new Vector2(v.x, v.y);
         }
 
         public override bool Equals(object other)

@@ -120,13 +120,6 @@ namespace UnityEngine
             get { return Normalize(this); }
         }
 
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-        }
-
         public void Normalize()
         {
             this = Normalize(this);

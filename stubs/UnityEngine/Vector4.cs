@@ -20,14 +20,6 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public Vector4(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            w = 0f;
-        }
-
         public Vector4(float x, float y)
         {
             this.x = x;
@@ -81,36 +73,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector4 operator +(Vector4 a, Vector4 b)
-        {
-            return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-        }
-
-        public static Vector4 operator -(Vector4 a, Vector4 b)
-        {
-            return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        }
-
-        public static Vector4 operator -(Vector4 a)
-        {
-            return new Vector4(-a.x, -a.y, -a.z, -a.w);
-        }
-
-        public static Vector4 operator *(Vector4 a, float d)
-        {
-            return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        }
-
-        public static Vector4 operator *(float d, Vector4 a)
-        {
-            return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-        }
-
-        public static Vector4 operator /(Vector4 a, float d)
-        {
-            return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
-        }
-
         public static bool operator ==(Vector4 lhs, Vector4 rhs)
         {
             float dx = lhs.x - rhs.x;
@@ -133,16 +95,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector4 v)
         {
             return new Vector3(v.x, v.y, v.z);
-        }
-
-        public static implicit operator Vector4(Vector2 v)
-        {
-            return new Vector4(v.x, v.y, 0f, 0f);
-        }
-
-        public static implicit operator Vector2(Vector4 v)
-        {
-            return new Vector2(v.x, v.y);
         }
 
         public override bool Equals(object other)

@@ -66,16 +66,6 @@ namespace Vectrosity
             get { return m_LineType; }
         }
 
-        internal Joins Joins
-        {
-            get { return m_Joins; }
-        }
-
-        internal float Width
-        {
-            get { return m_Width; }
-        }
-
         public List<Vector2> points2
         {
             get { return m_Points2; }

@@ -20,11 +20,6 @@ namespace Unity.Collections
             m_Length = length;
         }
 
-        public int Length
-        {
-            get { return m_Length; }
-        }
-
         public T this[int index]
         {
             get

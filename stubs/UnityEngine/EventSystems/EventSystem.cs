@@ -17,12 +17,6 @@ namespace UnityEngine.EventSystems
             m_CurrentSelected = selected;
         }
 
-        // Headless there is no pointer over any UI element: nothing is ever raycast.
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
         protected virtual void OnEnable()
         {
             if (current == null)

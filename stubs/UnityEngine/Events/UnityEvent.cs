@@ -49,11 +49,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate d in Snapshot())
@@ -69,11 +64,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke(T0 arg0)
@@ -93,11 +83,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in Snapshot())
@@ -110,22 +95,5 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (Delegate d in Snapshot())
-            {
-                ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-            }
-        }
     }
 }
