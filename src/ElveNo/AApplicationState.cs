@@ -43,6 +43,7 @@ namespace ElveNo
         public int AutoAITurns;
         public bool OnAutoAIEndTakeScreenshot;
         public bool OnAutoAIEndFinishValidation;
+        protected int AutoAITurnsPlayed;
 
         /// <summary>
         /// Automated map test: number of maps to generate in a row (0 for none) and their
@@ -180,6 +181,7 @@ namespace ElveNo
             {
                 game.CreatePlayer(setupState.PlayerType, setupState, false);
             }
+            SetupAutoAITurns(game);
             UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 0.3f);
 
             // The overlays must exist before the first player is made current (OnMapCreated).
@@ -202,6 +204,68 @@ namespace ElveNo
 
             UpdateLoadScreen("UI-MainMenu-LaunchText", "UI-MainMenu-LaunchTextSmall", 1f);
             IsLoading = false;
+        }
+
+        /// <summary>
+        /// Automated test: with AutoAITurns set, the AI plays the human players' turns too, and
+        /// each turn they end is counted (OnAutoTurnComplete).
+        /// </summary>
+        protected void SetupAutoAITurns(AGame game)
+        {
+            AutoAITurnsPlayed = 0;
+            if (AutoAITurns <= 0)
+            {
+                return;
+            }
+            foreach (APlayer plr in game.Players)
+            {
+                if (plr.PlayerType == APlayerType.PT_Human)
+                {
+                    plr.AutoEndTurn = true;
+                    plr.OnAutoTurnCompleteDelegate = OnAutoTurnComplete;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A human player's automatic turn ended; a turn is counted when the first of them ends
+        /// it. After AutoAITurns turns the humans play again, and the end actions run.
+        /// </summary>
+        protected void OnAutoTurnComplete(APlayer plr)
+        {
+            AGame game = AGame.Instance;
+            APlayer firstAuto = game.Players.Find(p => p != null && p.AutoEndTurn && p.OnAutoTurnCompleteDelegate != null);
+            if (plr != firstAuto)
+            {
+                return;
+            }
+            AutoAITurnsPlayed++;
+            ALogger.Log(string.Format("Auto AI turn {0} of {1} done", AutoAITurnsPlayed, AutoAITurns));
+            if (AutoAITurnsPlayed < AutoAITurns)
+            {
+                return;
+            }
+            foreach (APlayer p in game.Players)
+            {
+                if (p != null && p.OnAutoTurnCompleteDelegate == (AutoTurnCompleteDelegate)OnAutoTurnComplete)
+                {
+                    p.AutoEndTurn = false;
+                    p.OnAutoTurnCompleteDelegate = null;
+                }
+            }
+            AutoAITurns = 0;
+            if (OnAutoAIEndTakeScreenshot)
+            {
+                OnAutoAIEndTakeScreenshot = false;
+                // Headless, there is no rendered frame to capture.
+                ALogger.Log("Auto AI turns done: no screen to capture in a headless run");
+            }
+            if (OnAutoAIEndFinishValidation)
+            {
+                OnAutoAIEndFinishValidation = false;
+                ALogger.Log(string.Format("Verification finished: {0} turns played, turn {1}", AutoAITurnsPlayed, game.TurnCount));
+                Application.Quit();
+            }
         }
 
         /// <summary>

@@ -73,11 +73,14 @@ namespace ElveNo
 			{
 				TitleText.text = (CurrentLocation == null) ? "" : string.Format(AStringTable.Instance.GetString("UI-ArmyPanel-TitleFormat"), ShownUnits.Count);
 			}
+			AEntity selected = (AInputHandler.Instance != null) ? AInputHandler.Instance.GetSafeSelectedEntity() : null;
+			// The selected unit's own actions
+			AEntity actionUnit = (selected != null && ShownUnits.Contains(selected)) ? selected : null;
+			SetActionsSingleUnit(GetUnitActionNames(actionUnit), (actionUnit != null) ? actionUnit.gameObject : null);
 			if (UnitListContainer == null || UnitEntryPrefab == null)
 			{
 				return;
 			}
-			AEntity selected = (AInputHandler.Instance != null) ? AInputHandler.Instance.GetSafeSelectedEntity() : null;
 			for (int i = 0; i < ShownUnits.Count; i++)
 			{
 				AEntity unit = ShownUnits[i];
@@ -152,7 +155,76 @@ namespace ElveNo
 			{
 				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(ActionEntryPrefab, ActionContainer, i, null, AStringTable.Instance.GetString("UI-UnitAction-" + actionNames[i]));
 				entry.name = actionNames[i];
+				Button button = entry.GetComponent<Button>();
+				if (button != null && actionTarget != null)
+				{
+					string cardID = actionNames[i];
+					AEntity unit = actionTarget.GetComponent<AEntity>();
+					ACard card = unit.GetActionCard(cardID);
+					button.interactable = !IsLocked && card != null && unit.PlayerNum == AGame.Instance.GetCurrentPlayerNum()
+						&& card.CanPlay(unit, false, null, true, unit.GetPlayer(), false, true) == CanPlayResult.CPR_CanPlay;
+					button.onClick.AddListener(() => PlayUnitAction(unit, cardID));
+				}
 			}
+		}
+
+		/// <summary>
+		/// The action cards of the unit's entity info, the hidden ones left out (none without a unit).
+		/// </summary>
+		protected List<string> GetUnitActionNames(AEntity unit)
+		{
+			AEntityInfo info = (unit != null) ? unit.GetEntityInfo() : null;
+			if (info == null)
+			{
+				return null;
+			}
+			List<string> names = new List<string>();
+			foreach (string cardID in info.ActionCards)
+			{
+				ACard card = unit.GetActionCard(cardID);
+				if (card != null && !card.HasTag(APlayer.cCardTagHiddenAction))
+				{
+					names.Add(cardID);
+				}
+			}
+			return names;
+		}
+
+		/// <summary>
+		/// An action button: the card is played by the unit (by every shown unit for a card that
+		/// affects the group, by the split selection for one that applies to all selected).
+		/// </summary>
+		public void PlayUnitAction(AEntity unit, string cardID)
+		{
+			ACard card = (unit != null) ? unit.GetActionCard(cardID) : null;
+			if (IsLocked || card == null)
+			{
+				return;
+			}
+			List<AEntity> players = new List<AEntity>();
+			if (card.HasTag(AEntityCharacter.cCardTagUnitActionAffectsGroup))
+			{
+				players.AddRange(ShownUnits);
+			}
+			else if (card.HasTag(AEntityCharacter.cCardTagUnitActionApplyToAllSelected))
+			{
+				players.AddRange(SplitSelection.Count > 0 ? SplitSelection : ShownUnits);
+			}
+			if (!players.Contains(unit))
+			{
+				players.Insert(0, unit);
+			}
+			foreach (AEntity e in players)
+			{
+				ACard own = e.GetActionCard(cardID);
+				if (own != null)
+				{
+					ACommandManager.Instance.CommandPlayCard(e, own);
+				}
+			}
+			// The played cards run now, then the panel and the next-turn button show the result
+			AGame.Instance.ExecuteCommands();
+			AUIManager.Instance.RefreshAllPanels(UIRefreshType.cUIRefreshSelection);
 		}
 
 		// The units at the location the visualized player sees as its own

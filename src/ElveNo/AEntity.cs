@@ -183,6 +183,11 @@ namespace ElveNo
             ATileCoord target;
             foreach (AEntityCharacter unit in ch.GetArmyUnits(false, false))
             {
+                AGameData unitData = unit.GetComponent<AGameData>();
+                if (unitData != null && unitData.GetFloatValueAsBool(AEntityCharacter.cMarkedAsNotIdle))
+                {
+                    continue;
+                }
                 if (unit.GetMoveStat() > 0f && !unit.GetMultiTurnMoveTarget(out target))
                 {
                     return true;
@@ -236,6 +241,11 @@ namespace ElveNo
             if (gd != null && gd.HasBaseValue(ACard.cActionPoints + AGameData.cCapMax))
             {
                 gd.SetBaseValue(ACard.cActionPoints, gd.GetFloatValue(ACard.cActionPoints + AGameData.cCapMax, 0f));
+            }
+            // A skip lasts one turn; a fortified unit stays out of the idle cycle
+            if (gd != null && gd.HasBaseValue(AEntityCharacter.cMarkedAsNotIdle) && !gd.GetFloatValueAsBool(ACombatManager.cDataIsFortified))
+            {
+                gd.RemoveBaseValue(AEntityCharacter.cMarkedAsNotIdle);
             }
             if (Attachments != null)
             {

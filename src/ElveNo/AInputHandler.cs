@@ -103,6 +103,31 @@ namespace ElveNo
 					ACommandManager.Instance.CommandUndo();
 				}
 			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.UnitActionSkipKey).GetKeyDown())
+			{
+				PlaySelectedUnitAction(cUnitActionSkipCard);
+			}
+			else if (hotkeys.GetHotkeyKeyCodePair(HotkeyType.UnitActionGuardKey).GetKeyDown())
+			{
+				PlaySelectedUnitAction(cUnitActionGuardCard);
+			}
+		}
+
+		public static string cUnitActionSkipCard = "UNITACTIONS-STANDARD_SKIP";
+		public static string cUnitActionGuardCard = "UNITACTIONS-STANDARD_FORTIFY";
+
+		/// <summary>
+		/// A unit action hotkey: the selected unit of the current player plays the action, as its
+		/// button in the army panel does (nothing when the unit lacks it).
+		/// </summary>
+		protected void PlaySelectedUnitAction(string cardID)
+		{
+			AEntity ent = GetSafeSelectedEntity();
+			if (ent == null || !(ent is AEntityCharacter) || ent.PlayerNum != AGame.Instance.GetCurrentPlayerNum() || !ent.HasActionCard(cardID))
+			{
+				return;
+			}
+			AUIManager.Instance.ArmyPanel.GetComponent<AArmyPanel>().PlayUnitAction(ent, cardID);
 		}
 
 		/// <summary>

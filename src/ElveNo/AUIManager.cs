@@ -1046,6 +1046,7 @@ namespace ElveNo
                 UpdateNextTurnButton();
             }
 
+            CommandColumnHeader.GetComponent<ACommandColumnHeader>().RefreshTurnText();
             CommandColumnHeader.GetComponent<ACommandColumnHeader>().RefreshAgeText();
 
             RefreshCommandColumn();
@@ -3528,6 +3529,12 @@ namespace ElveNo
                         }
                     }
 
+                    // The main UI, hidden when the last turn ended, is back for the player (a
+                    // hotseat blocker brings it back with its own button)
+                    if (!IsHotseatBlockerVisible())
+                    {
+                        AGame.Instance.CurrPlayer.RefreshDisplay();
+                    }
                     NextTurnButton.SetActive(true);
                 }
             }
