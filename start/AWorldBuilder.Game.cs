@@ -247,6 +247,10 @@ namespace ElveNo.Start
                 { "TechViewDialog", typeof(ATechViewDialog) },
                 { "DomainDialogPanel", typeof(ADomainDialogPanel2) },
                 { "DebugDeckPanel", typeof(ADebugDeckPanel) },
+                { "ExplorationEventDialog", typeof(ACardPlayDialog) },
+                { "ChaosEventDialog", typeof(ACardPlayDialog) },
+                { "InnovationEventDialog", typeof(ACardPlayDialog) },
+                { "PlayerMessageDialog", typeof(APlayerMessageDialog) },
             };
             HashSet<string> shownAtStart = new HashSet<string>
             {
@@ -479,6 +483,36 @@ namespace ElveNo.Start
                 gameOver.DescriptionText = CreateText("DescriptionText", overDialog, null);
             }
 
+            // The event dialogs: the card's title and text; the dialog adds a button per choice
+            foreach (GameObject eventDialog in new[] { ui.ExplorationEventDialog, ui.ChaosEventDialog, ui.InnovationEventDialog })
+            {
+                ACardPlayDialog cardDialog = eventDialog.GetComponent<ACardPlayDialog>();
+                cardDialog.TitleText = CreateText("TitleText", eventDialog, null);
+                cardDialog.BodyText = CreateText("BodyText", eventDialog, null);
+            }
+
+            // The player message dialog: the sender's name, nation, flag and colour, the message's
+            // title and texts, a dismiss button and the choice buttons (display elements whose button
+            // redirector carries the button and its tooltip)
+            APlayerMessageDialog pmDialog = ui.PlayerMessageDialog.GetComponent<APlayerMessageDialog>();
+            pmDialog.CloseButton = CreateButton("CloseButton", ui.PlayerMessageDialog, "UI-Close").gameObject;
+            pmDialog.PlayerNameText = CreateText("PlayerNameText", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.PlayerPersonalityText = CreateText("PlayerPersonalityText", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.PlayerNationText = CreateText("PlayerNationText", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.PlayerColorStrip = CreateUI("PlayerColorStrip", ui.PlayerMessageDialog);
+            pmDialog.PlayerColorStrip.AddComponent<Image>();
+            pmDialog.FlagImage = CreateUI("FlagImage", ui.PlayerMessageDialog);
+            pmDialog.FlagImage.AddComponent<Image>();
+            pmDialog.MessageTitle = CreateText("MessageTitle", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.MessageTitleSecondary = CreateText("MessageTitleSecondary", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.MessageText = CreateText("MessageText", ui.PlayerMessageDialog, null).gameObject;
+            pmDialog.MessageEffectsPanel = CreateUI("MessageEffectsPanel", ui.PlayerMessageDialog);
+            pmDialog.MessageEffectsText = CreateText("MessageEffectsText", pmDialog.MessageEffectsPanel, null).gameObject;
+            pmDialog.PlayerViewConfirmButton = CreateDisplayButton("PlayerViewConfirmButton", ui.PlayerMessageDialog);
+            pmDialog.DeclineButton = CreateDisplayButton("DeclineButton", ui.PlayerMessageDialog);
+            pmDialog.ChoiceButton1 = CreateDisplayButton("ChoiceButton1", ui.PlayerMessageDialog);
+            pmDialog.ChoiceButton2 = CreateDisplayButton("ChoiceButton2", ui.PlayerMessageDialog);
+
             // The minimap sits in the screen's lower right corner
             RectTransform minimapRect = ui.MinimapPanel.GetComponent<RectTransform>();
             minimapRect.sizeDelta = new Vector2(200f, 200f);
@@ -521,6 +555,17 @@ namespace ElveNo.Start
         }
 
         // Helpers ---------------------------------------------------------------------------------------------
+
+        /// <summary>A display element button: a button with its label, the button itself as the redirector (with a tooltip).</summary>
+        private static GameObject CreateDisplayButton(string name, GameObject parent)
+        {
+            Button button = CreateButton(name, parent, null);
+            button.gameObject.AddComponent<ATooltip>();
+            ASimpleDisplayElement element = button.gameObject.AddComponent<ASimpleDisplayElement>();
+            element.Label = ButtonLabel(button).gameObject;
+            element.ButtonRedirector = button.gameObject;
+            return button.gameObject;
+        }
 
         private static GameObject CreateChild(string name, GameObject parent)
         {

@@ -1827,10 +1827,25 @@ namespace ElveNo
                 APlayer targetPlayer = obj.GetComponent<APlayer>();
                 AEntity exec = targetEnt != null ? targetEnt : effectExecutor;
                 APlayer plr = targetPlayer != null ? targetPlayer : activePlayer;
-                if (card.CanPlay(exec, false, externalTarget, true, plr) == CanPlayResult.CPR_CanPlay)
+                if (card.CanPlay(exec, false, externalTarget, true, plr) != CanPlayResult.CPR_CanPlay)
                 {
-                    card.Play(exec, externalTarget, plr);
+                    continue;
                 }
+                // A card with choices goes to a human who plays his own turns through the card queue,
+                // which shows its choices
+                if (card.ExecutionType == CardEffectExecutionType.CX_Choice && plr != null && plr.PlayerType == APlayerType.PT_Human && !plr.IsAITurnDriven())
+                {
+                    AQueuedCard queued = new AQueuedCard();
+                    queued.Card = card;
+                    queued.PlayerNum = plr.PlayerNum;
+                    queued.Entity = exec;
+                    queued.PlayType = CardPlayType.CPT_Event;
+                    queued.FromDeck = fromDeck;
+                    AGame.Instance.AddToCardQueue(queued);
+                    AGame.Instance.CheckCardQueue();
+                    continue;
+                }
+                card.Play(exec, externalTarget, plr);
             }
             return true;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 namespace ElveNo
 {
@@ -17,6 +18,9 @@ namespace ElveNo
 
 		// One button per choice ("Choice<n>" under the dialog), rebuilt for each card
 		protected List<Button> ChoiceButtons = new List<Button>();
+
+		public TextMeshProUGUI TitleText;
+		public TextMeshProUGUI BodyText;
 
 		public void SetCard(ACard card, int forPlayerNum, AEntity triggeringEntity, CardPlayType cardPlayType, bool showChoices)
 		{
@@ -34,6 +38,15 @@ namespace ElveNo
 			}
 			ChoiceButtons.Clear();
 
+			if (TitleText != null)
+			{
+				TitleText.text = card.GetCardTitle();
+			}
+			if (BodyText != null)
+			{
+				BodyText.text = AStringTable.Instance.GetString(card.ID + "-CardText");
+			}
+
 			APlayer player = AGame.Instance.GetPlayer(forPlayerNum);
 			// A card without choices to pick from gets one button that plays it whole.
 			int buttonCount = (showChoices && card.ExecutionType == CardEffectExecutionType.CX_Choice) ? card.Choices.Count : 1;
@@ -42,6 +55,9 @@ namespace ElveNo
 				GameObject buttonObj = new GameObject("Choice" + i);
 				buttonObj.transform.SetParent(transform, false);
 				Button button = buttonObj.AddComponent<Button>();
+				GameObject labelObj = new GameObject("Text");
+				labelObj.transform.SetParent(buttonObj.transform, false);
+				labelObj.AddComponent<TextMeshProUGUI>().text = buttonCount == 1 ? card.GetCardTitle() : card.GetChoiceTitle(i);
 				bool valid = buttonCount == 1 || card.IsChoiceValid(i, triggeringEntity, player, null, false, false, false);
 				button.interactable = valid;
 				int choiceIndex = i;

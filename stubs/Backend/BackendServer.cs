@@ -46,6 +46,7 @@ namespace Backend
                 throw new InvalidOperationException("The backend is already running");
             }
 
+            State.AddSeedAccounts();
             Port = port == 0 ? FindFreePort() : port;
             _listener = new HttpListener();
             _listener.Prefixes.Add(BaseUrl + "/");

@@ -48,6 +48,11 @@ namespace Backend
         /// </summary>
         public List<string> TelemetryWhitelist { get; set; } = new List<string>();
 
+        /// <summary>
+        /// Accounts the server has from the start (email and password), made when it starts.
+        /// </summary>
+        public List<SeedAccount> SeedAccounts { get; set; } = new List<SeedAccount>();
+
         [JsonIgnore]
         public Dictionary<string, Account> Accounts { get; } = new Dictionary<string, Account>();
 
@@ -86,6 +91,33 @@ namespace Backend
             return JsonSerializer.Deserialize<BackendState>(File.ReadAllText(path), options) ?? new BackendState();
         }
 
+        /// <summary>
+        /// Makes an account for each seed whose email has none yet, its password hashed with
+        /// PasswordSalt as a sign-up's is.
+        /// </summary>
+        public void AddSeedAccounts()
+        {
+            lock (Lock)
+            {
+                foreach (SeedAccount seed in SeedAccounts)
+                {
+                    if (string.IsNullOrEmpty(seed.Email) || string.IsNullOrEmpty(seed.Password) || FindAccountByEmail(seed.Email) != null)
+                    {
+                        continue;
+                    }
+
+                    var account = new Account
+                    {
+                        Id = Guid.NewGuid().ToString("N"),
+                        Email = seed.Email,
+                        PasswordHash = BackendServer.Sha256Hex(seed.Password + PasswordSalt),
+                        Created = DateTime.UtcNow
+                    };
+                    Accounts[account.Id] = account;
+                }
+            }
+        }
+
         public Account FindAccountByEmail(string email)
         {
             foreach (Account account in Accounts.Values)
@@ -98,6 +130,12 @@ namespace Backend
 
             return null;
         }
+    }
+
+    public class SeedAccount
+    {
+        public string Email { get; set; }
+        public string Password { get; set; }
     }
 
     public class LegalDocument

@@ -10,7 +10,7 @@ namespace Backend
         /// Usage: Backend [port] [--data file.json]. The port falls back to the
         /// PRILALIO_BACKEND_PORT environment variable, then to 8642. The data file holds the
         /// legal documents, achievements, loyalty campaigns, inventory grants, telemetry
-        /// whitelist and mod tags the server has (the public members of BackendState).
+        /// whitelist, mod tags and seed accounts the server has (the public members of BackendState).
         /// </summary>
         public static int Main(string[] args)
         {

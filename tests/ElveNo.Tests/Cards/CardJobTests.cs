@@ -65,9 +65,12 @@ namespace ElveNo.Tests.Cards
             Assert.True(game.CheckCardQueue());
             GameObject dialog = AUIManager.Instance.ExplorationEventDialog;
             Assert.True(dialog.activeSelf);
+            // The start's dialog: the card's title and a labelled button per choice
+            Assert.Equal("Wandering Scholar", dialog.GetComponent<ACardPlayDialog>().TitleText.text);
             Button host = dialog.transform.Find("Choice0").GetComponent<Button>();
             Assert.True(host.interactable);
-            Assert.NotNull(dialog.transform.Find("Choice1"));
+            Assert.Equal("Host the scholar", host.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("Send the scholar away", dialog.transform.Find("Choice1").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
 
             host.onClick.Invoke();
 

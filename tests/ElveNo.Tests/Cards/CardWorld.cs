@@ -9,8 +9,7 @@ namespace ElveNo.Tests.Cards
     /// <summary>
     /// A game as the program makes one (main menu world, then the game world from the start's
     /// templates and the players through AGame.CreatePlayer), with every deck file of the data
-    /// loaded into deck containers under the deck manager, and the event dialog the card queue
-    /// shows cards in.
+    /// loaded into deck containers under the deck manager.
     /// </summary>
     internal static class CardWorld
     {
@@ -33,10 +32,6 @@ namespace ElveNo.Tests.Cards
                 container.SetActive(true);
             }
             HeadlessEngine.RunFrame();
-            if (AUIManager.Instance.ExplorationEventDialog.GetComponent<ACardPlayDialog>() == null)
-            {
-                AUIManager.Instance.ExplorationEventDialog.AddComponent<ACardPlayDialog>();
-            }
 
             List<string> nations = new List<string>();
             for (int i = 0; i < humans + ais; i++)

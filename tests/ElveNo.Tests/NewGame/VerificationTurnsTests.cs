@@ -22,7 +22,7 @@ namespace ElveNo.Tests.NewGame
             Application.quitRequested = false;
 
             AMainMenuPanel.Instance.RunVerificationTest();
-            for (int i = 0; i < 5000 && !Application.quitRequested; ++i)
+            for (int i = 0; i < 20000 && !Application.quitRequested; ++i)
             {
                 HeadlessEngine.RunFrame();
             }
