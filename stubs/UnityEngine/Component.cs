@@ -73,6 +73,5 @@ namespace UnityEngine
         {
             return m_GameObject.GetComponentInParent<T>();
         }
-
     }
 }

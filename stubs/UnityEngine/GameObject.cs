@@ -133,18 +133,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in m_Components)
-            {
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();

@@ -17,18 +17,6 @@ namespace UnityEngine
             }
             return id;
         }
-
-        internal static string NameOf(int id)
-        {
-            foreach (KeyValuePair<string, int> pair in s_PropertyIds)
-            {
-                if (pair.Value == id)
-                {
-                    return pair.Key;
-                }
-            }
-            return "#" + id;
-        }
     }
 
     public class Material : Object
@@ -117,7 +105,6 @@ namespace UnityEngine
         {
             m_Values[name] = value;
         }
-
     }
 
     public sealed class MaterialPropertyBlock

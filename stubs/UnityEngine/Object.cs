@@ -117,11 +117,6 @@ namespace UnityEngine
             return ObjectCloner.Clone(original, null, true, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return ObjectCloner.Clone(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
@@ -167,6 +162,5 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
     }
 }

@@ -56,19 +56,6 @@ namespace UnityEngine
             get { return (float)Math.Sqrt(x * x + y * y); }
         }
 
-        public void Normalize()
-        {
-            float mag = magnitude;
-            if (mag > 1E-05f)
-            {
-                this = this / mag;
-            }
-            else
-            {
-                this = zero;
-            }
-        }
-
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);

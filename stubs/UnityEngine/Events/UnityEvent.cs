@@ -25,11 +25,6 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void RemoveDelegate(Delegate call)
-        {
-            m_Listeners.RemoveAll(d => d.Equals(call));
-        }
-
         protected Delegate[] Snapshot()
         {
             return m_Listeners.ToArray();
