@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine.UI;  // Required when Using UI elements.
 using System.Xml.Serialization;
-using DG.Tweening;
 using Ceras;
 
 namespace ElveNo

@@ -1,5 +1,4 @@
 namespace ElveNo {
-using Cinemachine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using System.Globalization;
 using System.Text;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
  
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 namespace ElveNo
 {

@@ -5,9 +5,6 @@ using Vectrosity;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Cinemachine;
-using UnityEngine.Rendering;
-using DG.Tweening;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 

@@ -6,7 +6,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.Rendering;
 using UnityEngine.Video;
 using System.Runtime;
 

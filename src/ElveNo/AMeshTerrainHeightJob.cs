@@ -3,8 +3,6 @@ using Ceras;
 using Unity.Collections;
 using Unity.Jobs;
 using UnityEngine;
-using UnityEngine.Rendering;
-using Cinemachine;
 
 namespace ElveNo {
     /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
  
 using UnityEngine;
 using UnityEngine.UI;
-using Cinemachine;
-using DG.Tweening;
 
 namespace ElveNo
 {

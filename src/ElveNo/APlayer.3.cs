@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Text;
-using DG.Tweening;
-using Cinemachine;
 using DomainData = System.Collections.Generic.List<System.Tuple<string, float>>;
 using System.Linq;
 

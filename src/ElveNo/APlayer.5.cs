@@ -4,7 +4,6 @@ using UnityEngine;
 using Ceras;
 
 using TMPro;
-using DG.Tweening;
 using System.Runtime.CompilerServices;
 using Random = System.Random;
 using MechanicsFileDataEntry = System.Collections.Generic.KeyValuePair<string, object>;

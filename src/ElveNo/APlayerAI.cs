@@ -1,16 +1,10 @@
 using System;
 using System.Globalization;
-using Steamworks;
 using TMPro;
 using Ceras;
-using JBooth.MicroSplat;
 using System.Security.Cryptography;
-using Unity.Collections;
-using Unity.Jobs;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Cinemachine;
-using DG.Tweening;
 using UnityEngine;
 using System.Collections.Generic;
 using TFPair = System.Collections.Generic.KeyValuePair<int, bool>;

@@ -18,13 +18,11 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using DG.Tweening;
 
 using Ceras;
 using Ceras.Formatters;
 
 
-using JBooth.MicroSplat;
 
 
 

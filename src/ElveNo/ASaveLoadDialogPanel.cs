@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using System.IO;
 using UnityEngine.UI;
-using Steamworks;
 using Ceras;
 using TMPro;
 using UnityEngine.Events;

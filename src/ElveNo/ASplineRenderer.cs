@@ -1,4 +1,3 @@
-using UnityEngine.Rendering;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Text;
 using Vectrosity;
 using System.Linq;
 using TMPro;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

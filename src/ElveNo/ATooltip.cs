@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using Ceras;
 using System.Collections.Generic;
 using TMPro;
-using DG.Tweening;
 
 
 namespace ElveNo

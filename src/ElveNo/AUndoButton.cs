@@ -2,7 +2,6 @@ using static AConst;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Cinemachine;
 using UnityEngine.UI;
 using UnityEngine;
 
