@@ -8,8 +8,7 @@ namespace ElveNo.Tests.Cards
 {
     /// <summary>
     /// A game as the program makes one (main menu world, then the game world from the start's
-    /// templates and the players through AGame.CreatePlayer), with every deck file of the data
-    /// loaded into deck containers under the deck manager.
+    /// templates, which hold every deck file of the data, and the players through AGame.CreatePlayer).
     /// </summary>
     internal static class CardWorld
     {
@@ -23,14 +22,6 @@ namespace ElveNo.Tests.Cards
 
             AApplicationState.Instance.CreateGameWorld();
             AGame game = AGame.Instance;
-            foreach (string deck in new[] { "TECHAGE1", "TECHAGE2", "EVENTS", "PLAYERACTIONS", "UNITACTIONS", "TILEACTIONS" })
-            {
-                GameObject container = new GameObject("Deck-" + deck);
-                container.SetActive(false);
-                container.transform.SetParent(ADeckManager.Instance.transform, false);
-                container.AddComponent<ADeckContainer>().DeckXML = Resources.Load<TextAsset>("Data/Decks/" + deck);
-                container.SetActive(true);
-            }
             HeadlessEngine.RunFrame();
 
             List<string> nations = new List<string>();
