@@ -127,7 +127,14 @@ namespace ElveNo.Start
                     HeadlessEngine.RunFrame();
                     break;
                 case "click":
-                    Click(FindPath(arg), arg, output);
+                case "rclick":
+                    Click(FindPath(arg), arg, output, command == "rclick" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "set":
+                    // "set <object path> <value>": a slider's value, or the text typed into an input field
+                    int split = arg.LastIndexOf(' ');
+                    Set(FindPath(arg.Substring(0, split)), arg.Substring(0, split), arg.Substring(split + 1), output);
                     HeadlessEngine.RunFrame();
                     break;
                 case "show":
@@ -155,33 +162,88 @@ namespace ElveNo.Start
             }
         }
 
-        /// <summary>An object path: the root object's name, then child names, separated by '/'.</summary>
+        /// <summary>
+        /// An object path: the root object's name, then child names, separated by '/'; "name#n" is
+        /// the n-th child of that name (from 1), where several children share it.
+        /// </summary>
         public static GameObject FindPath(string path)
         {
-            string[] parts = path.Split('/', 2);
+            string[] parts = path.Split('/');
             foreach (GameObject root in HeadlessEngine.GetRootGameObjects())
             {
                 if (root.name == parts[0])
                 {
-                    if (parts.Length == 1)
+                    Transform current = root.transform;
+                    for (int i = 1; i < parts.Length && current != null; i++)
                     {
-                        return root;
+                        current = FindChild(current, parts[i]);
                     }
-                    Transform child = root.transform.Find(parts[1]);
-                    if (child != null)
+                    if (current != null)
                     {
-                        return child.gameObject;
+                        return current.gameObject;
                     }
                 }
             }
             return null;
         }
 
+        private static Transform FindChild(Transform parent, string part)
+        {
+            int hash = part.LastIndexOf('#');
+            int number = 1;
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out number))
+            {
+                part = part.Substring(0, hash);
+            }
+            else
+            {
+                number = 1;
+            }
+            foreach (Transform child in parent)
+            {
+                if (child.name == part && --number == 0)
+                {
+                    return child;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Sets a slider's value, or types the text into an input field and ends the edit, as a user would.</summary>
+        public static void Set(GameObject target, string path, string value, TextWriter output)
+        {
+            if (target == null || !target.activeInHierarchy)
+            {
+                output.WriteLine((target == null ? "no such object: " : "not shown: ") + path);
+                return;
+            }
+            Slider slider = target.GetComponent<Slider>();
+            TMPro.TMP_InputField tmpInput = target.GetComponent<TMPro.TMP_InputField>();
+            InputField input = target.GetComponent<InputField>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            }
+            else if (tmpInput != null)
+            {
+                tmpInput.text = value;
+                tmpInput.onEndEdit.Invoke(tmpInput.text);
+            }
+            else if (input != null)
+            {
+                input.text = value;
+            }
+            else
+            {
+                output.WriteLine("nothing to set: " + path);
+            }
+        }
+
         /// <summary>
         /// The object's pointer-click handlers (a Button invokes its onClick), as the event system would;
         /// an exception from a handler is logged, as the engine does, and the host goes on.
         /// </summary>
-        public static void Click(GameObject target, string path, TextWriter output)
+        public static void Click(GameObject target, string path, TextWriter output, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             if (target == null)
             {
@@ -194,6 +256,7 @@ namespace ElveNo.Start
                 return;
             }
             PointerEventData eventData = new PointerEventData(EventSystem.current);
+            eventData.button = button;
             foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
             {
                 try

@@ -2084,9 +2084,13 @@ namespace ElveNo
             return any;
         }
 
+        // The game names no special rule for a CE_Special effect: like an effect without a handler, it
+        // warns with its payload and applies nothing.
         public bool DoCardEffectSpecial(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
-            throw new NotImplementedException("unwritten: ACardEffect.DoCardEffectSpecial");
+            clearUndoBuffer = false;
+            ALogger.LogWarningFormat("No special rule for card effect {0} on card {1}: {2}", EffectType, fromCard != null ? fromCard.ID : "", Payload);
+            return false;
         }
 
         public bool DoCardEffectUnlockContent(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
