@@ -7,30 +7,47 @@ using UnityEngine.UI;
 namespace ElveNo.Start
 {
     /// <summary>
-    /// Wires a button to a parameterless method of a component when it wakes, as the persistent
+    /// Wires a button to a parameterless method (public or not) of a component when it wakes, as the persistent
     /// listener a scene stores would; being a component, it is copied (and its references remapped)
     /// with the prefab it sits in.
     /// </summary>
     public class AClickBinding : MonoBehaviour
     {
         public Button Button;
+        public Toggle Toggle;
         public MonoBehaviour Target;
         public string MethodName;
 
         private void Awake()
         {
-            if (Button == null || Target == null || string.IsNullOrEmpty(MethodName))
+            if ((Button == null && Toggle == null) || Target == null || string.IsNullOrEmpty(MethodName))
             {
                 return;
             }
-            MethodInfo method = Target.GetType().GetMethod(MethodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+            MethodInfo method = Target.GetType().GetMethod(MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (method == null)
             {
                 Debug.LogWarning("AClickBinding: " + Target.GetType().Name + " has no method " + MethodName);
                 return;
             }
             MonoBehaviour target = Target;
-            Button.onClick.AddListener(() => method.Invoke(target, null));
+            if (Button != null)
+            {
+                Button.onClick.AddListener(() => method.Invoke(target, null));
+            }
+            else
+            {
+                Toggle.onValueChanged.AddListener(isOn => method.Invoke(target, null));
+            }
+        }
+
+        /// <summary>Binds the toggle's value change to the target's method.</summary>
+        public static void Bind(Toggle toggle, MonoBehaviour target, string methodName)
+        {
+            AClickBinding binding = toggle.gameObject.AddComponent<AClickBinding>();
+            binding.Toggle = toggle;
+            binding.Target = target;
+            binding.MethodName = methodName;
         }
 
         /// <summary>Binds the button's click to the target's method.</summary>

@@ -72,12 +72,17 @@ namespace ElveNo.Start
             Manager<APathManager>(world);
             Manager<AFactionManager>(world);
             Manager<AFXManager>(world);
+            // The map's ambient sound: the centre channel on its own source, the wind on another
+            GameObject ambientObj = CreateChild("AmbientSoundManager", world);
+            ambientObj.AddComponent<AudioSource>();
+            ambientObj.AddComponent<AAmbientSoundManager>().AmbientWindSource = CreateChild("AmbientWind", ambientObj).AddComponent<AudioSource>();
             ASpriteManager sprites = Manager<ASpriteManager>(world);
             SetSprites(sprites, "UI/Icons/Slots/");
             Manager<AResourceManager>(world);
             Manager<ADiceManager>(world).DieFlyoffPrefab = CreateChild("DieFlyoff", PrefabsRoot());
             Manager<AGameEventManager>(world);
-            Manager<AGameConstants>(world);
+            // A serializable field is never null in a scene
+            Manager<AGameConstants>(world).Cheats = new ACheatFlags();
             AEnvironmentActorManager environment = Manager<AEnvironmentActorManager>(world);
             environment.EnvironmentActorXML = LoadData("Data/EnvironmentActors");
             environment.TreeMaterials = new List<Material>();
@@ -166,6 +171,12 @@ namespace ElveNo.Start
                     string kind = isUnit ? "Units" : (body.Contains("<string>" + AEntity.cTagBuilding + "</string>") ? "Buildings" : "Misc");
                     GameObject model = CreateChild(id.Groups[1].Value, PrefabsRoot());
                     model.AddComponent<ASelectable>();
+                    if (body.Contains("<string>" + AEntity.cTagCityCenter + "</string>"))
+                    {
+                        // A city centre's model carries the city and its workers
+                        model.AddComponent<AWorkerManager>();
+                        model.AddComponent<ACity>();
+                    }
                     Resources.Register("Entities/" + kind + "/" + id.Groups[1].Value, model);
                 }
             }
@@ -312,14 +323,28 @@ namespace ElveNo.Start
             ui.Watermark.AddComponent<Text>();
             ui.TurnStartReminder.AddComponent<Animator>();
             ui.HotseatBlockerNextButton.AddComponent<Button>();
+            // The hotseat blocker holds its inner panel, which holds the text and the next button
+            ui.HotseatInternalPanel.transform.SetParent(ui.HotseatBlockerPanel.transform, false);
+            foreach (GameObject part in new[] { ui.HotseatBlockerText, ui.HotseatBlockerNextButton })
+            {
+                part.transform.SetParent(ui.HotseatInternalPanel.transform, false);
+                part.SetActive(true);
+            }
             // The next turn button is clicked; the AI turn banner shows the nation's flag and colour
             ui.NextTurnButton.AddComponent<Button>();
             CreateText("Label", ui.NextTurnButton, null);
             ui.AITurnTextFlag.AddComponent<Image>();
             ui.AITurnTextColorStrip.AddComponent<Image>();
+            // The banner's label, flag and strip show with its panel
+            foreach (GameObject part in new[] { ui.AITurnTextLabel, ui.AITurnTextFlag, ui.AITurnTextColorStrip })
+            {
+                part.transform.SetParent(ui.AITurnTextPanel.transform, false);
+                part.SetActive(true);
+            }
             AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
             undo.ButtonObj = CreateButton("Button", ui.UndoButton, null).gameObject;
             undo.UndoActionImage = CreateUI("UndoActionImage", ui.UndoButton);
+            undo.UndoActionImage.AddComponent<Image>();
             ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
             chat.ChatInput = CreateUI("ChatInput", ui.ChatPanel);
             chat.ChatInput.AddComponent<TMP_InputField>();
@@ -374,6 +399,14 @@ namespace ElveNo.Start
             army.UnitEntryPrefab = entryPrefab;
             army.ActionContainer = CreateUI("Actions", ui.ArmyPanel);
             army.ActionEntryPrefab = entryPrefab;
+            // The selected unit's buffs: an icon each, with its turns left
+            army.BuffPanel = CreateUI("Buffs", ui.ArmyPanel).AddComponent<ABuffPanel>();
+            army.BuffPanel.ContainerPanel = army.BuffPanel.gameObject;
+            GameObject buffDisplay = CreateUI("BuffDisplay", PrefabsRoot());
+            buffDisplay.AddComponent<Image>();
+            buffDisplay.AddComponent<ATooltip>();
+            CreateUI("DurationText", buffDisplay).AddComponent<Text>();
+            army.BuffPanel.BuffDisplayPrefab = buffDisplay;
 
             ARegionInfoPanel2 region = ui.RegionInfoPanel2.GetComponent<ARegionInfoPanel2>();
             region.RegionNameText = CreateText("RegionNameText", ui.RegionInfoPanel2, null);
@@ -387,6 +420,13 @@ namespace ElveNo.Start
             ATileInfoPanel tileInfo = ui.SelectedInfoPanel.GetComponent<ATileInfoPanel>();
             tileInfo.TitleText = CreateText("TitleText", ui.SelectedInfoPanel, null);
             tileInfo.DetailText = CreateText("DetailText", ui.SelectedInfoPanel, null);
+
+            BuildCityPanel(ui, entryPrefab);
+            BuildResearchDialog(ui);
+            BuildDiplomacyDialogs(ui);
+            BuildSocialFabricDialog(ui);
+            BuildVassalPanel(ui);
+            BuildReligionOverviewDialog(ui);
 
             AOutlinerPanel outliner = ui.OutlinerPanel.GetComponent<AOutlinerPanel>();
             outliner.CityListContainer = CreateUI("Cities", ui.OutlinerPanel);
@@ -447,6 +487,7 @@ namespace ElveNo.Start
                 module.ModuleType = moduleType;
                 module.StatusText = CreateText("StatusText", moduleObj, null);
             }
+            BuildCulturePowerPicker(ui);
 
             AGameLog gameLog = ui.GameLog.GetComponent<AGameLog>();
             gameLog.EntryContainer = CreateUI("Entries", ui.GameLog);
@@ -471,6 +512,7 @@ namespace ElveNo.Start
             factions.FactionText = CreateText("FactionText", ui.FactionViewDialog, null).gameObject;
             factions.StandingsText = CreateText("StandingsText", ui.FactionViewDialog, null).gameObject;
             ui.MegaprojectViewDialog.AddComponent<AMegaprojectViewDialog>().LaunchAnim = CreateUI("LaunchAnim", ui.MegaprojectViewDialog);
+            BuildMegaprojectDialog(ui);
 
             ATechViewDialog techView = ui.TechViewDialog.GetComponent<ATechViewDialog>();
             techView.TitleText = CreateText("TitleText", ui.TechViewDialog, null).gameObject;
@@ -527,6 +569,43 @@ namespace ElveNo.Start
             AMenu menuComp = menu.AddComponent<AMenu>();
             menuComp.EntryPrefab = entryPrefab;
             Resources.Register("UI/StringListMenu", menu);
+        }
+
+        /// <summary>
+        /// The culture module's power picker flyout (lens buttons per domain, then the powers of
+        /// the picked domain: culture and direct ones) and the button that opens it.
+        /// </summary>
+        private static void BuildCulturePowerPicker(AUIManager ui)
+        {
+            ACommandColumnModule module = ui.CommandColumn.GetComponent<ACommandColumn>().GetCommandModule(CommandColumnModuleType.CCM_Culture);
+            AClickBinding.Bind(CreateButton("CulturePowerButton", module.gameObject, "UI-CulturePowers"), ui, nameof(AUIManager.ToggleCulturePowerPicker));
+            GameObject pickerObj = CreateUI("CulturePowerPicker", module.gameObject);
+            ACulturePowerPicker picker = pickerObj.AddComponent<ACulturePowerPicker>();
+            picker.PowerTypeFilter2 = CulturePowerType.CPT_Direct;
+            picker.PickerHelpText = CreateText("PickerHelpText", pickerObj, null).gameObject;
+            picker.PickerCloseButton = CreateButton("PickerCloseButton", pickerObj, "UI-Close").gameObject;
+            picker.LensButtonPanel = CreateUI("LensButtonPanel", pickerObj);
+            picker.PowerButtonPanel = CreateUI("PowerButtonPanel", pickerObj);
+            picker.PowerButtonPanelOverflow = CreateUI("PowerButtonPanelOverflow", pickerObj);
+            foreach (string prefabName in new[] { "LensButton", "PowerButton" })
+            {
+                GameObject buttonObj = CreateUI(prefabName, PrefabsRoot());
+                buttonObj.AddComponent<Image>();
+                buttonObj.AddComponent<Button>();
+                buttonObj.AddComponent<ATooltip>();
+                CreateText("ButtonText", buttonObj, null);
+                CreateUI("IconImage", buttonObj).AddComponent<Image>().gameObject.SetActive(false);
+                if (prefabName == "LensButton")
+                {
+                    picker.LensButtonPrefab = buttonObj;
+                }
+                else
+                {
+                    picker.PowerButtonPrefab = buttonObj;
+                }
+            }
+            module.CulturePowerPicker = pickerObj;
+            pickerObj.SetActive(false);
         }
 
         /// <summary>

@@ -26,6 +26,9 @@ namespace ElveNo.Start
         /// <summary>The Steam app the run signs in to: Steam's shared test app (the game's own id is not in the tree).</summary>
         public const uint cSteamAppID = 480;
 
+        /// <summary>Command-line setting: allow Steam Cloud saves (ASteamManager.AllowSteamCloudSaves).</summary>
+        public const string cArgAllowSteamCloudSaves = "-allowsteamcloudsaves";
+
         private static GameObject s_PrefabsRoot;
 
         // The option row prefabs, shared by the options dialog and the game settings dialog
@@ -69,6 +72,11 @@ namespace ElveNo.Start
             if (ASteamManager.Instance == null)
             {
                 WriteSteamAchievements(cSteamAppID, LoadData("Data/Achievements"));
+                // Steam Cloud saves are the game's build setting (off); a run allows them by its argument
+                if (Array.IndexOf(Environment.GetCommandLineArgs(), cArgAllowSteamCloudSaves) >= 0)
+                {
+                    ASteamManager.AllowSteamCloudSaves = true;
+                }
                 GameObject steamObj = CreateRoot("SteamManager");
                 steamObj.AddComponent<ASteamManager>().SteamAppID = cSteamAppID;
                 roots.Add(steamObj);
@@ -127,7 +135,13 @@ namespace ElveNo.Start
 
             // 4. Menu input and tooltips
             roots.Add(CreateRoot("MenuInput", typeof(AInputHandlerSimple)));
-            roots.Add(CreateRoot("Tooltips", typeof(ATooltipController)));
+            GameObject tooltipsObj = CreateRoot("Tooltips", typeof(ATooltipController));
+            // The tooltip box and its text, shown while the pointer is over something with a tooltip
+            ATooltipController tooltips = tooltipsObj.GetComponent<ATooltipController>();
+            tooltips.TooltipPanel = CreateUI("TooltipPanel", tooltipsObj);
+            tooltips.TooltipText = CreateText("TooltipText", tooltips.TooltipPanel, null);
+            tooltips.TooltipPanel.SetActive(false);
+            roots.Add(tooltipsObj);
 
             // 5. The main-menu canvas (with the hotseat lobby), the game world and the in-game UI,
             // as prefabs: the menu is made from its prefab now and again by GoToMainMenu, the game
@@ -184,6 +198,9 @@ namespace ElveNo.Start
             menu.SettingsButton = CreateButton("SettingsButton", buttonPanel, "MainMenu-SettingsButton");
             menu.CreditsButton = CreateButton("CreditsButton", buttonPanel, "MainMenu-CreditsButton");
             menu.QuitButton = CreateButton("QuitButton", buttonPanel, "MainMenu-QuitButton");
+            // The online game's buttons, bound as a scene's persistent listeners would be
+            AClickBinding.Bind(CreateButton("HostButton", buttonPanel, "MainMenu-HostButton"), menu, "OnHostButtonClicked");
+            AClickBinding.Bind(CreateButton("JoinButton", buttonPanel, "MainMenu-JoinButton"), menu, "OnJoinButtonClicked");
             GameObject steamPanel = CreateUI("SteamStatusPanel", buttonPanel);
             CreateUI("Text", steamPanel).AddComponent<Text>();
 
@@ -213,6 +230,9 @@ namespace ElveNo.Start
             GameObject hotseatObj = CreateUI("HotseatLobby", canvasObj);
             AHotseatLobbyManager hotseat = hotseatObj.AddComponent<AHotseatLobbyManager>();
             hotseat.LobbyPanel = CreateUI("HotseatLobbyPanel", hotseatObj);
+            AClickBinding.Bind(CreateButton("NewGameButton", hotseat.LobbyPanel, "UI-HotSeat-NewGameButton"), hotseat, "OnNewGameButtonClicked");
+            AClickBinding.Bind(CreateButton("JoinGameButton", hotseat.LobbyPanel, "UI-HotSeat-JoinGameButton"), hotseat, "OnJoinGameButtonClicked");
+            AClickBinding.Bind(CreateButton("BackButton", hotseat.LobbyPanel, "UI-Back"), menu, "ReturnFromHotseatLobby");
             hotseat.LobbyPanel.SetActive(false);
             hotseat.UploadSaveConfirmDialog = CreateCloudSaveConfirmDialog("UploadSaveConfirmDialog", hotseatObj).gameObject;
             menu.HotseatLobbyManager = hotseat;
@@ -349,7 +369,7 @@ namespace ElveNo.Start
             dialog.TitleText = CreateText("TitleText", inner, null).gameObject;
             dialog.CancelButton = CreateButton("CancelButton", inner, null);
             dialog.SteamCloudToggle = CreateUI("SteamCloudToggle", inner);
-            dialog.SteamCloudToggle.AddComponent<Toggle>();
+            AClickBinding.Bind(dialog.SteamCloudToggle.AddComponent<Toggle>(), dialog, "OnSteamCloudToggleClicked");
             dialog.CloudStorageLabel = CreateText("CloudStorageLabel", inner, null).gameObject;
             dialog.SlotsMessageLabel = CreateText("SlotsMessageLabel", inner, null).gameObject;
             dialog.ScanningLabel = CreateText("ScanningLabel", inner, null).gameObject;
@@ -360,6 +380,7 @@ namespace ElveNo.Start
             dialog.SlotContainerPanel = slots;
             dialog.TemplateContent = CreateUI("TemplateContent", inner);
             dialog.SlotPrefab = CreateSaveSlotPrefab("SaveSlot");
+            dialog.SlotPrefab.GetComponent<ASaveGameEntryPanel>().DeleteButton = CreateButton("DeleteButton", dialog.SlotPrefab, "UI-SaveLoad-DeleteButton");
             dialog.NewSaveGamePrefab = CreateSaveSlotPrefab("NewSaveSlot");
             dialogObj.SetActive(false);
             return dialog;

@@ -71,6 +71,7 @@ namespace ElveNo.Start
                 output.WriteLine("the game quit");
             }
             HeadlessEngine.Reset();
+            hovered = null;
             Application.quitRequested = false;
             return exitCode;
         }
@@ -129,6 +130,10 @@ namespace ElveNo.Start
                 case "click":
                 case "rclick":
                     Click(FindPath(arg), arg, output, command == "rclick" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
+                    HeadlessEngine.RunFrame();
+                    break;
+                case "hover":
+                    Hover(FindPath(arg), arg, output);
                     HeadlessEngine.RunFrame();
                     break;
                 case "set":
@@ -209,6 +214,31 @@ namespace ElveNo.Start
             return null;
         }
 
+        private static GameObject hovered;
+
+        /// <summary>The pointer leaves the object it was over and enters this one, as the event system tells their handlers.</summary>
+        public static void Hover(GameObject target, string path, TextWriter output)
+        {
+            if (target == null || !target.activeInHierarchy)
+            {
+                output.WriteLine((target == null ? "no such object: " : "not shown: ") + path);
+                return;
+            }
+            PointerEventData eventData = new PointerEventData(EventSystem.current);
+            if (hovered != null && hovered != target)
+            {
+                foreach (IPointerExitHandler handler in hovered.GetComponents<IPointerExitHandler>())
+                {
+                    handler.OnPointerExit(eventData);
+                }
+            }
+            hovered = target;
+            foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
+            {
+                handler.OnPointerEnter(eventData);
+            }
+        }
+
         /// <summary>Sets a slider's value, or types the text into an input field and ends the edit, as a user would.</summary>
         public static void Set(GameObject target, string path, string value, TextWriter output)
         {
@@ -271,7 +301,7 @@ namespace ElveNo.Start
             }
         }
 
-        /// <summary>Prints the object and its children: name, "(inactive)", "(disabled)" for a button that can't be clicked, texts.</summary>
+        /// <summary>Prints the object and its children: name, "(inactive)", "(disabled)" for a button that can't be clicked, "(on)" for a toggle that is on, texts.</summary>
         public static void Show(GameObject target, TextWriter output, string indent)
         {
             string texts = "";
@@ -288,6 +318,11 @@ namespace ElveNo.Start
             if (selectable != null && !selectable.interactable)
             {
                 state += " (disabled)";
+            }
+            Toggle toggle = target.GetComponent<Toggle>();
+            if (toggle != null && toggle.isOn)
+            {
+                state += " (on)";
             }
             output.WriteLine(indent + target.name + state + texts);
             foreach (Transform child in target.transform)

@@ -16,6 +16,12 @@ namespace ElveNo
 
 		protected List<GameObject> Entries = new List<GameObject>();
 
+		// Alerts that came up while the panel was hidden (the other players' turns) show when it is back
+		public void OnEnable()
+		{
+			Refresh();
+		}
+
 		/// <summary>
 		/// Rebuilds the list from the current alerts of the player on screen, each entry showing
 		/// the alert's tooltip text.

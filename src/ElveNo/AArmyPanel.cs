@@ -16,6 +16,8 @@ namespace ElveNo
 		public GameObject UnitEntryPrefab;
 		public GameObject ActionContainer;
 		public GameObject ActionEntryPrefab;
+		// The buffs on the selected unit, with the turns they have left
+		public ABuffPanel BuffPanel;
 
 		[HideInInspector] public ALocation CurrentLocation;
 		[HideInInspector] public bool IsLocked;
@@ -77,6 +79,14 @@ namespace ElveNo
 			// The selected unit's own actions
 			AEntity actionUnit = (selected != null && ShownUnits.Contains(selected)) ? selected : null;
 			SetActionsSingleUnit(GetUnitActionNames(actionUnit), (actionUnit != null) ? actionUnit.gameObject : null);
+			if (BuffPanel != null)
+			{
+				BuffPanel.gameObject.SetActive(actionUnit != null);
+				if (actionUnit != null)
+				{
+					BuffPanel.SetData(actionUnit.GetComponent<AGameData>());
+				}
+			}
 			if (UnitListContainer == null || UnitEntryPrefab == null)
 			{
 				return;

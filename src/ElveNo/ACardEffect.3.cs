@@ -2568,7 +2568,7 @@ namespace ElveNo
                 ALogger.LogWarningFormat("CE_ClearAlert bad payload {0}", Payload);
                 return false;
             }
-            AAlertManager am = activePlayer.GetComponent<AAlertManager>();
+            AAlertManager am = AAlertManager.Instance;
             if (am == null)
             {
                 return false;
@@ -2587,7 +2587,7 @@ namespace ElveNo
                 ALogger.LogWarningFormat("CE_CreateAlert bad payload {0}", Payload);
                 return false;
             }
-            AAlertManager am = activePlayer.GetComponent<AAlertManager>();
+            AAlertManager am = AAlertManager.Instance;
             if (am == null)
             {
                 return false;

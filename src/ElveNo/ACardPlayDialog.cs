@@ -88,6 +88,8 @@ namespace ElveNo
 			}
 			AGame.Instance.CurrPlayer = prevPlayer;
 			ShownCard = null;
+			// The choice's effects show on the panels (resources, units)
+			AUIManager.Instance.RefreshAllPanels();
 			CloseDialog();
 		}
 	}

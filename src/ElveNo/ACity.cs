@@ -337,6 +337,11 @@ namespace ElveNo
 			{
 				frame.Refresh();
 			}
+			// Deselected, the city view closes and the main UI comes back
+			if (!selected && AUIManager.Instance != null)
+			{
+				AUIManager.Instance.OnCitySelected(null);
+			}
 		}
 
 		public void UpdateFrame()
@@ -1197,6 +1202,16 @@ namespace ElveNo
 
 		public void Start()
 		{
+			// A city new on the map (one restored from a save has its region already): its tile's
+			// owner's, its own location its region, its population its workers
+			AEntityTile tile = GetTile();
+			if (ControlledLocations.Count == 0 && tile != null && tile.CurrentLoc != null)
+			{
+				PlayerNum = tile.PlayerNum;
+				ControlledLocations.Add(tile.CurrentLoc.TileCoord);
+				GetComponent<AWorkerManager>().AddWorkers(GetPopulation());
+				GetPlayer().ResetCityCache(true);
+			}
 			InitProductionQueue();
 		}
 

@@ -23,6 +23,12 @@ namespace ElveNo
 			if (CulturePowerPicker != null)
 			{
 				CulturePowerPicker.SetActive(show);
+				// Opened, it starts from the domain lenses
+				ACulturePowerPicker picker = CulturePowerPicker.GetComponent<ACulturePowerPicker>();
+				if (show && picker != null)
+				{
+					picker.Reset();
+				}
 			}
 		}
 

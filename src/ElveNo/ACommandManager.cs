@@ -164,6 +164,11 @@ namespace ElveNo
 			}
 
 			AGame.Instance.PostCommandCleanup();
+			// The watching player's panels show what the command changed
+			if (plr != null && plr.IsVisualized() && AUIManager.Instance != null)
+			{
+				AUIManager.Instance.RefreshAllPanels();
+			}
 		}
 
 		public void DebugLogCommands(List<ACommand> commands)

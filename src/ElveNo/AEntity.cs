@@ -242,6 +242,11 @@ namespace ElveNo
             {
                 gd.SetBaseValue(ACard.cActionPoints, gd.GetFloatValue(ACard.cActionPoints + AGameData.cCapMax, 0f));
             }
+            // Buffs whose time has run out end
+            if (gd != null)
+            {
+                gd.UpdateBuffs();
+            }
             // A skip lasts one turn; a fortified unit stays out of the idle cycle
             if (gd != null && gd.HasBaseValue(AEntityCharacter.cMarkedAsNotIdle) && !gd.GetFloatValueAsBool(ACombatManager.cDataIsFortified))
             {

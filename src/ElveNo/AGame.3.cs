@@ -652,6 +652,9 @@ namespace ElveNo
 				}
 			}
 
+			// The turn limit comes from the game values the settings have set
+			SafeInitTurnCountLimit( true );
+
 			ApplyAIDifficulty(); // apply after (some) game settings are applied
 
 			foreach( APlayer player in Players )

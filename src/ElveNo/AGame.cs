@@ -1090,6 +1090,11 @@ public partial class AGame : MonoBehaviour
             return;
         }
         HotseatSaveNeeded = false;
+        // The first cloud save names the game for its players
+        if (string.IsNullOrEmpty(GameID))
+        {
+            GameID = Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
         AUIManager.Instance.ShowHotseatSaveUI();
         if (!AHotseatLobbyManager.UploadHotseatGame(GameID))
         {

@@ -207,8 +207,28 @@ namespace ElveNo
         }
 
         /// <summary>
-        /// Fetches another player's hotseat save and info by their public addresses, and loads the
-        /// game to continue its turn.
+        /// The lobby's new game: the new-game settings open, and the game launched from them is a
+        /// cloud hotseat game hosted by this player.
+        /// </summary>
+        public void OnNewGameButtonClicked()
+        {
+            AMainMenuPanel.Instance.ShowNewGameSettings();
+            LobbyState = AHotSeatLobbyState.HSLS_HostConfiguringGame;
+            IsLobbyHost = true;
+        }
+
+        /// <summary>
+        /// The lobby's turn entry: the hotseat game's ID is typed in, and its save and info are
+        /// fetched from the account's cloud storage.
+        /// </summary>
+        public void OnJoinGameButtonClicked()
+        {
+            AUIHelpers.DialogTextEntry(AStringTable.Instance.GetString("UI-HotSeat-EnterGameID"), "", (string gameID) => DownloadHotseatGame(gameID, null, null));
+        }
+
+        /// <summary>
+        /// Fetches another player's hotseat save and info by their public addresses (null: the
+        /// files of this account's cloud storage), and loads the game to continue its turn.
         /// </summary>
         public void DownloadHotseatGame(string gameID, string saveURL, string infoURL)
         {
@@ -220,7 +240,7 @@ namespace ElveNo
             }
             string saveFile = GetHotseatSaveLocalFilepath(gameID);
             game.ProcessingState = AHotseatGameProcessingState.HSGPS_WaitingOnOthersInfoDL;
-            AParadoxSDKManager.Instance.DownloadPublicFile(infoURL, saveFile + ASaveGameHelper.cSaveInfoExtension, (ACloudServiceResult infoResult) =>
+            FetchFile(infoURL, saveFile + ASaveGameHelper.cSaveInfoExtension, (ACloudServiceResult infoResult) =>
             {
                 if (!infoResult.Success)
                 {
@@ -229,7 +249,7 @@ namespace ElveNo
                     return;
                 }
                 game.ProcessingState = AHotseatGameProcessingState.HSGPS_WaitingOnPrevPlayerSaveDL;
-                AParadoxSDKManager.Instance.DownloadPublicFile(saveURL, saveFile, (ACloudServiceResult saveResult) =>
+                FetchFile(saveURL, saveFile, (ACloudServiceResult saveResult) =>
                 {
                     if (!saveResult.Success)
                     {
@@ -244,6 +264,18 @@ namespace ElveNo
                     AApplicationState.Instance.LoadGame(saveFile, ASaveDirectoryType.SDT_CloudHotseat);
                 }, ASaveGameHelper.cPendingSaveData);
             }, ASaveGameHelper.cPendingInfoData);
+        }
+
+        protected static void FetchFile(string url, string localPath, CloudResultDelegate resultCallback, string gameContext)
+        {
+            if (url == null)
+            {
+                AParadoxSDKManager.Instance.DownloadFileFromCloud(GetHotseatSaveRemoteFilepath(localPath), localPath, resultCallback, gameContext);
+            }
+            else
+            {
+                AParadoxSDKManager.Instance.DownloadPublicFile(url, localPath, resultCallback, gameContext);
+            }
         }
 
         /// <summary>

@@ -40,11 +40,14 @@ namespace ElveNo
 			}
 			foreach (string goods in possibleGoods)
 			{
+				// The exports come as the region's goods resources ("Goods<ID>"); the trade entry
+				// holds the goods ID
+				string picked;
+				string displayName = AGame.Instance.GetGoodsDisplayName(goods, out picked);
 				GameObject buttonObj = Instantiate(GoodsButtonPrefab, GoodsContainer.transform);
-				buttonObj.name = goods;
+				buttonObj.name = picked;
 				buttonObj.SetActive(true);
-				AUIHelpers.SetFirstChildTMPTextOrTextRecursively(buttonObj.transform, AGame.Instance.GetGoodsDisplayName(goods));
-				string picked = goods;
+				AUIHelpers.SetFirstChildTMPTextOrTextRecursively(buttonObj.transform, displayName);
 				Button button = buttonObj.GetComponent<Button>();
 				if (button != null)
 				{

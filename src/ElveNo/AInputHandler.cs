@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ElveNo
@@ -128,6 +129,61 @@ namespace ElveNo
 				return;
 			}
 			AUIManager.Instance.ArmyPanel.GetComponent<AArmyPanel>().PlayUnitAction(ent, cardID);
+		}
+
+		/// <summary>
+		/// A right click on the map: the selected army of the human player whose action phase it is
+		/// is ordered toward the location, as the game's move path judges it. A step onto an enemy
+		/// next to it is an attack (a move the combat follows); anything else goes as a move order,
+		/// along the path as far as the moves last, the rest kept as the army's multi-turn target.
+		/// </summary>
+		public void OrderSelectedArmyTo(ALocation targetLoc)
+		{
+			AGame game = AGame.Instance;
+			AEntityCharacter unit = GetSafeSelectedEntity() as AEntityCharacter;
+			if (targetLoc == null || unit == null || unit.CurrentLoc == null || game == null || game.CurrPlayer == null || IsInputLocked() || HasDialogFocus()
+				|| game.CurrentPhase != GamePhase.cPhasePlayerAction || game.CurrPlayer.PlayerType != APlayerType.PT_Human || unit.PlayerNum != game.GetCurrentPlayerNum())
+			{
+				return;
+			}
+			List<AEntityCharacter> army = unit.GetArmyUnits(false, false);
+			MoveResult result = AEntityCharacter.ValidateGroupMove(army, targetLoc, false, false, true, false, false, false, false, true);
+			int moveDist = unit.CurrentLoc.TileCoord.TileDistance(targetLoc.TileCoord);
+			if (result == MoveResult.MV_Diplomacy)
+			{
+				// Units or borders of a player not at war bar the way: that player's diplomacy view opens
+				int otherPlayerNum = targetLoc.PlayerNum;
+				foreach (AEntityCharacter other in targetLoc.GetEntitiesWithComponent<AEntityCharacter>())
+				{
+					if (other.PlayerNum != unit.PlayerNum)
+					{
+						otherPlayerNum = other.PlayerNum;
+					}
+				}
+				if (otherPlayerNum > 0 && otherPlayerNum != unit.PlayerNum && AUIManager.Instance != null)
+				{
+					AUIManager.Instance.OpenDiplomacyForPlayer(otherPlayerNum);
+				}
+				return;
+			}
+			if (result < MoveResult.MV_Allowed)
+			{
+				ALogger.LogFormat("Move of {0} to {1} refused: {2}", unit.GetUniqueID(), targetLoc.TileCoord, result);
+				return;
+			}
+			if (result >= MoveResult.MV_BeginCombat && moveDist == 1)
+			{
+				// The odds of the attack, from as many simulated combats as the tooltip runs
+				ACombatSimulation odds = game.GetOrUpdateCachedCombatSimulation(unit.CurrentLoc, targetLoc, army, game.CombatSimIterationsTooltip);
+				float winChance = ACombatSimulationResult.GetAttackerWinChance(odds, ACombatSimulationResult.GetResultKey(targetLoc));
+				ALogger.LogFormat("Attack on {0}: {1} ({2:0}% of {3} simulated combats won)", targetLoc.TileCoord, AGame.GetChanceDescriptor(winChance), winChance * 100f, game.CombatSimIterationsTooltip);
+				ACommandManager.Instance.CommandMoveTo(new List<AEntity>(army), targetLoc, true, false, false, false, false, unit.PlayerNum);
+			}
+			else
+			{
+				AEntityCharacter.OrderGroupTowardsLocation(army, targetLoc, result, moveDist);
+			}
+			DoIdleCheck();
 		}
 
 		/// <summary>

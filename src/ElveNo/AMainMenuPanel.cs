@@ -1039,6 +1039,11 @@ namespace ElveNo
             /// </summary>
             public void OnLaunchGameButtonClicked(AMapCreateParams useMapParams)
         {
+            // A game set up from the hotseat lobby passes its turns on through the cloud
+            if (AHotseatLobbyManager.Instance.IsHost())
+            {
+                useMapParams.UseHotseatSave = true;
+            }
             // Make sure we're not showing any other panels
             HideAllPanels();
             HideAllSubmenus();

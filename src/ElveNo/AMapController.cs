@@ -1088,6 +1088,7 @@ namespace ElveNo
             locObj.transform.position = GetWorldPos(tileCoord);
             locObj.AddComponent<AGameData>();
             ALocation loc = locObj.AddComponent<ALocation>();
+            locObj.AddComponent<ASelectable>();
             loc.ID = id;
             loc.TileCoord = tileCoord;
             loc.TerrainType = DefaultTerrainTypeID;

@@ -9,10 +9,54 @@ namespace ElveNo
 	public class AMegaprojectViewDialog : ADialogBase
 	{
 		public GameObject LaunchAnim;
+		// A button per stage of each megaproject (a click launches that stage)
+		public GameObject StageContainer;
+		public GameObject StageButtonPrefab;
+		protected System.Collections.Generic.List<GameObject> StageButtons = new System.Collections.Generic.List<GameObject>();
 		protected StageLaunchAnimState LaunchState = StageLaunchAnimState.SLAS_None;
 		protected float LaunchTime = 0f;
 		// The last stage attempt's outcome, shown when the countdown ends
 		public bool LastLaunchSucceeded = false;
+
+		public override bool OpenDialog(GameObject target, float visualDelay = 0f)
+		{
+			bool result = base.OpenDialog(target, visualDelay);
+			Refresh();
+			return result;
+		}
+
+		/// <summary>
+		/// The stages of the megaprojects with their state for the player on screen.
+		/// </summary>
+		public void Refresh()
+		{
+			foreach (GameObject old in StageButtons)
+			{
+				Destroy(old);
+			}
+			StageButtons.Clear();
+			APlayer plr = AGame.Instance.GetVisualizedPlayer();
+			if (plr == null || StageContainer == null || StageButtonPrefab == null)
+			{
+				return;
+			}
+			foreach (AMegaprojectInfo info in AMegaprojectManager.Instance.Projects)
+			{
+				foreach (AMegaprojectStage stage in info.Stages)
+				{
+					GameObject obj = Instantiate(StageButtonPrefab, StageContainer.transform);
+					obj.name = stage.StageID;
+					obj.SetActive(true);
+					AMegaprojectStageButton stageButton = obj.GetComponent<AMegaprojectStageButton>();
+					MegaprojectStageState state = plr.GetMegaprojectStageStateFromData(info.ID, stage.StageID);
+					stageButton.Setup(info.ID, stage.StageID, state != MegaprojectStageState.MSS_Locked, null, AMegaprojectManager.Instance.GetStageDisplayName(info.ID, stage.StageID) + " (" + state + ")");
+					string projectID = info.ID;
+					string stageID = stage.StageID;
+					stageButton.ButtonObj.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => ACommandManager.Instance.CommandMegaprojectAttemptStage(plr.PlayerNum, projectID, stageID));
+					StageButtons.Add(obj);
+				}
+			}
+		}
 
 		public StageLaunchAnimState GetLaunchState()
 		{

@@ -32,12 +32,14 @@ namespace ElveNo
         protected void SetupControls()
         {
             BaseConfigIDs = APlayerConfigManager.Instance.GetPossibleConfigIDs(new List<string>(), true, false);
+            // "Random" is no nation to start from: it has no flag or names of its own
+            BaseConfigIDs.RemoveAll(APlayerConfigManager.Instance.IsTheRandomSetting);
             if (BaseNationDropdown != null)
             {
                 List<string> names = new List<string>();
                 foreach (string configID in BaseConfigIDs)
                 {
-                    names.Add(APlayerConfigManager.GetLocalizedNationNameFromConfigID(configID));
+                    names.Add(APlayerConfigManager.GetLocalizedNationName(APlayerConfigManager.Instance.GetSetupState(configID)));
                 }
                 BaseNationDropdown.ClearOptions();
                 BaseNationDropdown.AddOptions(names);
@@ -85,6 +87,11 @@ namespace ElveNo
 
             if (APlayerConfigManager.Instance.AddConfig(nationName, nation))
             {
+                // The new-game players can pick the new nation at once
+                if (ANewGameSettingsPanel.Instance != null)
+                {
+                    ANewGameSettingsPanel.Instance.UpdateNationSetupsList();
+                }
                 CloseDialog();
             }
         }

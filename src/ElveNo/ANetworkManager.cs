@@ -459,6 +459,11 @@ namespace ElveNo
                     // The host's world: load it as the online game
                     if (IsClient && AApplicationState.Instance != null)
                     {
+                        int seat;
+                        if (int.TryParse(msg.TextPayload, NumberStyles.Integer, CultureInfo.InvariantCulture, out seat))
+                        {
+                            SetLocalPlayer(seat);
+                        }
                         AApplicationState.Instance.LoadGame(ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_NetworkMultiplayer) + "/ONLINE" + ASaveGameHelper.cSaveExtension,
                             ASaveDirectoryType.SDT_NetworkMultiplayer, new MemoryStream(msg.ByteBuffer));
                     }
@@ -732,9 +737,13 @@ namespace ElveNo
             MemoryStream customState, worldState;
             string debugCustomState;
             AApplicationState.Instance.SaveGameToMemory("ONLINE", false, out customState, out worldState, out debugCustomState);
-            ANetworkMessage msg = NewMessage(NetworkMessageType.NTM_SyncArchive, "");
-            msg.ByteBuffer = worldState.ToArray();
-            Broadcast(msg);
+            // Each client's copy names the player it plays
+            foreach (ANetworkConnection conn in new List<ANetworkConnection>(Connections))
+            {
+                ANetworkMessage msg = NewMessage(NetworkMessageType.NTM_SyncArchive, GetConnectionPlayerNum(conn).ToString(CultureInfo.InvariantCulture));
+                msg.ByteBuffer = worldState.ToArray();
+                Send(conn, msg);
+            }
         }
 
         /// <summary>

@@ -65,7 +65,13 @@ namespace ElveNo
 			{
 				key = "UI-NextButton-Alert-" + alert.AlertType.ToString();
 			}
-			else if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(AInputHandler.Instance.SelectedEntity) != null)
+			// A unit that has just left the map (a settler founding its city) is no place to look on from
+			AEntity selected = AInputHandler.Instance.SelectedEntity;
+			if (selected != null && selected.CurrentLoc == null)
+			{
+				selected = null;
+			}
+			if (alert == null && game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
 			{
 				key = "UI-NextButton-NextUnit";
 			}

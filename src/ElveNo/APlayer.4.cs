@@ -1355,6 +1355,8 @@ namespace ElveNo {
       }
 
       if (currPhase == GamePhase.cPhaseTurnStart) {
+        // Buffs on the nation whose time has run out end
+        GetComponent<AGameData>().UpdateBuffs();
         DetermineElimination();
         if (PlayerNum == 1) {
           AGame.Instance.CheckTurnLimit();
@@ -1750,6 +1752,7 @@ namespace ElveNo {
         if (oldAgeCard == null || ATechManager.Instance.GetAgeForBaseTech(oldAgeCard) < newAge) {
           gd.SetBaseValue(cCurrentAge, techID);
           ATechManager.Instance.AddChosenAge(techID);
+          AAchievementManager.Instance.OnTimelineAgeFirstSet(this, techID);
           if (IsReal() && oldAgeCard != null && PlayerType == APlayerType.PT_Human) {
             AGameAlert ageAlert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_LeadingAge, PlayerNum);
             ageAlert.TargetParam = newAge;

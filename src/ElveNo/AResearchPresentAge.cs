@@ -29,6 +29,12 @@ namespace ElveNo
 			IsPastAge = isPastAge;
 			ACard ageCard = ADeckManager.Instance.FindCardAuto(ageID);
 			AUIHelpers.SetUIText(AgeTitleText, ageCard != null ? ATechManager.Instance.GetAgeTitle(ageCard) : ageID);
+			// The age's techs, when the panel shows them
+			AAgeTechPanel techs = GetComponent<AAgeTechPanel>();
+			if (techs != null)
+			{
+				techs.InitializeToAge(null, player, ageID);
+			}
 			if (!isPastAge && researchDialog != null)
 			{
 				researchDialog.PopulateFutureAges(this, ForcedFutureAge);
@@ -99,7 +105,10 @@ namespace ElveNo
 			{
 				techPanel.InitializeForTech(null, Player, ageAdvance);
 			}
-			if (!canResearch || lockedInCrisisCard != null)
+			// The advance is picked like any tech (a refusal tells what is missing); only a crisis
+			// the age is locked into shuts the others out. canResearch tells the advance already
+			// chosen for this age (ATechManager.ValidateTech).
+			if (lockedInCrisisCard != null && lockedInCrisisCard.ID != ageAdvance.ID)
 			{
 				UnityEngine.UI.Button button = panel.GetComponentInChildren<UnityEngine.UI.Button>(true);
 				if (button != null)

@@ -5,7 +5,7 @@ namespace ElveNo
 {
     /// <summary>
     /// Marks an object that can be selected on the map, and whether it is selected; a click on it
-    /// selects it.
+    /// selects it, a right click orders the selected army there.
     /// </summary>
     public class ASelectable : MonoBehaviour, IPointerClickHandler
     {
@@ -13,10 +13,18 @@ namespace ElveNo
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (AInputHandler.Instance != null && !AInputHandler.Instance.IsInputLocked())
+            if (AInputHandler.Instance == null || AInputHandler.Instance.IsInputLocked())
             {
-                AInputHandler.Instance.SetSelection(this);
+                return;
             }
+            if (eventData.button == PointerEventData.InputButton.Right)
+            {
+                // A right click orders the selected army to this location (or the one this stands on)
+                AEntity ent = GetComponent<AEntity>();
+                AInputHandler.Instance.OrderSelectedArmyTo(ent != null ? ent.CurrentLoc : GetComponent<ALocation>());
+                return;
+            }
+            AInputHandler.Instance.SetSelection(this);
         }
     }
 }

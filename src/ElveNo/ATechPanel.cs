@@ -57,6 +57,12 @@ namespace ElveNo
 				{
 					status = AStringTable.Instance.GetString("UI-Research-Current") + " " + status;
 				}
+				// What still keeps the tech from research (e.g. "0/2 techs researched")
+				string special = ATechManager.Instance.GetSpecialStatusText(TechCard, Player, Player.GetAgeNumber(true), false);
+				if (!string.IsNullOrEmpty(special))
+				{
+					status += "\n" + special;
+				}
 			}
 			AUIHelpers.SetUIText(StatusText, status);
 			if (ResearchButton != null)

@@ -142,13 +142,17 @@ namespace ElveNo
 
 		protected static string GetObjectText(GameObject obj)
 		{
-			IToolTipText source = obj.GetComponent<IToolTipText>();
-			string text;
-			bool replaceDisplayName;
-			Vector2 offset;
-			if (source != null && source.GetToolTipText(out text, out replaceDisplayName, out offset))
+			// The first of the object's tooltip sources that has text (a location's game data has
+			// none unless the debug mouseover is on, its location lists the armies on it)
+			foreach (IToolTipText source in obj.GetComponents<IToolTipText>())
 			{
-				return text ?? "";
+				string text;
+				bool replaceDisplayName;
+				Vector2 offset;
+				if (source.GetToolTipText(out text, out replaceDisplayName, out offset))
+				{
+					return text ?? "";
+				}
 			}
 			return "";
 		}

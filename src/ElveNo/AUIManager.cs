@@ -3531,11 +3531,20 @@ namespace ElveNo
 
                     // The main UI, hidden when the last turn ended, is back for the player (a
                     // hotseat blocker brings it back with its own button)
+                    if (AGame.Instance.IsHotseatGame() && !AGame.Instance.IsCloudHotseatGame())
+                    {
+                        ShowHotseatBlocker();
+                    }
                     if (!IsHotseatBlockerVisible())
                     {
                         AGame.Instance.CurrPlayer.RefreshDisplay();
                     }
                     NextTurnButton.SetActive(true);
+                }
+                else
+                {
+                    // Another machine's player holds the turn
+                    NextTurnButton.SetActive(false);
                 }
             }
             else if (currPhase == GamePhase.cPhasePlayerAction &&

@@ -416,8 +416,9 @@ public class AWorldState
             {
                 AGame.Instance.SetOnlinePlayer(net.GetLocalUserID());
                 ANetworkManager.Instance.ClientGameMapLoadComplete();
-                // On a client the local online player replaces the saved current player.
-                CurrentPlayer = AGame.Instance.CurrPlayer.PlayerNum;
+                // On a client the local online player replaces the saved current player (the seat
+                // the host gave it when no player carries its platform ID).
+                CurrentPlayer = AGame.Instance.CurrPlayer != null ? AGame.Instance.CurrPlayer.PlayerNum : net.LocalPlayerNum;
             }
             else if (net.IsHost)
             {

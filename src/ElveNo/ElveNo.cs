@@ -54,7 +54,16 @@ namespace ElveNo
             RaycastHit hit = new RaycastHit();
             Vector3 mousePos = Input.mousePosition;
 
-            ATooltipController.Instance.SetMouseoverText(null,mousePos, hit.point, "", ATooltipController.TooltipExtraTextPurpose.TETP_Replaces);
+            // In a game, the ray from the pointer meets the map at the location under it
+            GameObject hitObj = null;
+            if (AInputHandler.Instance != null && AInputHandler.Instance.GameCamera != null && AMapController.Instance != null)
+            {
+                hit.point = AInputHandler.Instance.GetWorldPosFromScreen(mousePos);
+                ALocation loc = AMapController.Instance.GetLocationFromWorldPos(hit.point);
+                hitObj = loc != null ? loc.gameObject : null;
+            }
+
+            ATooltipController.Instance.SetMouseoverText(hitObj,mousePos, hit.point, "", ATooltipController.TooltipExtraTextPurpose.TETP_Replaces);
         }
 
         public void DialogOpened(ADialogBase dialog)

@@ -116,7 +116,7 @@ namespace ElveNo.Tests.Cards
             }
             CardWorld.Set(p1, "ResCulture", 45f);
             List<string> usable = new List<string>();
-            powers.GetUsablePowers(usable, "Government", p1, null, CulturePowerType.CPT_Direct, CulturePowerType.CPT_None);
+            powers.GetUsablePowers(usable, "DomainGovernment", p1, null, CulturePowerType.CPT_Direct, CulturePowerType.CPT_None);
             Assert.Equal(new List<string> { "CP_INSPIRE" }, usable);
 
             Assert.True(powers.UsePower("CP_INSPIRE", p1, null));

@@ -12,7 +12,9 @@ namespace ElveNo.Tests.Platform
             CreateAccount("anna", "anna@example.test");
             StartRun("anna");
             AMapCreateParams mapParams = SmallGame(APlayerType.PT_Human, APlayerType.PT_Human);
-            mapParams.UseHotseatSave = true;
+            // The game is set up from the hotseat lobby's new game
+            AMainMenuPanel.Instance.HotseatLobbyButton.onClick.Invoke();
+            AHotseatLobbyManager.Instance.OnNewGameButtonClicked();
             HeadlessEngine.RethrowExceptions = false;
             AMainMenuPanel.Instance.OnLaunchGameButtonClicked(mapParams);
             RunUntil(() => !AApplicationState.IsGameLoading() && AGame.Instance != null && AGame.Instance.CurrPlayer != null);
@@ -46,6 +48,25 @@ namespace ElveNo.Tests.Platform
             // Confirming takes the player back to the hotseat lobby
             dialog.ConfirmButton.onClick.Invoke();
             Assert.True(AApplicationState.Instance.MoveToHotseatLobbyOnLoad);
+        }
+
+        [Fact]
+        public void EachHumansTurnOfALocalHotseatGameBeginsBehindTheBlocker()
+        {
+            StartRun("anna");
+            LaunchGame(APlayerType.PT_Human, APlayerType.PT_Human);
+            AGame game = AGame.Instance;
+            AUIManager ui = AUIManager.Instance;
+            for (int turnOf = 1; turnOf <= 2; turnOf++)
+            {
+                int who = turnOf;
+                RunUntil(() => game.CurrentPhase == GamePhase.cPhasePlayerAction && game.GetCurrentPlayerNum() == who);
+                Assert.True(ui.IsHotseatBlockerVisible());
+                Assert.StartsWith(game.CurrPlayer.GetNationName(true), ui.HotseatBlockerText.GetComponent<TMPro.TextMeshProUGUI>().text);
+                ui.HotseatBlockerNextButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Assert.False(ui.IsHotseatBlockerVisible());
+                game.DoNextThing(true);
+            }
         }
     }
 }

@@ -162,7 +162,7 @@ namespace ElveNo.Tests.Platform
             APlayer human = AGame.Instance.Players.First(p => p.PlayerType == APlayerType.PT_Human);
             Assert.False(ASteamManager.Instance.GetAchievementComplete("ACH_AGE_2"));
 
-            AAchievementManager.Instance.OnTimelineAgeFirstSet(human, "TECHAGE2-BASE");
+            human.SetResearched("TECHAGE2-BASE");
             Assert.True(ASteamManager.Instance.GetAchievementComplete("ACH_AGE_2"));
             Assert.False(ASteamManager.Instance.GetAchievementComplete("ACH_MAINLINE"));
 

@@ -318,6 +318,22 @@ namespace ElveNo.Tests.SaveLoad
         }
 
         [Fact]
+        public void NationBuiltFromTheNewGamePanelCanBePickedThere()
+        {
+            StartProgram();
+            AMainMenuPanel.Instance.CustomGameButton.onClick.Invoke();
+            HeadlessEngine.RunFrames(5);
+            ANewGameSettingsPanel panel = ANewGameSettingsPanel.Instance;
+            panel.NationBuilderButton.onClick.Invoke();
+            ANationBuilderDialog builder = panel.NationBuilderDialog;
+            Assert.DoesNotContain(builder.BaseNationDropdown.options, o => o.text.Equals("Random", StringComparison.OrdinalIgnoreCase));
+            builder.NationNameInput.text = "Sylvaran";
+            builder.CreateButton.onClick.Invoke();
+            TMP_Dropdown nations = panel.PlayersContainer.GetComponentInChildren<ACustomPlayerEntry>().NationDropdown;
+            Assert.Contains(nations.options, o => o.text == "Sylvaran");
+        }
+
+        [Fact]
         public void BrokenSaveFilesAreRefusedAndNothingLoads()
         {
             StartProgram();
