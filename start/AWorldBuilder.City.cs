@@ -323,7 +323,7 @@ namespace ElveNo.Start
             panel.ResourceEntryPrefab = CreateText("ResourceEntry", PrefabsRoot(), null).gameObject;
         }
 
-        /// <summary>The religion overview: a line per religion (name, followers, birthplace, controller).</summary>
+        /// <summary>The religion overview: a line per religion (name, followers, birthplace, controller); the religion create dialog.</summary>
         private static void BuildReligionOverviewDialog(AUIManager ui)
         {
             GameObject dialogObj = ui.ReligionOverviewDialog;
@@ -343,6 +343,23 @@ namespace ElveNo.Start
             entry.TooltipPanel = entryObj;
             entryObj.AddComponent<ATooltip>();
             dialog.ReligionEntryPrefab = entryObj;
+
+            // The dialog that founds a religion: a default one from the picker, or a custom name, temple name and icon
+            GameObject createObj = ui.ReligionCreateDialog;
+            AReligionCreateDialog create = createObj.AddComponent<AReligionCreateDialog>();
+            create.ReligionNameText = CreateText("ReligionNameText", createObj, null).gameObject;
+            create.ReligionIcon = CreateUI("ReligionIcon", createObj);
+            create.ReligionIcon.AddComponent<Image>();
+            create.PickerDropdown = CreateDropdown("PickerDropdown", createObj).gameObject;
+            create.CustomNameInput = CreateUI("CustomNameInput", createObj);
+            create.CustomNameInput.AddComponent<TMP_InputField>();
+            create.Building1NameInput = CreateUI("Building1NameInput", createObj);
+            create.Building1NameInput.AddComponent<TMP_InputField>();
+            create.IconCycleButtonNext = CreateButton("IconCycleButtonNext", createObj, null).gameObject;
+            create.IconCycleButtonPrev = CreateButton("IconCycleButtonPrev", createObj, null).gameObject;
+            create.CreateButton = CreateButton("CreateButton", createObj, "UI-Religion-Create").gameObject;
+            create.CancelButton = CreateButton("CancelButton", createObj, "UI-Cancel").gameObject;
+            create.CloseButton = CreateButton("CloseButton", createObj, "UI-Close").gameObject;
         }
 
         private static GameObject CreateWorkerRowPrefab(string name, int maxEntries)

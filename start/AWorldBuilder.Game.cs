@@ -450,6 +450,8 @@ namespace ElveNo.Start
             priority.TitleText = CreateText("TitleText", ui.PriorityAlertPanel, null);
             priority.MessageText = CreateText("MessageText", ui.PriorityAlertPanel, null);
 
+            AClickBinding.Bind(CreateButton("CloseButton", ui.CombatViewer, "UI-Close"), ui.CombatViewer.GetComponent<ACombatViewerNew>(), nameof(ACombatViewerNew.CloseDialog));
+
             AInfopediaDialog pedia = ui.InfopediaDialog.GetComponent<AInfopediaDialog>();
             pedia.TitleText = CreateText("TitleText", ui.InfopediaDialog, null);
             pedia.BodyText = CreateText("BodyText", ui.InfopediaDialog, null);

@@ -391,11 +391,7 @@ namespace ElveNo
                     // notification hooks see the real delta, including any floor clamping.
                     float valueChange = newValue - valueBeforeChange;
                     ASoundManager.Instance.OnGameDataChange(objIter, opInfo.Data, valueChange);
-                    AEntity entIter = objIter.GetComponent<AEntity>();
-                    if (entIter != null)
-                    {
-                        entIter.OnGameDataChange(opInfo.Data, valueChange);
-                    }
+                    ACardEffects.SendGameDataChangeNotifications(objIter, opInfo.Data, valueChange);
                     if (valueChange != 0.0f)
                     {
                         APlayer iterPlayer = objIter.GetComponent<APlayer>();
@@ -2744,6 +2740,7 @@ namespace ElveNo
                     {
                         ACommandManager.Instance.PendingReligionCity = city;
                         AUIManager.Instance.ShowReligionCreateDialog();
+                        AUIManager.Instance.ReligionCreateDialog.GetComponent<AReligionCreateDialog>().CreateNewReligion(city.GetTileCoord());
                     }
                 }
                 else

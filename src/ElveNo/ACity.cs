@@ -1203,7 +1203,7 @@ namespace ElveNo
 		public void Start()
 		{
 			// A city new on the map (one restored from a save has its region already): its tile's
-			// owner's, its own location its region, its population its workers
+			// owner's, its own location its region and owned by it, its population its workers
 			AEntityTile tile = GetTile();
 			if (ControlledLocations.Count == 0 && tile != null && tile.CurrentLoc != null)
 			{
@@ -1211,6 +1211,7 @@ namespace ElveNo
 				ControlledLocations.Add(tile.CurrentLoc.TileCoord);
 				GetComponent<AWorkerManager>().AddWorkers(GetPopulation());
 				GetPlayer().ResetCityCache(true);
+				tile.CurrentLoc.SetPlayer(PlayerNum);
 			}
 			InitProductionQueue();
 		}

@@ -1086,6 +1086,11 @@ namespace ElveNo
 						plr.AdjustSocialFabricValue(entry.Key, entry.Value);
 					}
 				}
+				// The wildcard alert is dealt with once no points are left to spend
+				if (gd.GetFloatValueAsInt(APlayer.cResSocialFabricWildcardPoints) <= 0)
+				{
+					AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_SocialFabricWildcard, plr.PlayerNum);
+				}
 			});
 		}
 

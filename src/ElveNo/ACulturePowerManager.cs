@@ -97,6 +97,7 @@ namespace ElveNo
 			EffectFuncs[CultureEffectType.CET_SpawnTown] = DoEffectSpawnEntity;
 			EffectFuncs[CultureEffectType.CET_PlayCard] = DoEffectPlayCard;
 			EffectFuncs[CultureEffectType.CET_PlayEventCard] = DoEffectPlayCard;
+			EffectFuncs[CultureEffectType.CET_ReligionCreate] = DoEffectPlayCard;
 			EffectFuncs[CultureEffectType.CET_AdjustPopulation] = DoEffectAdjustPopulation;
 		}
 
@@ -334,7 +335,7 @@ namespace ElveNo
 			return created != null;
 		}
 
-		// Param Card: played for the player on the target (an event card goes through the card queue)
+		// Param Card: played for the player on the target (an event card goes through the card queue; CET_ReligionCreate plays the card that founds a religion)
 		protected bool DoEffectPlayCard(ACulturePower power, APlayer forPlayer, GameObject target)
 		{
 			ADeck fromDeck;

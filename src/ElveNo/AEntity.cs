@@ -207,6 +207,12 @@ namespace ElveNo
             {
                 return;
             }
+            // An AI player's army groups let go of the unit while it still stands in its stack
+            APlayerAI ai = (GetPlayer() != null && GetPlayer().PlayerType == APlayerType.PT_AI) ? GetPlayer().GetComponent<APlayerAI>() : null;
+            if (this is AEntityCharacter && ai != null)
+            {
+                ai.OnUnitDestroyed((AEntityCharacter)this);
+            }
             IsRemoved = true;
             if (CurrentLoc != null)
             {

@@ -1432,8 +1432,8 @@ namespace ElveNo
         /// <summary>
         /// Puts the unit on targetLoc at once (one step of a move order, a retreat or an advance
         /// after combat): it leaves its location, joins the target's and counts as moved this turn.
-        /// The step costs the unit its move points for the target tile (never below zero).
-        /// Audio and reveal are not handled here.
+        /// The step costs the unit its move points for the target tile (never below zero), and the
+        /// unit's sight (GetRevealRadius) reveals the tiles around the target. Audio is not handled here.
         /// </summary>
         public void MoveTo(ALocation targetLoc, bool p1, bool p2, bool p3, bool p4, bool p5, out MoveResult moveResult, bool p7)
         {
@@ -1456,6 +1456,28 @@ namespace ElveNo
                 {
                     float cost = APathManager.Instance.GetCost(this, fromLoc.TileCoord.GetHashCode(), targetLoc.TileCoord.GetHashCode());
                     data.SetBaseValue(cStatMovement, Mathf.Max(0f, GetMoveStat() - cost));
+                }
+            }
+            // The tiles in sight are revealed, and the players whose borders or entities stand there are met both ways
+            APlayer plr = GetPlayer();
+            foreach (ATileCoord tc in AMapController.GetTileCoordsInArea(targetLoc.TileCoord, GetRevealRadius()))
+            {
+                ALocation seen = AMapController.Instance.GetLocation(tc);
+                if (seen == null || plr == null || !plr.IsReal())
+                {
+                    continue;
+                }
+                seen.SetRevealed(true, PlayerNum);
+                List<int> holders = seen.Entities.ConvertAll(e => e.PlayerNum);
+                holders.Add(seen.PlayerNum);
+                foreach (int otherNum in holders)
+                {
+                    APlayer other = AGame.Instance.GetPlayer(otherNum);
+                    if (other != null && other != plr && other.IsReal())
+                    {
+                        plr.SetDiscoveredPlayer(otherNum, true);
+                        other.SetDiscoveredPlayer(PlayerNum, true);
+                    }
                 }
             }
             moveResult = MoveResult.MV_Allowed;
@@ -1622,6 +1644,23 @@ namespace ElveNo
         {
             // The unit's age (TurnsSinceSpawned) counts from here
             GetComponent<AGameData>().SetBaseValue(cSpawnTurn, AGame.Instance.TurnCount);
+            // An AI player's new unit joins its army groups
+            APlayer plr = GetPlayer();
+            APlayerAI ai = (plr != null && plr.PlayerType == APlayerType.PT_AI) ? plr.GetComponent<APlayerAI>() : null;
+            if (ai != null)
+            {
+                ai.OnUnitSpawned(this);
+            }
+        }
+
+        public override void OnGameDataChange(string dataName, float deltaVal)
+        {
+            base.OnGameDataChange(dataName, deltaVal);
+            // The multi-turn move action: the unit asks for its path on toward its target
+            if (dataName == cHasMultiTurnMove)
+            {
+                AGame.Instance.RequestPathUnit(new APathRequestParams(this));
+            }
         }
 
         public void RemoveRevealingTile(ARevealCloudCover p0)

@@ -34,6 +34,7 @@ public partial class AGame : MonoBehaviour
     if (newGame)
     {
       AScopedProfile profileC = new AScopedProfile("DoPregamePrep C", false);
+      SetSeed( AMapController.Instance.MapParams.Seed ); // the game's randomness follows the map seed
       LoadGameValues();
       AEntityInfoManager.Instance.ResolveImports();
 

@@ -763,6 +763,12 @@ namespace ElveNo
       }
     }
 
+    // A unit waiting for its path (worked off by UpdatePathUnits)
+    public void RequestPathUnit(APathRequestParams request)
+    {
+      PathRequestedUnits.Add(request);
+    }
+
     // Queued path requests of units, worked off once per frame.
     public void UpdatePathUnits()
     {
@@ -1306,6 +1312,9 @@ namespace ElveNo
       }
       ExistingReligions.Add(religionInfo.GetAsText());
       city.GetComponent<AGameData>().SetBaseValue(cReligionBirthplace, religionInfo.ID);
+      // The religion's starting building (its holy site) stands in the birthplace
+      AEntity.CreateEntity(null, AReligionInfo.cCreateReligionStartingBuildingEntity, city.GetLocation(), founder.PlayerNum, false);
+      city.FullRefreshEconomy(true);
       city.AdjustReligionPoints(religionInfo.ID, city.GetPopulation() * ACity.cReligionPointsPerPop, true, ATileCoord.Invalid);
       if (!ACity.IsReligionReal(founder.GetReligion()))
       {
@@ -1485,7 +1494,12 @@ namespace ElveNo
       AEntityTile tile = targetLoc.GetTile();
       if (tile != null && tile.GetComponent<ACity>() != null && targetLoc.PlayerNum > 0 && targetLoc.PlayerNum != attackerPlayer)
       {
+        int loserPlayer = targetLoc.PlayerNum;
+        ACity city = tile.GetComponent<ACity>();
         targetLoc.SetPlayer(attackerPlayer);
+        city.PlayerNum = attackerPlayer;
+        GetPlayer(attackerPlayer).ResetCityCache(true);
+        GetPlayer(loserPlayer).OnRegionLost(city);
       }
     }
 

@@ -85,6 +85,9 @@ namespace ElveNo
 				case AGameAlertType.GAT_NoTechSelected:
 					AUIManager.Instance.ShowResearchDialog(plr);
 					return;
+				case AGameAlertType.GAT_SocialFabricWildcard:
+					AUIManager.Instance.ShowSocialFabricDialog();
+					return;
 				case AGameAlertType.GAT_HelpTopic:
 					AUIManager.Instance.ShowHelpTopic(TargetCardID, fromAlertButton);
 					AAlertManager.Instance.ClearAlert(this);

@@ -335,9 +335,9 @@ namespace ElveNo
                     conn.RawStream.Seek(0, SeekOrigin.End);
                     conn.RawStream.Write(bytes, 0, read);
                 }
-                else if (conn.Client.Client.Poll(0, SelectMode.SelectRead))
+                else if (conn.Client.Client.Poll(0, SelectMode.SelectRead) && conn.Client.Available == 0)
                 {
-                    // Readable with nothing to read: the other side has gone
+                    // Readable with still nothing to read (data may arrive between the two checks): the other side has gone
                     DropConnection(conn);
                     return;
                 }

@@ -396,6 +396,9 @@ namespace ElveNo
             {
                 var grp=agc.CreateGroup(newEntChar.CurrentLoc.TileCoord,true);
                 grp.HomeCoord=newEntChar.CurrentLoc.TileCoord;
+                // A new group sets out exploring
+                grp.Role.RoleType=AArmyGroupRoleType.AGR_Behavior;
+                grp.Role.BehaviorType=BehaviorType.BT_Explore;
             }
         }
         /// <summary>
@@ -576,6 +579,8 @@ namespace ElveNo
             if(!DoneSetup)
             {
                 Setup(false);
+                // The starting units get their army groups
+                ResetArmies();
             }
             StartCoroutine(RunTurn(AGame.Instance.TurnCount));
         }
@@ -599,8 +604,8 @@ namespace ElveNo
         }
 
         /// <summary>
-        /// What the AI does in its turn: answer the choices sent to it, then let every army group
-        /// run its behaviour.
+        /// What the AI does in its turn: answer the choices sent to it, let every army group run
+        /// its behaviour, pick research and keep its cities building.
         /// </summary>
         public void TakeTurn()
         {
@@ -622,6 +627,21 @@ namespace ElveNo
                 {
                     behavior(group);
                 }
+            }
+            // Research goes on: the first tech open to the player
+            if(plr.GetCurrentTech()==null)
+            {
+                ACard tech=ATechManager.Instance.GetAllTechs().Find(t=>!plr.HasCompletedTech(t) && ATechManager.Instance.CheckTechRequirement(t,plr));
+                if(tech!=null) ACommandManager.Instance.CommandSetCurrentTech(plr.PlayerNum,tech);
+            }
+            // An idle city builds something it can (a unit within the AI's limits)
+            foreach(ACity city in plr.GetAllCities())
+            {
+                if(city.IsVassal() || !city.PrimaryProductionQueue.IsEmpty()) continue;
+                List<AEntityInfoCollectionEntry> builds=plr.GetPossibleBuilds(ACity.cTagCityBuilding,false,city.GetLocation(),UpgradeFilterType.UFT_None,ProductionFilter.PF_None,false,false,false,false);
+                builds.AddRange(plr.GetPossibleBuilds(ACity.cTagTrainableUnit,true,city.GetLocation(),UpgradeFilterType.UFT_None,ProductionFilter.PF_None,false,false,false,false));
+                builds.RemoveAll(b=>!CheckUnitLimit(b.EntityInfo,plr));
+                if(builds.Count>0) ACommandManager.Instance.CommandSetProduction(city,builds[plr.AIRand.Next(builds.Count)].EntityInfo.ID,0);
             }
             AGame.Instance.ExecuteCommands(false);
             ValidateEndOfTurnState();
@@ -705,11 +725,23 @@ namespace ElveNo
                 List<AEntityCharacter> units=new List<AEntityCharacter>();
                 stk.GetUnits(units);
                 if(units.Count==0 || !stk.HasMovesRemaining()) continue;
+                // An action the AI may use (found a city...) is played where it can be, one a turn
+                List<APlayerAIPotentialAction> actions=new List<APlayerAIPotentialAction>();
+                stk.GetActionCardsByTag(cCardTagAIUseUnitAction,false,ref actions);
+                APlayerAIPotentialAction action=actions.Find(a=>a.Card.CanPlay(a.Entity,false,null,true,plr,false,true)==CanPlayResult.CPR_CanPlay);
+                if(action!=null)
+                {
+                    ACommandManager.Instance.CommandPlayCard(action.Entity,action.Card);
+                    moved=true;
+                    continue;
+                }
                 ALocation best=null;
                 int bestDist=-1;
                 foreach(ALocation loc in AMapController.Instance.GetAdjacentLocations(stk.TileCoord))
                 {
                     if(units[0].CanMoveTo(loc,false,true)!=MoveResult.MV_Allowed) continue;
+                    // Stacks don't merge: a tile another stack holds is left alone
+                    if(GetComponent<AArmyGroupController>().FindGroup(loc.TileCoord)!=null) continue;
                     int dist=loc.TileCoord.TileDistance(forGroup.HomeCoord)*100+plr.AIRand.Next(100);
                     if(dist>bestDist)
                     {
@@ -720,6 +752,9 @@ namespace ElveNo
                 if(best==null) continue;
                 List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
                 ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
+                // The move runs now; the stack is where its units ended up
+                AGame.Instance.ExecuteCommands(false);
+                if(units[0]!=null && units[0].CurrentLoc!=null) stk.TileCoord=units[0].CurrentLoc.TileCoord;
                 moved=true;
             }
             return moved;
@@ -776,6 +811,9 @@ namespace ElveNo
                 if(best==null) continue;
                 List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
                 ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
+                // The move runs now; the stack is where its units ended up
+                AGame.Instance.ExecuteCommands(false);
+                if(units[0]!=null && units[0].CurrentLoc!=null) stk.TileCoord=units[0].CurrentLoc.TileCoord;
                 moved=true;
             }
             return moved;

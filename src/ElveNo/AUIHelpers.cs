@@ -252,7 +252,7 @@ namespace ElveNo
 
 		public static void OpenHelpDialog(string msg, string auxMsg, VideoClip helpVideo, bool playSound, MessageDialogDelegate onButtonDelegate, string dismissText, string pediaText)
 		{
-			AHelpDialog dialog = PrepareHelpDialog(msg, onButtonDelegate, dismissText, pediaText);
+			AHelpDialog dialog = PrepareHelpDialog(msg, auxMsg, onButtonDelegate, dismissText, pediaText);
 			if (dialog == null)
 			{
 				return;
@@ -263,7 +263,7 @@ namespace ElveNo
 
 		public static void OpenHelpDialog(string msg, string auxMsg, Sprite helpSprite, bool playSound, MessageDialogDelegate onButtonDelegate, string dismissText, string pediaText)
 		{
-			AHelpDialog dialog = PrepareHelpDialog(msg, onButtonDelegate, dismissText, pediaText);
+			AHelpDialog dialog = PrepareHelpDialog(msg, auxMsg, onButtonDelegate, dismissText, pediaText);
 			if (dialog == null)
 			{
 				return;
@@ -272,9 +272,9 @@ namespace ElveNo
 			OpenPreparedHelpDialog(dialog, playSound);
 		}
 
-		// The help dialog of the game UI with the topic text and its buttons: dismiss (button 0 of
-		// the delegate) and, when there is an infopedia link, the infopedia (button 2).
-		static AHelpDialog PrepareHelpDialog(string msg, MessageDialogDelegate onButtonDelegate, string dismissText, string pediaText)
+		// The help dialog of the game UI with the topic text, its title line (auxMsg) and its buttons:
+		// dismiss (button 0 of the delegate) and, when there is an infopedia link, the infopedia (button 2).
+		static AHelpDialog PrepareHelpDialog(string msg, string auxMsg, MessageDialogDelegate onButtonDelegate, string dismissText, string pediaText)
 		{
 			if (AUIManager.Instance == null || AUIManager.Instance.ViewHelpDialog == null)
 			{
@@ -283,6 +283,7 @@ namespace ElveNo
 			}
 			AHelpDialog dialog = AUIManager.Instance.ViewHelpDialog.GetComponent<AHelpDialog>();
 			dialog.SetText(msg);
+			dialog.SetTitle(auxMsg);
 			List<string> buttons = new List<string> { dismissText };
 			List<UnityAction> delegates = new List<UnityAction> { () => { onButtonDelegate?.Invoke(0); } };
 			if (!string.IsNullOrEmpty(pediaText))

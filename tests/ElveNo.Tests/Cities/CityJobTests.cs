@@ -168,6 +168,38 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void TheFoundReligionPowerPlaysTheCardAndTheBirthplaceGetsItsHolySite()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer founder = CityWorld.Player(1);
+            ACity home = CityWorld.Player(1).GetCityWithLargestPopulation();
+            ACulturePowerManager powers = founder.GetComponent<ACulturePowerManager>();
+            if (powers.GetCulturePower("CP_FOUNDRELIGION") == null)
+            {
+                powers.LoadXMLs();
+            }
+            AGameData gd = founder.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResCoin, 50f);
+            // Without Mysticism the card's requirement refuses it
+            Assert.False(powers.UsePower("CP_FOUNDRELIGION", founder, null));
+
+            // The human names it in the create dialog, which founds it in the region the card chose
+            gd.SetBaseValue("CanFoundReligion", 1f);
+            founder.PlayerType = APlayerType.PT_Human;
+            game.CurrPlayer = founder;
+            Assert.True(powers.UsePower("CP_FOUNDRELIGION", founder, null));
+            GameObject dialog = AUIManager.Instance.ReligionCreateDialog;
+            Assert.True(dialog.activeSelf);
+            dialog.GetComponent<AReligionCreateDialog>().PickerDropdown.GetComponent<TMPro.TMP_Dropdown>().value = 1;
+            dialog.GetComponent<AReligionCreateDialog>().OnCreateButtonPressed();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(1, game.GetFoundedReligionCount());
+            Assert.Equal(20f, gd.GetFloatValue(APlayer.cResCoin));
+            Assert.True(home.HasBuilding(AReligionInfo.cCreateReligionStartingBuildingEntity));
+            Assert.True(ACity.IsReligionReal(founder.GetReligion()));
+        }
+
+        [Fact]
         public void WarIsDeclaredAndPeaceMadeFromThePlayerView()
         {
             CityWorld.Create(2);
@@ -187,6 +219,29 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal(DiplomaticRelationship.DR_Peace, them.GetDiplomaticRelationship(me.PlayerNum));
             Assert.False(me.IsAtWar());
+        }
+
+        [Fact]
+        public void AUnitThatMovesInSightOfAnotherPlayersRegionMeetsThatPlayer()
+        {
+            CityWorld.Create(2);
+            APlayer me = CityWorld.Player(1);
+            APlayer them = CityWorld.Player(2);
+            AMapController.Instance.DoSetup(false);
+            AEntityCharacter unit = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", CityWorld.Location(17, 0), me.PlayerNum, false);
+            ALocation far = CityWorld.Location(18, 0);
+            ALocation near = CityWorld.Location(19, 0);
+
+            unit.MoveTo(far, false, false, false, true, false, out MoveResult result, true);
+            Assert.Equal(MoveResult.MV_Allowed, result);
+            Assert.True(near.GetIsRevealed(me.PlayerNum));
+            Assert.False(me.HasDiscoveredPlayer(them.PlayerNum, out _));
+
+            // The region's tile (20, 0) is next to the unit's new tile: both players meet
+            unit.MoveTo(near, false, false, false, true, false, out result, true);
+            Assert.True(me.HasDiscoveredPlayer(them.PlayerNum, out _));
+            Assert.True(them.HasDiscoveredPlayer(me.PlayerNum, out _));
+            Assert.Contains(them, me.GetAllOtherPlayers(true));
         }
 
         [Fact]

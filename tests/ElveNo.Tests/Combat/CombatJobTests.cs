@@ -74,6 +74,7 @@ namespace ElveNo.Tests.Combat
 
             Assert.Equal(1, ACombatManager.Instance.StoredCombats[0].WinningPlayer);
             Assert.Equal(1, cityLoc.PlayerNum);
+            Assert.Equal(1, cityObj.GetComponent<ACity>().PlayerNum);
             Assert.Same(cityLoc, army[0].CurrentLoc);
             Assert.True(garrison == null || garrison.CurrentLoc != cityLoc);
         }

@@ -8,16 +8,23 @@ namespace ElveNo.Tests.Turns
         [Fact]
         public void RequiredAlertBlocksEndTurnUntilDealtWith()
         {
+            // The first age's wildcard points wait until the second age turns the social fabric on
             AGame game = TurnWorld.Create(1, 1);
             Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)));
-            AGameAlert alert = AAlertManager.Instance.CreateGameAlert(AGameAlertSeverity.GAS_Required, AGameAlertType.GAT_CityQueueEmpty, 1, true, false);
+            APlayer human = game.GetPlayer(1);
+            human.GetComponent<AGameData>().SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            human.SetResearched("TECHAGE2-BASE");
+            Assert.NotNull(AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1));
             ANextTurnButton endTurn = AUIManager.Instance.NextTurnButton.GetComponent<ANextTurnButton>();
 
             endTurn.OnNextTurnClicked();
             HeadlessEngine.RunFrames(10);
             Assert.True(TurnWorld.IsActing(game, 1));
+            Assert.True(AUIManager.Instance.SocialFabricDialog.activeSelf);
 
-            AAlertManager.Instance.ClearAlert(alert);
+            ACommandManager.Instance.CommandSocialFabricPoints(new System.Collections.Generic.Dictionary<string, int> { { "DomainGovernment", 2 } });
+            HeadlessEngine.RunFrames(3);
+            Assert.Null(AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1));
             endTurn.OnNextTurnClicked();
             Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 2)));
         }

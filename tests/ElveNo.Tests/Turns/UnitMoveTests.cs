@@ -85,6 +85,42 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
+        public void MultiTurnMoveActionWalksOnTowardTheTarget()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(6, 3, 1);
+            ALocation start = AMapController.Instance.GetLocation(new ATileCoord(0, 1));
+            AEntityCharacter unit = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", start, 1, false);
+            unit.SetMultiTurnMoveTarget(new ATileCoord(5, 1), true);
+
+            // The Next button's action for a unit with a target left (DoNextMultiTurnMove)
+            ACommandManager.Instance.CommandPlayCard(unit, unit.GetActionCard(AGame.cExecuteMultiTurnMoveCardName));
+            RunCommands();
+
+            Assert.NotSame(start, unit.CurrentLoc);
+        }
+
+        [Fact]
+        public void AIUnitsExploreAndItsSettlerFoundsACityInItsTurn()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(8, 3, 2);
+            APlayer ai = game.GetPlayer(2);
+            ALocation home = AMapController.Instance.GetLocation(new ATileCoord(1, 1));
+            AEntityCharacter warrior = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", home, 2, false);
+            AEntity.CreateEntity(null, "U_SETTLER", AMapController.Instance.GetLocation(new ATileCoord(6, 1)), 2, false);
+
+            // The AI's action phase: it plays its turn over the next frames
+            game.CurrentPhase = GamePhase.cPhasePlayerAction;
+            game.SetCurrentPlayer(ai, true, false);
+            ai.GetComponent<APlayerAI>().BeginTurn();
+            HeadlessEngine.RunFrames(3);
+
+            Assert.NotSame(home, warrior.CurrentLoc);
+            Assert.Single(ai.GetAllCities());
+        }
+
+        [Fact]
         public void MovesAreRefusedByTerrainByUnitsAtPeaceAndForShipsOnLand()
         {
             AGame game = CardWorld.Create(1, 1);

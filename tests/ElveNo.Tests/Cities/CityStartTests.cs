@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace ElveNo.Tests.Cities
+{
+    /// <summary>
+    /// What the runs from the start rest on: a city centre spawned on the map becomes its owner's
+    /// city, the export picker hands the trade entry the goods ID, and the age advance can be picked
+    /// in the research dialog (the command refuses it while its techs are missing).
+    /// </summary>
+    public class CityStartTests
+    {
+        [Fact]
+        public void ACityCentreSpawnedOnTheMapBecomesItsOwnersCity()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ALocation loc = CityWorld.Location(20, 20);
+            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
+            AEntity ent = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false);
+            HeadlessEngine.RunFrame();
+
+            ACity city = ent.GetComponent<ACity>();
+            Assert.Equal(plr.PlayerNum, city.PlayerNum);
+            Assert.Contains(loc.TileCoord, city.GetControlledLocations());
+            city.HasAnyFreeWorkers(out int free);
+            Assert.Equal(1, free);
+            Assert.Contains(city, plr.GetAllCities());
+        }
+
+        [Fact]
+        public void TheExportPickedInTheSelectorIsSetAsItsGoodsID()
+        {
+            CityWorld.Create(2);
+            ACity maker = CityWorld.City(1, 3, 3, 1, (AGame.cGameDataGoodsPrefix + "Tools", 2f));
+            AImportExportSelectorPanel selector = new GameObject("Selector").AddComponent<AImportExportSelectorPanel>();
+            selector.GoodsContainer = new GameObject("Goods");
+            GameObject buttonPrefab = new GameObject("GoodsButton");
+            buttonPrefab.AddComponent<UnityEngine.UI.Button>();
+            selector.GoodsButtonPrefab = buttonPrefab;
+
+            // The export list holds the region's goods resources, as the workers tab makes it
+            selector.Setup(new List<string> { AGame.cGameDataGoodsPrefix + "Tools" }, false, maker, 1);
+            selector.GoodsContainer.transform.Find("Tools").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("", ACommandManager.Instance.LastRefusalText);
+            Assert.Equal("Tools", maker.GetTradeEntry(1).GoodsType);
+        }
+
+        [Fact]
+        public void TheAgeAdvanceCanBePickedAndIsRefusedWhileItsTechsAreMissing()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            AGame.Instance.CurrPlayer = plr;
+            GameObject techPanelObj = new GameObject("TechPanel");
+            ATechPanel techPanel = techPanelObj.AddComponent<ATechPanel>();
+            GameObject buttonObj = new GameObject("ResearchButton");
+            buttonObj.transform.SetParent(techPanelObj.transform, false);
+            buttonObj.AddComponent<UnityEngine.UI.Button>();
+            techPanel.ResearchButton = buttonObj;
+            AResearchPresentAge age = new GameObject("Age").AddComponent<AResearchPresentAge>();
+            age.InitializeToAge(null, plr, "TECHAGE1-BASE", false);
+
+            ACard advance = ADeckManager.Instance.FindCardAuto("TECHAGE1-ADVANCE_AGE2");
+            GameObject panel = age.AddFutureAgePanel(techPanelObj, advance, null, false, AAgeType.AgeType_Default, null);
+            UnityEngine.UI.Button button = panel.GetComponentInChildren<UnityEngine.UI.Button>(true);
+            Assert.True(button.interactable);
+            button.onClick.Invoke();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Null(plr.GetCurrentTech());
+            Assert.Equal(AStringTable.Instance.GetString("UI-Research-MissingPrerequisite"), ACommandManager.Instance.LastRefusalText);
+        }
+    }
+}
