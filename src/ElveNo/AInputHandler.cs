@@ -173,10 +173,7 @@ namespace ElveNo
 			}
 			if (result >= MoveResult.MV_BeginCombat && moveDist == 1)
 			{
-				// The odds of the attack, from as many simulated combats as the tooltip runs
-				ACombatSimulation odds = game.GetOrUpdateCachedCombatSimulation(unit.CurrentLoc, targetLoc, army, game.CombatSimIterationsTooltip);
-				float winChance = ACombatSimulationResult.GetAttackerWinChance(odds, ACombatSimulationResult.GetResultKey(targetLoc));
-				ALogger.LogFormat("Attack on {0}: {1} ({2:0}% of {3} simulated combats won)", targetLoc.TileCoord, AGame.GetChanceDescriptor(winChance), winChance * 100f, game.CombatSimIterationsTooltip);
+				ALogger.Log(GetAttackOddsText(targetLoc));
 				ACommandManager.Instance.CommandMoveTo(new List<AEntity>(army), targetLoc, true, false, false, false, false, unit.PlayerNum);
 			}
 			else
@@ -184,6 +181,29 @@ namespace ElveNo
 				AEntityCharacter.OrderGroupTowardsLocation(army, targetLoc, result, moveDist);
 			}
 			DoIdleCheck();
+		}
+
+		/// <summary>
+		/// The odds preview of an attack of the selected army on the location next to it, from as
+		/// many simulated combats as the tooltip runs; empty where the army can't attack.
+		/// </summary>
+		public string GetAttackOddsText(ALocation targetLoc)
+		{
+			AGame game = AGame.Instance;
+			AEntityCharacter unit = GetSafeSelectedEntity() as AEntityCharacter;
+			if (targetLoc == null || unit == null || unit.CurrentLoc == null || game == null || unit.PlayerNum != game.GetCurrentPlayerNum()
+				|| unit.CurrentLoc.TileCoord.TileDistance(targetLoc.TileCoord) != 1)
+			{
+				return "";
+			}
+			List<AEntityCharacter> army = unit.GetArmyUnits(false, false);
+			if (AEntityCharacter.ValidateGroupMove(army, targetLoc, false, false, true, false, false, false, false, true) < MoveResult.MV_BeginCombat)
+			{
+				return "";
+			}
+			ACombatSimulation odds = game.GetOrUpdateCachedCombatSimulation(unit.CurrentLoc, targetLoc, army, game.CombatSimIterationsTooltip);
+			float winChance = ACombatSimulationResult.GetAttackerWinChance(odds, ACombatSimulationResult.GetResultKey(targetLoc));
+			return string.Format("Attack on {0}: {1} ({2:0}% of {3} simulated combats won)", targetLoc.TileCoord, AGame.GetChanceDescriptor(winChance), winChance * 100f, game.CombatSimIterationsTooltip);
 		}
 
 		/// <summary>

@@ -55,15 +55,18 @@ namespace ElveNo
             Vector3 mousePos = Input.mousePosition;
 
             // In a game, the ray from the pointer meets the map at the location under it
+            // (with an army selected, an enemy next to it shows the odds of an attack instead)
             GameObject hitObj = null;
+            string extraText = "";
             if (AInputHandler.Instance != null && AInputHandler.Instance.GameCamera != null && AMapController.Instance != null)
             {
                 hit.point = AInputHandler.Instance.GetWorldPosFromScreen(mousePos);
                 ALocation loc = AMapController.Instance.GetLocationFromWorldPos(hit.point);
                 hitObj = loc != null ? loc.gameObject : null;
+                extraText = AInputHandler.Instance.GetAttackOddsText(loc);
             }
 
-            ATooltipController.Instance.SetMouseoverText(hitObj,mousePos, hit.point, "", ATooltipController.TooltipExtraTextPurpose.TETP_Replaces);
+            ATooltipController.Instance.SetMouseoverText(hitObj,mousePos, hit.point, extraText, ATooltipController.TooltipExtraTextPurpose.TETP_Replaces);
         }
 
         public void DialogOpened(ADialogBase dialog)
