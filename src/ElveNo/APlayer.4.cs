@@ -1421,7 +1421,7 @@ namespace ElveNo {
         return;
       }
       // A nation is out once it holds no city and has no unit left to found one
-      if (GetCityCount(true) > 0 || HasAnyUnits()) {
+      if (GetCityCount(true) > 0 || HasCityFounder()) {
         return;
       }
 
@@ -1435,6 +1435,23 @@ namespace ElveNo {
       }
       AGame.Instance.OnPlayerEliminated(this);
       AGame.Instance.CheckGameOverConditions();
+    }
+
+    // A unit of the nation with an action that spawns a city centre
+    protected bool HasCityFounder() {
+      foreach (AEntity ent in Entities) {
+        AEntityInfo info = (ent is AEntityCharacter) ? ent.GetEntityInfo() : null;
+        if (info == null) {
+          continue;
+        }
+        foreach (string cardID in info.ActionCards) {
+          ACard card = ADeckManager.Instance.FindCardAuto(cardID, DeckZone.DZ_Definition);
+          if (card != null && card.Choices.Exists(c => c.Effects.Exists(e => e.EffectType == CardEffectType.CE_SpawnEntity && e.Payload != null && e.Payload.Contains(AEntity.cTagCityCenter)))) {
+            return true;
+          }
+        }
+      }
+      return false;
     }
 
     public void CaptureUndo() {

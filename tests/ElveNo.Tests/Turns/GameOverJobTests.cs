@@ -44,12 +44,12 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
-        public void PlayerWithUnitsButNoCityStaysInAndOneAIOutOfTwoEndsNothing()
+        public void PlayerWithASettlerButNoCityStaysInAndOneAIOutOfTwoEndsNothing()
         {
             AGame game = TurnWorld.Create(1, 2);
             game.GetPlayer(2).DetermineElimination();
             Assert.False(game.GetPlayer(2).GetIsEliminated());
-            game.GetPlayer(2).Entities.Clear();
+            game.GetPlayer(2).Entities[0].TypeID = "U_WARRIOR"; // a unit left, but none to found a city
             game.GetPlayer(2).DetermineElimination();
             Assert.True(game.GetPlayer(2).GetIsEliminated());
             Assert.False(game.IsGameOver);
