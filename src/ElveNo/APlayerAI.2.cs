@@ -750,14 +750,21 @@ namespace ElveNo
                     }
                 }
                 if(best==null) continue;
-                List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
-                ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
-                // The move runs now; the stack is where its units ended up
-                AGame.Instance.ExecuteCommands(false);
-                if(units[0]!=null && units[0].CurrentLoc!=null) stk.TileCoord=units[0].CurrentLoc.TileCoord;
+                MoveStackTo(stk,units,best,plr);
                 moved=true;
             }
             return moved;
+        }
+
+        /// <summary>
+        /// The stack's units step to the location; the move runs now, and the stack is where its units ended up.
+        /// </summary>
+        protected void MoveStackTo(AArmyStack stk, List<AEntityCharacter> units, ALocation loc, APlayer plr)
+        {
+            List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
+            ACommandManager.Instance.CommandMoveTo(moveEnts,loc,false,false,true,true,false,plr.PlayerNum);
+            AGame.Instance.ExecuteCommands(false);
+            if(units[0]!=null && units[0].CurrentLoc!=null) stk.TileCoord=units[0].CurrentLoc.TileCoord;
         }
 
         /// <summary>
@@ -809,11 +816,7 @@ namespace ElveNo
                     }
                 }
                 if(best==null) continue;
-                List<AEntity> moveEnts=new List<AEntity>(units.ConvertAll(u=>(AEntity)u));
-                ACommandManager.Instance.CommandMoveTo(moveEnts,best,false,false,true,true,false,plr.PlayerNum);
-                // The move runs now; the stack is where its units ended up
-                AGame.Instance.ExecuteCommands(false);
-                if(units[0]!=null && units[0].CurrentLoc!=null) stk.TileCoord=units[0].CurrentLoc.TileCoord;
+                MoveStackTo(stk,units,best,plr);
                 moved=true;
             }
             return moved;
