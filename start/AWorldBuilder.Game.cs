@@ -101,7 +101,9 @@ namespace ElveNo.Start
             AAirCombatOverlay airOverlay = Manager<AAirCombatOverlay>(world);
             airOverlay.OverlayObjectPrefab = CreateChild("AirOverlayObject", PrefabsRoot());
             airOverlay.NoAirMoveAllowedOverlayPrefab = CreateChild("NoAirMoveAllowedOverlay", PrefabsRoot());
-            Manager<AMapController>(world).TerrainTypesXML = LoadData("Data/TerrainTypes");
+            AMapController map = Manager<AMapController>(world);
+            map.TerrainTypesXML = LoadData("Data/TerrainTypes");
+            map.EmptySettledTileID = "TILE_EMPTY";
             Manager<AMeshTerrain>(world);
             Camera camera = CreateChild("GameCamera", world).AddComponent<Camera>();
             Manager<AInputHandler>(world).GameCamera = camera;
@@ -121,7 +123,7 @@ namespace ElveNo.Start
 
         /// <summary>
         /// The prefabs the game loads by path from Resources: the region event trigger (with no
-        /// events of its own), the text and item flyoffs and the world overlay text.
+        /// events of its own), the text and item flyoffs, the world overlay text and the empty settled tile.
         /// </summary>
         private static void RegisterResourcePrefabs()
         {
@@ -148,6 +150,19 @@ namespace ElveNo.Start
             GameObject overlayText = CreateUI("WorldOverlayText", PrefabsRoot());
             overlayText.AddComponent<TextMeshProUGUI>();
             Resources.Register("Prefabs/UI/WorldOverlayText", overlayText);
+
+            // The empty settled tile a region's new location gets, with two worker slots
+            GameObject settled = CreateChild("TILE_EMPTY", PrefabsRoot());
+            AEntityTile settledTile = settled.AddComponent<AEntityTile>();
+            settledTile.TileSlots = new List<ATileSlot>();
+            for (int i = 0; i < 2; i++)
+            {
+                ATileSlot slot = CreateChild("TileSlot", settled).AddComponent<ATileSlot>();
+                slot.SlotIndex = i;
+                slot.Tile = settledTile;
+                settledTile.TileSlots.Add(slot);
+            }
+            Resources.Register("Entities/Misc/TILE_EMPTY", settled);
         }
 
         /// <summary>

@@ -1284,6 +1284,8 @@ namespace ElveNo
 				gd.SetBaseValue(cOverflowProductionPoints, leftover);
 			}
 
+			Expand(plr);
+
 			// The player's share of the income (coin, knowledge, culture...)
 			if (plr != null)
 			{
@@ -1309,6 +1311,36 @@ namespace ElveNo
 			DetermineBonusWorkers();
 			FullRefreshEconomy(false);
 			ComputeUnrest(true);
+		}
+
+		/// <summary>
+		/// The expansion points go toward the unowned border location furthest along (the first one
+		/// when none is begun); when they reach its cost, it joins the region with an empty settled
+		/// tile (SetPlayer drops every city's progress toward it).
+		/// </summary>
+		protected void Expand(APlayer plr)
+		{
+			float points = GetProjectedIncome(cExpansionPoints);
+			ALocation target = null;
+			foreach (ALocation loc in GetAllBorderLocations())
+			{
+				if (loc.PlayerNum <= 0 && (target == null || GetExpansionProgress(loc.TileCoord) > GetExpansionProgress(target.TileCoord)))
+				{
+					target = loc;
+				}
+			}
+			if (plr == null || points <= 0f || target == null || !GetIsExpansionAllowed())
+			{
+				return;
+			}
+			string key = GetExpansionProgressKey(target.TileCoord);
+			if (GetComponent<AGameData>().AdjustBaseValue(key, points, true) >= ComputeExpansionCost(target, PlayerNum))
+			{
+				ControlledLocations.Add(target.TileCoord);
+				target.SetPlayer(PlayerNum);
+				target.GetTile().CityCenter = GetTile();
+			}
+			plr.UpdateRegionOverlay();
 		}
 
 		public float GetFoodStored()
@@ -1428,7 +1460,7 @@ namespace ElveNo
 				{
 					continue;
 				}
-				bool isIncome = key == cProductionPoints ||
+				bool isIncome = key == cProductionPoints || key == cExpansionPoints ||
 					key.StartsWith(AGame.cGameDataGoodsPrefix) ||
 					key.StartsWith(cNeedAdjust) ||
 					(key.StartsWith(AGame.cGameDataResourcePrefix) && key.IndexOf('-') < 0);

@@ -6,8 +6,9 @@ namespace ElveNo.Tests.Cities
 {
     /// <summary>
     /// What the runs from the start rest on: a city centre spawned on the map becomes its owner's
-    /// city, the export picker hands the trade entry the goods ID, and the age advance can be picked
-    /// in the research dialog (the command refuses it while its techs are missing).
+    /// city, its region grows onto the start's workable empty settled tile, the export picker hands
+    /// the trade entry the goods ID, and the age advance can be picked in the research dialog (the
+    /// command refuses it while its techs are missing).
     /// </summary>
     public class CityStartTests
     {
@@ -27,6 +28,36 @@ namespace ElveNo.Tests.Cities
             city.HasAnyFreeWorkers(out int free);
             Assert.Equal(1, free);
             Assert.Contains(city, plr.GetAllCities());
+        }
+
+        [Fact]
+        public void ARegionGrowsByExpansionAndAWorkerOnTheNewTileChangesTheIncome()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ALocation loc = CityWorld.Location(20, 20);
+            ALocation border = CityWorld.Location(21, 20);
+            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
+            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+
+            // 5 expansion points a turn against a cost of 12.5: the neighbour joins at the third turn start
+            CityWorld.TurnStart(plr);
+            CityWorld.TurnStart(plr);
+            Assert.Equal(10f, city.GetExpansionProgress(border.TileCoord));
+            Assert.DoesNotContain(border.TileCoord, city.GetControlledLocations());
+            CityWorld.TurnStart(plr);
+            Assert.Contains(border.TileCoord, city.GetControlledLocations());
+            Assert.Equal(plr.PlayerNum, border.PlayerNum);
+            Assert.Same(city.GetTile(), border.GetTile().CityCenter);
+            Assert.Equal(0f, city.GetExpansionProgress(border.TileCoord));
+
+            // The new tile's slot takes the city's worker, and its food counts from then on
+            Assert.Equal(0f, city.GetProjectedIncome(ACity.cResCityFood));
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, border.GetTile().GetWorkerCode(), 1);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("", ACommandManager.Instance.LastRefusalText);
+            Assert.Equal(1f, city.GetProjectedIncome(ACity.cResCityFood));
         }
 
         [Fact]

@@ -173,6 +173,28 @@ namespace ElveNo.Tests.Platform
         }
 
         [Fact]
+        public void WinningGrantsTheVictoryAchievementKeptAcrossRuns()
+        {
+            // The start writes the Steam stand-in's achievement list and starts Steam
+            StartRun("vic");
+            LaunchGame(APlayerType.PT_Human, APlayerType.PT_AI);
+            Assert.False(ASteamManager.Instance.GetAchievementComplete("ACH_FAST_WIN"));
+
+            APlayer ai = AGame.Instance.Players.First(p => p.PlayerType == APlayerType.PT_AI);
+            ai.Entities.Clear(); // its units and homeland are gone: the human wins
+            ai.ResetCityCache();
+            ai.DetermineElimination();
+            Assert.Equal(AGame.cGameOverWinPrefix + AGame.cGameOverTypeConquest, AGame.Instance.GameOverType);
+            Assert.True(ASteamManager.Instance.GetAchievementComplete("ACH_FAST_WIN"));
+
+            // Next run: a new Steam manager reads it back
+            ASteamManager first = ASteamManager.Instance;
+            StartRun("vic");
+            Assert.NotSame(first, ASteamManager.Instance);
+            Assert.True(ASteamManager.Instance.GetAchievementComplete("ACH_FAST_WIN"));
+        }
+
+        [Fact]
         public void SteamCloudSaveGoesToTheCloudFolderAndLoadsBackOnlyWhenAllowed()
         {
             StartRun("anna");
