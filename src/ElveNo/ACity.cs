@@ -1981,6 +1981,8 @@ namespace ElveNo
 				AddLinkedTown(town);
 			}
 			PendingLinkedTownLocations.Clear();
+			// The income is worked out again from the loaded region (its tiles' workers, its data)
+			FullRefreshEconomy(false);
 		}
 
 		#endregion

@@ -1194,6 +1194,11 @@ namespace ElveNo
 				if (undoMan != null)
 				{
 					undoMan.CaptureUndoStateGameData(city.GetComponent<AGameData>());
+					// The tiles' slots the workers go onto or leave are part of their tiles' state
+					foreach (AEntityTile tile in city.GetTilesWithWorkerCode(workerCode))
+					{
+						undoMan.CaptureUndoStateGameData(tile.GetComponent<AGameData>());
+					}
 				}
 				string failureText;
 				if (!city.AdjustWorkerCount(workerCode, deltaWorkerCount, out failureText))

@@ -453,7 +453,7 @@ namespace ElveNo
 
         /// <summary>
         /// Copies what makes the entity again on load: its type, place, owner, tags,
-        /// attachments and game data.
+        /// attachments, game data and a tile's state.
         /// </summary>
         public void CaptureState(AEntityState state)
         {
@@ -469,6 +469,23 @@ namespace ElveNo
             {
                 state.GameDataState = new AGameDataState();
                 gameData.CaptureState(state.GameDataState);
+            }
+            // A tile: its slots' workers, its region's centre and (on a centre) the free workers
+            AEntityTile tile = this as AEntityTile;
+            if (tile != null)
+            {
+                state.TileState = new ATileState();
+                state.TileState.CityCenter = (tile.CityCenter != null) ? tile.CityCenter.GetUniqueID() : null;
+                for (int i = 0; tile.TileSlots != null && i < tile.TileSlots.Count; i++)
+                {
+                    state.TileState.TileSlotStates.Add(new ATileSlotState());
+                    tile.TileSlots[i].Capture(state.TileState.TileSlotStates[i]);
+                }
+                AWorkerManager workers = GetComponent<AWorkerManager>();
+                if (workers != null)
+                {
+                    workers.CaptureState(state.TileState.WorkerPoolInfo, state.TileState.WorkerPoolData);
+                }
             }
         }
 
@@ -595,6 +612,22 @@ namespace ElveNo
             if (gameData != null && state.GameDataState != null)
             {
                 gameData.ApplyState(state.GameDataState);
+            }
+            // A tile: its region's centre (made again before it: a region claims tiles once it exists),
+            // its slots' workers and (on a centre) the free workers
+            AEntityTile tile = obj.GetComponent<AEntityTile>();
+            if (tile != null && state.TileState != null)
+            {
+                tile.CityCenter = string.IsNullOrEmpty(state.TileState.CityCenter) ? null : AGame.Instance.FindEntityByID(state.TileState.CityCenter) as AEntityTile;
+                for (int i = 0; tile.TileSlots != null && i < tile.TileSlots.Count && i < state.TileState.TileSlotStates.Count; i++)
+                {
+                    tile.TileSlots[i].Apply(state.TileState.TileSlotStates[i]);
+                }
+                AWorkerManager workers = obj.GetComponent<AWorkerManager>();
+                if (workers != null)
+                {
+                    workers.ApplyState(state.TileState.WorkerPoolInfo, state.TileState.WorkerPoolData);
+                }
             }
         }
 

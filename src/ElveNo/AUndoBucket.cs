@@ -299,6 +299,8 @@ namespace ElveNo
 				if (tile != null)
 				{
 					AEntity.ApplyStateToObject(kv.Value, tile.gameObject);
+					// The region's income follows the workers put back on the tile's slots
+					tile.UpdateWorkerSlots(true, false);
 				}
 			}
 

@@ -187,6 +187,43 @@ namespace ElveNo.Tests.SaveLoad
         }
 
         [Fact]
+        public void WorkerOnASlotOfARegionTileIsThereAfterSaveAndLoad()
+        {
+            StartProgram();
+            LaunchSmallGame();
+            // Turns until the human's region has grown onto an empty settled tile
+            ACity city = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
+            string empty = AMapController.Instance.EmptySettledTileID;
+            for (int i = 0; i < 400 && !city.GetControlledTiles().Any(t => t.TypeID == empty); ++i)
+            {
+                AGame.Instance.NextPhaseSinglePlayer("test");
+            }
+            ATileCoord coord = city.GetControlledTiles().First(t => t.TypeID == empty).CurrentLoc.TileCoord;
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, empty, 1);
+            ACommandManager.Instance.ExecuteCommands(true);
+            city.HasAnyFreeWorkers(out int free);
+            float food = city.GetProjectedIncome(ACity.cResCityFood);
+            Assert.True(AMapController.Instance.GetTile(coord).IsWorked(out int worked));
+
+            ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
+            AUIManager.Instance.ShowSaveGameDialog();
+            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
+            HeadlessEngine.RunFrames(30);
+            AUIManager.Instance.ShowLoadGameDialog();
+            SlotButton(dialog, "SaveSlot").onClick.Invoke();
+            RunWhileLoading();
+
+            city = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
+            AEntityTile tile = AMapController.Instance.GetTile(coord);
+            Assert.Equal(city.GetTile(), tile.CityCenter);
+            Assert.True(tile.IsWorked(out int workedAfter));
+            Assert.Equal(worked, workedAfter);
+            city.HasAnyFreeWorkers(out int freeAfter);
+            Assert.Equal(free, freeAfter);
+            Assert.Equal(food, city.GetProjectedIncome(ACity.cResCityFood));
+        }
+
+        [Fact]
         public void AutosaveIsWrittenEveryTwoTurnsAsSet()
         {
             StartProgram();
