@@ -1203,7 +1203,8 @@ namespace ElveNo
 		public void Start()
 		{
 			// A city new on the map (one restored from a save has its region already): its tile's
-			// owner's, its own location its region and owned by it, its population its workers
+			// owner's, its own location its region and owned by it, its population its workers, its
+			// income shown from the start
 			AEntityTile tile = GetTile();
 			if (ControlledLocations.Count == 0 && tile != null && tile.CurrentLoc != null)
 			{
@@ -1212,6 +1213,7 @@ namespace ElveNo
 				GetComponent<AWorkerManager>().AddWorkers(GetPopulation());
 				GetPlayer().ResetCityCache(true);
 				tile.CurrentLoc.SetPlayer(PlayerNum);
+				FullRefreshEconomy(false);
 			}
 			InitProductionQueue();
 		}

@@ -1368,6 +1368,12 @@ namespace ElveNo {
         foreach (ACity city in GetAllCities()) {
           city.DoTurnMechanics();
         }
+        // The nation's own income: the interest on its stored coin
+        AResourceManifest interest = new AResourceManifest();
+        GetInterestIncomeInternal(interest, cResCoin);
+        foreach (AResourceEntry entry in interest.Contents) {
+          GetComponent<AGameData>().AdjustBaseValue(entry.ID, entry.Count, true);
+        }
         PulseReligionSources();
         UpdateResearch();
       }

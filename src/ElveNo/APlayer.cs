@@ -324,7 +324,8 @@ namespace ElveNo
 		{
 			AGameData gameData = gameObject.GetComponent<AGameData>();
 			currentRes = gameData.GetFloatValue(resKey, 0f);
-			string incomeResKey = cIncomeVal + "-" + resKey;
+			// The per-turn income is the projected resource (with its buffs: cities, upkeep, interest...)
+			string incomeResKey = string.Format("{0}-{1}", AGame.cProjectedResource, resKey);
 			resPerTurn = gameData.GetFloatValue(incomeResKey, 0f);
 			// Capping is applied to the projected total, so a resource at 40 earning 10 per turn
 			// over 3 turns gives 70 before the cap for that key.

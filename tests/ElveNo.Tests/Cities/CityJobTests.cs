@@ -117,7 +117,8 @@ namespace ElveNo.Tests.Cities
             ACity maker = CityWorld.City(1, 3, 3, 1, (AGame.cGameDataGoodsPrefix + "Tools", 2f));
             ACity user = CityWorld.City(2, 8, 8, 1);
             seller.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 0f);
-            buyer.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 50f);
+            // Too little stored coin to earn interest (5%, floored)
+            buyer.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 19f);
 
             // Export slot after the one import slot of a level 1 region
             ACommandManager.Instance.CommandSetImportExportGood(maker, 1, "Tools");
@@ -131,7 +132,7 @@ namespace ElveNo.Tests.Cities
             CityWorld.TurnStart(buyer);
             float price = ACity.GetImportCost(buyer, "Tools");
             Assert.Equal(6f, price, 3);
-            Assert.Equal(50f - price, CityWorld.Res(buyer, APlayer.cResCoin), 3);
+            Assert.Equal(19f - price, CityWorld.Res(buyer, APlayer.cResCoin), 3);
             Assert.Equal(price, CityWorld.Res(seller, APlayer.cResCoin), 3);
 
             // Cleared, the goods stop moving

@@ -45,6 +45,22 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void StoredCoinEarnsItsInterestAtTheTurnStartUpToTheCap()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            AGameData gd = plr.GetComponent<AGameData>();
+            // 5% of 59, floored
+            gd.SetBaseValue(APlayer.cResCoin, 59f);
+            CityWorld.TurnStart(plr);
+            Assert.Equal(61f, CityWorld.Res(plr, APlayer.cResCoin));
+            // No more than the cap (100)
+            gd.SetBaseValue(APlayer.cResCoin, 5000f);
+            CityWorld.TurnStart(plr);
+            Assert.Equal(5100f, CityWorld.Res(plr, APlayer.cResCoin));
+        }
+
+        [Fact]
         public void GrowthStopsAtTheRegionLimitAndRushCostsCoinForWhatIsMissing()
         {
             CityWorld.Create(2);

@@ -131,7 +131,8 @@ namespace ElveNo.Tests.UI
             AGame game = UIWorld.CreateAtHumanTurn();
             AGameData gd = game.GetPlayer(1).GetComponent<AGameData>();
             gd.SetBaseValue(APlayer.cResCoin, 42f);
-            gd.SetBaseValue(APlayer.cIncomeVal + "-" + APlayer.cResCoin, 3f);
+            // The per-turn income shown is the projected one (cities' and the player's own buffs on it)
+            gd.SetBaseValue(AGame.cProjectedResource + "-" + APlayer.cResCoin, 3f);
             AUIManager ui = AUIManager.Instance;
             ui.ResourcePanel2.GetComponent<AResourcePanel2>().Refresh();
 
