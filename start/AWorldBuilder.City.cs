@@ -194,18 +194,14 @@ namespace ElveNo.Start
             info.RegionCountText = CreateText("RegionCountText", entryObj, null).gameObject;
             info.AgeText = CreateText("AgeText", entryObj, null).gameObject;
             info.OpinionValue = CreateText("OpinionValue", entryObj, null).gameObject;
-            info.FlagDisplay = CreateUI("Flag", entryObj);
-            info.FlagDisplay.AddComponent<Image>();
+            info.FlagDisplay = CreateImage("Flag", entryObj);
             info.SpecializationPanel = CreateUI("Specializations", entryObj);
             info.ReligionContainer = CreateUI("Religion", entryObj);
-            info.ReligionIcon = CreateUI("ReligionIcon", info.ReligionContainer);
-            info.ReligionIcon.AddComponent<Image>();
+            info.ReligionIcon = CreateImage("ReligionIcon", info.ReligionContainer);
             info.ReligionIcon.AddComponent<ATooltip>();
-            info.GovernmentIcon = CreateUI("GovernmentIcon", entryObj);
-            info.GovernmentIcon.AddComponent<Image>();
+            info.GovernmentIcon = CreateImage("GovernmentIcon", entryObj);
             info.GovernmentIcon.AddComponent<ATooltip>();
-            info.DiplomaticRelationshipIcon = CreateUI("RelationshipIcon", entryObj);
-            info.DiplomaticRelationshipIcon.AddComponent<Image>();
+            info.DiplomaticRelationshipIcon = CreateImage("RelationshipIcon", entryObj);
             info.DiplomaticRelationshipIcon.AddComponent<ATooltip>();
             overview.PlayerEntryPrefab = entryObj;
 
@@ -235,13 +231,11 @@ namespace ElveNo.Start
             dialog.CloseButton = CreateButton("CloseButton", dialogObj, "UI-Close").gameObject;
             GameObject statObj = CreateUI("SocialStatEntry", PrefabsRoot());
             ASocialStatEntry stat = statObj.AddComponent<ASocialStatEntry>();
-            stat.StatIcon = CreateUI("Icon", statObj);
-            stat.StatIcon.AddComponent<Image>();
+            stat.StatIcon = CreateImage("Icon", statObj);
             stat.StatDisplayName = CreateText("NameText", statObj, null).gameObject;
             stat.StatDescriptionText = CreateText("DescriptionText", statObj, null).gameObject;
             stat.StatValText = CreateText("ValueText", statObj, null).gameObject;
-            stat.StatFillMeter = CreateUI("FillMeter", statObj);
-            stat.StatFillMeter.AddComponent<Image>();
+            stat.StatFillMeter = CreateImage("FillMeter", statObj);
             stat.MaxMeterGlow = CreateUI("MaxMeterGlow", statObj);
             stat.ButtonPlus = CreateButton("PlusButton", statObj, null).gameObject;
             stat.ButtonMinus = CreateButton("MinusButton", statObj, null).gameObject;
@@ -268,8 +262,7 @@ namespace ElveNo.Start
             AMegaprojectStageButton stage = stageObj.AddComponent<AMegaprojectStageButton>();
             stage.ButtonObj = CreateButton("Button", stageObj, null).gameObject;
             stage.Label = CreateText("Label", stageObj, null).gameObject;
-            stage.Icon = CreateUI("Icon", stageObj);
-            stage.Icon.AddComponent<Image>();
+            stage.Icon = CreateImage("Icon", stageObj);
             dialog.StageButtonPrefab = stageObj;
         }
 
@@ -285,18 +278,15 @@ namespace ElveNo.Start
             panel.RegionNameInputPlaceholder = CreateText("Placeholder", panel.RegionNameInputField, null).gameObject;
             panel.RegionNameInputText = CreateText("Text", panel.RegionNameInputField, null).gameObject;
             panel.RegionRenameButton = CreateButton("RegionRenameButton", panelObj, null).gameObject;
-            panel.FlagImage = CreateUI("FlagImage", panelObj);
-            panel.FlagImage.AddComponent<Image>();
+            panel.FlagImage = CreateImage("FlagImage", panelObj);
             panel.CycleArrowBack = CreateButton("CycleArrowBack", panelObj, null).gameObject;
             panel.CycleArrowForward = CreateButton("CycleArrowForward", panelObj, null).gameObject;
             panel.IntegrationMeterPanel = CreateUI("IntegrationMeterPanel", panelObj);
             panel.IntegrationMeterPanel.AddComponent<ATooltip>();
             panel.IntegrationStatusText = CreateText("IntegrationStatusText", panel.IntegrationMeterPanel, null).gameObject;
             panel.IntegrationTurnsRemaining = CreateText("IntegrationTurnsRemaining", panel.IntegrationMeterPanel, null).gameObject;
-            panel.IntegrationMeterFill = CreateUI("IntegrationMeterFill", panel.IntegrationMeterPanel);
-            panel.IntegrationMeterFill.AddComponent<Image>();
-            panel.IntegrationMeterFillPreview = CreateUI("IntegrationMeterFillPreview", panel.IntegrationMeterPanel);
-            panel.IntegrationMeterFillPreview.AddComponent<Image>();
+            panel.IntegrationMeterFill = CreateImage("IntegrationMeterFill", panel.IntegrationMeterPanel);
+            panel.IntegrationMeterFillPreview = CreateImage("IntegrationMeterFillPreview", panel.IntegrationMeterPanel);
             panel.IntegrationCompleteButton = CreateButton("IntegrationCompleteButton", panelObj, null).gameObject;
             panel.IntegrationCompleteButton.AddComponent<ATooltip>();
             panel.IntegrationButtonCostResourceValue = CreateText("Cost", panel.IntegrationCompleteButton, null).gameObject;
@@ -336,10 +326,8 @@ namespace ElveNo.Start
             entry.FollowersText = CreateText("FollowersText", entryObj, null).gameObject;
             entry.BirthplaceText = CreateText("BirthplaceText", entryObj, null).gameObject;
             entry.ControllerText = CreateText("ControllerText", entryObj, null).gameObject;
-            entry.ReligionIcon = CreateUI("Icon", entryObj);
-            entry.ReligionIcon.AddComponent<Image>();
-            entry.ControllerFlag = CreateUI("ControllerFlag", entryObj);
-            entry.ControllerFlag.AddComponent<Image>();
+            entry.ReligionIcon = CreateImage("Icon", entryObj);
+            entry.ControllerFlag = CreateImage("ControllerFlag", entryObj);
             entry.TooltipPanel = entryObj;
             entryObj.AddComponent<ATooltip>();
             dialog.ReligionEntryPrefab = entryObj;
@@ -348,8 +336,7 @@ namespace ElveNo.Start
             GameObject createObj = ui.ReligionCreateDialog;
             AReligionCreateDialog create = createObj.AddComponent<AReligionCreateDialog>();
             create.ReligionNameText = CreateText("ReligionNameText", createObj, null).gameObject;
-            create.ReligionIcon = CreateUI("ReligionIcon", createObj);
-            create.ReligionIcon.AddComponent<Image>();
+            create.ReligionIcon = CreateImage("ReligionIcon", createObj);
             create.PickerDropdown = CreateDropdown("PickerDropdown", createObj).gameObject;
             create.CustomNameInput = CreateUI("CustomNameInput", createObj);
             create.CustomNameInput.AddComponent<TMP_InputField>();
@@ -374,8 +361,7 @@ namespace ElveNo.Start
         {
             GameObject obj = CreateUI(name, PrefabsRoot());
             AGoodsDisplayEntry display = obj.AddComponent<AGoodsDisplayEntry>();
-            display.Icon = CreateUI("Icon", obj);
-            display.Icon.AddComponent<Image>();
+            display.Icon = CreateImage("Icon", obj);
             display.CountText = CreateText("CountText", obj, null).gameObject;
             display.TooltipRedirector = obj;
             obj.AddComponent<ATooltip>();

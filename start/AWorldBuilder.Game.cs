@@ -358,8 +358,7 @@ namespace ElveNo.Start
             }
             AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
             undo.ButtonObj = CreateButton("Button", ui.UndoButton, null).gameObject;
-            undo.UndoActionImage = CreateUI("UndoActionImage", ui.UndoButton);
-            undo.UndoActionImage.AddComponent<Image>();
+            undo.UndoActionImage = CreateImage("UndoActionImage", ui.UndoButton);
             ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
             chat.ChatInput = CreateUI("ChatInput", ui.ChatPanel);
             chat.ChatInput.AddComponent<TMP_InputField>();
@@ -417,8 +416,7 @@ namespace ElveNo.Start
             // The selected unit's buffs: an icon each, with its turns left
             army.BuffPanel = CreateUI("Buffs", ui.ArmyPanel).AddComponent<ABuffPanel>();
             army.BuffPanel.ContainerPanel = army.BuffPanel.gameObject;
-            GameObject buffDisplay = CreateUI("BuffDisplay", PrefabsRoot());
-            buffDisplay.AddComponent<Image>();
+            GameObject buffDisplay = CreateImage("BuffDisplay", PrefabsRoot());
             buffDisplay.AddComponent<ATooltip>();
             CreateUI("DurationText", buffDisplay).AddComponent<Text>();
             army.BuffPanel.BuffDisplayPrefab = buffDisplay;
@@ -481,13 +479,11 @@ namespace ElveNo.Start
             AHelpDialog help = ui.ViewHelpDialog.AddComponent<AHelpDialog>();
             help.HelpTitleText = CreateText("HelpTitleText", ui.ViewHelpDialog, null).gameObject;
             help.HelpTextArea = CreateText("HelpTextArea", ui.ViewHelpDialog, null).gameObject;
-            help.HelpImage = CreateUI("HelpImage", ui.ViewHelpDialog);
-            help.HelpImage.AddComponent<Image>();
+            help.HelpImage = CreateImage("HelpImage", ui.ViewHelpDialog);
             help.HelpVideo = CreateUI("HelpVideo", ui.ViewHelpDialog);
             help.HelpVideo.AddComponent<UnityEngine.Video.VideoPlayer>();
             help.HelpButtonPanel = CreateUI("HelpButtonPanel", ui.ViewHelpDialog);
-            GameObject helpButton = CreateUI("HelpButton", PrefabsRoot());
-            helpButton.AddComponent<Image>();
+            GameObject helpButton = CreateImage("HelpButton", PrefabsRoot());
             helpButton.AddComponent<Button>();
             CreateText("label", CreateUI("panel", helpButton), null);
             help.ButtonPrefab = helpButton;
@@ -558,10 +554,8 @@ namespace ElveNo.Start
             pmDialog.PlayerNameText = CreateText("PlayerNameText", ui.PlayerMessageDialog, null).gameObject;
             pmDialog.PlayerPersonalityText = CreateText("PlayerPersonalityText", ui.PlayerMessageDialog, null).gameObject;
             pmDialog.PlayerNationText = CreateText("PlayerNationText", ui.PlayerMessageDialog, null).gameObject;
-            pmDialog.PlayerColorStrip = CreateUI("PlayerColorStrip", ui.PlayerMessageDialog);
-            pmDialog.PlayerColorStrip.AddComponent<Image>();
-            pmDialog.FlagImage = CreateUI("FlagImage", ui.PlayerMessageDialog);
-            pmDialog.FlagImage.AddComponent<Image>();
+            pmDialog.PlayerColorStrip = CreateImage("PlayerColorStrip", ui.PlayerMessageDialog);
+            pmDialog.FlagImage = CreateImage("FlagImage", ui.PlayerMessageDialog);
             pmDialog.MessageTitle = CreateText("MessageTitle", ui.PlayerMessageDialog, null).gameObject;
             pmDialog.MessageTitleSecondary = CreateText("MessageTitleSecondary", ui.PlayerMessageDialog, null).gameObject;
             pmDialog.MessageText = CreateText("MessageText", ui.PlayerMessageDialog, null).gameObject;
@@ -606,8 +600,7 @@ namespace ElveNo.Start
             picker.PowerButtonPanelOverflow = CreateUI("PowerButtonPanelOverflow", pickerObj);
             foreach (string prefabName in new[] { "LensButton", "PowerButton" })
             {
-                GameObject buttonObj = CreateUI(prefabName, PrefabsRoot());
-                buttonObj.AddComponent<Image>();
+                GameObject buttonObj = CreateImage(prefabName, PrefabsRoot());
                 buttonObj.AddComponent<Button>();
                 buttonObj.AddComponent<ATooltip>();
                 CreateText("ButtonText", buttonObj, null);

@@ -256,8 +256,7 @@ namespace ElveNo.Start
             entry.SetActive(false);
             dialog.TextEntryInputField = entry;
             // A result button: its label is looked up as "panel/label"
-            GameObject buttonObj = CreateUI("MessageButton", PrefabsRoot());
-            buttonObj.AddComponent<Image>();
+            GameObject buttonObj = CreateImage("MessageButton", PrefabsRoot());
             buttonObj.AddComponent<Button>();
             CreateText("label", CreateUI("panel", buttonObj), null);
             dialog.ButtonPrefab = buttonObj;
@@ -572,6 +571,14 @@ namespace ElveNo.Start
             return go;
         }
 
+        /// <summary>A UI object showing an image (blank: the art is missing) under the parent.</summary>
+        public static GameObject CreateImage(string name, GameObject parent)
+        {
+            GameObject go = CreateUI(name, parent);
+            go.AddComponent<Image>();
+            return go;
+        }
+
         /// <summary>A text object; with a string table key, the text follows the string table.</summary>
         public static TextMeshProUGUI CreateText(string name, GameObject parent, string locKey)
         {
@@ -587,8 +594,7 @@ namespace ElveNo.Start
         /// <summary>A button with its label as the child "Text".</summary>
         public static Button CreateButton(string name, GameObject parent, string locKey)
         {
-            GameObject go = CreateUI(name, parent);
-            go.AddComponent<Image>();
+            GameObject go = CreateImage(name, parent);
             Button button = go.AddComponent<Button>();
             CreateText("Text", go, locKey);
             return button;
