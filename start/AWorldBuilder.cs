@@ -398,10 +398,14 @@ namespace ElveNo.Start
         {
             GameObject dialogObj = CreateUI("QuickStartDialog", parent);
             AQuickStartDialog dialog = dialogObj.AddComponent<AQuickStartDialog>();
-            dialog.Title = CreateText("Title", dialogObj, "MainMenu-QuickstartButton").gameObject;
+            // The dialog's title; its Title field is the options caption above the choices, which Populate labels
+            CreateText("Title", dialogObj, "MainMenu-QuickstartButton");
+            dialog.Title = CreateText("OptionsLabel", dialogObj, null).gameObject;
             dialog.CancelButton = CreateButton("CancelButton", dialogObj, "UI-Cancel");
+            AClickBinding.Bind(dialog.CancelButton, dialog, nameof(AQuickStartDialog.OnCloseClicked));
             dialog.StartButton = CreateButton("StartButton", dialogObj, "UI-MainMenu-StartButton");
             dialog.CloseButton = CreateButton("CloseButton", dialogObj, "UI-Close");
+            AClickBinding.Bind(dialog.CloseButton, dialog, nameof(AQuickStartDialog.OnCloseClicked));
             dialog.NationLabel = CreateText("NationLabel", dialogObj, "UI-MainMenu-Quickstart-Nation");
             dialog.NationDropdown = CreateDropdown("NationDropdown", dialogObj);
             dialog.NationDropdownCaptionBonus = CreateText("NationDropdownCaptionBonus", dialog.NationDropdown.gameObject, null).gameObject;

@@ -166,6 +166,21 @@ namespace ElveNo.Tests.NewGame
         }
 
         [Fact]
+        public void QuickStartGivesItsAIsTheChosenDifficulty()
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
+            HeadlessEngine.RunFrame();
+            AMainMenuPanel.Instance.QuickStartDialog.DifficultyDropdown.value = (int)AIDifficultyLevel.ADL_VeryHard;
+            AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
+            RunUntilLoaded();
+
+            List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
+            Assert.Equal(7, ais.Count);
+            Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
+        }
+
+        [Fact]
         public void VerificationTestLaunchesOneHumanAndThreeAIOn48x48()
         {
             BuildMenu();
