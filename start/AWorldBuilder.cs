@@ -366,7 +366,7 @@ namespace ElveNo.Start
             GameObject inner = CreateUI("InternalPanel", dialogObj);
             dialog.MainPanel = inner;
             dialog.TitleText = CreateText("TitleText", inner, null).gameObject;
-            dialog.CancelButton = CreateButton("CancelButton", inner, null);
+            dialog.CancelButton = CreateButton("CancelButton", inner, "UI-SaveLoad-CancelButton");
             dialog.SteamCloudToggle = CreateUI("SteamCloudToggle", inner);
             AClickBinding.Bind(dialog.SteamCloudToggle.AddComponent<Toggle>(), dialog, "OnSteamCloudToggleClicked");
             dialog.CloudStorageLabel = CreateText("CloudStorageLabel", inner, null).gameObject;
@@ -381,6 +381,8 @@ namespace ElveNo.Start
             dialog.SlotPrefab = CreateSaveSlotPrefab("SaveSlot");
             dialog.SlotPrefab.GetComponent<ASaveGameEntryPanel>().DeleteButton = CreateButton("DeleteButton", dialog.SlotPrefab, "UI-SaveLoad-DeleteButton");
             dialog.NewSaveGamePrefab = CreateSaveSlotPrefab("NewSaveSlot");
+            // The new-save button's caption is set through its display element
+            dialog.NewSaveGamePrefab.AddComponent<ASimpleDisplayElement>().Label = dialog.NewSaveGamePrefab.transform.Find("Text").gameObject;
             dialogObj.SetActive(false);
             return dialog;
         }
@@ -535,6 +537,21 @@ namespace ElveNo.Start
             {
                 Directory.CreateDirectory(folder);
                 File.WriteAllLines(file, lines);
+            }
+        }
+
+        /// <summary>
+        /// The labels' texts a scene holds before they first start: once the strings are loaded (the first
+        /// frame), every string-table label, prefabs and hidden dialogs included, gets its text.
+        /// </summary>
+        public static void SetLabelTexts()
+        {
+            foreach (GameObject root in HeadlessEngine.GetRootGameObjects())
+            {
+                foreach (ALocTextStatic label in root.GetComponentsInChildren<ALocTextStatic>(true))
+                {
+                    label.UpdateText();
+                }
             }
         }
 

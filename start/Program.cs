@@ -42,6 +42,7 @@ namespace ElveNo.Start
             Application.quitExitCode = 0;
             AWorldBuilder.BuildMainMenu();
             HeadlessEngine.RunFrame();
+            AWorldBuilder.SetLabelTexts();
 
             string line;
             while (!Application.quitRequested && (line = input.ReadLine()) != null)
