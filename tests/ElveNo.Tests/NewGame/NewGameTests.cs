@@ -166,6 +166,17 @@ namespace ElveNo.Tests.NewGame
         }
 
         [Fact]
+        public void SettingsPanelNamesEachPlayerByItsNumber()
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.CustomGameButton.onClick.Invoke();
+            HeadlessEngine.RunFrame();
+
+            ACustomPlayerEntry[] entries = AMainMenuPanel.Instance.NewGameSettingsPanel.PlayersContainer.GetComponentsInChildren<ACustomPlayerEntry>(true);
+            Assert.Equal("Player 2", entries[1].HumanName.text);
+        }
+
+        [Fact]
         public void QuickStartGivesItsAIsTheChosenDifficulty()
         {
             BuildMenu();
