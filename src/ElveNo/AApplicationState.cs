@@ -90,11 +90,6 @@ namespace ElveNo
             IsLoading = false;
         }
 
-        void OnApplicationFocus(bool hasFocus)
-        {
-            IsAppFocused = hasFocus;
-        }
-
         /// <summary>
         /// True while a game is being launched or loaded.
         /// </summary>

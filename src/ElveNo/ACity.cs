@@ -1382,17 +1382,6 @@ namespace ElveNo
 			return CityIncome;
 		}
 
-		public float GetNeedSatisfaction(string needKey)
-		{
-			float val;
-			return NeedSatisfaction.TryGetValue(needKey, out val) ? val : 1f;
-		}
-
-		public List<string> GetActiveNeeds()
-		{
-			return ActiveNeeds;
-		}
-
 		/// <summary>
 		/// Income of the region: the city's own yields, its buildings', the worked tiles', and the
 		/// goods that trade brings in or takes out.
@@ -1743,11 +1732,6 @@ namespace ElveNo
 				}
 			}
 			return count;
-		}
-
-		public List<ATradeEntry> GetTradeEntries()
-		{
-			return TradeEntries;
 		}
 
 		/// <summary>

@@ -91,11 +91,6 @@ namespace ElveNo
 			}
 		}
 
-		public List<AWorkerEntryEconElement> GetOutputs()
-		{
-			return Outputs;
-		}
-
 		public void OnAdjustWorkerCount(int delta)
 		{
 			if (Region == null)

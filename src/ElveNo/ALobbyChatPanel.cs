@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -14,34 +12,7 @@ namespace ElveNo
         /// </summary>
         public GameObject ChatInput;
 
-        /// <summary>
-        /// The text showing the chat lines, newest last.
-        /// </summary>
-        public TMP_Text ChatText;
-
-        /// <summary>
-        /// Lines kept on screen.
-        /// </summary>
-        public int MaxLines = 8;
-
         protected bool ChatInputActive;
-        protected List<string> Lines = new List<string>();
-
-        /// <summary>
-        /// Shows a chat line of the online game.
-        /// </summary>
-        public void AddChatLine(string line)
-        {
-            Lines.Add(line);
-            while (Lines.Count > MaxLines)
-            {
-                Lines.RemoveAt(0);
-            }
-            if (ChatText != null)
-            {
-                ChatText.text = string.Join("\n", Lines);
-            }
-        }
 
         /// <summary>
         /// Starts with the input closed.

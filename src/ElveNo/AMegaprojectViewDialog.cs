@@ -58,11 +58,6 @@ namespace ElveNo
 			}
 		}
 
-		public StageLaunchAnimState GetLaunchState()
-		{
-			return LaunchState;
-		}
-
 		/// <summary>
 		/// Moves the launch overlay to a state: started shows it, the countdown runs the clock,
 		/// the result shows success or failure, none hides it.

@@ -119,11 +119,6 @@ namespace ElveNo
         public bool LocalMapLoadComplete;
 
         /// <summary>
-        /// Chat lines received or sent, oldest first.
-        /// </summary>
-        public List<string> ChatLines = new List<string>();
-
-        /// <summary>
         /// Host events received (client) or sent (host), in order.
         /// </summary>
         public List<NetworkEventType> ReceivedEvents = new List<NetworkEventType>();
@@ -434,20 +429,6 @@ namespace ElveNo
                 case NetworkMessageType.NMT_Disconnect:
                     DropConnection(conn);
                     break;
-                case NetworkMessageType.NMT_Chat:
-                    AddChatLine(msg.TextPayload);
-                    if (IsHost)
-                    {
-                        // The host passes a client's line on to the others
-                        foreach (ANetworkConnection other in new List<ANetworkConnection>(Connections))
-                        {
-                            if (other != conn)
-                            {
-                                Send(other, msg);
-                            }
-                        }
-                    }
-                    break;
                 case NetworkMessageType.NTM_Event:
                     NetworkEventType eventType;
                     if (Enum.TryParse(msg.TextPayload, out eventType))
@@ -484,30 +465,6 @@ namespace ElveNo
             if (MessageReceived != null)
             {
                 MessageReceived(conn, msg);
-            }
-        }
-
-        public void SendChatMessage(string text)
-        {
-            if (!IsOnlineGame() || string.IsNullOrEmpty(text))
-            {
-                return;
-            }
-            string line = GetLocalUserName(IsHost ? "Host" : "Player") + ": " + text;
-            AddChatLine(line);
-            Broadcast(NewMessage(NetworkMessageType.NMT_Chat, line));
-        }
-
-        protected void AddChatLine(string line)
-        {
-            ChatLines.Add(line);
-            if (AUIManager.Instance != null && AUIManager.Instance.ChatPanel != null)
-            {
-                ALobbyChatPanel chat = AUIManager.Instance.ChatPanel.GetComponent<ALobbyChatPanel>();
-                if (chat != null)
-                {
-                    chat.AddChatLine(line);
-                }
             }
         }
 

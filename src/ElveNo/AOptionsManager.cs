@@ -184,11 +184,6 @@ namespace ElveNo
             GetOrCreateOption(key).Callbacks.OnFloatChanged.AddListener(listener);
         }
 
-        public static void AddNamedFloatChangedListener(string key, UnityAction<string, float> listener)
-        {
-            GetOrCreateOption(key).Callbacks.OnNamedFloatChanged.AddListener(listener);
-        }
-
         public static void AddIntChangedListener(string key, UnityAction<int> listener)
         {
             GetOrCreateOption(key).Callbacks.OnIntChanged.AddListener(listener);
@@ -197,16 +192,6 @@ namespace ElveNo
         public static void AddStringChangedListener(string key, UnityAction<string> listener)
         {
             GetOrCreateOption(key).Callbacks.OnStringChanged.AddListener(listener);
-        }
-
-        public static void AddNamedStringChangedListener(string key, UnityAction<string, string> listener)
-        {
-            GetOrCreateOption(key).Callbacks.OnNamedStringChanged.AddListener(listener);
-        }
-
-        public static void AddBoolChangedListener(string key, UnityAction<bool> listener)
-        {
-            GetOrCreateOption(key).Callbacks.OnBoolChanged.AddListener(listener);
         }
 
         public static void AddNamedBoolChangedListener(string key, UnityAction<string, bool> listener)
@@ -307,11 +292,6 @@ namespace ElveNo
             return 0.0f;
         }
 
-        public int GetIntValue(string key)
-        {
-            return Mathf.RoundToInt(GetValue(key));
-        }
-
         /// <summary>
         /// The value as a bool; defaultValue when it is missing or not a bool.
         /// </summary>
@@ -354,11 +334,6 @@ namespace ElveNo
         public void SetRawValue(string key, bool value)
         {
             RawValues[key] = value.ToString();
-        }
-
-        public void SetRawValue(string key, string value)
-        {
-            RawValues[key] = value;
         }
 
         protected static void SetValueInternal(string key, string value, bool invokeCallbacks)

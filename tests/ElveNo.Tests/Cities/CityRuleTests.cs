@@ -17,8 +17,7 @@ namespace ElveNo.Tests.Cities
             // Five people: three beyond the two a region keeps without supply
             ACity city = CityWorld.City(1, 3, 3, 5);
             city.ComputeUnrest(false);
-            Assert.Contains("Food", city.GetActiveNeeds());
-            Assert.Equal(0f, city.GetNeedSatisfaction("Food"));
+            Assert.Contains("Unmet need: Food", city.GetUnrestDeltaTooltip());
             // Food, housing and happiness all unmet: 3 unrest, level 1
             Assert.Equal(3f, city.GetComponent<AGameData>().GetFloatValue(ACity.cUnrest));
             Assert.Equal(1, city.GetUnrestLevel());
@@ -27,8 +26,7 @@ namespace ElveNo.Tests.Cities
             // happiness still short: +2 a turn
             city.GetComponent<AGameData>().SetBaseValue(AGame.cGameDataGoodsPrefix + "Grain", 2f);
             city.ComputeUnrest(false);
-            Assert.DoesNotContain("Food", city.GetActiveNeeds());
-            Assert.Equal(1f, city.GetNeedSatisfaction("Food"));
+            Assert.DoesNotContain("Unmet need: Food", city.GetUnrestDeltaTooltip());
             Assert.Equal(5f, city.GetComponent<AGameData>().GetFloatValue(ACity.cUnrest));
             Assert.Equal(2, city.GetUnrestLevel());
 
@@ -37,7 +35,7 @@ namespace ElveNo.Tests.Cities
             gd.SetBaseValue(ACity.cNeedAdjust + "-Housing", 3f);
             gd.SetBaseValue(ACity.cNeedAdjust + "-Happiness", 3f);
             city.ComputeUnrest(false);
-            Assert.Empty(city.GetActiveNeeds());
+            Assert.DoesNotContain("Unmet need", city.GetUnrestDeltaTooltip());
             Assert.Equal(4f, gd.GetFloatValue(ACity.cUnrest));
             gd.SetBaseValue(ACity.cUnrest, 0.5f);
             city.ComputeUnrest(false);

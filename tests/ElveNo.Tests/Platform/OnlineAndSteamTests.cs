@@ -29,7 +29,7 @@ namespace ElveNo.Tests.Platform
         }
 
         [Fact]
-        public void HostAndClientSyncReadyMapLoadEventsAndChatOver127001()
+        public void HostAndClientSyncReadyMapLoadAndEventsOver127001()
         {
             StartRun("net");
             ANetworkManager host = Host(out ANetworkManager client);
@@ -47,10 +47,6 @@ namespace ElveNo.Tests.Platform
 
             host.SendHostEventMessage(NetworkEventType.NET_BeginBufferSync);
             RunUntil(() => client.ReceivedEvents.Contains(NetworkEventType.NET_BeginBufferSync));
-
-            client.SendChatMessage("hello");
-            RunUntil(() => host.ChatLines.Count == 1);
-            Assert.EndsWith(": hello", host.ChatLines[0]);
         }
 
         [Fact]

@@ -36,7 +36,6 @@ namespace PRILALIO.SDK.Internal.Util
 		private string _error;
 		private IChunkHandler _chunkHandler;
 		private CancellationToken _cancellationToken = CancellationToken.None;
-		private int _timeout;
 
 		internal RequestBuilder(Context context, FlowData flowData = null)
 		{
@@ -153,15 +152,6 @@ namespace PRILALIO.SDK.Internal.Util
 		}
 
 		/// <summary>
-		/// Seconds; 0 keeps the transport's default.
-		/// </summary>
-		internal RequestBuilder SetTimeout(int seconds)
-		{
-			_timeout = seconds;
-			return this;
-		}
-
-		/// <summary>
 		/// The full URL the request goes to, or null when no backend address is configured.
 		/// </summary>
 		internal string BuildUrl()
@@ -212,8 +202,7 @@ namespace PRILALIO.SDK.Internal.Util
 
 			var request = new Request
 			{
-				FlowData = _flowData,
-				Timeout = _timeout
+				FlowData = _flowData
 			};
 			request.Headers.AddRange(_headers);
 

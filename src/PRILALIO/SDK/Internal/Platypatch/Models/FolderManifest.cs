@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 
 namespace PRILALIO.SDK.Internal.Platypatch.Models
 {
@@ -57,25 +56,6 @@ namespace PRILALIO.SDK.Internal.Platypatch.Models
                 Parse();
                 return _fileEntries;
             }
-        }
-
-        /// <summary>
-        /// Builds the manifest text for the given entries, in the format Parse reads.
-        /// </summary>
-        internal static string Write(IEnumerable<ManifestFileEntry> entries, string hashAlgorithm = DefaultHashAlgorithm)
-        {
-            var lines = new List<string> { HashAlgorithmHeader + " " + hashAlgorithm };
-            foreach (ManifestFileEntry entry in entries)
-            {
-                string hash = entry.Hash == null ? "" : string.Concat(entry.Hash.Select(b => b.ToString("x2", CultureInfo.InvariantCulture)));
-                string path = entry.RelativePath.Replace('\\', '/');
-                lines.Add(string.IsNullOrEmpty(entry.CompressionType)
-                    ? string.Join("\t", ((int)entry.Flags).ToString(CultureInfo.InvariantCulture), entry.Size.ToString(CultureInfo.InvariantCulture), hash, path)
-                    : string.Join("\t", ((int)entry.Flags).ToString(CultureInfo.InvariantCulture), entry.Size.ToString(CultureInfo.InvariantCulture), hash,
-                        entry.CompressedSize.ToString(CultureInfo.InvariantCulture), entry.CompressionType, path));
-            }
-
-            return string.Join("\n", lines) + "\n";
         }
 
         private void Parse()
