@@ -26,11 +26,6 @@ namespace ElveNo.Start
             return Run(args, Console.In, output);
         }
 
-        public static int Run(TextReader input, TextWriter output)
-        {
-            return Run(new string[0], input, output);
-        }
-
         /// <summary>
         /// Sets the data folders, builds the main-menu world, runs the first frame, then carries out
         /// the typed lines until "quit", the end of the input, or the game quitting. Returns the exit code.
@@ -108,7 +103,7 @@ namespace ElveNo.Start
             switch (command)
             {
                 case "wait":
-                    RunFrames(arg.Length > 0 ? int.Parse(arg, CultureInfo.InvariantCulture) : 1);
+                    HeadlessEngine.RunFrames(arg.Length > 0 ? int.Parse(arg, CultureInfo.InvariantCulture) : 1);
                     break;
                 case "key":
                     // "key Escape", or a combination held together for the frame: "key LeftAlt+F4"
@@ -156,14 +151,6 @@ namespace ElveNo.Start
                 default:
                     output.WriteLine("unknown command: " + command);
                     break;
-            }
-        }
-
-        private static void RunFrames(int count)
-        {
-            for (int i = 0; i < count && !Application.quitRequested; i++)
-            {
-                HeadlessEngine.RunFrame();
             }
         }
 

@@ -43,8 +43,6 @@ namespace Backend
         /// </summary>
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
-        public IReadOnlyList<string> Versions => _versionOrder;
-
         /// <summary>
         /// The sum of the file sizes of a version.
         /// </summary>

@@ -5,11 +5,6 @@ namespace Steamworks
     {
         public SteamId Id;
 
-        public Friend(SteamId id)
-        {
-            Id = id;
-        }
-
         // Only the local user's name is known offline; any other user has no name.
         public string Name
         {

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         public class DropdownItem : MonoBehaviour
         {
@@ -66,9 +66,6 @@ namespace TMPro
         }
 
         [SerializeField]
-        private RectTransform m_Template;
-
-        [SerializeField]
         private TMP_Text m_CaptionText;
 
         [SerializeField]
@@ -85,12 +82,6 @@ namespace TMPro
 
         private GameObject m_Dropdown;
         private List<DropdownItem> m_Items = new List<DropdownItem>();
-
-        public RectTransform template
-        {
-            get { return m_Template; }
-            set { m_Template = value; }
-        }
 
         public TMP_Text captionText
         {
@@ -188,8 +179,8 @@ namespace TMPro
         }
 
         /// <summary>
-        /// Builds "Dropdown List" under the dropdown: a copy of the template when there is one, else a bare object with a
-        /// bare item template. Each option gets an item from CreateItem; clicking an item's toggle selects that option.
+        /// Builds "Dropdown List" under the dropdown with a bare item template. Each option gets an item from CreateItem;
+        /// clicking an item's toggle selects that option.
         /// </summary>
         public void Show()
         {
@@ -198,27 +189,12 @@ namespace TMPro
                 return;
             }
 
-            GameObject list;
-            DropdownItem itemTemplate = null;
-            if (m_Template != null)
-            {
-                list = Instantiate(m_Template.gameObject, m_Template.parent, false);
-                list.SetActive(true);
-                itemTemplate = list.GetComponentInChildren<DropdownItem>(true);
-            }
-            else
-            {
-                list = new GameObject();
-                list.transform.SetParent(transform, false);
-            }
-            list.name = "Dropdown List";
-            if (itemTemplate == null)
-            {
-                GameObject itemObject = new GameObject("Item");
-                itemObject.transform.SetParent(list.transform, false);
-                itemTemplate = itemObject.AddComponent<DropdownItem>();
-                itemTemplate.toggle = itemObject.AddComponent<Toggle>();
-            }
+            GameObject list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            GameObject itemObject = new GameObject("Item");
+            itemObject.transform.SetParent(list.transform, false);
+            DropdownItem itemTemplate = itemObject.AddComponent<DropdownItem>();
+            itemTemplate.toggle = itemObject.AddComponent<Toggle>();
             m_Dropdown = list;
 
             for (int i = 0; i < m_Options.Count; i++)

@@ -83,46 +83,6 @@ namespace UnityEngine
             get { return 0.299f * r + 0.587f * g + 0.114f * b; }
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0:
-                        return r;
-                    case 1:
-                        return g;
-                    case 2:
-                        return b;
-                    case 3:
-                        return a;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0:
-                        r = value;
-                        break;
-                    case 1:
-                        g = value;
-                        break;
-                    case 2:
-                        b = value;
-                        break;
-                    case 3:
-                        a = value;
-                        break;
-                    default:
-                        throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-                }
-            }
-        }
-
         public static Color Lerp(Color a, Color b, float t)
         {
             t = Mathf.Clamp01(t);

@@ -76,10 +76,10 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Runs <paramref name="count"/> frames.</summary>
+        /// <summary>Runs <paramref name="count"/> frames, fewer if the application quits.</summary>
         public static void RunFrames(int count)
         {
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < count && !Application.quitRequested; i++)
             {
                 RunFrame();
             }

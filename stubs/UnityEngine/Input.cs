@@ -45,23 +45,6 @@ namespace UnityEngine
             s_ReleaseAtEndOfFrame.Add(key);
         }
 
-        /// <summary>Holds a key down (or lets it go) until changed again.</summary>
-        public static void SetKeyHeld(KeyCode key, bool held)
-        {
-            if (held)
-            {
-                if (s_Held.Add(key))
-                {
-                    s_Down.Add(key);
-                }
-                s_ReleaseAtEndOfFrame.Remove(key);
-            }
-            else if (s_Held.Remove(key))
-            {
-                s_Up.Add(key);
-            }
-        }
-
         /// <summary>Sets the mouse position in screen pixels.</summary>
         public static void SetMousePosition(float x, float y)
         {

@@ -27,11 +27,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
-
         public Material(Material source)
         {
             shader = source.shader;

@@ -35,13 +35,6 @@ namespace UnityEngine
             s_Registered[Normalize(path)] = asset;
         }
 
-        /// <summary>Host side: forgets registered assets and cached loads.</summary>
-        public static void Clear()
-        {
-            s_Registered.Clear();
-            s_Loaded.Clear();
-        }
-
         public static Object Load(string path)
         {
             return Load(path, typeof(Object));

@@ -20,28 +20,6 @@ namespace Unity.Collections
             m_Length = length;
         }
 
-        public T this[int index]
-        {
-            get
-            {
-                CheckIndex(index);
-                return m_Array[m_Start + index];
-            }
-            set
-            {
-                CheckIndex(index);
-                m_Array[m_Start + index] = value;
-            }
-        }
-
-        private void CheckIndex(int index)
-        {
-            if (index < 0 || index >= m_Length)
-            {
-                throw new IndexOutOfRangeException("Index " + index + " is out of range of '" + m_Length + "' Length.");
-            }
-        }
-
         public T[] ToArray()
         {
             T[] result = new T[m_Length];

@@ -19,9 +19,4 @@ namespace UnityEngine.EventSystems
     {
         void OnPointerExit(PointerEventData eventData);
     }
-
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
 }

@@ -305,12 +305,12 @@ namespace ElveNo.Tests.SaveLoad
             StartProgram();
             Assert.Equal(KeyCode.E, AOptionsManager.GetHotkeyManager().GetHotkeyKeyCodePair(HotkeyType.EndTurn).Primary);
             Assert.Equal(KeyCode.G, AOptionsManager.GetHotkeyManager().GetHotkeyKeyCodePair(HotkeyType.ToggleGridKey).Primary);
-            Input.SetKeyHeld(KeyCode.E, true);
+            Input.PressKey(KeyCode.E);
             Assert.True(AInputHandler.GetHotkey(HotkeyType.EndTurn));
-            Input.SetKeyHeld(KeyCode.E, false);
-            Input.SetKeyHeld(KeyCode.Return, true);
+            HeadlessEngine.RunFrame();
+            Input.PressKey(KeyCode.Return);
             Assert.False(AInputHandler.GetHotkey(HotkeyType.EndTurn));
-            Input.SetKeyHeld(KeyCode.Return, false);
+            HeadlessEngine.RunFrame();
         }
 
         [Fact]

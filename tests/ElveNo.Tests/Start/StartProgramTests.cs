@@ -33,7 +33,7 @@ namespace ElveNo.Tests.Start
         public void StartRunsFramesAndQuits()
         {
             var output = new StringWriter();
-            Assert.Equal(0, ElveNo.Start.Program.Run(new StringReader("wait 3\nquit\n"), output));
+            Assert.Equal(0, Run("wait 3\nquit\n", output));
         }
 
         [Fact]
