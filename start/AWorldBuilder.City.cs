@@ -243,7 +243,7 @@ namespace ElveNo.Start
             statObj.AddComponent<ATooltip>();
             dialog.StatPanelPrefab = statObj;
 
-            foreach ((CommandColumnModuleType moduleType, string method) in new[] { (CommandColumnModuleType.CCM_SocialFabric, nameof(AUIManager.ShowSocialFabricDialog)), (CommandColumnModuleType.CCM_Religion, nameof(AUIManager.ShowReligionOverviewDialog)), (CommandColumnModuleType.CCM_Megaproject, nameof(AUIManager.ShowMegaprojectDialog)) })
+            foreach ((CommandColumnModuleType moduleType, string method) in new[] { (CommandColumnModuleType.CCM_SocialFabric, nameof(AUIManager.ShowSocialFabricDialog)), (CommandColumnModuleType.CCM_Religion, nameof(AUIManager.ShowReligionOverviewDialog)), (CommandColumnModuleType.CCM_Megaproject, nameof(AUIManager.ShowMegaprojectDialog)), (CommandColumnModuleType.CCM_Factions, nameof(AUIManager.ShowFactionDialog)) })
             {
                 GameObject moduleObj = CreateUI(moduleType.ToString(), ui.CommandColumn);
                 moduleObj.AddComponent<ACommandColumnModule>().ModuleType = moduleType;

@@ -524,6 +524,8 @@ namespace ElveNo.Start
             AFactionViewDialog factions = ui.FactionViewDialog.AddComponent<AFactionViewDialog>();
             factions.FactionText = CreateText("FactionText", ui.FactionViewDialog, null).gameObject;
             factions.StandingsText = CreateText("StandingsText", ui.FactionViewDialog, null).gameObject;
+            factions.RewardsText = CreateText("RewardsText", ui.FactionViewDialog, null).gameObject;
+            AClickBinding.Bind(CreateButton("CloseButton", ui.FactionViewDialog, "UI-Close"), factions, nameof(AFactionViewDialog.CloseDialog));
             ui.MegaprojectViewDialog.AddComponent<AMegaprojectViewDialog>().LaunchAnim = CreateUI("LaunchAnim", ui.MegaprojectViewDialog);
             BuildMegaprojectDialog(ui);
 

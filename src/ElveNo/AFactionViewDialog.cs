@@ -14,6 +14,8 @@ namespace ElveNo
 		public GameObject FactionText;
 		// One line per active faction: standing and members
 		public GameObject StandingsText;
+		// One line per reward of the player's faction: the card and the standing that grants it
+		public GameObject RewardsText;
 
 		public void Refresh()
 		{
@@ -29,7 +31,7 @@ namespace ElveNo
 			}
 			else
 			{
-				AUIHelpers.SetUIText(FactionText, string.Format("{0} {1}/{2}", AStringTable.Instance.GetString("Game-Faction-" + faction),
+				AUIHelpers.SetUIText(FactionText, string.Format(AStringTable.Instance.GetString("UI-Faction-RankFormat"), AStringTable.Instance.GetString("Game-Faction-" + faction),
 					AFactionManager.Instance.GetPersonalRank(faction, plr), AFactionManager.Instance.GetFactionRank(faction)));
 			}
 			StringBuilder sb = new StringBuilder();
@@ -43,9 +45,18 @@ namespace ElveNo
 				{
 					members.Add(member.GetNationName(true));
 				}
-				sb.AppendLine(string.Format("{0} {1:0} {2}", AStringTable.Instance.GetString("Game-Faction-" + entry.Key), standing, string.Join(", ", members)));
+				sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-Faction-StandingFormat"), AStringTable.Instance.GetString("Game-Faction-" + entry.Key), standing, string.Join(", ", members)));
 			}
 			AUIHelpers.SetUIText(StandingsText, sb.ToString().TrimEnd());
+			sb.Clear();
+			if (!string.IsNullOrEmpty(faction))
+			{
+				foreach (KeyValuePair<string, float> reward in AFactionManager.Instance.GetFactionRewards(faction))
+				{
+					sb.AppendLine(string.Format(AStringTable.Instance.GetString("UI-Faction-RewardFormat"), ADeckManager.Instance.FindCardAuto(reward.Key, DeckZone.DZ_Definition).GetCardTitle(), reward.Value));
+				}
+			}
+			AUIHelpers.SetUIText(RewardsText, sb.ToString().TrimEnd());
 		}
 	}
 }

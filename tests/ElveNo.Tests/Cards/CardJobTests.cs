@@ -117,7 +117,7 @@ namespace ElveNo.Tests.Cards
             CardWorld.Set(p1, "ResCulture", 45f);
             List<string> usable = new List<string>();
             powers.GetUsablePowers(usable, "DomainGovernment", p1, null, CulturePowerType.CPT_Direct, CulturePowerType.CPT_None);
-            Assert.Equal(new List<string> { "CP_INSPIRE" }, usable);
+            Assert.Equal(new List<string> { "CP_INSPIRE", "CP_JOINFACTION" }, usable);
 
             Assert.True(powers.UsePower("CP_INSPIRE", p1, null));
 
