@@ -87,6 +87,7 @@ namespace ElveNo
 
             if (APlayerConfigManager.Instance.AddConfig(nationName, nation))
             {
+                AAchievementManager.Instance.OnCustomNationCreated();
                 // The new-game players can pick the new nation at once
                 if (ANewGameSettingsPanel.Instance != null)
                 {

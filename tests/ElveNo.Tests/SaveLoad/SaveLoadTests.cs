@@ -366,6 +366,7 @@ namespace ElveNo.Tests.SaveLoad
             Assert.DoesNotContain(builder.BaseNationDropdown.options, o => o.text.Equals("Random", StringComparison.OrdinalIgnoreCase));
             builder.NationNameInput.text = "Sylvaran";
             builder.CreateButton.onClick.Invoke();
+            Assert.True(ASteamManager.Instance.GetAchievementComplete("ACH_CUSTOM_NATION"));
             TMP_Dropdown nations = panel.PlayersContainer.GetComponentInChildren<ACustomPlayerEntry>().NationDropdown;
             Assert.Contains(nations.options, o => o.text == "Sylvaran");
         }
