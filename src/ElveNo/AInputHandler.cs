@@ -287,7 +287,7 @@ namespace ElveNo
 			}
 
 			AEntityTile tile = ent as AEntityTile;
-			if (ent is AEntityCharacter)
+			if (ent is AEntityCharacter && ent.PlayerNum == AGame.Instance.GetVisualizedPlayerNum())
 			{
 				ui.ShowArmyPanel(true, SelectedLocation, true);
 			}
@@ -298,7 +298,12 @@ namespace ElveNo
 				{
 					ui.RegionInfoPanel2.GetComponent<ARegionInfoPanel2>().SetCurrentRegion(tile.GetCity(false), true);
 				}
-				if (ent != null)
+				if (ent is AEntityCharacter)
+				{
+					// Another player's unit: its name and owner, not an army of ours
+					ui.ShowUnitInfoPanel(true, ent.gameObject);
+				}
+				else if (ent != null)
 				{
 					ui.SelectedInfoPanel.GetComponent<ATileInfoPanel>().SetTile(SelectedLocation);
 					ui.SelectedInfoPanel.SetActive(true);
