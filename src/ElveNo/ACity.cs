@@ -950,21 +950,21 @@ namespace ElveNo
 			curProgress = gd.GetFloatValue(cStatVassalIntegration);
 			APlayer plr = GetPlayer();
 			totalProgress = (plr != null) ? plr.GetGameValue(cGameValueVassalIntegrationCostNext, false, false, 100f) : 100f;
-			progressPerTurn = GetVassalProsperity();
+			progressPerTurn = GetPopulation() * GetVassalProsperity();
 		}
 
 		public float GetVassalProsperity()
 		{
 			float prosperity = GetComponent<AGameData>().GetFloatValue(cStatVassalProsperity);
 			APlayer plr = GetPlayer();
-			float max = (plr != null) ? plr.GetGameValue(cGameValueVassalProsperityMax, false, false, 10f) : 10f;
+			float max = (plr != null) ? plr.GetGameValue(cGameValueVassalProsperityMax, false, false, 1f) : 1f;
 			return Mathf.Clamp(prosperity, 0f, max);
 		}
 
 		public AResourceEntry GetDestroyVassalPenalty(out float nextCost)
 		{
 			// Breaking a vassal costs culture by its population; the next one costs the same again
-			float cost = GetPopulation() * cDestroyVassalCulturePerPop * (1f + GetComponent<AGameData>().GetFloatValue(cStatVassalIntegration) / 100f);
+			float cost = Mathf.Ceil(GetPopulation() * cDestroyVassalCulturePerPop * (1f + GetComponent<AGameData>().GetFloatValue(cStatVassalIntegration) / 100f));
 			nextCost = cost;
 			return new AResourceEntry(APlayer.cResCulture, cost);
 		}
@@ -1307,7 +1307,7 @@ namespace ElveNo
 			// Vassals grow toward integration
 			if (IsVassal())
 			{
-				gd.AdjustBaseValue(cStatVassalIntegration, GetVassalProsperity(), true);
+				gd.AdjustBaseValue(cStatVassalIntegration, GetPopulation() * GetVassalProsperity(), true);
 			}
 
 			DetermineBonusWorkers();
@@ -1931,7 +1931,7 @@ namespace ElveNo
 			{
 				PrimaryProductionQueue.ClearProductionQueue();
 				gd.SetBaseValue(cStatVassalIntegration, 0f);
-				gd.SetBaseValue(cStatVassalProsperity, Mathf.Max(1f, GetPopulation()));
+				gd.SetBaseValue(cStatVassalProsperity, 1f);
 			}
 			FullRefreshEconomy(true);
 		}

@@ -168,21 +168,22 @@ namespace ElveNo.Tests.Cities
             Assert.False(plr.CanReleaseRegions());
             Assert.Equal(1f, plr.GetComponent<AGameData>().GetFloatValue(APlayer.cStatVassalCount));
 
-            // Vassals grow toward integration by their prosperity each turn
+            // Vassals grow toward integration by their people times their prosperity (a fraction) each turn
+            Assert.Equal(1f, second.GetVassalProsperity());
             CityWorld.TurnStart(plr);
             second.GetIntegrationProgress(out float cur, out float total, out float perTurn);
             Assert.Equal(4f, perTurn);
             Assert.Equal(4f, cur);
             Assert.Equal(100f, total);
 
-            // Taking it back costs culture by its people
+            // Taking it back costs whole culture by its people
             Assert.False(second.CheckCanDestroyVassal(out string failure));
             plr.GetComponent<AGameData>().SetBaseValue(APlayer.cResCulture, 100f);
             Assert.True(second.CheckCanDestroyVassal(out failure), failure);
             ACommandManager.Instance.CommandDestroyVassal(second);
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.False(second.IsVassal());
-            Assert.Equal(100f - 4 * ACity.cDestroyVassalCulturePerPop * 1.04f, plr.GetComponent<AGameData>().GetFloatValue(APlayer.cResCulture), 3);
+            Assert.Equal(100f - 21f, plr.GetComponent<AGameData>().GetFloatValue(APlayer.cResCulture));
         }
 
         [Fact]
