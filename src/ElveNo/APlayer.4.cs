@@ -1376,6 +1376,7 @@ namespace ElveNo {
         }
         PulseReligionSources();
         UpdateResearch();
+        DoFactionBonuses();
       }
       else if (currPhase == GamePhase.cPhasePlayerAction) {
         if (IsEliminated) {

@@ -130,5 +130,29 @@ namespace ElveNo.Tests.Cards
             Assert.True(powers.UsePower("CP_INSPIRE", p1, null));
             Assert.Equal(30f, CardWorld.Data(p1, "ResKnowledge"));
         }
+
+        [Fact]
+        public void FactionRewardIsGrantedOnceAtTheTurnStartItsStandingIsReached()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            Turns.TurnWorld.GiveUnit(p1);
+            ACulturePowerManager powers = p1.GetComponent<ACulturePowerManager>();
+            if (powers.GetCulturePower("CP_JOINFACTION") == null)
+            {
+                powers.LoadXMLs();
+            }
+            // Joined three times: standing 30, past the Wardens' Tithe (25 coin) at 25
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(powers.UsePower("CP_JOINFACTION", p1, null));
+            }
+            CardWorld.Set(p1, "ResCoin", 0f);
+            p1.UpdatePhase(game.TurnCount, GamePhase.cPhaseTurnStart);
+            Assert.Equal(25f, CardWorld.Data(p1, "ResCoin"));
+            CardWorld.Set(p1, "ResCoin", 0f);
+            p1.UpdatePhase(game.TurnCount, GamePhase.cPhaseTurnStart);
+            Assert.Equal(0f, CardWorld.Data(p1, "ResCoin"));
+        }
     }
 }
