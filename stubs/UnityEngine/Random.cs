@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Random (deterministic Xorshift128 generator: the same seed gives the same sequence).
+// Stand-in for UnityEngine's Random (deterministic Xorshift128 generator: the same seed gives the same sequence; seeded differently at each launch, as the engine is).
 namespace UnityEngine
 {
     public static class Random
@@ -10,7 +10,7 @@ namespace UnityEngine
 
         static Random()
         {
-            InitState(0);
+            InitState(System.Environment.TickCount);
         }
 
         public static void InitState(int seed)
