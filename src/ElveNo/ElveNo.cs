@@ -190,7 +190,16 @@ namespace ElveNo
                     }
                 }
 
-                // now try to close the regular dialogs
+                // now try to close the regular dialogs; in a game they are the UI's, and with none
+                // open the game menu comes up
+                if (AUIManager.Instance != null)
+                {
+                    if (!AUIManager.Instance.HandleEscapePressed())
+                    {
+                        AUIManager.Instance.ShowGameMenu();
+                    }
+                    return;
+                }
                 CloseAllDialogs();
 
             }

@@ -86,6 +86,23 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void EscapeClosesTheOpenDialogAndWithNoneOpensTheGameMenu()
+        {
+            UIWorld.CreateAtHumanTurn();
+            AUIManager ui = AUIManager.Instance;
+            UIWorld.Key(KeyCode.F1);
+            Assert.True(ui.InfopediaDialog.activeSelf);
+
+            UIWorld.Key(KeyCode.Escape);
+            HeadlessEngine.RunFrames(2);
+            Assert.False(ui.InfopediaDialog.activeSelf);
+            Assert.False(ui.GameMenu.activeSelf);
+
+            UIWorld.Key(KeyCode.Escape);
+            Assert.True(ui.GameMenu.activeSelf);
+        }
+
+        [Fact]
         public void TheHelpButtonShowsTheLastHelpTopic()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
