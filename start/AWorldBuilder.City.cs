@@ -17,6 +17,8 @@ namespace ElveNo.Start
             GameObject panelObj = ui.CityPanel;
             ACityPanel panel = panelObj.GetComponent<ACityPanel>();
             panel.CloseButton = CreateButton("CloseButton", panelObj, "UI-Close").gameObject;
+            // The city's inset view: opening the panel keeps the game camera's pose, closing puts it back
+            panel.CameraView = CreateUI("CameraView", panelObj).AddComponent<AInsetCameraView>();
 
             GameObject regionObj = CreateUI("RegionInfoPanel", panelObj);
             ARegionInfoPanel2 region = regionObj.AddComponent<ARegionInfoPanel2>();

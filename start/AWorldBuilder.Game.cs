@@ -106,7 +106,12 @@ namespace ElveNo.Start
             map.EmptySettledTileID = "TILE_EMPTY";
             Manager<AMeshTerrain>(world);
             Camera camera = CreateChild("GameCamera", world).AddComponent<Camera>();
-            Manager<AInputHandler>(world).GameCamera = camera;
+            AInputHandler input = Manager<AInputHandler>(world);
+            input.GameCamera = camera;
+            // A strategy camera: at its highest zoom, looking north and down at the map with the
+            // tilt the game's static billboards face (50 degrees), so the screen's up runs north
+            camera.transform.position = new Vector3(0f, input.MaxCameraHeight, 0f);
+            camera.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
             Manager<ACommandManager>(world);
             Manager<ACombatManager>(world);
             Manager<AEntityInfoManager>(world).EntityInfoXMLs = LoadAllData("Data/Entities").ToArray();
