@@ -386,7 +386,13 @@ namespace ElveNo
                 dropdown.AddOptions(choices);
 
                 int index;
-                if (int.TryParse(GetCurrentValue(config), NumberStyles.Integer, CultureInfo.InvariantCulture, out index) && index >= 0 && index < choices.Count)
+                string current = GetCurrentValue(config);
+                if (!int.TryParse(current, NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
+                {
+                    // A default may name its choice (defaultValue="1920x1080") rather than give its index
+                    index = AGame.Split(config.CommaDelimitedChoices).IndexOf(current);
+                }
+                if (index >= 0 && index < choices.Count)
                 {
                     dropdown.value = index; // set before the listener is added
                 }

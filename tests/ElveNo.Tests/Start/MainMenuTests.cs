@@ -146,6 +146,15 @@ namespace ElveNo.Tests.Start
         }
 
         [Fact]
+        public void ADropdownOptionStartsAtTheChoiceItsDefaultNames()
+        {
+            AMainMenuPanel menu = StartMenu();
+            Click(menu.SettingsButton);
+            TMP_Dropdown resolution = menu.OptionsDialog.transform.Find("TabContent/Video/Content/DropdownRow(Clone)").GetComponentInChildren<TMP_Dropdown>();
+            Assert.Equal("1920x1080", resolution.options[resolution.value].text);
+        }
+
+        [Fact]
         public void MessageDialogShowsItsTextAndClosesOnItsButton()
         {
             AMainMenuPanel menu = StartMenu();
