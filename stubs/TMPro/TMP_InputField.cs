@@ -1,4 +1,5 @@
-// Stand-in for TextMesh Pro's TMP_InputField (headless): text, limits and content type are stored; its UnityEvents are real.
+// Stand-in for TextMesh Pro's TMP_InputField (headless): text, limits and content type are stored, the text shown in its text component; its UnityEvents are real.
+using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -70,6 +71,14 @@ namespace TMPro
                     return;
                 }
                 m_Text = newText;
+                // The engine's input field shows its text in its text component: the "Text Area/Text"
+                // child of a default input field
+                Transform shown = transform.Find("Text Area/Text");
+                TMP_Text textComponent = shown != null ? shown.GetComponent<TMP_Text>() : null;
+                if (textComponent != null)
+                {
+                    textComponent.text = m_Text;
+                }
                 onValueChanged.Invoke(m_Text);
             }
         }
