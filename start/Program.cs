@@ -14,9 +14,12 @@ namespace ElveNo.Start
         public const string cArgPersistentDataPath = "-persistentdatapath";
         /// <summary>Command-line setting: the folder of the game's data files (Resources.Root).</summary>
         public const string cArgResourcesRoot = "-resourcesroot";
+        /// <summary>Command-line setting: the first seed of the engine's random draws (else new at each launch).</summary>
+        public const string cArgRandomSeed = "-randomseed";
         /// <summary>Environment settings used when the command line names none.</summary>
         public const string cEnvPersistentDataPath = "ELVENO_PERSISTENT_DATA_PATH";
         public const string cEnvResourcesRoot = "ELVENO_RESOURCES_ROOT";
+        public const string cEnvRandomSeed = "ELVENO_RANDOM_SEED";
 
         public static int Main(string[] args)
         {
@@ -89,6 +92,12 @@ namespace ElveNo.Start
             Resources.Root = !string.IsNullOrEmpty(resources)
                 ? Path.GetFullPath(resources)
                 : Path.Combine(AppContext.BaseDirectory, "Resources");
+            string seed = GetSetting(args, cArgRandomSeed, cEnvRandomSeed);
+            if (!string.IsNullOrEmpty(seed))
+            {
+                // A run that must repeat fixes the draws made before a game seeds them (random nations, bonuses)
+                UnityEngine.Random.InitState(int.Parse(seed, CultureInfo.InvariantCulture));
+            }
         }
 
         private static string GetSetting(string[] args, string argName, string envName)
