@@ -498,7 +498,7 @@ namespace ElveNo
 
 		public void UpdateRegionOverlay()
 		{
-			if (RegionOverlay == null) {
+			if (RegionOverlay == null || RegionOverlay.IsCreated() == false) {
 				return;
 			}
 			RegionOverlay.UpdateExpansionProgressForPlayer(true);
