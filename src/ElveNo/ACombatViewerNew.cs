@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -153,9 +154,13 @@ namespace ElveNo
             }
             if (CVUnitPrefab == null)
             {
+                // Active itself, like a prefab, so its copies show; its hidden holder keeps it off the screen
+                GameObject templates = CreatePart("Templates");
+                templates.SetActive(false);
                 CVUnitPrefab = CreatePart("CVUnit");
-                CVUnitPrefab.SetActive(false);
+                CVUnitPrefab.transform.SetParent(templates.transform);
                 CVUnitPrefab.AddComponent<ACombatViewerUnit>();
+                CVUnitPrefab.AddComponent<TextMeshProUGUI>();
             }
         }
 

@@ -65,7 +65,7 @@ namespace ElveNo.Tests.Combat
             Assert.Equal(capture.CalcCurrentEventIndex(), viewer.GetCurrentEventID());
             ACombatViewerUnit attackerCard = viewer.FindUnit(ACombatCapture.GetUnitProxyID(attacker));
             ACombatViewerUnit defenderCard = viewer.FindUnit(ACombatCapture.GetUnitProxyID(defender));
-            Assert.True(attackerCard.IsRouted);
+            Assert.True(attackerCard.IsRouted && attackerCard.gameObject.activeInHierarchy);
             Assert.Equal(CombatWorld.Health(attacker), attackerCard.Health, 3);
             Assert.True(attackerCard.transform.localPosition.x < 0f && defenderCard.transform.localPosition.x > 0f);
             Assert.True(attackerCard.IsComplete && defenderCard.IsComplete);
