@@ -123,7 +123,9 @@ namespace ElveNo.Start
 
         /// <summary>
         /// The prefabs the game loads by path from Resources: the region event trigger (with no
-        /// events of its own), the text and item flyoffs, the world overlay text and the empty settled tile.
+        /// events of its own), the text and item flyoffs, the world overlay text, the region overlay's
+        /// expansion arrow and cost display (each a text), the marker that follows the pointer while a
+        /// power is aimed at a region, and the empty settled tile.
         /// </summary>
         private static void RegisterResourcePrefabs()
         {
@@ -150,6 +152,14 @@ namespace ElveNo.Start
             GameObject overlayText = CreateUI("WorldOverlayText", PrefabsRoot());
             overlayText.AddComponent<TextMeshProUGUI>();
             Resources.Register("Prefabs/UI/WorldOverlayText", overlayText);
+
+            GameObject expansionArrow = CreateChild("ExpansionArrow", PrefabsRoot());
+            CreateChild("Text", expansionArrow).AddComponent<TextMeshPro>();
+            Resources.Register("Misc/ExpansionArrow", expansionArrow);
+            GameObject expansionCost = CreateChild("ExpansionCostDisplay", PrefabsRoot());
+            expansionCost.AddComponent<TextMeshPro>();
+            Resources.Register("Misc/ExpansionCostDisplay", expansionCost);
+            Resources.Register("RegionTarget", CreateChild("RegionTarget", PrefabsRoot()));
 
             // The empty settled tile a region's new location gets, with two worker slots
             GameObject settled = CreateChild("TILE_EMPTY", PrefabsRoot());

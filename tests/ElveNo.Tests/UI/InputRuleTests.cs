@@ -56,5 +56,22 @@ namespace ElveNo.Tests.UI
             Assert.False(unit.GetComponent<ASelectable>().IsSelected);
             Assert.False(AUIManager.Instance.ArmyPanel.activeSelf);
         }
+
+        [Fact]
+        public void AClickWhileACulturePowerIsAimedUsesThePowerInsteadOfSelecting()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            APlayer plr = game.GetPlayer(1);
+            AEntityCharacter unit = UIWorld.AddUnit(plr, UIWorld.AddLocation("Tile_3_3", Vector3.zero), "Scout");
+            plr.GetComponent<AGameData>().SetBaseValue(APlayer.cResCulture, 20f);
+            plr.SetSelectedCulturePower("CP_INSPIRE");
+            AInputHandler.Instance.SetCursorMode(CursorMode.CM_CultureTarget);
+
+            UIWorld.Click(unit.gameObject);
+
+            Assert.Equal(0f, plr.GetComponent<AGameData>().GetFloatValue(APlayer.cResCulture));
+            Assert.Equal(CursorMode.CM_Normal, AInputHandler.Instance.CursorMode);
+            Assert.Null(AInputHandler.Instance.SelectedEntity);
+        }
     }
 }
