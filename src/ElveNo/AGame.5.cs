@@ -486,6 +486,7 @@ namespace ElveNo
       APlayer neutral = playerObj.GetComponent<APlayer>();
       neutral.PlayerNum = 0;
       neutral.DoSetup(setupState);
+      neutral.LoadGameValues();
       Players.Add(neutral);
       neutral.DoFirstTimeSetup();
       return neutral;

@@ -105,6 +105,8 @@ namespace ElveNo.Tests.NewGame
             // Every AI has its own personality.
             Assert.Equal(2, personalities.Count);
             Assert.DoesNotContain(PlayerAIPersonality.AIP_Default.ToString(), personalities);
+            // Every player, the neutral player 0 too, has the game values.
+            Assert.All(AGame.Instance.Players, plr => Assert.True(plr.TryGetGameValue(ACity.cGameValueReligionSpreadDistance, out float _)));
         }
 
         [Fact]

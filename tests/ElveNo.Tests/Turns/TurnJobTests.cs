@@ -38,5 +38,17 @@ namespace ElveNo.Tests.Turns
             Assert.True(TurnWorld.RunUntil(() => game.TurnCount >= 20, 5000), "stuck at turn " + game.TurnCount + " player " + game.GetCurrentPlayerNum() + " " + game.CurrentPhase);
             Assert.False(game.IsGameOver);
         }
+
+        [Fact]
+        public void AnAITrainsNoMoreMeleeUnitsThanItsLimitAllows()
+        {
+            AGame game = TurnWorld.Create(1, 1);
+            APlayer ai = game.GetPlayer(2);
+            for (int i = 0; i < ai.GetGameValueInt("AIUnitTagCountLimit-Melee"); i++)
+            {
+                TurnWorld.GiveUnit(ai).TagDict.AddTag("Melee");
+            }
+            Assert.False(ai.GetComponent<APlayerAI>().CheckUnitLimit(AEntityInfoManager.Instance.Get("U_WARRIOR"), ai));
+        }
     }
 }
