@@ -198,6 +198,12 @@ namespace ElveNo
 
         public virtual void OnGameDataChange(string dataName, float deltaVal)
         {
+            // A region's income follows its data (an event's food...); its own projections are the refresh's
+            ACity city = GetComponent<ACity>();
+            if (city != null && !dataName.StartsWith(AGame.cProjectedResource))
+            {
+                city.CheckRefreshEconomy();
+            }
         }
 
         public void DestroyEntity(bool p0 = false, bool p1 = false, bool p2 = false, bool p3 = false)

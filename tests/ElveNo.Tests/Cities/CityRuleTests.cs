@@ -61,6 +61,18 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AnEventThatChangesARegionsYieldShowsInItsIncomeAtOnce()
+        {
+            CityWorld.Create(2);
+            ACity city = CityWorld.Player(1).GetAllCities()[0];
+            city.GetTile().TagDict.AddTag("CityCenter");
+            city.FullRefreshEconomy(false);
+            // Good Harvest: +5 food on the player's city centres
+            ADeckManager.Instance.FindCardAuto("EVENTS-GOODHARVEST").Play(null, null, CityWorld.Player(1));
+            Assert.Equal(5f, city.GetProjectedIncome(ACity.cResCityFood));
+        }
+
+        [Fact]
         public void GrowthStopsAtTheRegionLimitAndRushCostsCoinForWhatIsMissing()
         {
             CityWorld.Create(2);
