@@ -1255,9 +1255,6 @@ namespace ElveNo
 			AGameData gd = GetComponent<AGameData>();
 			APlayer plr = GetPlayer();
 
-			// Trade: imports are paid to the exporting player, the goods come in
-			PayForImports(plr);
-
 			// Growth
 			float food = GetFoodStored() + GetProjectedIncome(cResCityFood);
 			int pop = GetPopulation();
@@ -1300,6 +1297,9 @@ namespace ElveNo
 					}
 				}
 			}
+
+			// Trade: imports are paid to the exporting player from the coin held, this turn's income in
+			PayForImports(plr);
 
 			// Faith spreads the region's religion: at home, and to the regions around
 			SpreadReligion(plr);
@@ -1570,6 +1570,14 @@ namespace ElveNo
 						playerShare.Contents.Add(entry);
 					}
 				}
+				// The imports are paid from the owner's coin
+				foreach (ATradeEntry trade in TradeEntries)
+				{
+					if (trade != null && trade.Active && trade.Import && !string.IsNullOrEmpty(trade.GoodsType))
+					{
+						playerShare.AddEntry(new AResourceEntry(APlayer.cResCoin, -GetImportCost(plr, trade.GoodsType)));
+					}
+				}
 				AGameData pgd = plr.GetComponent<AGameData>();
 				pgd.RemoveBuffs(buffRoot);
 				pgd.CreateBuffsFromManifest(playerShare, "Region", cCityIncomeBuffRoot + cityID, true);
@@ -1587,7 +1595,6 @@ namespace ElveNo
 				return;
 			}
 			Dictionary<string, ATradeSource> sources = plr.GetTradeImportSources();
-			AGameData pgd = plr.GetComponent<AGameData>();
 			foreach (ATradeEntry trade in TradeEntries)
 			{
 				if (trade == null || !trade.Active || !trade.Import || string.IsNullOrEmpty(trade.GoodsType))
@@ -1596,7 +1603,12 @@ namespace ElveNo
 				}
 				ATradeSource source;
 				float cost = GetImportCost(plr, trade.GoodsType);
-				pgd.AdjustBaseValue(APlayer.cResCoin, -cost, true);
+				// Paid whole from the coin held, never in part; one the treasury can't pay stops
+				if (!plr.CanPay(new AResourceEntry(APlayer.cResCoin, cost), true))
+				{
+					ClearTradeEntry(TradeEntries.IndexOf(trade));
+					continue;
+				}
 				if (sources.TryGetValue(trade.GoodsType, out source) && source.SourcePlayer != plr.PlayerNum)
 				{
 					APlayer seller = AGame.Instance.GetPlayer(source.SourcePlayer);

@@ -134,6 +134,25 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AnImportsCostIsProjectedAndTheCoinHeldMustPayItWholeOrTheImportStops()
+        {
+            CityWorld.Create(2);
+            APlayer buyer = CityWorld.Player(2);
+            CityWorld.Meet(CityWorld.Player(1), buyer, DiplomaticRelationship.DR_Peace);
+            ACity maker = CityWorld.City(1, 3, 3, 1, (AGame.cGameDataGoodsPrefix + "Tools", 2f));
+            ACity user = CityWorld.City(2, 8, 8, 1);
+            buyer.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 5f);
+            Assert.True(maker.SetTradeEntry(1, "Tools", out string failure), failure);
+            Assert.True(user.SetTradeEntry(0, "Tools", out failure), failure);
+            // Tools cost 6 a turn
+            Assert.Equal(-6f, CityWorld.Res(buyer, AGame.cProjectedResource + "-" + APlayer.cResCoin), 3);
+
+            CityWorld.TurnStart(buyer);
+            Assert.Equal(5f, CityWorld.Res(buyer, APlayer.cResCoin));
+            Assert.Equal(0f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+        }
+
+        [Fact]
         public void ReligionCannotBeFoundedTwiceNorInAnotherPlayersRegionNorBySecularPlayers()
         {
             AGame game = CityWorld.Create(2);
