@@ -59,6 +59,18 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AnEventThatChangesARegionsYieldShowsInItsIncomeAtOnce()
+        {
+            CityWorld.Create(2);
+            ACity city = CityWorld.Player(1).GetAllCities()[0];
+            city.GetTile().TagDict.AddTag("CityCenter");
+            city.FullRefreshEconomy(false);
+            // Good Harvest: +5 food on the player's city centres
+            ADeckManager.Instance.FindCardAuto("EVENTS-GOODHARVEST").Play(null, null, CityWorld.Player(1));
+            Assert.Equal(5f, city.GetProjectedIncome(ACity.cResCityFood));
+        }
+
+        [Fact]
         public void GrowthStopsAtTheRegionLimitAndRushCostsCoinForWhatIsMissing()
         {
             CityWorld.Create(2);
@@ -117,6 +129,25 @@ namespace ElveNo.Tests.Cities
             late.SetDiplomaticRelationship(seller.PlayerNum, DiplomaticRelationship.DR_War, false);
             late.ResetTradeCache();
             Assert.False(late.HasTradeImportAccess("Gems"));
+        }
+
+        [Fact]
+        public void AnImportsCostIsProjectedAndTheCoinHeldMustPayItWholeOrTheImportStops()
+        {
+            CityWorld.Create(2);
+            APlayer buyer = CityWorld.Player(2);
+            CityWorld.Meet(CityWorld.Player(1), buyer, DiplomaticRelationship.DR_Peace);
+            ACity maker = CityWorld.City(1, 3, 3, 1, (AGame.cGameDataGoodsPrefix + "Tools", 2f));
+            ACity user = CityWorld.City(2, 8, 8, 1);
+            buyer.GetComponent<AGameData>().SetBaseValue(APlayer.cResCoin, 5f);
+            Assert.True(maker.SetTradeEntry(1, "Tools", out string failure), failure);
+            Assert.True(user.SetTradeEntry(0, "Tools", out failure), failure);
+            // Tools cost 6 a turn
+            Assert.Equal(-6f, CityWorld.Res(buyer, AGame.cProjectedResource + "-" + APlayer.cResCoin), 3);
+
+            CityWorld.TurnStart(buyer);
+            Assert.Equal(5f, CityWorld.Res(buyer, APlayer.cResCoin));
+            Assert.Equal(0f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
         }
 
         [Fact]
