@@ -247,7 +247,7 @@ namespace ElveNo
 			{
 				return name;
 			}
-			return tile != null ? tile.TypeID : gameObject.name;
+			return tile != null ? tile.GetDisplayName() : gameObject.name;
 		}
 
 		public bool IsVassal()

@@ -50,7 +50,7 @@ namespace ElveNo
 				{
 					continue;
 				}
-				sb.AppendLine(string.Format("{0} {1:0}/{2:0} ({3})", ei.ID, queue.GetProductionPoints(ei), queue.GetCost(ei, City), City.GetTurnsToBuild(ei)));
+				sb.AppendLine(string.Format("{0} {1:0}/{2:0} ({3})", ei.GetDisplayName(City.GetPlayer()), queue.GetProductionPoints(ei), queue.GetCost(ei, City), City.GetTurnsToBuild(ei)));
 			}
 			if (queue.IsEmpty())
 			{
@@ -98,7 +98,7 @@ namespace ElveNo
 				GameObject option = Instantiate(BuildOptionPrefab, BuildOptionContainer.transform);
 				option.name = entry.EntityInfo.ID;
 				option.SetActive(true);
-				AUIHelpers.SetFirstChildTMPTextOrTextRecursively(option.transform, entry.EntityInfo.ID);
+				AUIHelpers.SetFirstChildTMPTextOrTextRecursively(option.transform, entry.EntityInfo.GetDisplayName(plr));
 				string entityID = entry.EntityInfo.ID;
 				Button button = option.GetComponent<Button>();
 				if (button != null)
