@@ -37,6 +37,8 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void RunFrame()
         {
+            // A destroy the host queued between frames is done before this frame, as Unity ends it with the frame it was called in.
+            ProcessDestroys();
             Time.BeginFrame();
 
             foreach (MonoBehaviour mb in SnapshotBehaviours())

@@ -16,6 +16,7 @@ namespace ElveNo.Tests.NewGame
         private static void BuildMenu()
         {
             HeadlessEngine.Reset();
+            HeadlessEngine.RethrowExceptions = true;
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ElveNoNewGame-" + Guid.NewGuid().ToString("N"));
             AWorldBuilder.BuildMainMenu();
             HeadlessEngine.RunFrames(3);
