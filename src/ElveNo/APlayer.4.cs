@@ -2222,6 +2222,7 @@ namespace ElveNo {
         return false;
       }
       gd.AdjustBaseValue(costRes, -costVal, true);
+      OnGameDataChange(costRes, -costVal);
       float cost = city.PrimaryProductionQueue.GetCost(entityInfo, city);
       city.PrimaryProductionQueue.SetProgressForQueueItem(queueIndex, cost, false);
       return true;

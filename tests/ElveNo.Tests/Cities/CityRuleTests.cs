@@ -59,6 +59,25 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void ARushPaidWithAllTheCoinHeldTakesItsInterestOffTheProjectedIncome()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ACity city = CityWorld.City(1, 3, 3, 1);
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValueAsBool(APlayer.cCanRushProduction, true);
+            gd.SetBaseValue(APlayer.cResCoin, 60f);
+            plr.UpdateInterestBuff();
+            string projected = AGame.cProjectedResource + "-" + APlayer.cResCoin;
+            float before = CityWorld.Res(plr, projected);
+            city.PrimaryProductionQueue.AddToProductionQueue("B_GRANARY", 0);
+            Assert.True(plr.RushProduction(AEntityInfoManager.Instance.Get("B_GRANARY"), city, out string failure), failure);
+            // The 3 interest (5% of the 60 held) goes with the coin
+            Assert.Equal(0f, gd.GetFloatValue(APlayer.cResCoin));
+            Assert.Equal(before - 3f, CityWorld.Res(plr, projected));
+        }
+
+        [Fact]
         public void AnEventThatChangesARegionsYieldShowsInItsIncomeAtOnce()
         {
             CityWorld.Create(2);
