@@ -402,6 +402,7 @@ namespace ElveNo
 			if (ui.CityPanel.activeSelf)
 			{
 				ui.CityPanel.GetComponent<ACityPanel>().SetTabMode(tabMode);
+				ui.CityPanel.GetComponent<ACityPanel>().Refresh();
 			}
 		}
 
