@@ -55,6 +55,10 @@ namespace ElveNo.Tests.Combat
         public void AttackOnAnEnemyCityTakesIt()
         {
             AGame game = CombatWorld.Build();
+            // The game's UI manager, through which the loser's game over opens its result dialog
+            GameObject ui = new GameObject("UIManager");
+            ui.SetActive(false);
+            AUIManager.Instance = ui.AddComponent<AUIManager>();
             ALocation from = CombatWorld.Location(0, 0);
             ALocation cityLoc = CombatWorld.Location(1, 0);
             cityLoc.PlayerNum = 2;

@@ -29,6 +29,8 @@ namespace ElveNo.Tests.Combat
             GameObject minimap = new GameObject("MinimapPanel");
             minimap.AddComponent<AMinimapPanel>();
             minimap.SetActive(false);
+            // No UI but where a test gives it
+            AUIManager.Instance = null;
             new GameObject("CombatManager").AddComponent<ACombatManager>();
             new GameObject("CommandManager").AddComponent<ACommandManager>();
             AMapController map = new GameObject("MapController").AddComponent<AMapController>();
