@@ -1203,13 +1203,14 @@ namespace ElveNo
 		public void Start()
 		{
 			// A city new on the map (one restored from a save has its region already): its tile's
-			// owner's, its own location its region and owned by it, its population its workers, its
-			// income shown from the start
+			// owner's, its own location its region and owned by it, a name from its owner's city
+			// names, its population its workers, its income shown from the start
 			AEntityTile tile = GetTile();
 			if (ControlledLocations.Count == 0 && tile != null && tile.CurrentLoc != null)
 			{
 				PlayerNum = tile.PlayerNum;
 				ControlledLocations.Add(tile.CurrentLoc.TileCoord);
+				GetComponent<AGameData>().SetBaseValue(AEntity.cEntityName, AGame.Instance.GetRandomName(GetPlayer().GetCityNameCollection()));
 				GetComponent<AWorkerManager>().AddWorkers(GetPopulation());
 				GetPlayer().ResetCityCache(true);
 				tile.CurrentLoc.SetPlayer(PlayerNum);

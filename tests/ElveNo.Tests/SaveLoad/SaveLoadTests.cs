@@ -121,7 +121,7 @@ namespace ElveNo.Tests.SaveLoad
                 {
                     continue;
                 }
-                entities.Add(string.Format("entity {0} player {1} at {2}", ent.GetUniqueID(), ent.PlayerNum, ent.CurrentLoc != null ? ent.CurrentLoc.TileCoord.ToString() : "-"));
+                entities.Add(string.Format("entity {0} player {1} at {2} {3}", ent.GetUniqueID(), ent.PlayerNum, ent.CurrentLoc != null ? ent.CurrentLoc.TileCoord.ToString() : "-", ent.GetComponent<ACity>() != null ? ent.GetComponent<ACity>().GetDisplayName() : ""));
             }
             entities.Sort(StringComparer.Ordinal);
             lines.AddRange(entities);
@@ -159,6 +159,10 @@ namespace ElveNo.Tests.SaveLoad
             AGame savedGame = AGame.Instance;
             List<string> before = DescribeGame();
             Assert.Contains(before, line => line.StartsWith("entity ", StringComparison.Ordinal));
+            // The capital is named from its owner's city names
+            ACity capital = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
+            var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AGame.Instance);
+            Assert.Contains(capital.GetDisplayName(), tables[capital.GetPlayer().GetCityNameCollection()].Names);
 
             // Game menu: Save, a new slot
             ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
