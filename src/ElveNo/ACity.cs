@@ -684,7 +684,7 @@ namespace ElveNo
 			float cost = GetExpansionPointsPerTile() * terrainCost * (1f + 0.25f * ControlledLocations.Count);
 			if (plr != null && plr.GetSocialFabricActive())
 			{
-				cost *= 1f - plr.GetGameValue(APlayer.cGameValueSocialFabricExpansionCostReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainExploration);
+				cost *= 1f - plr.GetGameValue(APlayer.cGameValueSocialFabricExpansionCostReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
 			}
 			return Mathf.Max(1f, cost);
 		}
@@ -725,7 +725,7 @@ namespace ElveNo
 				delta += plr.GetTotalWarUnrest();
 				if (plr.GetSocialFabricActive())
 				{
-					delta -= plr.GetGameValue(APlayer.cGameValueSocialFabricUnrestReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
+					delta -= plr.GetGameValue(APlayer.cGameValueSocialFabricUnrestReduction, false, false, 0f) * plr.GetSocialFabricValue(ADomainManager.cDomainArts);
 				}
 			}
 			delta -= GetComponent<AGameData>().GetFloatValue(cStatUnrestSuppression);

@@ -273,7 +273,11 @@ namespace ElveNo.Tests.Cities
             plr.InitSocialFabric();
             AGameData gd = plr.GetComponent<AGameData>();
             gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            gd.SetBaseValue(APlayer.cSocialFabricActive, 1f);
             float before = plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
+            ACity city = plr.GetAllCities()[0];
+            float cost = city.ComputeExpansionCost(CityWorld.Location(11, 0), 1);
+            float unrest = city.GetUnrestDelta();
 
             ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { ADomainManager.cDomainGovernment, 3 } });
             ACommandManager.Instance.ExecuteCommands(true);
@@ -284,6 +288,9 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal(before + 2f, plr.GetSocialFabricValue(ADomainManager.cDomainGovernment));
             Assert.Equal(0f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
+            // Government takes 5% a point off the expansion cost and leaves the unrest to Arts
+            Assert.Equal(cost * 0.9f, city.ComputeExpansionCost(CityWorld.Location(11, 0), 1), 3);
+            Assert.Equal(unrest, city.GetUnrestDelta());
         }
     }
 }
