@@ -59,11 +59,13 @@ namespace ElveNo.Tests.UI
             tile.CurrentLoc = loc;
             ACity city = obj.AddComponent<ACity>();
             city.PlayerNum = plr.PlayerNum;
-            gd.SetBaseValue(AEntity.cEntityName, cityName);
             obj.AddComponent<ASelectable>();
             loc.Entities.Add(tile);
             plr.Entities.Add(tile);
             obj.SetActive(true);
+            // Named once on the map (its start names a new city), as a rename does
+            HeadlessEngine.RunFrame();
+            gd.SetBaseValue(AEntity.cEntityName, cityName);
             return tile;
         }
 
