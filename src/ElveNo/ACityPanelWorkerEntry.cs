@@ -80,7 +80,7 @@ namespace ElveNo
 			StringBuilder sb = new StringBuilder();
 			foreach (AWorkerEntryEconElement element in Outputs)
 			{
-				sb.AppendLine(string.Format("{0} {1:0.##}", element.ID, element.Quantity));
+				sb.AppendLine(string.Format("{0} {1:0.##}", AGame.Instance.GetGameDataDisplayName(element.ID), element.Quantity));
 			}
 			AUIHelpers.SetUIText(OutputText, sb.ToString().TrimEnd());
 
