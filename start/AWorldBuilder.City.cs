@@ -48,13 +48,13 @@ namespace ElveNo.Start
             {
                 ATabModeButtonMapping map = new ATabModeButtonMapping();
                 map.TabMode = mode;
-                map.TabButtonOn = CreateText(mode + "On", tabs, null).gameObject;
-                map.TabButtonOff = CreateButton(mode.ToString(), tabs, null).gameObject;
+                map.TabButtonOn = CreateText(mode + "On", tabs, "UI-City-" + mode).gameObject;
+                map.TabButtonOff = CreateButton(mode.ToString(), tabs, "UI-City-" + mode).gameObject;
                 map.ContentPanel = content;
                 panel.TabModeButtonMaps.Add(map);
             }
 
-            panel.ReleaseAsVassalButtonOuter = CreateDisplayButton("ReleaseAsVassalButton", panelObj);
+            panel.ReleaseAsVassalButtonOuter = CreateDisplayButton("ReleaseAsVassalButton", panelObj, "UI-CityPanel-ReleaseAsVassal");
         }
 
         private static GameObject BuildCityWorkersTab(GameObject panelObj, GameObject entryPrefab)
@@ -94,11 +94,11 @@ namespace ElveNo.Start
             goods.ImportContainer = CreateUI("Slots", goods.ImportPanel);
             goods.ExportPanel = CreateUI("ExportPanel", goods.MarketPanel);
             goods.ExportContainer = CreateUI("Slots", goods.ExportPanel);
-            goods.ExportChangeRegionButton = CreateButton("ChangeRegionButton", goods.ExportPanel, null).gameObject;
+            goods.ExportChangeRegionButton = CreateButton("ChangeRegionButton", goods.ExportPanel, "UI-ImportExport-ChangeDestination").gameObject;
             goods.ExportRegionNameLabel = CreateText("RegionNameLabel", goods.ExportPanel, null).gameObject;
             GameObject slot = CreateUI("MarketSlot", PrefabsRoot());
             AMarketSlotEntry slotEntry = slot.AddComponent<AMarketSlotEntry>();
-            Button addButton = CreateButton("AddButton", slot, null);
+            Button addButton = CreateButton("AddButton", slot, "UI-Trade-Add");
             addButton.gameObject.AddComponent<ATooltip>();
             AClickBinding.Bind(addButton, slotEntry, nameof(AMarketSlotEntry.OnMarketAddButtonClicked));
             slotEntry.AddButton = addButton.gameObject;
@@ -188,7 +188,7 @@ namespace ElveNo.Start
             overview.PlayerEntryContainer = CreateUI("Players", overviewObj);
             GameObject entryObj = CreateUI("PlayerOverviewEntry", PrefabsRoot());
             APlayerOverviewEntry entry = entryObj.AddComponent<APlayerOverviewEntry>();
-            entry.MainButton = CreateButton("MainButton", entryObj, null).gameObject;
+            entry.MainButton = CreateButton("MainButton", entryObj, "UI-Diplomacy-ViewPlayer").gameObject;
             entry.MainButton.AddComponent<ATooltip>();
             ADiplomacyPlayerInfoHelper info = entryObj.AddComponent<ADiplomacyPlayerInfoHelper>();
             info.PlayerName = CreateText("PlayerName", entryObj, null).gameObject;
@@ -245,11 +245,11 @@ namespace ElveNo.Start
             statObj.AddComponent<ATooltip>();
             dialog.StatPanelPrefab = statObj;
 
-            foreach ((CommandColumnModuleType moduleType, string method) in new[] { (CommandColumnModuleType.CCM_SocialFabric, nameof(AUIManager.ShowSocialFabricDialog)), (CommandColumnModuleType.CCM_Religion, nameof(AUIManager.ShowReligionOverviewDialog)), (CommandColumnModuleType.CCM_Megaproject, nameof(AUIManager.ShowMegaprojectDialog)), (CommandColumnModuleType.CCM_Factions, nameof(AUIManager.ShowFactionDialog)) })
+            foreach ((CommandColumnModuleType moduleType, string method, string locKey) in new[] { (CommandColumnModuleType.CCM_SocialFabric, nameof(AUIManager.ShowSocialFabricDialog), "UI-SocialFabricPanel-Title"), (CommandColumnModuleType.CCM_Religion, nameof(AUIManager.ShowReligionOverviewDialog), "UI-Religions"), (CommandColumnModuleType.CCM_Megaproject, nameof(AUIManager.ShowMegaprojectDialog), "UI-Megaprojects"), (CommandColumnModuleType.CCM_Factions, nameof(AUIManager.ShowFactionDialog), "UI-Factions") })
             {
                 GameObject moduleObj = CreateUI(moduleType.ToString(), ui.CommandColumn);
                 moduleObj.AddComponent<ACommandColumnModule>().ModuleType = moduleType;
-                AClickBinding.Bind(CreateButton("Button", moduleObj, null), ui, method);
+                AClickBinding.Bind(CreateButton("Button", moduleObj, locKey), ui, method);
             }
         }
 
@@ -279,24 +279,24 @@ namespace ElveNo.Start
             panel.RegionNameInputField.AddComponent<TMP_InputField>();
             panel.RegionNameInputPlaceholder = CreateText("Placeholder", panel.RegionNameInputField, null).gameObject;
             panel.RegionNameInputText = CreateText("Text", panel.RegionNameInputField, null).gameObject;
-            panel.RegionRenameButton = CreateButton("RegionRenameButton", panelObj, null).gameObject;
+            panel.RegionRenameButton = CreateButton("RegionRenameButton", panelObj, "UI-VassalPanel-Rename").gameObject;
             panel.FlagImage = CreateImage("FlagImage", panelObj);
-            panel.CycleArrowBack = CreateButton("CycleArrowBack", panelObj, null).gameObject;
-            panel.CycleArrowForward = CreateButton("CycleArrowForward", panelObj, null).gameObject;
+            panel.CycleArrowBack = CreateButton("CycleArrowBack", panelObj, "UI-Back").gameObject;
+            panel.CycleArrowForward = CreateButton("CycleArrowForward", panelObj, "UI-Next").gameObject;
             panel.IntegrationMeterPanel = CreateUI("IntegrationMeterPanel", panelObj);
             panel.IntegrationMeterPanel.AddComponent<ATooltip>();
             panel.IntegrationStatusText = CreateText("IntegrationStatusText", panel.IntegrationMeterPanel, null).gameObject;
             panel.IntegrationTurnsRemaining = CreateText("IntegrationTurnsRemaining", panel.IntegrationMeterPanel, null).gameObject;
             panel.IntegrationMeterFill = CreateImage("IntegrationMeterFill", panel.IntegrationMeterPanel);
             panel.IntegrationMeterFillPreview = CreateImage("IntegrationMeterFillPreview", panel.IntegrationMeterPanel);
-            panel.IntegrationCompleteButton = CreateButton("IntegrationCompleteButton", panelObj, null).gameObject;
+            panel.IntegrationCompleteButton = CreateButton("IntegrationCompleteButton", panelObj, "TILEACTIONS-VASSAL_INTEGRATE-CardTitle").gameObject;
             panel.IntegrationCompleteButton.AddComponent<ATooltip>();
             panel.IntegrationButtonCostResourceValue = CreateText("Cost", panel.IntegrationCompleteButton, null).gameObject;
-            panel.IntegrationCompleteButtonInvalid = CreateButton("IntegrationCompleteButtonInvalid", panelObj, null).gameObject;
+            panel.IntegrationCompleteButtonInvalid = CreateButton("IntegrationCompleteButtonInvalid", panelObj, "TILEACTIONS-VASSAL_INTEGRATE-CardTitle").gameObject;
             panel.IntegrationCompleteButtonInvalid.AddComponent<ATooltip>();
             panel.IntegrationButtonCostResourceValueInvalid = CreateText("Cost", panel.IntegrationCompleteButtonInvalid, null).gameObject;
             panel.ProsperityValue = CreateText("ProsperityValue", panelObj, null).gameObject;
-            panel.ProsperityLabel = CreateText("ProsperityLabel", panelObj, null).gameObject;
+            panel.ProsperityLabel = CreateText("ProsperityLabel", panelObj, "UI-VassalPanel-Prosperity").gameObject;
             panel.ProsperityLabel.AddComponent<ATooltip>();
             panel.PopulationValue = CreateText("PopulationValue", panelObj, null).gameObject;
             panel.BuildingPanel = CreateUI("BuildingPanel", panelObj);
@@ -305,7 +305,7 @@ namespace ElveNo.Start
             building.GetComponent<ASimpleDisplayElement>().Icon = CreateUI("Icon", building);
             building.GetComponent<ASimpleDisplayElement>().Icon.AddComponent<Image>();
             panel.BuildingEntryPrefab = building;
-            panel.DestroyButton = CreateButton("DestroyButton", panelObj, null).gameObject;
+            panel.DestroyButton = CreateButton("DestroyButton", panelObj, "UI-VassalPanel-Destroy").gameObject;
             panel.DestroyButton.AddComponent<ATooltip>();
             panel.DestroyButtonCostResourceValue = CreateText("Cost", panel.DestroyButton, null).gameObject;
             panel.ResourcesPanel = CreateUI("ResourcesPanel", panelObj);
@@ -344,8 +344,8 @@ namespace ElveNo.Start
             create.CustomNameInput.AddComponent<TMP_InputField>();
             create.Building1NameInput = CreateUI("Building1NameInput", createObj);
             create.Building1NameInput.AddComponent<TMP_InputField>();
-            create.IconCycleButtonNext = CreateButton("IconCycleButtonNext", createObj, null).gameObject;
-            create.IconCycleButtonPrev = CreateButton("IconCycleButtonPrev", createObj, null).gameObject;
+            create.IconCycleButtonNext = CreateButton("IconCycleButtonNext", createObj, "UI-Next").gameObject;
+            create.IconCycleButtonPrev = CreateButton("IconCycleButtonPrev", createObj, "UI-Back").gameObject;
             create.CreateButton = CreateButton("CreateButton", createObj, "UI-Religion-Create").gameObject;
             create.CancelButton = CreateButton("CancelButton", createObj, "UI-Cancel").gameObject;
             create.CloseButton = CreateButton("CloseButton", createObj, "UI-Close").gameObject;

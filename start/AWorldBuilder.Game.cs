@@ -353,6 +353,7 @@ namespace ElveNo.Start
             ui.Watermark.AddComponent<Text>();
             ui.TurnStartReminder.AddComponent<Animator>();
             ui.HotseatBlockerNextButton.AddComponent<Button>();
+            CreateText("Text", ui.HotseatBlockerNextButton, "UI-HotSeat-BlockerNextButton");
             // The hotseat blocker holds its inner panel, which holds the text and the next button
             ui.HotseatInternalPanel.transform.SetParent(ui.HotseatBlockerPanel.transform, false);
             foreach (GameObject part in new[] { ui.HotseatBlockerText, ui.HotseatBlockerNextButton })
@@ -372,7 +373,7 @@ namespace ElveNo.Start
                 part.SetActive(true);
             }
             AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
-            undo.ButtonObj = CreateButton("Button", ui.UndoButton, null).gameObject;
+            undo.ButtonObj = CreateButton("Button", ui.UndoButton, "UI-Options-UndoKey").gameObject;
             undo.UndoActionImage = CreateImage("UndoActionImage", ui.UndoButton);
             ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
             chat.ChatInput = CreateUI("ChatInput", ui.ChatPanel);
@@ -505,8 +506,8 @@ namespace ElveNo.Start
             help.HelpDontShowToggle = CreateUI("HelpDontShowToggle", ui.ViewHelpDialog);
             help.HelpDontShowToggle.AddComponent<Toggle>();
             help.HelpDontShowToggleText = CreateText("HelpDontShowToggleText", ui.ViewHelpDialog, null).gameObject;
-            help.HelpCycleNextButton = CreateButton("HelpCycleNextButton", ui.ViewHelpDialog, null).gameObject;
-            help.HelpCyclePrevButton = CreateButton("HelpCyclePrevButton", ui.ViewHelpDialog, null).gameObject;
+            help.HelpCycleNextButton = CreateButton("HelpCycleNextButton", ui.ViewHelpDialog, "UI-Next").gameObject;
+            help.HelpCyclePrevButton = CreateButton("HelpCyclePrevButton", ui.ViewHelpDialog, "UI-Back").gameObject;
 
             foreach (CommandColumnModuleType moduleType in new[] { CommandColumnModuleType.CCM_Tech, CommandColumnModuleType.CCM_Culture, CommandColumnModuleType.CCM_Domains })
             {
@@ -663,9 +664,9 @@ namespace ElveNo.Start
         // Helpers ---------------------------------------------------------------------------------------------
 
         /// <summary>A display element button: a button with its label, the button itself as the redirector (with a tooltip).</summary>
-        private static GameObject CreateDisplayButton(string name, GameObject parent)
+        private static GameObject CreateDisplayButton(string name, GameObject parent, string locKey = null)
         {
-            Button button = CreateButton(name, parent, null);
+            Button button = CreateButton(name, parent, locKey);
             button.gameObject.AddComponent<ATooltip>();
             ASimpleDisplayElement element = button.gameObject.AddComponent<ASimpleDisplayElement>();
             element.Label = ButtonLabel(button).gameObject;
