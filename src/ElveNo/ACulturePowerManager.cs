@@ -332,6 +332,11 @@ namespace ElveNo
 				return false;
 			}
 			AEntity created = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, forPlayer, loc), info.ID, loc, forPlayer.PlayerNum, false);
+			// A town is named from its owner's town names, as a city is from its city names
+			if (created != null && power.EffectType == CultureEffectType.CET_SpawnTown)
+			{
+				created.GetComponent<AGameData>().SetBaseValue(AEntity.cEntityName, AGame.Instance.GetRandomName(forPlayer.GetTownNameCollection()));
+			}
 			return created != null;
 		}
 

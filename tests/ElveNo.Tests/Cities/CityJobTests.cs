@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -198,6 +199,29 @@ namespace ElveNo.Tests.Cities
             Assert.Equal(20f, gd.GetFloatValue(APlayer.cResCoin));
             Assert.True(home.HasBuilding(AReligionInfo.cCreateReligionStartingBuildingEntity));
             Assert.True(ACity.IsReligionReal(founder.GetReligion()));
+        }
+
+        [Fact]
+        public void TheFoundTownPowerNamesTheTownFromItsOwnersTownNames()
+        {
+            AGame game = CityWorld.Create(2);
+            typeof(AGame).GetMethod("CreateNameTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+            APlayer plr = CityWorld.Player(1);
+            ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
+            if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
+            {
+                powers.LoadXMLs();
+            }
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
+            gd.SetBaseValue(APlayer.cResCulture, 40f);
+            ALocation loc = CityWorld.Location(20, 20);
+            AMapController.Instance.Terrains[loc.TerrainType] = new ATerrainType { ID = loc.TerrainType, Tags = { "Land" } };
+            Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
+
+            AEntity town = loc.Entities.Find(e => e.TypeID == "B_TOWN");
+            var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            Assert.Contains(town.GetEntityName(), tables[plr.GetTownNameCollection()].Names);
         }
 
         [Fact]
