@@ -207,6 +207,12 @@ namespace ElveNo.Start
                         model.AddComponent<AWorkerManager>();
                         model.AddComponent<ACity>();
                     }
+                    else if (body.Contains("<string>" + AEntity.cTagTown + "</string>"))
+                    {
+                        // A town's model is a building carrying the town (ATown reads its entity as a building)
+                        model.AddComponent<AEntityBuilding>();
+                        model.AddComponent<ATown>();
+                    }
                     Resources.Register("Entities/" + kind + "/" + id.Groups[1].Value, model);
                 }
             }

@@ -336,6 +336,12 @@ namespace ElveNo
 			if (created != null && power.EffectType == CultureEffectType.CET_SpawnTown)
 			{
 				created.GetComponent<AGameData>().SetBaseValue(AEntity.cEntityName, AGame.Instance.GetRandomName(forPlayer.GetTownNameCollection()));
+				// Named and placed, it joins the town list of the region it stands in
+				ATown town = created.GetComponent<ATown>();
+				if (town.GetTile().CityCenter != null)
+				{
+					town.LinkToCity();
+				}
 			}
 			return created != null;
 		}

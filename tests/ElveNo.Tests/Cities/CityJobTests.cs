@@ -215,13 +215,21 @@ namespace ElveNo.Tests.Cities
             AGameData gd = plr.GetComponent<AGameData>();
             gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
             gd.SetBaseValue(APlayer.cResCulture, 40f);
-            ALocation loc = CityWorld.Location(20, 20);
+            ACity city = CityWorld.City(1, 19, 20, 1);
+            ALocation loc = CityWorld.WorkTile(city, 20, 20, "T_FARM", 0, ACity.cResCityFood, 0f).CurrentLoc;
             AMapController.Instance.Terrains[loc.TerrainType] = new ATerrainType { ID = loc.TerrainType, Tags = { "Land" } };
             Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
 
             AEntity town = loc.Entities.Find(e => e.TypeID == "B_TOWN");
             var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
             Assert.Contains(town.GetEntityName(), tables[plr.GetTownNameCollection()].Names);
+
+            // It shows in its region's town list, as the city panel's towns tab lists it
+            ACityPanelTowns panel = new GameObject("Towns").AddComponent<ACityPanelTowns>();
+            panel.TownListText = new GameObject("List").AddComponent<TMPro.TextMeshProUGUI>().gameObject;
+            panel.Setup(city, null);
+            panel.Refresh();
+            Assert.StartsWith(town.GetEntityName(), panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]
