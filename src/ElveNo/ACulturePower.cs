@@ -35,14 +35,14 @@ namespace ElveNo
 
 		public string GetDisplayName()
 		{
-			return AStringTable.Instance.GetString(string.Format("Game-CulturePower-{0}-DisplayName", ID));
+			return AStringTable.Instance.GetString(string.Format("Game-Culture-{0}-DisplayName", ID));
 		}
 
 		public string GetTooltip(ACulturePowerManager powerManager, APlayer forPlayer, GameObject targetObj, ToolTipFormat format)
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.AppendLine(GetDisplayName());
-			sb.Append(AStringTable.Instance.GetString(string.Format("Game-CulturePower-{0}-Tooltip", ID)));
+			sb.Append(AStringTable.Instance.GetString(string.Format("Game-Culture-{0}-Tooltip", ID)));
 			if (Cooldown > 0)
 			{
 				sb.Append("\n");
