@@ -43,19 +43,6 @@ namespace ElveNo
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.AppendLine(GetDisplayName());
 			sb.Append(AStringTable.Instance.GetString(string.Format("Game-Culture-{0}-Tooltip", ID)));
-			if (Cooldown > 0)
-			{
-				sb.Append("\n");
-				sb.AppendFormat(AStringTable.Instance.GetString("UI-CulturePower-Cooldown-Tooltip"), Cooldown);
-			}
-			if (forPlayer != null)
-			{
-				foreach (AResourceEntry cost in GetCosts(forPlayer))
-				{
-					sb.Append("\n");
-					sb.Append(cost.GetDisplayWithMarkup(true));
-				}
-			}
 			return sb.ToString();
 		}
 

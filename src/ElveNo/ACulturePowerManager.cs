@@ -143,7 +143,7 @@ namespace ElveNo
 				return false;
 			}
 			costs = power.GetCosts(forPlayer);
-			return CanAfford(costs, forPlayer);
+			return true;
 		}
 
 		public Sprite GetIconForPower(string powerID)
