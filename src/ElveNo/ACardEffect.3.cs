@@ -2290,21 +2290,11 @@ namespace ElveNo
         public bool DoCardEffectShowDialog(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
             clearUndoBuffer = false;
-            // Payload: the card shown to the active player through the card queue
-            ADeck fromDeck;
-            ACard card = ACard.FindFromText(Payload, out fromDeck);
-            if (card == null)
+            // Payload: the dialog's code (DialogPanelBrowser: the government browser), shown to the player on screen
+            if (AGame.Instance.IsVisualizedPlayer(activePlayer.PlayerNum))
             {
-                ALogger.LogWarningFormat("CE_ShowDialog unknown card {0}", Payload);
-                return false;
+                AUIManager.Instance.DoShowDialogEffect(Payload, PayloadParam);
             }
-            AQueuedCard queued = new AQueuedCard();
-            queued.Card = card;
-            queued.FromDeck = fromDeck;
-            queued.Entity = effectExecutor;
-            queued.PlayerNum = activePlayer.PlayerNum;
-            queued.PlayType = CardPlayType.CPT_Event;
-            AGame.Instance.AddToCardQueue(queued);
             return true;
         }
 
