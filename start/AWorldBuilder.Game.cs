@@ -25,7 +25,12 @@ namespace ElveNo.Start
             GameObject world = CreateChild(cGameWorldName, PrefabsRoot());
 
             AGame game = world.AddComponent<AGame>();
-            world.AddComponent<AGameData>();
+            // The game's starting data (scene settings): how often each national spirit and government was chosen
+            AGameData gameData = world.AddComponent<AGameData>();
+            foreach (string spec in new[] { "SAGES", "GOVCHIEFDOM" })
+            {
+                gameData.StartingData.Add(new AGameDataEntry { Key = AGame.cDomainSelectionCount + "-" + spec, Value = 0f });
+            }
             game.ColorProfileXML = LoadData("Data/ColorProfiles");
             game.GameValuesXML = LoadData("Data/GameValues");
             game.NamesXML = LoadData("Data/Names");
@@ -542,6 +547,7 @@ namespace ElveNo.Start
             spirit.TitleText = CreateText("TitleText", ui.NationalSpiritSelectDialog, null);
             spirit.EntryContainer = CreateUI("Entries", ui.NationalSpiritSelectDialog);
             spirit.EntryPrefab = entryPrefab;
+            AClickBinding.Bind(CreateButton("CloseButton", ui.NationalSpiritSelectDialog, "UI-Close"), spirit, nameof(ANationalSpiritSelectDialog.CloseDialog));
 
             AFactionViewDialog factions = ui.FactionViewDialog.AddComponent<AFactionViewDialog>();
             factions.FactionText = CreateText("FactionText", ui.FactionViewDialog, null).gameObject;

@@ -24,7 +24,7 @@ namespace ElveNo
 
 		/// <summary>
 		/// Rebuilds the list from the current alerts of the player on screen, each entry showing
-		/// the alert's tooltip text.
+		/// the alert's tooltip text; a click on it does what the alert asks.
 		/// </summary>
 		public void Refresh()
 		{
@@ -54,6 +54,13 @@ namespace ElveNo
 				if (text != null)
 				{
 					text.text = alert.GetTooltipText();
+				}
+				// Its click does what the alert asks, as the alert's button
+				AGameAlert shown = alert;
+				UnityEngine.UI.Button button = entry.GetComponent<UnityEngine.UI.Button>();
+				if (button != null)
+				{
+					button.onClick.AddListener(() => shown.DoTheThing(true));
 				}
 				Entries.Add(entry);
 			}

@@ -88,6 +88,12 @@ namespace ElveNo
 				case AGameAlertType.GAT_SocialFabricWildcard:
 					AUIManager.Instance.ShowSocialFabricDialog();
 					return;
+				case AGameAlertType.GAT_SpecializationAvailable:
+					AUIManager.Instance.ShowNationalSpiritSelector(TargetParam);
+					return;
+				case AGameAlertType.GAT_GovernmentAvailable:
+					AUIManager.Instance.DoShowDialogEffect("DialogPanelBrowser", null);
+					return;
 				case AGameAlertType.GAT_HelpTopic:
 					AUIManager.Instance.ShowHelpTopic(TargetCardID, fromAlertButton);
 					AAlertManager.Instance.ClearAlert(this);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace ElveNo
 {
@@ -22,7 +23,7 @@ namespace ElveNo
 
 		/// <summary>
 		/// Lists the national spirits (or governments) of the age the player may choose now,
-		/// by name; the title tells which of the two.
+		/// by name; the title tells which of the two. An entry's click chooses it.
 		/// </summary>
 		public void ShowBrowser(bool isGovernment, int requiredAge, int currentTier)
 		{
@@ -49,8 +50,22 @@ namespace ElveNo
 			{
 				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(EntryPrefab, EntryContainer, i, null, AGame.Instance.GetDomainSpecializationDisplayName(choices[i]));
 				entry.name = choices[i];
+				string choice = choices[i];
+				entry.GetComponent<Button>().onClick.AddListener(() => SelectChoice(choice));
 				Entries.Add(entry);
 			}
+		}
+
+		/// <summary>
+		/// Chooses the spirit (or government): a spirit no player has chosen before gives its
+		/// first-pick bonus; the choice is counted for the game, and the dialog closes.
+		/// </summary>
+		public void SelectChoice(string domainSpec)
+		{
+			ADomainManager domains = AGame.Instance.GetVisualizedPlayer().GetComponent<ADomainManager>();
+			domains.SelectDomainSpecialization(domainSpec, false, domains.ShouldGiveFirstPickReward(domainSpec));
+			AGame.Instance.AdjustDomainSelectionCount(domainSpec, 1);
+			CloseDialog();
 		}
 	}
 }

@@ -1781,6 +1781,15 @@ namespace ElveNo {
             AGameAlert ageAlert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_LeadingAge, PlayerNum);
             ageAlert.TargetParam = newAge;
           }
+          // The age a national spirit is due in (2, 4, ...), and a government of the age, are offered
+          ADomainManager domains = GetComponent<ADomainManager>();
+          int spiritAge = domains.GetNextRequiredDomainAge();
+          if (PlayerType == APlayerType.PT_Human && spiritAge > 0 && spiritAge <= newAge) {
+            AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_SpecializationAvailable, PlayerNum).TargetParam = spiritAge;
+          }
+          if (PlayerType == APlayerType.PT_Human && domains.GetDomainSpecializations(DomainSelectState.DSS_Unlocked, true, newAge).Count > 0) {
+            AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
+          }
         }
       }
       else if (PlayerType == APlayerType.PT_Human && tech.CardTags.HasTag(cCardTagShowTechNotification)) {
