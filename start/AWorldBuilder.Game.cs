@@ -528,6 +528,7 @@ namespace ElveNo.Start
                 module.StatusText = CreateText("StatusText", moduleObj, null);
             }
             BuildCulturePowerPicker(ui);
+            BuildDomainEntries(ui);
 
             AGameLog gameLog = ui.GameLog.GetComponent<AGameLog>();
             gameLog.EntryContainer = CreateUI("Entries", ui.GameLog);
@@ -537,6 +538,9 @@ namespace ElveNo.Start
             ADomainDialogPanel2 domainDialog = ui.DomainDialogPanel.GetComponent<ADomainDialogPanel2>();
             domainDialog.TitleText = CreateText("TitleText", ui.DomainDialogPanel, null);
             domainDialog.DetailText = CreateText("DetailText", ui.DomainDialogPanel, null);
+            domainDialog.RewardContainer = CreateUI("Rewards", ui.DomainDialogPanel);
+            domainDialog.RewardEntryPrefab = entryPrefab;
+            AClickBinding.Bind(CreateButton("CloseButton", ui.DomainDialogPanel, "UI-Close"), domainDialog, nameof(ADomainDialogPanel2.CloseDialog));
 
             ABuildHelperDialog buildHelper = ui.BuildHelperDialog.AddComponent<ABuildHelperDialog>();
             buildHelper.TitleText = CreateText("TitleText", ui.BuildHelperDialog, null);
@@ -610,6 +614,33 @@ namespace ElveNo.Start
             AMenu menuComp = menu.AddComponent<AMenu>();
             menuComp.EntryPrefab = entryPrefab;
             Resources.Register("UI/StringListMenu", menu);
+        }
+
+        /// <summary>
+        /// The domains module's entries, one per domain (its experience, named by its resource key),
+        /// and the template of a chosen specialization's entry under it (its button opens the
+        /// domain dialog; its alert counts the rewards to buy).
+        /// </summary>
+        private static void BuildDomainEntries(AUIManager ui)
+        {
+            GameObject specPrefab = CreateUI("SpecEntry", PrefabsRoot());
+            ACommandColumnSpecializationEntry spec = specPrefab.AddComponent<ACommandColumnSpecializationEntry>();
+            spec.SpecButton = CreateButton("SpecButton", specPrefab, null).gameObject;
+            spec.SpecButton.AddComponent<ATooltip>();
+            spec.SpecIcon = CreateImage("SpecIcon", specPrefab);
+            spec.SpecNameLabel = CreateText("SpecNameLabel", specPrefab, null).gameObject;
+            spec.AlertIndicator = CreateUI("AlertIndicator", specPrefab);
+            spec.AlertCountText = CreateText("AlertCountText", spec.AlertIndicator, null).gameObject;
+            ACommandColumnModule module = ui.CommandColumn.GetComponent<ACommandColumn>().GetCommandModule(CommandColumnModuleType.CCM_Domains);
+            foreach (string domain in new[] { ADomainManager.cDomainGovernment, ADomainManager.cDomainExploration, ADomainManager.cDomainWarfare, ADomainManager.cDomainArts, ADomainManager.cDomainEngineering, ADomainManager.cDomainDiplomacy })
+            {
+                GameObject entryObj = CreateUI(domain, module.gameObject);
+                ACommandColumnDomainEntry entry = entryObj.AddComponent<ACommandColumnDomainEntry>();
+                entry.DomainKey = AGame.cGameDataResourcePrefix + domain;
+                entry.Label = CreateText("Label", entryObj, null);
+                entry.SpecContainer = CreateUI("Specs", entryObj);
+                entry.SpecEntryPrefab = specPrefab;
+            }
         }
 
         /// <summary>

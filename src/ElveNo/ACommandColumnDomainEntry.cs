@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ElveNo
@@ -12,6 +13,9 @@ namespace ElveNo
 		public string DomainKey;
 		public TMPro.TextMeshProUGUI Label;
 		public GameObject PowerPicker;
+		// The template of a chosen specialization's entry (ACommandColumnSpecializationEntry), and where they go
+		public GameObject SpecEntryPrefab;
+		public GameObject SpecContainer;
 
 		// The domains of the player on screen
 		public ADomainManager GetDomainManager()
@@ -28,7 +32,8 @@ namespace ElveNo
 			}
 		}
 
-		// The domain's name and the player's experience in it
+		// The domain's name and the player's experience in it, and an entry for each specialization
+		// chosen in it (its rewards to buy counted on it)
 		public void Refresh()
 		{
 			APlayer plr = AGame.Instance.GetVisualizedPlayer();
@@ -38,6 +43,19 @@ namespace ElveNo
 			}
 			float xp = plr.GetComponent<AGameData>().GetFloatValue(DomainKey);
 			Label.text = string.Format("{0} {1:0}", AGame.Instance.GetGameDataDisplayName(DomainKey), xp);
+			List<string> specs = GetDomainManager().GetChosenDomainsByResource(DomainKey);
+			if (specs == null || SpecEntryPrefab == null || SpecContainer == null)
+			{
+				return;
+			}
+			foreach (string spec in specs)
+			{
+				Transform existing = SpecContainer.transform.Find(spec);
+				GameObject obj = (existing != null) ? existing.gameObject : Instantiate(SpecEntryPrefab, SpecContainer.transform);
+				obj.name = spec;
+				obj.SetActive(true);
+				obj.GetComponent<ACommandColumnSpecializationEntry>().SetSpecialization(spec, this);
+			}
 		}
 	}
 }
