@@ -524,6 +524,15 @@ namespace ElveNo.Start
             }
             BuildCulturePowerPicker(ui);
 
+            // The nation's special power: its charge text and meter, the turns left, the Fire button
+            ASpecialPowerPanel power = ui.SpecialPowerPanel.GetComponent<ASpecialPowerPanel>();
+            power.ChargingText = CreateText("ChargingText", ui.SpecialPowerPanel, null).gameObject;
+            power.ChargingMeter = CreateImage("ChargingMeter", ui.SpecialPowerPanel);
+            power.ChargeTimePanel = CreateUI("ChargeTimePanel", ui.SpecialPowerPanel);
+            power.ChargeTimeValue = CreateText("ChargeTimeValue", power.ChargeTimePanel, null).gameObject;
+            power.FireButton = CreateButton("FireButton", ui.SpecialPowerPanel, "UI-SpecialPower-Fire").gameObject;
+            power.FiringOverlay = CreateUI("FiringOverlay", ui.SpecialPowerPanel);
+
             AGameLog gameLog = ui.GameLog.GetComponent<AGameLog>();
             gameLog.EntryContainer = CreateUI("Entries", ui.GameLog);
             gameLog.EntryPrefab = CreateText("LogLine", PrefabsRoot(), null).gameObject;
