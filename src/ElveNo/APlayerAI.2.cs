@@ -628,10 +628,11 @@ namespace ElveNo
                     behavior(group);
                 }
             }
-            // Research goes on: the first tech open to the player
+            // Research goes on: the first tech open to the player (an age advance only toward an
+            // age still open: once another advance of its tier is chosen, it is locked)
             if(plr.GetCurrentTech()==null)
             {
-                ACard tech=ATechManager.Instance.GetAllTechs().Find(t=>!plr.HasCompletedTech(t) && ATechManager.Instance.CheckTechRequirement(t,plr));
+                ACard tech=ATechManager.Instance.GetAllTechs().Find(t=>!plr.HasCompletedTech(t) && ATechManager.Instance.CheckTechRequirement(t,plr) && ATechManager.Instance.ValidateTech(t,out bool _));
                 if(tech!=null) ACommandManager.Instance.CommandSetCurrentTech(plr.PlayerNum,tech);
             }
             // An idle city builds something it can (a unit within the AI's limits)

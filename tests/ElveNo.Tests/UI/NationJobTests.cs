@@ -38,5 +38,57 @@ namespace ElveNo.Tests.UI
             Assert.Equal("CP_RALLY", human.GetSelectedCulturePower());
             Assert.Equal(CursorMode.CM_CultureTarget, AInputHandler.Instance.CursorMode);
         }
+
+        [Fact]
+        public void TheResearchDialogOffersBothNextAgesAndTheOneChosenLocksTheOther()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            foreach (APlayer plr in game.Players)
+            {
+                if (plr.IsReal())
+                {
+                    plr.SetResearched("TECHAGE1-BASE");
+                }
+            }
+            AUIManager ui = AUIManager.Instance;
+            GameObject researchButton = ui.MiscButtonPanel.GetComponent<AMiscButtonPanel>().ResearchButton.gameObject;
+
+            UIWorld.Click(researchButton);
+            string shown = UIWorld.Show(ui.ResearchDialog);
+            Assert.Contains("Advance to the Age of Kingdoms", shown);
+            Assert.Contains("Advance to the Age of Warlords", shown);
+            UIWorld.Click(researchButton);
+
+            // The other player reaches the variant age first: it is the only way on
+            game.GetPlayer(2).SetResearched("TECHAGE1-ADVANCE_AGE2V");
+            Assert.Equal("TECHAGE2V-BASE", game.GetPlayer(2).GetAge());
+            UIWorld.Click(researchButton);
+            shown = UIWorld.Show(ui.ResearchDialog);
+            Assert.DoesNotContain("Advance to the Age of Kingdoms", shown);
+            Assert.Contains("Advance to the Age of Warlords", shown);
+        }
+
+        [Fact]
+        public void AnAIGoesOnlyForTheAgeAlreadyChosen()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            APlayer ai = game.GetPlayer(2);
+            foreach (APlayer plr in game.Players)
+            {
+                if (plr.IsReal())
+                {
+                    plr.SetResearched("TECHAGE1-BASE");
+                }
+            }
+            foreach (string tech in new[] { "AGRICULTURE", "TOOLMAKING", "ARCHERY", "MYSTICISM" })
+            {
+                ai.SetResearched("TECHAGE1-" + tech);
+            }
+            game.GetPlayer(1).SetResearched("TECHAGE1-ADVANCE_AGE2V");
+
+            UIWorld.Click(AUIManager.Instance.NextTurnButton);
+            Assert.True(TurnWorld.RunUntil(() => ai.GetCurrentTech() != null), "the AI picked no research");
+            Assert.Equal("TECHAGE1-ADVANCE_AGE2V", ai.GetCurrentTech().ID);
+        }
     }
 }
