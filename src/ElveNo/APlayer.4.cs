@@ -1368,6 +1368,8 @@ namespace ElveNo {
         foreach (ACity city in GetAllCities()) {
           city.DoTurnMechanics();
         }
+        // A domain its experience has reached opens its lens
+        CheckDomainUnlocks();
         // The nation's own income: the interest on its stored coin
         AResourceManifest interest = new AResourceManifest();
         GetInterestIncomeInternal(interest, cResCoin);

@@ -132,7 +132,8 @@ namespace ElveNo
 					continue;
 				}
 				float val = totals[resID];
-				string text = string.Format("{0} {1}{2:0.#}", AGame.Instance.GetGameDataDisplayName(resID), val > 0f ? "+" : "", val);
+				string name = isDomain ? AGame.Instance.GetDomainXPDisplayName(resID.Remove(0, ADomainManager.cResDomainXPRoot.Length)) : AGame.Instance.GetGameDataDisplayName(resID);
+				string text = string.Format("{0} {1}{2:0.#}", name, val > 0f ? "+" : "", val);
 				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(resourceEntryPrefab, container, isDomain ? domainCount : resCount, null, text);
 				entry.name = resID;
 				resourceStatEntries[resID] = entry;

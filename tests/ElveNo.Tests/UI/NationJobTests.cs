@@ -1,3 +1,4 @@
+using ElveNo.Tests.Cities;
 using ElveNo.Tests.Turns;
 using TMPro;
 using UnityEngine;
@@ -89,6 +90,23 @@ namespace ElveNo.Tests.UI
             UIWorld.Click(AUIManager.Instance.NextTurnButton);
             Assert.True(TurnWorld.RunUntil(() => ai.GetCurrentTech() != null), "the AI picked no research");
             Assert.Equal("TECHAGE1-ADVANCE_AGE2V", ai.GetCurrentTech().ID);
+        }
+
+        [Fact]
+        public void DomainExperienceARegionYieldsOpensTheDomainsLensAtTheTurnStart()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ADomainManager dm = plr.GetComponent<ADomainManager>();
+            // The domain manager starts (its domains listed)
+            HeadlessEngine.RunFrame();
+            // A region yielding Arts experience, as a temple does
+            CityWorld.City(1, 3, 3, 1, ("ResDomainArts", 1f));
+            Assert.False(dm.IsDomainUnlocked(ADomainManager.cDomainArts));
+
+            CityWorld.TurnStart(plr);
+            Assert.Equal(1f, dm.GetDomainXP(ADomainManager.cDomainArts));
+            Assert.True(dm.IsDomainUnlocked(ADomainManager.cDomainArts));
         }
     }
 }
