@@ -158,7 +158,7 @@ namespace ElveNo
                 {
                     continue;
                 }
-                if ((config.Value ?? "") != (config.DefaultValue ?? ""))
+                if (!string.Equals(config.Value ?? "", config.DefaultValue ?? "", System.StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }

@@ -70,6 +70,25 @@ namespace ElveNo.Tests.NewGame
         }
 
         [Fact]
+        public void ARuleSwitchedOnAndBackOffLeavesTheRulesIndicatorHidden()
+        {
+            BuildMenu();
+            AMainMenuPanel.Instance.CustomGameButton.onClick.Invoke();
+            HeadlessEngine.RunFrames(5);
+            const string content = "MainMenuCanvas/NewGameSettings/ReparentAnchor/Content";
+            Program.Click(Program.FindPath(content + "/GameSettingsButton"), "", TextWriter.Null);
+            HeadlessEngine.RunFrames(5);
+            string dialog = content + "/GameSettingsDialog(Clone)";
+            GameObject toggle = Program.FindPath(dialog + "/GameSettingsPanel/DynamicContent/ToggleRow(Clone)#2/Toggle");
+            Program.Click(toggle, "", TextWriter.Null);
+            Program.Click(toggle, "", TextWriter.Null);
+            Program.Click(Program.FindPath(dialog + "/CloseButton"), "", TextWriter.Null);
+            HeadlessEngine.RunFrames(2);
+
+            Assert.False(Program.FindPath(content + "/GameRulesChangedIndicator").activeSelf);
+        }
+
+        [Fact]
         public void SettingsPanelLaunchesMapOfChosenSizeWithPlayersAtTheirStarts()
         {
             LaunchFromSettingsPanel("Small", 3, "1234");
