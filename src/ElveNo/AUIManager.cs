@@ -2190,6 +2190,13 @@ namespace ElveNo
 		    didClose = CloseOpenDialogs(false);
             if (didClose) return true;
 
+            // The city panel is no dialog; it closes as its close button does
+            if (IsCityPanelActive())
+            {
+                CityPanel.GetComponent<ACityPanel>().CloseButton.GetComponent<Button>().onClick.Invoke();
+                return true;
+            }
+
             ACommandColumn c = CommandColumn.GetComponent<ACommandColumn>();
             if (c.HasOpenFlyouts())
             {

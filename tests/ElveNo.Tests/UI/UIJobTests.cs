@@ -103,6 +103,22 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void EscapeClosesTheCityPanelBeforeTheGameMenuComes()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AEntityTile city = UIWorld.AddCity(game.GetPlayer(1), UIWorld.AddLocation("Tile_5_5", Vector3.zero), "Highgarden");
+            AUIManager ui = AUIManager.Instance;
+            AInputHandler.Instance.DoCitySelection(city, ACityPanelTabMode.CPTM_Workers);
+            Assert.True(ui.CityPanel.activeSelf);
+
+            UIWorld.Key(KeyCode.Escape);
+
+            Assert.False(ui.CityPanel.activeSelf);
+            Assert.False(ui.GameMenu.activeSelf);
+            Assert.True(ui.NextTurnButton.activeSelf);
+        }
+
+        [Fact]
         public void TheHelpButtonShowsTheLastHelpTopic()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
