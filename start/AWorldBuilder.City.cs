@@ -2,6 +2,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Vectrosity;
 
 namespace ElveNo.Start
 {
@@ -173,6 +174,49 @@ namespace ElveNo.Start
             research.PastMainlineAgePrefab = research.PastVariantAgePrefab = research.PastCrisisAgePrefab = research.PastVictoryAgePrefab = ageObj;
             research.PresentMainlineAgePrefab = research.PresentVariantAgePrefab = research.PresentCrisisAgePrefab = research.PresentVictoryAgePrefab = research.PresentNightmareAgePrefab = ageObj;
             research.FutureMainlineAgePrefab = research.FutureVariantAgePrefab = research.FutureCrisisAgePrefab = research.FutureVictoryAgePrefab = research.FutureNightmareAgePrefab = techPanelObj;
+        }
+
+        /// <summary>
+        /// The timeline: the past, present and next ages' headers, the past and present age entries,
+        /// and the future ages, each an entry from the template (its button opens the age's tech) with
+        /// an arrow to it.
+        /// </summary>
+        private static void BuildTimelineDialog(AUIManager ui)
+        {
+            GameObject dialogObj = ui.TimelinePanel;
+            ATimelineDialogPanel timeline = dialogObj.GetComponent<ATimelineDialogPanel>();
+            timeline.CloseButton = CreateButton("CloseButton", dialogObj, "UI-Close").gameObject;
+            timeline.PastAgeColumn = CreateUI("PastAge", dialogObj);
+            timeline.PastAgeHeaderText = CreateText("HeaderText", timeline.PastAgeColumn, null).gameObject;
+            timeline.PastAgeEntry = CreateTimelineEntry("Entry", timeline.PastAgeColumn);
+            GameObject presentObj = CreateUI("PresentAge", dialogObj);
+            timeline.CurrentAgeHeaderText = CreateText("HeaderText", presentObj, null).gameObject;
+            timeline.PresentAgeEntry = CreateTimelineEntry("Entry", presentObj);
+            timeline.FutureAgesPanel = CreateUI("FutureAges", dialogObj);
+            timeline.NextAgeHeaderText = CreateText("HeaderText", timeline.FutureAgesPanel, null).gameObject;
+            timeline.FutureAgeAnchor = CreateUI("Anchor", timeline.FutureAgesPanel);
+            timeline.FutureAgeContainer = CreateUI("Ages", timeline.FutureAgesPanel);
+            timeline.ArrowContainerPanel = CreateUI("Arrows", timeline.FutureAgesPanel);
+            timeline.TimelineEntryPrefab = CreateTimelineEntry("TimelineEntry", PrefabsRoot());
+            timeline.TimelineVector = CreateUI("Arrow", PrefabsRoot());
+            timeline.TimelineVector.AddComponent<VectorObject2D>();
+        }
+
+        /// <summary>An age on the timeline: title, image, status, its button, the selected frame and the warning icon.</summary>
+        private static GameObject CreateTimelineEntry(string name, GameObject parent)
+        {
+            GameObject entryObj = CreateUI(name, parent);
+            entryObj.AddComponent<ATooltip>();
+            ATimelineEntry entry = entryObj.AddComponent<ATimelineEntry>();
+            entry.TitleText = CreateText("TitleText", entryObj, null).gameObject;
+            entry.AgeImage = CreateImage("AgeImage", entryObj);
+            entry.StatusText = CreateText("StatusText", entryObj, null).gameObject;
+            entry.ButtonObj = CreateButton("Button", entryObj, null).gameObject;
+            entry.ButtonObj.AddComponent<ATooltip>();
+            entry.SelectedFrame = CreateUI("SelectedFrame", entryObj);
+            entry.WarningIcon = CreateUI("WarningIcon", entryObj);
+            entry.WarningIcon.AddComponent<ATooltip>();
+            return entryObj;
         }
 
         /// <summary>

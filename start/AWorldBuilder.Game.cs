@@ -458,6 +458,7 @@ namespace ElveNo.Start
 
             BuildCityPanel(ui, entryPrefab);
             BuildResearchDialog(ui);
+            BuildTimelineDialog(ui);
             BuildDiplomacyDialogs(ui);
             BuildSocialFabricDialog(ui);
             BuildVassalPanel(ui);

@@ -317,7 +317,8 @@ namespace ElveNo
 		}
 
 		/// <summary>
-		/// Nothing selected any more; the selected info panel closes with closeInfopanel.
+		/// Nothing selected any more; the selected info panel closes with closeInfopanel, the pop-up
+		/// menu with closeMenus (the dialogs stay: the timeline clears the selection once it is open).
 		/// </summary>
 		public void ClearSelection(bool closeInfopanel = false, bool closeMenus = false)
 		{
@@ -335,9 +336,9 @@ namespace ElveNo
 			{
 				AUIManager.Instance.SelectedInfoPanel.SetActive(false);
 			}
-			if (closeMenus)
+			if (closeMenus && AUIManager.Instance != null)
 			{
-				CloseAllDialogs();
+				AUIManager.Instance.CloseActiveMenu();
 			}
 		}
 

@@ -981,7 +981,7 @@ namespace ElveNo
 			return true;
         }
 
-        protected void CloseActiveMenu()
+        public void CloseActiveMenu()
         {
             if (ActiveMenu != null)
             {

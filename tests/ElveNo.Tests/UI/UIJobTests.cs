@@ -119,6 +119,28 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void TheTimelineButtonOpensTheTimelineOnThePresentAgeAndTheAgesAfterIt()
+        {
+            // The first age's base tech, researched as a new game's player has it
+            UIWorld.CreateAtHumanTurn().GetPlayer(1).SetResearched("TECHAGE1-BASE");
+            AUIManager ui = AUIManager.Instance;
+
+            Assert.Equal("", UIWorld.Click(ui.MiscButtonPanel.transform.Find("TimelineButton").gameObject));
+
+            Assert.True(ui.TimelinePanel.activeSelf);
+            Assert.False(ui.NextTurnButton.activeSelf);
+            string shown = UIWorld.Show(ui.TimelinePanel);
+            Assert.Contains("\"" + AStringTable.Instance.GetString("TECHAGE1-AgeTitle") + "\"", shown);
+            Assert.Contains("TimelineEntry(Clone)", shown);
+            Assert.Contains("\"" + AStringTable.Instance.GetString("TECHAGE2-AgeTitle") + "\"", shown);
+
+            UIWorld.Click(ui.TimelinePanel.transform.Find("CloseButton").gameObject);
+            HeadlessEngine.RunFrames(2);
+            Assert.False(ui.TimelinePanel.activeSelf);
+            Assert.True(ui.NextTurnButton.activeSelf);
+        }
+
+        [Fact]
         public void TheHelpButtonShowsTheLastHelpTopic()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
