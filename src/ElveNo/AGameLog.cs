@@ -45,7 +45,10 @@ namespace ElveNo
 				{
 					continue;
 				}
-				string text = string.Format("{0} {1} {2} {3} {4}", logEntry.Turn, logEntry.EntryType, logEntry.Payload1, logEntry.Payload2, logEntry.Payload3).Trim();
+				// The entry type's line from the string table: {0} the turn, {1}-{3} the payloads, {4} and {5} the player's and the target's nations
+				APlayer plr = AGame.Instance.GetPlayer(logEntry.PlayerNum);
+				APlayer target = AGame.Instance.GetPlayer(logEntry.TargetPlayer);
+				string text = string.Format(AStringTable.Instance.GetString("UI-GameLog-" + logEntry.EntryType), logEntry.Turn, logEntry.Payload1, logEntry.Payload2, logEntry.Payload3, (plr != null) ? plr.GetNationName(true) : "", (target != null) ? target.GetNationName(true) : "");
 				GameObject entry = AUIHelpers.CreateUIPrefabFromObj(EntryPrefab, EntryContainer, index++, null, text);
 				entry.name = "Event" + logEntry.EventID;
 				EntriesByEventID[logEntry.EventID] = entry;

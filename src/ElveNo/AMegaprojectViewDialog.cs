@@ -49,7 +49,7 @@ namespace ElveNo
 					obj.SetActive(true);
 					AMegaprojectStageButton stageButton = obj.GetComponent<AMegaprojectStageButton>();
 					MegaprojectStageState state = plr.GetMegaprojectStageStateFromData(info.ID, stage.StageID);
-					stageButton.Setup(info.ID, stage.StageID, state != MegaprojectStageState.MSS_Locked, null, AMegaprojectManager.Instance.GetStageDisplayName(info.ID, stage.StageID) + " (" + state + ")");
+					stageButton.Setup(info.ID, stage.StageID, state != MegaprojectStageState.MSS_Locked, null, AMegaprojectManager.Instance.GetStageDisplayName(info.ID, stage.StageID) + " (" + AStringTable.Instance.GetString("UI-Megaprojects-State-" + state) + ")");
 					string projectID = info.ID;
 					string stageID = stage.StageID;
 					stageButton.ButtonObj.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => ACommandManager.Instance.CommandMegaprojectAttemptStage(plr.PlayerNum, projectID, stageID));

@@ -141,6 +141,32 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void InfopediaTopicsMegaprojectStagesAndStatsReadTheirTextFromTheStringTable()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AUIManager ui = AUIManager.Instance;
+            AInfopediaDialog pedia = ui.InfopediaDialog.GetComponent<AInfopediaDialog>();
+            AInfopediaData data = AInfopediaData.Instance;
+            foreach (AInfopediaTopicType type in data.GetMasterTopicCategories())
+            {
+                foreach (string topic in data.GetTopics(type))
+                {
+                    pedia.SetContent(data.CreateContentCode(type, topic), false);
+                    Assert.DoesNotContain("[", pedia.BodyText.text);
+                }
+            }
+
+            ui.MegaprojectViewDialog.GetComponent<AMegaprojectViewDialog>().OpenDialog(null);
+            string stages = UIWorld.Show(ui.MegaprojectViewDialog);
+            Assert.Contains("Foundations (", stages);
+            Assert.DoesNotContain("MSS_", stages);
+            Assert.DoesNotContain("[", stages);
+
+            game.StringTable = AStringTable.Instance.gameObject; // as the pregame sets it
+            Assert.Equal("Command", game.GetGameDataDisplayName("StatCommand"));
+        }
+
+        [Fact]
         public void TheHelpButtonShowsTheLastHelpTopic()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
@@ -213,7 +239,7 @@ namespace ElveNo.Tests.UI
 
             Assert.True(ui.GameLog.activeSelf);
             string shown = UIWorld.Show(ui.GameLog);
-            Assert.Contains(ResultLogEntryType.RLE_NextTurn.ToString(), shown);
+            Assert.Contains("\"Turn 1 begins.\"", shown);
             // An undone event's line goes
             int eventID = game.GameResultLog.LogEntries[game.GameResultLog.LogEntries.Count - 1].EventID;
             game.UndoGameResultLog(eventID);
