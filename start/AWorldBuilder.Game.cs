@@ -561,7 +561,11 @@ namespace ElveNo.Start
                 AGameOverDialog gameOver = overDialog.GetComponent<AGameOverDialog>();
                 gameOver.TitleText = CreateText("TitleText", overDialog, null);
                 gameOver.DescriptionText = CreateText("DescriptionText", overDialog, null);
+                AClickBinding.Bind(CreateButton("CloseButton", overDialog, "UI-Close"), gameOver, nameof(AGameOverDialog.CloseDialog));
             }
+            // Once the result is closed to look at the map, this button brings it back
+            ui.PostVictoryDialogButton.AddComponent<Button>();
+            CreateText("Text", ui.PostVictoryDialogButton, "UI-GameOver-ShowResult");
 
             // The event dialogs: the card's title and text; the dialog adds a button per choice
             foreach (GameObject eventDialog in new[] { ui.ExplorationEventDialog, ui.ChaosEventDialog, ui.InnovationEventDialog })

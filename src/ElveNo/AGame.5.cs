@@ -943,9 +943,7 @@ namespace ElveNo
       GameObject dialogObj = isVictory ? AUIManager.Instance.GameOverWinDialog : AUIManager.Instance.GameOverLoseDialog;
       if (dialogObj != null)
       {
-        AGameOverDialog dialog = dialogObj.GetComponent<AGameOverDialog>();
-        dialog.Setup(gameOverType, isForced);
-        dialog.OpenDialog(null);
+        AUIManager.Instance.ShowGameOverDialog(gameOverType, isVictory, isForced);
       }
     }
 

@@ -40,5 +40,15 @@ namespace ElveNo
 				DescriptionText.text = string.Format(AStringTable.Instance.GetString(root + "-Desc"), nationName, AGame.Instance.TurnCount);
 			}
 		}
+
+		/// <summary>
+		/// Closed, the result leaves the map to look at, with the button that brings it back.
+		/// </summary>
+		public override bool CloseDialog()
+		{
+			bool closed = base.CloseDialog();
+			AUIManager.Instance.ShowPostVictoryDialogButton();
+			return closed;
+		}
 	}
 }

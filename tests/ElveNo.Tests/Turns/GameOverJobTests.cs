@@ -25,6 +25,28 @@ namespace ElveNo.Tests.Turns
             Assert.True(dialog.IsDialogOpen());
             Assert.Equal(game.GameOverType, dialog.ResultKey);
         }
+
+        [Fact]
+        public void TheResultClosesToShowTheMapAndItsButtonBringsItBack()
+        {
+            AGame game = TurnWorld.Create(1, 2);
+            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)));
+            game.GetPlayer(1).Entities.Clear();
+            game.GetPlayer(1).DetermineElimination();
+            AUIManager ui = AUIManager.Instance;
+            AGameOverDialog dialog = ui.GameOverLoseDialog.GetComponent<AGameOverDialog>();
+            Assert.True(dialog.IsDialogOpen());
+
+            ui.GameOverLoseDialog.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            HeadlessEngine.RunFrames(2);
+
+            Assert.False(dialog.IsDialogOpen());
+            Assert.True(ui.PostVictoryDialogButton.activeSelf);
+            Assert.False(ui.NextTurnButton.activeSelf);
+            ui.PostVictoryDialogButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(dialog.IsDialogOpen());
+            Assert.Equal(game.GameOverType, dialog.ResultKey);
+        }
     }
 
     public class GameOverRuleTests
