@@ -981,7 +981,7 @@ namespace ElveNo
 			return true;
         }
 
-        protected void CloseActiveMenu()
+        public void CloseActiveMenu()
         {
             if (ActiveMenu != null)
             {
@@ -2189,6 +2189,13 @@ namespace ElveNo
 
 		    didClose = CloseOpenDialogs(false);
             if (didClose) return true;
+
+            // The city panel is no dialog; it closes as its close button does
+            if (IsCityPanelActive())
+            {
+                CityPanel.GetComponent<ACityPanel>().CloseButton.GetComponent<Button>().onClick.Invoke();
+                return true;
+            }
 
             ACommandColumn c = CommandColumn.GetComponent<ACommandColumn>();
             if (c.HasOpenFlyouts())

@@ -103,6 +103,70 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void EscapeClosesTheCityPanelBeforeTheGameMenuComes()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AEntityTile city = UIWorld.AddCity(game.GetPlayer(1), UIWorld.AddLocation("Tile_5_5", Vector3.zero), "Highgarden");
+            AUIManager ui = AUIManager.Instance;
+            AInputHandler.Instance.DoCitySelection(city, ACityPanelTabMode.CPTM_Workers);
+            Assert.True(ui.CityPanel.activeSelf);
+
+            UIWorld.Key(KeyCode.Escape);
+
+            Assert.False(ui.CityPanel.activeSelf);
+            Assert.False(ui.GameMenu.activeSelf);
+            Assert.True(ui.NextTurnButton.activeSelf);
+        }
+
+        [Fact]
+        public void TheTimelineButtonOpensTheTimelineOnThePresentAgeAndTheAgesAfterIt()
+        {
+            // The first age's base tech, researched as a new game's player has it
+            UIWorld.CreateAtHumanTurn().GetPlayer(1).SetResearched("TECHAGE1-BASE");
+            AUIManager ui = AUIManager.Instance;
+
+            Assert.Equal("", UIWorld.Click(ui.MiscButtonPanel.transform.Find("TimelineButton").gameObject));
+
+            Assert.True(ui.TimelinePanel.activeSelf);
+            Assert.False(ui.NextTurnButton.activeSelf);
+            string shown = UIWorld.Show(ui.TimelinePanel);
+            Assert.Contains("\"" + AStringTable.Instance.GetString("TECHAGE1-AgeTitle") + "\"", shown);
+            Assert.Contains("TimelineEntry(Clone)", shown);
+            Assert.Contains("\"" + AStringTable.Instance.GetString("TECHAGE2-AgeTitle") + "\"", shown);
+
+            UIWorld.Click(ui.TimelinePanel.transform.Find("CloseButton").gameObject);
+            HeadlessEngine.RunFrames(2);
+            Assert.False(ui.TimelinePanel.activeSelf);
+            Assert.True(ui.NextTurnButton.activeSelf);
+        }
+
+        [Fact]
+        public void InfopediaTopicsMegaprojectStagesAndStatsReadTheirTextFromTheStringTable()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AUIManager ui = AUIManager.Instance;
+            AInfopediaDialog pedia = ui.InfopediaDialog.GetComponent<AInfopediaDialog>();
+            AInfopediaData data = AInfopediaData.Instance;
+            foreach (AInfopediaTopicType type in data.GetMasterTopicCategories())
+            {
+                foreach (string topic in data.GetTopics(type))
+                {
+                    pedia.SetContent(data.CreateContentCode(type, topic), false);
+                    Assert.DoesNotContain("[", pedia.BodyText.text);
+                }
+            }
+
+            ui.MegaprojectViewDialog.GetComponent<AMegaprojectViewDialog>().OpenDialog(null);
+            string stages = UIWorld.Show(ui.MegaprojectViewDialog);
+            Assert.Contains("Foundations (", stages);
+            Assert.DoesNotContain("MSS_", stages);
+            Assert.DoesNotContain("[", stages);
+
+            game.StringTable = AStringTable.Instance.gameObject; // as the pregame sets it
+            Assert.Equal("Command", game.GetGameDataDisplayName("StatCommand"));
+        }
+
+        [Fact]
         public void TheHelpButtonShowsTheLastHelpTopic()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
@@ -175,7 +239,7 @@ namespace ElveNo.Tests.UI
 
             Assert.True(ui.GameLog.activeSelf);
             string shown = UIWorld.Show(ui.GameLog);
-            Assert.Contains(ResultLogEntryType.RLE_NextTurn.ToString(), shown);
+            Assert.Contains("\"Turn 1 begins.\"", shown);
             // An undone event's line goes
             int eventID = game.GameResultLog.LogEntries[game.GameResultLog.LogEntries.Count - 1].EventID;
             game.UndoGameResultLog(eventID);
