@@ -407,6 +407,33 @@ namespace ElveNo.Start
         }
 
         /// <summary>
+        /// The combat viewer's unit card prefab: the unit's display with its portrait, flash overlay,
+        /// dead and routed markers (hidden) and health and command meters, and the damage flyoff.
+        /// </summary>
+        public static void BuildCombatUnitCard(ACombatViewerNew viewer)
+        {
+            GameObject card = CreateUI("CVUnit", PrefabsRoot());
+            card.AddComponent<ACombatViewerUnit>();
+            ACombatUnitDisplay display = card.AddComponent<ACombatUnitDisplay>();
+            display.Portrait = CreateImage("Portrait", card);
+            display.Overlay = CreateImage("Overlay", card);
+            display.ShowIsDead = CreateImage("ShowIsDead", card);
+            display.ShowIsRouted = CreateImage("ShowIsRouted", card);
+            display.Overlay.SetActive(false);
+            display.ShowIsDead.SetActive(false);
+            display.ShowIsRouted.SetActive(false);
+            foreach (string meter in new[] { "HealthMeter", "CommandMeter" })
+            {
+                AMeterBarUI bar = CreateUI(meter, card).AddComponent<AMeterBarUI>();
+                bar.BarImage = CreateImage("BarImage", bar.gameObject);
+                display.Meters.Add(bar.gameObject);
+            }
+            viewer.CVUnitPrefab = card;
+            viewer.DamageFlyoffPrefab = CreateUI("DamageFlyoff", PrefabsRoot());
+            viewer.DamageFlyoffPrefab.AddComponent<Text>();
+        }
+
+        /// <summary>
         /// The in-game panels' own parts: buttons, texts, containers and entry templates, the help
         /// dialog and the pop-up menu prefab.
         /// </summary>
@@ -486,6 +513,7 @@ namespace ElveNo.Start
             priority.MessageText = CreateText("MessageText", ui.PriorityAlertPanel, null);
 
             AClickBinding.Bind(CreateButton("CloseButton", ui.CombatViewer, "UI-Close"), ui.CombatViewer.GetComponent<ACombatViewerNew>(), nameof(ACombatViewerNew.CloseDialog));
+            BuildCombatUnitCard(ui.CombatViewer.GetComponent<ACombatViewerNew>());
 
             AInfopediaDialog pedia = ui.InfopediaDialog.GetComponent<AInfopediaDialog>();
             pedia.TitleText = CreateText("TitleText", ui.InfopediaDialog, null);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using TMPro;
 using UnityEngine;
 
 namespace ElveNo
@@ -136,8 +135,8 @@ namespace ElveNo
             PlaybackRoutine = StartCoroutine(PlayCombat());
         }
 
-        // The battlefield, the two sides and the unit card a scene gives the viewer; made here as
-        // plain children when it gave none
+        // The battlefield and the two sides a scene gives the viewer; made here as plain children
+        // when it gave none
         private void EnsureParts()
         {
             if (BattlefieldManager == null)
@@ -151,16 +150,6 @@ namespace ElveNo
             if (DefenderSide == null)
             {
                 DefenderSide = CreatePart("DefenderSide").AddComponent<ACombatViewerSide>();
-            }
-            if (CVUnitPrefab == null)
-            {
-                // Active itself, like a prefab, so its copies show; its hidden holder keeps it off the screen
-                GameObject templates = CreatePart("Templates");
-                templates.SetActive(false);
-                CVUnitPrefab = CreatePart("CVUnit");
-                CVUnitPrefab.transform.SetParent(templates.transform);
-                CVUnitPrefab.AddComponent<ACombatViewerUnit>();
-                CVUnitPrefab.AddComponent<TextMeshProUGUI>();
             }
         }
 

@@ -178,9 +178,12 @@ namespace ElveNo
             Command = command;
             IsDead = (health <= 0f);
             IsRouted = (command <= 0f);
-            // The card's text: the unit, its health and command, and how it stands
-            string outcome = AStringTable.Instance.GetString(IsDead ? "UI-Combat-UnitDestroyed" : (IsRouted ? "UI-Combat-UnitRouted" : "UI-Combat-UnitHolds"));
-            AUIHelpers.SetUIText(gameObject, string.Format(AStringTable.Instance.GetString("UI-Combat-UnitCardFormat"), AEntityInfoManager.Instance != null ? AEntityInfoManager.Instance.GetEntityInfoDisplayName(UnitProxy.EntityTypeInfo) : UnitProxy.EntityTypeInfo, health, UnitProxy.GetData(AEntityCharacter.cStatHealth + AGameData.cCapMax, 0f), command, outcome));
+            // The card's dead and routed markers follow each event
+            if (Display != null)
+            {
+                Display.SetIsDead(IsDead);
+                Display.SetIsRouted(IsRouted);
+            }
             if (Formation != null && UnitProxy != null)
             {
                 float max = UnitProxy.GetData(AEntityCharacter.cStatHealth + AGameData.cCapMax, 0f);

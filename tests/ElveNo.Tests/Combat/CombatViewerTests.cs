@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ElveNo.Start;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +35,9 @@ namespace ElveNo.Tests.Combat
             viewerObj.SetActive(false);
             ACombatViewerNew viewer = viewerObj.AddComponent<ACombatViewerNew>();
             viewer.EventSeconds = 0f;
+            // The unit card the start makes, as a prefab would give it; the display reads the units' infos
+            AWorldBuilder.BuildCombatUnitCard(viewer);
+            Resident<AEntityInfoManager>("EntityInfo");
             AUIManager.Instance = Resident<AUIManager>("UIManager", ui => ui.CombatViewer = viewer.gameObject);
             game.CurrPlayer = game.GetPlayer(1);
             ALocation from = CombatWorld.Location(0, 0);
@@ -66,6 +70,9 @@ namespace ElveNo.Tests.Combat
             ACombatViewerUnit attackerCard = viewer.FindUnit(ACombatCapture.GetUnitProxyID(attacker));
             ACombatViewerUnit defenderCard = viewer.FindUnit(ACombatCapture.GetUnitProxyID(defender));
             Assert.True(attackerCard.IsRouted && attackerCard.gameObject.activeInHierarchy);
+            // The card's display shows how each unit ended: ours routed, theirs standing
+            Assert.True(attackerCard.Display.ShowIsRouted.activeInHierarchy && !attackerCard.Display.ShowIsDead.activeSelf);
+            Assert.False(defenderCard.Display.ShowIsRouted.activeSelf || defenderCard.Display.ShowIsDead.activeSelf);
             Assert.Equal(CombatWorld.Health(attacker), attackerCard.Health, 3);
             Assert.True(attackerCard.transform.localPosition.x < 0f && defenderCard.transform.localPosition.x > 0f);
             Assert.True(attackerCard.IsComplete && defenderCard.IsComplete);
