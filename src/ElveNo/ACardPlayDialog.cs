@@ -78,14 +78,17 @@ namespace ElveNo
 			APlayer player = AGame.Instance.GetPlayer(ForPlayerNum);
 			APlayer prevPlayer = AGame.Instance.CurrPlayer;
 			AGame.Instance.CurrPlayer = player;
+			// As a game command (run now where it is made here): online it goes through the host, which
+			// plays it on every machine
 			if (ShownCard.ExecutionType == CardEffectExecutionType.CX_Choice)
 			{
-				ShownCard.OptionChoice(choiceIndex, TriggeringEntity);
+				ACommandManager.Instance.CommandPlayCardOption(TriggeringEntity, ShownCard, choiceIndex, ForPlayerNum, null, -1);
 			}
 			else
 			{
-				ShownCard.Play(TriggeringEntity, null, player);
+				ACommandManager.Instance.CommandPlayCard(TriggeringEntity, ShownCard);
 			}
+			AGame.Instance.ExecuteCommands();
 			AGame.Instance.CurrPlayer = prevPlayer;
 			ShownCard = null;
 			// The choice's effects show on the panels (resources, units)

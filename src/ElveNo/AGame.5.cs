@@ -839,7 +839,9 @@ namespace ElveNo
     protected bool ProcessQueuedCard(AQueuedCard queued)
     {
       APlayer player = GetPlayer(queued.PlayerNum);
-      bool showDialog = player != null && player.PlayerType == APlayerType.PT_Human && player.IsVisualized() && AUIManager.Instance != null;
+      // Online the card is shown on the machine of its player only, not on every machine showing the current player
+      bool isLocal = player != null && (ANetworkManager.CheckIsOnline() ? player.PlayerNum == ANetworkManager.Instance.LocalPlayerNum : player.IsVisualized());
+      bool showDialog = player != null && player.PlayerType == APlayerType.PT_Human && isLocal && AUIManager.Instance != null;
       if (queued.IsFake)
       {
         if (showDialog && AUIManager.Instance.PseudoCardPlayDialog != null)
@@ -865,6 +867,9 @@ namespace ElveNo
         AUIManager.Instance.ShowCardDialog(queued.Card, queued.PlayerNum, queued.Entity, OnCardQueueDialogClosed, queued.PlayType, queued.FromDeck, null, queued.VisualDelay);
         return true;
       }
+      // Another machine's human answers it there, and the choice comes through the host
+      if (ANetworkManager.CheckIsOnline() && player != null && player.PlayerType == APlayerType.PT_Human && !isLocal)
+        return false;
       PlayCardAutomatically(queued.Card, queued.Entity, player);
       return false;
     }

@@ -113,5 +113,34 @@ namespace ElveNo.Tests.Platform
             Assert.Contains("not played by", host.RefusedCommands[1]);
             Assert.Equal(0, ACommandManager.Instance.ExecutableCommandID);
         }
+
+        [Fact]
+        public void AnEventOpensOnItsPlayersMachineOnlyAndItsChoiceRunsThroughTheHost()
+        {
+            AGame game = StartOnlineGame();
+            client.SetLocalPlayer(2);
+            WaitForTurnOf(game, 1);
+            host.SetReadyForNextPhase();
+            WaitForTurnOf(game, 2);
+            ACard card = ACard.FindFromText("EVENTS-WANDERINGSCHOLAR", out ADeck deck);
+            GameObject dialog = AUIManager.Instance.ExplorationEventDialog;
+
+            // On the host the client's event neither opens nor plays
+            game.ShowOrPlayCard(card, 2);
+            Assert.False(dialog.activeSelf);
+            Assert.True(game.IsCardQueueEmpty());
+
+            // On the client it opens; the choice is asked of the host, which orders it for both
+            ANetworkManager.Instance = client;
+            game.ShowOrPlayCard(card, 2);
+            Assert.True(dialog.activeSelf);
+            dialog.GetComponent<ACardPlayDialog>().OnChoiceSelected(1);
+            ANetworkManager.Instance = host;
+            RunUntil(() => client.LastReceivedCommandID == 1);
+            Assert.False(dialog.activeSelf);
+            string order = (int)CommandType.CT_PlayCardOption + ",2";
+            Assert.StartsWith("0," + order, heardByHost[0]);
+            Assert.StartsWith("1," + order, heardByClient[0]);
+        }
     }
 }
