@@ -23,10 +23,9 @@ namespace ElveNo.Tests.Combat
             return comp;
         }
 
-        [Fact]
-        public void TheViewerOptionDecidesWhetherTheReplayOpens()
+        // The game's options, strings and entity infos, and the viewer as the UI canvas holds it
+        private static ACombatViewerNew OpenViewerWorld(AGame game)
         {
-            AGame game = CombatWorld.Build();
             game.gameObject.SetActive(false);
             Resident<AOptionsManager>("Options", o => o.OptionsXML = Resources.Load<TextAsset>("Data/Options"));
             Resident<AStringTable>("StringTable").AddStringsFromXML(Resources.Load<TextAsset>("Text/en_us/UI"));
@@ -39,6 +38,14 @@ namespace ElveNo.Tests.Combat
             AWorldBuilder.BuildCombatUnitCard(viewer);
             Resident<AEntityInfoManager>("EntityInfo");
             AUIManager.Instance = Resident<AUIManager>("UIManager", ui => ui.CombatViewer = viewer.gameObject);
+            return viewer;
+        }
+
+        [Fact]
+        public void TheViewerOptionDecidesWhetherTheReplayOpens()
+        {
+            AGame game = CombatWorld.Build();
+            ACombatViewerNew viewer = OpenViewerWorld(game);
             game.CurrPlayer = game.GetPlayer(1);
             ALocation from = CombatWorld.Location(0, 0);
             ALocation target = CombatWorld.Location(1, 0);
@@ -79,6 +86,27 @@ namespace ElveNo.Tests.Combat
 
             AUIManager.Instance.CloseCombatViewer();
             Assert.False(AUIManager.Instance.IsCombatViewerOpen());
+        }
+
+        [Fact]
+        public void AUnitKilledInTheLastRoundShowsDeadOnItsCard()
+        {
+            AGame game = CombatWorld.Build();
+            ACombatViewerNew viewer = OpenViewerWorld(game);
+            AOptionsManager.Instance.SetValue(AOptionsManager.cOptionCombatViewerAttackShow, AOptionCombatViewerShow.OptionAlways.ToString());
+            game.CurrPlayer = game.GetPlayer(1);
+            ALocation from = CombatWorld.Location(0, 0);
+            ALocation target = CombatWorld.Location(1, 0);
+            // Far more command than health: the first strike kills the defender before it breaks
+            AEntityCharacter defender = CombatWorld.Unit(target, 2, "U_WARRIOR", 1, 50, 2, 2);
+            string defenderID = ACombatCapture.GetUnitProxyID(defender);
+            game.PrepPendingCombat(CombatWorld.Army(CombatWorld.Unit(from, 1, "U_SWORDSMAN", 100, 50, 8, 6)), from, target, true, false);
+            for (int i = 0; i < 200 && viewer.IsPlaying; ++i)
+            {
+                HeadlessEngine.RunFrame();
+            }
+            ACombatUnitDisplay display = viewer.FindUnit(defenderID).Display;
+            Assert.True(display.ShowIsDead.activeSelf && !display.ShowIsRouted.activeSelf);
         }
     }
 }
