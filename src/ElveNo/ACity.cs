@@ -1971,7 +1971,9 @@ namespace ElveNo
 			foreach (ATileCoord townCoord in PendingLinkedTownLocations)
 			{
 				AEntityTile townTile = AMapController.Instance.GetTile(townCoord);
-				ATown town = (townTile != null) ? townTile.GetComponent<ATown>() : null;
+				// The town is the building carrying ATown among the entities at the tile's location
+				List<ATown> towns = (townTile != null) ? townTile.CurrentLoc.GetEntitiesWithComponent<ATown>() : new List<ATown>();
+				ATown town = (towns.Count > 0) ? towns[0] : null;
 				if (town == null)
 				{
 					ALogger.LogWarningFormat("City {0}: no town at {1} after load", name, townCoord.ToString());

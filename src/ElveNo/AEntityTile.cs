@@ -107,7 +107,8 @@ namespace ElveNo
 
         public bool IsTown()
         {
-            return !IsRemoved && GetComponent<ATown>() != null;
+            // The town is the building carrying ATown among the entities at the tile's location
+            return !IsRemoved && CurrentLoc != null && CurrentLoc.GetEntitiesWithComponent<ATown>().Count > 0;
         }
 
         public bool IsWorkable()

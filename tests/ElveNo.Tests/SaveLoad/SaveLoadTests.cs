@@ -228,6 +228,39 @@ namespace ElveNo.Tests.SaveLoad
         }
 
         [Fact]
+        public void TownFoundedWithThePowerIsATownAndStaysInItsRegionAfterSaveAndLoad()
+        {
+            StartProgram();
+            LaunchSmallGame();
+            APlayer plr = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human);
+            ACity city = plr.GetAllCities().Single();
+            string empty = AMapController.Instance.EmptySettledTileID;
+            for (int i = 0; i < 400 && !city.GetControlledTiles().Any(t => t.TypeID == empty); ++i)
+            {
+                AGame.Instance.NextPhaseSinglePlayer("test");
+            }
+            AEntityTile tile = city.GetControlledTiles().First(t => t.TypeID == empty);
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
+            gd.SetBaseValue(APlayer.cResCulture, 40f);
+            Assert.True(plr.GetComponent<ACulturePowerManager>().UsePower("CP_FOUNDTOWN", plr, tile.CurrentLoc.gameObject));
+            // The town's building stands on the tile: the tile is a town
+            Assert.True(tile.IsTown());
+            string townName = city.GetTowns().Single().GetComponent<AEntity>().GetEntityName();
+
+            ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
+            AUIManager.Instance.ShowSaveGameDialog();
+            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
+            HeadlessEngine.RunFrames(30);
+            AUIManager.Instance.ShowLoadGameDialog();
+            SlotButton(dialog, "SaveSlot").onClick.Invoke();
+            RunWhileLoading();
+
+            city = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
+            Assert.Equal(townName, city.GetTowns().Single().GetComponent<AEntity>().GetEntityName());
+        }
+
+        [Fact]
         public void AutosaveIsWrittenEveryTwoTurnsAsSet()
         {
             StartProgram();
