@@ -336,12 +336,13 @@ namespace ElveNo
 			if (created != null && power.EffectType == CultureEffectType.CET_SpawnTown)
 			{
 				created.GetComponent<AGameData>().SetBaseValue(AEntity.cEntityName, AGame.Instance.GetRandomName(forPlayer.GetTownNameCollection()));
-				// Named and placed, it joins the town list of the region it stands in
+				// Named and placed, it joins the town list of the region it stands in and gets its default specialization
 				ATown town = created.GetComponent<ATown>();
 				if (town.GetTile().CityCenter != null)
 				{
 					town.LinkToCity();
 				}
+				town.CreateDefaultSpecialization();
 			}
 			return created != null;
 		}
