@@ -1499,6 +1499,11 @@ namespace ElveNo
         ACity city = tile.GetComponent<ACity>();
         targetLoc.SetPlayer(attackerPlayer);
         city.PlayerNum = attackerPlayer;
+        // The region's towns are taken with it and pay their loot
+        foreach (ATown town in city.GetTowns())
+        {
+          town.ApplyLooting(attackerPlayer);
+        }
         GetPlayer(attackerPlayer).ResetCityCache(true);
         GetPlayer(loserPlayer).OnRegionLost(city);
       }

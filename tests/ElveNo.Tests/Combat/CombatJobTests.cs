@@ -84,6 +84,54 @@ namespace ElveNo.Tests.Combat
         }
 
         [Fact]
+        public void ATownTakenWithItsCityPaysItsLoot()
+        {
+            AGame game = CombatWorld.Build();
+            APlayer attacker = game.GetPlayer(1);
+            GameObject ui = new GameObject("UIManager");
+            ui.SetActive(false);
+            AUIManager.Instance = ui.AddComponent<AUIManager>();
+            CombatWorld.SetGameValue(attacker, APlayer.cGameValTownLootPerTownLevel, 5f);
+            CombatWorld.SetGameValue(attacker, APlayer.cGameValTownLootPerRegionSize, 1f);
+            ALocation from = CombatWorld.Location(0, 0);
+            ALocation cityLoc = CombatWorld.Location(1, 0);
+            cityLoc.PlayerNum = 2;
+            AEntityTile cityTile = new GameObject("B_CITY").AddComponent<AEntityTile>();
+            ACity city = cityTile.gameObject.AddComponent<ACity>();
+            cityTile.TypeID = "B_CITY";
+            cityTile.PlayerNum = 2;
+            cityTile.CityCenter = cityTile;
+            cityLoc.Entities.Add(cityTile);
+            cityTile.CurrentLoc = cityLoc;
+            // A town of the region two tiles away: its tile, the town building and its level 2 specialization
+            ALocation townLoc = CombatWorld.Location(3, 0);
+            AEntityTile townTile = new GameObject("TILE_EMPTY").AddComponent<AEntityTile>();
+            townTile.CityCenter = cityTile;
+            townTile.CurrentLoc = townLoc;
+            townLoc.Entities.Add(townTile);
+            AEntityBuilding townBuilding = new GameObject("B_TOWN").AddComponent<AEntityBuilding>();
+            townBuilding.CurrentLoc = townLoc;
+            townLoc.Entities.Add(townBuilding);
+            AEntityBuilding spec = new GameObject("B_TOWNSPEC_MARKET").AddComponent<AEntityBuilding>();
+            spec.TagDict.AddTag(ATown.cTagTownSpecialization);
+            spec.gameObject.AddComponent<AGameData>().SetBaseValue(ATown.cSpecLevel, 2f);
+            spec.CurrentLoc = townLoc;
+            townLoc.Entities.Add(spec);
+            city.AddLinkedTown(townBuilding.gameObject.AddComponent<ATown>());
+            city.GetControlledLocations().Add(cityLoc.TileCoord);
+            city.GetControlledLocations().Add(townLoc.TileCoord);
+            List<AEntityCharacter> army = CombatWorld.Army(
+                CombatWorld.Unit(from, 1, "U_SWORDSMAN", 30, 8, 8, 6),
+                CombatWorld.Unit(from, 1, "U_SWORDSMAN", 30, 8, 8, 6));
+
+            CombatWorld.Move(army, cityLoc);
+
+            // 5 coin for each level of the specialization, 1 for each of the region's 2 tiles
+            Assert.Equal(1, city.PlayerNum);
+            Assert.Equal(12f, attacker.GetComponent<AGameData>().GetFloatValue(APlayer.cResCoin));
+        }
+
+        [Fact]
         public void TheSameSeedGivesTheSameCombat()
         {
             CombatWorld.Build();
