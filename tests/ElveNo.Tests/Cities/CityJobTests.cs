@@ -202,7 +202,7 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void TheFoundTownPowerNamesTheTownFromItsOwnersTownNames()
+        public void TheFoundTownPowerNamesTheTownAndGivesItItsDefaultSpecialization()
         {
             AGame game = CityWorld.Create(2);
             typeof(AGame).GetMethod("CreateNameTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
@@ -224,39 +224,12 @@ namespace ElveNo.Tests.Cities
             var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
             Assert.Contains(town.GetEntityName(), tables[plr.GetTownNameCollection()].Names);
 
-            // It shows in its region's town list, as the city panel's towns tab lists it
+            // It shows in its region's town list, as the city panel's towns tab lists it, with its default specialization
             ACityPanelTowns panel = new GameObject("Towns").AddComponent<ACityPanelTowns>();
             panel.TownListText = new GameObject("List").AddComponent<TMPro.TextMeshProUGUI>().gameObject;
             panel.Setup(city, null);
             panel.Refresh();
-            Assert.StartsWith(town.GetEntityName(), panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
-        }
-
-        [Fact]
-        public void AFoundedTownGetsItsDefaultSpecializationShownInTheTownsTab()
-        {
-            AGame game = CityWorld.Create(2);
-            typeof(AGame).GetMethod("CreateNameTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
-            APlayer plr = CityWorld.Player(1);
-            ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
-            if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
-            {
-                powers.LoadXMLs();
-            }
-            AGameData gd = plr.GetComponent<AGameData>();
-            gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
-            gd.SetBaseValue(APlayer.cResCulture, 40f);
-            ACity city = CityWorld.City(1, 19, 20, 1);
-            ALocation loc = CityWorld.WorkTile(city, 20, 20, "T_FARM", 0, ACity.cResCityFood, 0f).CurrentLoc;
-            AMapController.Instance.Terrains[loc.TerrainType] = new ATerrainType { ID = loc.TerrainType, Tags = { "Land" } };
-            Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
-
-            ATown town = city.GetTowns()[0];
-            ACityPanelTowns panel = new GameObject("Towns").AddComponent<ACityPanelTowns>();
-            panel.TownListText = new GameObject("List").AddComponent<TMPro.TextMeshProUGUI>().gameObject;
-            panel.Setup(city, null);
-            panel.Refresh();
-            Assert.Equal(town.GetComponent<AEntity>().GetEntityName() + " B_TOWNSPEC_MARKET 1", panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal(town.GetEntityName() + " B_TOWNSPEC_MARKET 1", panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]
