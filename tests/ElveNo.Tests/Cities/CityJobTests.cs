@@ -202,7 +202,7 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void TheFoundTownPowerNamesTheTownFromItsOwnersTownNames()
+        public void TheFoundTownPowerNamesTheTownAndGivesItItsDefaultSpecialization()
         {
             AGame game = CityWorld.Create(2);
             typeof(AGame).GetMethod("CreateNameTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
@@ -224,12 +224,12 @@ namespace ElveNo.Tests.Cities
             var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
             Assert.Contains(town.GetEntityName(), tables[plr.GetTownNameCollection()].Names);
 
-            // It shows in its region's town list, as the city panel's towns tab lists it
+            // It shows in its region's town list, as the city panel's towns tab lists it, with its default specialization
             ACityPanelTowns panel = new GameObject("Towns").AddComponent<ACityPanelTowns>();
             panel.TownListText = new GameObject("List").AddComponent<TMPro.TextMeshProUGUI>().gameObject;
             panel.Setup(city, null);
             panel.Refresh();
-            Assert.StartsWith(town.GetEntityName(), panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal(town.GetEntityName() + " B_TOWNSPEC_MARKET 1", panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]
