@@ -35,7 +35,7 @@ namespace ElveNo
 					continue;
 				}
 				string townName = town.GetComponent<AGameData>().GetStringValue(AEntity.cEntityName);
-				sb.AppendLine(string.Format("{0} {1} {2}", townName, town.GetTownSpecialization(), town.GetSpecializationLevel()));
+				sb.AppendLine(string.Format("{0} {1} {2}", townName, AGame.Instance.GetEntityTypeDisplayName(town.GetTownSpecialization()), town.GetSpecializationLevel()));
 			}
 			if (City.GetTowns().Count == 0)
 			{

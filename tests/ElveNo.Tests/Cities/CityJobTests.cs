@@ -229,7 +229,7 @@ namespace ElveNo.Tests.Cities
             panel.TownListText = new GameObject("List").AddComponent<TMPro.TextMeshProUGUI>().gameObject;
             panel.Setup(city, null);
             panel.Refresh();
-            Assert.Equal(town.GetEntityName() + " B_TOWNSPEC_MARKET 1", panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal(town.GetEntityName() + " Market Town 1", panel.TownListText.GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]
