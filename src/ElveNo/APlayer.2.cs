@@ -1117,6 +1117,7 @@ namespace ElveNo {
 
 			if (dataName == cSocialFabricActive) {
 				GenerateSocialFabricWildcardAlert();
+				UpdateIncomeBuffs();
 			}
 
 			if (dataName == cAirUnitsUnlocked) {

@@ -1374,6 +1374,8 @@ namespace ElveNo {
         foreach (AResourceEntry entry in interest.Contents) {
           GetComponent<AGameData>().AdjustBaseValue(entry.ID, entry.Count, true);
         }
+        // and the social fabric's income
+        UpdateIncomeBuffs(true);
         PulseReligionSources();
         UpdateResearch();
         DoFactionBonuses();
@@ -2351,9 +2353,9 @@ namespace ElveNo {
 
     /// <summary>
     /// The income bonuses of the social fabric (each point of a meter adds to the income of its
-    /// resource) as projection buffs.
+    /// resource) as projection buffs; with generateResources (at the turn start) the income is paid too.
     /// </summary>
-    public void UpdateIncomeBuffs() {
+    public void UpdateIncomeBuffs(bool generateResources = false) {
       AGameData gd = GetComponent<AGameData>();
       string buffRoot = AGame.cProjectedResourceBuff + ":SOCIALFABRIC";
       gd.RemoveBuffs(buffRoot);
@@ -2371,6 +2373,9 @@ namespace ElveNo {
           continue;
         }
         gd.AddBuff(buffRoot + ":" + meter, string.Format("{0}-{1}", AGame.cProjectedResource, resKey), val * perPoint, GameDataModifierType.GDMT_Add);
+        if (generateResources) {
+          gd.AdjustBaseValue(resKey, val * perPoint, true);
+        }
       }
     }
 

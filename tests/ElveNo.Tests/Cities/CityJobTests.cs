@@ -324,5 +324,29 @@ namespace ElveNo.Tests.Cities
             Assert.Equal(cost * 0.9f, city.ComputeExpansionCost(CityWorld.Location(11, 0), 1), 3);
             Assert.Equal(unrest, city.GetUnrestDelta());
         }
+
+        [Fact]
+        public void DiplomacyPointsSpentBeforeTheFabricIsActivePayTheirCoinFromTheNextAgesTurnStarts()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            game.CurrPlayer = plr;
+            plr.InitSocialFabric();
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { ADomainManager.cDomainDiplomacy, 2 } });
+            ACommandManager.Instance.ExecuteCommands(true);
+            string projected = AGame.cProjectedResource + "-" + APlayer.cResCoin;
+            float before = CityWorld.Res(plr, projected);
+
+            // The second age makes the fabric active: its two points show as 2 more coin a turn
+            plr.SetResearched("TECHAGE2-BASE");
+            Assert.Equal(before + 2f, CityWorld.Res(plr, projected));
+            // and the turn start pays what the projection shows
+            float coin = CityWorld.Res(plr, APlayer.cResCoin);
+            float income = CityWorld.Res(plr, projected);
+            CityWorld.TurnStart(plr);
+            Assert.Equal(coin + income, CityWorld.Res(plr, APlayer.cResCoin));
+        }
     }
 }
