@@ -49,8 +49,8 @@ namespace ElveNo
 		}
 
 		/// <summary>
-		/// The label tells what a click does: deal with the first required alert, go to the next
-		/// idle unit, or end the turn.
+		/// The label tells what a click does (AGame.DoCycleNext): go to the next idle unit, deal
+		/// with the first required alert, or end the turn.
 		/// </summary>
 		public void UpdateNextTurnButton()
 		{
@@ -71,7 +71,7 @@ namespace ElveNo
 			{
 				selected = null;
 			}
-			if (alert == null && game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
+			if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
 			{
 				key = "UI-NextButton-NextUnit";
 			}

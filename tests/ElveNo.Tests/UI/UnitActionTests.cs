@@ -12,8 +12,7 @@ namespace ElveNo.Tests.UI
     /// </summary>
     public class UnitActionTests
     {
-        [Fact]
-        public void SkipButtonMarksTheUnitsDoneSoTheTurnEnds()
+        private static void QuickStart()
         {
             HeadlessEngine.Reset();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ElveNoUnitActions-" + Guid.NewGuid().ToString("N"));
@@ -27,6 +26,12 @@ namespace ElveNo.Tests.UI
                 HeadlessEngine.RunFrame();
             }
             HeadlessEngine.RunFrames(5);
+        }
+
+        [Fact]
+        public void SkipButtonMarksTheUnitsDoneSoTheTurnEnds()
+        {
+            QuickStart();
             AGame game = AGame.Instance;
             AUIManager ui = AUIManager.Instance;
             int startTurn = game.TurnCount;
@@ -49,6 +54,27 @@ namespace ElveNo.Tests.UI
                 HeadlessEngine.RunFrame();
             }
             Assert.Equal(startTurn + 1, game.TurnCount);
+        }
+
+        [Fact]
+        public void WithAnIdleArmyTheButtonReadsNextUnitOverARequiredAlertWhichItOpensOnceTheArmyIsDone()
+        {
+            QuickStart();
+            AUIManager ui = AUIManager.Instance;
+            APlayer human = AGame.Instance.CurrPlayer;
+            human.GetComponent<AGameData>().SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            human.SetResearched("TECHAGE2-BASE");
+            HeadlessEngine.RunFrames(2);
+            ANextTurnButton button = ui.NextTurnButton.GetComponent<ANextTurnButton>();
+            // A click goes to the idle army first, as the label says
+            ui.UpdateNextTurnButton();
+            Assert.Equal("Next Unit", button.Label.text);
+            UIWorld.Click(ui.NextTurnButton);
+            UIWorld.Click(ui.ArmyPanel.GetComponent<AArmyPanel>().ActionContainer.transform.Find(AInputHandler.cUnitActionSkipCard).gameObject);
+            HeadlessEngine.RunFrames(2);
+            Assert.Equal("Spend Social Fabric Points", button.Label.text);
+            UIWorld.Click(ui.NextTurnButton);
+            Assert.True(ui.SocialFabricDialog.activeSelf);
         }
     }
 }
