@@ -276,9 +276,10 @@ namespace ElveNo.Start
             panel.CloseButton = CreateButton("CloseButton", panelObj, "UI-Close").gameObject;
             panel.RegionNameLabel = CreateText("RegionNameLabel", panelObj, null).gameObject;
             panel.RegionNameInputField = CreateUI("RegionNameInputField", panelObj);
-            panel.RegionNameInputField.AddComponent<TMP_InputField>();
+            TMP_InputField nameField = panel.RegionNameInputField.AddComponent<TMP_InputField>();
             panel.RegionNameInputPlaceholder = CreateText("Placeholder", panel.RegionNameInputField, null).gameObject;
-            panel.RegionNameInputText = CreateText("Text", panel.RegionNameInputField, null).gameObject;
+            nameField.textComponent = CreateText("Text", panel.RegionNameInputField, null);
+            panel.RegionNameInputText = nameField.textComponent.gameObject;
             panel.RegionRenameButton = CreateButton("RegionRenameButton", panelObj, "UI-VassalPanel-Rename").gameObject;
             panel.FlagImage = CreateImage("FlagImage", panelObj);
             panel.CycleArrowBack = CreateButton("CycleArrowBack", panelObj, "UI-Back").gameObject;
@@ -340,10 +341,8 @@ namespace ElveNo.Start
             create.ReligionNameText = CreateText("ReligionNameText", createObj, null).gameObject;
             create.ReligionIcon = CreateImage("ReligionIcon", createObj);
             create.PickerDropdown = CreateDropdown("PickerDropdown", createObj).gameObject;
-            create.CustomNameInput = CreateUI("CustomNameInput", createObj);
-            create.CustomNameInput.AddComponent<TMP_InputField>();
-            create.Building1NameInput = CreateUI("Building1NameInput", createObj);
-            create.Building1NameInput.AddComponent<TMP_InputField>();
+            create.CustomNameInput = CreateInputField("CustomNameInput", createObj).gameObject;
+            create.Building1NameInput = CreateInputField("Building1NameInput", createObj).gameObject;
             create.IconCycleButtonNext = CreateButton("IconCycleButtonNext", createObj, "UI-Next").gameObject;
             create.IconCycleButtonPrev = CreateButton("IconCycleButtonPrev", createObj, "UI-Back").gameObject;
             create.CreateButton = CreateButton("CreateButton", createObj, "UI-Religion-Create").gameObject;

@@ -382,8 +382,7 @@ namespace ElveNo.Start
             undo.ButtonObj = CreateButton("Button", ui.UndoButton, "UI-Options-UndoKey").gameObject;
             undo.UndoActionImage = CreateImage("UndoActionImage", ui.UndoButton);
             ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
-            chat.ChatInput = CreateUI("ChatInput", ui.ChatPanel);
-            chat.ChatInput.AddComponent<TMP_InputField>();
+            chat.ChatInput = CreateInputField("ChatInput", ui.ChatPanel).gameObject;
             ALoggerOutputPanel logger = ui.LoggerOutputPanel.GetComponent<ALoggerOutputPanel>();
             logger.TextContentsPanel = CreateUI("TextContents", ui.LoggerOutputPanel);
             logger.EntryPrefab = CreateText("LogEntry", PrefabsRoot(), null).gameObject;

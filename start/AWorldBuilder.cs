@@ -249,10 +249,10 @@ namespace ElveNo.Start
             dialog.MessageTextArea = CreateText("MessageText", inner, null).gameObject;
             dialog.MessageButtonPanel = CreateUI("MessageButtonPanel", inner);
             GameObject entry = CreateUI("TextEntryInputField", inner);
-            entry.AddComponent<TMP_InputField>();
+            TMP_InputField field = entry.AddComponent<TMP_InputField>();
             GameObject textArea = CreateUI("Text Area", entry);
             CreateUI("Placeholder", textArea).AddComponent<TextMeshProUGUI>();
-            CreateUI("Text", textArea).AddComponent<TextMeshProUGUI>();
+            field.textComponent = CreateUI("Text", textArea).AddComponent<TextMeshProUGUI>();
             entry.SetActive(false);
             dialog.TextEntryInputField = entry;
             // A result button: its label is looked up as "panel/label"
@@ -294,8 +294,7 @@ namespace ElveNo.Start
             panel.PlayerCountDropdown = CreateDropdown("PlayerCountDropdown", content);
             panel.MapTypeDropdown = CreateDropdown("MapTypeDropdown", content);
             panel.MapSizeDropdown = CreateDropdown("MapSizeDropdown", content);
-            GameObject seed = CreateUI("MapSeedEntryPanel", content);
-            panel.MapSeedEntryPanel = seed.AddComponent<TMP_InputField>();
+            panel.MapSeedEntryPanel = CreateInputField("MapSeedEntryPanel", content);
             panel.PlayersContainer = CreateUI("PlayersContainer", content);
             panel.PlayerEntryPrefab = CreatePlayerEntryPrefab();
             panel.ColorProfilesXML = LoadData("Data/ColorProfiles");
@@ -332,8 +331,7 @@ namespace ElveNo.Start
             GameObject dialogObj = CreateUI("NationBuilderDialog", parent);
             ANationBuilderDialog dialog = dialogObj.AddComponent<ANationBuilderDialog>();
             CreateText("Title", dialogObj, "UI-MainMenu-NationBuilderButton");
-            GameObject nameObj = CreateUI("NationNameInput", dialogObj);
-            dialog.NationNameInput = nameObj.AddComponent<TMP_InputField>();
+            dialog.NationNameInput = CreateInputField("NationNameInput", dialogObj);
             dialog.BaseNationDropdown = CreateDropdown("BaseNationDropdown", dialogObj);
             dialog.CreateButton = CreateButton("CreateButton", dialogObj, "UI-NationBuilder-Create");
             dialog.CancelButton = CreateButton("CancelButton", dialogObj, "UI-Cancel");
@@ -348,9 +346,8 @@ namespace ElveNo.Start
             ACustomPlayerEntry entry = entryObj.AddComponent<ACustomPlayerEntry>();
             entry.Position = CreateText("Position", entryObj, null);
             entry.HumanOrAIDropdown = CreateDropdown("HumanOrAIDropdown", entryObj);
-            GameObject nameObj = CreateUI("HumanName", entryObj);
-            entry.HumanName = nameObj.AddComponent<TMP_InputField>();
-            entry.NameEditIcon = CreateUI("NameEditIcon", nameObj).AddComponent<Image>();
+            entry.HumanName = CreateInputField("HumanName", entryObj);
+            entry.NameEditIcon = CreateUI("NameEditIcon", entry.HumanName.gameObject).AddComponent<Image>();
             entry.AIDifficulty = CreateDropdown("AIDifficulty", entryObj);
             entry.NationDropdown = CreateDropdown("NationDropdown", entryObj);
             entry.ColorDropdown = CreateDropdown("ColorDropdown", entryObj);
@@ -610,6 +607,14 @@ namespace ElveNo.Start
                 go.AddComponent<ALocTextStatic>().LocKey = locKey;
             }
             return text;
+        }
+
+        /// <summary>An input field showing its text in its child "Text".</summary>
+        public static TMP_InputField CreateInputField(string name, GameObject parent)
+        {
+            TMP_InputField field = CreateUI(name, parent).AddComponent<TMP_InputField>();
+            field.textComponent = CreateText("Text", field.gameObject, null);
+            return field;
         }
 
         /// <summary>A button with its label as the child "Text".</summary>

@@ -1,5 +1,4 @@
 // Stand-in for TextMesh Pro's TMP_InputField (headless): text, limits and content type are stored, the text shown in its text component; its UnityEvents are real.
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -33,6 +32,8 @@ namespace TMPro
 
         private string m_Text = "";
         private int m_CharacterLimit;
+
+        public TMP_Text textComponent;
 
         public SubmitEvent onEndEdit = new SubmitEvent();
 
@@ -71,10 +72,7 @@ namespace TMPro
                     return;
                 }
                 m_Text = newText;
-                // The engine's input field shows its text in its text component: the "Text Area/Text"
-                // child of a default input field
-                Transform shown = transform.Find("Text Area/Text");
-                TMP_Text textComponent = shown != null ? shown.GetComponent<TMP_Text>() : null;
+                // The engine's input field shows its text in the text component it holds
                 if (textComponent != null)
                 {
                     textComponent.text = m_Text;
