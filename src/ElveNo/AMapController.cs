@@ -628,7 +628,7 @@ namespace ElveNo
             // A seed of -1 asks for a random map; the seed drawn is kept in the params.
             if (MapParams.Seed == -1)
             {
-                MapParams.Seed = new System.Random().Next(0, int.MaxValue);
+                MapParams.Seed = UnityEngine.Random.Range(0, int.MaxValue);
             }
             biomeManager.AssignedStartingPositions.Clear();
         }

@@ -135,6 +135,17 @@ namespace ElveNo.Tests.NewGame
             Assert.Equal(48 * 48, AMapController.Instance.Locations.Count);
         }
 
+        [Fact]
+        public void AMapOfRandomSeedRepeatsWithTheEnginesRandomSeed()
+        {
+            UnityEngine.Random.InitState(0);
+            LaunchFromSettingsPanel("Small", 2, "");
+            int seed = AMapController.Instance.MapParams.Seed;
+            UnityEngine.Random.InitState(0);
+            LaunchFromSettingsPanel("Small", 2, "");
+            Assert.Equal(seed, AMapController.Instance.MapParams.Seed);
+        }
+
         private static AMapCreateParams CopyParams(AMapCreateParams from, int seed)
         {
             AMapCreateParams copy = new AMapCreateParams();
