@@ -487,6 +487,7 @@ namespace ElveNo
       neutral.PlayerNum = 0;
       neutral.DoSetup(setupState);
       neutral.LoadGameValues();
+      neutral.ImportStartingData();
       Players.Add(neutral);
       neutral.DoFirstTimeSetup();
       return neutral;

@@ -146,6 +146,21 @@ namespace ElveNo.Tests.NewGame
             Assert.Equal(seed, AMapController.Instance.MapParams.Seed);
         }
 
+        [Fact]
+        public void ABarbarianSpawnedForTheNeutralPlayerIsCounted()
+        {
+            LaunchFromSettingsPanel("Small", 2, "1");
+            // Bandits: refusing to pay spawns a barbarian of the neutral player at the homeland
+            AQueuedCard queued = new AQueuedCard();
+            queued.Card = ADeckManager.Instance.FindCardAuto("EVENTS-BANDITS");
+            queued.PlayerNum = 1;
+            queued.PlayType = CardPlayType.CPT_Event;
+            AGame.Instance.AddToCardQueue(queued);
+            Assert.True(AGame.Instance.CheckCardQueue());
+            AUIManager.Instance.ExplorationEventDialog.transform.Find("Choice1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(1f, AGame.Instance.GetPlayer(0).GetComponent<AGameData>().GetFloatValue("TotalEntityTypeCount-U_BARBARIAN_WARRIOR"));
+        }
+
         private static AMapCreateParams CopyParams(AMapCreateParams from, int seed)
         {
             AMapCreateParams copy = new AMapCreateParams();
