@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -205,7 +204,8 @@ namespace ElveNo.Tests.Cities
         public void TheFoundTownPowerNamesTheTownFromItsOwnersTownNames()
         {
             AGame game = CityWorld.Create(2);
-            typeof(AGame).GetMethod("CreateNameTables", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, null);
+            // The name tables are made as a game is prepared (here as for a load)
+            game.DoPregamePrep(false);
             APlayer plr = CityWorld.Player(1);
             ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
             if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
@@ -221,8 +221,10 @@ namespace ElveNo.Tests.Cities
             Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
 
             AEntity town = loc.Entities.Find(e => e.TypeID == "B_TOWN");
-            var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-            Assert.Contains(town.GetEntityName(), tables[plr.GetTownNameCollection()].Names);
+            // The name tables as a save holds them
+            AGameState state = new AGameState();
+            game.Capture(state);
+            Assert.Contains(town.GetEntityName(), state.NameTables.Find(t => t.ID == plr.GetTownNameCollection()).Names);
 
             // It shows in its region's town list, as the city panel's towns tab lists it
             ACityPanelTowns panel = new GameObject("Towns").AddComponent<ACityPanelTowns>();

@@ -59,25 +59,6 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void ARushPaidWithAllTheCoinHeldTakesItsInterestOffTheProjectedIncome()
-        {
-            CityWorld.Create(2);
-            APlayer plr = CityWorld.Player(1);
-            ACity city = CityWorld.City(1, 3, 3, 1);
-            AGameData gd = plr.GetComponent<AGameData>();
-            gd.SetBaseValueAsBool(APlayer.cCanRushProduction, true);
-            gd.SetBaseValue(APlayer.cResCoin, 60f);
-            plr.UpdateInterestBuff();
-            string projected = AGame.cProjectedResource + "-" + APlayer.cResCoin;
-            float before = CityWorld.Res(plr, projected);
-            city.PrimaryProductionQueue.AddToProductionQueue("B_GRANARY", 0);
-            Assert.True(plr.RushProduction(AEntityInfoManager.Instance.Get("B_GRANARY"), city, out string failure), failure);
-            // The 3 interest (5% of the 60 held) goes with the coin
-            Assert.Equal(0f, gd.GetFloatValue(APlayer.cResCoin));
-            Assert.Equal(before - 3f, CityWorld.Res(plr, projected));
-        }
-
-        [Fact]
         public void AnEventThatChangesARegionsYieldShowsInItsIncomeAtOnce()
         {
             CityWorld.Create(2);
@@ -114,9 +95,14 @@ namespace ElveNo.Tests.Cities
             Assert.False(plr.RushProduction(granary, city, out failure));
             Assert.Equal(AStringTable.Instance.GetString("UI-Rush-CannotAfford"), failure);
             gd.SetBaseValue(APlayer.cResCoin, 60f);
+            plr.UpdateInterestBuff();
+            string projected = AGame.cProjectedResource + "-" + APlayer.cResCoin;
+            float before = CityWorld.Res(plr, projected);
             Assert.True(plr.RushProduction(granary, city, out failure), failure);
             Assert.Equal(0f, gd.GetFloatValue(APlayer.cResCoin));
             Assert.Equal(1f, city.PrimaryProductionQueue.GetProgress(granary));
+            // The 3 interest (5% of the 60 held) goes off the projected income with the coin
+            Assert.Equal(before - 3f, CityWorld.Res(plr, projected));
         }
 
         [Fact]

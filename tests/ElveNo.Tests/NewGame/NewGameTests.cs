@@ -184,6 +184,7 @@ namespace ElveNo.Tests.NewGame
             BuildMenu();
             AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
             HeadlessEngine.RunFrame();
+            AMainMenuPanel.Instance.QuickStartDialog.DifficultyDropdown.value = (int)AIDifficultyLevel.ADL_VeryHard;
             AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
             RunUntilLoaded();
 
@@ -192,6 +193,10 @@ namespace ElveNo.Tests.NewGame
             Assert.Equal(8, AGame.Instance.Players.FindAll(plr => plr.IsReal()).Count);
             Assert.Single(AGame.Instance.Players, plr => plr.PlayerType == APlayerType.PT_Human);
             Assert.Equal(8, ABiomeManager.Instance.AssignedStartingPositions.Count);
+            // Its AIs play at the difficulty chosen in its dialog
+            List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
+            Assert.Equal(7, ais.Count);
+            Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
         }
 
         [Fact]
@@ -203,21 +208,6 @@ namespace ElveNo.Tests.NewGame
 
             ACustomPlayerEntry[] entries = AMainMenuPanel.Instance.NewGameSettingsPanel.PlayersContainer.GetComponentsInChildren<ACustomPlayerEntry>(true);
             Assert.Equal("Player 2", entries[1].HumanName.text);
-        }
-
-        [Fact]
-        public void QuickStartGivesItsAIsTheChosenDifficulty()
-        {
-            BuildMenu();
-            AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
-            HeadlessEngine.RunFrame();
-            AMainMenuPanel.Instance.QuickStartDialog.DifficultyDropdown.value = (int)AIDifficultyLevel.ADL_VeryHard;
-            AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
-            RunUntilLoaded();
-
-            List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
-            Assert.Equal(7, ais.Count);
-            Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
         }
 
         [Fact]

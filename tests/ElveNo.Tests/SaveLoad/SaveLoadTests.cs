@@ -161,8 +161,9 @@ namespace ElveNo.Tests.SaveLoad
             Assert.Contains(before, line => line.StartsWith("entity ", StringComparison.Ordinal));
             // The capital is named from its owner's city names
             ACity capital = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
-            var tables = (Dictionary<string, AEntityNameTable>)typeof(AGame).GetField("NameTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AGame.Instance);
-            Assert.Contains(capital.GetDisplayName(), tables[capital.GetPlayer().GetCityNameCollection()].Names);
+            AGameState state = new AGameState();
+            AGame.Instance.Capture(state);
+            Assert.Contains(capital.GetDisplayName(), state.NameTables.Find(t => t.ID == capital.GetPlayer().GetCityNameCollection()).Names);
 
             // Game menu: Save, a new slot
             ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
