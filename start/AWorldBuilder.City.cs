@@ -214,6 +214,8 @@ namespace ElveNo.Start
             view.RelationshipText = CreateText("RelationshipText", viewObj, null).gameObject;
             view.DeclareWarButton = CreateButton("DeclareWarButton", viewObj, "UI-Diplomacy-DeclareWar").gameObject;
             view.MakePeaceButton = CreateButton("MakePeaceButton", viewObj, "UI-Diplomacy-MakePeace").gameObject;
+            view.OpenBordersButton = CreateButton("OpenBordersButton", viewObj, "PLAYERACTIONS-DIPLO_OPENBORDERS-CardTitle").gameObject;
+            view.CancelTreatyButton = CreateButton("CancelTreatyButton", viewObj, "PLAYERACTIONS-DIPLOTREATYCANCELUNILAT-CardTitle").gameObject;
         }
 
         /// <summary>

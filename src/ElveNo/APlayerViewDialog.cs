@@ -13,10 +13,13 @@ namespace ElveNo
 		public GameObject RelationshipText;
 		public GameObject DeclareWarButton;
 		public GameObject MakePeaceButton;
+		public GameObject OpenBordersButton;
+		public GameObject CancelTreatyButton;
 
 		// The diplomatic action cards the buttons play against the viewed player
 		public static string cDeclareWarCard = "PLAYERACTIONS-DIPLO_DECLAREWAR";
 		public static string cMakePeaceCard = "PLAYERACTIONS-DIPLO_MAKEPEACE";
+		public static string cOpenBordersCard = "PLAYERACTIONS-DIPLO_OPENBORDERS";
 
 		protected int ViewedPlayerNum = -1;
 
@@ -25,6 +28,8 @@ namespace ElveNo
 			ViewedPlayerNum = playerNum;
 			SetupButton(DeclareWarButton, cDeclareWarCard);
 			SetupButton(MakePeaceButton, cMakePeaceCard);
+			SetupButton(OpenBordersButton, cOpenBordersCard);
+			SetupButton(CancelTreatyButton, APlayer.cCancelTreatyAction);
 			Refresh();
 		}
 
@@ -46,6 +51,14 @@ namespace ElveNo
 			if (MakePeaceButton != null)
 			{
 				MakePeaceButton.SetActive(dr == DiplomaticRelationship.DR_War);
+			}
+			if (OpenBordersButton != null)
+			{
+				OpenBordersButton.SetActive(dr == DiplomaticRelationship.DR_None || dr == DiplomaticRelationship.DR_Peace);
+			}
+			if (CancelTreatyButton != null)
+			{
+				CancelTreatyButton.SetActive(dr == DiplomaticRelationship.DR_OpenBorders);
 			}
 		}
 
