@@ -2704,6 +2704,17 @@ namespace ElveNo
                 }
                 SetTreaty(activePlayer, other.PlayerNum, Payload);
                 SetTreaty(other, activePlayer.PlayerNum, Payload);
+                if (Payload == "Cancel")
+                {
+                    // The borders close: armies on either side's land that may no longer stand there are pushed out
+                    foreach (ALocation loc in AMapController.Instance.GetAllLocations())
+                    {
+                        if (loc.PlayerNum == activePlayer.PlayerNum || loc.PlayerNum == other.PlayerNum)
+                        {
+                            loc.DisplacePeacefulArmies(false);
+                        }
+                    }
+                }
             }
             return true;
         }

@@ -149,5 +149,38 @@ namespace ElveNo.Tests.Turns
             ship.MoveType = MovementType.MT_Water;
             Assert.Equal(MoveResult.MV_Invalid, ship.CanMoveTo(open, false, false));
         }
+
+        [Fact]
+        public void CancellingOpenBordersPushesTheOtherArmyOutButNotAWorker()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(4, 3, 1);
+            // Player 2's land: x 2 and 3
+            foreach (ALocation loc in AMapController.Instance.GetAllLocations())
+            {
+                loc.PlayerNum = loc.TileCoord.X >= 2 ? 2 : 0;
+            }
+            ALocation outside = AMapController.Instance.GetLocation(new ATileCoord(1, 1));
+            ALocation inside = AMapController.Instance.GetLocation(new ATileCoord(2, 1));
+            AEntityCharacter warrior = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", outside, 1, false);
+            AEntityCharacter worker = (AEntityCharacter)AEntity.CreateEntity(null, "U_WORKER", AMapController.Instance.GetLocation(new ATileCoord(3, 1)), 1, false);
+            game.GetPlayer(1).SetDiplomaticRelationship(2, DiplomaticRelationship.DR_Peace, true);
+            Assert.Equal(MoveResult.MV_Diplomacy, warrior.CanMoveTo(inside, false, false));
+
+            ACommandManager.Instance.CommandSendPlayerAction(1, CardWorld.Card(APlayerViewDialog.cOpenBordersCard), 2);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(DiplomaticRelationship.DR_OpenBorders, game.GetPlayer(2).GetDiplomaticRelationship(1));
+            warrior.MoveTo(inside, false, false, false, true, false, out MoveResult result, true);
+            Assert.Same(inside, warrior.CurrentLoc);
+
+            // Cancelled: the warrior goes to the nearest tile it may stand on; the worker stays and may go on
+            ACommandManager.Instance.CommandSendPlayerAction(1, CardWorld.Card(APlayer.cCancelTreatyAction), 2);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(DiplomaticRelationship.DR_Peace, game.GetPlayer(2).GetDiplomaticRelationship(1));
+            Assert.Equal(0, warrior.CurrentLoc.PlayerNum);
+            Assert.Equal(1, inside.TileCoord.TileDistance(warrior.CurrentLoc.TileCoord));
+            Assert.Equal(new ATileCoord(3, 1), worker.CurrentLoc.TileCoord);
+            Assert.Equal(MoveResult.MV_Allowed, worker.CanMoveTo(AMapController.Instance.GetLocation(new ATileCoord(3, 2)), false, false));
+        }
     }
 }
