@@ -154,6 +154,32 @@ namespace ElveNo.Tests.NewGame
             Assert.Equal(48 * 48, AMapController.Instance.Locations.Count);
         }
 
+        [Fact]
+        public void AMapOfRandomSeedRepeatsWithTheEnginesRandomSeed()
+        {
+            UnityEngine.Random.InitState(0);
+            LaunchFromSettingsPanel("Small", 2, "");
+            int seed = AMapController.Instance.MapParams.Seed;
+            UnityEngine.Random.InitState(0);
+            LaunchFromSettingsPanel("Small", 2, "");
+            Assert.Equal(seed, AMapController.Instance.MapParams.Seed);
+        }
+
+        [Fact]
+        public void ABarbarianSpawnedForTheNeutralPlayerIsCounted()
+        {
+            LaunchFromSettingsPanel("Small", 2, "1");
+            // Bandits: refusing to pay spawns a barbarian of the neutral player at the homeland
+            AQueuedCard queued = new AQueuedCard();
+            queued.Card = ADeckManager.Instance.FindCardAuto("EVENTS-BANDITS");
+            queued.PlayerNum = 1;
+            queued.PlayType = CardPlayType.CPT_Event;
+            AGame.Instance.AddToCardQueue(queued);
+            Assert.True(AGame.Instance.CheckCardQueue());
+            AUIManager.Instance.ExplorationEventDialog.transform.Find("Choice1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(1f, AGame.Instance.GetPlayer(0).GetComponent<AGameData>().GetFloatValue("TotalEntityTypeCount-U_BARBARIAN_WARRIOR"));
+        }
+
         private static AMapCreateParams CopyParams(AMapCreateParams from, int seed)
         {
             AMapCreateParams copy = new AMapCreateParams();
@@ -177,6 +203,7 @@ namespace ElveNo.Tests.NewGame
             BuildMenu();
             AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
             HeadlessEngine.RunFrame();
+            AMainMenuPanel.Instance.QuickStartDialog.DifficultyDropdown.value = (int)AIDifficultyLevel.ADL_VeryHard;
             AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
             RunUntilLoaded();
 
@@ -185,6 +212,10 @@ namespace ElveNo.Tests.NewGame
             Assert.Equal(8, AGame.Instance.Players.FindAll(plr => plr.IsReal()).Count);
             Assert.Single(AGame.Instance.Players, plr => plr.PlayerType == APlayerType.PT_Human);
             Assert.Equal(8, ABiomeManager.Instance.AssignedStartingPositions.Count);
+            // Its AIs play at the difficulty chosen in its dialog
+            List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
+            Assert.Equal(7, ais.Count);
+            Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
         }
 
         [Fact]
@@ -196,21 +227,6 @@ namespace ElveNo.Tests.NewGame
 
             ACustomPlayerEntry[] entries = AMainMenuPanel.Instance.NewGameSettingsPanel.PlayersContainer.GetComponentsInChildren<ACustomPlayerEntry>(true);
             Assert.Equal("Player 2", entries[1].HumanName.text);
-        }
-
-        [Fact]
-        public void QuickStartGivesItsAIsTheChosenDifficulty()
-        {
-            BuildMenu();
-            AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
-            HeadlessEngine.RunFrame();
-            AMainMenuPanel.Instance.QuickStartDialog.DifficultyDropdown.value = (int)AIDifficultyLevel.ADL_VeryHard;
-            AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
-            RunUntilLoaded();
-
-            List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
-            Assert.Equal(7, ais.Count);
-            Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
         }
 
         [Fact]
