@@ -79,6 +79,20 @@ namespace ElveNo.Tests.SaveLoad
             return mapParams;
         }
 
+        /// <summary>
+        /// Saves the game in a new slot and loads it back, as the player does through the dialog.
+        /// </summary>
+        private static void SaveAndLoadThroughTheDialog()
+        {
+            ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
+            AUIManager.Instance.ShowSaveGameDialog();
+            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
+            HeadlessEngine.RunFrames(30);
+            AUIManager.Instance.ShowLoadGameDialog();
+            SlotButton(dialog, "SaveSlot").onClick.Invoke();
+            RunWhileLoading();
+        }
+
         private static void RunWhileLoading()
         {
             HeadlessEngine.RunFrame();
@@ -210,13 +224,7 @@ namespace ElveNo.Tests.SaveLoad
             float food = city.GetProjectedIncome(ACity.cResCityFood);
             Assert.True(AMapController.Instance.GetTile(coord).IsWorked(out int worked));
 
-            ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
-            AUIManager.Instance.ShowSaveGameDialog();
-            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
-            HeadlessEngine.RunFrames(30);
-            AUIManager.Instance.ShowLoadGameDialog();
-            SlotButton(dialog, "SaveSlot").onClick.Invoke();
-            RunWhileLoading();
+            SaveAndLoadThroughTheDialog();
 
             city = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
             AEntityTile tile = AMapController.Instance.GetTile(coord);
@@ -249,13 +257,7 @@ namespace ElveNo.Tests.SaveLoad
             Assert.True(tile.IsTown());
             string townName = city.GetTowns().Single().GetComponent<AEntity>().GetEntityName();
 
-            ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
-            AUIManager.Instance.ShowSaveGameDialog();
-            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
-            HeadlessEngine.RunFrames(30);
-            AUIManager.Instance.ShowLoadGameDialog();
-            SlotButton(dialog, "SaveSlot").onClick.Invoke();
-            RunWhileLoading();
+            SaveAndLoadThroughTheDialog();
 
             city = AGame.Instance.Players.Single(p => p.PlayerType == APlayerType.PT_Human).GetAllCities().Single();
             Assert.Equal(townName, city.GetTowns().Single().GetComponent<AEntity>().GetEntityName());
