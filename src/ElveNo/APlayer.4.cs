@@ -1374,6 +1374,8 @@ namespace ElveNo {
         foreach (AResourceEntry entry in interest.Contents) {
           GetComponent<AGameData>().AdjustBaseValue(entry.ID, entry.Count, true);
         }
+        // Units deployed into other nations' cities pay their income
+        UpdateDeployedUnitIncomeProjections(true);
         PulseReligionSources();
         UpdateResearch();
         DoFactionBonuses();

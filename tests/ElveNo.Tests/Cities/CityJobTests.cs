@@ -255,6 +255,35 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AWorkerDeployedIntoAForeignCityPaysItsIncomeEachTurn()
+        {
+            CityWorld.Create(2);
+            APlayer me = CityWorld.Player(1);
+            APlayer them = CityWorld.Player(2);
+            ALocation theirCity = CityWorld.Location(20, 20);
+            AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), them, theirCity), "B_CITY", theirCity, them.PlayerNum, false);
+            HeadlessEngine.RunFrame();
+            AGame.Instance.CurrPlayer = me;
+            AEntityCharacter worker = (AEntityCharacter)AEntity.CreateEntity(null, "U_WORKER", theirCity, me.PlayerNum, false);
+            me.GetComponent<AGameData>().SetBaseValue("ResCoin", 0f);
+
+            ACommandManager.Instance.CommandPlayCard(worker, worker.GetActionCard("UNITACTIONS-WORKER_DEPLOY"));
+            for (int i = 0; i < 10; i++)
+            {
+                AGame.Instance.ExecuteCommands();
+                HeadlessEngine.RunFrame();
+            }
+            Assert.Same(theirCity.GetTile(), worker.GetDeployedTile());
+            Assert.Equal(2f, CityWorld.Res(me, AGame.cProjectedResource + "-ResCoin"));
+
+            // Each of its owner's turn starts pays the worker's 2 coin
+            CityWorld.TurnStart(me);
+            Assert.Equal(2f, CityWorld.Res(me, "ResCoin"));
+            CityWorld.TurnStart(me);
+            Assert.Equal(4f, CityWorld.Res(me, "ResCoin"));
+        }
+
+        [Fact]
         public void AUnitThatMovesInSightOfAnotherPlayersRegionMeetsThatPlayer()
         {
             CityWorld.Create(2);
