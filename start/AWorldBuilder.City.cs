@@ -57,6 +57,38 @@ namespace ElveNo.Start
             panel.ReleaseAsVassalButtonOuter = CreateDisplayButton("ReleaseAsVassalButton", panelObj, "UI-CityPanel-ReleaseAsVassal");
         }
 
+        /// <summary>
+        /// The city's frame on the map, a child of the city centre's model: its name, population,
+        /// flag, religion, the status icons (each with its tooltip) and the icons of the units
+        /// deployed in the city.
+        /// </summary>
+        private static void BuildCityFrame(GameObject model)
+        {
+            GameObject frameObj = CreateUI("CityFrame", model);
+            frameObj.AddComponent<Button>();
+            ACityFrame frame = frameObj.AddComponent<ACityFrame>();
+            frame.CityNameText = CreateText("CityNameText", frameObj, null).gameObject;
+            frame.CityFrameImage = CreateImage("CityFrameImage", frameObj);
+            frame.CityFrameImage.AddComponent<ATooltip>();
+            frame.PopulationDisplayText = CreateText("PopulationDisplayText", frameObj, null).gameObject;
+            frame.FlagImage = CreateImage("FlagImage", frameObj);
+            frame.FlagImage.AddComponent<ATooltip>();
+            frame.ReligionDisplay = CreateDisplayButton("ReligionDisplay", frameObj);
+            frame.StatusSiege = CreateImage("StatusSiege", frameObj);
+            frame.StatusDefenderInjured = CreateImage("StatusDefenderInjured", frameObj);
+            frame.StatusCanDoCityAttack = CreateImage("StatusCanDoCityAttack", frameObj);
+            foreach (GameObject status in new[] { frame.StatusSiege, frame.StatusDefenderInjured, frame.StatusCanDoCityAttack })
+            {
+                status.AddComponent<ATooltip>();
+            }
+            frame.StatusUnrest = CreateDisplayButton("StatusUnrest", frameObj);
+            frame.StatusUnrestDelta1 = CreateDisplayButton("StatusUnrestDelta1", frameObj);
+            frame.StatusUnrestDelta2 = CreateDisplayButton("StatusUnrestDelta2", frameObj);
+            frame.ExtraIconPanel = CreateUI("ExtraIconPanel", frameObj);
+            frame.DeployedUnitPrefab = CreateDisplayButton("DeployedUnit", PrefabsRoot());
+            frame.DeployedUnitPrefab.GetComponent<ASimpleDisplayElement>().Icon = CreateImage("Icon", frame.DeployedUnitPrefab);
+        }
+
         private static GameObject BuildCityWorkersTab(GameObject panelObj, GameObject entryPrefab)
         {
             GameObject tab = CreateUI("WorkerPanel", panelObj);

@@ -206,6 +206,7 @@ namespace ElveNo.Start
                         // A city centre's model carries the city and its workers
                         model.AddComponent<AWorkerManager>();
                         model.AddComponent<ACity>();
+                        BuildCityFrame(model);
                     }
                     else if (body.Contains("<string>" + AEntity.cTagTown + "</string>"))
                     {

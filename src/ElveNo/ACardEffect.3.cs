@@ -2676,6 +2676,8 @@ namespace ElveNo
             gd.SetBaseValue(AEntity.cDeployedTile, tile.GetUniqueID());
             gd.SetBaseValue(AEntityCharacter.cIsDeployedKey, 1f);
             activePlayer.UpdateDeployedUnitIncomeProjections(false);
+            // The city's frame lists the unit deployed there
+            tile.CurrentLoc.UpdateCityStatus();
             return true;
         }
 

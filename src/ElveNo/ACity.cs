@@ -1217,6 +1217,12 @@ namespace ElveNo
 				FullRefreshEconomy(false);
 			}
 			InitProductionQueue();
+			// The city's frame on the map shows this city
+			ACityFrame frame = GetCityFrame();
+			if (frame != null)
+			{
+				frame.SetCity(this);
+			}
 		}
 
 		/// <summary>

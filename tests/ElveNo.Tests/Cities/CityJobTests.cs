@@ -261,6 +261,7 @@ namespace ElveNo.Tests.Cities
             APlayer me = CityWorld.Player(1);
             APlayer them = CityWorld.Player(2);
             ALocation theirCity = CityWorld.Location(20, 20);
+            theirCity.PlayerNum = them.PlayerNum;
             AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), them, theirCity), "B_CITY", theirCity, them.PlayerNum, false);
             HeadlessEngine.RunFrame();
             AGame.Instance.CurrPlayer = me;

@@ -37,6 +37,8 @@ namespace ElveNo.Tests.Cities
             APlayer plr = CityWorld.Player(1);
             ALocation loc = CityWorld.Location(20, 20);
             ALocation border = CityWorld.Location(21, 20);
+            // Owned already: the test world has no neutral player to take the location from
+            loc.PlayerNum = plr.PlayerNum;
             AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
             ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
             HeadlessEngine.RunFrame();
