@@ -346,8 +346,9 @@ namespace ElveNo
 
 		public void UpdateFrame()
 		{
+			// The frame shows the city once the city's start has bound it (SetCity)
 			ACityFrame frame = GetCityFrame();
-			if (frame != null)
+			if (frame != null && frame.City == this)
 			{
 				frame.Refresh();
 			}
@@ -1311,9 +1312,16 @@ namespace ElveNo
 			// Faith spreads the region's religion: at home, and to the regions around
 			SpreadReligion(plr);
 
-			// Vassals grow toward integration
+			// Vassals grow toward integration; the owner's units deployed in them add their
+			// prosperity and integration
 			if (IsVassal())
 			{
+				foreach (AEntityCharacter unit in GetTile().CurrentLoc.GetDeployedUnits(PlayerNum))
+				{
+					AGameData unitData = unit.GetComponent<AGameData>();
+					gd.AdjustBaseValue(cStatVassalProsperity, unitData.GetFloatValue(APlayer.cDeployedProsperityGenerator), true);
+					gd.AdjustBaseValue(cStatVassalIntegration, unitData.GetFloatValue(AEntityCharacter.cStatDeployedVassalIntegration), true);
+				}
 				gd.AdjustBaseValue(cStatVassalIntegration, GetPopulation() * GetVassalProsperity(), true);
 			}
 

@@ -533,7 +533,7 @@ namespace ElveNo
                         sb.AppendLine(AStringTable.Instance.GetString("UI-CityFrame-Deploy-Tooltip-PerTurn"));
                     }
 
-                    float integrationVal = deployedUnitData.GetFloatValue(ACity.cStatVassalIntegration);
+                    float integrationVal = deployedUnitData.GetFloatValue(AEntityCharacter.cStatDeployedVassalIntegration);
                     if (integrationVal != 0)
                     {
                         string valPrefix = "+";

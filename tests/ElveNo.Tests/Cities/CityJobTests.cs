@@ -285,6 +285,27 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AWorkerDeployedIntoItsOwnVassalRaisesItsProsperityAndIntegration()
+        {
+            CityWorld.Create(1);
+            APlayer me = CityWorld.Player(1);
+            ALocation loc = CityWorld.Location(5, 5);
+            loc.PlayerNum = me.PlayerNum;
+            ACity vassal = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), me, loc), "B_CITY", loc, me.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+            vassal.SetVassal(true);
+            vassal.GetComponent<AGameData>().SetBaseValue(ACity.cStatVassalProsperity, 0.5f);
+            AEntityCharacter worker = (AEntityCharacter)AEntity.CreateEntity(null, "U_WORKER", vassal.GetLocation(), me.PlayerNum, false);
+            worker.GetComponent<AGameData>().SetBaseValue(AEntity.cDeployedTile, vassal.GetTile().GetUniqueID());
+
+            // 2 from the worker, then its people times the prosperity, 55%
+            CityWorld.TurnStart(me);
+            vassal.GetIntegrationProgress(out float integration, out _, out _);
+            Assert.Equal(0.55f, vassal.GetVassalProsperity(), 3);
+            Assert.Equal(2f + vassal.GetPopulation() * 0.55f, integration, 3);
+        }
+
+        [Fact]
         public void AUnitThatMovesInSightOfAnotherPlayersRegionMeetsThatPlayer()
         {
             CityWorld.Create(2);
