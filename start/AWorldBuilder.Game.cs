@@ -100,6 +100,8 @@ namespace ElveNo.Start
             Manager<AInfopediaData>(world).InfopediaXML = LoadData("Data/Infopedia");
             AAirCombatOverlay airOverlay = Manager<AAirCombatOverlay>(world);
             airOverlay.OverlayObjectPrefab = CreateChild("AirOverlayObject", PrefabsRoot());
+            airOverlay.OverlayObjectPrefab.AddComponent<MeshFilter>();
+            airOverlay.OverlayObjectPrefab.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Materials/AirOverlay");
             airOverlay.NoAirMoveAllowedOverlayPrefab = CreateChild("NoAirMoveAllowedOverlay", PrefabsRoot());
             AMapController map = Manager<AMapController>(world);
             map.TerrainTypesXML = LoadData("Data/TerrainTypes");
@@ -201,6 +203,11 @@ namespace ElveNo.Start
                     string kind = isUnit ? "Units" : (body.Contains("<string>" + AEntity.cTagBuilding + "</string>") ? "Buildings" : "Misc");
                     GameObject model = CreateChild(id.Groups[1].Value, PrefabsRoot());
                     model.AddComponent<ASelectable>();
+                    if (body.Contains("<UnitLayer>" + AGame.cUnitLayerAir + "</UnitLayer>"))
+                    {
+                        // An air unit's model flies in its formation
+                        model.AddComponent<AEntityCharacter>().UnitFormation = CreateChild("Formation", model).AddComponent<AUnitFormation>();
+                    }
                     if (body.Contains("<string>" + AEntity.cTagCityCenter + "</string>"))
                     {
                         // A city centre's model carries the city and its workers

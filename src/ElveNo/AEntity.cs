@@ -250,6 +250,11 @@ namespace ElveNo
             {
                 gd.SetBaseValue(AEntityCharacter.cStatMovement, gd.GetFloatValue(AEntityCharacter.cStatMovement + AGameData.cCapMax, 0f));
             }
+            if (gd != null)
+            {
+                // A new turn: the unit has not moved in it yet (an air army that moved can't fly again)
+                gd.SetBaseValueAsBool(AEntityCharacter.cMovedThisTurn, false);
+            }
             if (gd != null && gd.HasBaseValue(ACard.cActionPoints + AGameData.cCapMax))
             {
                 gd.SetBaseValue(ACard.cActionPoints, gd.GetFloatValue(ACard.cActionPoints + AGameData.cCapMax, 0f));

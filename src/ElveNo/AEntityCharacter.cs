@@ -1247,7 +1247,8 @@ namespace ElveNo
                 return false;
             }
             AEntityCharacter slowest = GetLeastMoveableUnit(groupToMove);
-            APathParams pathParams = GeneratePathParams(groupToMove, APathManager.cPathCostUnlimited, true);
+            // An air army flies over any terrain, no further than its air range (its units' path parameters)
+            APathParams pathParams = slowest.UseAirMovement() ? GeneratePathParamsForUnits(groupToMove) : GeneratePathParams(groupToMove, APathManager.cPathCostUnlimited, true);
             float pathCost;
             List<ATileCoord> path = APathManager.Instance.FindPathImmediate(currLoc.TileCoord, tileCoord, pathParams, out pathCost, slowest);
             if (path == null || path.Count == 0)
@@ -1266,7 +1267,7 @@ namespace ElveNo
                 {
                     continue;
                 }
-                float stepCost = APathManager.Instance.GetCost(slowest, prev.GetHashCode(), coord.GetHashCode());
+                float stepCost = pathParams.UseTerrainCost ? APathManager.Instance.GetCost(slowest, prev.GetHashCode(), coord.GetHashCode()) : 1f;
                 // A unit with any move points left may always take one step
                 if (spent > 0f && spent + stepCost > movesLeft)
                 {

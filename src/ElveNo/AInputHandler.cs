@@ -290,6 +290,12 @@ namespace ElveNo
 			if (ent is AEntityCharacter && ent.PlayerNum == AGame.Instance.GetVisualizedPlayerNum())
 			{
 				ui.ShowArmyPanel(true, SelectedLocation, true);
+				// An air army shows the air overlay: the ranges of the air units and where it may fly
+				AEntityCharacter unit = (AEntityCharacter)ent;
+				if (unit.UseAirMovement())
+				{
+					AAirCombatOverlay.Instance.CreateAirOverlayForSelectedUnits(unit.GetArmyUnits(false, false));
+				}
 			}
 			else
 			{

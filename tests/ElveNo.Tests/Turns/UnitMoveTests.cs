@@ -51,6 +51,32 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
+        public void AnAirUnitFliesWithinItsAirRangeAndNoFurther()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            Field(8, 3, 1);
+            ALocation start = AMapController.Instance.GetLocation(new ATileCoord(0, 1));
+            AEntityCharacter balloon = (AEntityCharacter)AEntity.CreateEntity(null, "U_BALLOON", start, 1, false);
+            List<AEntityCharacter> group = balloon.GetArmyUnits(false, false);
+
+            // Its air range is 3: a flight of 5 is refused, one of 3 made at once
+            ALocation far = AMapController.Instance.GetLocation(new ATileCoord(5, 1));
+            AEntityCharacter.OrderGroupTowardsLocation(group, far, MoveResult.MV_AllowedAir, 5);
+            RunCommands();
+            Assert.Same(start, balloon.CurrentLoc);
+            ALocation near = AMapController.Instance.GetLocation(new ATileCoord(3, 1));
+            AEntityCharacter.OrderGroupTowardsLocation(group, near, MoveResult.MV_AllowedAir, 3);
+            RunCommands();
+            Assert.Same(near, balloon.CurrentLoc);
+
+            // It flies again the next turn
+            balloon.DoPhaseUpdate(GamePhase.cPhaseTurnStart, true);
+            AEntityCharacter.OrderGroupTowardsLocation(group, start, MoveResult.MV_AllowedAir, 3);
+            RunCommands();
+            Assert.Same(start, balloon.CurrentLoc);
+        }
+
+        [Fact]
         public void UnitWalksAPathOverTurnsByItsMovePoints()
         {
             AGame game = CardWorld.Create(1, 1);
