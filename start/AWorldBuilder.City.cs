@@ -77,6 +77,7 @@ namespace ElveNo.Start
             frame.StatusSiege = CreateImage("StatusSiege", frameObj);
             frame.StatusDefenderInjured = CreateImage("StatusDefenderInjured", frameObj);
             frame.StatusCanDoCityAttack = CreateImage("StatusCanDoCityAttack", frameObj);
+            AClickBinding.Bind(frame.StatusCanDoCityAttack.AddComponent<Button>(), frame, nameof(ACityFrame.OnCityAttackClicked));
             foreach (GameObject status in new[] { frame.StatusSiege, frame.StatusDefenderInjured, frame.StatusCanDoCityAttack })
             {
                 status.AddComponent<ATooltip>();

@@ -379,16 +379,53 @@ namespace ElveNo
 				return false;
 			}
 			AEntityTile tile = GetTile();
-			if (tile == null || !tile.HasActionCard(cCityAttackCardName))
+			if (tile == null || !tile.HasActionCard(cCityAttackCardName) || GetCityAttackTargets().Count == 0)
+			{
+				return false;
+			}
+			// Its card's requirements (the tech it needs) are met
+			if (tile.GetActionCard(cCityAttackCardName).CanPlay(tile, false, null, false, GetPlayer(), false, true) != CanPlayResult.CPR_CanPlay)
 			{
 				return false;
 			}
 			if (checkActionPoints)
 			{
-				APlayer plr = GetPlayer();
-				return plr != null && plr.GetComponent<AGameData>().GetFloatValue(ACard.cActionPoints) > 0f;
+				// The attack card's action point is the city centre's
+				return tile.GetComponent<AGameData>().GetFloatValue(ACard.cActionPoints) > 0f;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The units of players hostile to the city's owner standing beside the city: what its
+		/// attack may strike.
+		/// </summary>
+		public List<AEntityCharacter> GetCityAttackTargets()
+		{
+			List<AEntityCharacter> targets = new List<AEntityCharacter>();
+			APlayer plr = GetPlayer();
+			ALocation loc = GetLocation();
+			if (plr == null || loc == null)
+			{
+				return targets;
+			}
+			foreach (ALocation adjacent in loc.GetAdjacentLocations())
+			{
+				foreach (AEntityCharacter unit in adjacent.GetEntitiesWithComponent<AEntityCharacter>())
+				{
+					if (!unit.IsRemoved && plr.IsHostileTo(unit.PlayerNum, true))
+					{
+						targets.Add(unit);
+					}
+				}
+			}
+			return targets;
+		}
+
+		public void SetCityAttackUsed()
+		{
+			HasCityAttackBeenUsed = true;
+			UpdateFrame();
 		}
 
 		public void ResetVisibilityFromCityAttack()
@@ -399,6 +436,11 @@ namespace ElveNo
 
 		public bool HasBuildingAction(string actionCardName)
 		{
+			// The city centre is one of the city's buildings
+			if (GetTile() != null && GetTile().HasActionCard(actionCardName))
+			{
+				return true;
+			}
 			foreach (AEntity building in GetBuildings())
 			{
 				if (building != null && building.HasActionCard(actionCardName))

@@ -571,6 +571,14 @@ namespace ElveNo
             return sb.ToString();
         }
         /// <summary>
+        /// The attack icon's click: the city's attack is aimed.
+        /// </summary>
+        public void OnCityAttackClicked()
+        {
+            AInputHandler.Instance.BeginCityAttack(City);
+        }
+
+        /// <summary>
         /// Returns null when the attack icon has no child named "icon".
         /// </summary>
         public Sprite GetCityAttackSprite()

@@ -22,6 +22,8 @@ namespace ElveNo
 		[HideInInspector] public GameObject ControlledObj;
 
 		[HideInInspector] public CursorMode CursorMode = CursorMode.CM_Normal;
+		// The city whose attack is aimed (CM_AbilityTarget)
+		protected ACity CityAttackSource;
 		[HideInInspector] public string CursorBuildImprovementType;
 
 		[HideInInspector] public Vector3 LastScreenPoint;
@@ -442,6 +444,45 @@ namespace ElveNo
 					dialog.CloseDialog();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The city's attack is aimed: its card waits as the player's pending action, and the next
+		/// click on the map picks the enemy it strikes.
+		/// </summary>
+		public void BeginCityAttack(ACity city)
+		{
+			APlayer plr = city.GetPlayer();
+			plr.PendingAction = city.GetTile().GetActionCard(ACity.cCityAttackCardName);
+			CityAttackSource = city;
+			SetCursorMode(CursorMode.CM_AbilityTarget);
+			AUIManager.Instance.SetTargetingMode(CursorMode.CM_AbilityTarget);
+		}
+
+		/// <summary>
+		/// The aimed city attack on the clicked entity: played when it is an enemy unit beside the
+		/// city and the card can be played; the aim ends either way.
+		/// </summary>
+		public void UseCityAttack(AEntity target)
+		{
+			ACity city = CityAttackSource;
+			CityAttackSource = null;
+			SetCursorMode(CursorMode.CM_Normal);
+			AUIManager.Instance.TargetingModePanel.SetActive(false);
+			APlayer plr = city.GetPlayer();
+			AEntityCharacter unit = target as AEntityCharacter;
+			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
+			if (strikes)
+			{
+				ALogger.LogFormat("City attack of {0} on {1} at {2}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord);
+				plr.PendingAction.Play(city.GetTile(), unit.gameObject);
+			}
+			plr.ClearPendingAction();
+			if (strikes)
+			{
+				city.SetCityAttackUsed();
+			}
+			plr.GenerateCityAttackAlerts();
 		}
 
 		public void SetCursorMode(CursorMode mode)

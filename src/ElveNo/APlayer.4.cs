@@ -1384,6 +1384,10 @@ namespace ElveNo {
         if (IsEliminated) {
           return;
         }
+        // A human's cities with an enemy beside them can attack it
+        if (PlayerType == APlayerType.PT_Human) {
+          GenerateCityAttackAlerts();
+        }
         // Alerts raised for this player while others played come up now
         AAlertManager.Instance.HandlePendingAlerts(PlayerNum);
 

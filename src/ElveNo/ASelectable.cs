@@ -25,6 +25,11 @@ namespace ElveNo
                 AInputHandler.Instance.OrderSelectedArmyTo(ent != null ? ent.CurrentLoc : GetComponent<ALocation>());
                 return;
             }
+            if (AInputHandler.Instance.CursorMode == CursorMode.CM_AbilityTarget)
+            {
+                AInputHandler.Instance.UseCityAttack(GetComponent<AEntity>());
+                return;
+            }
             if (AInputHandler.Instance.CursorMode == CursorMode.CM_CultureTarget)
             {
                 AInputHandler.Instance.SetCursorMode(CursorMode.CM_Normal);

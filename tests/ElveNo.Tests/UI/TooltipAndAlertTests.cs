@@ -44,5 +44,37 @@ namespace ElveNo.Tests.UI
             Assert.Contains(noTech, shown);
             Assert.Equal(shown.IndexOf(noTech), shown.LastIndexOf(noTech));
         }
+
+        [Fact]
+        public void ACityStrikesAnEnemyBesideItOnceATurnFromItsFrame()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            APlayer me = game.GetPlayer(1);
+            ALocation cityLoc = AMapController.Instance.CreateLocation(new ATileCoord(3, 4));
+            cityLoc.PlayerNum = me.PlayerNum;
+            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), me, cityLoc), "B_CITY", cityLoc, me.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+            ALocation beside = AMapController.Instance.CreateLocation(new ATileCoord(4, 4));
+            AEntityCharacter enemy = (AEntityCharacter)AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("U_WARRIOR"), game.GetPlayer(2), beside), "U_WARRIOR", beside, 2, false);
+            me.SetDiplomaticRelationship(2, DiplomaticRelationship.DR_War, false);
+            // Without Archery the city can't attack
+            Assert.False(city.HasCityAttackAvailable());
+            me.SetResearched("TECHAGE1-ARCHERY");
+
+            // Unused, the attack has its alert and the frame's icon
+            me.GenerateCityAttackAlerts();
+            city.UpdateFrame();
+            GameObject icon = city.GetCityFrame().StatusCanDoCityAttack;
+            Assert.Equal(AGameAlertType.GAT_CityAttackAvailable, AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1).AlertType);
+            Assert.True(icon.activeSelf);
+
+            // The icon aims it, a click on the enemy strikes: 5 health, once this turn
+            UIWorld.Click(icon);
+            UIWorld.Click(enemy.gameObject);
+            Assert.Equal(15f, enemy.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
+            Assert.Null(AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1));
+            Assert.False(icon.activeSelf);
+            Assert.Null(me.PendingAction);
+        }
     }
 }
