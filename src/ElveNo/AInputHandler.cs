@@ -474,8 +474,8 @@ namespace ElveNo
 			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
 			if (strikes)
 			{
-				ALogger.LogFormat("City attack of {0} on {1} at {2}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord);
 				plr.PendingAction.Play(city.GetTile(), unit.gameObject);
+				ALogger.LogFormat("City attack of {0} on {1} at {2}: health {3}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord, unit.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
 			}
 			plr.ClearPendingAction();
 			if (strikes)
@@ -483,6 +483,7 @@ namespace ElveNo
 				city.SetCityAttackUsed();
 			}
 			plr.GenerateCityAttackAlerts();
+			AUIManager.Instance.UpdateNextTurnButton();
 		}
 
 		public void SetCursorMode(CursorMode mode)
