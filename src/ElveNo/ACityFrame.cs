@@ -533,7 +533,7 @@ namespace ElveNo
                         sb.AppendLine(AStringTable.Instance.GetString("UI-CityFrame-Deploy-Tooltip-PerTurn"));
                     }
 
-                    float integrationVal = deployedUnitData.GetFloatValue(ACity.cStatVassalIntegration);
+                    float integrationVal = deployedUnitData.GetFloatValue(AEntityCharacter.cStatDeployedVassalIntegration);
                     if (integrationVal != 0)
                     {
                         string valPrefix = "+";
@@ -570,6 +570,14 @@ namespace ElveNo
 
             return sb.ToString();
         }
+        /// <summary>
+        /// The attack icon's click: the city's attack is aimed.
+        /// </summary>
+        public void OnCityAttackClicked()
+        {
+            AInputHandler.Instance.BeginCityAttack(City);
+        }
+
         /// <summary>
         /// Returns null when the attack icon has no child named "icon".
         /// </summary>

@@ -1378,6 +1378,8 @@ namespace ElveNo {
         }
         // and the social fabric's income
         UpdateIncomeBuffs(true);
+        // Units deployed into other nations' cities pay their income
+        UpdateDeployedUnitIncomeProjections(true);
         PulseReligionSources();
         UpdateResearch();
         DoFactionBonuses();
@@ -1385,6 +1387,10 @@ namespace ElveNo {
       else if (currPhase == GamePhase.cPhasePlayerAction) {
         if (IsEliminated) {
           return;
+        }
+        // A human's cities with an enemy beside them can attack it
+        if (PlayerType == APlayerType.PT_Human) {
+          GenerateCityAttackAlerts();
         }
         // Alerts raised for this player while others played come up now
         AAlertManager.Instance.HandlePendingAlerts(PlayerNum);

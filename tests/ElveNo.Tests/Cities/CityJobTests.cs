@@ -257,6 +257,57 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AWorkerDeployedIntoAForeignCityPaysItsIncomeEachTurn()
+        {
+            CityWorld.Create(2);
+            APlayer me = CityWorld.Player(1);
+            APlayer them = CityWorld.Player(2);
+            ALocation theirCity = CityWorld.Location(20, 20);
+            theirCity.PlayerNum = them.PlayerNum;
+            AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), them, theirCity), "B_CITY", theirCity, them.PlayerNum, false);
+            HeadlessEngine.RunFrame();
+            AGame.Instance.CurrPlayer = me;
+            AEntityCharacter worker = (AEntityCharacter)AEntity.CreateEntity(null, "U_WORKER", theirCity, me.PlayerNum, false);
+            me.GetComponent<AGameData>().SetBaseValue("ResCoin", 0f);
+
+            ACommandManager.Instance.CommandPlayCard(worker, worker.GetActionCard("UNITACTIONS-WORKER_DEPLOY"));
+            for (int i = 0; i < 10; i++)
+            {
+                AGame.Instance.ExecuteCommands();
+                HeadlessEngine.RunFrame();
+            }
+            Assert.Same(theirCity.GetTile(), worker.GetDeployedTile());
+            Assert.Equal(2f, CityWorld.Res(me, AGame.cProjectedResource + "-ResCoin"));
+
+            // Each of its owner's turn starts pays the worker's 2 coin
+            CityWorld.TurnStart(me);
+            Assert.Equal(2f, CityWorld.Res(me, "ResCoin"));
+            CityWorld.TurnStart(me);
+            Assert.Equal(4f, CityWorld.Res(me, "ResCoin"));
+        }
+
+        [Fact]
+        public void AWorkerDeployedIntoItsOwnVassalRaisesItsProsperityAndIntegration()
+        {
+            CityWorld.Create(1);
+            APlayer me = CityWorld.Player(1);
+            ALocation loc = CityWorld.Location(5, 5);
+            loc.PlayerNum = me.PlayerNum;
+            ACity vassal = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), me, loc), "B_CITY", loc, me.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+            vassal.SetVassal(true);
+            vassal.GetComponent<AGameData>().SetBaseValue(ACity.cStatVassalProsperity, 0.5f);
+            AEntityCharacter worker = (AEntityCharacter)AEntity.CreateEntity(null, "U_WORKER", vassal.GetLocation(), me.PlayerNum, false);
+            worker.GetComponent<AGameData>().SetBaseValue(AEntity.cDeployedTile, vassal.GetTile().GetUniqueID());
+
+            // 2 from the worker, then its people times the prosperity, 55%
+            CityWorld.TurnStart(me);
+            vassal.GetIntegrationProgress(out float integration, out _, out _);
+            Assert.Equal(0.55f, vassal.GetVassalProsperity(), 3);
+            Assert.Equal(2f + vassal.GetPopulation() * 0.55f, integration, 3);
+        }
+
+        [Fact]
         public void AUnitThatMovesInSightOfAnotherPlayersRegionMeetsThatPlayer()
         {
             CityWorld.Create(2);
