@@ -418,6 +418,17 @@ namespace ElveNo
 				case CommandType.CT_UseCulture:
 					CommandUseCulture(FindNetTarget(a[0]), a[1]);
 					return true;
+				case CommandType.CT_SelectDomainSpecialization:
+					CommandSelectDomainSpecialization(a[0]);
+					return true;
+				case CommandType.CT_DomainSpecializationReward:
+					card = FindNetCard(a[1], NetworkPlayerNum);
+					if (card == null)
+					{
+						break;
+					}
+					CommandDomainSpecializationReward(a[0], card);
+					return true;
 				case CommandType.CT_CancelCreateReligion:
 					CommandCancelCreateReligion();
 					return true;
@@ -1137,6 +1148,57 @@ namespace ElveNo
 				}
 				plr.GetComponent<ACulturePowerManager>().UsePower(powerID, plr, target);
 			});
+		}
+
+		/// <summary>
+		/// The player on screen chooses a national spirit (or government): a spirit no player has
+		/// chosen before gives its first-pick bonus, and the choice is counted for the game.
+		/// </summary>
+		public void CommandSelectDomainSpecialization(string domainSpec)
+		{
+			APlayer plr = GetCommandPlayer();
+			if (RelayCommand(CommandType.CT_SelectDomainSpecialization, plr.PlayerNum, domainSpec))
+			{
+				return;
+			}
+			IssueCommand(CommandType.CT_SelectDomainSpecialization, plr.PlayerNum, plr.gameObject, domainSpec, () =>
+			{
+				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(plr);
+				if (undoMan != null)
+				{
+					undoMan.CaptureUndoStateGameData(plr);
+					undoMan.CaptureUndoStateGameData(AGame.Instance.GetComponent<AGameData>());
+				}
+				ADomainManager domains = plr.GetComponent<ADomainManager>();
+				domains.SelectDomainSpecialization(domainSpec, false, domains.ShouldGiveFirstPickReward(domainSpec));
+				AGame.Instance.AdjustDomainSelectionCount(domainSpec, 1);
+			});
+		}
+
+		/// <summary>
+		/// The player on screen buys a reward of a spirit for its cost and plays it; refused when
+		/// already bought or short of the cost.
+		/// </summary>
+		public void CommandDomainSpecializationReward(string domainSpec, ACard reward)
+		{
+			APlayer plr = GetCommandPlayer();
+			if (RelayCommand(CommandType.CT_DomainSpecializationReward, plr.PlayerNum, domainSpec, NetCard(reward, plr.PlayerNum)))
+			{
+				return;
+			}
+			ACommand cmd = IssueCommand(CommandType.CT_DomainSpecializationReward, plr.PlayerNum, plr.gameObject, reward.ID, () =>
+			{
+				if (!plr.GetComponent<ADomainManager>().ApplyDomainSpecializationReward(domainSpec, reward))
+				{
+					ReportRefusal(plr.PlayerNum, AStringTable.Instance.GetString("UI-DomainReward-Refused"));
+				}
+			});
+			// The reward card is played: its effects are not taken back
+			if (cmd != null)
+			{
+				cmd.Undoable = false;
+				cmd.ClearsUndo = true;
+			}
 		}
 
 		public void CommandUndo()

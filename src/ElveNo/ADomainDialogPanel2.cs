@@ -83,12 +83,8 @@ namespace ElveNo
 		/// </summary>
 		public void PurchaseReward(ACard reward)
 		{
-			ADomainManager domains = AGame.Instance.GetVisualizedPlayer().GetComponent<ADomainManager>();
-			if (!domains.ApplyDomainSpecializationReward(ViewedDomain, reward))
-			{
-				AUIHelpers.OpenMessageDialog(AStringTable.Instance.GetString("UI-DomainReward-Refused"));
-				return;
-			}
+			ACommandManager.Instance.CommandDomainSpecializationReward(ViewedDomain, reward);
+			AGame.Instance.ExecuteCommands();
 			ShowDomainSpec(ViewedDomain, false);
 			AUIManager.Instance.RefreshAllPanels(UIRefreshType.cUIRefreshAll);
 		}

@@ -62,9 +62,8 @@ namespace ElveNo
 		/// </summary>
 		public void SelectChoice(string domainSpec)
 		{
-			ADomainManager domains = AGame.Instance.GetVisualizedPlayer().GetComponent<ADomainManager>();
-			domains.SelectDomainSpecialization(domainSpec, false, domains.ShouldGiveFirstPickReward(domainSpec));
-			AGame.Instance.AdjustDomainSelectionCount(domainSpec, 1);
+			ACommandManager.Instance.CommandSelectDomainSpecialization(domainSpec);
+			AGame.Instance.ExecuteCommands();
 			CloseDialog();
 		}
 	}

@@ -142,5 +142,26 @@ namespace ElveNo.Tests.Platform
             Assert.StartsWith("0," + order, heardByHost[0]);
             Assert.StartsWith("1," + order, heardByClient[0]);
         }
+
+        [Fact]
+        public void ANationalSpiritPickedOnTheClientIsOrderedByTheHost()
+        {
+            AGame game = StartOnlineGame();
+            client.SetLocalPlayer(2);
+            ADomainManager domains = game.GetPlayer(2).GetComponent<ADomainManager>();
+            game.GetPlayer(2).SetResearched("TECHAGE2-BASE");
+            WaitForTurnOf(game, 1);
+            host.SetReadyForNextPhase();
+            WaitForTurnOf(game, 2);
+
+            // The client's pick is asked of the host: chosen only once the host has ordered it
+            ANetworkManager.Instance = client;
+            AUIManager.Instance.NationalSpiritSelectDialog.GetComponent<ANationalSpiritSelectDialog>().SelectChoice("SAGES");
+            Assert.False(domains.HasDomainSpecialization("SAGES"));
+            ANetworkManager.Instance = host;
+            RunUntil(() => client.LastReceivedCommandID == 1);
+            Assert.True(domains.HasDomainSpecialization("SAGES"));
+            Assert.StartsWith("0," + (int)CommandType.CT_SelectDomainSpecialization + ",2", heardByHost[0]);
+        }
     }
 }
