@@ -274,6 +274,7 @@ namespace ElveNo
 				}
 				return;
 			}
+			HideAirOverlayOfSelection();
 
 			selectable.IsSelected = true;
 			AEntity ent = selectable.GetComponent<AEntity>();
@@ -324,6 +325,16 @@ namespace ElveNo
 			ui.SetSelected(selectable);
 		}
 
+		// The air overlay an air army's selection shows goes with the selection
+		protected void HideAirOverlayOfSelection()
+		{
+			AEntityCharacter unit = SelectedEntity as AEntityCharacter;
+			if (unit != null && unit.UseAirMovement())
+			{
+				AAirCombatOverlay.Instance.SetIsEnabled(false);
+			}
+		}
+
 		/// <summary>
 		/// Nothing selected any more; the selected info panel closes with closeInfopanel, the pop-up
 		/// menu with closeMenus (the dialogs stay: the timeline clears the selection once it is open).
@@ -338,6 +349,7 @@ namespace ElveNo
 					selectable.IsSelected = false;
 				}
 			}
+			HideAirOverlayOfSelection();
 			SelectedEntity = null;
 			SelectedLocation = null;
 			if (closeInfopanel && AUIManager.Instance != null && AUIManager.Instance.SelectedInfoPanel != null)

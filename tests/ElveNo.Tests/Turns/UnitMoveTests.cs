@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using ElveNo.Tests.Cards;
+using ElveNo.Tests.UI;
 using UnityEngine;
 using Xunit;
 
@@ -56,8 +57,16 @@ namespace ElveNo.Tests.Turns
             AGame game = CardWorld.Create(1, 1);
             Field(8, 3, 1);
             ALocation start = AMapController.Instance.GetLocation(new ATileCoord(0, 1));
+            UIWorld.AddCity(game.GetPlayer(1), start, "Home");
             AEntityCharacter balloon = (AEntityCharacter)AEntity.CreateEntity(null, "U_BALLOON", start, 1, false);
             List<AEntityCharacter> group = balloon.GetArmyUnits(false, false);
+
+            // Selected in its city, it shows the air overlay, which goes once it is deselected
+            AInputHandler.Instance.SetSelection(balloon.gameObject.AddComponent<ASelectable>(), true);
+            Assert.NotNull(GameObject.Find("AirOverlayObject(Clone)"));
+            AInputHandler.Instance.ClearSelection();
+            HeadlessEngine.RunFrame();
+            Assert.Null(GameObject.Find("AirOverlayObject(Clone)"));
 
             // Its air range is 3: a flight of 5 is refused, one of 3 made at once
             ALocation far = AMapController.Instance.GetLocation(new ATileCoord(5, 1));
