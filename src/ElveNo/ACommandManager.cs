@@ -418,6 +418,9 @@ namespace ElveNo
 				case CommandType.CT_UseCulture:
 					CommandUseCulture(FindNetTarget(a[0]), a[1]);
 					return true;
+				case CommandType.CT_MegaprojectAttemptStage:
+					CommandMegaprojectAttemptStage(NetworkPlayerNum, a[0], a[1]);
+					return true;
 				case CommandType.CT_SelectDomainSpecialization:
 					CommandSelectDomainSpecialization(a[0]);
 					return true;
@@ -949,6 +952,10 @@ namespace ElveNo
 
 		public void CommandMegaprojectAttemptStage(int playerNum, string projectID, string stageID)
 		{
+			if (RelayCommand(CommandType.CT_MegaprojectAttemptStage, playerNum, projectID, stageID))
+			{
+				return;
+			}
 			APlayer plr = AGame.Instance.GetPlayer(playerNum);
 			ACommand cmd = IssueCommand(CommandType.CT_MegaprojectAttemptStage, playerNum, plr.gameObject, stageID, () =>
 			{
