@@ -1885,9 +1885,13 @@ namespace ElveNo {
 
     /// <summary>
     /// Turn start: the stored knowledge goes into the current tech; the tech completes once its
-    /// points reach its cost, and what is left over stays stored.
+    /// points reach its cost, and what is left over stays stored. An age advance locked since it
+    /// was picked (another advance of its tier chosen) is dropped, to be picked again.
     /// </summary>
     public void UpdateResearch() {
+      if (CurrentTech != null && !ATechManager.Instance.ValidateTech(CurrentTech, out bool _)) {
+        CurrentTech = null;
+      }
       if (CurrentTech == null) {
         if (PlayerType == APlayerType.PT_Human && IsReal()) {
           AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_NoTechSelected, PlayerNum);

@@ -51,6 +51,24 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AnAdvanceLockedByAnotherPlayersVariantPickIsNeitherCompletedNorKept()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            plr.SetResearched("TECHAGE1-AGRICULTURE");
+            plr.SetResearched("TECHAGE1-TOOLMAKING");
+            Assert.True(plr.SetCurrentTech(ADeckManager.Instance.FindCardAuto("TECHAGE1-ADVANCE_AGE2"), out string failure), failure);
+            plr.GetComponent<AGameData>().SetBaseValue(APlayer.cResKnowledge, 1000f);
+
+            // The other player reaches the variant age first: the advance being researched is locked
+            CityWorld.Player(2).SetResearched("TECHAGE1-ADVANCE_AGE2V");
+            CityWorld.TurnStart(plr);
+            Assert.False(plr.HasResearched("TECHAGE1-ADVANCE_AGE2"));
+            Assert.Null(plr.GetCurrentTech());
+            Assert.Equal("TECHAGE1-BASE", plr.GetAge());
+        }
+
+        [Fact]
         public void CityGrowsAndBuildsTheQueuedBuildingAfterItsTurns()
         {
             CityWorld.Create(2);
