@@ -43,10 +43,15 @@ namespace ElveNo
 			}
 			float xp = plr.GetComponent<AGameData>().GetFloatValue(DomainKey);
 			Label.text = string.Format("{0} {1:0}", AGame.Instance.GetGameDataDisplayName(DomainKey), xp);
-			List<string> specs = GetDomainManager().GetChosenDomainsByResource(DomainKey);
-			if (specs == null || SpecEntryPrefab == null || SpecContainer == null)
+			List<string> specs = GetDomainManager().GetChosenDomainsByResource(DomainKey) ?? new List<string>();
+			if (SpecEntryPrefab == null || SpecContainer == null)
 			{
 				return;
+			}
+			// An entry whose specialization is no longer chosen (an undone pick) goes
+			foreach (Transform child in SpecContainer.transform)
+			{
+				child.gameObject.SetActive(specs.Contains(child.name));
 			}
 			foreach (string spec in specs)
 			{

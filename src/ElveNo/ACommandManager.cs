@@ -1179,6 +1179,7 @@ namespace ElveNo
 				ADomainManager domains = plr.GetComponent<ADomainManager>();
 				domains.SelectDomainSpecialization(domainSpec, false, domains.ShouldGiveFirstPickReward(domainSpec));
 				AGame.Instance.AdjustDomainSelectionCount(domainSpec, 1);
+				plr.GenerateDomainSpecializationAlerts();
 			});
 		}
 

@@ -120,6 +120,27 @@ namespace ElveNo {
             }
         }
 
+        public void GenerateDomainSpecializationAlerts() {
+
+            // A national spirit (due in ages 2, 4, ...) or a government of the age reached is
+            // asked for until it is picked: its alert is raised when missing, cleared once picked
+            ADomainManager domains = GetComponent<ADomainManager>();
+            int age = GetAgeNumber();
+            int spiritAge = domains.GetNextRequiredDomainAge();
+            if (spiritAge <= 0 || spiritAge > age) {
+                AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_SpecializationAvailable, PlayerNum);
+            }
+            else if (AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, PlayerNum).Count == 0) {
+                AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_SpecializationAvailable, PlayerNum).TargetParam = spiritAge;
+            }
+            if (domains.GetDomainSpecializations(DomainSelectState.DSS_Chosen, true, age).Count > 0 || domains.GetDomainSpecializations(DomainSelectState.DSS_Unlocked, true, age).Count == 0) {
+                AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
+            }
+            else if (AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_GovernmentAvailable, PlayerNum).Count == 0) {
+                AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
+            }
+        }
+
         protected bool CheckPersistentActionDataTrigger(string dataName) {
 
             AGameData gameData = GetComponent<AGameData>();

@@ -1394,6 +1394,10 @@ namespace ElveNo {
         }
         // Alerts raised for this player while others played come up now
         AAlertManager.Instance.HandlePendingAlerts(PlayerNum);
+        // and a national spirit or government not picked yet is asked for again
+        if (PlayerType == APlayerType.PT_Human) {
+          GenerateDomainSpecializationAlerts();
+        }
 
         // Players that don't choose themselves answer messages with the default choice
         if (PlayerType == APlayerType.PT_Neutral || (PlayerType == APlayerType.PT_Human && AutoEndTurn)) {
@@ -1792,13 +1796,8 @@ namespace ElveNo {
             ageAlert.TargetParam = newAge;
           }
           // The age a national spirit is due in (2, 4, ...), and a government of the age, are offered
-          ADomainManager domains = GetComponent<ADomainManager>();
-          int spiritAge = domains.GetNextRequiredDomainAge();
-          if (PlayerType == APlayerType.PT_Human && spiritAge > 0 && spiritAge <= newAge) {
-            AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_SpecializationAvailable, PlayerNum).TargetParam = spiritAge;
-          }
-          if (PlayerType == APlayerType.PT_Human && domains.GetDomainSpecializations(DomainSelectState.DSS_Unlocked, true, newAge).Count > 0) {
-            AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
+          if (PlayerType == APlayerType.PT_Human) {
+            GenerateDomainSpecializationAlerts();
           }
         }
       }

@@ -378,6 +378,8 @@ namespace ElveNo
             CurrentUndoIndex = targetBucketIndex;
 
             IsUndoing = false;
+            // A national spirit or government picked in the undone command is asked for again
+            GetComponent<APlayer>().GenerateDomainSpecializationAlerts();
 
             // UI, revealed extents and selection are refreshed only when this player is the one
             // being shown.

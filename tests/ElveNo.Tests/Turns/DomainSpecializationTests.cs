@@ -26,6 +26,12 @@ namespace ElveNo.Tests.Turns
             AGame game = CreateGame();
             APlayer human = game.GetPlayer(1);
             human.SetResearched("TECHAGE2-BASE");
+            ClickAlert(alertText);
+            return human;
+        }
+
+        private static void ClickAlert(string alertText)
+        {
             AUIManager.Instance.RefreshAllPanels();
             HeadlessEngine.RunFrames(2);
             foreach (TextMeshProUGUI text in AUIManager.Instance.AlertPanel.GetComponentsInChildren<TextMeshProUGUI>())
@@ -33,11 +39,10 @@ namespace ElveNo.Tests.Turns
                 if (text.text == alertText)
                 {
                     UIWorld.Click(text.transform.parent.gameObject);
-                    return human;
+                    return;
                 }
             }
             Assert.Fail("no alert " + alertText);
-            return null;
         }
 
         private static void ClickChoice(string spec)
@@ -59,6 +64,45 @@ namespace ElveNo.Tests.Turns
             Assert.Equal(1f, gd.GetFloatValue("ResDomainArts"));
             Assert.Equal(1, AGame.Instance.GetDomainSelectionCount("SAGES"));
             Assert.False(AUIManager.Instance.NationalSpiritSelectDialog.activeSelf);
+        }
+
+        // The human's turn ends and the next one comes
+        private static void NextHumanTurn()
+        {
+            int turn = AGame.Instance.TurnCount;
+            AUIManager.Instance.NextTurnButton.GetComponent<ANextTurnButton>().OnNextTurnClicked();
+            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(AGame.Instance, 1) && AGame.Instance.TurnCount == turn + 1));
+        }
+
+        [Fact]
+        public void ASpiritNotPickedInTheTurnItsAgeCameIsAskedForAtTheNextTurnAndPicked()
+        {
+            APlayer human = ReachSecondAgeAndClickAlert("A national spirit can be chosen.");
+            UIWorld.Click(AUIManager.Instance.NationalSpiritSelectDialog.transform.Find("CloseButton").gameObject);
+            NextHumanTurn();
+
+            ClickAlert("A national spirit can be chosen.");
+            ClickChoice("SAGES");
+            Assert.True(human.GetComponent<ADomainManager>().HasDomainSpecialization("SAGES"));
+            Assert.Empty(AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, 1));
+        }
+
+        [Fact]
+        public void AnUndonePickIsAskedForAgainAndLeavesTheDomainsModule()
+        {
+            AGame game = CreateGame();
+            // Picked at the next turn: the age set here, outside a command, is not in that turn's undo
+            game.GetPlayer(1).SetResearched("TECHAGE2-BASE");
+            NextHumanTurn();
+            ClickAlert("A national spirit can be chosen.");
+            ClickChoice("SAGES");
+            HeadlessEngine.RunFrames(2);
+            UIWorld.Key(KeyCode.Z);
+            HeadlessEngine.RunFrames(2);
+
+            Assert.False(game.GetPlayer(1).GetComponent<ADomainManager>().HasDomainSpecialization("SAGES"));
+            Assert.False(AUIManager.Instance.CommandColumn.transform.Find("CCM_Domains/DomainArts/Specs/SAGES").gameObject.activeSelf);
+            Assert.Single(AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, 1));
         }
 
         [Fact]
