@@ -1161,6 +1161,9 @@ namespace ElveNo {
 					mapCreateParams.Seed = 0;
 				}
 				AApplicationState.Instance.MapTestParams = mapCreateParams;
+			} else if( mapCreateParams.Seed == -1 ) {
+				// An empty or invalid seed is drawn here, from the engine's draws before AGame.Start reseeds them with 0.
+				mapCreateParams.Seed = UnityEngine.Random.Range( 0, int.MaxValue );
 			}
 
 			ConfigUISettings.CreateGameCallback( mapCreateParams );

@@ -200,8 +200,8 @@ namespace ElveNo
 			mapConfig.BiomeSetID = ABiomeManager.Instance.DefaultBiomeSetID;
 			mapConfig.UseHotseatSave = false;
 
-			// A seed of -1 is passed as is to the map creation step.
-			mapConfig.Seed = -1;
+			// The map seed is drawn here, from the engine's draws before AGame.Start reseeds them with 0.
+			mapConfig.Seed = UnityEngine.Random.Range(0, int.MaxValue);
 
 			List<string> usedNationNames = new List<string>();
 

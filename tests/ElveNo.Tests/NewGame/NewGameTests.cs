@@ -163,6 +163,9 @@ namespace ElveNo.Tests.NewGame
             UnityEngine.Random.InitState(0);
             LaunchFromSettingsPanel("Small", 2, "");
             Assert.Equal(seed, AMapController.Instance.MapParams.Seed);
+            UnityEngine.Random.InitState(1);
+            LaunchFromSettingsPanel("Small", 2, "");
+            Assert.NotEqual(seed, AMapController.Instance.MapParams.Seed);
         }
 
         [Fact]
@@ -216,6 +219,29 @@ namespace ElveNo.Tests.NewGame
             List<APlayer> ais = AGame.Instance.Players.FindAll(plr => plr.IsReal() && plr.PlayerType == APlayerType.PT_AI);
             Assert.Equal(7, ais.Count);
             Assert.All(ais, plr => Assert.Equal(AIDifficultyLevel.ADL_VeryHard, plr.GetComponent<APlayerAI>().GetDifficulty()));
+        }
+
+        [Fact]
+        public void QuickStartMapFollowsTheEnginesFirstSeed()
+        {
+            List<int> seeds = new List<int>();
+            List<List<ATileCoord>> starts = new List<List<ATileCoord>>();
+            foreach (int first in new[] { 3, 3, 8 })
+            {
+                // As the start's -randomseed does, before the menu is built
+                UnityEngine.Random.InitState(first);
+                BuildMenu();
+                AMainMenuPanel.Instance.QuickstartButton.onClick.Invoke();
+                HeadlessEngine.RunFrame();
+                AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
+                RunUntilLoaded();
+                seeds.Add(AMapController.Instance.MapParams.Seed);
+                starts.Add(new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values));
+            }
+            Assert.Equal(seeds[0], seeds[1]);
+            Assert.Equal(starts[0], starts[1]);
+            Assert.NotEqual(seeds[0], seeds[2]);
+            Assert.NotEqual(starts[0], starts[2]);
         }
 
         [Fact]
