@@ -643,7 +643,7 @@ public partial class AGame : MonoBehaviour
         return false;
     }
 
-    protected bool CanSelectedEntityContinueMove(out AEntityCharacter selectedUnit)
+    public bool CanSelectedEntityContinueMove(out AEntityCharacter selectedUnit)
     {
         selectedUnit = null;
 

@@ -49,8 +49,8 @@ namespace ElveNo
 		}
 
 		/// <summary>
-		/// The label tells what a click does (AGame.DoCycleNext): go to the next idle unit, deal
-		/// with the first required alert, or end the turn.
+		/// The label tells what a click does (AGame.DoCycleNext): move the selected stack on its
+		/// multi-turn move, go to the next idle unit, deal with the first required alert, or end the turn.
 		/// </summary>
 		public void UpdateNextTurnButton()
 		{
@@ -71,7 +71,11 @@ namespace ElveNo
 			{
 				selected = null;
 			}
-			if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
+			if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.CanSelectedEntityContinueMove(out AEntityCharacter _))
+			{
+				key = AGame.cExecuteMultiTurnMoveCardName + "-CardTitle";
+			}
+			else if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
 			{
 				key = "UI-NextButton-NextUnit";
 			}

@@ -76,5 +76,24 @@ namespace ElveNo.Tests.UI
             UIWorld.Click(ui.NextTurnButton);
             Assert.True(ui.SocialFabricDialog.activeSelf);
         }
+
+        [Fact]
+        public void OnAMultiTurnMoveTheButtonReadsMoveOverARequiredAlertAndItsClickMovesTheArmy()
+        {
+            QuickStart();
+            AUIManager ui = AUIManager.Instance;
+            AGame.Instance.CurrPlayer.GetComponent<AGameData>().SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            AGame.Instance.CurrPlayer.SetResearched("TECHAGE2-BASE");
+            UIWorld.Click(ui.NextTurnButton);
+            AEntityCharacter unit = AInputHandler.Instance.SelectedEntity.GetComponent<AEntityCharacter>();
+            ALocation from = unit.CurrentLoc;
+            unit.SetMultiTurnMoveTarget(from.GetAdjacentLocations().Find(loc => unit.CanMoveTo(loc, false, false) == MoveResult.MV_Allowed).TileCoord, true);
+            ui.UpdateNextTurnButton();
+            Assert.Equal("Move", ui.NextTurnButton.GetComponent<ANextTurnButton>().Label.text);
+            UIWorld.Click(ui.NextTurnButton);
+            HeadlessEngine.RunFrames(30);
+            Assert.NotSame(from, unit.CurrentLoc);
+            Assert.False(ui.SocialFabricDialog.activeSelf);
+        }
     }
 }
