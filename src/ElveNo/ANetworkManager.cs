@@ -629,7 +629,7 @@ namespace ElveNo
             }
             game.CurrentPhase = (GamePhase)phase;
             game.DoNetworkGamePhase(player);
-            if (ACommandManager.Instance != null && player.PlayerNum == LocalPlayerNum && (GamePhase)phase == GamePhase.cPhasePlayerAction)
+            if (ACommandManager.Instance != null && player.PlayerNum == LocalPlayerNum && (GamePhase)phase == GamePhase.cPhaseTurnStart)
             {
                 ACommandManager.Instance.SetCommandLocked(false);
             }

@@ -144,6 +144,32 @@ namespace ElveNo.Tests.Platform
         }
 
         [Fact]
+        public void TheHostsTurnStartEventAnsweredAtOncePays()
+        {
+            AGame game = StartOnlineGame();
+            client.SetLocalPlayer(2);
+            AGameData gd = game.GetPlayer(1).GetComponent<AGameData>();
+            string clientPhase = "";
+            client.MessageReceived += (conn, msg) => { if (msg.MessageType == NetworkMessageType.NTM_GamePhaseNotification) clientPhase = msg.TextPayload; };
+
+            // The host ends its turn (its commands locked), then the client its own
+            WaitForTurnOf(game, 1);
+            game.DoNextThing(true);
+            RunUntil(() => clientPhase.StartsWith((int)GamePhase.cPhasePlayerAction + ",2,"));
+            ANetworkManager.Instance = client;
+            game.DoNextThing(true);
+            ANetworkManager.Instance = host;
+
+            // The host's next turn starts with its event (Bandits), answered in the frame it opens: paid off
+            RunUntil(() => game.CurrentPhase == GamePhase.cPhaseTurnStart && game.GetCurrentPlayerNum() == 1);
+            GameObject dialog = AUIManager.Instance.ExplorationEventDialog;
+            Assert.True(dialog.activeSelf);
+            float coin = gd.GetFloatValue(APlayer.cResCoin);
+            dialog.GetComponent<ACardPlayDialog>().OnChoiceSelected(0);
+            Assert.Equal(coin - 15f, gd.GetFloatValue(APlayer.cResCoin));
+        }
+
+        [Fact]
         public void ANationalSpiritPickedOnTheClientIsOrderedByTheHost()
         {
             AGame game = StartOnlineGame();
