@@ -1,3 +1,5 @@
+using System.IO;
+using ElveNo.Start;
 using ElveNo.Tests.Turns;
 using TMPro;
 using UnityEngine;
@@ -56,6 +58,26 @@ namespace ElveNo.Tests.UI
             string outliner = UIWorld.Show(ui.OutlinerPanel);
             Assert.Contains("Highgarden", outliner);
             Assert.Contains("Guard", outliner);
+        }
+
+        [Fact]
+        public void AVassalsRegionIsRenamedInItsPanelAndAnEmptyNameIsRefused()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AEntityTile city = UIWorld.AddCity(game.GetPlayer(1), UIWorld.AddLocation("Tile_5_5", Vector3.zero), "Elsalia");
+            city.GetComponent<ACity>().SetVassal(true);
+            AVassalPanel panel = AUIManager.Instance.VassalPanel.GetComponent<AVassalPanel>();
+            AInputHandler.Instance.DoCitySelection(city, ACityPanelTabMode.CPTM_Workers);
+
+            // "<>" sanitizes to an empty name: no rename
+            foreach (string typed in new[] { "Thornvale", "<>" })
+            {
+                UIWorld.Click(panel.RegionRenameButton);
+                Program.Set(panel.RegionNameInputField, "RegionNameInputField", typed, new StringWriter());
+                ACommandManager.Instance.ExecuteCommands(true);
+                Assert.Equal("Thornvale", city.GetComponent<AGameData>().GetStringValue(AEntity.cEntityName));
+                Assert.True(panel.RegionRenameButton.activeSelf);
+            }
         }
 
         [Fact]
