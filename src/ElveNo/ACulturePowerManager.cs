@@ -327,7 +327,10 @@ namespace ElveNo
 				return false;
 			}
 			string terrainTag = power.ParamHelper.GetStringParam("Placement-TerrainTag");
-			if (!string.IsNullOrEmpty(terrainTag) && (loc.GetTerrainType() == null || !loc.GetTerrainType().HasTag(terrainTag)))
+			// Param Placement-LocationFilter: the targets the power takes (ALocationFilter), refused before anything is created or paid
+			ALocationFilter locationFilter = new ALocationFilter();
+			locationFilter.ParseParams(power.ParamHelper.GetStringParam("Placement-LocationFilter"));
+			if ((!string.IsNullOrEmpty(terrainTag) && (loc.GetTerrainType() == null || !loc.GetTerrainType().HasTag(terrainTag))) || !locationFilter.CheckFilter(loc))
 			{
 				return false;
 			}

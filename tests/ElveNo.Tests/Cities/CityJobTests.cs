@@ -201,6 +201,35 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void FoundTownAndRallyRefuseACityTileLandOutsideTheRegionAndAnotherPlayersCityAtNoCost()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            game.CurrPlayer = plr;
+            ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
+            if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
+            {
+                powers.LoadXMLs();
+            }
+            AGameData gd = plr.GetComponent<AGameData>();
+            gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
+            gd.SetBaseValue(APlayer.cResCulture, 40f);
+            ALocation home = plr.GetAllCities()[0].GetLocation();
+            ALocation theirs = CityWorld.Player(2).GetAllCities()[0].GetLocation();
+            home.PlayerNum = plr.PlayerNum;
+            theirs.PlayerNum = 2;
+            AMapController.Instance.Terrains[home.TerrainType] = new ATerrainType { ID = home.TerrainType, Tags = { "Land" } };
+
+            foreach ((string power, ALocation loc) in new[] { ("CP_FOUNDTOWN", home), ("CP_FOUNDTOWN", CityWorld.Location(40, 0)), ("CP_RALLY", theirs) })
+            {
+                int entities = loc.Entities.Count;
+                Assert.False(powers.UsePower(power, plr, loc.gameObject));
+                Assert.Equal(entities, loc.Entities.Count);
+            }
+            Assert.Equal(40f, CityWorld.Res(plr, APlayer.cResCulture));
+        }
+
+        [Fact]
         public void TheFoundTownPowerNamesTheTownAndGivesItItsDefaultSpecialization()
         {
             AGame game = CityWorld.Create(2);
