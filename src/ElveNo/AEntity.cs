@@ -258,6 +258,11 @@ namespace ElveNo
             if (gd != null && gd.HasBaseValue(ACard.cActionPoints + AGameData.cCapMax))
             {
                 gd.SetBaseValue(ACard.cActionPoints, gd.GetFloatValue(ACard.cActionPoints + AGameData.cCapMax, 0f));
+                // A city centre's frame shows its attack by this action point; the city's turn drew it before the refill
+                if (GetComponent<ACity>() != null)
+                {
+                    GetComponent<ACity>().UpdateFrame();
+                }
             }
             // Buffs whose time has run out end
             if (gd != null)

@@ -55,6 +55,9 @@ namespace ElveNo.Tests.UI
             ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("B_CITY"), me, cityLoc), "B_CITY", cityLoc, me.PlayerNum, false).GetComponent<ACity>();
             HeadlessEngine.RunFrame();
             ALocation beside = AMapController.Instance.CreateLocation(new ATileCoord(4, 4));
+            // Land the AI's warrior can stand and look around on
+            cityLoc.TerrainType = beside.TerrainType = "TerrainTypeGrassland";
+            AMapController.Instance.Terrains[beside.TerrainType] = new ATerrainType { ID = beside.TerrainType, Tags = { "Land" } };
             AEntityCharacter enemy = (AEntityCharacter)AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("U_WARRIOR"), game.GetPlayer(2), beside), "U_WARRIOR", beside, 2, false);
             me.SetDiplomaticRelationship(2, DiplomaticRelationship.DR_War, false);
             // Without Archery the city can't attack
@@ -75,6 +78,15 @@ namespace ElveNo.Tests.UI
             Assert.Null(AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1));
             Assert.False(icon.activeSelf);
             Assert.Null(me.PendingAction);
+
+            // The next turn, the enemy still beside it, the icon is back and strikes again
+            UIWorld.Click(AUIManager.Instance.NextTurnButton);
+            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 2)), "the AI never got its turn");
+            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)), "the turn never came back");
+            Assert.True(icon.activeSelf);
+            UIWorld.Click(icon);
+            UIWorld.Click(enemy.gameObject);
+            Assert.Equal(10f, enemy.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
         }
     }
 }
