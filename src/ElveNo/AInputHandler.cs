@@ -481,7 +481,7 @@ namespace ElveNo
 			ACity city = CityAttackSource;
 			CityAttackSource = null;
 			SetCursorMode(CursorMode.CM_Normal);
-			AUIManager.Instance.TargetingModePanel.SetActive(false);
+			AUIManager.Instance.SetTargetingMode(CursorMode.CM_Normal);
 			APlayer plr = city.GetPlayer();
 			AEntityCharacter unit = target as AEntityCharacter;
 			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
