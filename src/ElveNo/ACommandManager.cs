@@ -387,7 +387,7 @@ namespace ElveNo
 					{
 						break;
 					}
-					CommandPlayCard(source, card);
+					CommandPlayCard(source, card, FindNetTarget(a[2]));
 					return true;
 				case CommandType.CT_PlayCardOption:
 					AEntity optionSource = FindNetEntity<AEntity>(a[0]);
@@ -612,16 +612,16 @@ namespace ElveNo
 			return AGame.Instance.GetVisualizedPlayerNum();
 		}
 
-		public void CommandPlayCard(AEntity source, ACard card)
+		public void CommandPlayCard(AEntity source, ACard card, GameObject externalTargetObj = null)
 		{
-			if (RelayCommand(CommandType.CT_PlayCard, GetEntityPlayerNum(source), NetID(source), NetCard(card, GetEntityPlayerNum(source))))
+			if (RelayCommand(CommandType.CT_PlayCard, GetEntityPlayerNum(source), NetID(source), NetCard(card, GetEntityPlayerNum(source)), NetTarget(externalTargetObj)))
 			{
 				return;
 			}
 			GameObject target = (source != null) ? source.gameObject : null;
 			IssueCommand(CommandType.CT_PlayCard, GetEntityPlayerNum(source), target, card.ID, () =>
 			{
-				card.Play(source);
+				card.Play(source, externalTargetObj);
 			});
 		}
 

@@ -487,7 +487,8 @@ namespace ElveNo
 			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
 			if (strikes)
 			{
-				plr.PendingAction.Play(city.GetTile(), unit.gameObject);
+				ACommandManager.Instance.CommandPlayCard(city.GetTile(), plr.PendingAction, unit.gameObject);
+				AGame.Instance.ExecuteCommands();
 				ALogger.LogFormat("City attack of {0} on {1} at {2}: health {3}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord, unit.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
 			}
 			plr.ClearPendingAction();

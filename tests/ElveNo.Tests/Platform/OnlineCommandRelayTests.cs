@@ -163,5 +163,33 @@ namespace ElveNo.Tests.Platform
             Assert.True(domains.HasDomainSpecialization("SAGES"));
             Assert.StartsWith("0," + (int)CommandType.CT_SelectDomainSpecialization + ",2", heardByHost[0]);
         }
+
+        [Fact]
+        public void ACitysStrikeAimedOnTheClientIsOrderedByTheHost()
+        {
+            AGame game = StartOnlineGame();
+            client.SetLocalPlayer(2);
+            APlayer plr = game.GetPlayer(2);
+            ACity city = plr.GetAllCities()[0];
+            ALocation beside = city.GetLocation().GetAdjacentLocations().Find(l => l.GetTerrainType().HasTag("Land"));
+            AEntityCharacter enemy = (AEntityCharacter)AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(AEntityInfoManager.Instance.Get("U_WARRIOR"), game.GetPlayer(1), beside), "U_WARRIOR", beside, 1, false);
+            AGameData health = enemy.GetComponent<AGameData>();
+            plr.SetDiplomaticRelationship(1, DiplomaticRelationship.DR_War, false);
+            plr.SetResearched("TECHAGE1-ARCHERY");
+            WaitForTurnOf(game, 1);
+            host.SetReadyForNextPhase();
+            WaitForTurnOf(game, 2);
+
+            // The client's strike is asked of the host: struck only once the host has ordered it
+            ANetworkManager.Instance = client;
+            AInputHandler.Instance.BeginCityAttack(city);
+            AInputHandler.Instance.UseCityAttack(enemy);
+            Assert.Equal(20f, health.GetFloatValue(AEntityCharacter.cStatHealth));
+            ANetworkManager.Instance = host;
+            RunUntil(() => client.LastReceivedCommandID == 1);
+            // 5 health off on the host and 5 on the client, which share this process's game
+            Assert.Equal(10f, health.GetFloatValue(AEntityCharacter.cStatHealth));
+            Assert.StartsWith("0," + (int)CommandType.CT_PlayCard + ",2", heardByHost[0]);
+        }
     }
 }
