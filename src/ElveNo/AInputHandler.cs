@@ -481,13 +481,14 @@ namespace ElveNo
 			ACity city = CityAttackSource;
 			CityAttackSource = null;
 			SetCursorMode(CursorMode.CM_Normal);
-			AUIManager.Instance.TargetingModePanel.SetActive(false);
+			AUIManager.Instance.SetTargetingMode(CursorMode.CM_Normal);
 			APlayer plr = city.GetPlayer();
 			AEntityCharacter unit = target as AEntityCharacter;
 			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
 			if (strikes)
 			{
-				plr.PendingAction.Play(city.GetTile(), unit.gameObject);
+				ACommandManager.Instance.CommandPlayCard(city.GetTile(), plr.PendingAction, unit.gameObject);
+				AGame.Instance.ExecuteCommands();
 				ALogger.LogFormat("City attack of {0} on {1} at {2}: health {3}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord, unit.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
 			}
 			plr.ClearPendingAction();
