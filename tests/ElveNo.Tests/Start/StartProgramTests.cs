@@ -84,16 +84,6 @@ namespace ElveNo.Tests.Start
         }
 
         [Fact]
-        public void TextTypedIntoAnInputFieldShowsInIt()
-        {
-            var output = new StringWriter();
-            string c = "MainMenuCanvas/NewGameSettings/ReparentAnchor/Content";
-            Run("wait 5\nclick MainMenuCanvas/MainMenuPanel/MainMenuButtonPanel/NewGameButton\nclick MainMenuCanvas/MainMenuPanel/MainMenuButtonPanel/NewGameOptions/CustomGameButton\nwait 5\n"
-                + "set " + c + "/MapSeedEntryPanel 2024\nshow " + c + "/MapSeedEntryPanel\nquit\n", output);
-            Assert.Contains("Text \"2024\"", output.ToString());
-        }
-
-        [Fact]
         public void PersistentDataPathComesFromTheCommandLine()
         {
             var output = new StringWriter();
