@@ -218,11 +218,9 @@ namespace ElveNo.Tests.Cities
             Assert.True(ACity.IsReligionReal(founder.GetReligion()));
         }
 
-        [Fact]
-        public void FoundTownAndRallyRefuseACityTileLandOutsideTheRegionAndAnotherPlayersCityAtNoCost()
+        // The player's turn, with the Found Town power unlocked and its 40 culture
+        static ACulturePowerManager FoundTownUnlocked(AGame game, APlayer plr)
         {
-            AGame game = CityWorld.Create(2);
-            APlayer plr = CityWorld.Player(1);
             game.CurrPlayer = plr;
             ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
             if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
@@ -232,6 +230,15 @@ namespace ElveNo.Tests.Cities
             AGameData gd = plr.GetComponent<AGameData>();
             gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
             gd.SetBaseValue(APlayer.cResCulture, 40f);
+            return powers;
+        }
+
+        [Fact]
+        public void FoundTownAndRallyRefuseACityTileLandOutsideTheRegionAndAnotherPlayersCityAtNoCost()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ACulturePowerManager powers = FoundTownUnlocked(game, plr);
             ALocation home = plr.GetAllCities()[0].GetLocation();
             ALocation theirs = CityWorld.Player(2).GetAllCities()[0].GetLocation();
             home.PlayerNum = plr.PlayerNum;
@@ -254,16 +261,10 @@ namespace ElveNo.Tests.Cities
             // The name tables are made as a game is prepared (here as for a load)
             game.DoPregamePrep(false);
             APlayer plr = CityWorld.Player(1);
-            ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
-            if (powers.GetCulturePower("CP_FOUNDTOWN") == null)
-            {
-                powers.LoadXMLs();
-            }
-            AGameData gd = plr.GetComponent<AGameData>();
-            gd.SetBaseValue(ACulturePowerManager.cPowerUnlockedPrefix + "CP_FOUNDTOWN", 1f);
-            gd.SetBaseValue(APlayer.cResCulture, 40f);
+            ACulturePowerManager powers = FoundTownUnlocked(game, plr);
             ACity city = CityWorld.City(1, 19, 20, 1);
             ALocation loc = CityWorld.WorkTile(city, 20, 20, "T_FARM", 0, ACity.cResCityFood, 0f).CurrentLoc;
+            loc.PlayerNum = plr.PlayerNum;
             AMapController.Instance.Terrains[loc.TerrainType] = new ATerrainType { ID = loc.TerrainType, Tags = { "Land" } };
             Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
 
