@@ -247,10 +247,10 @@ public partial class AGame : MonoBehaviour
         }
         // Efficiency overhaul - only run commands when needed
 
-        // Online, only pump in the command phase
+        // Online, only pump in the player's turn (its turn start and command phase)
         if (ANetworkManager.CheckIsOnline())
         {
-            if (CurrentPhase == GamePhase.cPhasePlayerAction)
+            if (CurrentPhase == GamePhase.cPhaseTurnStart || CurrentPhase == GamePhase.cPhasePlayerAction)
             {
                 ACommandManager.Instance.ExecuteCommands(false);
             }

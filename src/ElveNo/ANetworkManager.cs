@@ -808,7 +808,7 @@ namespace ElveNo
                 {
                     refusal = "player " + playerNum + " is not played by " + conn.DisplayName;
                 }
-                else if (game.GetCurrentPlayerNum() != playerNum || game.CurrentPhase != GamePhase.cPhasePlayerAction)
+                else if (game.GetCurrentPlayerNum() != playerNum || (game.CurrentPhase != GamePhase.cPhaseTurnStart && game.CurrentPhase != GamePhase.cPhasePlayerAction))
                 {
                     refusal = "it is not the turn of player " + playerNum;
                 }

@@ -170,6 +170,28 @@ namespace ElveNo.Tests.Platform
         }
 
         [Fact]
+        public void TheClientsTurnStartEventAnsweredAtOncePays()
+        {
+            AGame game = StartOnlineGame();
+            client.SetLocalPlayer(2);
+            AGameData gd = game.GetPlayer(2).GetComponent<AGameData>();
+            WaitForTurnOf(game, 1);
+            host.SetReadyForNextPhase();
+
+            // The client's turn starts with its event, answered in the frame it opens: the host orders it
+            RunUntil(() => game.CurrentPhase == GamePhase.cPhaseTurnStart && game.GetCurrentPlayerNum() == 2);
+            ANetworkManager.Instance = client;
+            game.ShowOrPlayCard(ACard.FindFromText("EVENTS-WANDERINGSCHOLAR", out ADeck deck), 2);
+            float coin = gd.GetFloatValue(APlayer.cResCoin);
+            AUIManager.Instance.ExplorationEventDialog.GetComponent<ACardPlayDialog>().OnChoiceSelected(0);
+            ANetworkManager.Instance = host;
+            WaitForTurnOf(game, 2);
+            RunUntil(() => client.LastReceivedCommandID == 1);
+            // 10 coins paid on the host and 10 on the client, which share this process's game
+            Assert.Equal(coin - 20f, gd.GetFloatValue(APlayer.cResCoin));
+        }
+
+        [Fact]
         public void ANationalSpiritPickedOnTheClientIsOrderedByTheHost()
         {
             AGame game = StartOnlineGame();
