@@ -2821,7 +2821,7 @@ namespace ElveNo
         public bool DoApplyDamage(AEntity effectExecutor, ACard fromCard, int choiceIndex, int effectIndex, int challengeResult, GameObject externalTarget, APlayer activePlayer, out bool clearUndoBuffer)
         {
             clearUndoBuffer = true;
-            // Payload: health taken from each target unit; a unit left with none dies at the phase's end
+            // Payload: health taken from each target unit; a unit left with none dies
             float damage;
             if (!float.TryParse(Payload, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out damage))
             {
@@ -2843,6 +2843,7 @@ namespace ElveNo
                     AGame.Instance.AddPendingDead(unit);
                 }
             }
+            AGame.Instance.ProcessPendingDead();
             return true;
         }
 

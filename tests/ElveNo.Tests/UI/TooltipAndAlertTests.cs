@@ -79,14 +79,16 @@ namespace ElveNo.Tests.UI
             Assert.False(icon.activeSelf);
             Assert.Null(me.PendingAction);
 
-            // The next turn, the enemy still beside it, the icon is back and strikes again
+            // The next turn, the enemy still beside it, the icon is back and strikes again: left with no health, it dies
             UIWorld.Click(AUIManager.Instance.NextTurnButton);
             Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 2)), "the AI never got its turn");
             Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)), "the turn never came back");
             Assert.True(icon.activeSelf);
+            enemy.GetComponent<AGameData>().SetBaseValue(AEntityCharacter.cStatHealth, 5f);
             UIWorld.Click(icon);
             UIWorld.Click(enemy.gameObject);
-            Assert.Equal(10f, enemy.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
+            HeadlessEngine.RunFrame();
+            Assert.True(enemy == null);
         }
     }
 }
