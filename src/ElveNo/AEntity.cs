@@ -259,9 +259,10 @@ namespace ElveNo
             {
                 gd.SetBaseValue(ACard.cActionPoints, gd.GetFloatValue(ACard.cActionPoints + AGameData.cCapMax, 0f));
                 // A city centre's frame shows its attack by this action point; the city's turn drew it before the refill
-                if (GetComponent<ACity>() != null)
+                ACity city = GetComponent<ACity>();
+                if (city != null)
                 {
-                    GetComponent<ACity>().UpdateFrame();
+                    city.UpdateFrame();
                 }
             }
             // Buffs whose time has run out end

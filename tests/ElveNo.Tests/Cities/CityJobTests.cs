@@ -397,15 +397,22 @@ namespace ElveNo.Tests.Cities
             Assert.False(plr.IsMegaprojectComplete("MEGAPROJECT_GREATLIBRARY"));
         }
 
-        [Fact]
-        public void SocialFabricPointsAreSpentFromTheWildcardsAndRefusedBeyondThem()
+        // The first player at its turn, its social fabric set up with 2 wildcard points to spend
+        static APlayer FabricPlayerWithTwoPoints()
         {
             AGame game = CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);
             game.CurrPlayer = plr;
             plr.InitSocialFabric();
+            plr.GetComponent<AGameData>().SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
+            return plr;
+        }
+
+        [Fact]
+        public void SocialFabricPointsAreSpentFromTheWildcardsAndRefusedBeyondThem()
+        {
+            APlayer plr = FabricPlayerWithTwoPoints();
             AGameData gd = plr.GetComponent<AGameData>();
-            gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
             gd.SetBaseValue(APlayer.cSocialFabricActive, 1f);
             float before = plr.GetSocialFabricValue(ADomainManager.cDomainGovernment);
             ACity city = plr.GetAllCities()[0];
@@ -429,12 +436,8 @@ namespace ElveNo.Tests.Cities
         [Fact]
         public void DiplomacyPointsSpentBeforeTheFabricIsActivePayTheirCoinFromTheNextAgesTurnStarts()
         {
-            AGame game = CityWorld.Create(2);
-            APlayer plr = CityWorld.Player(1);
-            game.CurrPlayer = plr;
-            plr.InitSocialFabric();
+            APlayer plr = FabricPlayerWithTwoPoints();
             AGameData gd = plr.GetComponent<AGameData>();
-            gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
             ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { ADomainManager.cDomainDiplomacy, 2 } });
             ACommandManager.Instance.ExecuteCommands(true);
             string projected = AGame.cProjectedResource + "-" + APlayer.cResCoin;
