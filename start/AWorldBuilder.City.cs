@@ -359,7 +359,8 @@ namespace ElveNo.Start
             panel.RegionNameInputPlaceholder = CreateText("Placeholder", panel.RegionNameInputField, null).gameObject;
             nameField.textComponent = CreateText("Text", panel.RegionNameInputField, null);
             panel.RegionNameInputText = nameField.textComponent.gameObject;
-            CreateUI("Caret", panel.RegionNameInputField); // the caret the engine's input field makes beside its text; the end of the edit reads it
+            // The caret the engine's input field makes beside its text; the end of the edit reads it
+            CreateUI("Caret", panel.RegionNameInputField);
             panel.RegionRenameButton = CreateButton("RegionRenameButton", panelObj, "UI-VassalPanel-Rename").gameObject;
             panel.FlagImage = CreateImage("FlagImage", panelObj);
             panel.CycleArrowBack = CreateButton("CycleArrowBack", panelObj, "UI-Back").gameObject;

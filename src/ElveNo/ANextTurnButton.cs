@@ -71,13 +71,16 @@ namespace ElveNo
 			{
 				selected = null;
 			}
-			if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.CanSelectedEntityContinueMove(out AEntityCharacter _))
+			if (game.CurrPlayer.PlayerType == APlayerType.PT_Human)
 			{
-				key = AGame.cExecuteMultiTurnMoveCardName + "-CardTitle";
-			}
-			else if (game.CurrPlayer.PlayerType == APlayerType.PT_Human && game.GetNextIdleEntity(selected) != null)
-			{
-				key = "UI-NextButton-NextUnit";
+				if (game.CanSelectedEntityContinueMove(out AEntityCharacter _))
+				{
+					key = AGame.cExecuteMultiTurnMoveCardName + "-CardTitle";
+				}
+				else if (game.GetNextIdleEntity(selected) != null)
+				{
+					key = "UI-NextButton-NextUnit";
+				}
 			}
 			Label.text = AStringTable.Instance.GetString(key);
 		}

@@ -129,15 +129,13 @@ namespace ElveNo {
             int spiritAge = domains.GetNextRequiredDomainAge();
             if (spiritAge <= 0 || spiritAge > age) {
                 AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_SpecializationAvailable, PlayerNum);
-            }
-            else if (AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, PlayerNum).Count == 0) {
+            } else if (AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, PlayerNum).Count == 0) {
                 AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_SpecializationAvailable, PlayerNum).TargetParam = spiritAge;
             }
             if (domains.GetDomainSpecializations(DomainSelectState.DSS_Chosen, true, age).Count > 0 || domains.GetDomainSpecializations(DomainSelectState.DSS_Unlocked, true, age).Count == 0) {
                 AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
-            }
-            else if (AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_GovernmentAvailable, PlayerNum).Count == 0) {
-                AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_GovernmentAvailable, PlayerNum);
+            } else {
+                AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_GovernmentAvailable, PlayerNum, true, true);
             }
         }
 

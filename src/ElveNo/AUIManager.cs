@@ -1656,6 +1656,9 @@ namespace ElveNo
         public void ShowNationalSpiritSelector(int requiredAge)
         {
 
+            AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_SpecializationAvailable, AGame.Instance.GetVisualizedPlayerNum());
+            UpdateNextTurnButton();
+
             ANationalSpiritSelectDialog nsPanel = NationalSpiritSelectDialog.GetComponent<ANationalSpiritSelectDialog>();
             nsPanel.ShowBrowser(false, requiredAge, -1);
             nsPanel.OpenDialog(null);
@@ -2396,6 +2399,9 @@ namespace ElveNo
                 }
 
                 ShowGovernmentSelectDialog(maxDomainTier);
+                // The government alert is cleared once the browser is shown, so it does not pop
+                // again.
+                AAlertManager.Instance.ClearMatchingAlertType(AGameAlertType.GAT_GovernmentAvailable, AGame.Instance.GetVisualizedPlayerNum());
             }
         }
 

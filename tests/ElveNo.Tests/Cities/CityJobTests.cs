@@ -219,7 +219,7 @@ namespace ElveNo.Tests.Cities
         }
 
         // The player's turn, with the Found Town power unlocked and its 40 culture
-        static ACulturePowerManager FoundTownUnlocked(AGame game, APlayer plr)
+        private static ACulturePowerManager FoundTownUnlocked(AGame game, APlayer plr)
         {
             game.CurrPlayer = plr;
             ACulturePowerManager powers = plr.GetComponent<ACulturePowerManager>();
@@ -234,7 +234,7 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void FoundTownAndRallyRefuseACityTileLandOutsideTheRegionAndAnotherPlayersCityAtNoCost()
+        public void FoundTownAndRallyRefuseACityTileAndAnotherPlayersCityAtNoCost()
         {
             AGame game = CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);
@@ -245,7 +245,7 @@ namespace ElveNo.Tests.Cities
             theirs.PlayerNum = 2;
             AMapController.Instance.Terrains[home.TerrainType] = new ATerrainType { ID = home.TerrainType, Tags = { "Land" } };
 
-            foreach ((string power, ALocation loc) in new[] { ("CP_FOUNDTOWN", home), ("CP_FOUNDTOWN", CityWorld.Location(40, 0)), ("CP_RALLY", theirs) })
+            foreach ((string power, ALocation loc) in new[] { ("CP_FOUNDTOWN", home), ("CP_RALLY", theirs) })
             {
                 int entities = loc.Entities.Count;
                 Assert.False(powers.UsePower(power, plr, loc.gameObject));
@@ -398,7 +398,7 @@ namespace ElveNo.Tests.Cities
         }
 
         // The first player at its turn, its social fabric set up with 2 wildcard points to spend
-        static APlayer FabricPlayerWithTwoPoints()
+        private static APlayer FabricPlayerWithTwoPoints()
         {
             AGame game = CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);

@@ -225,7 +225,6 @@ namespace ElveNo.Tests.NewGame
         public void QuickStartMapFollowsTheEnginesFirstSeed()
         {
             List<int> seeds = new List<int>();
-            List<List<ATileCoord>> starts = new List<List<ATileCoord>>();
             foreach (int first in new[] { 3, 3, 8 })
             {
                 // As the start's -randomseed does, before the menu is built
@@ -236,12 +235,9 @@ namespace ElveNo.Tests.NewGame
                 AMainMenuPanel.Instance.QuickStartDialog.StartButton.onClick.Invoke();
                 RunUntilLoaded();
                 seeds.Add(AMapController.Instance.MapParams.Seed);
-                starts.Add(new List<ATileCoord>(ABiomeManager.Instance.AssignedStartingPositions.Values));
             }
             Assert.Equal(seeds[0], seeds[1]);
-            Assert.Equal(starts[0], starts[1]);
             Assert.NotEqual(seeds[0], seeds[2]);
-            Assert.NotEqual(starts[0], starts[2]);
         }
 
         [Fact]

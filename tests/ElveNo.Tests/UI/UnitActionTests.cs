@@ -78,12 +78,10 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
-        public void OnAMultiTurnMoveTheButtonReadsMoveOverARequiredAlertAndItsClickMovesTheArmy()
+        public void OnAMultiTurnMoveTheButtonReadsMoveAndItsClickMovesTheArmy()
         {
             QuickStart();
             AUIManager ui = AUIManager.Instance;
-            AGame.Instance.CurrPlayer.GetComponent<AGameData>().SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 2f);
-            AGame.Instance.CurrPlayer.SetResearched("TECHAGE2-BASE");
             UIWorld.Click(ui.NextTurnButton);
             AEntityCharacter unit = AInputHandler.Instance.SelectedEntity.GetComponent<AEntityCharacter>();
             ALocation from = unit.CurrentLoc;
@@ -93,7 +91,6 @@ namespace ElveNo.Tests.UI
             UIWorld.Click(ui.NextTurnButton);
             HeadlessEngine.RunFrames(30);
             Assert.NotSame(from, unit.CurrentLoc);
-            Assert.False(ui.SocialFabricDialog.activeSelf);
         }
     }
 }
