@@ -174,7 +174,7 @@ namespace ElveNo
 
         public bool IsArmyIdle()
         {
-            // An army waiting for orders: units that report idleness, with moves left and no multi-turn move
+            // An army waiting for orders: units that report idleness, with moves left and no multi-turn move or one left to continue
             AEntityCharacter ch = GetComponent<AEntityCharacter>();
             if (ch == null || IsRemoved || !HasTag(cTagCheckIdle))
             {
@@ -188,7 +188,7 @@ namespace ElveNo
                 {
                     continue;
                 }
-                if (unit.GetMoveStat() > 0f && !unit.GetMultiTurnMoveTarget(out target))
+                if (unit.CanContinueMultiTurnMove() || unit.GetMoveStat() > 0f && !unit.GetMultiTurnMoveTarget(out target))
                 {
                     return true;
                 }

@@ -95,5 +95,16 @@ namespace ElveNo.Tests.UI
             Assert.NotSame(from, unit.CurrentLoc);
             Assert.False(ui.SocialFabricDialog.activeSelf);
         }
+
+        [Fact]
+        public void AnArmyWithAMultiTurnMoveLeftIsTheNextUnitATurnStartSelects()
+        {
+            QuickStart();
+            UIWorld.Click(AUIManager.Instance.NextTurnButton);
+            AEntity army = AInputHandler.Instance.SelectedEntity;
+            AEntityCharacter unit = army.GetComponent<AEntityCharacter>();
+            unit.SetMultiTurnMoveTarget(unit.CurrentLoc.GetAdjacentLocations()[0].TileCoord, true);
+            Assert.Same(army, AGame.Instance.GetNextIdleEntity(null));
+        }
     }
 }
