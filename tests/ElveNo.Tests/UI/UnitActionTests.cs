@@ -92,5 +92,16 @@ namespace ElveNo.Tests.UI
             HeadlessEngine.RunFrames(30);
             Assert.NotSame(from, unit.CurrentLoc);
         }
+
+        [Fact]
+        public void AnArmyWithAMultiTurnMoveLeftIsTheNextUnitATurnStartSelects()
+        {
+            QuickStart();
+            UIWorld.Click(AUIManager.Instance.NextTurnButton);
+            AEntity army = AInputHandler.Instance.SelectedEntity;
+            AEntityCharacter unit = army.GetComponent<AEntityCharacter>();
+            unit.SetMultiTurnMoveTarget(unit.CurrentLoc.GetAdjacentLocations()[0].TileCoord, true);
+            Assert.Same(army, AGame.Instance.GetNextIdleEntity(null));
+        }
     }
 }
