@@ -2838,6 +2838,7 @@ namespace ElveNo
                 AGameData gd = unit.GetComponent<AGameData>();
                 float health = Mathf.Max(0f, gd.GetFloatValue(AEntityCharacter.cStatHealth) - damage);
                 gd.SetBaseValue(AEntityCharacter.cStatHealth, health);
+                ALogger.LogFormat("City attack of {0} on {1} at {2}: health {3}", effectExecutor.GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord, health);
                 if (health <= 0f)
                 {
                     AGame.Instance.AddPendingDead(unit);

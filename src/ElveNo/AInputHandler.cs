@@ -489,7 +489,6 @@ namespace ElveNo
 			{
 				ACommandManager.Instance.CommandPlayCard(city.GetTile(), plr.PendingAction, unit.gameObject);
 				AGame.Instance.ExecuteCommands();
-				ALogger.LogFormat("City attack of {0} on {1} at {2}: health {3}", city.GetTile().GetEntityName(), unit.GetDisplayName(), unit.CurrentLoc.TileCoord, unit.GetComponent<AGameData>().GetFloatValue(AEntityCharacter.cStatHealth));
 			}
 			plr.ClearPendingAction();
 			if (strikes)

@@ -86,7 +86,7 @@ namespace ElveNo.Tests.UI
             Assert.True(icon.activeSelf);
             enemy.GetComponent<AGameData>().SetBaseValue(AEntityCharacter.cStatHealth, 5f);
             UIWorld.Click(icon);
-            UIWorld.Click(enemy.gameObject);
+            Assert.Equal("", UIWorld.Click(enemy.gameObject));
             HeadlessEngine.RunFrame();
             Assert.True(enemy == null);
         }
