@@ -194,7 +194,7 @@ namespace ElveNo
 			}
 			if (!MaintainOrderWhenShuffled)
 			{
-				ACard.ShuffleList(Current, null);
+				ACard.ShuffleList(Current, AGame.Instance.GameRand);
 			}
 		}
 

@@ -1117,7 +1117,13 @@ namespace ElveNo {
     }
 
     public void AddDeck(ADeck deck) {
-      Decks.Add(deck);
+      // The player's own copy: the same definition cards, its own cards to draw
+      ADeck own = new ADeck { DeckName = deck.DeckName, Definition = new List<ACard>(deck.Definition), ReshuffleWhenEmpty = deck.ReshuffleWhenEmpty,
+        MaintainOrderWhenShuffled = deck.MaintainOrderWhenShuffled, DebugDeck = deck.DebugDeck, PerPlayer = deck.PerPlayer, CardBackSpriteName = deck.CardBackSpriteName };
+      foreach (ACard c in deck.Current) {
+        own.AddCardCopy(c, DeckZone.DZ_Current);
+      }
+      Decks.Add(own);
     }
 
     public ADeck GetDeck(string deckName) {

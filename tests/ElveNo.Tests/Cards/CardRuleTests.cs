@@ -96,6 +96,39 @@ namespace ElveNo.Tests.Cards
         }
 
         [Fact]
+        public void AReshuffleFollowsTheGamesSeedNotTheEnginesRandom()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            ADeck deck = new ADeck();
+            deck.Definition.AddRange(ADeckManager.Instance.GetDeck("TECHAGE1").Definition);
+            List<string> Order(int engineDraws)
+            {
+                game.GameRand = new System.Random(4);
+                for (int i = 0; i < engineDraws; i++)
+                {
+                    Random.Range(0, 10);
+                }
+                deck.ResetShuffle();
+                return deck.Current.ConvertAll(c => c.ID);
+            }
+
+            Assert.Equal(Order(0), Order(1));
+        }
+
+        [Fact]
+        public void EachPlayerDrawsFromItsOwnCopyOfAPerPlayerDeck()
+        {
+            AGame game = CardWorld.Create(2, 0);
+            ADeckManager.Instance.CreatePlayerDecks(null);
+            ADeck first = game.GetPlayer(1).GetDeck("EVENTS");
+            ADeck second = game.GetPlayer(2).GetDeck("EVENTS");
+
+            Assert.NotNull(first.Draw(null));
+            Assert.Single(first.History);
+            Assert.Empty(second.History);
+        }
+
+        [Fact]
         public void OperatorsChangeGameDataAsTheirPayloadSays()
         {
             AGame game = CardWorld.Create(1, 1);

@@ -160,13 +160,13 @@ namespace ElveNo.Tests.Platform
             game.DoNextThing(true);
             ANetworkManager.Instance = host;
 
-            // The host's next turn starts with its event (Bandits), answered in the frame it opens: paid off
+            // The host's next turn starts with its event (Wandering Scholar), answered in the frame it opens: paid for
             RunUntil(() => game.CurrentPhase == GamePhase.cPhaseTurnStart && game.GetCurrentPlayerNum() == 1);
             GameObject dialog = AUIManager.Instance.ExplorationEventDialog;
             Assert.True(dialog.activeSelf);
             float coin = gd.GetFloatValue(APlayer.cResCoin);
             dialog.GetComponent<ACardPlayDialog>().OnChoiceSelected(0);
-            Assert.Equal(coin - 15f, gd.GetFloatValue(APlayer.cResCoin));
+            Assert.Equal(coin - 10f, gd.GetFloatValue(APlayer.cResCoin));
         }
 
         [Fact]
