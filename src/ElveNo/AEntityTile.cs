@@ -29,7 +29,7 @@ namespace ElveNo
         // The worked-socket visuals standing on this tile
         [NonSerialized]
         public List<AWorkedSocket> WorkedSockets = new List<AWorkedSocket>();
-        public List<ATileSlot> TileSlots;
+        public List<ATileSlot> TileSlots = new List<ATileSlot>();
         public Sprite TileSprite;
         public Sprite HexIcon;
 

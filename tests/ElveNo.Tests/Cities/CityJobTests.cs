@@ -69,6 +69,22 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void EachFirstAgeTechBeyondTheTwoTheAdvanceNeedsTakesAPlainDiscountOffItsCost()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            ACard advance = ADeckManager.Instance.FindCardAuto("TECHAGE1-ADVANCE_AGE2");
+            plr.SetResearched("TECHAGE1-AGRICULTURE");
+            plr.SetResearched("TECHAGE1-TOOLMAKING");
+            Assert.Equal(40f, ATechManager.Instance.GetCostForTech(advance, plr, null));
+            // 5% off for each tech beyond the two, compounded
+            plr.SetResearched("TECHAGE1-ARCHERY");
+            Assert.Equal(38f, ATechManager.Instance.GetCostForTech(advance, plr, null), 3);
+            plr.SetResearched("TECHAGE1-MYSTICISM");
+            Assert.Equal(36.1f, ATechManager.Instance.GetCostForTech(advance, plr, null), 3);
+        }
+
+        [Fact]
         public void CityGrowsAndBuildsTheQueuedBuildingAfterItsTurns()
         {
             CityWorld.Create(2);

@@ -63,6 +63,36 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
+        public void AHumansCityWithEveryWorkerOnATileBuildsASettlerFromOne()
+        {
+            CityWorld.Create(2);
+            APlayer plr = CityWorld.Player(1);
+            plr.PlayerType = APlayerType.PT_Human;
+            AMapController.Instance.DoSetup(false);
+            ALocation loc = CityWorld.Location(20, 20);
+            ALocation border = CityWorld.Location(21, 20);
+            loc.PlayerNum = plr.PlayerNum;
+            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
+            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+            CityWorld.TurnStart(plr);
+            CityWorld.TurnStart(plr);
+            CityWorld.TurnStart(plr);
+            // Every worker on the new tile: the settler's population comes off a tile slot, past the city's own tile
+            city.HasAnyFreeWorkers(out int free);
+            ACommandManager.Instance.CommandAdjustWorkerCount(city, border.GetTile().GetWorkerCode(), free);
+            ACommandManager.Instance.CommandSetProduction(city, "U_SETTLER", 0);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("", ACommandManager.Instance.LastRefusalText);
+            int pop = city.GetPopulation();
+
+            city.GetComponent<AGameData>().SetBaseValue(ACity.cProductionPoints, 30f);
+            CityWorld.TurnStart(plr);
+            Assert.Contains(plr.Entities, ent => ent.TypeID == "U_SETTLER");
+            Assert.Equal(pop - 1, city.GetPopulation());
+        }
+
+        [Fact]
         public void TheExportPickedInTheSelectorIsSetAsItsGoodsID()
         {
             CityWorld.Create(2);
