@@ -37,11 +37,7 @@ namespace ElveNo.Tests.Cities
             APlayer plr = CityWorld.Player(1);
             ALocation loc = CityWorld.Location(20, 20);
             ALocation border = CityWorld.Location(21, 20);
-            // Owned already: the test world has no neutral player to take the location from
-            loc.PlayerNum = plr.PlayerNum;
-            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
-            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
-            HeadlessEngine.RunFrame();
+            ACity city = OwnedCity(plr, loc);
 
             // 5 expansion points a turn against a cost of 12.5: the neighbour joins at the third turn start
             CityWorld.TurnStart(plr);
@@ -71,10 +67,7 @@ namespace ElveNo.Tests.Cities
             AMapController.Instance.DoSetup(false);
             ALocation loc = CityWorld.Location(20, 20);
             ALocation border = CityWorld.Location(21, 20);
-            loc.PlayerNum = plr.PlayerNum;
-            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
-            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
-            HeadlessEngine.RunFrame();
+            ACity city = OwnedCity(plr, loc);
             CityWorld.TurnStart(plr);
             CityWorld.TurnStart(plr);
             CityWorld.TurnStart(plr);
@@ -90,6 +83,16 @@ namespace ElveNo.Tests.Cities
             CityWorld.TurnStart(plr);
             Assert.Contains(plr.Entities, ent => ent.TypeID == "U_SETTLER");
             Assert.Equal(pop - 1, city.GetPopulation());
+        }
+
+        private static ACity OwnedCity(APlayer plr, ALocation loc)
+        {
+            // Owned already: the test world has no neutral player to take the location from
+            loc.PlayerNum = plr.PlayerNum;
+            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
+            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
+            return city;
         }
 
         [Fact]
