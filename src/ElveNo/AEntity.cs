@@ -174,7 +174,7 @@ namespace ElveNo
 
         public bool IsArmyIdle()
         {
-            // An army waiting for orders: units that report idleness, with moves left and no multi-turn move or one left to continue
+            // An army waiting for orders: units that report idleness, with moves left and no multi-turn move, or a multi-turn move they can go on with
             AEntityCharacter ch = GetComponent<AEntityCharacter>();
             if (ch == null || IsRemoved || !HasTag(cTagCheckIdle))
             {
