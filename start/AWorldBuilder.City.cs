@@ -282,6 +282,10 @@ namespace ElveNo.Start
             info.GovernmentIcon.AddComponent<ATooltip>();
             info.DiplomaticRelationshipIcon = CreateImage("RelationshipIcon", entryObj);
             info.DiplomaticRelationshipIcon.AddComponent<ATooltip>();
+            for (DiplomaticRelationship dr = DiplomaticRelationship.DR_None; dr < DiplomaticRelationship.DR_Max; dr++)
+            {
+                info.DipIconMap.Add(new ADiplomacyIconMapping { DipRel = dr, Icon = Resources.Load<Sprite>("UI/Icons/Diplomacy/" + dr) });
+            }
             overview.PlayerEntryPrefab = entryObj;
 
             GameObject viewObj = ui.PlayerDiplomacyDialog;

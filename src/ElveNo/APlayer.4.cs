@@ -1533,8 +1533,8 @@ namespace ElveNo {
       foreach (APlayer side in new APlayer[] { this, other }) {
         int sideOther = (side == this) ? otherPlayerNum : PlayerNum;
         AGameData gd = side.GetComponent<AGameData>();
-        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + prev, -1.0f);
-        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + relationship, 1.0f);
+        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + prev, -1.0f, true);
+        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + relationship, 1.0f, true);
         gd.SetBaseValue(cDiplomaticRelationship + "-" + sideOther, (float)(int)relationship);
         if (prev == DiplomaticRelationship.DR_War || relationship == DiplomaticRelationship.DR_War) {
           side.SetLastTurnAtPeace();
