@@ -35,9 +35,14 @@ namespace ElveNo.Tests.Cities
         {
             CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);
+            AMapController.Instance.DoSetup(false);
             ALocation loc = CityWorld.Location(20, 20);
             ALocation border = CityWorld.Location(21, 20);
-            ACity city = OwnedCity(plr, loc);
+            // Owned already: the test world has no neutral player to take the location from
+            loc.PlayerNum = plr.PlayerNum;
+            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
+            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
+            HeadlessEngine.RunFrame();
 
             // 5 expansion points a turn against a cost of 12.5: the neighbour joins at the third turn start
             CityWorld.TurnStart(plr);
@@ -56,21 +61,7 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal("", ACommandManager.Instance.LastRefusalText);
             Assert.Equal(1f, city.GetProjectedIncome(ACity.cResCityFood));
-        }
 
-        [Fact]
-        public void AHumansCityWithEveryWorkerOnATileBuildsASettlerFromOne()
-        {
-            CityWorld.Create(2);
-            APlayer plr = CityWorld.Player(1);
-            plr.PlayerType = APlayerType.PT_Human;
-            AMapController.Instance.DoSetup(false);
-            ALocation loc = CityWorld.Location(20, 20);
-            ALocation border = CityWorld.Location(21, 20);
-            ACity city = OwnedCity(plr, loc);
-            CityWorld.TurnStart(plr);
-            CityWorld.TurnStart(plr);
-            CityWorld.TurnStart(plr);
             // Every worker on the new tile: the settler's population comes off a tile slot, past the city's own tile
             city.HasAnyFreeWorkers(out int free);
             ACommandManager.Instance.CommandAdjustWorkerCount(city, border.GetTile().GetWorkerCode(), free);
@@ -83,16 +74,6 @@ namespace ElveNo.Tests.Cities
             CityWorld.TurnStart(plr);
             Assert.Contains(plr.Entities, ent => ent.TypeID == "U_SETTLER");
             Assert.Equal(pop - 1, city.GetPopulation());
-        }
-
-        private static ACity OwnedCity(APlayer plr, ALocation loc)
-        {
-            // Owned already: the test world has no neutral player to take the location from
-            loc.PlayerNum = plr.PlayerNum;
-            AEntityInfo info = AEntityInfoManager.Instance.Get("B_CITY");
-            ACity city = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, plr, loc), "B_CITY", loc, plr.PlayerNum, false).GetComponent<ACity>();
-            HeadlessEngine.RunFrame();
-            return city;
         }
 
         [Fact]

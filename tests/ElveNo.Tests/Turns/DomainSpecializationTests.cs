@@ -75,6 +75,19 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
+        public void ASpiritNotPickedInTheTurnItsAgeCameIsAskedForAtTheNextTurnAndPicked()
+        {
+            APlayer human = ReachSecondAgeAndClickAlert("A national spirit can be chosen.");
+            UIWorld.Click(AUIManager.Instance.NationalSpiritSelectDialog.transform.Find("CloseButton").gameObject);
+            NextHumanTurn();
+
+            ClickAlert("A national spirit can be chosen.");
+            ClickChoice("SAGES");
+            Assert.True(human.GetComponent<ADomainManager>().HasDomainSpecialization("SAGES"));
+            Assert.Empty(AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_SpecializationAvailable, 1));
+        }
+
+        [Fact]
         public void AnUndonePickIsAskedForAgainAndLeavesTheDomainsModule()
         {
             AGame game = CreateGame();
