@@ -1286,6 +1286,12 @@ namespace ElveNo
                 spent += stepCost;
                 prev = coord;
             }
+            // The move's undo restores the group as it was before its target is written or reset
+            AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(slowest.GetPlayer());
+            if (undoMan != null)
+            {
+                undoMan.CaptureUnitList(groupToMove);
+            }
             // What is left for later turns is kept as the group's multi-turn move target
             if (!prev.Equals(tileCoord))
             {

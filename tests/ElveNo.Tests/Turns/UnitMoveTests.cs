@@ -120,6 +120,23 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
+        public void AnUndoneMultiTurnOrderLeavesTheUnitWithoutItsTarget()
+        {
+            CardWorld.Create(1, 1);
+            Field(6, 3, 1);
+            ALocation start = AMapController.Instance.GetLocation(new ATileCoord(0, 1));
+            AEntityCharacter unit = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", start, 1, false);
+            AEntityCharacter.OrderGroupTowardsLocation(unit.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(5, 1)), MoveResult.MV_Allowed, 5);
+            RunCommands();
+            Assert.True(unit.GetMultiTurnMoveTarget(out ATileCoord mtm));
+
+            ACommandManager.Instance.CommandUndo();
+            RunCommands();
+            Assert.Same(start, unit.CurrentLoc);
+            Assert.False(unit.GetMultiTurnMoveTarget(out mtm));
+        }
+
+        [Fact]
         public void MultiTurnMoveActionWalksOnTowardTheTarget()
         {
             AGame game = CardWorld.Create(1, 1);
