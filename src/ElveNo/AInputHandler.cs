@@ -496,6 +496,7 @@ namespace ElveNo
 				city.SetCityAttackUsed();
 			}
 			plr.GenerateCityAttackAlerts();
+			AUIManager.Instance.RefreshAlertPanel();
 			AUIManager.Instance.UpdateNextTurnButton();
 		}
 

@@ -71,6 +71,11 @@ namespace ElveNo.Tests.UI
             Assert.Equal(AGameAlertType.GAT_CityAttackAvailable, AAlertManager.Instance.GetFirstAlert(AGameAlertSeverity.GAS_Required, 1).AlertType);
             Assert.True(icon.activeSelf);
 
+            // Aimed at the city itself, it strikes nothing and its alert stays listed
+            UIWorld.Click(icon);
+            UIWorld.Click(city.gameObject);
+            Assert.Contains(AStringTable.Instance.GetString("UI-Alert-GAT_CityAttackAvailable-Tooltip"), UIWorld.Show(AUIManager.Instance.AlertPanel));
+
             // The icon aims it, a click on the enemy strikes: 5 health, once this turn
             UIWorld.Click(icon);
             UIWorld.Click(enemy.gameObject);
