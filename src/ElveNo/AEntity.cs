@@ -188,7 +188,7 @@ namespace ElveNo
                 {
                     continue;
                 }
-                if (unit.CanContinueMultiTurnMove() || unit.GetMoveStat() > 0f && !unit.GetMultiTurnMoveTarget(out target))
+                if (unit.CanContinueMultiTurnMove() || (unit.GetMoveStat() > 0f && !unit.GetMultiTurnMoveTarget(out target)))
                 {
                     return true;
                 }

@@ -86,22 +86,12 @@ namespace ElveNo.Tests.UI
             AEntityCharacter unit = AInputHandler.Instance.SelectedEntity.GetComponent<AEntityCharacter>();
             ALocation from = unit.CurrentLoc;
             unit.SetMultiTurnMoveTarget(from.GetAdjacentLocations().Find(loc => unit.CanMoveTo(loc, false, false) == MoveResult.MV_Allowed).TileCoord, true);
+            Assert.Same(unit, AGame.Instance.GetNextIdleEntity(null));
             ui.UpdateNextTurnButton();
             Assert.Equal("Move", ui.NextTurnButton.GetComponent<ANextTurnButton>().Label.text);
             UIWorld.Click(ui.NextTurnButton);
             HeadlessEngine.RunFrames(30);
             Assert.NotSame(from, unit.CurrentLoc);
-        }
-
-        [Fact]
-        public void AnArmyWithAMultiTurnMoveLeftIsTheNextUnitATurnStartSelects()
-        {
-            QuickStart();
-            UIWorld.Click(AUIManager.Instance.NextTurnButton);
-            AEntity army = AInputHandler.Instance.SelectedEntity;
-            AEntityCharacter unit = army.GetComponent<AEntityCharacter>();
-            unit.SetMultiTurnMoveTarget(unit.CurrentLoc.GetAdjacentLocations()[0].TileCoord, true);
-            Assert.Same(army, AGame.Instance.GetNextIdleEntity(null));
         }
     }
 }
