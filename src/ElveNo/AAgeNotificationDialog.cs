@@ -1,5 +1,5 @@
 using System;
-using System.Text;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ElveNo
@@ -13,9 +13,6 @@ namespace ElveNo
 		/// Middle part of the string keys of an age's rules: "{ageID}-NotificationRules-{index}".
 		/// </summary>
 		public static string cNotificationRules = "NotificationRules";
-
-		// Most rule lines an age lists
-		public static int cMaxNotificationRules = 8;
 
 		public GameObject TitleText;
 		public GameObject RulesText;
@@ -39,28 +36,22 @@ namespace ElveNo
 			}
 			AAgeNotificationDialog dialog = dialogObj.GetComponent<AAgeNotificationDialog>();
 			string ageID = source.GetAge();
-			string ageBase = ATechManager.Instance.GetAgeBase(ageID);
 			ACard ageCard = ADeckManager.Instance.FindCardAuto(ageID);
 			string title = (ageCard != null) ? ATechManager.Instance.GetAgeTitle(ageCard) : ageID;
 			if (!ownAge)
 			{
 				title = string.Format(AStringTable.Instance.GetString("UI-Age-LeadingFormat"), source.GetNationName(true), title);
 			}
-			StringBuilder rules = new StringBuilder();
-			for (int i = 0; i < cMaxNotificationRules; i++)
+			List<string> ruleIcons = new List<string>();
+			List<string> rules = new List<string>();
+			if (ageCard != null)
 			{
-				string key = string.Format("{0}-{1}-{2}", ageBase, cNotificationRules, i);
-				string rule = AStringTable.Instance.GetString(key);
-				if (string.IsNullOrEmpty(rule) || rule == key)
-				{
-					break;
-				}
-				rules.AppendLine(rule);
+				ATechManager.Instance.GetAgeRuleInfo(ageCard, ruleIcons, rules);
 			}
 			if (dialog != null)
 			{
 				AUIHelpers.SetUIText(dialog.TitleText, title);
-				AUIHelpers.SetUIText(dialog.RulesText, rules.ToString().TrimEnd());
+				AUIHelpers.SetUIText(dialog.RulesText, string.Join(Environment.NewLine, rules));
 				dialog.OpenDialog(null, 0f);
 			}
 		}

@@ -1017,7 +1017,7 @@ namespace ElveNo
 			failureText = "";
 			if (!IsVassal())
 			{
-				failureText = AStringTable.Instance.GetString("UI-Vassal-NotAVassal");
+				failureText = "UI-Vassal-NotAVassal";
 				return false;
 			}
 			float nextCost;
@@ -1025,7 +1025,7 @@ namespace ElveNo
 			APlayer plr = GetPlayer();
 			if (plr == null || plr.GetComponent<AGameData>().GetFloatValue(penalty.ID) < penalty.Count)
 			{
-				failureText = AStringTable.Instance.GetString("UI-Vassal-CannotAffordDestroy");
+				failureText = "UI-Vassal-CannotAffordDestroy";
 				return false;
 			}
 			return true;

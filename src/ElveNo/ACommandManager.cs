@@ -880,7 +880,7 @@ namespace ElveNo
 				string failureText;
 				if (!city.CheckCanDestroyVassal(out failureText))
 				{
-					ReportRefusal(city.PlayerNum, failureText);
+					ReportRefusal(city.PlayerNum, AStringTable.Instance.GetString(failureText));
 					return;
 				}
 				APlayer plr = city.GetPlayer();

@@ -81,6 +81,20 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void AVassalsTakeBackButtonSaysWhenItCannotBePaid()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AEntityTile city = UIWorld.AddCity(game.GetPlayer(1), UIWorld.AddLocation("Tile_5_5", Vector3.zero), "Elsalia");
+            city.GetComponent<ACity>().SetVassal(true);
+            // Four people cost culture to take back, and the player has none
+            city.GetComponent<AGameData>().SetBaseValue(ACity.cPopulation, 4f);
+            AInputHandler.Instance.DoCitySelection(city, ACityPanelTabMode.CPTM_Workers);
+
+            GameObject button = AUIManager.Instance.VassalPanel.GetComponent<AVassalPanel>().DestroyButton;
+            Assert.Equal("You cannot pay to take this vassal back.", button.GetComponent<ATooltip>().RawText);
+        }
+
+        [Fact]
         public void TheNextTurnButtonEndsTheTurn()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
