@@ -2666,7 +2666,7 @@ namespace ElveNo {
       }
 
       CurrentTech = string.IsNullOrEmpty(state.CurrentTech) ? null : ADeckManager.Instance.FindCardAuto(state.CurrentTech);
-      // A save without a generator (never used yet) keeps the one made at setup.
+      // A save without a generator (made before the AI's first turn) leaves it to that turn.
       if (state.AIRand != null) {
         AIRand = state.AIRand;
       }

@@ -556,10 +556,6 @@ namespace ElveNo
             {
                 Difficulty=(AIDifficultyLevel)plr.SetupState.AIDifficulty;
             }
-            if(plr.AIRand==null)
-            {
-                plr.AIRand=new System.Random(AGame.Instance.GameRand.Next());
-            }
             Behaviors.Clear();
             Behaviors[BehaviorType.BT_Explore]=DoBehaviorExplore;
             Behaviors[BehaviorType.BT_Attack]=DoBehaviorAttack;
@@ -572,6 +568,12 @@ namespace ElveNo
         /// </summary>
         public void BeginTurn()
         {
+            APlayer plr=GetComponent<APlayer>();
+            // Drawn on every machine (online too), so that the game's generator stays the same on all
+            if(plr.AIRand==null)
+            {
+                plr.AIRand=new System.Random(AGame.Instance.GameRand.Next());
+            }
             if(ANetworkManager.CheckIsOnline() && !ANetworkManager.CheckHasAIAuthority())
             {
                 return;

@@ -28,16 +28,16 @@ namespace ElveNo.Tests.Platform
         private readonly List<string> heardByClient = new List<string>();
 
         /// <summary>
-        /// The host's two-human game, and a client joined in this process (sharing its game), with
-        /// the map loaded on both.
+        /// The host's game (two humans, or a human and the second player's type), and a client
+        /// joined in this process (sharing its game), with the map loaded on both.
         /// </summary>
-        private AGame StartOnlineGame()
+        private AGame StartOnlineGame(APlayerType second = APlayerType.PT_Human)
         {
             StartRun("net");
             host = ANetworkManager.Instance;
             host.Port = 0;
             host.SetupHost();
-            LaunchGame(APlayerType.PT_Human, APlayerType.PT_Human);
+            LaunchGame(APlayerType.PT_Human, second);
             client = new GameObject("Client").AddComponent<ANetworkManager>();
             ANetworkManager.Instance = host;
             host.MessageReceived += (conn, msg) => { if (msg.MessageType == NetworkMessageType.NTM_GameCommand) heardByHost.Add(msg.TextPayload); };
@@ -89,6 +89,20 @@ namespace ElveNo.Tests.Platform
             Assert.Equal(new List<int> { 2, 2 }, clientLog.Runs);
             Assert.Equal(2, ACommandManager.Instance.LastExecutedCommandID);
             Assert.Equal(2, client.LastReceivedCommandID);
+        }
+
+        [Fact]
+        public void AnAIsFirstTurnDrawsItsGeneratorOnTheClientToo()
+        {
+            AGame game = StartOnlineGame(APlayerType.PT_AI);
+            APlayer ai = game.GetPlayer(2);
+
+            // The AI's turn as the client meets it (the host plays it): its generator is drawn from the game's there too
+            ANetworkManager.Instance = client;
+            game.CurrentPhase = GamePhase.cPhasePlayerAction;
+            game.DoNetworkGamePhase(ai);
+            ANetworkManager.Instance = host;
+            Assert.NotNull(ai.AIRand);
         }
 
         [Fact]
