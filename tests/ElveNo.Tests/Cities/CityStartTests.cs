@@ -31,7 +31,7 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void ARegionGrowsByExpansionAndAWorkerOnTheNewTileChangesTheIncome()
+        public void ARegionGrowsByExpansionAndWorkersOnTheNewTileChangeTheIncomeAndBuildASettler()
         {
             CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);
