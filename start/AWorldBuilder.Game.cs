@@ -393,6 +393,7 @@ namespace ElveNo.Start
             }
             AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
             undo.ButtonObj = CreateButton("Button", ui.UndoButton, "UI-Options-UndoKey").gameObject;
+            undo.ButtonObj.AddComponent<ATooltip>();
             undo.UndoActionImage = CreateImage("UndoActionImage", ui.UndoButton);
             ALobbyChatPanel chat = ui.ChatPanel.GetComponent<ALobbyChatPanel>();
             chat.ChatInput = CreateInputField("ChatInput", ui.ChatPanel).gameObject;

@@ -294,6 +294,11 @@ namespace ElveNo.Start
             panel.PlayerCountDropdown = CreateDropdown("PlayerCountDropdown", content);
             panel.MapTypeDropdown = CreateDropdown("MapTypeDropdown", content);
             panel.MapSizeDropdown = CreateDropdown("MapSizeDropdown", content);
+            // The game rules button, the map type's and the map size's captions tell of their choice
+            foreach (GameObject tipped in new[] { panel.GameSettingsButton.gameObject, panel.MapTypeDropdown.captionText.gameObject, panel.MapSizeDropdown.captionText.gameObject })
+            {
+                tipped.AddComponent<ATooltip>();
+            }
             panel.MapSeedEntryPanel = CreateInputField("MapSeedEntryPanel", content);
             panel.PlayersContainer = CreateUI("PlayersContainer", content);
             panel.PlayerEntryPrefab = CreatePlayerEntryPrefab();
@@ -495,6 +500,11 @@ namespace ElveNo.Start
             hotkeyEntry.SecondaryKeyLabel = ButtonLabel(hotkeyEntry.SecondaryKeyButton);
             hotkeyEntry.ResetDefaultButton = CreateButton("ResetDefaultButton", hotkey, "UI-Options-ResetHotkeys");
             dialog.HotKeyMappingPrefab = hotkey;
+            // Each row shows its option's tooltip (a row whose option has none loses it)
+            foreach (GameObject row in new[] { slider, dropdown, toggle, button, header, hotkey })
+            {
+                row.AddComponent<ATooltip>();
+            }
             dialogObj.SetActive(false);
             return dialogObj;
         }
