@@ -169,6 +169,24 @@ namespace ElveNo.Tests.NewGame
         }
 
         [Fact]
+        public void AnUndoAtTheFirstTurnKeepsThePlayersStart()
+        {
+            LaunchFromSettingsPanel("Small", 2, "7");
+            AGame game = AGame.Instance;
+            Assert.True(Turns.TurnWorld.RunUntil(() => Turns.TurnWorld.IsActing(game, 1)));
+            AGameData gd = game.GetPlayer(1).GetComponent<AGameData>();
+            float coin = gd.GetFloatValue(APlayer.cResCoin);
+            gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 1f);
+            ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { "Stability", 1 } });
+            HeadlessEngine.RunFrame();
+
+            ACommandManager.Instance.CommandUndo();
+            HeadlessEngine.RunFrame();
+            Assert.Equal(coin, gd.GetFloatValue(APlayer.cResCoin));
+            Assert.Equal(1f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
+        }
+
+        [Fact]
         public void ABarbarianSpawnedForTheNeutralPlayerIsCounted()
         {
             LaunchFromSettingsPanel("Small", 2, "1");
