@@ -1286,9 +1286,10 @@ namespace ElveNo
                 spent += stepCost;
                 prev = coord;
             }
-            // The move's undo restores the group as it was before its target is written or reset
+            // A path that takes a step is moved (the move command follows): its undo restores the
+            // group as it was before its target is written or reset
             AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(slowest.GetPlayer());
-            if (undoMan != null)
+            if (undoMan != null && completePathLocList.Count > 1)
             {
                 undoMan.CaptureUnitList(groupToMove);
             }

@@ -137,6 +137,26 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
+        public void AnOrderThatTakesNoStepIsNotUndoneWithTheNextMove()
+        {
+            CardWorld.Create(1, 1);
+            Field(6, 3, 1);
+            AEntityCharacter spent = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", AMapController.Instance.GetLocation(new ATileCoord(0, 0)), 1, false);
+            spent.SetMultiTurnMoveTarget(new ATileCoord(5, 0), true);
+            CardWorld.Set(spent, "StatMovement", 0f);
+            AEntityCharacter.OrderGroupTowardsLocation(spent.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(3, 0)), MoveResult.MV_Allowed, 3);
+            RunCommands();
+            Assert.False(spent.GetMultiTurnMoveTarget(out ATileCoord mtm));
+
+            AEntityCharacter other = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", AMapController.Instance.GetLocation(new ATileCoord(0, 2)), 1, false);
+            AEntityCharacter.OrderGroupTowardsLocation(other.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(1, 2)), MoveResult.MV_Allowed, 1);
+            RunCommands();
+            ACommandManager.Instance.CommandUndo();
+            RunCommands();
+            Assert.False(spent.GetMultiTurnMoveTarget(out mtm));
+        }
+
+        [Fact]
         public void MultiTurnMoveActionWalksOnTowardTheTarget()
         {
             AGame game = CardWorld.Create(1, 1);
