@@ -808,6 +808,12 @@ namespace ElveNo
 			ACommand cmd = IssueCommand(CommandType.CT_CancelCreateReligion, plr.PlayerNum, plr.gameObject, null, () =>
 			{
 				PendingReligionCity = null;
+				// The founding is withdrawn as its undo does: the power's play and its cost
+				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(plr);
+				if (undoMan != null && undoMan.GetUndoCommandType() == CommandType.CT_UseCulture)
+				{
+					undoMan.Undo();
+				}
 			});
 			if (cmd != null)
 			{

@@ -234,6 +234,29 @@ namespace ElveNo.Tests.Cities
             Assert.True(ACity.IsReligionReal(founder.GetReligion()));
         }
 
+        [Fact]
+        public void CancellingTheReligionDialogGivesBackTheFoundingsCost()
+        {
+            AGame game = CityWorld.Create(2);
+            APlayer founder = CityWorld.Player(1);
+            if (founder.GetComponent<ACulturePowerManager>().GetCulturePower("CP_FOUNDRELIGION") == null)
+            {
+                founder.GetComponent<ACulturePowerManager>().LoadXMLs();
+            }
+            AGameData gd = founder.GetComponent<AGameData>();
+            gd.SetBaseValue(APlayer.cResCoin, 50f);
+            gd.SetBaseValue("CanFoundReligion", 1f);
+            founder.PlayerType = APlayerType.PT_Human;
+            game.CurrPlayer = founder;
+            ACommandManager.Instance.CommandUseCulture(null, "CP_FOUNDRELIGION");
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(20f, gd.GetFloatValue(APlayer.cResCoin));
+
+            AUIManager.Instance.ReligionCreateDialog.GetComponent<AReligionCreateDialog>().OnCancelButtonPressed();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(50f, gd.GetFloatValue(APlayer.cResCoin));
+        }
+
         // The player's turn, with the Found Town power unlocked and its 40 culture
         private static ACulturePowerManager FoundTownUnlocked(AGame game, APlayer plr)
         {
