@@ -1529,12 +1529,17 @@ namespace ElveNo {
       if (prev == relationship) {
         return;
       }
-      // Both sides keep the same relationship, and a count per kind of relationship
+      // Both sides keep the same relationship, and a count per kind of relationship (DR_None,
+      // where every pair starts, is not counted)
       foreach (APlayer side in new APlayer[] { this, other }) {
         int sideOther = (side == this) ? otherPlayerNum : PlayerNum;
         AGameData gd = side.GetComponent<AGameData>();
-        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + prev, -1.0f, true);
-        gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + relationship, 1.0f, true);
+        if (prev != DiplomaticRelationship.DR_None) {
+          gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + prev, -1.0f, true);
+        }
+        if (relationship != DiplomaticRelationship.DR_None) {
+          gd.AdjustBaseValue(cDiplomaticRelationshipCountRoot + relationship, 1.0f, true);
+        }
         gd.SetBaseValue(cDiplomaticRelationship + "-" + sideOther, (float)(int)relationship);
         if (prev == DiplomaticRelationship.DR_War || relationship == DiplomaticRelationship.DR_War) {
           side.SetLastTurnAtPeace();

@@ -336,6 +336,12 @@ namespace ElveNo.Tests.Cities
             Assert.Equal(DiplomaticRelationship.DR_War, me.GetDiplomaticRelationship(them.PlayerNum));
             Assert.Equal(DiplomaticRelationship.DR_War, them.GetDiplomaticRelationship(me.PlayerNum));
             Assert.True(me.IsAtWar());
+            // Each side counts the players it is at war with, and no count is below zero
+            Assert.Equal(1f, them.GetComponent<AGameData>().GetFloatValue(APlayer.cDiplomaticRelationshipCountRoot + DiplomaticRelationship.DR_War));
+            foreach (DiplomaticRelationship dr in System.Enum.GetValues(typeof(DiplomaticRelationship)))
+            {
+                Assert.True(me.GetComponent<AGameData>().GetFloatValue(APlayer.cDiplomaticRelationshipCountRoot + dr) >= 0f, dr.ToString());
+            }
 
             ACommandManager.Instance.CommandSendPlayerAction(me.PlayerNum, peace, them.PlayerNum);
             ACommandManager.Instance.ExecuteCommands(true);

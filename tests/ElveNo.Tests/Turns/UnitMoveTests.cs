@@ -192,8 +192,6 @@ namespace ElveNo.Tests.Turns
             Assert.Equal(MoveResult.MV_Diplomacy, unit.CanMoveTo(occupied, true, false));
             game.GetPlayer(1).SetDiplomaticRelationship(2, DiplomaticRelationship.DR_War, true);
             Assert.Equal(MoveResult.MV_BeginCombat, unit.CanMoveTo(occupied, true, false));
-            // Each side counts the players it is at war with
-            Assert.Equal(1f, game.GetPlayer(2).GetComponent<AGameData>().GetFloatValue(APlayer.cDiplomaticRelationshipCountRoot + DiplomaticRelationship.DR_War));
 
             CardWorld.Set(unit, "StatMovement", 0f);
             Assert.Equal(MoveResult.MV_NoActionPoints, unit.CanMoveTo(open, true, false));
