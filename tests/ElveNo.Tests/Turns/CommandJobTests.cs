@@ -24,6 +24,9 @@ namespace ElveNo.Tests.Turns
             Assert.Equal(0f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
             AUndoManager undoMan = human.GetComponent<AUndoManager>();
             Assert.Equal(CommandType.CT_SocialFabricPoints, undoMan.GetUndoCommandType());
+            // The undo button's tooltip says what an undo takes back
+            AUIManager.Instance.RefreshUndoInternal();
+            Assert.Equal("Undo the social fabric points", AUIManager.Instance.UndoButton.GetComponent<AUndoButton>().ButtonObj.GetComponent<ATooltip>().RawText);
 
             ACommandManager.Instance.CommandUndo();
             HeadlessEngine.RunFrame();
