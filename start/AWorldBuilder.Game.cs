@@ -311,6 +311,7 @@ namespace ElveNo.Start
                 { "ChaosEventDialog", typeof(ACardPlayDialog) },
                 { "InnovationEventDialog", typeof(ACardPlayDialog) },
                 { "PlayerMessageDialog", typeof(APlayerMessageDialog) },
+                { "CityLinkPickerDialog", typeof(ACityLinkPickerDialog) },
             };
             HashSet<string> shownAtStart = new HashSet<string>
             {
@@ -617,6 +618,13 @@ namespace ElveNo.Start
                 gameOver.DescriptionText = CreateText("DescriptionText", overDialog, null);
                 AClickBinding.Bind(CreateButton("CloseButton", overDialog, "UI-Close"), gameOver, nameof(AGameOverDialog.CloseDialog));
             }
+            // The city link picker: a display button per city the link can go to
+            ACityLinkPickerDialog linkPicker = ui.CityLinkPickerDialog.GetComponent<ACityLinkPickerDialog>();
+            linkPicker.TitleTextObj = CreateText("TitleText", ui.CityLinkPickerDialog, "UI-ImportExport-ChangeDestination").gameObject;
+            linkPicker.ListViewerPanel = CreateUI("Cities", ui.CityLinkPickerDialog);
+            linkPicker.ListViewerEntryPrefab = CreateDisplayButton("CityEntry", PrefabsRoot());
+            linkPicker.CancelButton = CreateButton("CancelButton", ui.CityLinkPickerDialog, "UI-Cancel").gameObject;
+            linkPicker.CloseButton = CreateButton("CloseButton", ui.CityLinkPickerDialog, "UI-Close").gameObject;
             // Once the result is closed to look at the map, this button brings it back
             ui.PostVictoryDialogButton.AddComponent<Button>();
             CreateText("Text", ui.PostVictoryDialogButton, "UI-GameOver-ShowResult");

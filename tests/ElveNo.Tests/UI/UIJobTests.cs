@@ -95,6 +95,23 @@ namespace ElveNo.Tests.UI
         }
 
         [Fact]
+        public void ChangeDestinationListsThePlayersOtherCityAndItsClickLinksIt()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AEntityTile home = UIWorld.AddCity(game.GetPlayer(1), AMapController.Instance.CreateLocation(new ATileCoord(3, 4)), "Highgarden");
+            UIWorld.AddCity(game.GetPlayer(1), AMapController.Instance.CreateLocation(new ATileCoord(6, 4)), "Thornvale").InstanceID = 2;
+            ACityLinkPickerDialog picker = AUIManager.Instance.CityLinkPickerDialog.GetComponent<ACityLinkPickerDialog>();
+
+            AUIManager.Instance.ShowCityLinkPickerDialog(home);
+            Assert.Contains("Thornvale", UIWorld.Show(picker.ListViewerPanel));
+            UIWorld.Click(picker.ListViewerPanel.transform.GetChild(0).gameObject);
+            ACommandManager.Instance.ExecuteCommands(true);
+
+            Assert.False(picker.gameObject.activeSelf);
+            Assert.Equal("Thornvale", home.GetComponent<ACity>().GetLinkedCity().GetTile().GetEntityName());
+        }
+
+        [Fact]
         public void TheNextTurnButtonEndsTheTurn()
         {
             AGame game = UIWorld.CreateAtHumanTurn();
