@@ -312,6 +312,8 @@ namespace ElveNo.Start
                 { "InnovationEventDialog", typeof(ACardPlayDialog) },
                 { "PlayerMessageDialog", typeof(APlayerMessageDialog) },
                 { "CityLinkPickerDialog", typeof(ACityLinkPickerDialog) },
+                { "AgeResearchCompleteDialog", typeof(AAgeNotificationDialog) },
+                { "LeadingAgeDialog", typeof(AAgeNotificationDialog) },
             };
             HashSet<string> shownAtStart = new HashSet<string>
             {
@@ -617,6 +619,14 @@ namespace ElveNo.Start
                 gameOver.TitleText = CreateText("TitleText", overDialog, null);
                 gameOver.DescriptionText = CreateText("DescriptionText", overDialog, null);
                 AClickBinding.Bind(CreateButton("CloseButton", overDialog, "UI-Close"), gameOver, nameof(AGameOverDialog.CloseDialog));
+            }
+            // The age dialogs: the age's (or the leading nation's) title and its rules
+            foreach (GameObject ageDialog in new[] { ui.AgeResearchCompleteDialog, ui.LeadingAgeDialog })
+            {
+                AAgeNotificationDialog age = ageDialog.GetComponent<AAgeNotificationDialog>();
+                age.TitleText = CreateText("TitleText", ageDialog, null).gameObject;
+                age.RulesText = CreateText("RulesText", ageDialog, null).gameObject;
+                AClickBinding.Bind(CreateButton("CloseButton", ageDialog, "UI-Close"), age, nameof(AAgeNotificationDialog.CloseDialog));
             }
             // The city link picker: a display button per city the link can go to
             ACityLinkPickerDialog linkPicker = ui.CityLinkPickerDialog.GetComponent<ACityLinkPickerDialog>();

@@ -1795,11 +1795,20 @@ namespace ElveNo {
         ACard oldAgeCard = string.IsNullOrEmpty(oldAge) ? null : ADeckManager.Instance.FindCardAuto(oldAge);
         if (oldAgeCard == null || ATechManager.Instance.GetAgeForBaseTech(oldAgeCard) < newAge) {
           gd.SetBaseValue(cCurrentAge, techID);
+          bool leads = !AGame.Instance.ChosenAges.Contains(techID);
           ATechManager.Instance.AddChosenAge(techID);
           AAchievementManager.Instance.OnTimelineAgeFirstSet(this, techID);
           if (IsReal() && oldAgeCard != null && PlayerType == APlayerType.PT_Human) {
             AGameAlert ageAlert = AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_LeadingAge, PlayerNum);
             ageAlert.TargetParam = newAge;
+          }
+          // The first nation into an age is announced to the other humans (the leading-age dialog)
+          if (IsReal() && oldAgeCard != null && leads) {
+            foreach (APlayer other in GetAllOtherPlayers()) {
+              if (other.PlayerType == APlayerType.PT_Human) {
+                AAlertManager.Instance.AddPendingGameAlert(AGameAlertSeverity.GAS_Normal, AGameAlertType.GAT_LeadingAge, other.PlayerNum).SourcePlayerNum = PlayerNum;
+              }
+            }
           }
           // The age a national spirit is due in (2, 4, ...), and a government of the age, are offered
           if (PlayerType == APlayerType.PT_Human) {

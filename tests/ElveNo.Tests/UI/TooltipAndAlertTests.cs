@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ElveNo.Tests.Turns;
 using UnityEngine;
 using Xunit;
@@ -43,6 +44,29 @@ namespace ElveNo.Tests.UI
             string noTech = AStringTable.Instance.GetString("UI-Alert-" + AGameAlertType.GAT_NoTechSelected + "-Tooltip");
             Assert.Contains(noTech, shown);
             Assert.Equal(shown.IndexOf(noTech), shown.LastIndexOf(noTech));
+        }
+
+        [Fact]
+        public void AnotherNationLeadingIntoAnAgeAndTheOwnAgeOpenTheirDialogsFromTheAlerts()
+        {
+            AGame game = UIWorld.CreateAtHumanTurn();
+            AUIManager ui = AUIManager.Instance;
+
+            // The AI leads into the second age, the human follows it
+            foreach (string age in new[] { "TECHAGE1-BASE", "TECHAGE2-BASE" })
+            {
+                game.GetPlayer(2).SetResearched(age);
+                game.GetPlayer(1).SetResearched(age);
+            }
+            List<AGameAlert> alerts = AAlertManager.Instance.GetAllAlertsOfType(AGameAlertType.GAT_LeadingAge, 1);
+            Assert.Equal(2, alerts.Count);
+
+            alerts[0].DoTheThing(true);
+            Assert.Contains(game.GetPlayer(2).GetNationName(true) + " leads into Age of Kingdoms", UIWorld.Show(ui.LeadingAgeDialog));
+            UIWorld.Click(ui.LeadingAgeDialog.transform.Find("CloseButton").gameObject);
+            Assert.False(ui.LeadingAgeDialog.activeSelf);
+            alerts[1].DoTheThing(true);
+            Assert.Contains("TitleText \"Age of Kingdoms\"", UIWorld.Show(ui.AgeResearchCompleteDialog));
         }
 
         [Fact]
