@@ -120,7 +120,7 @@ namespace ElveNo.Tests.Turns
         }
 
         [Fact]
-        public void AnUndoneMultiTurnOrderLeavesTheUnitWithoutItsTarget()
+        public void AnUndoneMultiTurnOrderLeavesTheUnitWithoutItsTargetAndAnOrderThatTakesNoStepIsNotUndone()
         {
             CardWorld.Create(1, 1);
             Field(6, 3, 1);
@@ -134,26 +134,19 @@ namespace ElveNo.Tests.Turns
             RunCommands();
             Assert.Same(start, unit.CurrentLoc);
             Assert.False(unit.GetMultiTurnMoveTarget(out mtm));
-        }
 
-        [Fact]
-        public void AnOrderThatTakesNoStepIsNotUndoneWithTheNextMove()
-        {
-            CardWorld.Create(1, 1);
-            Field(6, 3, 1);
-            AEntityCharacter spent = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", AMapController.Instance.GetLocation(new ATileCoord(0, 0)), 1, false);
-            spent.SetMultiTurnMoveTarget(new ATileCoord(5, 0), true);
-            CardWorld.Set(spent, "StatMovement", 0f);
-            AEntityCharacter.OrderGroupTowardsLocation(spent.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(3, 0)), MoveResult.MV_Allowed, 3);
+            // With no moves left, an order takes no step and resets the target; the next move's undo leaves it so
+            unit.SetMultiTurnMoveTarget(new ATileCoord(5, 1), true);
+            CardWorld.Set(unit, "StatMovement", 0f);
+            AEntityCharacter.OrderGroupTowardsLocation(unit.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(3, 1)), MoveResult.MV_Allowed, 3);
             RunCommands();
-            Assert.False(spent.GetMultiTurnMoveTarget(out ATileCoord mtm));
-
+            Assert.False(unit.GetMultiTurnMoveTarget(out mtm));
             AEntityCharacter other = (AEntityCharacter)AEntity.CreateEntity(null, "U_WARRIOR", AMapController.Instance.GetLocation(new ATileCoord(0, 2)), 1, false);
             AEntityCharacter.OrderGroupTowardsLocation(other.GetArmyUnits(false, false), AMapController.Instance.GetLocation(new ATileCoord(1, 2)), MoveResult.MV_Allowed, 1);
             RunCommands();
             ACommandManager.Instance.CommandUndo();
             RunCommands();
-            Assert.False(spent.GetMultiTurnMoveTarget(out mtm));
+            Assert.False(unit.GetMultiTurnMoveTarget(out mtm));
         }
 
         [Fact]
