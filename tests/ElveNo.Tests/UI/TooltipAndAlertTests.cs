@@ -63,10 +63,13 @@ namespace ElveNo.Tests.UI
 
             alerts[0].DoTheThing(true);
             Assert.Contains(game.GetPlayer(2).GetNationName(true) + " leads into Age of Kingdoms", UIWorld.Show(ui.LeadingAgeDialog));
+            // Both dialogs list the age's rules
+            Assert.Contains("RulesText \"+10 knowledge.", UIWorld.Show(ui.LeadingAgeDialog));
             UIWorld.Click(ui.LeadingAgeDialog.transform.Find("CloseButton").gameObject);
             Assert.False(ui.LeadingAgeDialog.activeSelf);
             alerts[1].DoTheThing(true);
             Assert.Contains("TitleText \"Age of Kingdoms\"", UIWorld.Show(ui.AgeResearchCompleteDialog));
+            Assert.Contains("RulesText \"+10 knowledge.", UIWorld.Show(ui.AgeResearchCompleteDialog));
         }
 
         [Fact]
