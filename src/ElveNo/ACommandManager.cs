@@ -1223,6 +1223,13 @@ namespace ElveNo
 			{
 				return;
 			}
+			// With the religion dialog open, the undo withdraws the founding as its Cancel does
+			AReligionCreateDialog religionDialog = AUIManager.Instance.ReligionCreateDialog.GetComponent<AReligionCreateDialog>();
+			if (religionDialog.IsDialogOpen())
+			{
+				religionDialog.CloseDialog();
+				return;
+			}
 			// Whatever this player still had waiting is dropped: it was issued after the state undone
 			PendingCommands.RemoveAll(c => c.PlayerNum == plr.PlayerNum);
 			QueuedCommands.RemoveAll(c => c.PlayerNum == plr.PlayerNum);

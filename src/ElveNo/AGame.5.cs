@@ -1325,6 +1325,8 @@ namespace ElveNo
       {
         founder.SetReligion(religionInfo.ID);
       }
+      // A player founds one religion: the flag Mysticism set is taken back
+      founder.GetComponent<AGameData>().SetBaseValue("CanFoundReligion", 0f);
       AAchievementManager.Instance.OnReligionCreated(founder);
       return true;
     }

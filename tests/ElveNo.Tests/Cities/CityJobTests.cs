@@ -232,6 +232,10 @@ namespace ElveNo.Tests.Cities
             Assert.Equal(20f, gd.GetFloatValue(APlayer.cResCoin));
             Assert.True(home.HasBuilding(AReligionInfo.cCreateReligionStartingBuildingEntity));
             Assert.True(ACity.IsReligionReal(founder.GetReligion()));
+
+            // A player founds once: a second founding is refused before its cost
+            gd.SetBaseValue(APlayer.cResCoin, 50f);
+            Assert.False(powers.UsePower("CP_FOUNDRELIGION", founder, null));
         }
 
         [Fact]
@@ -254,6 +258,14 @@ namespace ElveNo.Tests.Cities
 
             AUIManager.Instance.ReligionCreateDialog.GetComponent<AReligionCreateDialog>().OnCancelButtonPressed();
             ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal(50f, gd.GetFloatValue(APlayer.cResCoin));
+
+            // The undo, with the dialog open, withdraws the founding as well and closes the dialog
+            ACommandManager.Instance.CommandUseCulture(null, "CP_FOUNDRELIGION");
+            ACommandManager.Instance.ExecuteCommands(true);
+            ACommandManager.Instance.CommandUndo();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.False(AUIManager.Instance.ReligionCreateDialog.activeSelf);
             Assert.Equal(50f, gd.GetFloatValue(APlayer.cResCoin));
         }
 
