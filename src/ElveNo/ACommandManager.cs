@@ -934,10 +934,15 @@ namespace ElveNo
 			{
 				return;
 			}
-			IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, null, () =>
+			ACommand cmd = IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, null, () =>
 			{
 				city.ClearTradeEntry(tradeEntryIndex);
 			});
+			// The trade entries are no game data the undo captures
+			if (cmd != null)
+			{
+				cmd.Undoable = false;
+			}
 		}
 
 		public void CommandSetImportExportGood(ACity city, int tradeEntryIndex, string goodsType)
@@ -946,7 +951,7 @@ namespace ElveNo
 			{
 				return;
 			}
-			IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, goodsType, () =>
+			ACommand cmd = IssueCommand(CommandType.CT_ImportExport, city.PlayerNum, city.gameObject, goodsType, () =>
 			{
 				string failureText;
 				if (!city.SetTradeEntry(tradeEntryIndex, goodsType, out failureText))
@@ -954,6 +959,10 @@ namespace ElveNo
 					ReportRefusal(city.PlayerNum, failureText);
 				}
 			});
+			if (cmd != null)
+			{
+				cmd.Undoable = false;
+			}
 		}
 
 		public void CommandMegaprojectAttemptStage(int playerNum, string projectID, string stageID)
@@ -985,11 +994,16 @@ namespace ElveNo
 			{
 				return;
 			}
-			IssueCommand(CommandType.CT_SetProduction, city.PlayerNum, city.gameObject, entityID, () =>
+			ACommand cmd = IssueCommand(CommandType.CT_SetProduction, city.PlayerNum, city.gameObject, entityID, () =>
 			{
 				city.InitProductionQueue();
 				city.PrimaryProductionQueue.AddToProductionQueue(entityID, socketIndex);
 			});
+			// The production queue is no game data the undo captures
+			if (cmd != null)
+			{
+				cmd.Undoable = false;
+			}
 		}
 
 		/// <summary>
@@ -1243,6 +1257,11 @@ namespace ElveNo
 				if (string.IsNullOrEmpty(newName))
 				{
 					return;
+				}
+				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(cityTile.GetPlayer());
+				if (undoMan != null)
+				{
+					undoMan.CaptureUndoStateGameData(cityTile.GetComponent<AGameData>());
 				}
 				cityTile.GetComponent<AGameData>().SetBaseValue(AEntity.cEntityName, newName);
 				ACity city = cityTile.GetComponent<ACity>();

@@ -290,6 +290,12 @@ namespace ElveNo
 				if (gd != null)
 				{
 					gd.ApplyState(kv.Value);
+					// A city's frame shows its data put back (its name)
+					ACity city = gd.GetComponent<ACity>();
+					if (city != null)
+					{
+						city.UpdateFrame();
+					}
 				}
 			}
 

@@ -93,6 +93,8 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.CommandSetProduction(city, "B_GRANARY", 0);
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.True(city.PrimaryProductionQueue.ContainsEntity("B_GRANARY"));
+            // The queue is no data an undo puts back: the pick is not offered for undo
+            Assert.False(plr.GetComponent<AUndoManager>().CanPotentiallyUndo());
             float coin = CityWorld.Res(plr, APlayer.cResCoin);
 
             // 30 points at 10 a turn; growth to 2 wants 10 + 5 food, 8 a turn
@@ -161,6 +163,8 @@ namespace ElveNo.Tests.Cities
             Assert.Equal("", ACommandManager.Instance.LastRefusalText);
             Assert.Equal(1f, maker.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
             Assert.Equal(1f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+            // Nor are the trade entries: the trade change is not offered for undo
+            Assert.False(buyer.GetComponent<AUndoManager>().CanPotentiallyUndo());
 
             // The buyer pays the trade value with the markup to the seller
             CityWorld.TurnStart(buyer);
@@ -173,6 +177,7 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.CommandClearImportExportGood(user, 0);
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal(0f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
+            Assert.False(buyer.GetComponent<AUndoManager>().CanPotentiallyUndo());
         }
 
         [Fact]

@@ -78,6 +78,11 @@ namespace ElveNo.Tests.UI
                 Assert.Equal("Thornvale", city.GetComponent<AGameData>().GetStringValue(AEntity.cEntityName));
                 Assert.True(panel.RegionRenameButton.activeSelf);
             }
+
+            // The undo puts the old name back
+            ACommandManager.Instance.CommandUndo();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("Elsalia", city.GetComponent<AGameData>().GetStringValue(AEntity.cEntityName));
         }
 
         [Fact]
