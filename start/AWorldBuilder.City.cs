@@ -134,7 +134,7 @@ namespace ElveNo.Start
             AMarketSlotEntry slotEntry = slot.AddComponent<AMarketSlotEntry>();
             Button addButton = CreateButton("AddButton", slot, "UI-Trade-Add");
             addButton.gameObject.AddComponent<ATooltip>();
-            AClickBinding.Bind(addButton, slotEntry, nameof(AMarketSlotEntry.OnMarketAddButtonClicked));
+            addButton.gameObject.AddComponent<AMarketSlotEntryButton>();
             slotEntry.AddButton = addButton.gameObject;
             slotEntry.AddButtonTooltip = addButton.gameObject;
             slotEntry.InnerButton = addButton.gameObject;

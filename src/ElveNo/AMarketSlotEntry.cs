@@ -43,6 +43,7 @@ namespace ElveNo
 
         public void Configure(string goodsID, int tradeIndex, bool isForImport, ACity currRegion, GameObject workerPanel, bool isTradeEntryActive)
         {
+            SafeSetup();
             TradeEntryIndex = tradeIndex;
             City = currRegion;
             ForImport = isForImport;

@@ -93,6 +93,14 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal("", ACommandManager.Instance.LastRefusalText);
             Assert.Equal("Tools", maker.GetTradeEntry(1).GoodsType);
+
+            // A right click on the start's market slot clears it
+            GameObject workers = AUIManager.Instance.CityPanel.GetComponent<ACityPanel>().WorkerPanel;
+            AMarketSlotEntry slot = Object.Instantiate(workers.GetComponent<ACityPanelWorkers>().GoodsPanel.GetComponent<AGoodsPanel2>().MarketSlotEntryPrefab).GetComponent<AMarketSlotEntry>();
+            slot.Configure("Tools", 1, false, maker, workers, true);
+            ElveNo.Start.Program.Click(slot.InnerButton, "AddButton", new System.IO.StringWriter(), UnityEngine.EventSystems.PointerEventData.InputButton.Right);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Equal("", maker.GetTradeEntry(1).GoodsType);
         }
 
         [Fact]
