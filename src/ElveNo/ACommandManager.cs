@@ -938,10 +938,11 @@ namespace ElveNo
 			{
 				city.ClearTradeEntry(tradeEntryIndex);
 			});
-			// The trade entries are no game data the undo captures
+			// The trade entries are no game data the undo captures, nor an earlier step's undo
 			if (cmd != null)
 			{
 				cmd.Undoable = false;
+				cmd.ClearsUndo = true;
 			}
 		}
 
@@ -962,6 +963,7 @@ namespace ElveNo
 			if (cmd != null)
 			{
 				cmd.Undoable = false;
+				cmd.ClearsUndo = true;
 			}
 		}
 
