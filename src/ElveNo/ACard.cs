@@ -959,6 +959,11 @@ namespace ElveNo
                 {
                     ALogger.LogWarningFormat("Card {0} choice {1} effect {2} ({3}) did not complete", ID, choiceIndex, effectIndex, eff.EffectType);
                 }
+                // An effect whose change can't be taken back ends the player's undo history
+                if (clearUndo && player != null)
+                {
+                    player.ClearUndo();
+                }
             }
         }
 

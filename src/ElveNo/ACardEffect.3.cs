@@ -2741,6 +2741,8 @@ namespace ElveNo
                     }
                     else if (plr.IsVisualized())
                     {
+                        // Only the dialog opens; the founding clears the history, so that Cancel still refunds
+                        clearUndoBuffer = false;
                         ACommandManager.Instance.PendingReligionCity = city;
                         AUIManager.Instance.ShowReligionCreateDialog();
                         AUIManager.Instance.ReligionCreateDialog.GetComponent<AReligionCreateDialog>().CreateNewReligion(city.GetTileCoord());

@@ -89,6 +89,8 @@ namespace ElveNo
 				ACommandManager.Instance.CommandPlayCard(TriggeringEntity, ShownCard);
 			}
 			AGame.Instance.ExecuteCommands();
+			// An undo can't show the event again, so its answer is not offered for undo
+			player.ClearUndo();
 			AGame.Instance.CurrPlayer = prevPlayer;
 			ShownCard = null;
 			// The choice's effects show on the panels (resources, units)

@@ -68,6 +68,12 @@ namespace ElveNo
 				AGameData gd = target.GetComponent<AGameData>();
 				if (gd != null)
 				{
+					// Captured before the cost is taken, as the effects capture their targets
+					AUndoManager undoManager = AUndoManager.GetUndoManagerForPlayer(player);
+					if (undoManager != null)
+					{
+						undoManager.CaptureUndoStateGameData(gd);
+					}
 					gd.AdjustBaseValue(cost.ID, -cost.Count, true);
 				}
 			}

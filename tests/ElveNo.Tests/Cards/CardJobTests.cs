@@ -79,6 +79,34 @@ namespace ElveNo.Tests.Cards
             Assert.False(dialog.activeSelf);
             Assert.True(game.IsCardQueueEmpty());
             Assert.False(game.CheckCardQueue());
+            // An undo could not show the event again: its answer is not offered
+            Assert.False(p1.GetComponent<AUndoManager>().CanPotentiallyUndo());
+        }
+
+        [Fact]
+        public void ACardsCostIsTakenBackByItsUndoAndAnEffectThatCannotBeEndsTheUndoHistory()
+        {
+            AGame game = CardWorld.Create(1, 1);
+            APlayer p1 = game.GetPlayer(1);
+            ALocation loc = CardWorld.Location(1, 1);
+            AEntityTile city = UI.UIWorld.AddCity(p1, loc, "Home");
+            CardWorld.Set(p1, "ResCoin", 25f);
+            ACommandManager.Instance.CommandPlayCard(city, CardWorld.Card("TILEACTIONS-VASSAL_INTEGRATE"));
+            game.ExecuteCommands();
+            Assert.Equal(5f, CardWorld.Data(p1, "ResCoin"));
+            Assert.Equal(1f, CardWorld.Data(city, "StatVassalIntegration"));
+
+            ACommandManager.Instance.CommandUndo();
+            game.ExecuteCommands();
+            Assert.Equal(25f, CardWorld.Data(p1, "ResCoin"));
+            Assert.Equal(0f, CardWorld.Data(city, "StatVassalIntegration"));
+
+            // A worker deployed into the city can't be taken back, so no undo is offered
+            AEntity worker = AEntity.CreateEntity(null, "U_WORKER", loc, 1, false);
+            ACommandManager.Instance.CommandPlayCard(worker, CardWorld.Card("UNITACTIONS-WORKER_DEPLOY"));
+            game.ExecuteCommands();
+            Assert.Equal(1f, CardWorld.Data(worker, AEntityCharacter.cIsDeployedKey));
+            Assert.False(p1.GetComponent<AUndoManager>().CanPotentiallyUndo());
         }
 
         [Fact]
