@@ -1138,7 +1138,8 @@ namespace ElveNo
 
 		/// <summary>
 		/// The player on screen uses a culture power on the target (none for an immediate power);
-		/// the player's data (costs, cooldown) and the target's are captured for undo first.
+		/// the player's data (costs, cooldown) and the target's (a target location as a location) are
+		/// captured for undo first.
 		/// </summary>
 		public void CommandUseCulture(GameObject target, string powerID)
 		{
@@ -1154,7 +1155,12 @@ namespace ElveNo
 				{
 					undoMan.CaptureUndoStateGameData(plr);
 					AGameData targetData = (target != null) ? target.GetComponent<AGameData>() : null;
-					if (targetData != null)
+					ALocation targetLoc = (target != null) ? target.GetComponent<ALocation>() : null;
+					if (targetLoc != null)
+					{
+						undoMan.CaptureUndoLocation(targetLoc);
+					}
+					else if (targetData != null)
 					{
 						undoMan.CaptureUndoStateGameData(targetData);
 					}

@@ -335,6 +335,11 @@ namespace ElveNo
 				return false;
 			}
 			AEntity created = AEntity.CreateEntity(AEntity.GetPrefabNameForEntityType(info, forPlayer, loc), info.ID, loc, forPlayer.PlayerNum, false);
+			AUndoManager undoManager = AUndoManager.GetUndoManagerForPlayer(forPlayer);
+			if (undoManager != null)
+			{
+				undoManager.CaptureUndoEntityCreate(created);
+			}
 			// A town is named from its owner's town names, as a city is from its city names
 			if (created != null && power.EffectType == CultureEffectType.CET_SpawnTown)
 			{
@@ -346,6 +351,12 @@ namespace ElveNo
 					town.LinkToCity();
 				}
 				town.CreateDefaultSpecialization();
+				// Its name, its place in the town list and its specialization can't be taken back:
+				// the founding is not offered for undo
+				if (undoManager != null)
+				{
+					undoManager.Clear();
+				}
 			}
 			return created != null;
 		}

@@ -1394,6 +1394,9 @@ namespace ElveNo {
         if (IsEliminated) {
           return;
         }
+        // The turn start's own changes (its cards' effects captured what they changed) can't be
+        // taken back: the first command of the turn is undone to the values the turn began with
+        AUndoManager.ClearForAllPlayers();
         // A human's cities with an enemy beside them can attack it
         if (PlayerType == APlayerType.PT_Human) {
           GenerateCityAttackAlerts();

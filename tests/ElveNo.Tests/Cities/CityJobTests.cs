@@ -273,7 +273,7 @@ namespace ElveNo.Tests.Cities
         }
 
         [Fact]
-        public void FoundTownAndRallyRefuseACityTileAndAnotherPlayersCityAtNoCost()
+        public void FoundTownAndRallyRefuseACityTileAndAnotherPlayersCityAtNoCostAndZTakesARallyBack()
         {
             AGame game = CityWorld.Create(2);
             APlayer plr = CityWorld.Player(1);
@@ -291,6 +291,16 @@ namespace ElveNo.Tests.Cities
                 Assert.Equal(entities, loc.Entities.Count);
             }
             Assert.Equal(40f, CityWorld.Res(plr, APlayer.cResCulture));
+
+            // Rallied in its own region, the warrior and the 30 culture are taken back by Z
+            plr.PlayerType = APlayerType.PT_Human;
+            ACommandManager.Instance.CommandUseCulture(home.gameObject, "CP_RALLY");
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.NotNull(home.Entities.Find(e => e.TypeID == "U_WARRIOR"));
+            ACommandManager.Instance.CommandUndo();
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.Null(home.Entities.Find(e => e.TypeID == "U_WARRIOR"));
+            Assert.Equal(40f, CityWorld.Res(plr, APlayer.cResCulture));
         }
 
         [Fact]
@@ -305,7 +315,11 @@ namespace ElveNo.Tests.Cities
             ALocation loc = CityWorld.WorkTile(city, 20, 20, "T_FARM", 0, ACity.cResCityFood, 0f).CurrentLoc;
             loc.PlayerNum = plr.PlayerNum;
             AMapController.Instance.Terrains[loc.TerrainType] = new ATerrainType { ID = loc.TerrainType, Tags = { "Land" } };
-            Assert.True(powers.UsePower("CP_FOUNDTOWN", plr, loc.gameObject));
+            plr.PlayerType = APlayerType.PT_Human;
+            ACommandManager.Instance.CommandUseCulture(loc.gameObject, "CP_FOUNDTOWN");
+            ACommandManager.Instance.ExecuteCommands(true);
+            // Its name, town list place and specialization can't be taken back: no undo is offered
+            Assert.False(plr.GetComponent<AUndoManager>().CanPotentiallyUndo());
 
             AEntity town = loc.Entities.Find(e => e.TypeID == "B_TOWN");
             // The name tables as a save holds them

@@ -10,10 +10,14 @@ namespace ElveNo.Tests.Turns
         public void CommandRunsThroughTheManagerAndUndoTakesItBack()
         {
             AGame game = TurnWorld.Create(1, 1);
-            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)));
             APlayer human = game.GetPlayer(1);
             AGameData gd = human.GetComponent<AGameData>();
+            AUndoManager undoMan = human.GetComponent<AUndoManager>();
+            // The turn start gives the points, its card effect capturing the data first: the
+            // turn's first command is still undone to the turn's own values
+            undoMan.CaptureUndoStateGameData(human);
             gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 3f);
+            Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)));
             float before = human.GetSocialFabricValue("Stability");
 
             ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { "Stability", 3 } });
@@ -22,7 +26,6 @@ namespace ElveNo.Tests.Turns
             Assert.False(ACommandManager.Instance.HasAnyQueuedOrPendingCommands());
             Assert.Equal(before + 3f, human.GetSocialFabricValue("Stability"));
             Assert.Equal(0f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
-            AUndoManager undoMan = human.GetComponent<AUndoManager>();
             Assert.Equal(CommandType.CT_SocialFabricPoints, undoMan.GetUndoCommandType());
             // The undo button's tooltip says what an undo takes back
             AUIManager.Instance.RefreshUndoInternal();
