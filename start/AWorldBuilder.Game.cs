@@ -411,6 +411,7 @@ namespace ElveNo.Start
             header.CurrentAgeNameText = CreateText("CurrentAgeNameText", ui.CommandColumnHeader, null).gameObject;
             header.AgeRuleContainer = CreateUI("AgeRuleContainer", ui.CommandColumnHeader);
             header.AgeRulePrefab = CreateText("AgeRule", PrefabsRoot(), null).gameObject;
+            header.AgeRulePrefab.AddComponent<ATooltip>();
 
             BuildInGamePanels(ui, canvasObj);
 
