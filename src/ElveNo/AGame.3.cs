@@ -682,8 +682,6 @@ namespace ElveNo
 			// tell the world we're about to start
 			ASoundManager.Instance.PlaySoundForEvent( ASoundManager.cFXMapCreateComplete, 0.1f );
 
-			// As after a load, the first turn starts with no undo history (the setup is not undone)
-			AUndoManager.ClearForAllPlayers();
 		}
 
 		protected void ApplyAIDifficulty()
