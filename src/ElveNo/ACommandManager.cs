@@ -930,6 +930,12 @@ namespace ElveNo
 
 		public void CommandClearImportExportGood(ACity city, int tradeEntryIndex)
 		{
+			// A slot with no good has nothing to clear, nor a reason to end the undo history
+			ATradeEntry entry = city.GetTradeEntry(tradeEntryIndex);
+			if (entry == null || string.IsNullOrEmpty(entry.GoodsType))
+			{
+				return;
+			}
 			if (RelayCommand(CommandType.CT_ImportExport, city.PlayerNum, NetID(city), NetInt(tradeEntryIndex)))
 			{
 				return;
@@ -1164,7 +1170,8 @@ namespace ElveNo
 			{
 				return;
 			}
-			IssueCommand(CommandType.CT_UseCulture, plr.PlayerNum, (target != null) ? target : plr.gameObject, powerID, () =>
+			ACommand cmd = null;
+			cmd = IssueCommand(CommandType.CT_UseCulture, plr.PlayerNum, (target != null) ? target : plr.gameObject, powerID, () =>
 			{
 				AUndoManager undoMan = AUndoManager.GetUndoManagerForPlayer(plr);
 				if (undoMan != null)
@@ -1181,7 +1188,12 @@ namespace ElveNo
 						undoMan.CaptureUndoStateGameData(targetData);
 					}
 				}
-				plr.GetComponent<ACulturePowerManager>().UsePower(powerID, plr, target);
+				// A refused power changes nothing: its captures are dropped and it takes no step
+				if (!plr.GetComponent<ACulturePowerManager>().UsePower(powerID, plr, target) && undoMan != null)
+				{
+					undoMan.ClearUndoState(undoMan.CurrentUndoIndex);
+					cmd.IsTerminal = false;
+				}
 			});
 		}
 

@@ -681,7 +681,6 @@ namespace ElveNo
 
 			// tell the world we're about to start
 			ASoundManager.Instance.PlaySoundForEvent( ASoundManager.cFXMapCreateComplete, 0.1f );
-
 		}
 
 		protected void ApplyAIDifficulty()

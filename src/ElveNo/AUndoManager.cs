@@ -418,7 +418,7 @@ namespace ElveNo
             }
         }
 
-        protected void ClearUndoState(int undoIndex)
+        public void ClearUndoState(int undoIndex)
         {
             if (!UndoBuckets.ContainsKey(undoIndex))
             {

@@ -178,6 +178,12 @@ namespace ElveNo.Tests.Cities
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.Equal(0f, user.GetProjectedIncome(AGame.cGameDataGoodsPrefix + "Tools"));
             Assert.False(buyer.GetComponent<AUndoManager>().CanPotentiallyUndo());
+
+            // The empty slot's clear changes nothing, an earlier step's undo included
+            ACommandManager.Instance.CommandRenameCity(user.GetComponent<AEntityTile>(), "Newburg");
+            ACommandManager.Instance.CommandClearImportExportGood(user, 0);
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.True(buyer.GetComponent<AUndoManager>().CanPotentiallyUndo());
         }
 
         [Fact]
@@ -309,8 +315,11 @@ namespace ElveNo.Tests.Cities
             }
             Assert.Equal(40f, CityWorld.Res(plr, APlayer.cResCulture));
 
-            // Rallied in its own region, the warrior and the 30 culture are taken back by Z
+            // Refused through the command, no undo step; rallied in its own region, the warrior and the 30 culture are taken back by Z
             plr.PlayerType = APlayerType.PT_Human;
+            ACommandManager.Instance.CommandUseCulture(theirs.gameObject, "CP_RALLY");
+            ACommandManager.Instance.ExecuteCommands(true);
+            Assert.False(plr.GetComponent<AUndoManager>().CanPotentiallyUndo());
             ACommandManager.Instance.CommandUseCulture(home.gameObject, "CP_RALLY");
             ACommandManager.Instance.ExecuteCommands(true);
             Assert.NotNull(home.Entities.Find(e => e.TypeID == "U_WARRIOR"));
