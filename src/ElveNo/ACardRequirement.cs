@@ -162,7 +162,7 @@ namespace ElveNo
 
 				case CardRequirementType.CR_Location:
 					{
-						// "+Tag" the location's terrain has the tag, "-Tag" it has not
+						// "+Tag" the location's terrain or an entity on it has the tag, "-Tag" neither has
 						bool reversed = Req.StartsWith("-");
 						string tag = reversed ? Req.Substring(1) : AGame.SanitizeTag(Req);
 						List<ALocation> locs = GetTargetLocations(effectExecutor, player, externalTargetObj, fromCard);
@@ -173,7 +173,7 @@ namespace ElveNo
 						foreach (ALocation loc in locs)
 						{
 							ATerrainType terrain = loc.GetTerrainType();
-							bool has = terrain != null && terrain.HasTag(tag);
+							bool has = terrain != null && terrain.HasTag(tag) || loc.HasEntityWithTag(tag);
 							if (has == reversed)
 							{
 								return false;

@@ -107,6 +107,19 @@ namespace ElveNo.Tests.Cards
             game.ExecuteCommands();
             Assert.Equal(1f, CardWorld.Data(worker, AEntityCharacter.cIsDeployedKey));
             Assert.False(p1.GetComponent<AUndoManager>().CanPotentiallyUndo());
+
+            // A worker's Build Farm, played as the army panel offers it: once on a tile, then refused there before its point is taken
+            ALocation field = CardWorld.Location(2, 1);
+            AEntity farmer = AEntity.CreateEntity(null, "U_WORKER", field, 1, false);
+            ACard buildFarm = CardWorld.Card("UNITACTIONS-WORKER_BUILDFARM");
+            CardWorld.Set(p1, "AvailableB_TILEIMP_FARM", 1f);
+            CardWorld.Set(p1, "ResImprovementPoints", 2f);
+            Assert.Equal(CanPlayResult.CPR_CanPlay, buildFarm.CanPlay(farmer, false, null, true, p1, false, true));
+            ACommandManager.Instance.CommandPlayCard(farmer, buildFarm);
+            game.ExecuteCommands();
+            Assert.Single(field.GetEntitiesWithTag(AEntityTile.cTagTileImprovement));
+            Assert.Equal(CanPlayResult.CPR_NoValidChoices, buildFarm.CanPlay(farmer, false, null, true, p1, false, true));
+            Assert.Equal(1f, CardWorld.Data(p1, "ResImprovementPoints"));
         }
 
         [Fact]
