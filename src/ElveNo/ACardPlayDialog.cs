@@ -67,6 +67,14 @@ namespace ElveNo
 		}
 
 		/// <summary>
+		/// While its card waits for an answer, only a choice can close it.
+		/// </summary>
+		public override bool AllowClose()
+		{
+			return ShownCard == null;
+		}
+
+		/// <summary>
 		/// Plays the picked choice for the dialog's player, then closes.
 		/// </summary>
 		public void OnChoiceSelected(int choiceIndex)

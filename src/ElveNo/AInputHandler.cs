@@ -452,7 +452,7 @@ namespace ElveNo
 		{
 			foreach (ADialogBase dialog in FindObjectsOfType<ADialogBase>())
 			{
-				if (dialog != null && dialog.IsDialogOpen())
+				if (dialog != null && dialog.IsDialogOpen() && dialog.AllowClose())
 				{
 					dialog.CloseDialog();
 				}

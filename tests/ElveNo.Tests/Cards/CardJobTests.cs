@@ -71,6 +71,10 @@ namespace ElveNo.Tests.Cards
             Assert.True(host.interactable);
             Assert.Equal("Host the scholar", host.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
             Assert.Equal("Send the scholar away", dialog.transform.Find("Choice1").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+            // Unanswered, neither Escape nor a click on the map closes it
+            Assert.True(AUIManager.Instance.HandleEscapePressed());
+            AInputHandler.Instance.CloseAllDialogs();
+            Assert.True(dialog.activeSelf);
 
             host.onClick.Invoke();
 
