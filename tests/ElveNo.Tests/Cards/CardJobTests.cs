@@ -88,7 +88,7 @@ namespace ElveNo.Tests.Cards
         }
 
         [Fact]
-        public void ACardsCostIsTakenBackByItsUndoAndAnEffectThatCannotBeEndsTheUndoHistory()
+        public void ACardsCostIsTakenBackByItsUndoAndAnEffectThatCannotBeEndsTheUndoHistoryAndABuildIsRefusedOnAnImprovedTile()
         {
             AGame game = CardWorld.Create(1, 1);
             APlayer p1 = game.GetPlayer(1);
