@@ -394,6 +394,9 @@ namespace ElveNo.Start
                 part.transform.SetParent(ui.AITurnTextPanel.transform, false);
                 part.SetActive(true);
             }
+            // The targeting help text shows with its panel
+            ui.TargetingModeText.transform.SetParent(ui.TargetingModePanel.transform, false);
+            ui.TargetingModeText.SetActive(true);
             AUndoButton undo = ui.UndoButton.GetComponent<AUndoButton>();
             undo.ButtonObj = CreateButton("Button", ui.UndoButton, "UI-Options-UndoKey").gameObject;
             undo.ButtonObj.AddComponent<ATooltip>();

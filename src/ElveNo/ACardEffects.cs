@@ -191,6 +191,17 @@ namespace ElveNo
 					}
 					continue;
 				}
+				// A unit that can't stand on its target (another player's units, or a defended tile of
+				// another player) goes to the closest location where it may, within maxPlacementDist
+				AEntityTile targetTile = loc.GetTile();
+				if (info.HasTag(AEntity.cTagUnit) && (loc.HasAnyUnits(PlayerRelationshipQuery.PRQ_NotMatch, playerNum, false, false, PlayerRelationshipQuery.PRQ_Default, false, false) || (targetTile != null && targetTile.PlayerNum != playerNum && targetTile.GetPossibleDefenders(false).Count > 0)))
+				{
+					loc = loc.GetClosestValid(playerNum, 1, maxPlacementDist, info.GetMovementType(), info.UnitLayer);
+					if (loc == null)
+					{
+						continue;
+					}
+				}
 				if (!string.IsNullOrEmpty(requiredTerrainTag) && (loc.GetTerrainType() == null || !loc.GetTerrainType().HasTag(requiredTerrainTag)))
 				{
 					continue;

@@ -469,7 +469,6 @@ namespace ElveNo
 			plr.PendingAction = city.GetTile().GetActionCard(ACity.cCityAttackCardName);
 			CityAttackSource = city;
 			SetCursorMode(CursorMode.CM_AbilityTarget);
-			AUIManager.Instance.SetTargetingMode(CursorMode.CM_AbilityTarget);
 		}
 
 		/// <summary>
@@ -481,7 +480,6 @@ namespace ElveNo
 			ACity city = CityAttackSource;
 			CityAttackSource = null;
 			SetCursorMode(CursorMode.CM_Normal);
-			AUIManager.Instance.SetTargetingMode(CursorMode.CM_Normal);
 			APlayer plr = city.GetPlayer();
 			AEntityCharacter unit = target as AEntityCharacter;
 			bool strikes = unit != null && city.GetCityAttackTargets().Contains(unit) && plr.CheckAction(city.GetTile(), unit.gameObject) == CanPlayResult.CPR_CanPlay;
@@ -507,6 +505,7 @@ namespace ElveNo
 			{
 				CursorBuildImprovementType = null;
 			}
+			AUIManager.Instance.SetTargetingMode(mode);
 		}
 
 		/// <summary>

@@ -187,7 +187,7 @@ namespace ElveNo.Tests.NewGame
         }
 
         [Fact]
-        public void ABarbarianSpawnedForTheNeutralPlayerIsCounted()
+        public void ABarbarianSpawnedForTheNeutralPlayerIsCountedAndStandsBesideTheHomeland()
         {
             LaunchFromSettingsPanel("Small", 2, "1");
             // Bandits: refusing to pay spawns a barbarian of the neutral player at the homeland
@@ -199,6 +199,14 @@ namespace ElveNo.Tests.NewGame
             Assert.True(AGame.Instance.CheckCardQueue());
             AUIManager.Instance.ExplorationEventDialog.transform.Find("Choice1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.Equal(1f, AGame.Instance.GetPlayer(0).GetComponent<AGameData>().GetFloatValue("TotalEntityTypeCount-U_BARBARIAN_WARRIOR"));
+            // The homeland holds the player's units, so the barbarian stands beside it; with no room
+            // to look for, none is placed
+            ALocation homeland = AMapController.Instance.GetLocation(ABiomeManager.Instance.GetAssignedStartingLocation(1));
+            AEntity barbarian = AGame.Instance.GetPlayer(0).Entities.Find(ent => ent.TypeID == "U_BARBARIAN_WARRIOR");
+            Assert.Equal(1, barbarian.CurrentLoc.DistanceTo(homeland, true));
+            ACardTargetInfo target = new ACardTargetInfo();
+            target.Targets.Add(homeland.gameObject);
+            Assert.Null(ACardEffects.ExecuteEffectSpawnPrefab(null, "U_BARBARIAN_WARRIOR", "", 0, target, 0, "", "", 0, "", false, null));
         }
 
         private static AMapCreateParams CopyParams(AMapCreateParams from, int seed)

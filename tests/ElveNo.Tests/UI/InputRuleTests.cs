@@ -66,12 +66,15 @@ namespace ElveNo.Tests.UI
             plr.GetComponent<AGameData>().SetBaseValue(APlayer.cResCulture, 20f);
             plr.SetSelectedCulturePower("CP_INSPIRE");
             AInputHandler.Instance.SetCursorMode(CursorMode.CM_CultureTarget);
+            Assert.True(AUIManager.Instance.TargetingModePanel.activeSelf);
+            Assert.Equal("Inspire: choose the tile.", AUIManager.Instance.TargetingModeText.GetComponent<TMPro.TextMeshProUGUI>().text);
 
             UIWorld.Click(unit.gameObject);
 
             Assert.Equal(0f, plr.GetComponent<AGameData>().GetFloatValue(APlayer.cResCulture));
             Assert.Equal(CursorMode.CM_Normal, AInputHandler.Instance.CursorMode);
             Assert.Null(AInputHandler.Instance.SelectedEntity);
+            Assert.False(AUIManager.Instance.TargetingModePanel.activeSelf);
         }
     }
 }
