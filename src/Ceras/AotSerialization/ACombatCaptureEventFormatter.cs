@@ -90,7 +90,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ACombatCaptureEvent value = null;
+			ACombatCaptureEvent value = new ACombatCaptureEvent();
 			Deserialize(buffer, ref offset, ref value);
 		}
 
