@@ -232,7 +232,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ACombatCapture value = null;
+			ACombatCapture value = new ACombatCapture();
 			Deserialize(buffer, ref offset, ref value);
 		}
 
