@@ -115,7 +115,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AGameResultLogEntry dummy = null;
+			AGameResultLogEntry dummy = (AGameResultLogEntry)RuntimeHelpers.GetUninitializedObject(typeof(AGameResultLogEntry));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 
