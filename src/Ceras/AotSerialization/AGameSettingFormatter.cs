@@ -81,7 +81,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AGameSetting dummy = null;
+			AGameSetting dummy = new AGameSetting();
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 
