@@ -262,7 +262,7 @@ namespace Ceras.AotSerialization
     /// </summary>
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.ACard value = null;
+      ElveNo.ACard value = (ElveNo.ACard)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACard));
       Deserialize(buffer, ref offset, ref value);
     }
 
