@@ -88,7 +88,7 @@ namespace Ceras.AotSerialization
     public void Skip(byte[] buffer, ref int offset)
     {
       // Reads into a throwaway value, which also reads past any nested children.
-      ElveNo.AHierarchicalDebugDataNode_AIScoreAtCoord value = default;
+      ElveNo.AHierarchicalDebugDataNode_AIScoreAtCoord value = (ElveNo.AHierarchicalDebugDataNode_AIScoreAtCoord)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AHierarchicalDebugDataNode_AIScoreAtCoord));
       Deserialize(buffer, ref offset, ref value);
     }
 
