@@ -83,7 +83,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			ALandmarkManagerState dummy = null;
+			ALandmarkManagerState dummy = new ALandmarkManagerState();
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 
