@@ -201,7 +201,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameSnapshot_PerTurnPlayerInfo dummy = null;
+			AGameSnapshot_PerTurnPlayerInfo dummy = (AGameSnapshot_PerTurnPlayerInfo)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameSnapshot_PerTurnPlayerInfo));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		
@@ -306,7 +306,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameSnapshot_BasePlayerInfo dummy = null;
+			AGameSnapshot_BasePlayerInfo dummy = (AGameSnapshot_BasePlayerInfo)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameSnapshot_BasePlayerInfo));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		
@@ -555,7 +555,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameState dummy = null;
+			AGameState dummy = (AGameState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		
