@@ -63,7 +63,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.ATerrainChunkRegenData dummy = null;
+			var dummy = (ElveNo.ATerrainChunkRegenData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.ATerrainChunkRegenData));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -500,7 +500,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.APlayerState dummy = null;
+			var dummy = (ElveNo.APlayerState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -678,7 +678,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.ADecisionHistory dummy = null;
+			var dummy = (ElveNo.ADecisionHistory)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.ADecisionHistory));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
