@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using Ceras.CPG;
 using Ceras.Exceptions;
 using Ceras.Formatters;
@@ -104,7 +105,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ACombatModifierProxy tmp = null;
+			ElveNo.ACombatModifierProxy tmp = (ElveNo.ACombatModifierProxy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ACombatModifierProxy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -199,7 +200,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ACombatModifierCondition tmp = null;
+			ElveNo.ACombatModifierCondition tmp = (ElveNo.ACombatModifierCondition)FormatterServices.GetUninitializedObject(typeof(ElveNo.ACombatModifierCondition));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -274,7 +275,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ABuffProxy tmp = null;
+			ElveNo.ABuffProxy tmp = (ElveNo.ABuffProxy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ABuffProxy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -397,7 +398,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIState tmp = null;
+			ElveNo.APlayerAIState tmp = (ElveNo.APlayerAIState)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIState));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -498,7 +499,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIOperation_TakeCity tmp = null;
+			ElveNo.APlayerAIOperation_TakeCity tmp = (ElveNo.APlayerAIOperation_TakeCity)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIOperation_TakeCity));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -588,7 +589,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIDataView tmp = null;
+			ElveNo.APlayerAIDataView tmp = (ElveNo.APlayerAIDataView)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIDataView));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -670,7 +671,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewFront tmp = null;
+			ElveNo.ADataViewFront tmp = (ElveNo.ADataViewFront)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewFront));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -746,7 +747,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewEntity tmp = null;
+			ElveNo.ADataViewEntity tmp = (ElveNo.ADataViewEntity)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewEntity));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -824,7 +825,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewArmy tmp = null;
+			ElveNo.ADataViewArmy tmp = (ElveNo.ADataViewArmy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewArmy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
