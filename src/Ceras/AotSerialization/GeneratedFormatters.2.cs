@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FormatterServices = System.Runtime.Serialization.FormatterServices;
 using Ceras.CPG;
 using Ceras.Exceptions;
 using Ceras.Formatters;
@@ -75,7 +76,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACombatProxy skipped = null;
+            ACombatProxy skipped = (ACombatProxy)FormatterServices.GetUninitializedObject(typeof(ACombatProxy));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -134,7 +135,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACombatProxyDataEntry skipped = null;
+            ACombatProxyDataEntry skipped = (ACombatProxyDataEntry)FormatterServices.GetUninitializedObject(typeof(ACombatProxyDataEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -211,7 +212,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ATileState skipped = null;
+            ATileState skipped = (ATileState)FormatterServices.GetUninitializedObject(typeof(ATileState));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -323,7 +324,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ATileSlotState skipped = null;
+            ATileSlotState skipped = (ATileSlotState)FormatterServices.GetUninitializedObject(typeof(ATileSlotState));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -373,7 +374,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameDataEntry skipped = null;
+            AGameDataEntry skipped = (AGameDataEntry)FormatterServices.GetUninitializedObject(typeof(AGameDataEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -422,7 +423,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameDataStringEntry skipped = null;
+            AGameDataStringEntry skipped = (AGameDataStringEntry)FormatterServices.GetUninitializedObject(typeof(AGameDataStringEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -485,7 +486,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACardChoice skipped = null;
+            ACardChoice skipped = (ACardChoice)FormatterServices.GetUninitializedObject(typeof(ACardChoice));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -600,7 +601,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACardEffect skipped = null;
+            ACardEffect skipped = (ACardEffect)FormatterServices.GetUninitializedObject(typeof(ACardEffect));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
