@@ -117,6 +117,17 @@ namespace ElveNo
                         return checkAlert;         // Share results with anyone that cares
                     }
                 }
+
+                if (PendingAlerts.ContainsKey(playerNum))
+                {
+                    foreach (AGameAlert checkAlert in PendingAlerts[playerNum])
+                    {
+                        if (checkAlert.AlertType == alertType)
+                        {
+                            return checkAlert;
+                        }
+                    }
+                }
             }
 
             // Add to pending list to be handled when the current player finishes his turn...
