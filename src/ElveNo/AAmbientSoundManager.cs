@@ -448,6 +448,7 @@ namespace ElveNo
         if (selLoc != null && selLoc.IsOnscreen && hitLoc != null)
         {
           currAmbientType = GetAmbientType(selLoc, true);
+          dominantAmbientType = currAmbientType;
         }
       }
 
