@@ -756,8 +756,8 @@ namespace ElveNo
 
 			// make the list of units that can move
 			List<AEntity>				moveEnts = new List<AEntity>();
-			// Only units allowed onto the chosen tile get the move command, yet the new stack
-			// below lists every split unit as moving.
+			// Only units allowed onto the chosen tile get the move command, and only those are
+			// listed as moving in the new stack below.
 			foreach(AEntityCharacter splitUnit in splitUnits)
 			{
 				if( splitUnit == null)
@@ -808,7 +808,10 @@ namespace ElveNo
 			// The new stack starts flagged as moving so its units are found through MovingEntities
 			// until the move completes.
 			AArmyStack newStack = new AArmyStack(emptyLoc.TileCoord, AGame.Instance.ClaimNextFreeStackID(), true);
-			newStack.MovingEntities.AddRange(splitUnits);
+			foreach(AEntityCharacter moveUnit in moveEnts)
+			{
+				newStack.MovingEntities.Add(moveUnit);
+			}
 			armyGroup.AddStack(newStack);
 			armyGroup.DelayTurns += 1;
 
