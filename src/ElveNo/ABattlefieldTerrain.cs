@@ -27,6 +27,14 @@ namespace ElveNo
 		[XmlArrayItem(ElementName = "StaticProp")]
 		private List<string>	StaticPropPaths = new List<string>();
 
+		[XmlArray(ElementName = "StaticPropPaths")]
+		[XmlArrayItem(ElementName = "StaticProp")]
+		public List<string> StaticPropPathsXml
+		{
+			get { return StaticPropPaths; }
+			set { StaticPropPaths = value ?? new List<string>(); }
+		}
+
 		private List<Sprite>	StaticProps = new List<Sprite>();
 
 		//-------------------------------------------------------
