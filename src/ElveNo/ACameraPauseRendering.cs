@@ -57,7 +57,10 @@ namespace ElveNo
                 // top in the shared texture.
                 foreach (Camera camera in OtherCameras)
                 {
+                    RenderTexture previousTarget = camera.targetTexture;
+                    camera.targetTexture = NewRenderTexture;
                     camera.Render();
+                    camera.targetTexture = previousTarget;
                 }
             }
 
