@@ -117,9 +117,9 @@ namespace ElveNo
                 newFilterEntry.FilterParam = filterEntry.FilterParam;
                 EffectFilters.Add( newFilterEntry );
             }
-            // AISkipEvaluation is not copied here, so a copy always starts with it false whatever
-            // the source had. The runtime fields (executor, seed, resolved targets, delegates)
-            // also start fresh.
+            // AISkipEvaluation is copied with the other flags. The runtime fields (executor, seed,
+            // resolved targets, delegates) start fresh.
+            AISkipEvaluation = copyFrom.AISkipEvaluation;
             Hidden = copyFrom.Hidden;
             HiddenInTooltip = copyFrom.HiddenInTooltip;
             HiddenInLog = copyFrom.HiddenInLog;
