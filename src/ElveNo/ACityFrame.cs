@@ -218,10 +218,10 @@ namespace ElveNo
 
                 bool hasValue = localData.GetFloatValueAsBool(apprenticeKey);
 
-                if (playerValue && hasValue)
+                if (playerValue && hasValue && StatusApprenticeClaimed != null)
                 {
-                    // StatusApprenticeClaimed is not null-checked here although it is above, so a
-                    // prefab without it throws when both flags are true.
+                    // StatusApprenticeClaimed is null-checked here as it is above, since the
+                    // prefab may lack it.
                     StatusApprenticeClaimed.SetActive(true);
                 }
             }
