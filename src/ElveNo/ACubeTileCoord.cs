@@ -107,8 +107,8 @@ namespace ElveNo
 
 		public static ACubeTileCoord FromAxial(int q, int r)
 		{
-			// Y is left at zero here, so the result breaks X + Y + Z == 0 unless q + r is zero.
-			return new ACubeTileCoord { X = q, Z = r };
+			// Y is derived so the result keeps X + Y + Z == 0.
+			return new ACubeTileCoord { X = q, Y = -q - r, Z = r };
 		}
 
 		public static ACubeTileCoord FromAxialRounded(float q, float r)
