@@ -275,9 +275,9 @@ namespace ElveNo
                 {
                     bool isOwn;
                     float theEntityPower = aThreat.GetCombatPower(out isOwn);
-                    // Power is added before the own-entity check, so an own entity still adds to
-                    // this call's total even as it is removed.
-                    powerSum += theEntityPower;
+                    // Own entities add nothing to this call's total and are removed below.
+                    if (!isOwn)
+                        powerSum += theEntityPower;
 
                     if (isOwn)
                         theDataview.RemoveEntity(aThreat.EntityID);          // This is definitely not a threat and doesn't need to be there -- plus, it can cause problems (infinite loops) if the backface scan tries to scan off the end of a landmass.
@@ -298,8 +298,11 @@ namespace ElveNo
             APlayerAIDataView theDataview = plrAI.GetDataView();
             foreach (ADataViewEntity aThreat in GetThreatDataViewEntities(theDataview))
             {
-                float theEntityPower = aThreat.GetAirPower();
-                powerSum += theEntityPower;
+                bool isOwn;
+                aThreat.GetCombatPower(out isOwn);
+                // Own entities add nothing to the enemy's air power.
+                if (!isOwn)
+                    powerSum += aThreat.GetAirPower();
             }            
 
             return powerSum;
