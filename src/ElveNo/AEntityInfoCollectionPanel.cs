@@ -348,7 +348,7 @@ namespace ElveNo
                     || (canBuildEntityResult == ACanBuildResult.CBR_LockedAndRegionLevel))
                 {
                     // Should we hide it?
-                    if (!ToggleFilters[ProductionFilter.PF_TechLocks])
+                    if ((ToggleFilters == null) || !ToggleFilters[ProductionFilter.PF_TechLocks])
                     {
                         return null;
                     }
@@ -358,7 +358,7 @@ namespace ElveNo
                     || (canBuildEntityResult == ACanBuildResult.CBR_LockedAndRegionLevel))
                 {
                     // Should we hide it?
-                    if (!ToggleFilters[ProductionFilter.PF_RegionLevel])
+                    if ((ToggleFilters == null) || !ToggleFilters[ProductionFilter.PF_RegionLevel])
                     {
                         return null;
                     }
