@@ -44,7 +44,7 @@ namespace ElveNo
             HideAllResultButtons();
 
             // Set the buttons
-            for (int i = 0; i < ev.EventResults.Count; i++)
+            for (int i = 0; i < ev.EventResults.Count && i < MaxResultButtons; i++)
             {
                 var b = GetButtonObj(i);
                 b.SetActive(true);
