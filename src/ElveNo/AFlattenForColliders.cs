@@ -188,10 +188,11 @@ namespace ElveNo
                 }
             }
 
-            // Returns 0 when no coords belong to their own chunks. Callers then only apply it if
-            // changedCoords is non-empty.
+            // Returns 0 and clears changedCoords when no coords belong to their own chunks, so
+            // callers apply nothing.
             if (totalCoordCount == 0)
             {
+                changedCoords.Clear();
                 if(anyChangedCoords)
                 {
                     ALogger.LogWarning($"No coords found for flatten collider {gameObject.name} on {locToFlatten}");
