@@ -375,7 +375,11 @@ public partial class AGame : MonoBehaviour
         List<ATextFlyoffInfo> pastInfos = new List<ATextFlyoffInfo>();
         foreach (ATextFlyoffInfo pfo in PendingFlyoffs)
         {
-            if (Time.fixedTime >= pfo.ActivateTime)
+            if (pfo.FromObj == null)
+            {
+                pastInfos.Add(pfo);
+            }
+            else if (Time.fixedTime >= pfo.ActivateTime)
             {
                 CreateTextFlyoff(pfo.Text, pfo.FromObj);
                 pastInfos.Add(pfo);
