@@ -107,6 +107,17 @@ namespace ElveNo
 
             RegenerateFromKeyList(keysAffected, false, true);
 
+            foreach(string key_name in keysAffected)
+            {
+                //removing or decaying a buff might have changed the max so we need to reapply the caps
+                if(key_name.EndsWith(cCapMax))
+                {
+                    string trim_name = key_name.Remove(key_name.Length - cCapMax.Length, cCapMax.Length);
+
+                    AdjustBaseValueCapped(trim_name, 0.0f, true);
+                }
+            }
+
             //debug prints
             bool showBuffsOnPlayerOnly = true;
             // Only objects whose IsPlayer value is non-zero build the buff summary text below.
@@ -164,7 +175,7 @@ namespace ElveNo
         /// <summary>
         /// Runs once per component. Float starting entries never overwrite a base value that is
         /// already present, for example one applied by ApplyState before Start. String entries
-        /// always overwrite.
+        /// likewise keep a value that is already present.
         /// </summary>
         public void CreateStartingData()
         {
@@ -182,7 +193,10 @@ namespace ElveNo
             }
             foreach(AGameDataStringEntry entry in StartingStringData)
             {
-                SetBaseValue(entry.Key, entry.Value);
+                if (!StringCache.ContainsKey(entry.Key))
+                {
+                    SetBaseValue(entry.Key, entry.Value);
+                }
             }
         }
 
@@ -615,6 +629,18 @@ namespace ElveNo
         {
             List<string> valList = GetMultiValString(dataName);
 
+            // Put numbered values in numeric order so they line up with the weights.
+            string nakedVal;
+            int multiOffset = CheckForStringValue(dataName, out nakedVal) ? 1 : 0;
+            for (int i = multiOffset; i < valList.Count; i++)
+            {
+                string orderedVal;
+                if (CheckForStringValue(dataName + "-" + (i - multiOffset), out orderedVal))
+                {
+                    valList[i] = orderedVal;
+                }
+            }
+
             string weight_key_name = dataName + cWeightedMultiValSuffix;
             List<float> weightList = GetMultiVal(weight_key_name);
 
@@ -829,6 +855,15 @@ namespace ElveNo
             if (regenerateKeys)
             {
                 RegenerateFromKeyList(keysNeedingRegenerate, false, true);
+
+                //removing a buff might have changed the max so we need to reapply the caps
+                foreach(string key_name in new List<string>(keysNeedingRegenerate))
+                {
+                    if(key_name.EndsWith(cCapMax))
+                    {
+                        AdjustBaseValueCapped(key_name.Remove(key_name.Length - cCapMax.Length, cCapMax.Length), 0.0f, true);
+                    }
+                }
             }
         }
 
@@ -1299,7 +1334,7 @@ namespace ElveNo
             {
                 resultList = new List<AGameDataStringEntry>();
             }
-            FindAllStringsWithPrefixSlow(resultList, prefix);
+            resultList = FindAllStringsWithPrefixSlow(resultList, prefix);
 
             StringPrefixLookupCache.Add(prefix, resultList);
             return resultList;
@@ -1608,6 +1643,7 @@ namespace ElveNo
             foreach(string key in keyList)
             {
                 StringCache.Remove(key);
+                ClearStringPrefixCache(key);
             }
 
             ClearStringPrefixCache(removeKeyRoot);
