@@ -17,6 +17,10 @@ namespace ElveNo {
         /// </summary>
         public void ApplyEventResult(IGameEventTargetable target, int choiceIndex)
         {
+            if (EventResults[choiceIndex].ResultEntries == null)
+            {
+                return;
+            }
             foreach (AGameEventResultEntry ger in EventResults[choiceIndex].ResultEntries)
             {
                 ApplyEntry(target, ger);
