@@ -44,6 +44,7 @@ namespace ElveNo
 		{
 			foreach (GameObject oldEntry in Entries)
 			{
+				oldEntry.transform.SetParent(null, false);
 				Destroy(oldEntry);
 			}
 
