@@ -892,7 +892,7 @@ namespace ElveNo
                 }
 			}
 
-			return false;
+			return requireAll && entTypes.Count > 0;
 		}
 		public bool HasEntityWithTag(string tagName, bool allowEliminatedEntities = false) {
 			if (GetEntitiesWithTag(tagName, allowEliminatedEntities).Count > 0) {
