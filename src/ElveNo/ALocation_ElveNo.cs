@@ -426,7 +426,7 @@ namespace ElveNo
 
         public void ClearMountainRange()
         {
-            if (MountainRange == null) return;
+            if (MountainRange == null && TerrainType != "TT_MOUNTAIN") return;
 
             List<GameObject> markedForDestroy = new List<GameObject>();
             // One model is shared by every location of its range, so the reference is cleared on
@@ -435,7 +435,7 @@ namespace ElveNo
             {
                 GameObject mRange = loc.MountainRange;
                 loc.MountainRange = null;
-                if (!markedForDestroy.Contains(mRange))
+                if (mRange != null && !markedForDestroy.Contains(mRange))
                     markedForDestroy.Add(mRange);
             }
 
