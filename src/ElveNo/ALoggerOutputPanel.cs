@@ -92,13 +92,14 @@ namespace ElveNo
 				newColor = Color.red;
 			}
 			newEntryText.color = newColor;
-			// Rows are capped at 600 units wide; the preferred height is kept as measured, so long
-			// text keeps its single-line height.
+			// Rows are capped at 600 units wide; the preferred height is measured again at that
+			// width, so long text gets the height of its wrapped lines.
 			float maxWidth = 600.0f;
 			Vector2 textSize = newEntryText.GetPreferredValues();
 			if (textSize.x > maxWidth)
 			{
 				textSize.x = maxWidth;
+				textSize.y = newEntryText.GetPreferredValues(maxWidth, 0.0f).y;
 			}
 			RectTransform myTransform = newEntryDisplay.GetComponent<RectTransform>();
 			myTransform.sizeDelta = textSize;

@@ -41,6 +41,18 @@ namespace TMPro
             return new Vector2(longest * fontSize * 0.5f, lines.Length * fontSize * 1.2f);
         }
 
+        // The same estimate with the lines wrapped at the given width.
+        public Vector2 GetPreferredValues(float width, float height)
+        {
+            Vector2 size = GetPreferredValues();
+            int lineCount = 0;
+            foreach (string line in StripTags(m_Text).Split('\n'))
+            {
+                lineCount += System.Math.Max(1, (int)System.Math.Ceiling(line.Length * fontSize * 0.5f / width));
+            }
+            return new Vector2(System.Math.Min(size.x, width), lineCount * fontSize * 1.2f);
+        }
+
         private static string StripTags(string s)
         {
             StringBuilder sb = new StringBuilder(s.Length);
