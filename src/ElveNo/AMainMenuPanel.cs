@@ -340,6 +340,15 @@ namespace ElveNo
 
         }
 
+        // Remove the refresh and file change delegates so a destroyed panel no longer rebuilds its text or buttons
+        void OnDestroy()
+        {
+            if (AStringTable.Instance != null)
+                AStringTable.Instance.OnRefresh -= RefreshText;
+            if (AApplicationState.Instance != null)
+                while (AApplicationState.Instance.FileNotificationDelegates.Remove(OnFileChangeNotification)) { }
+        }
+
         // Update is called once per frame
         void Update()
         {
