@@ -52,9 +52,10 @@ namespace ElveNo {
                     //this lets us place multideck containers on the terrain of the location, and then just empty them when we want to not use them.
                     return;
                 }
-                // GetDeck returns null for unknown or per-player names, which the next line does
-                // not check.
+                // GetDeck returns null for unknown or per-player names, which then add nothing.
                 deck = ADeckManager.Instance.GetDeck(deckName);
+                if (deck == null)
+                    return;
             }
 
             if (deck.Current.Count == 0)
