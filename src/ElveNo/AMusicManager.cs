@@ -84,7 +84,7 @@ namespace ElveNo
       AMusicManager.Instance = this;
 
       // hook OnOptionFloatChanged event
-      AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionMusicVolume, SetVolume);
+      AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionMusicVolume, value => SetVolume(value / 100.0f));
     }
 
     // This gets called exactly once when the game is loaded and all game objects have awoken
@@ -124,6 +124,7 @@ namespace ElveNo
       }
 
       MusicTrackInfo.Clear();
+      MusicTracksByID.Clear();
       for (int i = 0; i < trackinfos.Count; ++i)
       {
         AMusicTrackInfo info = trackinfos[i];
@@ -256,6 +257,7 @@ namespace ElveNo
       if (delta > playDelay)
       {
         UseInitialDelay = false;
+        UseDuckDuration = false;
 
         bool playRandom = true;
         if (!HasPlayedAgeIntro)
