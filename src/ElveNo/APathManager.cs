@@ -29,6 +29,8 @@ namespace ElveNo
         protected List<APathRequest> QueuedRequests = new List<APathRequest>();
 
         protected Coroutine PathingCoroutine;
+        private ATileCoord PathFromCoord;
+        private ATileCoord PathToCoord;
 
         public bool ShowDebugMarkers = false;
 
@@ -440,7 +442,7 @@ namespace ElveNo
             {
                 return;
             }
-            AddLocationToFieldCost(transportCost, true, null, currentTileCoord, nextLoc.TileCoord, ref pathParams, false, pathLocContents, pathContents);
+            AddLocationToFieldCost(transportCost, true, pathUnit, currentTileCoord, nextLoc.TileCoord, ref pathParams, false, pathLocContents, pathContents);
         }
 
         /// <summary>
@@ -877,8 +879,8 @@ namespace ElveNo
                 }
             }
 
-            OnPathComplete(pathFound, fromCoord, toCoord, false, PathingEntity, DoesPathShowWarnings);
             PathingCoroutine = null;
+            OnPathComplete(pathFound, fromCoord, toCoord, false, PathingEntity, DoesPathShowWarnings);
             yield break;
         }
 
@@ -990,8 +992,9 @@ namespace ElveNo
         {
             pathCost = -1f;
 
-            // A running coroutine path is cancelled outright. Its delegate is never invoked, and
-            // the request it served is lost rather than re-queued.
+            // A running coroutine path is cancelled and its request is put back at the front of
+            // the queue, which is drained once the immediate path is done.
+            bool requeued = false;
             if (PathingInProgress)
             {
                 if (requestingEntity != null && requestingEntity != PathingEntity)
@@ -1005,6 +1008,16 @@ namespace ElveNo
                 if (PathingCoroutine != null)
                 {
                     StopCoroutine(PathingCoroutine);
+                    APathRequest request = new APathRequest();
+                    request.FromCoord = PathFromCoord;
+                    request.ToCoord = PathToCoord;
+                    request.PathParams = InternalPathParams;
+                    request.PathingEntity = PathingEntity;
+                    request.ResultDelegate = PathCompleteDelegate;
+                    request.ResultBuffer = PathResultBuffer;
+                    request.ShowWarnings = DoesPathShowWarnings;
+                    QueuedRequests.Insert(0, request);
+                    requeued = true;
                 }
                 PathingCoroutine = null;
 
@@ -1039,6 +1052,10 @@ namespace ElveNo
             {
                 if (!CheckTransportRegionMatch(fromCoord, toCoord, pathParams))
                 {
+                    if (requeued)
+                    {
+                        CheckQueuedRequests();
+                    }
                     return null;
                 }
             }
@@ -1058,6 +1075,10 @@ namespace ElveNo
 
             PathingInProgress = false;
             pathCost = foundCost;
+            if (requeued)
+            {
+                CheckQueuedRequests();
+            }
 
             // The returned list is a shared member and is reused by the next immediate call, so
             // callers must copy it if they keep it. When the target is unreachable, it is empty,
@@ -1089,9 +1110,13 @@ namespace ElveNo
             {
                 if (!CheckTransportRegionMatch(fromCoord, toCoord, pathParams))
                 {
-                    // A region mismatch fails synchronously with a null path. The queue is not
-                    // drained on this branch.
+                    // A region mismatch fails synchronously with a null path. The queue is then
+                    // drained if no other path has started.
                     resultDelegate?.Invoke(false, null, fromCoord, toCoord, pathingEnt, showWarnings);
+                    if (!PathingInProgress)
+                    {
+                        CheckQueuedRequests();
+                    }
                     return;
                 }
             }
@@ -1103,6 +1128,8 @@ namespace ElveNo
 
             InternalPathParams = pathParams;
             DoesPathShowWarnings = showWarnings;
+            PathFromCoord = fromCoord;
+            PathToCoord = toCoord;
 
             PrepPath(fromCoord);
             // The coroutine yields every 200 expanded tiles, so a long search is spread across
@@ -1207,8 +1234,8 @@ namespace ElveNo
 
             if (!fromImmediate)
             {
-                // An immediate path never drains the queue. Queued requests wait until the next
-                // asynchronous path completes.
+                // An immediate path does not drain the queue here. FindPathImmediate drains it
+                // when it has re-queued an interrupted path.
                 CheckQueuedRequests();
             }
         }
