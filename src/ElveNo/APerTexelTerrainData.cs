@@ -377,9 +377,8 @@ namespace ElveNo
             int variationIndex = FromLocation.TerrainVariation;
             ATerrainType terrainType = FromLocation.GetTerrainType();
 
-            // Fills only the first 29 entries, whatever NumTerrainTextureLayers is. A layer count
-            // below 29 would index past the end of UsedLayers.
-            for (int i = 0; i < 29; ++i)
+            // Fills one entry per texture layer, NumTerrainTextureLayers in all.
+            for (int i = 0; i < NumTerrainTextureLayers; ++i)
             {
                 bool isLayerUsed = false;
 
