@@ -915,9 +915,9 @@ namespace ElveNo {
 			}
 
 			foreach (ACity city in cities) {
-				// -1 counts deployed units of any owner, so this counts every deployed unit of the
-				// type, not just ours.
-				List<AEntityCharacter> deployed = city.GetTile().CurrentLoc.GetDeployedUnits(-1);
+				// Filtered by our player number, so only our deployed units of the type are
+				// counted.
+				List<AEntityCharacter> deployed = city.GetTile().CurrentLoc.GetDeployedUnits(PlayerNum);
 				if (deployed != null) {
 					foreach (AEntityCharacter unit in deployed) {
 						if (unit.TypeID == deployUnitType) {
@@ -944,7 +944,7 @@ namespace ElveNo {
 			}
 
 			foreach (ACity city in cities) {
-				// Unlike GetDeployedUnitCount, this filters by our player number, so only our
+				// Like GetDeployedUnitCount, this filters by our player number, so only our
 				// units are returned.
 				List<AEntityCharacter> deployed = city.GetTile().CurrentLoc.GetDeployedUnits(PlayerNum);
 				if (deployed != null) {
