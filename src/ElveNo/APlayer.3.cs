@@ -171,11 +171,11 @@ namespace ElveNo {
                 }
 
                 string cn = sde.Value;
-                // Hidden filtering assumes every stored action name resolves to a definition card;
-                // CheckPersistentActions logs and skips missing ones instead.
+                // Hidden filtering skips stored action names with no definition card, as
+                // CheckPersistentActions does.
                 if (filterHidden &&
                     ADeckManager.Instance.FindCardAuto(cn, DeckZone.DZ_Definition)
-                        .CardTags.HasTag(cCardTagHiddenAction)) {
+                        ?.CardTags.HasTag(cCardTagHiddenAction) != false) {
                     continue;
                 }
                 if (retval == null) {
@@ -1115,8 +1115,8 @@ namespace ElveNo {
             }
 
             // Checked before the tie break, so an empty or all-nonpositive tile set returns an
-            // invalid coord whenever minScore is above -1.
-            if (maxScore < minScore) {
+            // invalid coord.
+            if (maxScore < minScore || maxCoords.Count == 0) {
                 dbg?.AddMessage("No tile above minScore");
                 return ATileCoord.MakeInvalid();
             }
