@@ -77,12 +77,26 @@ namespace ElveNo
 						else 
 						{
 							// No need to validate; Custom Nations were validated when they were created.
-							APlayerSetupState tempState = nationSerializer.Deserialize (fs) as APlayerSetupState;
-							fs.Close ();
+							APlayerSetupState tempState = null;
+							try
+							{
+								tempState = nationSerializer.Deserialize (fs) as APlayerSetupState;
+							}
+							catch (Exception)
+							{
+								ALogger.LogWarningFormat ("Error loading custom nation info from {0}", custNation);
+							}
+							finally
+							{
+								fs.Close ();
+							}
 							// The flag is set after load so callers can tell player-made nations
 							// from built-in ones.
-							tempState.IsCustomNation = true;
-							loadedConfigs.Add (tempState);
+							if (tempState != null)
+							{
+								tempState.IsCustomNation = true;
+								loadedConfigs.Add (tempState);
+							}
 						}
 					}
 				}
@@ -139,8 +153,8 @@ namespace ElveNo
 
 		public bool AddConfig(string nationName, APlayerSetupState setupState)
 		{
-			string configKey = setupState.ConfigID;
-			// The key is used as given, not lower-cased as LoadConfigs does, and Add throws if the
+			string configKey = setupState.ConfigID.ToLower(CultureInfo.InvariantCulture);
+			// The key is lower-cased as LoadConfigs does, and Add throws if the
 			// ID is already present.
 			ConfigStateDict.Add(configKey, setupState);
 
@@ -199,11 +213,22 @@ namespace ElveNo
 					}
 					else
 					{
-						APlayerSetupState tempState = nationSerializer.Deserialize(fs) as APlayerSetupState;
-						fs.Close();
+						APlayerSetupState tempState = null;
+						try
+						{
+							tempState = nationSerializer.Deserialize(fs) as APlayerSetupState;
+						}
+						catch (Exception)
+						{
+							ALogger.LogWarningFormat("Error loading custom nation info from {0}", custNation);
+						}
+						finally
+						{
+							fs.Close();
+						}
 						// Returning here leaves the first matching file in use even if several
 						// share the ID.
-						if (tempState.ConfigID == customNationToFind.ConfigID) 
+						if (tempState != null && tempState.ConfigID == customNationToFind.ConfigID) 
 						{
 							return custNation;
 						}						
@@ -254,9 +279,8 @@ namespace ElveNo
 				try
 				{
 					File.Delete(filename);
-					// Removal uses the ID as stored on the config, which only matches the
-					// dictionary key when that ID is already lower case.
-					ConfigStateDict.Remove(customNationConfigToDelete.ConfigID);
+					// Removal lower-cases the ID to match the dictionary key.
+					ConfigStateDict.Remove(customNationConfigToDelete.ConfigID.ToLower(CultureInfo.InvariantCulture));
 					successfullyDeleted = true;
 				}
 				catch (Exception e)
@@ -281,9 +305,9 @@ namespace ElveNo
 				return "";
 
 			// Index 0 is skipped by design, assuming the "random" entry sits there; Range with
-			// ints excludes the upper bound, so with 5 IDs the pick is 1 to 4. A single ID makes
-			// Range(1,1) return 1, which is out of range.
-			int randomNationIndex = UnityEngine.Random.Range(cRandomNationIndex + 1, possibleConfigIDs.Count);
+			// ints excludes the upper bound, so with 5 IDs the pick is 1 to 4. A single ID is
+			// returned as is.
+			int randomNationIndex = possibleConfigIDs.Count > cRandomNationIndex + 1 ? UnityEngine.Random.Range(cRandomNationIndex + 1, possibleConfigIDs.Count) : 0;
 			return possibleConfigIDs[randomNationIndex];
 		}
 
