@@ -103,9 +103,9 @@ namespace ElveNo
                     PlayerPersonalityText.GetComponent<TextMeshProUGUI>().text = personalityName;
                 }
             }
-            else
+            else if (PlayerPersonalityText != null)
             {
-                // Unlike the AI branch, this assumes PlayerPersonalityText is assigned.
+                // As in the AI branch, a missing PlayerPersonalityText is skipped.
                 PlayerPersonalityText.GetComponent<TextMeshProUGUI>().text = "";
             }
 
