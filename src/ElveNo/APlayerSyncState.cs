@@ -52,25 +52,25 @@ namespace ElveNo
             // current general state
             CurrentTech = st.CurrentTech;
             // This assigns the player's own list, so the sort reorders st.Unlocks in place; the
-            // same holds for the other assigned lists below.
+            // same holds for MovementTypeOverrides and UpkeepKeys below.
             Unlocks = st.Unlocks;
             Unlocks.Sort();
 
             // SpecAges is not sorted while SpecNames is, so after the name sort the two lists no
             // longer line up by index.
             SpecAges = st.SpecAges;
-            SpecNames = st.SpecNames;
+            SpecNames = new List<string>(st.SpecNames);
             SpecNames.Sort();
 
-            PlayerMessages = st.PlayerMessages;
+            PlayerMessages = new List<string>(st.PlayerMessages);
 
             // for serialization compatibility, we have to do something about the new | delimiter
             // safer way would be to base64 encode the string, but this next hack is good enough
             // replace anything we find with a ?
             for(int mi = 0; mi < PlayerMessages.Count; mi++)
             {
-                // The replace writes back into st.PlayerMessages, since that list is shared, so
-                // the player's messages lose any '|' as well.
+                // The replace writes into this snapshot's own copy, so the player's messages
+                // keep any '|'.
                 string fixText = PlayerMessages[mi].Replace('|', '?');
                 PlayerMessages[mi] = fixText;
             }
