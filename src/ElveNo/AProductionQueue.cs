@@ -63,7 +63,7 @@ namespace ElveNo
         /// <summary>
         /// Turns are computed as ceil((cost - (progress + one-time income)) / predicted income) and
         /// clamped to at least 1. Example: cost 50, progress 10, one-time 5, income 10 gives
-        /// ceil(3.5) = 4. Zero income is not guarded here, unlike the overload below.
+        /// ceil(3.5) = 4. Zero income reports -1 turns, like the overload below.
         /// </summary>
         public void GetProductionProgress(AEntityInfo ei, out float prodPts, out float prodPtsNeeded, out float prodPtsIncomePredicted, out int prodTurns)
         {
@@ -79,8 +79,12 @@ namespace ElveNo
 
             float remCost = prodPtsNeeded - (prodPts + oneTimeIncome);
 
-            // A zero income makes the division infinite or NaN, so the clamp below does not give a
-            // meaningful count in that case.
+            // A zero income reports -1 turns instead of dividing by zero.
+            if (predNetProduction == 0)
+            {
+                prodTurns = -1;
+                return;
+            }
             prodTurns = Mathf.CeilToInt(remCost / (float)(predNetProduction)); // if the income is 0, we return a negative turns left
             
             if (prodTurns < 1)
@@ -389,7 +393,7 @@ namespace ElveNo
         //Function used to insert additional entities into the build queue, queue item X will be pushed to X + 1. everything will be cleared down the line that does not fit into the sockets
         public void AddToProductionQueue(string entID, int socketIndex)
         {
-            if (socketIndex < 0 || socketIndex > 2)
+            if (socketIndex < 0 || socketIndex > 1)
             {
                 ALogger.LogWarning(string.Format("Invalid production queue index {0}!", socketIndex));
                 return;
