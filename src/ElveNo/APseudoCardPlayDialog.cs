@@ -77,7 +77,8 @@ namespace ElveNo
 
         public void SetCardImage(Sprite imageSprite)
         {
-            CardImage.SetActive(false);
+            SafeSetup();
+            CardImage.SetActive(true);
             CardImage.GetComponent<Image>().sprite = imageSprite;
         }
 
