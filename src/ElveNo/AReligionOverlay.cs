@@ -408,7 +408,7 @@ namespace ElveNo
                 }
                 else
                 {
-                    if (NextPotentialColorIndex > PotentialColors.Count)
+                    if (NextPotentialColorIndex >= PotentialColors.Count)
                     {
                         NextPotentialColorIndex = 1;
                     }
