@@ -282,10 +282,10 @@ namespace ElveNo
                 else
                 {// set a new convert value range
                     // Example: 2 available at 1.5 per output gives adjAmount 1.33, 1 output, and
-                    // ceil(1.33*1.5) = 2 inputs consumed.
+                    // ceil(1*1.5) = 2 inputs consumed.
                     float adjAmount = amtAvail / requiredForOneFinished;
                     float adjFinishedVal = Mathf.Floor(adjAmount);
-                    float adjWorkedAmt = Mathf.Ceil(adjAmount * requiredForOneFinished);
+                    float adjWorkedAmt = Mathf.Ceil(adjFinishedVal * requiredForOneFinished);
 
                     convertAmount = adjWorkedAmt;
 
