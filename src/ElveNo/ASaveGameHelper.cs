@@ -325,6 +325,11 @@ namespace ElveNo
                 stream.Close();
                 ALogger.LogWarning("Unable to deserialize ASaveGameInfo file: " + exc.Message);
             }
+            catch (InvalidOperationException exc)
+            {
+                stream.Close();
+                ALogger.LogWarning("Unable to deserialize ASaveGameInfo file: " + exc.Message);
+            }
             return null;
         }
 
@@ -632,7 +637,7 @@ namespace ElveNo
         //-----------------------------------------------------------------------------
         protected static void UploadSaveToPRILALIOCloud(ACloudSavePair cloudSavePair)
         {
-            AParadoxSDKManager.Instance.UploadFileToCloud(cloudSavePair.SaveFile.LocalPath, cloudSavePair.SaveFile.RemotePath, OnPRILALIOCloudUploadResponse, ASaveGameHelper.cPendingSaveData);
+            AParadoxSDKManager.Instance.UploadFileToCloud(cloudSavePair.SaveFile.LocalPath, cloudSavePair.SaveFile.RemotePath, result => { if (PendingCloudSavePair == null || ReferenceEquals(PendingCloudSavePair, cloudSavePair)) OnPRILALIOCloudUploadResponse(result); }, ASaveGameHelper.cPendingSaveData);
 
             UpdateHotseatSaveUI(AStringTable.Instance.GetString("UI-HotSeatSave-UploadingSave"), false, false);
         }
@@ -640,7 +645,7 @@ namespace ElveNo
         //-----------------------------------------------------------------------------
         protected static void UploadSaveInfoToPRILALIOCloud(ACloudSavePair cloudSavePair)
         {
-            AParadoxSDKManager.Instance.UploadFileToCloud(cloudSavePair.InfoFile.LocalPath, cloudSavePair.InfoFile.RemotePath, OnPRILALIOCloudUploadResponse, ASaveGameHelper.cPendingInfoData);
+            AParadoxSDKManager.Instance.UploadFileToCloud(cloudSavePair.InfoFile.LocalPath, cloudSavePair.InfoFile.RemotePath, result => { if (PendingCloudSavePair == null || ReferenceEquals(PendingCloudSavePair, cloudSavePair)) OnPRILALIOCloudUploadResponse(result); }, ASaveGameHelper.cPendingInfoData);
 
             UpdateHotseatSaveUI(AStringTable.Instance.GetString("UI-HotSeatSave-UploadingSaveInfo"), false, false);
         }
@@ -744,8 +749,8 @@ namespace ElveNo
                     {
                         cloudSavePair = serializer.Deserialize(stream) as ACloudSavePair;
                     }
-                    // When OpenRead or Deserialize throws a non-IO exception, the stream is not
-                    // closed here and the exception propagates to the caller.
+                    // A file that cannot be read or deserialized is logged below; any other
+                    // exception leaves the stream open and propagates to the caller.
                     stream.Close();
                 }
                 catch (IOException exc)
@@ -755,6 +760,11 @@ namespace ElveNo
                     {
                         stream.Close();
                     }
+                }
+                catch (InvalidOperationException exc)
+                {
+                    stream.Close();
+                    ALogger.LogWarning("Error serializing pending upload file: " + pendingUploadDataFilepath + ": Error: " + exc.Message);
                 }
             }
             else
