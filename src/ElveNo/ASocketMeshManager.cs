@@ -139,7 +139,7 @@ namespace ElveNo
         public ASocketMeshEntry GetEntry(string socketMeshID)
         {
             ASocketMeshEntry output;
-            if (SocketMeshes.TryGetValue(socketMeshID, out output))
+            if (socketMeshID != null && SocketMeshes.TryGetValue(socketMeshID, out output))
             {
                 return output;
             }
