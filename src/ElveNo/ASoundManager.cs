@@ -530,7 +530,10 @@ namespace ElveNo
             AudioSource audioSource = audioSourceObj.GetComponent<AudioSource>();
 
             if (fadeOutDuration == 0.0f)
+            {
+                audioSource.DOKill();
                 audioSource.Stop();
+            }
             else
                 DOTweenModuleAudio.DOFade(audioSource, 0.0f, fadeOutDuration);
         }
@@ -546,8 +549,11 @@ namespace ElveNo
             AudioClip clip = GetCustomizedAudioClip(evType, customName, out sem, out resolvedEventName, out numVariants, false, eraName);
 
             // Stopping with zero fade also ends any fade-out still running from an earlier stop,
-            // since Stop halts playback.
+            // since it kills the source's tweens before halting playback.
             StopLoopedSound(audioSourceObj, 0.0f); // Stop any currently playing
+
+            if (sem == null)
+                return;
 
             AudioSource audioSource = audioSourceObj.GetComponent<AudioSource>();
 

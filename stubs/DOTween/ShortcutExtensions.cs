@@ -39,6 +39,12 @@ namespace DG.Tweening
             return Tweener.StartNow(null);
         }
 
+        // Headless tweens end as they start, so none is left running to kill.
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return 0;
+        }
+
         private static Vector3 Snap(Vector3 value, bool snapping)
         {
             if (!snapping)
