@@ -303,7 +303,7 @@ namespace ElveNo
             Vector3 toPosition = positionB - positionA;
 
             // The distance per segment, in the range [0, 1]
-            float segmentDistance = 1.0f / (GetSplinePointCount() - 1);
+            float segmentDistance = 1.0f / (IsLooped ? GetSplinePointCount() : GetSplinePointCount() - 1);
 
             // Project the test position onto the segment to calculate the hit distance
             float projectedDistance = Mathf.Clamp01(Vector3.Dot(position - positionA, toPosition.normalized) / toPosition.magnitude);
@@ -373,7 +373,7 @@ namespace ElveNo
             }
             else
             {
-                fraction = Mathf.Clamp01(distance) * (GetSplinePointCount() - 1);
+                fraction = Mathf.Clamp01(distance) * (IsLooped ? GetSplinePointCount() : GetSplinePointCount() - 1);
                 previousIndex = (int)fraction;
                 fraction -= previousIndex;
             }
