@@ -114,8 +114,9 @@ namespace ElveNo
                         StringTable.Add(key, val);
                     }
                 }
-                else
+                else if (!string.IsNullOrEmpty(key))
                 {
+                    StringTable.Remove(key);
                     if (UnresolvedImports.ContainsKey(key))
                     {
                         UnresolvedImports.Remove(key);
