@@ -189,9 +189,11 @@ namespace ElveNo
 			}
 
 			bool showHotkeyButtons = picked && tabPair.EnableHotkeyButtons;
-			// Called for every tab that changes state, so the last call decides whether hotkey
-			// buttons show.
-			AOptionsDialog.Instance.SetHotkeyButtonsActive(showHotkeyButtons);
+			// Only the picked tab decides whether hotkey buttons show.
+			if (picked)
+			{
+				AOptionsDialog.Instance.SetHotkeyButtonsActive(showHotkeyButtons);
+			}
 		}
 
 		/// <summary>
