@@ -148,6 +148,7 @@ namespace ElveNo
 				return false;
 			}
 
+			TempInstanceObjects.Clear();
 			instancedObj = TempInstanceObjects;
 			return SpawnDecorItem(worldPos, parentObj, ref instancedObj);
 		}
@@ -368,6 +369,12 @@ namespace ElveNo
 
 			AWeightedValueTable<string> wvt = GetOrCreatePrefabEntriesWeightedValueTable();
 
+			if (wvt == null)
+			{
+				ALogger.LogWarning(string.Format("invalid weight table for decor from parent {0}", parentObj));
+				return false;
+			}
+
 			float totalW = wvt.GetTotalWeight();
 
 			if (totalW <= 0f)
@@ -441,7 +448,7 @@ namespace ElveNo
 			// parent's lossy scale.
 			baseNodeMat *= transMat;
 
-			// Capacity is set to the mesh count although the list may already hold entries; Add
+			// Capacity is set to the mesh count; both callers pass an empty list, and Add
 			// grows it as needed.
 			meshInstances.Capacity = decorObj.MeshesToInstance.Count;
 
