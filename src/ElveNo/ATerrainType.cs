@@ -593,7 +593,9 @@ namespace ElveNo {
 
     private float GetContourNoiseStrength(Vector3 worldPos, ALocation atLoc, ALocation adjLoc, float adjDistance) {
       FastNoiseUnity contourNoise;
-      GetContourNoise(out contourNoise);
+      if (!GetContourNoise(out contourNoise)) {
+        return 0f;
+      }
       Vector2 uv01 = AMeshTerrain.Instance.GetNoiseFractionFromWorldPos(worldPos);
       float noiseVal = ABiomeLayer.ConvertNoiseRange(contourNoise.fastNoise.GetNoise(uv01.x, uv01.y));
       // A null adjacent location returns the raw noise unscaled.
@@ -629,7 +631,7 @@ namespace ElveNo {
       seed ^= (31337 * atLoc.TileCoord.Y);
       seed = seed * seed * seed * 60493;
       seed = (seed >> 13) ^ seed;
-      atLoc.ContourVariation = seed % ContourVariations;
+      atLoc.ContourVariation = ((seed % ContourVariations) + ContourVariations) % ContourVariations;
     }
 
     private float GetContourTextureStrength(Vector3 worldPos, Vector3 refPos, int contourVariation) {
@@ -692,7 +694,7 @@ namespace ElveNo {
 
     public float GetTerrainHeight(bool isInTransition, int edgeDir, AAdjacentData adjData, Vector3 worldPos, ALocation useLoc, Vector3 refPos) {
       ALocation adjLoc = adjData.AdjLoc;
-      Vector3 adjRef = adjLoc.transform.position;
+      Vector3 adjRef = adjLoc != null ? adjLoc.transform.position : Vector3.zero;
       float adjDist = adjData.AdjDist;
       bool isOverflowEdge = adjData.IsOverflowEdge;
       float baseVal = GetTerrainHeightForLocation(useLoc, refPos, adjLoc, worldPos, adjDist, edgeDir);
