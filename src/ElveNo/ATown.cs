@@ -69,7 +69,10 @@ namespace ElveNo
 			}
 
 			AEntityBuilding town = GetTownSpecializationBuilding();
-			town.DestroyEntity(false, false, true, false);
+			if(town != null)
+			{
+				town.DestroyEntity(false, false, true, false);
+			}
 		}
 
 		// Performs all necessary sanity checks, returns true if all good
@@ -274,6 +277,10 @@ namespace ElveNo
 			List<string> outlist = new List<string>();
 
 			AEntityBuilding specBuilding = GetTownSpecializationBuilding(true);
+			if(specBuilding == null)
+			{
+				return outlist;
+			}
 			List<string> allEnab = specBuilding.GetComponent<AGameData>().GetMultiValString(cEnableTileImprovement);
 			foreach(var enab in allEnab)
 			{
