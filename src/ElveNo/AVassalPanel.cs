@@ -253,6 +253,7 @@ namespace ElveNo
 			}
 			else {
 				IntegrationCompleteButton.SetActive(false);
+				IntegrationCompleteButtonInvalid.SetActive(false);
 				IntegrationMeterPanel.SetActive(true);
 				// The preview fill shows progress after one more turn of change.
 				float potentialChange = curIntegrationProgress + curIntegrationChangePerTurn;
@@ -439,8 +440,10 @@ namespace ElveNo
 			caretRectTransform.offsetMin = new Vector2(0f, caretRectTransform.offsetMin.y);
 			caretRectTransform.offsetMax = new Vector2(0f, caretRectTransform.offsetMax.y);
 
-			//still set the textual display immediately regardless, as it will not update until the response comes in
-			RegionNameLabel.GetComponent<TMP_Text>().text = inputString;
+			//still set a non-empty name on the textual display immediately, as it will not update until the response comes in
+			if(!string.IsNullOrEmpty(inputString)) {
+				RegionNameLabel.GetComponent<TMP_Text>().text = inputString;
+			}
 			RegionNameLabel.GetComponent<TMP_Text>().enabled = true;
 			RegionNameInputField.SetActive(false);
 			RegionRenameButton.SetActive(true);
