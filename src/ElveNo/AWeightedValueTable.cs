@@ -151,6 +151,9 @@ namespace ElveNo {
             List<T> maxEntries = GetTopWeightedEntries();
             // The upper bound is exclusive, used as a list index; an empty table gives an empty
             // list to pick from.
+            if (maxEntries.Count == 0) {
+                return default(T);
+            }
             int r = AMath.GetRandomRangeInt(AGame.Instance.GameRand, 0, maxEntries.Count);
             return maxEntries[r];
         }
@@ -160,6 +163,9 @@ namespace ElveNo {
         /// <returns></returns>
         public T PickFromTopWeight(System.Random sysRand) {
             List<T> maxEntries = GetTopWeightedEntries();
+            if (maxEntries.Count == 0) {
+                return default(T);
+            }
             int r = AMath.GetRandomRangeInt(sysRand, 0, maxEntries.Count);
             return maxEntries[r];
         }
