@@ -85,8 +85,8 @@ namespace PRILALIO.SDK.Contracts
 		{
 			if(b != null)
 			{
-				// A null Error on the left throws here instead of returning false.
-				if(a.SubCategory.GetType() != b.GetType())
+				// A null Error on the left returns false.
+				if((object)a == null || a.SubCategory.GetType() != b.GetType())
 				{
 					return false;
 				}
@@ -100,7 +100,7 @@ namespace PRILALIO.SDK.Contracts
 		{
 			if(b != null)
 			{
-				if(a.SubCategory.GetType() != b.GetType())
+				if((object)a == null || a.SubCategory.GetType() != b.GetType())
 				{
 					return true;
 				}
@@ -114,7 +114,7 @@ namespace PRILALIO.SDK.Contracts
 		{
 			if(a != null)
 			{
-				if(b.SubCategory.GetType() != a.GetType())
+				if((object)b == null || b.SubCategory.GetType() != a.GetType())
 				{
 					return false;
 				}
@@ -128,7 +128,7 @@ namespace PRILALIO.SDK.Contracts
 		{
 			if(a != null)
 			{
-				if(b.SubCategory.GetType() != a.GetType())
+				if((object)b == null || b.SubCategory.GetType() != a.GetType())
 				{
 					return true;
 				}
