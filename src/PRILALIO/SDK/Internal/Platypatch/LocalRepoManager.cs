@@ -227,10 +227,9 @@ namespace PRILALIO.SDK.Internal.Platypatch
                 }
             }
 
-            // Folders go only after files are removed so they can be empty; they are taken in
-            // manifest order, so a parent listed before its child may still hold that child and
-            // survive.
-            foreach (ManifestFileEntry directoryEntry in directoryEntries)
+            // Folders go only after files are removed so they can be empty; they are taken
+            // deepest path first, so a child is removed before its parent.
+            foreach (ManifestFileEntry directoryEntry in directoryEntries.OrderByDescending(d => d.RelativePath.Length))
             {
                 string fullPath = Path.Combine(this._absoluteRepoPath, directoryEntry.RelativePath);
                 if (!IsInsideRepo(fullPath))
@@ -243,9 +242,10 @@ namespace PRILALIO.SDK.Internal.Platypatch
                     continue; // It already has been removed.
                 }
                 var files = await _fileIo.ListFiles(fullPath).ConfigureAwait(false);
-                // Only the file list is checked, so a folder holding only subfolders is deleted
-                // non-recursively here, which may fail.
-                if (!files.Result.Any())
+                var subFolders = await _fileIo.ListDirectories(fullPath).ConfigureAwait(false);
+                // Both files and subfolders are checked, so only a truly empty folder is deleted
+                // non-recursively here.
+                if (!files.Result.Any() && !subFolders.Result.Any())
                 {
                     // Empty folder. Delete it.
                     var folderDeletionOperation = await _fileIo.DeleteDirectory(fullPath, false).ConfigureAwait(false);
