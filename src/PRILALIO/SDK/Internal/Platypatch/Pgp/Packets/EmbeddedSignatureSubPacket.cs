@@ -9,13 +9,13 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp.Packets {
         }
 
         protected override void ParseInternal(BinaryReader reader) {
-            // Read in the packet tag
-            TagType type = (TagType)reader.ReadByte();
+            // The subpacket body is a complete signature packet body without a packet header
+            TagType type = TagType.Signature;
 
-            // Read int he length
-            byte length = reader.ReadByte();
+            byte[] body = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
-            byte[] body = reader.ReadBytes(length);
+            // The length is the remaining body
+            uint length = (uint)body.Length;
 
             Signature = new SignaturePacket(type, length, body);
            
