@@ -86,7 +86,7 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp.Packets
 
             // The hashed area is searched first, so an issuer there wins over one in the unhashed
             // area.
-            var issuerSubPacket = HashedSubpacketDataSet.OfType<IssuerSubPacket>().FirstOrDefault() ?? UnhashedSubpacketDataSet.OfType<IssuerSubPacket>().FirstOrDefault();
+            var issuerSubPacket = HashedSubpacketDataSet?.OfType<IssuerSubPacket>().FirstOrDefault() ?? UnhashedSubpacketDataSet?.OfType<IssuerSubPacket>().FirstOrDefault();
             IssuerKey = issuerSubPacket?.SignerkeyIdString;
         }
 
@@ -100,32 +100,43 @@ namespace PRILALIO.SDK.Internal.Platypatch.Pgp.Packets
             var index = 0;
             while (index < count)
             {
-                // One-byte length that includes the type byte, so a length of 9 means a type byte
-                // and 8 body bytes.
+                // Length that includes the type byte, so a length of 9 means a type byte and 8 body
+                // bytes; first octets of 192 and above use the two- or five-octet forms.
                 var length = reader.ReadByte();
                 index++;
+                int subpacketLength = length;
+                if (length >= 192 && length < 255)
+                {
+                    subpacketLength = ((length - 192) << 8) + reader.ReadByte() + 192;
+                    index++;
+                }
+                else if (length == 255)
+                {
+                    subpacketLength = (reader.ReadByte() << 24) | (reader.ReadByte() << 16) | (reader.ReadByte() << 8) | reader.ReadByte();
+                    index += 4;
+                }
 
                 var type = (SignatureSubPacketType) reader.ReadByte();
                 index++;
 
-                // Adds the body size to the two header bytes already counted, so index tracks the
-                // bytes consumed.
-                index += length - 1;
+                // Adds the body size to the length and type bytes already counted, so index tracks
+                // the bytes consumed.
+                index += subpacketLength - 1;
 
-                var body = reader.ReadBytes(length - 1);
+                var body = reader.ReadBytes(subpacketLength - 1);
 
                 // Types without a case are read and dropped, which keeps the stream aligned for
                 // the next subpacket.
                 switch (type)
                 {
                     case SignatureSubPacketType.SignatureCreationTime:
-                        packets.Add(new SignatureCreationTimeSubPacket(type, length, body));
+                        packets.Add(new SignatureCreationTimeSubPacket(type, (uint)subpacketLength, body));
                         break;
                     case SignatureSubPacketType.Issuer:
-                        packets.Add(new IssuerSubPacket(type, length, body));
+                        packets.Add(new IssuerSubPacket(type, (uint)subpacketLength, body));
                         break;
                     case SignatureSubPacketType.EmbeddedSignature:
-                        packets.Add(new EmbeddedSignatureSubPacket(type, length, body));
+                        packets.Add(new EmbeddedSignatureSubPacket(type, (uint)subpacketLength, body));
                         break;
                 }
             }
