@@ -156,9 +156,9 @@ namespace PRILALIO.SDK.Internal.Util
         {
             int attributes = NativeMethods.GetFileAttributesW(GetLongPath(path));
             // A result of -1 means the attributes could not be read, so the path counts as absent;
-            // bit 32 is the archive flag, so a file without it is not reported here.
+            // any path without the directory flag (bit 16) is a file.
             return attributes != -1 &&
-                   (attributes & 32) == 32;
+                   (attributes & 16) == 0;
         }
         
         private bool LongPathDirectoryExists(string path)
@@ -208,7 +208,10 @@ namespace PRILALIO.SDK.Internal.Util
                 var subDirectories = GetLongPathDirectories(path);
                 foreach (var directory in subDirectories)
                 {
-                    DeleteLongPathDirectory(directory, recursive);
+                    // A junction or symbolic link (bit 1024) is removed itself rather than walked into.
+                    int attributes = NativeMethods.GetFileAttributesW(GetLongPath(directory));
+                    bool isReparsePoint = attributes != -1 && (attributes & 1024) != 0;
+                    DeleteLongPathDirectory(directory, recursive && !isReparsePoint);
                 }
             }
             
@@ -310,7 +313,8 @@ namespace PRILALIO.SDK.Internal.Util
         private Stream CreateLongPathFileStream(string path, FileMode fileMode, FileAccess fileAccess, FileShare fileShare)
         {
             // Append becomes OpenOrCreate because it is not a native creation disposition; the
-            // stream then starts at offset 0, not at the end.
+            // stream is then moved to the end.
+            bool append = fileMode == FileMode.Append;
             if (fileMode == FileMode.Append)
             {
                 fileMode = FileMode.OpenOrCreate;
@@ -325,7 +329,12 @@ namespace PRILALIO.SDK.Internal.Util
                 throw new IOException();
             }
             
-            return new FileStream(FileHandle, fileAccess);
+            var stream = new FileStream(FileHandle, fileAccess);
+            if (append)
+            {
+                stream.Seek(0, SeekOrigin.End);
+            }
+            return stream;
         }
 
         private bool IsLongPath(string path)
