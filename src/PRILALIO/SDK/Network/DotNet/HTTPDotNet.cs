@@ -229,9 +229,8 @@ namespace PRILALIO.SDK.Network.DotNet
                 }
             }
 
-            // Only JSON bodies are logged, and only when Body was set; a JSON Content-Type with a
-            // null Body would fail in GetString.
-            if (contentTypeJson)
+            // Only JSON bodies are logged, and only when Body was set.
+            if (contentTypeJson && prilalioRequest.Body != null)
             {
                 LogI("==Request Body==", LogLevel.L1_Debug);
                 LogI(Encoding.UTF8.GetString(prilalioRequest.Body), LogLevel.L1_Debug);
@@ -317,36 +316,36 @@ namespace PRILALIO.SDK.Network.DotNet
         public override async Task<Response> GET(string url, Request request = null,
             CancellationToken cancellationToken = default)
         {
-            // The cancellation token is not passed on, so REST only applies its own timeout here.
-            return await REST(url, RESTMethod.GET, request)
+            // The cancellation token is passed on; REST also applies its own timeout.
+            return await REST(url, RESTMethod.GET, request, cancellationToken)
                 .ConfigureAwait(false);
         }
 
         public override async Task<Response> PUT(string url, Request request,
             CancellationToken cancellationToken = default)
         {
-            return await REST(url, RESTMethod.PUT, request)
+            return await REST(url, RESTMethod.PUT, request, cancellationToken)
                 .ConfigureAwait(false);
         }
 
         public override async Task<Response> POST(string url, Request request,
             CancellationToken cancellationToken = default)
         {
-            return await REST(url, RESTMethod.POST, request)
+            return await REST(url, RESTMethod.POST, request, cancellationToken)
                 .ConfigureAwait(false);
         }
 
         public override async Task<Response> DELETE(string url, Request request = null,
             CancellationToken cancellationToken = default)
         {
-            return await REST(url, RESTMethod.DELETE, request)
+            return await REST(url, RESTMethod.DELETE, request, cancellationToken)
                 .ConfigureAwait(false);
         }
 
         public override async Task<Response> PATCH(string url, Request request = null,
             CancellationToken cancellationToken = default)
         {
-            return await REST(url, RESTMethod.PATCH, request)
+            return await REST(url, RESTMethod.PATCH, request, cancellationToken)
                 .ConfigureAwait(false);
         }
 
@@ -363,7 +362,7 @@ namespace PRILALIO.SDK.Network.DotNet
             // memory.
             if (downloadChunkHandler == null || downloadChunkHandler.Stream == null)
             {
-                return await GET(url, request)
+                return await GET(url, request, cancellationToken)
                     .ConfigureAwait(false);
             }
 
@@ -413,9 +412,9 @@ namespace PRILALIO.SDK.Network.DotNet
                     {
                         var buffer = new byte[32768];
                         int bytesRead;
-                        // Reads use only the caller's token, so the download timeout no longer
-                        // applies once the body is streaming.
-                        while ((bytesRead = await remoteStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)
+                        // Reads use the linked token, so the download timeout also applies while
+                        // the body is streaming.
+                        while ((bytesRead = await remoteStream.ReadAsync(buffer, 0, buffer.Length, token)
                                    .ConfigureAwait(false)) != 0)
                         {
                             downloadChunkHandler.HandleBytes(buffer, bytesRead);
@@ -472,7 +471,7 @@ namespace PRILALIO.SDK.Network.DotNet
             // Without a handler or stream, the upload is a plain PUT of Body.
             if (uploadChunkHandler == null || uploadChunkHandler.Stream == null)
             {
-                return await PUT(url, request)
+                return await PUT(url, request, cancellationToken)
                     .ConfigureAwait(false);
             }
 
