@@ -73,7 +73,7 @@ namespace PRILALIO.SDK.Util
             {
                 return (builderEvents as List<JsonEventBuilder>).ToJsonEventsList();
             }
-            else if (typeof(T).IsSubclassOf(typeof(KeyValueEvent)))
+            else if (typeof(KeyValueEvent).IsAssignableFrom(typeof(T)))
             {
                 return builderEvents.TransformV2EventsToV3Format();
             }
