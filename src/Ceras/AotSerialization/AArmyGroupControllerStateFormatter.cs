@@ -83,7 +83,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyGroupControllerState throwAway = default;
+			ElveNo.AArmyGroupControllerState throwAway = (ElveNo.AArmyGroupControllerState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyGroupControllerState));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

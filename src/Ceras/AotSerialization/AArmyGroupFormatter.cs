@@ -160,7 +160,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyGroup throwAway = default;
+			ElveNo.AArmyGroup throwAway = (ElveNo.AArmyGroup)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyGroup));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

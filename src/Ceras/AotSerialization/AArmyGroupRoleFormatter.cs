@@ -91,7 +91,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyGroupRole throwAway = default;
+			ElveNo.AArmyGroupRole throwAway = (ElveNo.AArmyGroupRole)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyGroupRole));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

@@ -72,7 +72,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyGroupSubtask throwAway = default;
+			ElveNo.AArmyGroupSubtask throwAway = (ElveNo.AArmyGroupSubtask)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyGroupSubtask));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

@@ -119,7 +119,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyGroupTask throwAway = default;
+			ElveNo.AArmyGroupTask throwAway = (ElveNo.AArmyGroupTask)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyGroupTask));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

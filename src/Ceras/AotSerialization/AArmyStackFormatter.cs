@@ -101,7 +101,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.AArmyStack throwAway = default;
+			ElveNo.AArmyStack throwAway = (ElveNo.AArmyStack)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AArmyStack));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

@@ -67,7 +67,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			ABiomeDataParam dummy = null;
+			ABiomeDataParam dummy = (ABiomeDataParam)RuntimeHelpers.GetUninitializedObject(typeof(ABiomeDataParam));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

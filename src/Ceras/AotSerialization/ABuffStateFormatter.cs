@@ -121,7 +121,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			ABuffState dummy = null;
+			ABuffState dummy = (ABuffState)RuntimeHelpers.GetUninitializedObject(typeof(ABuffState));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

@@ -207,7 +207,7 @@ namespace Ceras.AotSerialization
     public void Skip(byte[] buffer, ref int offset)
     {
       // Nothing read here is kept; the point is only to move offset past one whole stored record.
-      ElveNo.ACardRequirement value = default;
+      ElveNo.ACardRequirement value = (ElveNo.ACardRequirement)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACardRequirement));
       Deserialize(buffer, ref offset, ref value);
     }
 

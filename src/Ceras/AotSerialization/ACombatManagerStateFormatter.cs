@@ -66,7 +66,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ACombatManagerState value = null;
+			ACombatManagerState value = (ACombatManagerState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ACombatManagerState));
 			Deserialize(buffer, ref offset, ref value);
 		}
 

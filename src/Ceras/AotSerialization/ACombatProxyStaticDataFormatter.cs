@@ -71,7 +71,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ACombatProxyStaticData throwAway = default;
+			ElveNo.ACombatProxyStaticData throwAway = (ElveNo.ACombatProxyStaticData)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACombatProxyStaticData));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

@@ -119,7 +119,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataAlert throwAway = default;
+			ElveNo.ADataAlert throwAway = (ElveNo.ADataAlert)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADataAlert));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

@@ -110,7 +110,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			ADeck dummy = null;
+			ADeck dummy = (ADeck)RuntimeHelpers.GetUninitializedObject(typeof(ADeck));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

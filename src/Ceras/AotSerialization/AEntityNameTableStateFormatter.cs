@@ -91,7 +91,7 @@ namespace Ceras.AotSerialization
     /// </summary>
     public void Skip(byte[] buffer, ref int offset)
     {
-        ElveNo.AEntityNameTableState workaround = null;
+        ElveNo.AEntityNameTableState workaround = (ElveNo.AEntityNameTableState)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AEntityNameTableState));
         ((IFormatter<ElveNo.AEntityNameTableState>)this).Deserialize(buffer, ref offset, ref workaround);
     }
     /// <summary>

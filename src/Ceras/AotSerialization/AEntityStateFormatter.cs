@@ -151,7 +151,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AEntityState dummy = null;
+			AEntityState dummy = (AEntityState)RuntimeHelpers.GetUninitializedObject(typeof(AEntityState));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

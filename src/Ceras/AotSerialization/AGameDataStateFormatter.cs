@@ -70,7 +70,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AGameDataState dummy = null;
+			AGameDataState dummy = (AGameDataState)RuntimeHelpers.GetUninitializedObject(typeof(AGameDataState));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

@@ -83,7 +83,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AGameResultLog dummy = null;
+			AGameResultLog dummy = (AGameResultLog)RuntimeHelpers.GetUninitializedObject(typeof(AGameResultLog));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

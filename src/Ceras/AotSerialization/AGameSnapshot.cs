@@ -322,7 +322,7 @@ namespace Ceras.AotSerialization
 
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.ATagDict value = null;
+      ElveNo.ATagDict value = (ElveNo.ATagDict)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ATagDict));
       Deserialize(buffer, ref offset, ref value);
     }
 
@@ -433,7 +433,7 @@ namespace Ceras.AotSerialization
 
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.AGameSnapshot value = null;
+      ElveNo.AGameSnapshot value = (ElveNo.AGameSnapshot)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AGameSnapshot));
       Deserialize(buffer, ref offset, ref value);
     }
 
@@ -500,7 +500,7 @@ namespace Ceras.AotSerialization
 
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.AHierarchicalDebugDataNode_Message value = null;
+      ElveNo.AHierarchicalDebugDataNode_Message value = (ElveNo.AHierarchicalDebugDataNode_Message)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AHierarchicalDebugDataNode_Message));
       Deserialize(buffer, ref offset, ref value);
     }
 
@@ -605,7 +605,7 @@ namespace Ceras.AotSerialization
 
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.AGameSnapshot_TurnSnapshot value = null;
+      ElveNo.AGameSnapshot_TurnSnapshot value = (ElveNo.AGameSnapshot_TurnSnapshot)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AGameSnapshot_TurnSnapshot));
       Deserialize(buffer, ref offset, ref value);
     }
 
@@ -672,7 +672,7 @@ namespace Ceras.AotSerialization
 
     public void Skip(byte[] buffer, ref int offset)
     {
-      ElveNo.AGameSnapshot_Event value = null;
+      ElveNo.AGameSnapshot_Event value = (ElveNo.AGameSnapshot_Event)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AGameSnapshot_Event));
       Deserialize(buffer, ref offset, ref value);
     }
 

@@ -80,7 +80,7 @@ namespace Ceras.AotSerialization
     public void Skip(byte[] buffer, ref int offset)
     {
       // The value is read and thrown away, only to move offset past a whole stored node.
-      ElveNo.AHierarchicalDebugDataNode_AIScore value = default;
+      ElveNo.AHierarchicalDebugDataNode_AIScore value = (ElveNo.AHierarchicalDebugDataNode_AIScore)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AHierarchicalDebugDataNode_AIScore));
       Deserialize(buffer, ref offset, ref value);
     }
 

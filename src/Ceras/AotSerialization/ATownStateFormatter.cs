@@ -62,7 +62,7 @@ namespace Ceras.AotSerialization
 
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ATownState throwAway = default;
+			ElveNo.ATownState throwAway = (ElveNo.ATownState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ATownState));
 			Deserialize(buffer, ref offset, ref throwAway);
 		}
 

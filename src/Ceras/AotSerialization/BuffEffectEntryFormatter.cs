@@ -76,7 +76,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			BuffEffectEntry dummy = null;
+			BuffEffectEntry dummy = (BuffEffectEntry)RuntimeHelpers.GetUninitializedObject(typeof(BuffEffectEntry));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

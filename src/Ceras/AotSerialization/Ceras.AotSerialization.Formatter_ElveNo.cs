@@ -121,7 +121,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.ARoadTrackerEntry dummy = null;
+			ElveNo.ARoadTrackerEntry dummy = (ElveNo.ARoadTrackerEntry)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ARoadTrackerEntry));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -186,7 +186,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.ADecorRemovalZoneState dummy = null;
+			ElveNo.ADecorRemovalZoneState dummy = (ElveNo.ADecorRemovalZoneState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADecorRemovalZoneState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -252,7 +252,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.ALooseMeshState dummy = null;
+			ElveNo.ALooseMeshState dummy = (ElveNo.ALooseMeshState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ALooseMeshState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -552,7 +552,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.APendingEventInfo dummy = null;
+			ElveNo.APendingEventInfo dummy = (ElveNo.APendingEventInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.APendingEventInfo));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -596,7 +596,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.AHierarchicalDebugCollection dummy = null;
+			ElveNo.AHierarchicalDebugCollection dummy = (ElveNo.AHierarchicalDebugCollection)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AHierarchicalDebugCollection));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -713,7 +713,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			ElveNo.AWeightedValueTable<System.String> dummy = null;
+			ElveNo.AWeightedValueTable<System.String> dummy = (ElveNo.AWeightedValueTable<System.String>)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AWeightedValueTable<System.String>));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)

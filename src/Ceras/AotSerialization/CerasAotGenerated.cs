@@ -180,7 +180,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameSnapshot_PerTurnCityInfo tmp = null;
+            AGameSnapshot_PerTurnCityInfo tmp = (AGameSnapshot_PerTurnCityInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_PerTurnCityInfo));
             Deserialize(buffer, ref offset, ref tmp);
         }
         /// <summary>
@@ -254,7 +254,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameSnapshot_TownInfo tmp = null;
+            AGameSnapshot_TownInfo tmp = (AGameSnapshot_TownInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_TownInfo));
             Deserialize(buffer, ref offset, ref tmp);
         }
         public void SetMapping(List<CpgVersioningMapEntry> mapping)
@@ -322,7 +322,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameSnapshot_PerTurnOutpostInfo tmp = null;
+            AGameSnapshot_PerTurnOutpostInfo tmp = (AGameSnapshot_PerTurnOutpostInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_PerTurnOutpostInfo));
             Deserialize(buffer, ref offset, ref tmp);
         }
         public void SetMapping(List<CpgVersioningMapEntry> mapping)
@@ -458,7 +458,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameSnapshot_PerTurnVassalInfo tmp = null;
+            AGameSnapshot_PerTurnVassalInfo tmp = (AGameSnapshot_PerTurnVassalInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_PerTurnVassalInfo));
             Deserialize(buffer, ref offset, ref tmp);
         }
         public void SetMapping(List<CpgVersioningMapEntry> mapping)
@@ -528,7 +528,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AEntityInfoEntry tmp = null;
+            AEntityInfoEntry tmp = (AEntityInfoEntry)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AEntityInfoEntry));
             Deserialize(buffer, ref offset, ref tmp);
         }
         public void SetMapping(List<CpgVersioningMapEntry> mapping)
@@ -702,7 +702,7 @@ namespace Ceras.AotSerialization
         }
         public void Skip(byte[] buffer, ref int offset)
         {
-            AEntityInfo tmp = null;
+            AEntityInfo tmp = (AEntityInfo)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AEntityInfo));
             Deserialize(buffer, ref offset, ref tmp);
         }
         public void SetMapping(List<CpgVersioningMapEntry> mapping)

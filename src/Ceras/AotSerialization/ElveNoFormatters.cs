@@ -88,7 +88,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.ANetworkManagerState value = null;
+            ElveNo.ANetworkManagerState value = (ElveNo.ANetworkManagerState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ANetworkManagerState));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -354,7 +354,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.ATradeEntry value = null;
+            ElveNo.ATradeEntry value = (ElveNo.ATradeEntry)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ATradeEntry));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -533,7 +533,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.ACulturePower value = null;
+            ElveNo.ACulturePower value = (ElveNo.ACulturePower)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACulturePower));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -609,7 +609,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.AParamHelper value = null;
+            ElveNo.AParamHelper value = (ElveNo.AParamHelper)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AParamHelper));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -795,7 +795,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.AGameAlertState value = null;
+            ElveNo.AGameAlertState value = (ElveNo.AGameAlertState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AGameAlertState));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -919,7 +919,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.AGoodsInfoLoader value = null;
+            ElveNo.AGoodsInfoLoader value = (ElveNo.AGoodsInfoLoader)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.AGoodsInfoLoader));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
@@ -1199,7 +1199,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.ALocationState value = null;
+            ElveNo.ALocationState value = (ElveNo.ALocationState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ALocationState));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
