@@ -118,7 +118,7 @@ namespace ElveNo
       }
 
       Instance = this;
-      AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionAmbientVolume, SetVolume);
+      AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionAmbientVolume, value => SetVolume(value / 100.0f));
       InitializeAmbientSources();
     }
 

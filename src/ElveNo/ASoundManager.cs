@@ -148,8 +148,8 @@ namespace ElveNo
 
                 // Listeners are registered only by the surviving instance, so destroyed duplicates
                 // never receive volume changes.
-                AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionEffectVolume, SetVolume);
-                AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionMasterVolume, SetMasterVolume);
+                AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionEffectVolume, value => SetVolume(value / 100.0f));
+                AOptionsManager.AddFloatChangedListener(AOptionsManager.cOptionMasterVolume, value => SetMasterVolume(value / 100.0f));
             }
         }
 
