@@ -1,28 +1,30 @@
 using System.Collections.Generic;
+using System;
+using UnityEngine;
 
 namespace ElveNo
 {
-    /// <summary>
-    /// Saved state of one map tile, including its construction slot, worker slots and worker pool.
-    /// </summary>
-    public class ATileState
-    {
+	
 
-        public ATileSlotState ConstructionSlotState;
+	[Serializable]
+	public class ATileState
+	{
+		public ATileSlotState ConstructionSlotState = null;
+		public List<ATileSlotState> TileSlotStates = new List<ATileSlotState>();
 
-        public List<ATileSlotState> TileSlotStates = new List<ATileSlotState>();
+		public string CityCenter;
 
-        public List<WorkerInfo> WorkerPoolInfo = new List<WorkerInfo>();
+		public string RecipeName;
 
-        // Indexes into the MasterData.Compendium[GameDataAsset.Workers.GetName()] string entry list of all workers
-        public List<int> WorkerPoolData = new List<int>();
+		public List<WorkerInfo> WorkerPoolInfo = new List<WorkerInfo>();
+		/// <summary>
+		/// Kept separate from WorkerPoolInfo.
+		/// </summary>
+		public List<int> WorkerPoolData = new List<int>();
 
-        /// <summary>
-        /// -1 is the default before any variation is chosen.
-        /// </summary>
-        public int SpriteVariationIndex = -1;
-
-        public string CityCenter;
-        public string RecipeName;
-        }
-    }
+		/// <summary>
+		/// -1 until a sprite variation is chosen.
+		/// </summary>
+		public int SpriteVariationIndex = -1;
+	}
+}
