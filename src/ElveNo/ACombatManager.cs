@@ -55,26 +55,26 @@ namespace ElveNo
         }
 
         /// <summary>
-        /// Moves the units tagged NonCombatant from list into list2 (appended); list keeps the
-        /// combatants in order.
+        /// Moves the units tagged NonCombatant from units into nonCombatants (appended); units keeps
+        /// the combatants in order.
         /// </summary>
-        public static void ExtractNonCombatUnits(List<AEntityCharacter> list, List<AEntityCharacter> list2)
+        public static void ExtractNonCombatUnits(List<AEntityCharacter> units, List<AEntityCharacter> nonCombatants)
         {
             int keep = 0;
-            for (int i = 0; i < list.Count; ++i)
+            for (int i = 0; i < units.Count; ++i)
             {
-                AEntityCharacter unit = list[i];
+                AEntityCharacter unit = units[i];
                 if (unit != null && unit.HasTag(cTagNonCombatant))
                 {
-                    list2.Add(unit);
+                    nonCombatants.Add(unit);
                 }
                 else
                 {
-                    list[keep] = unit;
+                    units[keep] = unit;
                     ++keep;
                 }
             }
-            list.RemoveRange(keep, list.Count - keep);
+            units.RemoveRange(keep, units.Count - keep);
         }
 
         /// <summary>
