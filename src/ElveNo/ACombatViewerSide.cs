@@ -432,7 +432,7 @@ namespace ElveNo
 	}
 
 	//! Delayed combat effect args.
-	public class ACombatDelayedEffect2
+	public class ACombatViewerDelayedEffect
 	{
 
 		public enum EffectPurpose
