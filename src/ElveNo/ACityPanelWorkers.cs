@@ -284,7 +284,7 @@ namespace ElveNo {
             int dirtAddCnt = 0;
             // Caps the loop at 10 adds, so a row that never reports full cannot loop forever.
             int dirtAddMax = 10;
-            string wekainPrefabName = "TileEntry_Dirt";
+            string dirtPrefabName = "TileEntry_Dirt";
             ACityPanelWorkerRow useRow = ActiveRow.GetComponent<ACityPanelWorkerRow>();
             while (!useRow.IsFull() && dirtAddCnt < dirtAddMax) {
                 // Cached dirt is handed out in order from AvailableDirtEntryIndex; an entry
@@ -295,10 +295,10 @@ namespace ElveNo {
                     AvailableDirtEntryIndex++;
                 } else {
                     // Create new one, can be any terrain type entry
-                    GameObject wekainObj = CreateWorkerEntryInternal(wekainPrefabName);
+                    GameObject dirtEntryObj = CreateWorkerEntryInternal(dirtPrefabName);
                     // A new entry is cached even if the load failed and it is null.
-                    CachedDirtEntires.Add(wekainObj);
-                    useRow.AddEntry(wekainObj);
+                    CachedDirtEntires.Add(dirtEntryObj);
+                    useRow.AddEntry(dirtEntryObj);
                     AvailableDirtEntryIndex++;
                 }
                 dirtAddCnt++;

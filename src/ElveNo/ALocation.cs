@@ -537,7 +537,7 @@ namespace ElveNo
 		//This could live elsewhere
 		protected void PositionUnitsAroundCenter(List<AEntityCharacter> units, bool enableIdleRefresh) {
 			Vector3 hexcenter = this.transform.position;
-			int formationUent = 0;
+			int formationIndex = 0;
 			float r = AMapController.Instance.GetHexInnerRadius() * 0.75f;
 
 			var edge_center = AMapController.GetHexEdgeCenterPos(3, r);
@@ -560,7 +560,7 @@ namespace ElveNo
 				}
 
 				bool ignoreInterpolation = AApplicationState.IsGameLoading();
-				Vector3 newPos = CalculatePositionOfUnitStation(formationUent);
+				Vector3 newPos = CalculatePositionOfUnitStation(formationIndex);
 				bool clearLocalOffset = false;
 				if (ag.UnitLayer == AGame.cUnitLayerAir) {
 					if (enableIdleRefresh) {
@@ -569,10 +569,10 @@ namespace ElveNo
 					// Air units reach this with UnitFormation in use, so it must be set for them.
 					ag.UnitFormation.ClearLocalOffset(clearLocalOffset);
 				}
-				ag.SetUnitPositionAndFacing(formationUent, newPos, groupfacing, ignoreInterpolation, clearLocalOffset);
-				ag.SetTeamMarkerOffset( hexcenter, edge_center, formationUent, units.Count );
+				ag.SetUnitPositionAndFacing(formationIndex, newPos, groupfacing, ignoreInterpolation, clearLocalOffset);
+				ag.SetTeamMarkerOffset( hexcenter, edge_center, formationIndex, units.Count );
 
-                formationUent++;
+                formationIndex++;
 			}
 		}
 

@@ -704,12 +704,12 @@ namespace ElveNo {
             AGameData gameData = GetComponent<AGameData>();
             string fabKey = String.Format("{0}-{1}", cSocialFabricValue, socialMeterType);
 
-            ACardOperatorInfo xoi = new ACardOperatorInfo();
-            xoi.Data = fabKey;
-            xoi.Op = EffectOperator.ADD;
-            xoi.Val = deltaVal;
+            ACardOperatorInfo opInfo = new ACardOperatorInfo();
+            opInfo.Data = fabKey;
+            opInfo.Op = EffectOperator.ADD;
+            opInfo.Val = deltaVal;
 
-            ACardEffects.ExecuteEffectAdjustGameData(gameData, xoi, gameObject, null, false);
+            ACardEffects.ExecuteEffectAdjustGameData(gameData, opInfo, gameObject, null, false);
 
             if (PlayerType == APlayerType.PT_Human) {
                 ATelemetryManager.Instance.OnSocialFabric(socialMeterType, deltaVal);

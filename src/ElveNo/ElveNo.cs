@@ -467,21 +467,21 @@ namespace ElveNo
         {
             string resourceString;
             resourceString = cLightingProfilesPath + lightingProfileName;
-            var arutPrefab = Resources.Load(resourceString, typeof(GameObject)) as GameObject;
-            if (arutPrefab == null)
+            var profilePrefab = Resources.Load(resourceString, typeof(GameObject)) as GameObject;
+            if (profilePrefab == null)
             {
                 ALogger.LogWarningFormat("Unable to load lighting profile {0} at {1}", lightingProfileName, cLightingProfilesPath);
                 return false;
             }
-            var arutPod = arutPrefab.GetComponent<ALightingProfile>();
-            if (arutPod == null)
+            var lightingProfile = profilePrefab.GetComponent<ALightingProfile>();
+            if (lightingProfile == null)
             {
                 ALogger.LogWarningFormat("No lighting profile found on object at {0}{1}", cLightingProfilesPath, lightingProfileName);
                 return false;
             }
             // Applies through Instance rather than this, so the call affects the registered
             // manager.
-            Instance.SetLightingProfile(arutPod);
+            Instance.SetLightingProfile(lightingProfile);
 
             return true;
         }
