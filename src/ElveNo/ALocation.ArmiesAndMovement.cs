@@ -21,14 +21,14 @@ namespace ElveNo
 			}
 			// The old owner has to be captured before PlayerNum is overwritten, because every
 			// later step compares the old and new owners.
-			int num = PlayerNum;
+			int oldPlayerNum = PlayerNum;
 			PlayerNum = toPlayer;
-			RemoveBorderVisionRadiusForPlayer(num, PlayerNum, oldVisRadiusOverride);
+			RemoveBorderVisionRadiusForPlayer(oldPlayerNum, PlayerNum, oldVisRadiusOverride);
 			// The list is pooled and is returned right after the loop. Do not keep a reference to
 			// it past the Return call.
-			List<AEntity> list = AObjectPoolManager.EntityListPool.Get();
-			GetBuildings(list, "");
-			using (List<AEntity>.Enumerator enumerator = list.GetEnumerator())
+			List<AEntity> buildings = AObjectPoolManager.EntityListPool.Get();
+			GetBuildings(buildings, "");
+			using (List<AEntity>.Enumerator enumerator = buildings.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -39,9 +39,9 @@ namespace ElveNo
 					}
 				}
 			}
-			AObjectPoolManager.EntityListPool.Return(list);
+			AObjectPoolManager.EntityListPool.Return(buildings);
 			AEntityTile tile = GetTile();
-			bool flag = false;
+			bool tileDestroyed = false;
 			// Neutral or negative owner: the tile loses its city link and town influence, and an
 			// empty settled tile may be destroyed. Outpost tiles are kept when ignoreOutposts is
 			// set.
@@ -63,7 +63,7 @@ namespace ElveNo
 				{
 					// Records that the tile was destroyed, so the registry step below does not
 					// move a destroyed tile between players.
-					flag = true;
+					tileDestroyed = true;
 					tile.DestroyEntity(false, false, true, false);
 				}
 			}
@@ -74,19 +74,19 @@ namespace ElveNo
 			}
 			// Moves the tile between player registries only on a real owner change. An old owner
 			// that is negative or a fake neutral player is treated as player 0.
-			if (PlayerNum != num && tile != null && !flag)
+			if (PlayerNum != oldPlayerNum && tile != null && !tileDestroyed)
 			{
 				bool wasPooled = tile.IsPooled();
-				if (num >= 0 && !AGame.Instance.IsFakeNeutralPlayer(num))
+				if (oldPlayerNum >= 0 && !AGame.Instance.IsFakeNeutralPlayer(oldPlayerNum))
 				{
-					AGame.Instance.GetPlayer(num).RemoveEntity(tile, true, wasPooled);
+					AGame.Instance.GetPlayer(oldPlayerNum).RemoveEntity(tile, true, wasPooled);
 				}
 				else
 				{
 					AGame.Instance.GetPlayer(0).RemoveEntity(tile, true, wasPooled);
 				}
 				tile.PlayerNum = PlayerNum;
-				if (PlayerNum >= 0 && PlayerNum != num)
+				if (PlayerNum >= 0 && PlayerNum != oldPlayerNum)
 				{
 					AGame.Instance.GetPlayer(PlayerNum).AddEntity(tile, false, false, true);
 				}
@@ -103,7 +103,7 @@ namespace ElveNo
 				{
 					AMapController.Instance.CreateMapTile(AMapController.Instance.EmptySettledTileID, TileCoord, toPlayer);
 				}
-				if (PlayerNum != num)
+				if (PlayerNum != oldPlayerNum)
 				{
 					// Unit tracking counts move with the location: each live unit is counted 1
 					// less for the old owner and 1 more for the new one. Pooled units are skipped.
@@ -111,20 +111,20 @@ namespace ElveNo
 					{
 						if (!aentityCharacter.IsPooled())
 						{
-							if (!AGame.Instance.IsFakeNeutralPlayer(num))
+							if (!AGame.Instance.IsFakeNeutralPlayer(oldPlayerNum))
 							{
-								APlayer player = AGame.Instance.GetPlayer(num);
-								if (player != null)
+								APlayer oldOwner = AGame.Instance.GetPlayer(oldPlayerNum);
+								if (oldOwner != null)
 								{
-									player.AdjustEntityTrackingCount(aentityCharacter.TypeID, -1);
+									oldOwner.AdjustEntityTrackingCount(aentityCharacter.TypeID, -1);
 								}
 							}
 							if (!AGame.Instance.IsFakeNeutralPlayer(PlayerNum))
 							{
-								APlayer player2 = AGame.Instance.GetPlayer(PlayerNum);
-								if (player2 != null)
+								APlayer newOwner = AGame.Instance.GetPlayer(PlayerNum);
+								if (newOwner != null)
 								{
-									player2.AdjustEntityTrackingCount(aentityCharacter.TypeID, 1);
+									newOwner.AdjustEntityTrackingCount(aentityCharacter.TypeID, 1);
 								}
 							}
 						}
@@ -141,14 +141,14 @@ namespace ElveNo
 			}
 			if (tile != null && tile.HasTag(AEntityTile.cTagHiddenUntilRevealed, false))
 			{
-				bool flag2 = tile.IsHiddenTo(PlayerNum);
-				bool flag3 = tile.IsHiddenTo(num);
+				bool hiddenToNewOwner = tile.IsHiddenTo(PlayerNum);
+				bool hiddenToOldOwner = tile.IsHiddenTo(oldPlayerNum);
 				// Hidden data is only reapplied when the tile's hidden state differs between the
 				// old and new owner. The argument is true when the tile was hidden to the old
 				// owner.
-				if (flag2 != flag3)
+				if (hiddenToNewOwner != hiddenToOldOwner)
 				{
-					if (flag3)
+					if (hiddenToOldOwner)
 					{
 						tile.ApplyRevealHiddenData(true);
 					}
@@ -181,8 +181,8 @@ namespace ElveNo
 			{
 				return;
 			}
-			AEntityCharacter aentityCharacter = army[0];
-			int playerNum = aentityCharacter.PlayerNum;
+			AEntityCharacter firstUnit = army[0];
+			int playerNum = firstUnit.PlayerNum;
 			if (CanEnterDiplomatically(playerNum, true))
 			{
 				return;
@@ -190,7 +190,7 @@ namespace ElveNo
 			// Search order: ring search out to 5 tiles, then the player's own safe-location
 			// search, and as a last resort every unit returns home.
 			int maxSearchRadius = 5;
-			ALocation closestValid = GetClosestValid(playerNum, army.Count, maxSearchRadius, aentityCharacter.GetMovementType(), aentityCharacter.UnitLayer);
+			ALocation closestValid = GetClosestValid(playerNum, army.Count, maxSearchRadius, firstUnit.GetMovementType(), firstUnit.UnitLayer);
 			APlayer player = AGame.Instance.GetPlayer(playerNum);
 			if (closestValid == null)
 			{
@@ -198,21 +198,21 @@ namespace ElveNo
 			}
 			if (closestValid == null)
 			{
-				foreach (AEntityCharacter aentityCharacter2 in army)
+				foreach (AEntityCharacter unit in army)
 				{
-					aentityCharacter2.ReturnHome();
+					unit.ReturnHome();
 				}
 				return;
 			}
 			// The AI player is told about the move before the units move.
 			if (player.PlayerType == APlayerType.PT_AI)
 			{
-				player.GetComponent<APlayerAI>().NotifyForcedMovement(aentityCharacter, closestValid);
+				player.GetComponent<APlayerAI>().NotifyForcedMovement(firstUnit, closestValid);
 			}
-			foreach (AEntityCharacter aentityCharacter3 in army)
+			foreach (AEntityCharacter unit in army)
 			{
 				MoveResult moveResult;
-				aentityCharacter3.MoveTo(closestValid, false, false, false, true, false, out moveResult, true);
+				unit.MoveTo(closestValid, false, false, false, true, false, out moveResult, true);
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace ElveNo
 		public ALocation GetClosestPlayerOwned(int ownedByPlayer, int maxTilesToCheck, bool allowVassal, bool allowOutpost)
 		{
 			List<AEntityTile> tilesInArea = AMapController.Instance.GetTilesInArea(TileCoord, maxTilesToCheck);
-			int num = int.MaxValue;
+			int closestDistance = int.MaxValue;
 			ALocation result = null;
 			foreach (AEntityTile aentityTile in tilesInArea)
 			{
@@ -279,10 +279,10 @@ namespace ElveNo
 						continue;
 					}
 				}
-				int num2 = aentityTile.CurrentLoc.DistanceTo(this, true);
-				if (num2 < num)
+				int distance = aentityTile.CurrentLoc.DistanceTo(this, true);
+				if (distance < closestDistance)
 				{
-					num = num2;
+					closestDistance = distance;
 					result = aentityTile.CurrentLoc;
 				}
 			}
@@ -340,19 +340,19 @@ namespace ElveNo
 			{
 				ALogger.LogWarning(string.Format("EntityPlayer is {0}, forEntity {1}", entityPlayer, forEntity));
 			}
-			int num = 10;
+			int baseMoveCost = 10;
 			if (treatBlackmapAsEmpty)
 			{
-				bool flag = true;
+				bool isRevealed = true;
 				if (entityPlayer != -1)
 				{
-					flag = GetIsRevealed(entityPlayer, false);
+					isRevealed = GetIsRevealed(entityPlayer, false);
 				}
 				// An unrevealed location costs the flat base of 10 for every player except 0. This
 				// early return bypasses the cache and stores nothing.
-				if (!flag && entityPlayer != 0)
+				if (!isRevealed && entityPlayer != 0)
 				{
-					return (float)num;
+					return (float)baseMoveCost;
 				}
 			}
 			float result;
@@ -360,33 +360,33 @@ namespace ElveNo
 			{
 				return result;
 			}
-			float num2 = GetTerrainType().GetData(ATerrainType.cTerrainMoveCost, (float)num);
+			float moveCost = GetTerrainType().GetData(ATerrainType.cTerrainMoveCost, (float)baseMoveCost);
 			if (entityPlayer != -1)
 			{
 				float terrainMoveCostAdjust = AGame.Instance.GetPlayer(entityPlayer).GetTerrainMoveCostAdjust(GetTerrainType());
-				num2 += terrainMoveCostAdjust;
+				moveCost += terrainMoveCostAdjust;
 			}
 			// A road caps costs above the base to the base, and otherwise sets the cost to half
 			// the base, not half the cost. Examples: terrain 15 becomes 10, terrain 8 becomes 5.
 			if (HasAnyRoad())
 			{
-				if (num2 > (float)num)
+				if (moveCost > (float)baseMoveCost)
 				{
-					num2 = (float)num;
+					moveCost = (float)baseMoveCost;
 				}
 				else
 				{
-					num2 = 0.5f * (float)num;
+					moveCost = 0.5f * (float)baseMoveCost;
 				}
 			}
 			// Floor of 2.5. For example, 0 from terrain plus a -3 player adjustment gives 2.5.
 			float num3 = 2.5f;
-			if (num2 < num3)
+			if (moveCost < num3)
 			{
-				num2 = num3;
+				moveCost = num3;
 			}
-			CachedMoveCostPerPlayer.Add(entityPlayer, num2);
-			return num2;
+			CachedMoveCostPerPlayer.Add(entityPlayer, moveCost);
+			return moveCost;
 		}
 
 		public void ResetMoveCostCache()
@@ -630,12 +630,12 @@ namespace ElveNo
 		{
 			Bounds result = default(Bounds);
 			result.center = base.transform.position;
-			float num;
-			float num2;
-			AMapController.Instance.GetHexDims(out num, out num2);
+			float hexWidth;
+			float hexLength;
+			AMapController.Instance.GetHexDims(out hexWidth, out hexLength);
 			// The extents are 55% of the hex width and depth, a little over half, so neighbouring
 			// bounds overlap slightly. The height extent is a fixed 10.
-			result.extents = new Vector3(num * 0.55f, 10f, num2 * 0.55f);
+			result.extents = new Vector3(hexWidth * 0.55f, 10f, hexLength * 0.55f);
 			return result;
 		}
 
@@ -645,17 +645,17 @@ namespace ElveNo
 		/// </summary>
 		public AEntity GetArmyRepByLayerPreference(bool filterSelected, bool checkAlive, bool invertLayerOrder)
 		{
-			int num = AUIManager.Instance.PrimaryUnitLayer;
-			int num2 = AUIManager.Instance.SecondaryUnitLayer;
+			int firstLayer = AUIManager.Instance.PrimaryUnitLayer;
+			int secondLayer = AUIManager.Instance.SecondaryUnitLayer;
 			if (invertLayerOrder)
 			{
-				num2 = AUIManager.Instance.PrimaryUnitLayer;
-				num = AUIManager.Instance.SecondaryUnitLayer;
+				secondLayer = AUIManager.Instance.PrimaryUnitLayer;
+				firstLayer = AUIManager.Instance.SecondaryUnitLayer;
 			}
-			AEntity armyRep = GetArmyRep(num, filterSelected, checkAlive);
+			AEntity armyRep = GetArmyRep(firstLayer, filterSelected, checkAlive);
 			if (armyRep == null)
 			{
-				armyRep = GetArmyRep(num2, filterSelected, checkAlive);
+				armyRep = GetArmyRep(secondLayer, filterSelected, checkAlive);
 			}
 			return armyRep;
 		}
@@ -737,13 +737,13 @@ namespace ElveNo
 			}
 			// Only the list that matches the layer is passed for the tooltip. For any other layer
 			// both lists are null. Only the first unit is flagged as the primary marker.
-			List<AEntityCharacter> list = (unitLayer == AGame.cUnitLayerNormal) ? units : null;
-			List<AEntityCharacter> list2 = (unitLayer == AGame.cUnitLayerAir) ? units : null;
-			int num;
-			string unitsTooltipTextInternal = GetUnitsTooltipTextInternal(ToolTipFormat.TTF_Summary, list, list2, out num);
+			List<AEntityCharacter> normalUnits = (unitLayer == AGame.cUnitLayerNormal) ? units : null;
+			List<AEntityCharacter> airUnits = (unitLayer == AGame.cUnitLayerAir) ? units : null;
+			int count;
+			string unitsTooltipTextInternal = GetUnitsTooltipTextInternal(ToolTipFormat.TTF_Summary, normalUnits, airUnits, out count);
 			for (int i = 0; i < units.Count; i++)
 			{
-				units[i].UpdateArmyMarkerPowerLevel(num, unitsTooltipTextInternal, i == 0);
+				units[i].UpdateArmyMarkerPowerLevel(count, unitsTooltipTextInternal, i == 0);
 			}
 		}
 
@@ -821,9 +821,9 @@ namespace ElveNo
 			retval.Clear();
 			if (selectedOnly)
 			{
-				bool flag;
-				ArmyUnitSelectedCacheDirty.TryGetValue(unitLayer, out flag);
-				if (flag)
+				bool selectedCacheDirty;
+				ArmyUnitSelectedCacheDirty.TryGetValue(unitLayer, out selectedCacheDirty);
+				if (selectedCacheDirty)
 				{
 					if (!ArmyUnitSelectedCaches.ContainsKey(unitLayer))
 					{
@@ -840,9 +840,9 @@ namespace ElveNo
 			}
 			else
 			{
-				bool flag2;
-				ArmyUnitCacheDirty.TryGetValue(unitLayer, out flag2);
-				if (flag2)
+				bool cacheDirty;
+				ArmyUnitCacheDirty.TryGetValue(unitLayer, out cacheDirty);
+				if (cacheDirty)
 				{
 					if (!ArmyUnitCaches.ContainsKey(unitLayer))
 					{
@@ -938,15 +938,15 @@ namespace ElveNo
 			{
 				return false;
 			}
-			List<AEntityCharacter> list = new List<AEntityCharacter>();
-			GetArmyUnits(unitLayer, list, false);
-			List<AEntityCharacter> list2 = new List<AEntityCharacter>();
-			ACombatManager.ExtractNonCombatUnits(list, list2);
-			if (list.Count == 0)
+			List<AEntityCharacter> combatants = new List<AEntityCharacter>();
+			GetArmyUnits(unitLayer, combatants, false);
+			List<AEntityCharacter> nonCombatants = new List<AEntityCharacter>();
+			ACombatManager.ExtractNonCombatUnits(combatants, nonCombatants);
+			if (combatants.Count == 0)
 			{
 				return false;
 			}
-			foreach (AEntityCharacter aentityCharacter in list)
+			foreach (AEntityCharacter aentityCharacter in combatants)
 			{
 				if (aentityCharacter.IsUnbroken(false))
 				{
@@ -962,11 +962,11 @@ namespace ElveNo
 			{
 				return false;
 			}
-			List<AEntityCharacter> list = new List<AEntityCharacter>();
-			List<AEntityCharacter> list2 = new List<AEntityCharacter>();
-			GetArmyUnits(unitLayer, list, false);
-			ACombatManager.ExtractNonCombatUnits(list, list2);
-			return list.Count == 0 && list2.Count > 0;
+			List<AEntityCharacter> combatants = new List<AEntityCharacter>();
+			List<AEntityCharacter> nonCombatants = new List<AEntityCharacter>();
+			GetArmyUnits(unitLayer, combatants, false);
+			ACombatManager.ExtractNonCombatUnits(combatants, nonCombatants);
+			return combatants.Count == 0 && nonCombatants.Count > 0;
 		}
 
 		/// <summary>
@@ -1034,9 +1034,9 @@ namespace ElveNo
 
 		public bool CanMoveToByType(MovementType mtPrimary, int forPlayer)
 		{
-			bool flag;
-			bool result = CanMoveToByType(mtPrimary, MovementType.MT_None, forPlayer, out flag);
-			if (flag)
+			bool requiresTransport;
+			bool result = CanMoveToByType(mtPrimary, MovementType.MT_None, forPlayer, out requiresTransport);
+			if (requiresTransport)
 			{
 				return false;
 			}
