@@ -28,15 +28,11 @@ namespace ElveNo
 			// it past the Return call.
 			List<AEntity> buildings = AObjectPoolManager.EntityListPool.Get();
 			GetBuildings(buildings, "");
-			using (List<AEntity>.Enumerator enumerator = buildings.GetEnumerator())
+			foreach (AEntity current in buildings)
 			{
-				while (enumerator.MoveNext())
+				if (current.PlayerNum != toPlayer)
 				{
-					AEntity current = enumerator.Current;
-					if (current.PlayerNum != toPlayer)
-					{
-						current.SetPlayer(toPlayer, true);
-					}
+					current.SetPlayer(toPlayer, true);
 				}
 			}
 			AObjectPoolManager.EntityListPool.Return(buildings);
@@ -148,14 +144,7 @@ namespace ElveNo
 				// owner.
 				if (hiddenToNewOwner != hiddenToOldOwner)
 				{
-					if (hiddenToOldOwner)
-					{
-						tile.ApplyRevealHiddenData(true);
-					}
-					else
-					{
-						tile.ApplyRevealHiddenData(false);
-					}
+					tile.ApplyRevealHiddenData(hiddenToOldOwner);
 				}
 			}
 			AMinimapPanel.Instance.SetMinimapTileAsDirty(TileCoord);
@@ -340,7 +329,7 @@ namespace ElveNo
 			{
 				ALogger.LogWarning(string.Format("EntityPlayer is {0}, forEntity {1}", entityPlayer, forEntity));
 			}
-			int baseMoveCost = 10;
+			float baseMoveCost = 10f;
 			if (treatBlackmapAsEmpty)
 			{
 				bool isRevealed = true;
@@ -352,15 +341,14 @@ namespace ElveNo
 				// early return bypasses the cache and stores nothing.
 				if (!isRevealed && entityPlayer != 0)
 				{
-					return (float)baseMoveCost;
+					return baseMoveCost;
 				}
 			}
-			float result;
-			if (CachedMoveCostPerPlayer.TryGetValue(entityPlayer, out result))
+			if (CachedMoveCostPerPlayer.TryGetValue(entityPlayer, out float cachedCost))
 			{
-				return result;
+				return cachedCost;
 			}
-			float moveCost = GetTerrainType().GetData(ATerrainType.cTerrainMoveCost, (float)baseMoveCost);
+			float moveCost = GetTerrainType().GetData(ATerrainType.cTerrainMoveCost, baseMoveCost);
 			if (entityPlayer != -1)
 			{
 				float terrainMoveCostAdjust = AGame.Instance.GetPlayer(entityPlayer).GetTerrainMoveCostAdjust(GetTerrainType());
@@ -370,20 +358,19 @@ namespace ElveNo
 			// the base, not half the cost. Examples: terrain 15 becomes 10, terrain 8 becomes 5.
 			if (HasAnyRoad())
 			{
-				if (moveCost > (float)baseMoveCost)
+				if (moveCost > baseMoveCost)
 				{
-					moveCost = (float)baseMoveCost;
+					moveCost = baseMoveCost;
 				}
 				else
 				{
-					moveCost = 0.5f * (float)baseMoveCost;
+					moveCost = 0.5f * baseMoveCost;
 				}
 			}
 			// Floor of 2.5. For example, 0 from terrain plus a -3 player adjustment gives 2.5.
-			float num3 = 2.5f;
-			if (moveCost < num3)
+			if (moveCost < 2.5f)
 			{
-				moveCost = num3;
+				moveCost = 2.5f;
 			}
 			CachedMoveCostPerPlayer.Add(entityPlayer, moveCost);
 			return moveCost;
@@ -481,7 +468,7 @@ namespace ElveNo
 		{
 			retval.Clear();
 			GetBuildings(TempGetEntities);
-			if (string.IsNullOrEmpty(additionalTag) & includeRazed)
+			if (string.IsNullOrEmpty(additionalTag) && includeRazed)
 			{
 				retval.AddRange(TempGetEntities);
 				return;
@@ -563,13 +550,9 @@ namespace ElveNo
 		{
 			Roads.Reset();
 			base.GetComponentsInChildren<ATerrainDecal>(TempTerrainDecals);
-			using (List<ATerrainDecal>.Enumerator enumerator = TempTerrainDecals.GetEnumerator())
+			foreach (ATerrainDecal aterrainDecal in TempTerrainDecals)
 			{
-				while (enumerator.MoveNext())
-				{
-					ATerrainDecal aterrainDecal = enumerator.Current;
-					aterrainDecal.Reset();
-				}
+				aterrainDecal.Reset();
 			}
 		}
 
@@ -630,9 +613,7 @@ namespace ElveNo
 		{
 			Bounds result = default(Bounds);
 			result.center = base.transform.position;
-			float hexWidth;
-			float hexLength;
-			AMapController.Instance.GetHexDims(out hexWidth, out hexLength);
+			AMapController.Instance.GetHexDims(out float hexWidth, out float hexLength);
 			// The extents are 55% of the hex width and depth, a little over half, so neighbouring
 			// bounds overlap slightly. The height extent is a fixed 10.
 			result.extents = new Vector3(hexWidth * 0.55f, 10f, hexLength * 0.55f);
@@ -723,8 +704,8 @@ namespace ElveNo
 
 		public void UpdateArmyPowerLevel(AEntityCharacter triggeringUnit)
 		{
-			// With no triggering unit, layer 0 is used.
-			int unitLayer = (triggeringUnit != null) ? triggeringUnit.UnitLayer : 0;
+			// With no triggering unit, the normal unit layer is used.
+			int unitLayer = (triggeringUnit != null) ? triggeringUnit.UnitLayer : AGame.cUnitLayerNormal;
 			List<AEntityCharacter> army = GetArmy(unitLayer, false);
 			UpdateArmyPowerLevel(army, unitLayer);
 		}
@@ -878,12 +859,8 @@ namespace ElveNo
 				}
 				else if (unitLayer == AGame.cUnitLayerAll || unitLayer == entitiesWithComponent[i].UnitLayer)
 				{
-					bool flag = true;
-					if (unitLayer == AGame.cUnitLayerAll)
-					{
-						flag = false;
-					}
-					entitiesWithComponent[i].GetArmyUnits(retval, selectedOnly, flag);
+					bool includeContained = unitLayer != AGame.cUnitLayerAll;
+					entitiesWithComponent[i].GetArmyUnits(retval, selectedOnly, includeContained);
 					if (retval.Count != 0)
 					{
 						break;
@@ -1019,14 +996,11 @@ namespace ElveNo
 
 		public bool HasAdjacentMoveType(MovementType mt, int playerNum)
 		{
-			using (List<ALocation>.Enumerator enumerator = GetAdjacentLocations().GetEnumerator())
+			foreach (ALocation adjacentLocation in GetAdjacentLocations())
 			{
-				while (enumerator.MoveNext())
+				if (adjacentLocation.CanMoveToByType(mt, playerNum))
 				{
-					if (enumerator.Current.CanMoveToByType(mt, playerNum))
-					{
-						return true;
-					}
+					return true;
 				}
 			}
 			return false;
