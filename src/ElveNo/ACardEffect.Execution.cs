@@ -944,8 +944,6 @@ namespace ElveNo
             return true;
         }
 
-        #region Members used by the other parts (declared from their callers)
-
         // Default distance (in tiles) a spawned entity may be placed from its target
         public const int cDefaultMaxPlacementDist = 3;
         // CurrentChallengeResult before a challenge is rolled
@@ -2865,7 +2863,5 @@ namespace ElveNo
             }
             return ALightingManager.Instance.LoadLightingProfile(Payload);
         }
-
-        #endregion
     }
 }

@@ -1053,8 +1053,6 @@ namespace ElveNo {
       return reminderType + "-" + keyID;
     }
 
-    #region Members used by the other parts (declared from their callers)
-
     // Entities of this player
     public List<AEntity> Entities = new List<AEntity>();
     // Entity count per type ID
@@ -2737,7 +2735,5 @@ namespace ElveNo {
       }
       FindPlayerEntitiesSlow();
     }
-
-    #endregion
   }
 }

@@ -487,8 +487,6 @@ namespace ElveNo
             return (PlayerAIPersonality)(useRand.Next(1,ct));
         }
 
-        #region Members used by the other parts (declared from their callers)
-
         // Game data keys and tags
         public static string cPlayerAIAttribute = "PlayerAIAttribute";
         public static string cAIPersonality = "AIPersonality";
@@ -897,7 +895,5 @@ namespace ElveNo
             msg.MessageType=PlayerMessageType.PMT_WarTarget;
             ACommandManager.Instance.CommandPlayerMessage(msg,false);
         }
-
-        #endregion
     }
 }
