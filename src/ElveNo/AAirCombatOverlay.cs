@@ -359,9 +359,9 @@ namespace ElveNo
             foreach (AEntityTile tile in ownedCityTiles)
             {
                 ALocation loc = tile.GetLocation(true, true);
-                // The same buffer is reused for every tile and appended each time. Any units
-                // already in it are therefore added to airUnits again for later tiles. The
-                // location lookup uses the same flags as in DrawRebaseArrowsForUnit.
+                // The same buffer is reused for every tile, but ALocation.GetArmyUnits clears it
+                // first, so each tile adds only its own air units to airUnits. The location
+                // lookup uses the same flags as in DrawRebaseArrowsForUnit.
                 loc.GetArmyUnits(AGame.cUnitLayerAir, ownedAirUnits, false);
                 airUnits.AddRange(ownedAirUnits);
             }
