@@ -301,6 +301,8 @@ namespace ElveNo.Tests.SaveLoad
 
             Slider volume = RowFor(dialog, "MasterVolume").GetComponentInChildren<Slider>(true);
             volume.value = 35;
+            // The sound manager holds the 0-100 options as 0-1 volumes
+            Assert.Equal(0.35f, ASoundManager.MasterVolume);
             Toggle helpAlerts = RowFor(dialog, "ShowHelpAlerts").GetComponentInChildren<Toggle>(true);
             helpAlerts.isOn = false;
 
@@ -309,6 +311,7 @@ namespace ElveNo.Tests.SaveLoad
             Assert.False(AOptionsManager.Instance.GetBoolValue(AOptionsManager.cOptionShowHelpAlerts, true));
             // Options never set keep their defaults
             Assert.Equal(80f, AOptionsManager.Instance.GetValue(AOptionsManager.cOptionMusicVolume));
+            Assert.Equal(0.8f, ASoundManager.Instance.BaseVolume);
         }
 
         // The row the options dialog made for the option (its label is the option's text).

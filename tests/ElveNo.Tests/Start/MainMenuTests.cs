@@ -215,6 +215,9 @@ namespace ElveNo.Tests.Start
             {
                 StartMenu();
                 Assert.Equal(30f, AOptionsManager.Instance.GetValue(AOptionsManager.cOptionMusicVolume));
+                // A changed option reaches the music as a 0-1 volume
+                AOptionsManager.Instance.SetValue(AOptionsManager.cOptionMusicVolume, "50");
+                Assert.Equal(0.5f, AMusicManager.Instance.BaseVolume);
             }
             finally
             {
