@@ -76,6 +76,7 @@ namespace ElveNo.Tests.UI
                 Program.Set(panel.RegionNameInputField, "RegionNameInputField", typed, new StringWriter());
                 ACommandManager.Instance.ExecuteCommands(true);
                 Assert.Equal("Thornvale", city.GetComponent<AGameData>().GetStringValue(AEntity.cEntityName));
+                Assert.Equal("Thornvale", panel.RegionNameLabel.GetComponent<TMP_Text>().text);
                 Assert.True(panel.RegionRenameButton.activeSelf);
             }
 
