@@ -190,6 +190,8 @@ namespace ElveNo.Tests.SaveLoad
             }
             Assert.True(File.Exists(file));
             Assert.True(File.Exists(file + ASaveGameHelper.cSaveInfoExtension));
+            // A damaged info file beside it is left out of the listing
+            File.WriteAllText(file.Replace("00000", "00001") + ASaveGameHelper.cSaveInfoExtension, "not a save info");
             ASaveDirectoryType saveType;
             ASaveGameInfo listed = ASaveGameHelper.FindMostRecentSave(out saveType);
             Assert.Equal(file, listed.GetFilename());
