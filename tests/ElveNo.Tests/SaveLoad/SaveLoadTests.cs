@@ -380,6 +380,8 @@ namespace ElveNo.Tests.SaveLoad
             builder.NationNameInput.text = "Free Marches";
             builder.CreateButton.onClick.Invoke();
             Assert.Single(Directory.GetFiles(AApplicationState.Instance.GetCustomNationPath(), "*.xml"));
+            // A damaged nation file beside it is skipped
+            File.WriteAllText(Path.Combine(AApplicationState.Instance.GetCustomNationPath(), "Broken.xml"), "not a nation");
 
             StartProgram();
             List<APlayerSetupState> custom = new List<APlayerSetupState>();
