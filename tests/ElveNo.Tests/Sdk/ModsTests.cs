@@ -179,6 +179,29 @@ namespace ElveNo.Tests.Sdk
             Assert.Equal("2", ((PlaysetSubscribedMod)Assert.Single((await context.Mods.ListModsInPlayset(playsetId)).Mods)).Version);
         }
 
+        [Fact]
+        public async Task UpdateWithoutAPatchReinstallsAModWhoseFolderHoldsAnExtraFolder()
+        {
+            IContext context = await NewPlayer();
+            RegisterResult wip = await RegisterWip(context, "Silver Banners", BannerFiles);
+            PublishResult published = await context.Mods.PublishWIP(new PublishWipData { wipGuid = wip.Guid, userModVersion = "1.0" });
+            Assert.True(published.Success, published.Error?.Details);
+            int playsetId = await NewPlayset(context, "Campaign");
+            string folder = (await context.Mods.Subscribe(published.ModId, playsetId)).ModsSubscribedStatus[0].Mod.LocalData.FolderAbsolutePath;
+            Directory.CreateDirectory(Path.Combine(folder, "data", "extra"));
+            // Two new versions: there is no patch from the installed one, so it is uninstalled
+            foreach (string version in new[] { "1.1", "1.2" })
+            {
+                File.WriteAllText(Path.Combine(wip.Path, "data", "units.xml"), "<units><unit id=\"bearer_" + version + "\" /></units>");
+                Assert.True((await context.Mods.PublishNewModVersion(new PublishUpdateData { WipGuid = wip.Guid, UserModVersion = version, Changelog = "Bearers" })).Success);
+            }
+
+            SubscribeResult upgraded = await context.Mods.Subscribe(published.ModId, playsetId);
+
+            Assert.True(upgraded.Success, upgraded.Error?.Details);
+            AssertInstalled(upgraded.ModsSubscribedStatus[0].Mod.LocalData.FolderAbsolutePath, new Dictionary<string, string> { ["data/units.xml"] = "<units><unit id=\"bearer_1.2\" /></units>" });
+        }
+
         /// <summary>
         /// A served file altered after signing fails its manifest hash; a manifest rewritten to
         /// match it fails the signature. Either way nothing is installed or subscribed.
