@@ -65,7 +65,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			ACombatCaptureRound value = (ACombatCaptureRound)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ACombatCaptureRound));
+			ACombatCaptureRound value = (ACombatCaptureRound)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ACombatCaptureRound));
 			Deserialize(buffer, ref offset, ref value);
 		}
 

@@ -96,7 +96,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			ACrisisHistoryEntry dummy = (ACrisisHistoryEntry)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ACrisisHistoryEntry));
+			ACrisisHistoryEntry dummy = (ACrisisHistoryEntry)RuntimeHelpers.GetUninitializedObject(typeof(ACrisisHistoryEntry));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

@@ -140,7 +140,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			AMapCreateParams dummy = (AMapCreateParams)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AMapCreateParams));
+			AMapCreateParams dummy = (AMapCreateParams)RuntimeHelpers.GetUninitializedObject(typeof(AMapCreateParams));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

@@ -171,7 +171,7 @@ namespace Ceras.AotSerialization {
 		}
 
 		public void Skip(byte[] buffer, ref int offset) {
-			APlayerSetupState dummy = (APlayerSetupState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(APlayerSetupState));
+			APlayerSetupState dummy = (APlayerSetupState)RuntimeHelpers.GetUninitializedObject(typeof(APlayerSetupState));
 			this.Deserialize(buffer, ref offset, ref dummy);
 		}
 

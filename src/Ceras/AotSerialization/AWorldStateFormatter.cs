@@ -211,7 +211,7 @@ namespace Ceras.AotSerialization
 		/// </summary>
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AWorldState value = (AWorldState)global::System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AWorldState));
+			AWorldState value = (AWorldState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(AWorldState));
 			Deserialize(buffer, ref offset, ref value);
 		}
 

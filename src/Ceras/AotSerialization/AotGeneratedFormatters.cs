@@ -201,7 +201,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameSnapshot_PerTurnPlayerInfo dummy = (AGameSnapshot_PerTurnPlayerInfo)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameSnapshot_PerTurnPlayerInfo));
+			AGameSnapshot_PerTurnPlayerInfo dummy = (AGameSnapshot_PerTurnPlayerInfo)RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_PerTurnPlayerInfo));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		
@@ -306,7 +306,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameSnapshot_BasePlayerInfo dummy = (AGameSnapshot_BasePlayerInfo)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameSnapshot_BasePlayerInfo));
+			AGameSnapshot_BasePlayerInfo dummy = (AGameSnapshot_BasePlayerInfo)RuntimeHelpers.GetUninitializedObject(typeof(AGameSnapshot_BasePlayerInfo));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		
@@ -555,7 +555,7 @@ namespace Ceras.AotSerialization
 	
 		public void Skip(byte[] buffer, ref int offset)
 		{
-			AGameState dummy = (AGameState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AGameState));
+			AGameState dummy = (AGameState)RuntimeHelpers.GetUninitializedObject(typeof(AGameState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		

@@ -63,7 +63,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			var dummy = (ElveNo.ATerrainChunkRegenData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.ATerrainChunkRegenData));
+			var dummy = (ElveNo.ATerrainChunkRegenData)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ATerrainChunkRegenData));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -500,7 +500,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			var dummy = (ElveNo.APlayerState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerState));
+			var dummy = (ElveNo.APlayerState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.APlayerState));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)
@@ -678,7 +678,7 @@ namespace Ceras.AotSerialization
 		}
 		public void Skip(System.Byte[] buffer, ref System.Int32 offset)
 		{
-			var dummy = (ElveNo.ADecisionHistory)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.ADecisionHistory));
+			var dummy = (ElveNo.ADecisionHistory)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADecisionHistory));
 			Deserialize(buffer, ref offset, ref dummy);
 		}
 		public void SetMapping(System.Collections.Generic.List<CPG.CpgVersioningMapEntry> mapping)

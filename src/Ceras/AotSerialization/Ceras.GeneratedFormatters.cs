@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
+using System.Runtime.CompilerServices;
 using Ceras.CPG;
 using Ceras.Exceptions;
 using Ceras.Formatters;
@@ -105,7 +105,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ACombatModifierProxy tmp = (ElveNo.ACombatModifierProxy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ACombatModifierProxy));
+			ElveNo.ACombatModifierProxy tmp = (ElveNo.ACombatModifierProxy)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACombatModifierProxy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -200,7 +200,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ACombatModifierCondition tmp = (ElveNo.ACombatModifierCondition)FormatterServices.GetUninitializedObject(typeof(ElveNo.ACombatModifierCondition));
+			ElveNo.ACombatModifierCondition tmp = (ElveNo.ACombatModifierCondition)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACombatModifierCondition));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -275,7 +275,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ABuffProxy tmp = (ElveNo.ABuffProxy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ABuffProxy));
+			ElveNo.ABuffProxy tmp = (ElveNo.ABuffProxy)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ABuffProxy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -398,7 +398,7 @@ namespace Ceras.AotSerialization
         /// </summary>
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIState tmp = (ElveNo.APlayerAIState)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIState));
+			ElveNo.APlayerAIState tmp = (ElveNo.APlayerAIState)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.APlayerAIState));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -499,7 +499,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIOperation_TakeCity tmp = (ElveNo.APlayerAIOperation_TakeCity)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIOperation_TakeCity));
+			ElveNo.APlayerAIOperation_TakeCity tmp = (ElveNo.APlayerAIOperation_TakeCity)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.APlayerAIOperation_TakeCity));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -589,7 +589,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.APlayerAIDataView tmp = (ElveNo.APlayerAIDataView)FormatterServices.GetUninitializedObject(typeof(ElveNo.APlayerAIDataView));
+			ElveNo.APlayerAIDataView tmp = (ElveNo.APlayerAIDataView)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.APlayerAIDataView));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -671,7 +671,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewFront tmp = (ElveNo.ADataViewFront)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewFront));
+			ElveNo.ADataViewFront tmp = (ElveNo.ADataViewFront)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADataViewFront));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -747,7 +747,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewEntity tmp = (ElveNo.ADataViewEntity)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewEntity));
+			ElveNo.ADataViewEntity tmp = (ElveNo.ADataViewEntity)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADataViewEntity));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         
@@ -825,7 +825,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
 		{
-			ElveNo.ADataViewArmy tmp = (ElveNo.ADataViewArmy)FormatterServices.GetUninitializedObject(typeof(ElveNo.ADataViewArmy));
+			ElveNo.ADataViewArmy tmp = (ElveNo.ADataViewArmy)RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ADataViewArmy));
 			Deserialize(buffer, ref offset, ref tmp);
         }
         

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using FormatterServices = System.Runtime.Serialization.FormatterServices;
+using System.Runtime.CompilerServices;
 using Ceras.CPG;
 using Ceras.Exceptions;
 using Ceras.Formatters;
@@ -76,7 +76,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACombatProxy skipped = (ACombatProxy)FormatterServices.GetUninitializedObject(typeof(ACombatProxy));
+            ACombatProxy skipped = (ACombatProxy)RuntimeHelpers.GetUninitializedObject(typeof(ACombatProxy));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -135,7 +135,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACombatProxyDataEntry skipped = (ACombatProxyDataEntry)FormatterServices.GetUninitializedObject(typeof(ACombatProxyDataEntry));
+            ACombatProxyDataEntry skipped = (ACombatProxyDataEntry)RuntimeHelpers.GetUninitializedObject(typeof(ACombatProxyDataEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -212,7 +212,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ATileState skipped = (ATileState)FormatterServices.GetUninitializedObject(typeof(ATileState));
+            ATileState skipped = (ATileState)RuntimeHelpers.GetUninitializedObject(typeof(ATileState));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -324,7 +324,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ATileSlotState skipped = (ATileSlotState)FormatterServices.GetUninitializedObject(typeof(ATileSlotState));
+            ATileSlotState skipped = (ATileSlotState)RuntimeHelpers.GetUninitializedObject(typeof(ATileSlotState));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -374,7 +374,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameDataEntry skipped = (AGameDataEntry)FormatterServices.GetUninitializedObject(typeof(AGameDataEntry));
+            AGameDataEntry skipped = (AGameDataEntry)RuntimeHelpers.GetUninitializedObject(typeof(AGameDataEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -423,7 +423,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            AGameDataStringEntry skipped = (AGameDataStringEntry)FormatterServices.GetUninitializedObject(typeof(AGameDataStringEntry));
+            AGameDataStringEntry skipped = (AGameDataStringEntry)RuntimeHelpers.GetUninitializedObject(typeof(AGameDataStringEntry));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -486,7 +486,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACardChoice skipped = (ACardChoice)FormatterServices.GetUninitializedObject(typeof(ACardChoice));
+            ACardChoice skipped = (ACardChoice)RuntimeHelpers.GetUninitializedObject(typeof(ACardChoice));
             Deserialize(buffer, ref offset, ref skipped);
         }
 
@@ -601,7 +601,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(byte[] buffer, ref int offset)
         {
-            ACardEffect skipped = (ACardEffect)FormatterServices.GetUninitializedObject(typeof(ACardEffect));
+            ACardEffect skipped = (ACardEffect)RuntimeHelpers.GetUninitializedObject(typeof(ACardEffect));
             Deserialize(buffer, ref offset, ref skipped);
         }
 

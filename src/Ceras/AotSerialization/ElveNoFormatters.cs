@@ -250,7 +250,7 @@ namespace Ceras.AotSerialization
 
         public void Skip(System.Byte[] buffer, ref System.Int32 offset)
         {
-            ElveNo.ACityState value = (ElveNo.ACityState)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ElveNo.ACityState));
+            ElveNo.ACityState value = (ElveNo.ACityState)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(ElveNo.ACityState));
             Deserialize(buffer, ref offset, ref value);
         }
         // ============================================
