@@ -320,12 +320,7 @@ namespace ElveNo
                 stream.Close();
                 return loadedInfo;
             }
-            catch (IOException exc)
-            {
-                stream.Close();
-                ALogger.LogWarning("Unable to deserialize ASaveGameInfo file: " + exc.Message);
-            }
-            catch (InvalidOperationException exc)
+            catch (Exception exc) when (exc is IOException || exc is InvalidOperationException)
             {
                 stream.Close();
                 ALogger.LogWarning("Unable to deserialize ASaveGameInfo file: " + exc.Message);
@@ -753,18 +748,13 @@ namespace ElveNo
                     // exception leaves the stream open and propagates to the caller.
                     stream.Close();
                 }
-                catch (IOException exc)
+                catch (Exception exc) when (exc is IOException || exc is InvalidOperationException)
                 {
                     ALogger.LogWarning("Error serializing pending upload file: " + pendingUploadDataFilepath + ": Error: " + exc.Message);
                     if (stream != null)
                     {
                         stream.Close();
                     }
-                }
-                catch (InvalidOperationException exc)
-                {
-                    stream.Close();
-                    ALogger.LogWarning("Error serializing pending upload file: " + pendingUploadDataFilepath + ": Error: " + exc.Message);
                 }
             }
             else
