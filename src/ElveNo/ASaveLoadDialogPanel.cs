@@ -495,6 +495,12 @@ namespace ElveNo
             {
                 string errorText;
                 NewlyCreatedSGI = AApplicationState.Instance.SaveGame(filename, true, out errorText, false, false);
+                if (NewlyCreatedSGI == null)
+                {
+                    CloseSaveOverlay();
+                    SetMainPanelVisibility(true);
+                    AUIHelpers.OpenMessageDialog(errorText);
+                }
             }
             else
             {

@@ -179,9 +179,17 @@ namespace ElveNo.Tests.SaveLoad
             AGame.Instance.Capture(state);
             Assert.Contains(capital.GetDisplayName(), state.NameTables.Find(t => t.ID == capital.GetPlayer().GetCityNameCollection()).Names);
 
-            // Game menu: Save, a new slot
+            // Game menu: Save, a new slot; a save that cannot be written tells why and gives the slots back
             ASaveLoadDialogPanel dialog = AUIManager.Instance.SaveLoadDialog.GetComponent<ASaveLoadDialogPanel>();
+            string folder = ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_Default);
+            File.WriteAllText(folder, "");
             AUIManager.Instance.ShowSaveGameDialog();
+            SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
+            HeadlessEngine.RunFrames(30);
+            Assert.True(dialog.MainPanel.activeSelf);
+            Assert.Contains(folder, AMessageDialog.Instance.MessageTextArea.GetComponent<TMP_Text>().text);
+            AMessageDialog.Instance.OnResultButtonPress(0);
+            File.Delete(folder);
             SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
             string file = ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_Default) + "/SAVE00000.save";
             for (int i = 0; i < 200 && !File.Exists(file + ASaveGameHelper.cSaveInfoExtension); ++i)
