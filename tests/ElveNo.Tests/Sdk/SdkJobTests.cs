@@ -36,6 +36,9 @@ namespace ElveNo.Tests.Sdk
 
             Assert.True(login.Success, login.Error?.Details);
             Assert.Equal(Backend.State.FindAccountByEmail(Email).Id, login.UserId);
+            // Details are updated with the language as the IETF tag sign-up sends
+            Assert.True((await context.Account.UpdateDetails(PRILALIO.SDK.Contracts.Enums.Language.zh_Hant)).Success);
+            Assert.Equal("zh-Hant", Backend.State.FindAccountByEmail(Email).Details["language"]);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using PRILALIO.SDK.Contracts.Enums;
 using PRILALIO.SDK.Internal.Service.Account.Request;
+using PRILALIO.SDK.Util;
 
 namespace PRILALIO.SDK.Internal.Service.Account.Models;
 
@@ -34,9 +35,8 @@ internal class UpdateAccountDetailsInputData
 	/// </summary>
 	internal AccountCreateDetailsRequest ToAccountCreateDetailsRequest()
 	{
-		Language? language = Language;
-		// Language uses its plain enum name here, not the IETF tag that sign-up sends.
-		string language2 = ((!language.HasValue) ? ((string)null) : language.GetValueOrDefault().ToString());
+		// Language is sent as the IETF tag, as sign-up sends it.
+		string language2 = Language.ToIetfTagLanguageString();
 		Country? country = Country;
 		string country2 = ((!country.HasValue) ? ((string)null) : country.GetValueOrDefault().ToString());
 		DateTime? dateOfBirth = DateOfBirth;
