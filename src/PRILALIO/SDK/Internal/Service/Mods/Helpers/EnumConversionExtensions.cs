@@ -17,11 +17,12 @@ namespace PRILALIO.SDK.Internal.Service.Mods.Helpers
 			switch(type)
 			{
 				case FileType.Thumbnail: return "thumbnail";
+				case FileType.DescriptionImage: return "descriptionImage";
 				case FileType.Screenshot: return "screenshot";
 				case FileType.Content: return "content";
 			}
 
-			// Values outside the three listed types yield an empty string, not an exception.
+			// Values outside the listed types yield an empty string, not an exception.
 			return "";
 		}
 
