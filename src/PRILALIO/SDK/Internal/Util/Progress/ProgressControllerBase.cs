@@ -27,7 +27,7 @@ namespace PRILALIO.SDK.Internal.Util.Progress
         /// <summary>
         /// Returns the total progress for this <see cref="IProceduralProgress"/>
         /// </summary>
-        /// <returns>Float value representing progress between 0 and 1</returns>
+        /// <returns>Float value representing progress between 0 and 100</returns>
         public virtual float GetTotalProgress()
         {
             // With no chunks registered there is nothing to measure, so progress reads as 0 rather
@@ -38,11 +38,11 @@ namespace PRILALIO.SDK.Internal.Util.Progress
             }
 
             // Each chunk carries an equal share of the whole regardless of its size, e.g. three
-            // chunks are worth a third each, so a 10-byte chunk at 100% adds 0.333 while a 1 GB
-            // chunk at 50% adds 0.167.
-            var chunkWorth = 1f / _subProgresses.Count;
+            // chunks are worth a third each, so a 10-byte chunk at 100% adds 33.3 while a 1 GB
+            // chunk at 50% adds 16.7.
+            var chunkWorth = 100f / _subProgresses.Count;
             // Chunks with Max of zero are skipped to avoid dividing by zero, but they still count
-            // in the divisor, so they hold the total below 1.
+            // in the divisor, so they hold the total below 100.
             var adjustedProgress = _subProgresses.Where(x => x.Max != 0)
                     .Sum(x => chunkWorth * ((float)x.Current / x.Max));
             // The reported value never goes down, even if a chunk's Current drops, so listeners
