@@ -72,11 +72,12 @@ namespace ElveNo
             }
 
             Vector3 n = AMeshTerrain.Instance.GetNormalAt(position);
+            // The local rotation is reset first so repeated alignment does not stack tilts and
+            // flat ground leaves none; the tilt is then applied in world space on top of the
+            // parent's rotation.
+            gameObject.transform.localRotation = Quaternion.identity;
             if (n != Vector3.up)
             {
-                // The local rotation is reset first so repeated alignment does not stack tilts;
-                // the tilt is then applied in world space on top of the parent's rotation.
-                gameObject.transform.localRotation = Quaternion.identity;
                 Quaternion oldRot = gameObject.transform.rotation;
                 Quaternion localRot = Quaternion.FromToRotation(Vector3.up, n);
                 gameObject.transform.rotation = localRot * oldRot;
