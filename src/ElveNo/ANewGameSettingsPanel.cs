@@ -1177,8 +1177,8 @@ namespace ElveNo {
 		{
 			for( int c = 0; c < PlayerConfigsList.Count; ++c ) {
 				var entry = PlayerConfigsList[c];
-				if( entry.IsHuman == isHuman ) {
-					if( entry.IndexNum == playerIndexOneBased ) {
+				if( entry.IndexNum == playerIndexOneBased ) {
+					if( entry.IsHuman == isHuman ) {
 						return entry;
 					} else if( adjustIfNeeded ) {
 						ALogger.LogWarning( string.Format( "NewGameSettings: Player {0} human={1} but expecting human={2}...", playerIndexOneBased, entry.IsHuman, isHuman ) );
