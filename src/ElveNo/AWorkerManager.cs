@@ -89,14 +89,15 @@ namespace ElveNo
         }
 
         /// <summary>
-        /// Existing workers on this tile go back to the pool first, then newPop generic workers are
-        /// added, so the pool ends up larger than newPop whenever the tile already had workers.
+        /// Existing workers are taken off this tile's slots and the pool is emptied, then newPop
+        /// generic workers are added, so the pool holds newPop workers.
         /// </summary>
         public void ResetPopulation(int newPop)
         {
             AEntityTile tileEnt = GetComponent<AEntityTile>();
 
             RemoveAllWorkers(tileEnt);
+            WorkerPool.Clear();
 
             // add new workers
             int count = newPop;
