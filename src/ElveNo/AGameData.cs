@@ -1714,8 +1714,7 @@ namespace ElveNo
         }
 
         /// <summary>
-        /// Writes "key:int.frac" using floor(val*100). Example: 3.456 becomes "3.45". Negative
-        /// values produce a negative remainder, so -1.5 becomes "-1.-50".
+        /// Writes "key:int.frac" using floor(val*100). Example: 3.456 becomes "3.45", -1.5 "-1.50".
         /// </summary>
         public void ExtractFloatData(List<string> retval, bool sanitizeKeys)
         {
@@ -1735,7 +1734,7 @@ namespace ElveNo
                 int valpoint = imval100 % 100;
                 int decpoint2 = Mathf.FloorToInt(val);
                 
-                string pair = key + ":" + decpoint + "." + valpoint.ToString("00");
+                string pair = key + ":" + (imval100 < 0 ? "-" : "") + Math.Abs(decpoint) + "." + Math.Abs(valpoint).ToString("00");
                 retval.Add(pair);
             }
         }
