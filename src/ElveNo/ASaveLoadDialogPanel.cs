@@ -54,6 +54,7 @@ namespace ElveNo
         protected static string cSaveLoadSlotDeleted                                    = "UI-SaveLoad-Deleted";
         protected static string cSaveLoadNewSaveGame                                    = "UI-SaveLoad-NewSaveGame";
         protected static string cSaveLoadSavingGameMessage                              = "UI-SaveLoad-SavingGameMessage";
+        protected static string cSaveLoadCloudSaveFailed                                = "UI-SaveLoad-CloudSaveFailed";
         public GameObject MainPanel;
         public GameObject TitleText;
         public GameObject SlotPrefab;
@@ -512,8 +513,16 @@ namespace ElveNo
                 // files. The filename holds the world state, and the debugCustomState output
                 // names the custom-state (save info) file.
                 NewlyCreatedSGI = AApplicationState.Instance.SaveGameToMemory(filename, true, out customState, out worldState, out debugCustomState);
-                ASteamManager.Instance.SaveCloudFile(filename, worldState.ToArray() );
-                ASteamManager.Instance.SaveCloudFile(debugCustomState, customState.ToArray() );
+                // The save info is written only once the world state is stored, so a slot is
+                // never listed without its game.
+                if (!ASteamManager.Instance.SaveCloudFile(filename, worldState.ToArray() )
+                    || !ASteamManager.Instance.SaveCloudFile(debugCustomState, customState.ToArray() ))
+                {
+                    NewlyCreatedSGI = null;
+                    CloseSaveOverlay();
+                    SetMainPanelVisibility(true);
+                    AUIHelpers.OpenMessageDialog(AStringTable.Instance.GetString(cSaveLoadCloudSaveFailed));
+                }
             }
         }
 

@@ -493,6 +493,13 @@ namespace ElveNo.Tests.SaveLoad
                 ASaveGameInfo listed = ASaveGameHelper.LoadSaveGameInfoList(ref cloud).Single();
                 Assert.Equal(file, listed.GetFilename());
                 Assert.True(listed.IsCloudSave);
+
+                // A save that does not fit in the cloud says so and lists no slot without its game
+                Assert.True(Steamworks.SteamRemoteStorage.FileWrite("filler", new byte[Steamworks.SteamRemoteStorage.QuotaRemainingBytes - 4096]));
+                string second = ASaveGameHelper.GetNewSaveGameFilename(ASaveDirectoryType.SDT_SteamCloudSingleplayer, 20);
+                typeof(ASaveLoadDialogPanel).GetMethod("SaveToFileInternal", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { second });
+                Assert.Equal("The game could not be saved to Steam Cloud", AMessageDialog.Instance.MessageTextArea.GetComponent<TMP_Text>().text);
+                Assert.Single(ASaveGameHelper.LoadSaveGameInfoList(ref cloud));
             }
             finally
             {
