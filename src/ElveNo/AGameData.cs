@@ -1836,6 +1836,7 @@ namespace ElveNo
             FloatCache.Clear();
             StringCache.Clear();
             BaseStorage.Clear();
+            BuffStorage.Clear();
 
             // FloatCache was cleared, so every key is regenerated with buffs not yet restored.
             // AddBuff later rebuilds the buffed keys.

@@ -19,6 +19,13 @@ namespace ElveNo.Tests.Turns
             gd.SetBaseValue(APlayer.cResSocialFabricWildcardPoints, 3f);
             Assert.True(TurnWorld.RunUntil(() => TurnWorld.IsActing(game, 1)));
             float before = human.GetSocialFabricValue("Stability");
+            // An event's buff on a unit, taken back with the turn's first command
+            ALocation loc = Cards.CardWorld.Location(6, 6);
+            loc.transform.SetParent(game.LocationsRoot.transform, false);
+            AGameData warrior = AEntity.CreateEntity(null, "U_WARRIOR", loc, 1, false).GetComponent<AGameData>();
+            float command = warrior.GetFloatValue("StatCommand");
+            Cards.CardWorld.Card("EVENTS-WARDRUMS").Play(null, null, human);
+            Assert.Equal(command + 3f, warrior.GetFloatValue("StatCommand"));
 
             ACommandManager.Instance.CommandSocialFabricPoints(new Dictionary<string, int> { { "Stability", 3 } });
             Assert.True(ACommandManager.Instance.HasAnyQueuedOrPendingCommands());
@@ -36,6 +43,8 @@ namespace ElveNo.Tests.Turns
             Assert.Equal(before, human.GetSocialFabricValue("Stability"));
             Assert.Equal(3f, gd.GetFloatValue(APlayer.cResSocialFabricWildcardPoints));
             Assert.False(undoMan.CanPotentiallyUndo());
+            Assert.Null(warrior.FindExistingBuff("WARDRUMS"));
+            Assert.Equal(command, warrior.GetFloatValue("StatCommand"));
         }
     }
 
