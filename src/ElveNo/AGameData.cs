@@ -1566,8 +1566,9 @@ namespace ElveNo
                     builder.Append(":");
                 }
                 is_first = false;
-                builder.Append(val.ToString());
+                builder.Append(val.ToString(CultureInfo.InvariantCulture));
             }
+            SetBaseValue(gdKey, builder.ToString());
         }
 
         public void RemoveBaseValue(AGameDataEntry removeEntry, bool regenerateKeys = true)
