@@ -534,7 +534,7 @@ namespace ElveNo
         }
         /// <summary>
         /// A slot already on a HOME priority tile is returned as is. Otherwise the worker is
-        /// swapped into an empty slot.
+        /// swapped into an empty slot, or stays when there is none.
         /// </summary>
         public ATileSlot ReturnHome(ATileSlot fromSlot)
         {
@@ -545,8 +545,11 @@ namespace ElveNo
             }
 
             ATileSlot toSlot = FindEmptyHomeSlot();
-            // FindEmptyHomeSlot can return null, and that null is passed straight into
-            // SwapSlotWorkers.
+            // With no empty slot the worker stays where it is.
+            if (toSlot == null)
+            {
+                return fromSlot;
+            }
             SwapSlotWorkers(fromSlot, toSlot);
 
             return toSlot;
