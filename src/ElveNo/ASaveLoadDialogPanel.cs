@@ -492,16 +492,10 @@ namespace ElveNo
 
         protected void SaveToFileInternal(string filename)
         { 
+            string errorText;
             if (!IsUsingSteamCloud)
             {
-                string errorText;
                 NewlyCreatedSGI = AApplicationState.Instance.SaveGame(filename, true, out errorText, false, false);
-                if (NewlyCreatedSGI == null)
-                {
-                    CloseSaveOverlay();
-                    SetMainPanelVisibility(true);
-                    AUIHelpers.OpenMessageDialog(errorText);
-                }
             }
             else
             {
@@ -513,16 +507,22 @@ namespace ElveNo
                 // files. The filename holds the world state, and the debugCustomState output
                 // names the custom-state (save info) file.
                 NewlyCreatedSGI = AApplicationState.Instance.SaveGameToMemory(filename, true, out customState, out worldState, out debugCustomState);
+                errorText = AStringTable.Instance.GetString(cSaveLoadCloudSaveFailed);
                 // The save info is written only once the world state is stored, so a slot is
                 // never listed without its game.
                 if (!ASteamManager.Instance.SaveCloudFile(filename, worldState.ToArray() )
                     || !ASteamManager.Instance.SaveCloudFile(debugCustomState, customState.ToArray() ))
                 {
                     NewlyCreatedSGI = null;
-                    CloseSaveOverlay();
-                    SetMainPanelVisibility(true);
-                    AUIHelpers.OpenMessageDialog(AStringTable.Instance.GetString(cSaveLoadCloudSaveFailed));
                 }
+            }
+
+            // A save that failed closes the overlay, gives the slots back and says why.
+            if (NewlyCreatedSGI == null)
+            {
+                CloseSaveOverlay();
+                SetMainPanelVisibility(true);
+                AUIHelpers.OpenMessageDialog(errorText);
             }
         }
 

@@ -191,7 +191,7 @@ namespace ElveNo.Tests.SaveLoad
             AMessageDialog.Instance.OnResultButtonPress(0);
             File.Delete(folder);
             SlotButton(dialog, "NewSaveSlot").onClick.Invoke();
-            string file = ASaveGameHelper.GetSaveGamePath(ASaveDirectoryType.SDT_Default) + "/SAVE00000.save";
+            string file = folder + "/SAVE00000.save";
             for (int i = 0; i < 200 && !File.Exists(file + ASaveGameHelper.cSaveInfoExtension); ++i)
             {
                 HeadlessEngine.RunFrame();
